@@ -1,0 +1,42 @@
+namespace Luck.Garvetra.Core
+{
+    using System.ComponentModel;
+
+    /// <summary>
+    /// The values are distinct bits, so a sum such as 3 stands for Add plus Delete.
+    /// </summary>
+    public enum ActionsType
+    {
+        [Description("新增")]
+        Add = 1,
+        [Description("删除")]
+        Delete = 2,
+        [Description("修改")]
+        Edit = 4
+    }
+
+    /// <summary>
+    /// The numbers are fixed. No member uses 5.
+    /// </summary>
+    public enum LoginSource
+    {
+        Ignore = 0,
+        PC = 1,
+        Client = 2,
+        APP = 3,
+        Cashier = 4,
+        QyWechat = 6,
+        BossAssistant = 7,
+    }
+    public enum LoginClientType
+    {
+        Web = 0,
+        Windows = 1,
+        AndroidApp = 2,
+        IOS = 3,
+        POS_LianDi = 4,
+        POS_Sunmi = 5,
+        POS_NewLand = 6,
+        Cashier_Sunmi = 7,
+    }
+}

@@ -1,0 +1,63 @@
+namespace Luck.Garvetra.Core
+{
+    /// <summary>
+    /// Reply format with a code that is turned into a message.
+    /// </summary>
+    public class ToResultJson
+    {
+        /// <summary>
+        /// 1：成功，-1：异常， 0：警告
+        /// </summary>
+        public int status { get; set; }
+
+        /// <summary>
+        /// 约定好的code，从代码库解析成需要的msg
+        /// </summary>
+        public string code { get; set; }
+
+        /// <summary>
+        /// code解析出来的描述
+        /// </summary>
+        public string msg { get; set; }
+
+        /// <summary>
+        /// 数据，通常是获取或提交后的结果
+        /// </summary>
+        public object data { get; set; }
+
+        /// <summary>
+        /// 拓展返回参数
+        /// </summary>
+        public object extend { get; set; }
+
+        public ToResultJson()
+        {
+            // Starts as 0, the warning state, until set.
+            this.status = 0;
+        }
+
+        public ToResultJson(int status, string code)
+        {
+            this.status = status;
+            this.code = code;
+            // Translated with the default language only; an unknown code becomes its own message.
+            this.msg = I18n.E(this.code);
+        }
+
+        public ToResultJson(int status, string code, string msg)
+        {
+            this.status = status;
+            this.code = code;
+            this.msg = msg;
+        }
+
+        public ToResultJson(int status, string code, string msg, object data)
+        {
+            this.status = status;
+            this.code = code;
+            this.msg = msg;
+            this.data = data;
+        }
+
+    }
+}

@@ -1,0 +1,18 @@
+using System.Linq.Expressions;
+using System.Data.Entity;
+using Luck.Common.Core.EntityFramework;
+using Luck.Server.Domain;
+using Luck.Server.Domain.Entities;
+
+namespace Luck.Server.Repository
+{
+    /// <summary>
+    /// Repository for AgentJYZUser records; the write context and the read context are handed to
+    /// the generic base unchanged.
+    /// </summary>
+    public class AgentJYZUserRepository<TContext> : GenericRepositoryOfAllowRW<TContext, AgentJYZUser>, IAgentJYZUserRepository
+     where TContext : DbContext, new()
+    {
+        public AgentJYZUserRepository(TContext context, TContext readContext) : base(context, readContext) { }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Linq.Expressions;
+using System.Data.Entity;
+using Luck.Common.Core.EntityFramework;
+using Luck.Server.Domain;
+using Luck.Server.Domain.Entities;
+
+namespace Luck.Server.Repository
+{
+    /// <summary>
+    /// Repository for CompTopUpLog records; the write context and the read context are handed to
+    /// the generic base unchanged.
+    /// </summary>
+    public class CompTopUpLogRepository<TContext> : GenericRepositoryOfAllowRW<TContext, CompTopUpLog>, ICompTopUpLogRepository
+     where TContext : DbContext, new()
+    {
+        public CompTopUpLogRepository(TContext context, TContext readContext) : base(context, readContext) { }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Linq.Expressions;
+using System.Data.Entity;
+using Luck.Common.Core.EntityFramework;
+using Luck.Server.Domain;
+using Luck.Server.Domain.Entities;
+
+namespace Luck.Server.Repository
+{
+    /// <summary>
+    /// Repository for MenuModel records; the write context and the read context are handed to the
+    /// generic base unchanged.
+    /// </summary>
+    public class MenuModelRepository<TContext> : GenericRepositoryOfAllowRW<TContext, MenuModel>, IMenuModelRepository
+     where TContext : DbContext, new()
+    {
+        public MenuModelRepository(TContext context, TContext readContext) : base(context, readContext) { }
+    }
+}

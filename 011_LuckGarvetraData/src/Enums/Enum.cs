@@ -1,0 +1,502 @@
+using Luck.Common.Enum;
+using System;
+
+namespace Luck.Garvetra.Data.Enums
+{
+    /// <summary>
+    /// 卡余额变化类型
+    /// </summary>
+    [Serializable]
+    public enum MoneyChangeTypeEnum
+    {
+        /// <summary>
+        /// 会员充值增加余额
+        /// </summary>
+        [Description("会员充值增加余额")]
+        Recharge = 1,
+
+        /// <summary>
+        /// 会员消费减少余额
+        /// </summary>
+        [Description("会员消费减少余额")]
+        UseMoney = 2,
+
+        /// <summary>
+        /// 会员提现余额变动
+        /// </summary>
+        [Description("会员提现余额变动")]
+        ToCash = 3,
+
+        /// <summary>
+        /// 退货增加余额
+        /// </summary>
+        [Description("退货增加余额")]
+        Returned = 4,
+
+        /// <summary>
+        /// 撤单变动余额
+        /// </summary>
+        [Description("撤单变动余额")]
+        Revoke = 5,
+
+        /// <summary>
+        /// 充值有礼、消费有礼赠送
+        /// </summary>
+        [Description("充值有礼、消费有礼赠送")]
+        ActivityGive = 6,
+
+        /// <summary>
+        /// 注册初始余额
+        /// </summary>
+        [Description("注册初始余额")]
+        RegisterInitialMoney = 7,
+
+        /// <summary>
+        /// 延期余额收费
+        /// </summary>
+        [Description("延期余额收费")]
+        ExtensionMoney = 8,
+
+        /// <summary>
+        /// 充值手动赠送
+        /// </summary>
+        [Description("充值手动赠送")]
+        TopUpManualGive = 9,
+
+        /// <summary>
+        /// 在线支付退还为余额
+        /// </summary>
+        [Description("在线支付退还为余额")]
+        RefundMoney = 10,
+
+        /// <summary>
+        /// 积分兑换优惠券扣除余额
+        /// </summary>
+        [Description("积分兑换优惠券扣除余额")]
+        ReceiveConpon = 11,
+
+        /// <summary>
+        /// 微预约订单余额支付
+        /// </summary>
+        [Description("微预约订单余额支付")]
+        AppointPay = 12,
+
+        /// <summary>
+        /// 注册新人有礼
+        /// </summary>
+        [Description("注册新人有礼")]
+        RegisterGaveMoney=13,
+
+        /// <summary>
+        /// 注册推荐有礼
+        /// </summary>
+        [Description("注册推荐有礼")]
+        RegisterReferGaveMoney = 14,
+
+        /// <summary>
+        /// 储值礼品卡兑换
+        /// </summary>
+        [Description("储值礼品卡兑换")]
+        GiftCardMoney = 15,
+
+        /// <summary>
+        /// 游戏抽奖赠送余额
+        /// </summary>
+        [Description("游戏抽奖赠送余额")]
+        GameGiveMoney = 16,
+
+        /// <summary>
+        /// 手动增加余额
+        /// </summary>
+        [Description("手动增加余额")]
+        ManualAddMoney = 17,
+
+        /// <summary>
+        /// 手动扣减余额
+        /// </summary>
+        [Description("手动扣减余额")]
+        ManualDeductMoney = 18,
+
+        /// <summary>
+        /// 智能提醒赠送余额
+        /// </summary>
+        [Description("智能提醒赠送余额")]
+        RemindGiveMoney = 19,
+        /// <summary>
+        /// 预付款使用余额
+        /// </summary>
+        [Description("预付款使用余额")]
+        AdvanceChargeMoney = 20,
+
+        /// <summary>
+        /// 预付款退还余额
+        /// </summary>
+        [Description("预付款退还余额")]
+        AdvanceChargeRefundMoney = 21,
+        /// <summary>
+        /// 预付款撤销余额
+        /// </summary>
+        [Description("预付款撤销余额")]
+        AdvanceChargeRevokeMoney = 22,
+
+    }
+	/// <summary>
+	/// 会员积分变化类型
+	/// </summary>
+	[Serializable]
+	public enum PointChangeTypeEnum
+	{
+		/// <summary>
+		/// 手动增加积分
+		/// </summary>
+		[Description("手动增加积分")]
+		ManualAddPoint = 1,
+
+		/// <summary>
+		/// 手动扣减积分
+		/// </summary>
+		[Description("手动扣减积分")]
+		ManualDeductPoint = 2,
+
+		/// <summary>
+		/// 消费获得积分
+		/// </summary>
+		[Description("消费获得积分")]
+		Order = 3,
+
+		/// <summary>
+		/// 积分支付扣减
+		/// </summary>
+		[Description("积分支付扣减")]
+		UsePoint = 4,
+
+		/// <summary>
+		/// 撤单变动积分
+		/// </summary>
+		[Description("撤单变动积分")]
+		Revoke = 5,
+
+		/// <summary>
+		/// 退货变动积分
+		/// </summary>
+		[Description("退货变动积分")]
+		Returned = 6,
+
+		/// <summary>
+		/// 礼品兑换扣减积分
+		/// </summary>
+		[Description("礼品兑换扣减积分")]
+		RedeemGift = 7,
+
+		/// <summary>
+		/// 充值有礼、消费有礼赠送
+		/// </summary>
+		[Description("充值有礼、消费有礼赠送")]
+		ActivityGive = 8,
+
+		/// <summary>
+		/// 推荐消费获得积分
+		/// </summary>
+		[Description("推荐消费获得积分")]
+		RefererPoint = 9,
+
+		/// <summary>
+		/// 礼品兑换撤单增加积分
+		/// </summary>
+		[Description("礼品兑换撤单增加积分")]
+		RedeemGiftRevoke = 10,
+
+		/// <summary>
+		/// 在线支付退还为积分
+		/// </summary>
+		[Description("在线支付退还为积分")]
+		RefundPoint = 12,
+
+		/// <summary>
+		/// 积分兑换优惠券扣除积分
+		/// </summary>
+		[Description("积分兑换优惠券扣除积分")]
+		ReceiveConpon = 13,
+
+		/// <summary>
+		/// 会员注册新人有礼积分变动
+		/// </summary>
+		[Description("会员注册新人有礼积分变动")]
+		RegisterGave = 14,
+
+		/// <summary>
+		/// 会员注册推荐有礼积分变动
+		/// </summary>
+		[Description("会员注册推荐有礼积分变动")]
+		RegisterReferGave = 15,
+
+		/// <summary>
+		/// 签到获得积分
+		/// </summary>
+		[Description("签到获得积分")]
+		SignGave = 16,
+
+		/// <summary>
+		/// 游戏抽奖获得积分
+		/// </summary>
+		[Description("游戏抽奖获得积分")]
+		GameGivePoint = 17,
+
+		/// <summary>
+		/// 游戏抽奖扣减积分
+		/// </summary>
+		[Description("游戏抽奖扣减积分")]
+		GameReducePoint = 18,
+
+		/// <summary>
+		/// 商城消费获得积分
+		/// </summary>
+		[Description("商城消费获得积分")]
+		MpOrder = 19,
+
+		/// <summary>
+		/// 快速买单获得积分
+		/// </summary>
+		[Description("快速买单获得积分")]
+		MpBuy = 20,
+
+		/// <summary>
+		/// 拼团消费获得积分
+		/// </summary>
+		[Description("拼团消费获得积分")]
+		MpGroup = 21,
+
+		/// <summary>
+		/// 扫码点餐消费获得积分
+		/// </summary>
+		[Description("扫码点餐消费获得积分")]
+		MpRestaurant = 22,
+
+		/// <summary>
+		/// 智能提醒赠送积分
+		/// </summary>
+		[Description("智能提醒赠送积分")]
+		RemindGivePoint = 23,
+
+		/// <summary>
+		/// 会员刷卡获得积分
+		/// </summary>
+		[Description("会员刷卡获得积分")]
+		MemSwingCardGivePoint = 24,
+	}
+
+    /// <summary>
+    /// 提醒类型
+    /// </summary>
+    public enum RemindEnum
+    {
+        /// <summary>
+        /// 会员积分
+        /// </summary>
+        MemPoint = -100,
+        /// <summary>
+        /// 会员余额
+        /// </summary>
+        MemMoney = -101,
+        /// <summary>
+        /// 会员累计消费
+        /// </summary>
+        MemTotalConsume = -102,
+        /// <summary>
+        /// 会员累计充值
+        /// </summary>
+        MemTotalRecharge = -103,
+        /// <summary>
+        /// 会员累计积分
+        /// </summary>
+        MemTotalPoint = -104,
+        /// <summary>
+        /// 会员最大单次消费
+        /// </summary>
+        MemSingleConsume = -105,
+        /// <summary>
+        /// 会员最大单次充值
+        /// </summary>
+        MemSingleRecharge = -106,
+        /// <summary>
+        /// 会员消费商品(7天内非服务商品)
+        /// </summary>
+        MemConsumeGood = -107
+    }
+    /// <summary>
+    /// 提成类型
+    /// </summary>
+    public enum ComissionType
+    {
+        /// <summary>
+        /// 支付方式
+        /// </summary>
+        PaymentType=0,
+        /// <summary>
+        /// 消费项目
+        /// </summary>
+        ConsumeItem=1
+    }
+    /// <summary>
+    /// 订单状态
+    /// </summary>
+    public enum OrderStatusEnum
+    {
+        /// <summary>
+        /// The numeric values are stored and compared, so existing members must not be renumbered.
+        /// </summary>
+        Unpaid = 0,
+        Paid = 1,
+        Delivered = 2,
+        Recived = 3,
+        Completed = 4,
+        Cancelled= 5,
+        Refunding= 6,
+        Refunded=7,
+        /// <summary>
+        /// 未核销
+        /// </summary>
+        NoWriteOff = 8,
+    }
+
+    public enum StaffType
+    {
+        /// <summary>
+        /// 快速
+        /// </summary>
+        QuickConsume = 1,
+        /// <summary>
+        /// 售卡
+        /// </summary>
+        SaleCard = 2,
+        /// <summary>
+        /// 充值充次
+        /// </summary>
+        CZCC = 3,
+        /// <summary>
+        /// 商品
+        /// </summary>
+        GoodsConsume = 4,
+        ComboConsume = 5
+    }
+
+    public enum StaffTypeEnum
+    {
+        [Description("售卡提成")]
+        IsReg = 0,
+        [Description("快速消费提成")]
+        IsSales = 1,
+        [Description("消费提成")]
+        IsPay = 2,
+        [Description("充值充次提成")]
+        IsCount = 3,
+        [Description("油品消费提成")]
+        IsOils = 4
+    }
+
+    public enum LogicOperators
+    {
+        glt = 1,
+        less = 2,
+        equal = 3,
+        gltequal = 4,
+        lessequal = 5
+    }
+
+    public enum ReturnClassifyEnum
+    {
+        [Description("邮件")]
+        Email = 1,
+        [Description("电话")]
+        Phone = 2,
+        [Description("微信")]
+        Wechat = 3,
+        [Description("短信")]
+        Smss = 4
+    }
+    /// <summary>
+    /// 物流方式
+    /// </summary>
+    public enum LogisticsWayEnum
+    {
+        Express = 0,
+        PickedUp = 1,
+        WriteOff = 2,
+    }
+    /// <summary>
+    /// 积分调整类型
+    /// </summary>
+    public enum PointAdjustEnum
+    {
+        /// <summary>
+        /// 积分增加
+        /// </summary>
+        Increase = 0,
+        /// <summary>
+        /// 积分扣减
+        /// </summary>
+        Deduction = 1,
+        /// <summary>
+        /// 积分清空
+        /// </summary>
+        Clear = 2
+    }
+    /// <summary>
+    /// 提成类型
+    /// </summary>
+    public enum ComissionModel
+    {
+        /// <summary>
+        /// 售卡提成
+        /// </summary>
+        [Description("售卡提成")]
+        SaleCard = 1,
+        /// <summary>
+        /// 充值提成
+        /// </summary>
+        [Description("充值提成")]
+        TopUp = 2,
+        /// <summary>
+        /// 充次提成
+        /// </summary>
+        [Description("充次提成")]
+        RechargeCount = 3,
+        /// <summary>
+        /// 快速消费提成
+        /// </summary>
+        [Description("快速消费提成")]
+        QuickConsume = 4,
+        /// <summary>
+        /// 商品消费提成
+        /// </summary>
+        [Description("商品消费提成")]
+        GoodsConsume = 5,
+        /// <summary>
+        /// 计次消费提成
+        /// </summary>
+        [Description("计次消费提成")]
+        CountConsume = 6,
+        /// <summary>
+        /// 套餐消费提成
+        /// </summary>
+        [Description("套餐消费提成")]
+        ComboConsume = 7,
+        /// <summary>
+        /// 油品消费提成
+        /// </summary>
+        [Description("油品消费提成")]
+        OilsConsume = 8,
+        /// <summary>
+        /// 充次套餐提成
+        /// </summary>
+        [Description("充次套餐提成")]
+        CountComboConsume = 9,
+        /// <summary>
+        /// 场馆消费提成
+        /// </summary>
+        [Description("场馆消费提成")]
+        VenueConsume = 10,
+        [Description("房台消费提成")]
+        RoomConsume = 11,
+    }
+}

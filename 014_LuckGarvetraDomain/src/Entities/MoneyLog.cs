@@ -1,0 +1,52 @@
+namespace Luck.Garvetra.Domain.Entities;
+
+/// <summary>
+///     储值余额日志
+/// </summary>
+public class MoneyLog : GarvetraCreateEntityBase
+{
+    /// <summary>
+    /// 单据编号
+    /// </summary>        
+    public string BillCode { get; set; }
+
+    /// <summary>
+    /// 会员编号
+    /// </summary>        
+    public string MemID { get; set; }
+
+    /// <summary>
+    /// 起始数量
+    /// </summary>        
+    public decimal StartMoney { get; set; }
+
+    /// <summary>
+    /// 变动数量
+    /// </summary>        
+    public decimal ChangeMoney { get; set; }
+
+    /// <summary>
+    /// 结存数量
+    /// </summary>        
+    public decimal EndMoney { get; set; }
+
+    /// <summary>
+    /// 变动类型
+    /// </summary>        
+    public int ChangeType { get; set; }
+
+    /// <summary>
+    /// 账户类型
+    /// </summary>        
+    public int AccountType { get; set; }
+
+    /// <summary>
+    /// 变动备注
+    /// </summary>        
+    public string ChangeInfo { get; set; }
+
+    /// <summary>
+    /// 门店编号
+    /// </summary>        
+    public string ShopID { get; set; }
+}

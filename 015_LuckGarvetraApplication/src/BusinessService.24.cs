@@ -1,0 +1,6 @@
+namespace Luck.Garvetra.Application
+{
+    public partial class BusinessService : ServiceBase
+    {
+    }
+}

@@ -1,0 +1,205 @@
+using AlipaySDKNet.Api;
+using Jiguang.JPush;
+using Fendelix.Aliyun.SMS;
+using Fendelix.Common.Caching;
+using Fendelix.Common.Caching.Factory;
+using Fendelix.Common.Couponsync;
+using Fendelix.Common.Core;
+using Fendelix.Common.Extensions;
+using Fendelix.Common.Log4Net;
+using Fendelix.Common.Messages;
+using Fendelix.Common.Pay;
+using Fendelix.Common.Redis;
+using Fendelix.Common.Tasks;
+using Fendelix.Common.UnityOfWork;
+using Fendelix.Common.Utility;
+using Fendelix.Server.API.Client;
+using Fendelix.Server.Application;
+using Fendelix.Utils.Printer;
+using Fendelix.Garvetra.Application.ExpressDataMessageService;
+using Fendelix.Garvetra.Application.Statistic;
+using Fendelix.Garvetra.Application.Statistic.Employee;
+using Fendelix.Garvetra.Application.Util;
+using Fendelix.Garvetra.CacheKeyStrategy;
+using Fendelix.Garvetra.CacheStrategy.Redis;
+using Fendelix.Garvetra.Core;
+using Fendelix.Garvetra.Core.Enums;
+using Fendelix.Garvetra.Core.Enums.CouponPayFor;
+using Fendelix.Garvetra.Core.Messages;
+using Fendelix.Garvetra.Data.UnitOfWork;
+using Fendelix.Garvetra.Domain;
+using Fendelix.Garvetra.Domain.DTO;
+using Fendelix.Garvetra.Domain.DTO.CardsDataMessage;
+using Fendelix.Garvetra.Domain.DTO.CrossShop;
+using Fendelix.Garvetra.Domain.DTO.Distributor;
+using Fendelix.Garvetra.Domain.DTO.ExpressDataMessage;
+using Fendelix.Garvetra.Domain.DTO.GiftsDataMessage;
+using Fendelix.Garvetra.Domain.DTO.KPIStatistic;
+using Fendelix.Garvetra.Domain.DTO.ReceiptDataMessage;
+using Fendelix.Garvetra.Domain.DTO.Spell;
+using Fendelix.Garvetra.Domain.Entities;
+using Fendelix.Garvetra.Domain.Service;
+using Fendelix.Garvetra.Domain.Service.CarWashInterface;
+using Fendelix.Garvetra.Domain.Service.ERPInterface;
+using Fendelix.Garvetra.Domain.Service.FoodcInterface;
+using Fendelix.Garvetra.Domain.Service.MemberInterface;
+using Fendelix.Garvetra.Domain.Service.OperateLog;
+using Fendelix.Garvetra.Domain.Service.YaoDianInterface;
+using Fendelix.Garvetra.DTO.Model.Payment;
+using Fendelix.Garvetra.IntegratedAuthorization.Application;
+using Fendelix.Garvetra.IntegratedAuthorization.Infrastructure.Client;
+using Fendelix.Garvetra.LogStrategy.MySql;
+using Fendelix.Garvetra.NPOIExport;
+using Fendelix.Garvetra.SMS;
+using Fendelix.Weixin.Application;
+using Fendelix.Weixin.Common.WeixinException;
+using Fendelix.Weixin.DTO;
+using Fendelix.Weixin.DTO.Message;
+using Fendelix.Weixin.DTO.TemplateMessage;
+using Fendelix.Weixin.DTO.TemplateMessage.Coupon;
+using Fendelix.Weixin.DTO.TemplateMessage.FellChick;
+using Fendelix.Weixin.DTO.TemplateMessage.Group;
+using Fendelix.Weixin.DTO.TemplateMessage.TimesCard;
+using Fendelix.Weixin.Entities.Model.Customer;
+using Fendelix.Weixin.Entities.Model.General;
+using Fendelix.Weixin.Entities.Model.Group;
+using Fendelix.Weixin.Entities.Model.Message;
+using Fendelix.Weixin.Entities.Model.PointOrder;
+using Fendelix.Weixin.Entities.Model.Project;
+using Fendelix.Weixin.Entities.Model.Technician;
+using Fendelix.Weixin.EntityConversion;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Omu.ValueInjecter;
+using QRCoder;
+using StackExchange.Redis;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Fendelix.Garvetra.Application.Printer;
+using Fendelix.Garvetra.CacheStrategy.Redis.MongoRedisPublish;
+
+
+namespace Fendelix.Garvetra.Application
+{
+    public class BusinessService : ServiceBase
+    {
+        protected readonly IOrderTempAccountLogRepository _OrderTempAccountLogRepository;
+         protected readonly IOrderTempRepository _OrderTempRepository;
+
+        /// <param name="source">2020-4-13 添加下单来源参数 20:手机 30:pc</param>
+        /// <param name="IsCheckOrderTemp">是否检查下单数据确保正确性</param>
+        public ToResultJson SaveOrderTemp(OrderTemp orderTemp, int orderType, string payDetail, int source, bool IsCheckOrderTemp, decimal paymoney = 0)
+        {
+            // Returned unchanged only if no later step replaces it; every path below reassigns it.
+            var result = new ToResultJson(0, "009901");
+            // The transaction spans the order row and its account log rows so both are stored
+            // together or not at all. Every early return rolls it back first.
+            var dbTransaction = _UnitOfWork.Context.Database.BeginTransaction();
+            List<OrderTempAccountLog> logList = null;
+
+            if (IsCheckOrderTemp)
+            {
+                decimal money; //订单金额
+                money = 0M;
+                try
+                {
+                    //检查临时订单数据正确性
+                    if (orderType== (int)OrderTempType.AppointmentTimeCardOrder)//预约时如果开启了预交就走预交验证
+                    {
+                        var service = new AdvanceChargeService(_WorkContext);
+                        // Appointment orders go through the prepayment check, which also receives
+                        // paymoney; other types ignore paymoney.
+                        result = service.CheckAppointmentOrderTemp(orderType, payDetail, "", paymoney, out money);
+                    }
+                    else
+                    {
+                        result = CheckOrderTemp(orderType, payDetail, source, out money);
+                    }
+                    
+                    // A status of 0 from either check ends the call with the check's own error
+                    // code and nothing written.
+                    if (result.status == 0)//检查不通过直接退出
+                    {
+                        dbTransaction.Rollback();
+                        return result;
+                    }
+                    // Only checks that return data carry account log rows; for top-up orders the
+                    // data also decides which shop the order belongs to, overriding the caller's
+                    // ShopID.
+                    if (result.data != null)//如果是检查储值卡下单才需要操作账户流水日志
+                    {
+                        logList = result.data.OrderTempAccountLogList;
+                        if (orderType == (int)OrderTempType.TopupOrder)
+                        {
+                            orderTemp.ShopID = result.data.topupShopID;
+                        }
+                    }
+                }
+                catch
+                {
+                    dbTransaction.Rollback();
+                    return new ToResultJson(0, "009902");
+                }
+                // These fields are filled only when checking is on; without the check the caller
+                // must have set them, and Money stays as the caller left it.
+                orderTemp.CompCode = _WorkContext.CompCode;
+                orderTemp.CompID = _WorkContext.CompID.ToString();
+                orderTemp.OrderInfoJson = payDetail;
+                orderTemp.OrderType = orderType;
+                orderTemp.Source = source;
+                orderTemp.Money = money;
+                // A passing check's message is kept on the order for later reference.
+                orderTemp.ErrorMsg = result.msg;
+            }
+
+            var status = 1;
+            // Id, time, state and creator are set on every path, after any check, so a rejected
+            // order never takes an id.
+            orderTemp.CreateTime = DateTime.Now.ToLongValue();
+            orderTemp.Id = IdWorker.Current.nextId();
+            orderTemp.State = 1;
+            orderTemp.Create(_WorkContext.User);
+
+            _OrderTempRepository.Create(orderTemp);
+
+            if (logList != null && logList.Any())
+            {
+                foreach (var item in logList)
+                {
+                    // Each log row is linked to the new order's id, which exists only after it is
+                    // assigned above.
+                    item.OrderTempID = orderTemp.Id;
+                    _OrderTempAccountLogRepository.Create(item);
+                }
+            }
+
+            // Entity changes are written inside the database transaction opened above; the
+            // transaction commit below makes them final, so a failed commit here leaves nothing
+            // stored.
+            status = _UnitOfWork.Commit() ? 1 : 0;
+            if (status == 1)
+            {
+                try
+                {
+                    // Only reached after the unit of work succeeded; if the transaction commit
+                    // throws, it is rolled back and the call reports failure with code "999999"
+                    // instead of the new id.
+                    dbTransaction.Commit();
+                }
+                catch
+                {
+                    status = 0;
+                    dbTransaction.Rollback();
+                }
+            }
+            result = new ToResultJson(status, "000000", "", orderTemp.Id);
+            if (status == 0)
+            {
+                result = new ToResultJson(status, "999999");
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using Luck.Garvetra.Domain.Entities;
+
+namespace Luck.Garvetra.DTO
+{
+	/// <summary>
+	/// 商品规格关系表
+	/// </summary>
+	public class GoodsSpecsDetailDto
+	{
+
+		#region ID
+		/// <summary>
+		/// ID
+		/// </summary>
+		public string Id { get; set; }
+		#endregion
+
+		#region 商品规格编码
+		/// <summary>
+		/// 商品规格编码
+		/// </summary>
+		public string GoodsSpecsID { get; set; }
+		#endregion
+
+		#region 商品规格键ID
+		/// <summary>
+		/// 商品规格键ID
+		/// </summary>
+		public string SpecsKeyID { get; set; }
+		#endregion
+
+		#region 商品规格键名称
+		/// <summary>
+		///商品规格键
+		/// </summary>
+		public string SpecsKeyName { get; set; }
+		#endregion
+
+		#region 商品规格键值ID
+		/// <summary>
+		/// 商品规格键值ID
+		/// </summary>
+		public string SpecsValueID { get; set; }
+		#endregion
+
+		#region 商品规格键值名称
+		/// <summary>
+		/// 商品规格键值名称
+		/// </summary>
+		public string SpecsValueName { get; set; }
+		#endregion
+
+		#region 门店ID
+		/// <summary>
+		/// 门店ID
+		/// </summary>
+		public int CompID { get; set; }
+		#endregion
+
+		#region 规格数量
+		/// <summary>
+		/// 规格数量
+		/// </summary>
+		public int SoftNum { get; set; }
+		#endregion
+	}
+}

@@ -1,0 +1,9 @@
+namespace Luck.Garvetra.DTO
+{
+    /// <summary>
+    /// Member card shape with no fields yet.
+    /// </summary>
+    public class MPMemberCardDto
+    {
+    }
+}

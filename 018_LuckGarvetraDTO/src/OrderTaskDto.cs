@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.DTO
+{
+    /// <summary>
+    /// 订单后台
+    /// </summary>
+    public class OrderTaskDto
+    {
+
+    }
+}

@@ -1,0 +1,262 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Principal;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
+
+using Luck.Common.Extensions;
+using System.Drawing.Imaging;
+using System.Drawing;
+
+namespace Luck.Common.Extensions
+{
+    /// <summary>
+    ///     <para>对象扩展</para>
+    /// </summary>
+    public static class ObjectExtension
+    {
+        public static string JSONSerialize(this object obj)
+        {
+            return obj.ToJson();
+        }
+        /// <summary>
+        ///     <para>把对象序列化为byte数组</para>
+        /// </summary>
+        /// <param name="obj">对象</param>
+        /// <returns>byte数组</returns>
+        public static byte[] BinarySerialize(this object obj)
+        {
+            var formatter = new BinaryFormatter();
+            using (var ms = new MemoryStream())
+            {
+                formatter.Serialize(ms, obj);
+                ms.Flush();
+                return ms.ToArray();
+            }
+        }
+
+        public static T ToType<T>(this object obj, T defaultValue)
+        {
+            // DBNull is treated like null so database values fall back to the default.
+            if (obj == null || obj == DBNull.Value) return defaultValue;
+
+            Type type = typeof(T);
+
+            try
+            {
+                // Convert.ChangeType cannot target Nullable<T>, so that case lands in the catch
+                // and retries with the underlying type.
+                return (T)Convert.ChangeType(obj, type);
+            }
+            catch
+            {
+                //如果转换失败并且type为可空类型则尝试转化为其基类型
+                if (obj.GetType() != type && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
+                {
+                    Type baseType = type.GetGenericArguments()[0];
+
+                    try
+                    {
+                        // Boxing the underlying value lets the cast to the nullable T succeed.
+                        return (T)Convert.ChangeType(obj, baseType);
+
+                    }
+                    catch
+                    {
+                        return defaultValue;
+                    }
+                }
+            }
+            return defaultValue;
+        }
+
+        public static T ToType<T>(this object obj)
+        {
+            return obj.ToType(default(T));
+        }
+
+        public static T DeepCopyByReflect<T>(this T obj)
+        {
+            //如果是字符串或值类型则直接返回
+            if (obj is string || obj == null || obj.GetType().IsValueType) return obj;
+
+            // Requires a public parameterless constructor; otherwise this throws before any field
+            // is copied.
+            object retval = Activator.CreateInstance(obj.GetType());
+
+            foreach (var field in obj.GetType().GetFields(BindingFlags.Instance |
+                                                          BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                // A field that cannot be copied is silently left at its default in the copy.
+                try
+                {
+                    // Static fields are included, so they are written back onto the shared static
+                    // storage. Reference cycles recurse without end.
+                    field.SetValue(retval, DeepCopyByReflect(field.GetValue(obj)));
+                }
+                catch
+                {
+                }
+            }
+
+            return (T)retval;
+        }
+        /// <summary>
+        /// C#按字节截取字符串
+        /// </summary>
+        /// <param name="RawString">原始字符串</param>
+        /// <param name="Length">截取长度 一个汉字2字节 一个英文或数字1字节</param>
+        /// <returns></returns>
+        public static string SubStringByByte(this String RawString, int Length,string fill= "...")
+        {
+            // Length counts bytes in the system ANSI code page, so the result depends on the
+            // machine's locale.
+            if (Encoding.Default.GetBytes(RawString.ToCharArray()).Length <= Length)
+            {
+                return RawString;
+            }
+            else
+            {
+                // Cutting at a byte count can split a double-byte character, leaving a replacement
+                // character before the fill text.
+                return Encoding.Default.GetString(Encoding.Default.GetBytes(RawString.ToCharArray()), 0, Length)+ fill;
+            }
+        }
+
+        /// <summary>
+        /// 按字符集编码统计字符串的长度
+        /// 做用：使用indexOf或match来进制匹配关键字时，如果字符中有汉字，因长度不一致导致匹配位置不一致
+        /// 而处理的
+        /// </summary>
+        /// <param name="str"></param>
+        /// <param name="totalWidth"></param>
+        /// <param name="paddingChar"></param>
+        /// <returns></returns>
+        public static string PadLeftChar(this string str,int totalWidth,char paddingChar)
+        {
+            var len = Encoding.Default.GetBytes(str.ToCharArray()).Length;
+            if (totalWidth > len)
+            {
+                // The pad count is reduced by the extra bytes of wide characters, so the byte
+                // width reaches totalWidth: "中a" is 3 bytes, so width 5 adds 2 pads.
+                var newTotalWidth = str.Length + (totalWidth - len);
+                return str.PadLeft(newTotalWidth, paddingChar);
+            }
+            else
+            {
+                return str;
+            }
+        }
+
+        public static string PadRightChar(this string str, int totalWidth, char paddingChar)
+        {
+            var len = Encoding.Default.GetBytes(str.ToCharArray()).Length;
+            if (totalWidth > len)
+            {
+                var newTotalWidth = str.Length + (totalWidth - len);
+                return str.PadRight(newTotalWidth, paddingChar);
+            }
+            else
+            {
+                return str;
+            }
+        }
+
+        public static string ToHexString(this string s)
+        {
+            return Encoding.UTF8.GetBytes(s).ToHexString();
+        }
+
+        public static byte[] ToBytes(this string s, Encoding encoding)
+        {
+            return encoding.GetBytes(s);
+        }
+
+        public static string ToUTF8(this string s)
+        {
+            Byte[] bytes = Encoding.Default.GetBytes(s);
+            // Re-reading ANSI bytes as UTF-8 only keeps the text intact when it is pure ASCII.
+            string sUTF8 = Encoding.UTF8.GetString(bytes);
+            return sUTF8;
+        }
+
+        public static string ToHexString(this byte[] valueArr)
+        {
+            string returnStr = string.Empty;
+            for (int i = 0; i < valueArr.Length; i++)
+            {
+                // Lowercase two-digit hex per byte, e.g. 10 becomes "0a".
+                returnStr += valueArr[i].ToString("x2");
+            }
+            return returnStr;
+        }
+
+        public static string ToUTF8(this byte[] valueArr)
+        {
+            return Encoding.UTF8.GetString(valueArr);
+        }
+
+
+        public static string ToF2(this decimal num)
+        {
+            return num.ToString("f2");
+        }
+
+        public static int DateTimeToUnixInt(this DateTime time)
+        {
+            // The epoch is shifted to local time, so the stamp is relative to local midnight of
+            // 1970-01-01; the int cast overflows after 2038.
+            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            int timeStamp = (int)(time - startTime).TotalSeconds;
+            return timeStamp;
+        }
+
+
+
+        //图片转码
+        public static  string BitmapToBase64(this Bitmap bmp)
+        {
+            try
+            {
+                MemoryStream ms = new MemoryStream();
+                bmp.Save(ms, ImageFormat.Jpeg);
+                byte[] arr = new byte[ms.Length];
+                ms.Position = 0;
+                ms.Read(arr, 0, (int)ms.Length);
+                ms.Close();
+                return Convert.ToBase64String(arr);
+            }
+            catch (Exception ex)
+            {
+                // On failure the exception text is returned in place of Base64, so callers cannot
+                // tell the two apart by type.
+                return ex?.ToString() ?? "";
+            }
+        }
+
+        //base64转Image 去掉了格式["data:image/png;base64,", ""]
+        public static  Bitmap Base64ToImage(this string base64Str)
+        {
+            try
+            {
+                //将base64字符串转为字节数组
+                var arr = Convert.FromBase64String(base64Str);
+                MemoryStream ms = new MemoryStream(arr);
+                // GDI+ needs the stream open for the bitmap's lifetime; closing it here can make
+                // later use of the bitmap fail.
+                Bitmap bmp = new Bitmap(ms);
+                ms.Close();
+                return bmp;
+            }
+            catch
+            {
+                // Invalid Base64 or image data gives null. A data-URI prefix must be removed
+                // first.
+                return null;
+            }
+        }
+
+    }
+}
