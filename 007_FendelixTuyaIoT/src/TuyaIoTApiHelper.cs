@@ -1,7 +1,7 @@
-namespace Fendelix.TuyaIoT
+namespace Luck.TuyaIoT
 {
-    using Fendelix.Common.Utility;
-    using Fendelix.Garvetra.Core;
+    using Luck.Common.Utility;
+    using Luck.Garvetra.Core;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;
@@ -336,7 +336,7 @@ namespace Fendelix.TuyaIoT
         {
             // A single cache key holds the token for the whole process.
             string cachekey = "global:TuyaIoTToken:tuya";
-            var TuyaIoTToken = FendelixCache.CacheInstance.StringGet(cachekey);
+            var TuyaIoTToken = LuckCache.CacheInstance.StringGet(cachekey);
             // flag forces a new token even when one is cached; the retry paths use this after a
             // token error.
             if (string.IsNullOrWhiteSpace(TuyaIoTToken) || flag)
@@ -350,7 +350,7 @@ namespace Fendelix.TuyaIoT
                     TuyaIoTToken = result_getToken.resultjson;
                     // The cached value is the whole token JSON and expires after 7200 seconds; the
                     // expire value returned with the token is not used.
-                    FendelixCache.CacheInstance.StringSet(cachekey, result_getToken.resultjson, DateTime.Now.AddSeconds(7200));
+                    LuckCache.CacheInstance.StringSet(cachekey, result_getToken.resultjson, DateTime.Now.AddSeconds(7200));
                 }
                 else
                 {

@@ -1,4 +1,4 @@
-namespace Fendelix.TuyaIoT
+namespace Luck.TuyaIoT
 {
     using System;
 

@@ -1,27 +1,27 @@
 using Dapper;
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Log4Net;
-using Fendelix.Common.Redis;
-using Fendelix.Common.Utility;
-using Fendelix.Common.Utility.Helpers;
-using Fendelix.Server.Application;
-using Fendelix.Server.Domain.Entities;
-using Fendelix.Utils.Printer;
-using Fendelix.Garvetra.Application.Common;
-using Fendelix.Garvetra.CacheStrategy.Redis;
-using Fendelix.Garvetra.Common.Extensions;
-using Fendelix.Garvetra.Common.WapMallNextGeneration.MemberCenter;
-using Fendelix.Garvetra.Common.WapMallNextGeneration.Order;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.DTO.Member;
-using Fendelix.Garvetra.DTO.Statistics;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.LogStrategy.MySql;
-using Fendelix.Weixin.DTO;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Common.Log4Net;
+using Luck.Common.Redis;
+using Luck.Common.Utility;
+using Luck.Common.Utility.Helpers;
+using Luck.Server.Application;
+using Luck.Server.Domain.Entities;
+using Luck.Utils.Printer;
+using Luck.Garvetra.Application.Common;
+using Luck.Garvetra.CacheStrategy.Redis;
+using Luck.Garvetra.Common.Extensions;
+using Luck.Garvetra.Common.WapMallNextGeneration.MemberCenter;
+using Luck.Garvetra.Common.WapMallNextGeneration.Order;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.DTO.Member;
+using Luck.Garvetra.DTO.Statistics;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.LogStrategy.MySql;
+using Luck.Weixin.DTO;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using NPOI.SS.Formula.Functions;
@@ -35,7 +35,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// BOSS助手返回的一些数据(会员消费数，消费总金额)
@@ -57,8 +57,8 @@ namespace Fendelix.Garvetra.Application
         {
             // Queries in this class run on the read connection strings, and the repositories get
             // both the write and read contexts.
-            _GarvetraDapperHelper = new GarvetraDapperHelper(Fendelix.Common.Core.DatabaseType.MySql, _WorkContext.ReadConnectString);
-            _GarvetraDapperLogHelper = new GarvetraDapperHelper(Fendelix.Common.Core.DatabaseType.MySql, _WorkContext.ReadLogConnectString);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.MySql, _WorkContext.ReadConnectString);
+            _GarvetraDapperLogHelper = new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.MySql, _WorkContext.ReadLogConnectString);
             this._MemCardRepository = new MemCardRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             this._OrderLogRepository = new OrderLogRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             this._OrderPaymentRepository = new OrderPaymentRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);

@@ -1,16 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.Data.Enums;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Common.Extensions;
-using Fendelix.Garvetra.DTO;
-using Fendelix.TuyaIoT;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Common.Extensions;
+using Luck.Garvetra.DTO;
+using Luck.TuyaIoT;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 业务逻辑

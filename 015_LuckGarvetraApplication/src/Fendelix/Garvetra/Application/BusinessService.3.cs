@@ -1,17 +1,17 @@
-using Fendelix.Common.Extensions;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.Data.Enums;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
+using Luck.Common.Extensions;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
 using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public partial class BusinessService : ServiceBase
     {

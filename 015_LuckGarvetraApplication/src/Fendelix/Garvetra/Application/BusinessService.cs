@@ -1,34 +1,34 @@
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Core;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Data;
-using Fendelix.Server.Application;
-using Fendelix.Weixin.Application;
-using Fendelix.Server.Domain;
-using Fendelix.Garvetra.Core;
-using Fendelix.Common.Utility;
-using Fendelix.Server.DTO;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Common.Pay.Alipay;
-using Fendelix.Common.Pay.Alipay.Business;
-using Fendelix.Common.Pay.Weixin;
-using Fendelix.Common.Pay;
+using Luck.Common.Extensions;
+using Luck.Common.Core;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Data;
+using Luck.Server.Application;
+using Luck.Weixin.Application;
+using Luck.Server.Domain;
+using Luck.Garvetra.Core;
+using Luck.Common.Utility;
+using Luck.Server.DTO;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Common.Pay.Alipay;
+using Luck.Common.Pay.Alipay.Business;
+using Luck.Common.Pay.Weixin;
+using Luck.Common.Pay;
 using System.Transactions;
-using Fendelix.Utils;
+using Luck.Utils;
 using NPOI.SS.Util;
-using Fendelix.Garvetra.Domain.Entity;
-using Fendelix.TuyaIoT.Models;
-using Fendelix.Garvetra.SMS;
-using Fendelix.Weixin.DTO;
-using Fendelix.Garvetra.Domain.Enums;
-using Fendelix.Garvetra.Core.Enums;
-using Fendelix.Garvetra.Application.Member;
-using Fendelix.Garvetra.Domain.Repository.Restaurant;
-using Fendelix.Garvetra.Application.SelfPaySetting;
-using Fendelix.Garvetra.Application.Goods;
+using Luck.Garvetra.Domain.Entity;
+using Luck.TuyaIoT.Models;
+using Luck.Garvetra.SMS;
+using Luck.Weixin.DTO;
+using Luck.Garvetra.Domain.Enums;
+using Luck.Garvetra.Core.Enums;
+using Luck.Garvetra.Application.Member;
+using Luck.Garvetra.Domain.Repository.Restaurant;
+using Luck.Garvetra.Application.SelfPaySetting;
+using Luck.Garvetra.Application.Goods;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public partial class BusinessService : ServiceBase
     {
@@ -100,7 +100,7 @@ namespace Fendelix.Garvetra.Application
             _MPConsigneeAddressRepository = new MPConsigneeAddressRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             _MarketingMemTagRepository = new MarketingMemTagRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             _MemberTagRepository = new MemberTagRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
-            _MasterRepository = new Fendelix.Garvetra.Domain.Repository.MasterRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
+            _MasterRepository = new Luck.Garvetra.Domain.Repository.MasterRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             _MarketingGameRepository = new MarketingGameRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             _MarketingGameMemNumRepository = new MarketingGameMemNumRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             // The same repository type is created again for _OrderTempRepository. Both fields

@@ -1,14 +1,14 @@
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Log4Net;
-using Fendelix.Common.Utility;
-using Fendelix.Garvetra.Application.Coupon;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Enum;
-using Fendelix.Garvetra.Emsg;
-using Fendelix.Garvetra.Security;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Common.Log4Net;
+using Luck.Common.Utility;
+using Luck.Garvetra.Application.Coupon;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Enum;
+using Luck.Garvetra.Emsg;
+using Luck.Garvetra.Security;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,7 @@ using System.Linq;
 using System.Transactions;
 
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public partial class ConponSendLogService : ServiceBase
     {
@@ -41,7 +41,7 @@ namespace Fendelix.Garvetra.Application
             var total1 = sendnum * memlist.Count();
             // The cache list holds the remaining quota as a single value. Popping it takes it out
             // of the list while this call works, and every path below pushes a value back.
-            string remQuotaToString = FendelixCache.CacheInstance.ListLeftPop($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}");
+            string remQuotaToString = LuckCache.CacheInstance.ListLeftPop($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}");
             LoggerHelper.Info($@"1通用发送优惠券方法：获取优惠券数量{remQuotaToString}");
             
 
@@ -52,7 +52,7 @@ namespace Fendelix.Garvetra.Application
             {
                 aa += 1;
                 System.Threading.Thread.Sleep(1000);
-                remQuotaToString = FendelixCache.CacheInstance.ListLeftPop($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}");
+                remQuotaToString = LuckCache.CacheInstance.ListLeftPop($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}");
                 LoggerHelper.Info($@"2通用发送优惠券方法：循环获取优惠券数量{aa}：{remQuotaToString}");
                 // If the value is still missing after repeated waits, it is rebuilt from the
                 // database. The quota minus untransferred send logs is pushed, with a floor of 0,
@@ -68,11 +68,11 @@ namespace Fendelix.Garvetra.Application
                     }
                     if (conponInfo.Quota > count)
                     {
-                        FendelixCache.CacheInstance.ListRightPush($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}", conponInfo.Quota - count);
+                        LuckCache.CacheInstance.ListRightPush($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}", conponInfo.Quota - count);
                     }
                     else
                     {
-                        FendelixCache.CacheInstance.ListRightPush($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}", 0);
+                        LuckCache.CacheInstance.ListRightPush($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}", 0);
                     }
 
                 }
@@ -93,7 +93,7 @@ namespace Fendelix.Garvetra.Application
             {
                 // Pushing back the original value releases the reservation so other callers can
                 // continue.
-                FendelixCache.CacheInstance.ListRightPush($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}", remQuotaToInt);
+                LuckCache.CacheInstance.ListRightPush($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}", remQuotaToInt);
                 LoggerHelper.Info($@"3通用发送优惠券方法：优惠券发送数量不足,Push原值{remQuotaToInt}");
                 return;
             }
@@ -102,7 +102,7 @@ namespace Fendelix.Garvetra.Application
 
             // The reduced quota is pushed before any coupon is created, so nothing here returns it
             // to the cache if a later step throws.
-            FendelixCache.CacheInstance.ListRightPush($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}", remQuotaNew);
+            LuckCache.CacheInstance.ListRightPush($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}", remQuotaNew);
             LoggerHelper.Info($@"4通用发送优惠券方法：优惠券发送数量足够,Push新值{remQuotaNew}");
 
             Random ran = new Random();

@@ -1,20 +1,20 @@
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.DTO;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.DTO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
 using Newtonsoft.Json;
-using Fendelix.Common.Log4Net;
-using Fendelix.Garvetra.Data.Dapper;
-using Fendelix.Weixin.DTO;
-using Fendelix.Weixin.Application;
-using Fendelix.Common.Couponsync;
+using Luck.Common.Log4Net;
+using Luck.Garvetra.Data.Dapper;
+using Luck.Weixin.DTO;
+using Luck.Weixin.Application;
+using Luck.Common.Couponsync;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 用户优惠券表 服务类库
@@ -381,7 +381,7 @@ namespace Fendelix.Garvetra.Application
                     // swallowed, so it never changes the result returned to the caller.
                     if (c.ConponCode.Length > 8 && !string.IsNullOrWhiteSpace(_WorkContext.AgentAccount) && _WorkContext.AgentAccount == "fengfu")
                     {
-                        FendelixCouponsyncResponse modelsync = new FendelixCouponsyncResponse();
+                        LuckCouponsyncResponse modelsync = new LuckCouponsyncResponse();
                         try
                         {
                             modelsync.compid = _WorkContext.CompID;
@@ -392,7 +392,7 @@ namespace Fendelix.Garvetra.Application
                             modelsync.total_money = 0;
                             modelsync.discount_money = 0;
                             modelsync.coupon_amount = 0;
-                            FendelixCouponsync.FendelixCounponSync(modelsync);
+                            LuckCouponsync.LuckCounponSync(modelsync);
                         }
                         catch (Exception err)
                         {

@@ -1,14 +1,14 @@
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.DTO;
+using Luck.Server.Application;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.DTO;
 using System;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 优惠券交易记录

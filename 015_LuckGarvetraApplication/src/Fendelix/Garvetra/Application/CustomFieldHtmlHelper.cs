@@ -1,11 +1,11 @@
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data.Enums;
-using Fendelix.Garvetra.DTO;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.DTO;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 扩展字段输出帮助类

@@ -1,17 +1,17 @@
-using Fendelix.Common.Core;
-using Fendelix.Common.Utility;
-using Fendelix.Server.Application;
-using Fendelix.Server.DTO;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Core;
+using Luck.Common.Utility;
+using Luck.Server.Application;
+using Luck.Server.DTO;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
 using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 个别接口跨公司调用时 需要转化其他公司的compid
@@ -48,7 +48,7 @@ namespace Fendelix.Garvetra.Application
         {
             // The cache key uses the company code chosen in the constructor, while the rows loaded
             // on a miss are filtered by the compid passed in.
-            return FendelixCache.CacheInstance.Get($"{_compInfo.CompCode.ToLower()}:WxPushMsgTemplate:All", () => GetList(compid));
+            return LuckCache.CacheInstance.Get($"{_compInfo.CompCode.ToLower()}:WxPushMsgTemplate:All", () => GetList(compid));
         }
         private List<WxPushMsgTemplate> GetList(int compid)
         {

@@ -1,20 +1,20 @@
-using Fendelix.Common.Extensions;
-using Fendelix.Server.Application;
-using Fendelix.Server.DTO;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data.Enums;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Entities.QuerySpecifications;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Extensions;
+using Luck.Server.Application;
+using Luck.Server.DTO;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Entities.QuerySpecifications;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public class InventoryOrderDetailService:ServiceBase
     {
@@ -41,7 +41,7 @@ namespace Fendelix.Garvetra.Application
         public InventoryOrderDetailService(ChainWorkContext _WorkContext)
             : base(_WorkContext)
         {
-            _GarvetraDapperHelper = new GarvetraDapperHelper(Fendelix.Common.Core.DatabaseType.MySql, this._WorkContext.ReadConnectString);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.MySql, this._WorkContext.ReadConnectString);
 
             this._InventoryOrderDetailRepository = new InventoryOrderDetailRepository<Domain.GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             this._GoodsSpecsRepository = new GoodsSpecsRepository<Domain.GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
@@ -416,7 +416,7 @@ LEFT JOIN tbl_shop p ON p.Id=d.ShopID and p.CompID=d.CompID WHERE 1=1 {0} {1}; "
                 ChildCloumns = date,
                 TaskType = (int)TaskTypeEnum.task,
                 TaskState = (int)TaskStateEnum.state_working,
-                TaskName = FendelixEnumUtil.ConvertToDesc(TaskReportTypeEnum.InventoryReportExport) + "导出",
+                TaskName = LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.InventoryReportExport) + "导出",
                 ReportType = (int)(TaskReportTypeEnum.InventoryReportExport)
             };
             return new DoTaskLogService(this._WorkContext).Add(task);
@@ -787,7 +787,7 @@ LEFT JOIN tbl_shop so ON so.Id=o.OutShop and so.CompID=o.CompID WHERE 1=1 AND Bi
                 IsExportDetail = Detail.Equals("true") ? 1 :0,
                 TaskType = (int)TaskTypeEnum.task,
                 TaskState = (int)TaskStateEnum.state_working,
-                TaskName = FendelixEnumUtil.ConvertToDesc(TaskReportTypeEnum.AllotReportExport) + "导出",
+                TaskName = LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.AllotReportExport) + "导出",
                  ReportType =  (int)(TaskReportTypeEnum.AllotReportExport)
             };
             return new DoTaskLogService(this._WorkContext).Add(task);
@@ -1122,7 +1122,7 @@ WHERE d.ManType in(2,3,32) {0} {1}; ", subWhere.ToString(), subSortPage);
                 ChildCloumns = date,
                 TaskType = (int)TaskTypeEnum.task,
                 TaskState = (int)TaskStateEnum.state_working,
-                TaskName = FendelixEnumUtil.ConvertToDesc(TaskReportTypeEnum.StockInventReportExport) + "导出",
+                TaskName = LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.StockInventReportExport) + "导出",
                 ReportType = (int)(TaskReportTypeEnum.StockInventReportExport)
             };
             return new DoTaskLogService(this._WorkContext).Add(task);

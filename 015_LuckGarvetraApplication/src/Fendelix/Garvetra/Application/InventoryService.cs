@@ -1,21 +1,21 @@
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
-    using Fendelix.Common.Core;
-    using Fendelix.Common.Extensions;
-    using Fendelix.Common.Utility;
-    using Fendelix.Server.Application;
-    using Fendelix.Garvetra.CacheStrategy.Redis;
-    using Fendelix.Garvetra.Core;
-    using Fendelix.Garvetra.Data.Enums;
-    using Fendelix.Garvetra.Domain;
-    using Fendelix.Garvetra.Domain.Entities;
-    using Fendelix.Garvetra.Domain.Repository;
-    using Fendelix.Garvetra.DTO;
+    using Luck.Common.Core;
+    using Luck.Common.Extensions;
+    using Luck.Common.Utility;
+    using Luck.Server.Application;
+    using Luck.Garvetra.CacheStrategy.Redis;
+    using Luck.Garvetra.Core;
+    using Luck.Garvetra.Data.Enums;
+    using Luck.Garvetra.Domain;
+    using Luck.Garvetra.Domain.Entities;
+    using Luck.Garvetra.Domain.Repository;
+    using Luck.Garvetra.DTO;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Fendelix.Server.DTO;
+    using Luck.Server.DTO;
     /// <summary>
     /// 库存
     /// </summary>
@@ -49,16 +49,16 @@ namespace Fendelix.Garvetra.Application
         public ToResultJson StockIn(StockInDto model, List<StockInGoodListDto> goodsList)
         {
             var cachekey = SecureHelper.MD532(string.Format("{0}&CompID={1}&UserID={2}", JsonConvert.SerializeObject(model), _WorkContext.CompID, _WorkContext.UID));
-            if (FendelixCache.CacheInstance.StringExist(cachekey))
+            if (LuckCache.CacheInstance.StringExist(cachekey))
             {//如果存在，说明上一波请求没处理完成
-                var val = FendelixCache.CacheInstance.StringGet(cachekey);
+                var val = LuckCache.CacheInstance.StringGet(cachekey);
                 if (val == "1") {
                     return new ToResultJson(0, "009906");
                 }
             }
             else
             {//如果不存在，则增加该令牌
-                FendelixCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
+                LuckCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
             }
 
             SupplierInfoService sis = new SupplierInfoService(_WorkContext);
@@ -180,7 +180,7 @@ namespace Fendelix.Garvetra.Application
                     var log = new GoodsStockChangeLog
                     {
                         ActionType = (int)ChangeTypeEnum.StockWarningIn,
-                        Id = Fendelix.Garvetra.Core.IdWorker.Current.nextId(),
+                        Id = Luck.Garvetra.Core.IdWorker.Current.nextId(),
                         BatchCode = string.IsNullOrEmpty(item.BatchCode) ? "" : item.BatchCode,
                         BillCode = order.BillCode,
                         OldQty = oldQty,//原数量
@@ -238,7 +238,7 @@ namespace Fendelix.Garvetra.Application
                     var log = new GoodsStockChangeLog
                     {
                         ActionType = (int)ChangeTypeEnum.StockWarningIn,
-                        Id = Fendelix.Garvetra.Core.IdWorker.Current.nextId(),
+                        Id = Luck.Garvetra.Core.IdWorker.Current.nextId(),
                         BatchCode = string.IsNullOrEmpty(item.BatchCode) ? "" : item.BatchCode,
                         BillCode = order.BillCode,
                         OldQty = oldQty,//原数量
@@ -275,16 +275,16 @@ namespace Fendelix.Garvetra.Application
         public ToResultJson StockTransfer(AppropriationDto model, List<StockInGoodListDto> goodsList)
         {
             var cachekey = SecureHelper.MD532(string.Format("{0}&CompID={1}&UserID={2}", JsonConvert.SerializeObject(model), _WorkContext.CompID, _WorkContext.UID));
-            if (FendelixCache.CacheInstance.StringExist(cachekey))
+            if (LuckCache.CacheInstance.StringExist(cachekey))
             {//如果存在，说明上一波请求没处理完成
-                var val = FendelixCache.CacheInstance.StringGet(cachekey);
+                var val = LuckCache.CacheInstance.StringGet(cachekey);
                 if (val == "1") {
                     return new ToResultJson(0, "009906");
                 }
             }
             else
             {//如果不存在，则增加该令牌
-                FendelixCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
+                LuckCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
             }
 
             var outShop = _WorkContext.ShopID;
@@ -331,7 +331,7 @@ namespace Fendelix.Garvetra.Application
                 _InventoryOrderDetailRepository.Create(item);
 
                 //移除出库门店
-                Fendelix.Garvetra.Domain.Entities.GoodsStock goodsStockOut;
+                Luck.Garvetra.Domain.Entities.GoodsStock goodsStockOut;
                 if (!string.IsNullOrWhiteSpace(item.SpecsId))
                 {
                     goodsStockOut = _GoodsStockRepository.Find(x => x.CompID == _WorkContext.CompID && x.ShopID == _WorkContext.ShopID && x.GoodsID == item.GoodsID && x.SpecsId == item.SpecsId);
@@ -370,7 +370,7 @@ namespace Fendelix.Garvetra.Application
                 var logOut = new GoodsStockChangeLog
                 {
                     ActionType = (int)ChangeTypeEnum.TransferOut,
-                    Id = Fendelix.Garvetra.Core.IdWorker.Current.nextId(),
+                    Id = Luck.Garvetra.Core.IdWorker.Current.nextId(),
                     BatchCode = string.IsNullOrEmpty(item.BatchCode) ? "" : item.BatchCode,
                     BillCode = order.BillCode,
                     OldQty = oldQty,//原数量
@@ -390,7 +390,7 @@ namespace Fendelix.Garvetra.Application
 
 
                 //移动入库门店
-                Fendelix.Garvetra.Domain.Entities.GoodsStock goodsStockIn;
+                Luck.Garvetra.Domain.Entities.GoodsStock goodsStockIn;
                 if (!string.IsNullOrWhiteSpace(item.SpecsId))
                 {
                     goodsStockIn = _GoodsStockRepository.Find(x => x.CompID == _WorkContext.CompID && x.ShopID == inShop && x.GoodsID == item.GoodsID && x.SpecsId == item.SpecsId);
@@ -403,7 +403,7 @@ namespace Fendelix.Garvetra.Application
                 var oldQtyIn = 0M;
                 if (goodsStockIn == null)
                 {
-                    goodsStockIn = new Fendelix.Garvetra.Domain.Entities.GoodsStock
+                    goodsStockIn = new Luck.Garvetra.Domain.Entities.GoodsStock
                     {
                         Id = IdWorker.Current.nextId(),
                         AveragePrice = item.GoodsPrice,
@@ -437,7 +437,7 @@ namespace Fendelix.Garvetra.Application
                 var logIn = new GoodsStockChangeLog
                 {
                     ActionType = (int)ChangeTypeEnum.TransferIn,
-                    Id = Fendelix.Garvetra.Core.IdWorker.Current.nextId(),
+                    Id = Luck.Garvetra.Core.IdWorker.Current.nextId(),
                     BatchCode = string.IsNullOrEmpty(item.BatchCode) ? "" : item.BatchCode,
                     BillCode = order.BillCode,
                     OldQty = oldQtyIn,//原数量
@@ -473,9 +473,9 @@ namespace Fendelix.Garvetra.Application
         public ToResultJson ProfitLoss(ProfitDto model, List<StockInGoodListDto> goodsList)
         {
             var cachekey = SecureHelper.MD532(string.Format("{0}&CompID={1}&UserID={2}", JsonConvert.SerializeObject(model), _WorkContext.CompID, _WorkContext.UID));
-            if (FendelixCache.CacheInstance.StringExist(cachekey))
+            if (LuckCache.CacheInstance.StringExist(cachekey))
             {//如果存在，说明上一波请求没处理完成
-                var val = FendelixCache.CacheInstance.StringGet(cachekey);
+                var val = LuckCache.CacheInstance.StringGet(cachekey);
                 if (val == "1")
                 {
                     return new ToResultJson(0, "009906");
@@ -483,7 +483,7 @@ namespace Fendelix.Garvetra.Application
             }
             else
             {//如果不存在，则增加该令牌
-                FendelixCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
+                LuckCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
             }
 
             var lossOrder = new InventoryOrder
@@ -558,7 +558,7 @@ namespace Fendelix.Garvetra.Application
                     return new ToResultJson() { status = 0, msg = I18n.T("您要盘点的商品 [" + item.GoodsName + "] 已删除") };
                 }
 
-                Fendelix.Garvetra.Domain.Entities.GoodsStock goodsStock;
+                Luck.Garvetra.Domain.Entities.GoodsStock goodsStock;
                 if (!string.IsNullOrWhiteSpace(item.SpecsId))
                 {
                     var list = _GoodsSpecsRepository.Get(x => x.CompID == _WorkContext.CompID && x.IsDelete == 0 && x.Id == item.SpecsId, null, true);
@@ -619,7 +619,7 @@ namespace Fendelix.Garvetra.Application
                     var logLoss = new GoodsStockChangeLog
                     {
                         ActionType = (int)ChangeTypeEnum.InventoryDefol,
-                        Id = Fendelix.Garvetra.Core.IdWorker.Current.nextId(),
+                        Id = Luck.Garvetra.Core.IdWorker.Current.nextId(),
                         BatchCode = detailLoss.BatchCode,
                         BillCode = lossOrder.BillCode,
                         OldQty = oldQty,//原数量
@@ -670,7 +670,7 @@ namespace Fendelix.Garvetra.Application
                     var logOverFlow = new GoodsStockChangeLog
                     {
                         ActionType = (int)ChangeTypeEnum.InventoryHappyTreasure,
-                        Id = Fendelix.Garvetra.Core.IdWorker.Current.nextId(),
+                        Id = Luck.Garvetra.Core.IdWorker.Current.nextId(),
                         BatchCode = detailOverflow.BatchCode,
                         BillCode = overflowOrder.BillCode,
                         OldQty = oldQty,//原数量
@@ -714,7 +714,7 @@ namespace Fendelix.Garvetra.Application
                     var logNormal = new GoodsStockChangeLog
                     {
                         ActionType = (int)ChangeTypeEnum.StockWarningInventoryNormal,
-                        Id = Fendelix.Garvetra.Core.IdWorker.Current.nextId(),
+                        Id = Luck.Garvetra.Core.IdWorker.Current.nextId(),
                         BatchCode = detailNormal.BatchCode,
                         BillCode = normalOrder.BillCode,
                         OldQty = oldQty,//原数量
@@ -776,7 +776,7 @@ namespace Fendelix.Garvetra.Application
 
             foreach (var item in goodsList)
             {
-                Fendelix.Garvetra.Domain.Entities.GoodsStock goodsStock;
+                Luck.Garvetra.Domain.Entities.GoodsStock goodsStock;
                 if (!string.IsNullOrWhiteSpace(item.SpecsId))
                 {
                     goodsStock = _GoodsStockRepository.Find(x => x.CompID == _WorkContext.CompID && x.ShopID == _WorkContext.ShopID && x.GoodsID == item.Id && x.SpecsId == item.SpecsId);
@@ -833,7 +833,7 @@ namespace Fendelix.Garvetra.Application
                 var log = new GoodsStockChangeLog
                 {
                     ActionType = (int)ChangeTypeEnum.ReturnOut,
-                    Id = Fendelix.Garvetra.Core.IdWorker.Current.nextId(),
+                    Id = Luck.Garvetra.Core.IdWorker.Current.nextId(),
                     BatchCode = "",
                     BillCode = returnOrder.BillCode,
                     OldQty = oldQty,//原数量

@@ -1,24 +1,24 @@
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.CouponService;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.Data.DataAccess;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.FullPay;
-using Fendelix.Garvetra.MoneyPool;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.CouponService;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.DataAccess;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.FullPay;
+using Luck.Garvetra.MoneyPool;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Core;
-using Fendelix.Garvetra.MPIntegralWeLfare;
-using Fendelix.Garvetra.GoodsSell.SendFlowWater;
-using Fendelix.Common.Utility;
+using Luck.Common.Extensions;
+using Luck.Common.Core;
+using Luck.Garvetra.MPIntegralWeLfare;
+using Luck.Garvetra.GoodsSell.SendFlowWater;
+using Luck.Common.Utility;
 using Omu.ValueInjecter;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 描 述：公众号商城表 服务类

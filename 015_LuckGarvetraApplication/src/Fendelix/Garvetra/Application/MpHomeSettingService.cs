@@ -1,13 +1,13 @@
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Repository;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Repository;
 using Dapper;
-using Fendelix.Common.Extensions;
-using Fendelix.Server.Application;
-using Fendelix.Server.DTO;
-using Fendelix.Garvetra.Application;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Extensions;
+using Luck.Server.Application;
+using Luck.Server.DTO;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.DTO;
 using Newtonsoft.Json;
 using Omu.ValueInjecter;
 using System;
@@ -16,7 +16,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 小程序首页设置业务类

@@ -1,17 +1,17 @@
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Server.Application;
-using Fendelix.Server.Domain.Entities;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
+using Luck.Server.Application;
+using Luck.Server.Domain.Entities;
 using Omu.ValueInjecter;
-using Fendelix.Common.Extensions;
+using Luck.Common.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 禁用油品业务类
@@ -245,7 +245,7 @@ namespace Fendelix.Garvetra.Application
         {
             // The key must match the one in GetCacheList exactly. Otherwise a change never clears
             // the cached list that readers see.
-            FendelixCache.CacheInstance.Remove(string.Format("{0}:OilsClass:All", _WorkContext.CompCode.ToLower()));
+            LuckCache.CacheInstance.Remove(string.Format("{0}:OilsClass:All", _WorkContext.CompCode.ToLower()));
         }
         /// <summary>
         /// 获取禁用油品分类集合缓存
@@ -256,7 +256,7 @@ namespace Fendelix.Garvetra.Application
             // The list is cached per company under the lower-cased company code. It is loaded from
             // the database only when the key is missing, and it stays until RemoveCacheList drops
             // it.
-            return FendelixCache.CacheInstance.Get(string.Format("{0}:OilsClass:All", _WorkContext.CompCode.ToLower()),
+            return LuckCache.CacheInstance.Get(string.Format("{0}:OilsClass:All", _WorkContext.CompCode.ToLower()),
                 delegate () { return GetList(); });
         }
         /// <summary>

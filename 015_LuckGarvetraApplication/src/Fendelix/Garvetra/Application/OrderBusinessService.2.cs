@@ -1,12 +1,12 @@
-using Fendelix.Common.Extensions;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Extensions;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.DTO;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public partial class OrderBusinessService : BusinessService
     {

@@ -1,24 +1,24 @@
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Log4Net;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Application.AlipayService;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.CoreNetstandard2._0.Extensions;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Weixin.DTO;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Common.Log4Net;
+using Luck.Server.Application;
+using Luck.Garvetra.Application.AlipayService;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.CoreNetstandard2._0.Extensions;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
+using Luck.Weixin.DTO;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using Fendelix.Server.Domain;
+using Luck.Server.Domain;
 using System.Configuration;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public class OrderBusinessService : BusinessService
     {
@@ -224,7 +224,7 @@ namespace Fendelix.Garvetra.Application
                     {
                         // Clears the cached balance so the next read loads the value after this
                         // order's deduction.
-                        FendelixCache.CacheInstance.StringDeleteNE($"MemberCountCardID:{_WorkContext.CompCode}:{memberId}");
+                        LuckCache.CacheInstance.StringDeleteNE($"MemberCountCardID:{_WorkContext.CompCode}:{memberId}");
                     }
                 }
                 #endregion

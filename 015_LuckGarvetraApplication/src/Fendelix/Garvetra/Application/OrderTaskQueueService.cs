@@ -1,19 +1,19 @@
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Utility;
+using Luck.Common.Extensions;
+using Luck.Common.Utility;
 
-using Fendelix.Server.Application;
-using Fendelix.Server.Domain;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.Data.Enums;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.DTO;
+using Luck.Server.Application;
+using Luck.Server.Domain;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.DTO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public partial class OrderTaskQueueService : BusinessService
     {

@@ -1,16 +1,16 @@
-using Fendelix.Common.Extensions;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Extensions;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
 using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 支出分类表
@@ -197,7 +197,7 @@ namespace Fendelix.Garvetra.Application
         {
             // This key must match the one in GetCacheList, or the removal has no effect.
             var key = string.Format("{0}:OutlayCate:All", _WorkContext.CompID);
-            FendelixCache.CacheInstance.Remove(key);
+            LuckCache.CacheInstance.Remove(key);
         }
         /// <summary>
         /// 获取所有记录
@@ -206,7 +206,7 @@ namespace Fendelix.Garvetra.Application
         private List<OutlayCate> GetCacheList()
         {
             var key = string.Format("{0}:OutlayCate:All", _WorkContext.CompID);
-            return FendelixCache.CacheInstance.Get<List<OutlayCate>>(key, () =>
+            return LuckCache.CacheInstance.Get<List<OutlayCate>>(key, () =>
             {
                 //系统默认分类 + 商户定义的分类
                 return _IOutlayCateRepository.Get(p => p.CompID == _WorkContext.CompID || p.Default == 1, null, false);

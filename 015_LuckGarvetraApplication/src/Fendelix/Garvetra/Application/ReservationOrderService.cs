@@ -1,33 +1,33 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.Data.Enums;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Common.Redis.Configuration;
-using Fendelix.Common.Redis;
-using Fendelix.Garvetra.Core.Tools;
-using Fendelix.Garvetra.Domain.CacheStrategy;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.DTO;
+using Luck.Common.Redis.Configuration;
+using Luck.Common.Redis;
+using Luck.Garvetra.Core.Tools;
+using Luck.Garvetra.Domain.CacheStrategy;
 using Omu.ValueInjecter;
 using StackExchange.Redis;
-using Fendelix.Common.Cache;
-using Fendelix.Garvetra.Domain.Services;
-using Fendelix.Garvetra.Core.CommonBase;
-using Fendelix.Common.Utility;
-using Fendelix.Weixin.DTO;
-using Fendelix.Common.Pay;
-using Fendelix.Garvetra.Application;
-using Fendelix.Common.Log4Net;
-using Fendelix.Server.Application;
-using Fendelix.Server.Domain.Entities;
-using Fendelix.Server.DTO;
+using Luck.Common.Cache;
+using Luck.Garvetra.Domain.Services;
+using Luck.Garvetra.Core.CommonBase;
+using Luck.Common.Utility;
+using Luck.Weixin.DTO;
+using Luck.Common.Pay;
+using Luck.Garvetra.Application;
+using Luck.Common.Log4Net;
+using Luck.Server.Application;
+using Luck.Server.Domain.Entities;
+using Luck.Server.DTO;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public partial class ReservationOrderService : BusinessService
     {
@@ -239,7 +239,7 @@ namespace Fendelix.Garvetra.Application
                     #region 微信支付
 
                     string cacheKey = Guid.NewGuid().ToString("N");
-                    FendelixJsPay jsPay = new FendelixJsPay();
+                    LuckJsPay jsPay = new LuckJsPay();
                     jsPay.app_id = _WorkContext.AuthorizerAppID;
                     jsPay.open_id = inputDto.OpenID;
                     jsPay.total_fee = Convert.ToInt64((model.TotalMoney * 100).ToString("F0")).ToString();
@@ -298,11 +298,11 @@ namespace Fendelix.Garvetra.Application
                     }
 
                     bool payStatus = true;
-                    FendelixJsPayResult jsPayResult = FendelixPayUtility.JsPay(jsPay);
+                    LuckJsPayResult jsPayResult = LuckPayUtility.JsPay(jsPay);
                     if (jsPayResult.return_code == "01")
                     {
                         //获取实际支付金额
-                        MySqlDapperRepository fendelixPaymentDbHelper = new MySqlDapperRepository(DBConnectionStrings.FendelixPaymentDbContextStr);
+                        MySqlDapperRepository fendelixPaymentDbHelper = new MySqlDapperRepository(DBConnectionStrings.LuckPaymentDbContextStr);
                         QuickPayLog payLog = fendelixPaymentDbHelper.Single<QuickPayLog>(
                             string.Format("select * from tbl_quickpaylog where FlowNo='{0}'", EscapeSqlValue(jsPayResult.out_trade_no)));
                         if (payLog != null && decimal.Parse(payLog.Ammount) / 100 != orderTempModel.Money)
@@ -410,7 +410,7 @@ namespace Fendelix.Garvetra.Application
 
                     if (result.status == 1)
                     {
-                        new ShopMerchantCodeService(_WorkContext).FendelixPayMentQuickPayEditNew(model.Id, model.BillCode, (int)OrderType.ReservationOrder, model.Source);
+                        new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(model.Id, model.BillCode, (int)OrderType.ReservationOrder, model.Source);
                         this.SendMsg(model, tecModel.NickName, memModel);
                         return new ToResultJson(1, "000000", I18n.T("预约成功"), model.Id);
                     }

@@ -1,17 +1,17 @@
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
 using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public class ReservationTechnicianService : ServiceBase
 	{
@@ -386,12 +386,12 @@ AND StaffID IN(SELECT StaffID FROM tbl_reservation_staff_scheduling WHERE GroupI
 		{
 			// Each company has one cache key, built from its code in lower case. It has to match
 			// the key used in GetCacheList.
-			FendelixCache.CacheInstance.Remove(string.Format("{0}:ReservationTechnician:All", _WorkContext.CompCode.ToLower()));
+			LuckCache.CacheInstance.Remove(string.Format("{0}:ReservationTechnician:All", _WorkContext.CompCode.ToLower()));
 		}
 
 		private List<ReservationTechnician> GetCacheList()
 		{
-			var result = FendelixCache.CacheInstance.Get(string.Format("{0}:ReservationTechnician:All", _WorkContext.CompCode.ToLower()), () =>
+			var result = LuckCache.CacheInstance.Get(string.Format("{0}:ReservationTechnician:All", _WorkContext.CompCode.ToLower()), () =>
 			{
 				return GetList();
 			});

@@ -5,21 +5,21 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Fendelix.Common.Core;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data.Enums;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Dapper;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Core;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Dapper;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
 using Omu.ValueInjecter;
 using QRCoder;
-using Fendelix.Common.Extensions;
-using Fendelix.Garvetra.CacheStrategy.Redis;
+using Luck.Common.Extensions;
+using Luck.Garvetra.CacheStrategy.Redis;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
 	public class StaffInfoService : ServiceBase
 	{
@@ -613,7 +613,7 @@ namespace Fendelix.Garvetra.Application
         {
             //转换为小写再赋值
             var compCode = _WorkContext.CompCode.ToLower();
-            FendelixCache.CacheInstance.Remove($"{compCode}:Staff:All");
+            LuckCache.CacheInstance.Remove($"{compCode}:Staff:All");
         }
 
         private List<StaffInfo> GetCacheList()
@@ -622,7 +622,7 @@ namespace Fendelix.Garvetra.Application
             var compCode = _WorkContext.CompCode.ToLower();
             // The loader runs only on a cache miss. It reads all of the company's rows through the
             // read context.
-            return FendelixCache.CacheInstance.Get($"{compCode}:Staff:All", () =>
+            return LuckCache.CacheInstance.Get($"{compCode}:Staff:All", () =>
             {
                 return _StaffInfoRepository.Get(p => p.CompID == _WorkContext.CompID, null, false);
             });
@@ -1126,7 +1126,7 @@ namespace Fendelix.Garvetra.Application
             ms.Close();
             // The file name is CompID_id.jpg, so generating the code again for the same staff
             // reuses the same name.
-            string folderUrl = Garvetra.Core.FendelixObjectStorage.ObjectStorageInstance.GetFolderUrl((byte)(FendelixOSSType.Mch), _WorkContext.CompID, $"{_WorkContext.CompID.ToString()}_{id}.jpg", Convert.ToBase64String(byteImage));
+            string folderUrl = Garvetra.Core.LuckObjectStorage.ObjectStorageInstance.GetFolderUrl((byte)(LuckOSSType.Mch), _WorkContext.CompID, $"{_WorkContext.CompID.ToString()}_{id}.jpg", Convert.ToBase64String(byteImage));
             string imgUrl = Garvetra.Core.Configs.AppSettingsValue("ImageDomain", "") + folderUrl; 
             // Status becomes 1 only when storage returns a non-empty folder URL. Otherwise the
             // result stays at status 0 with no data.

@@ -1,12 +1,12 @@
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.Domain.Entities;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.Domain.Entities;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// Service shell for billing rules; it only builds its repository and exposes no operations.

@@ -1,15 +1,15 @@
 using System; 
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Common.Extensions;
-using Fendelix.Garvetra.Domain.Entities;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Common.Extensions;
+using Luck.Garvetra.Domain.Entities;
 using Omu.ValueInjecter;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public class SysRefererConfigService : ServiceBase
     {
@@ -68,14 +68,14 @@ namespace Fendelix.Garvetra.Application
                 RemoveCache();
 
                 // data is still null after a create, so the text says added rather than modified.
-                message = $"【{Fendelix.Garvetra.Core.I18n.T("八级推荐修改", "zh_CN")}】,{ (data == null ? Fendelix.Garvetra.Core.I18n.T("新增", "zh_CN") : Fendelix.Garvetra.Core.I18n.T("修改", "zh_CN"))}{ (iRet == 1 ? Fendelix.Garvetra.Core.I18n.T("成功", "zh_CN") : Fendelix.Garvetra.Core.I18n.T("失败", "zh_CN"))},{Fendelix.Garvetra.Core.I18n.T("分店", "zh_CN")}【{ _WorkContext.ShopName}】 {Fendelix.Garvetra.Core.I18n.T("操作员", "zh_CN")}【{ _WorkContext.UserName}】";
-                CreateLog(OldSysRefererConfig, data, ActionsType.Modify, Fendelix.Garvetra.Core.I18n.T("保存八级推荐设置", "zh_CN"), message);
+                message = $"【{Luck.Garvetra.Core.I18n.T("八级推荐修改", "zh_CN")}】,{ (data == null ? Luck.Garvetra.Core.I18n.T("新增", "zh_CN") : Luck.Garvetra.Core.I18n.T("修改", "zh_CN"))}{ (iRet == 1 ? Luck.Garvetra.Core.I18n.T("成功", "zh_CN") : Luck.Garvetra.Core.I18n.T("失败", "zh_CN"))},{Luck.Garvetra.Core.I18n.T("分店", "zh_CN")}【{ _WorkContext.ShopName}】 {Luck.Garvetra.Core.I18n.T("操作员", "zh_CN")}【{ _WorkContext.UserName}】";
+                CreateLog(OldSysRefererConfig, data, ActionsType.Modify, Luck.Garvetra.Core.I18n.T("保存八级推荐设置", "zh_CN"), message);
                 
                 return new ToResultJson(1, "000000");
             }
-            message = $"【{Fendelix.Garvetra.Core.I18n.T("八级推荐修改", "zh_CN")}】,{ (data == null ? Fendelix.Garvetra.Core.I18n.T("新增", "zh_CN") : Fendelix.Garvetra.Core.I18n.T("修改", "zh_CN"))}{ (iRet == 1 ? Fendelix.Garvetra.Core.I18n.T("成功", "zh_CN") : Fendelix.Garvetra.Core.I18n.T("失败", "zh_CN"))},{Fendelix.Garvetra.Core.I18n.T("分店", "zh_CN")}【{ _WorkContext.ShopName}】 {Fendelix.Garvetra.Core.I18n.T("操作员", "zh_CN")}【{ _WorkContext.UserName}】";
+            message = $"【{Luck.Garvetra.Core.I18n.T("八级推荐修改", "zh_CN")}】,{ (data == null ? Luck.Garvetra.Core.I18n.T("新增", "zh_CN") : Luck.Garvetra.Core.I18n.T("修改", "zh_CN"))}{ (iRet == 1 ? Luck.Garvetra.Core.I18n.T("成功", "zh_CN") : Luck.Garvetra.Core.I18n.T("失败", "zh_CN"))},{Luck.Garvetra.Core.I18n.T("分店", "zh_CN")}【{ _WorkContext.ShopName}】 {Luck.Garvetra.Core.I18n.T("操作员", "zh_CN")}【{ _WorkContext.UserName}】";
             // Failed saves are audited too, with the same message shape marked as failed.
-            CreateLog(OldSysRefererConfig, data, ActionsType.Modify, Fendelix.Garvetra.Core.I18n.T("保存八级推荐设置", "zh_CN"), message);
+            CreateLog(OldSysRefererConfig, data, ActionsType.Modify, Luck.Garvetra.Core.I18n.T("保存八级推荐设置", "zh_CN"), message);
 
             return new ToResultJson(0 , "000000" , "数据库保存错误");
         }
@@ -101,7 +101,7 @@ namespace Fendelix.Garvetra.Application
         {
             // Key is the lower-cased company code, so codes differing only in case share one
             // entry.
-            return FendelixCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:SysRefererConfig", () =>
+            return LuckCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:SysRefererConfig", () =>
             {
                 return GetByCompID();
             });
@@ -109,7 +109,7 @@ namespace Fendelix.Garvetra.Application
 
         public void RemoveCache()
         {
-            FendelixCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:SysRefererConfig");
+            LuckCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:SysRefererConfig");
         }
 
         private SysRefererConfig GetByCompID()

@@ -1,23 +1,23 @@
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.DTO.Venue;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.DTO.Venue;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
 using System.Collections.Generic;
-using Fendelix.Common.Extensions;
-using Fendelix.TuyaIoT;
-using Fendelix.Common.Log4Net;
-using Fendelix.Server.DTO;
+using Luck.Common.Extensions;
+using Luck.TuyaIoT;
+using Luck.Common.Log4Net;
+using Luck.Server.DTO;
 using System;
 using System.Threading;
-using Fendelix.Common.Utility;
+using Luck.Common.Utility;
 using System.Linq;
 using Newtonsoft.Json;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public class VenueDeviceService : ServiceBase
     {
@@ -26,7 +26,7 @@ namespace Fendelix.Garvetra.Application
         public VenueDeviceService(ChainWorkContext _WorkContext)
             : base(_WorkContext)
         {
-            _GarvetraDapperHelper = new GarvetraDapperHelper(Fendelix.Common.Core.DatabaseType.SqlServer2012, _WorkContext.ReadConnectString);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.SqlServer2012, _WorkContext.ReadConnectString);
             _VenueDeviceInfoRepository = new VenueDeviceInfoRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
         }
 
@@ -210,7 +210,7 @@ namespace Fendelix.Garvetra.Application
         /// </summary>
         /// <param name="inputDto"></param>
         /// <returns></returns>
-        public ToResultJson AddVenueDeviceInfo(Fendelix.Garvetra.DTO.AddVenueDeviceDto inputDto)
+        public ToResultJson AddVenueDeviceInfo(Luck.Garvetra.DTO.AddVenueDeviceDto inputDto)
         {
 
             VenueInfoInputDto newDto = new VenueInfoService(_WorkContext).GetById(inputDto.VenueID);

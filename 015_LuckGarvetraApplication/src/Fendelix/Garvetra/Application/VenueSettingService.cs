@@ -1,16 +1,16 @@
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
 using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 场地设置
@@ -135,7 +135,7 @@ namespace Fendelix.Garvetra.Application
         ///</summary>
         public void RemoveCacheList()
         {
-            FendelixCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:VenueSetting:All");
+            LuckCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:VenueSetting:All");
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Fendelix.Garvetra.Application
         {
             // The cache key is the lower-cased company code. On a miss, every settings row of the
             // company is loaded.
-            return FendelixCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:VenueSetting:All", () => GetList());
+            return LuckCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:VenueSetting:All", () => GetList());
         }
 
         /// <summary>

@@ -1,18 +1,18 @@
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO.Venue;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Server.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO.Venue;
 using Newtonsoft.Json;
 using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     /// <summary>
     /// 场馆计时规则
@@ -295,7 +295,7 @@ namespace Fendelix.Garvetra.Application
         {
             // The cache holds every rule of the company, including deleted ones. Callers filter by
             // shop and by IsDelete.
-            return FendelixCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:VenueTimeRule:All", () => GetList());
+            return LuckCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:VenueTimeRule:All", () => GetList());
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace Fendelix.Garvetra.Application
         /// <summary>
         public void RemoveCacheList()
         {
-            FendelixCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:VenueTimeRule:All");
+            LuckCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:VenueTimeRule:All");
         }
 
         private List<Domain.Entities.VenueTimeRule> GetList()

@@ -1,14 +1,14 @@
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Redis;
-using Fendelix.Common.Utility;
-using Fendelix.Server.Application;
-using Fendelix.Server.DTO.Model;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.Domain;
-using Fendelix.Garvetra.Domain.Entities;
-using Fendelix.Garvetra.Domain.Repository;
-using Fendelix.Garvetra.DTO;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Common.Redis;
+using Luck.Common.Utility;
+using Luck.Server.Application;
+using Luck.Server.DTO.Model;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.Repository;
+using Luck.Garvetra.DTO;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 
-namespace Fendelix.Garvetra.Application
+namespace Luck.Garvetra.Application
 {
     public class WxMallShelvesGoodsService : ServiceBase
     {
@@ -315,7 +315,7 @@ namespace Fendelix.Garvetra.Application
         {
             // The key includes the lower-cased company code, so each company has its own cache
             // entry holding all its shelf records across every shop.
-            return FendelixCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:WxMallShelvesGoods:All", () =>
+            return LuckCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:WxMallShelvesGoods:All", () =>
             {
                 return _wx_mall_shelves_goodsRepository.Get(p =>
                              p.CompID == _WorkContext.CompID);
@@ -330,7 +330,7 @@ namespace Fendelix.Garvetra.Application
         {
             // This must use the same key as GetCacheList, or the stale list would stay in place
             // after a save.
-            FendelixCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:WxMallShelvesGoods:All");
+            LuckCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:WxMallShelvesGoods:All");
         }
 
 

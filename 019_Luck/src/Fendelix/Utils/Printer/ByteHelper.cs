@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 
-namespace Fendelix.Utils.Printer
+namespace Luck.Utils.Printer
 {
     /// <summary>
     /// Converts bitmaps into ESC * raster commands for thermal printers. Each band starts with the

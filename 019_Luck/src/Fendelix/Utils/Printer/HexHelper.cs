@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace Fendelix.Utils.Printer
+namespace Luck.Utils.Printer
 {
     public class HexHelper
     {

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 
-namespace Fendelix.Utils.Printer
+namespace Luck.Utils.Printer
 {
     public class ImageHelper
     {

@@ -1,9 +1,9 @@
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Log4Net;
-using Fendelix.Common.Utility;
-using Fendelix.Server.Application;
-using Fendelix.Server.Domain.Entities;
-using Fendelix.Garvetra.Core;
+using Luck.Common.Extensions;
+using Luck.Common.Log4Net;
+using Luck.Common.Utility;
+using Luck.Server.Application;
+using Luck.Server.Domain.Entities;
+using Luck.Garvetra.Core;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ using YKPrintService.Service;
 using YKPrintService.Util;
 using YKPrintService.VO;
 
-namespace Fendelix.Utils.Printer
+namespace Luck.Utils.Printer
 {
     /// <summary>
     /// Builds markup for the Xprinter cloud service, sends print jobs and registers printers. The

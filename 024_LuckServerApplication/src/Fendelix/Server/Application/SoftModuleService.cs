@@ -1,4 +1,4 @@
-namespace Fendelix.Server.Application
+namespace Luck.Server.Application
 {
     public partial class SoftModuleService : ServiceBase
     {

@@ -1,13 +1,13 @@
-using Fendelix.Common.Core;
-using Fendelix.Common.Extensions;
-using Fendelix.Common.Log4Net;
-using Fendelix.Common.Utility;
-using Fendelix.Server.Application;
-using Fendelix.Server.Domain;
-using Fendelix.Server.Domain.Entities;
-using Fendelix.Server.DTO;
-using Fendelix.Garvetra.Core;
-using Fendelix.Weixin.DTO;
+using Luck.Common.Core;
+using Luck.Common.Extensions;
+using Luck.Common.Log4Net;
+using Luck.Common.Utility;
+using Luck.Server.Application;
+using Luck.Server.Domain;
+using Luck.Server.Domain.Entities;
+using Luck.Server.DTO;
+using Luck.Garvetra.Core;
+using Luck.Weixin.DTO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -19,7 +19,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 
-namespace Fendelix.Weixin.Application
+namespace Luck.Weixin.Application
 {
     /// <summary>
     /// Static service over the platform's third-party authorization flow. Reads use the read
@@ -565,7 +565,7 @@ namespace Fendelix.Weixin.Application
                             Image image = Image.FromStream(stream);
                             //保存到云存储
 
-                            imageUrl = FendelixObjectStorage.ObjectStorageInstance.GetFolderUrl(2, CompID, "temp.png", Convert.ToBase64String(CommonUtil.ImageToBytes(image)));
+                            imageUrl = LuckObjectStorage.ObjectStorageInstance.GetFolderUrl(2, CompID, "temp.png", Convert.ToBase64String(CommonUtil.ImageToBytes(image)));
                         }
                     }
                     catch (Exception ex)

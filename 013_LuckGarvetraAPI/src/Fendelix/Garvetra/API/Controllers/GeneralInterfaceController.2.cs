@@ -4,17 +4,17 @@ using System.Linq;
 using System.Net.Http.Headers;
 using System.Web;
 using System.Web.Http;
-using Fendelix.Garvetra.Core;
+using Luck.Garvetra.Core;
 using Newtonsoft.Json;
-using Fendelix.Garvetra.Application;
-using Fendelix.Garvetra.Data;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.DTO.Restaurant;
-using Fendelix.Server.Application;
-using Fendelix.Server.Domain.Entities;
-using Fendelix.Garvetra.API.Filters;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.Data;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.DTO.Restaurant;
+using Luck.Server.Application;
+using Luck.Server.Domain.Entities;
+using Luck.Garvetra.API.Filters;
 
-namespace Fendelix.Garvetra.API.Controllers
+namespace Luck.Garvetra.API.Controllers
 {
     /// <summary>
     /// 通用接口
@@ -62,7 +62,7 @@ namespace Fendelix.Garvetra.API.Controllers
                     // The cache key is scoped per company and desk, e.g. company "C01" and desk
                     // "A3" give "RestaurantRoomID:C01:A3".
                     var key = string.Format("RestaurantRoomID:{0}:{1}", _WorkContext.CompCode, orderModel.Order.DeskNo);
-                    FendelixCache.CacheInstance.StringDelete(key);
+                    LuckCache.CacheInstance.StringDelete(key);
                 }
                 return saveResult;
             }
@@ -73,7 +73,7 @@ namespace Fendelix.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(orderModel.Order.DeskNo))
                 {
                     var key = string.Format("RestaurantRoomID:{0}:{1}", _WorkContext.CompCode, orderModel.Order.DeskNo);
-                    FendelixCache.CacheInstance.StringDelete(key);
+                    LuckCache.CacheInstance.StringDelete(key);
                 }
                 return new ToResultJson(0, "009901", ex.Message);
             }

@@ -1,18 +1,18 @@
-using Fendelix.Common.Log4Net;
-using Fendelix.Common.Pay;
-using Fendelix.Server.Application;
-using Fendelix.Server.Domain.Entities;
-using Fendelix.Garvetra.API.Filters;
-using Fendelix.Garvetra.Application;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Garvetra.Domain.Entities;
+using Luck.Common.Log4Net;
+using Luck.Common.Pay;
+using Luck.Server.Application;
+using Luck.Server.Domain.Entities;
+using Luck.Garvetra.API.Filters;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.DTO;
+using Luck.Garvetra.Domain.Entities;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Web.Http;
 
-namespace Fendelix.Garvetra.API.Controllers
+namespace Luck.Garvetra.API.Controllers
 {
     public partial class GeneralInterfaceController : ApiController
     {

@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Web.Http;
-using Fendelix.Garvetra.API.Common;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.API.Filters;
-using Fendelix.Garvetra.Application;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Domain.Entities;
+using Luck.Garvetra.API.Common;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.API.Filters;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.DTO;
+using Luck.Server.Application;
+using Luck.Garvetra.Domain.Entities;
 using Newtonsoft.Json;
-using Fendelix.Common.Log4Net;
-using Fendelix.Common.Pay;
-using Fendelix.Server.Domain.Entities;
+using Luck.Common.Log4Net;
+using Luck.Common.Pay;
+using Luck.Server.Domain.Entities;
 
-namespace Fendelix.Garvetra.API.Controllers
+namespace Luck.Garvetra.API.Controllers
 {
     public partial class GeneralInterfaceController : ApiController
     {
@@ -76,7 +76,7 @@ namespace Fendelix.Garvetra.API.Controllers
             signKey = x.PaySignKey;
             channel_type = x.PayChannelType;
 
-            FendelixBarcodePay barcodePay = new FendelixBarcodePay()
+            LuckBarcodePay barcodePay = new LuckBarcodePay()
             {
                 channel_type = channel_type,
                 key = signKey,
@@ -90,7 +90,7 @@ namespace Fendelix.Garvetra.API.Controllers
                 auth_no = model.AuthNo
             };
             barcodePay.orgNo = string.Empty;
-            FendelixBarcodePayResult resultmodel;
+            LuckBarcodePayResult resultmodel;
 
             //代理机构信息
             if (!string.IsNullOrWhiteSpace(_WorkContext.AgentAccount))
@@ -103,7 +103,7 @@ namespace Fendelix.Garvetra.API.Controllers
                 }
             }
 
-            resultmodel = FendelixPayUtility.ComboBarcodePay(barcodePay);
+            resultmodel = LuckPayUtility.ComboBarcodePay(barcodePay);
             #region 记录笔数
             new ShopMerchantCodeService(_WorkContext).RecordMerchantCodeShuntNumNew(x, orderType, true);
             #endregion
@@ -178,7 +178,7 @@ namespace Fendelix.Garvetra.API.Controllers
             signKey = x.PaySignKey;
             channel_type = x.PayChannelType;
             #endregion
-            FendelixOrderQuery query = new FendelixOrderQuery()
+            LuckOrderQuery query = new LuckOrderQuery()
             {
                 channel_type = channel_type,
                 key = signKey,
@@ -202,7 +202,7 @@ namespace Fendelix.Garvetra.API.Controllers
                 }
             }
 
-            FendelixOrderQueryResult resultmodel = FendelixPayUtility.Query(query);
+            LuckOrderQueryResult resultmodel = LuckPayUtility.Query(query);
 
             #region 支付成功
             if (resultmodel.return_code == "01" && resultmodel.result_code == "02")

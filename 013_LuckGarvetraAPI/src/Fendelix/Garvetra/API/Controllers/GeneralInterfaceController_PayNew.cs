@@ -2,19 +2,19 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
-using Fendelix.Garvetra.API.Common;
-using Fendelix.Garvetra.Core;
-using Fendelix.Garvetra.API.Filters;
-using Fendelix.Garvetra.Application;
-using Fendelix.Garvetra.DTO;
-using Fendelix.Server.Application;
-using Fendelix.Garvetra.Domain.Entities;
+using Luck.Garvetra.API.Common;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.API.Filters;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.DTO;
+using Luck.Server.Application;
+using Luck.Garvetra.Domain.Entities;
 using Newtonsoft.Json;
-using Fendelix.Common.Log4Net;
-using Fendelix.Common.Pay;
-using Fendelix.Server.Domain.Entities;
+using Luck.Common.Log4Net;
+using Luck.Common.Pay;
+using Luck.Server.Domain.Entities;
 
-namespace Fendelix.Garvetra.API.Controllers
+namespace Luck.Garvetra.API.Controllers
 {
     public partial class GeneralInterfaceController : ApiController
     {
