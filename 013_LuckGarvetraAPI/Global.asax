@@ -1,0 +1,1 @@
+<%@ Application Codebehind="WebApiApplication.cs" Inherits="Luck.Garvetra.API.WebApiApplication" Language="C#" %>
