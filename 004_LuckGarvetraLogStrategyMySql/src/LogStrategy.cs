@@ -138,8 +138,8 @@ namespace Luck.Garvetra.LogStrategy.MySql
                 sbCondition.ToString() + " order by CreateTime desc",
                 startIndex,
                 rows);
-            // total starts at 0 and is filled by the repository through ref along with the page.
-            return new MySqlDapperRepository(userLog.ConnectionString).GetPaged<LuckLogModel>(sql, ref total, parameters);
+            // total is filled by the repository along with the page.
+            return new MySqlDapperRepository(userLog.ConnectionString).GetPaged<LuckLogModel>(sql, out total, parameters);
         }
 
         /// <summary>

@@ -10,7 +10,9 @@ namespace Luck.Common.Core
     public enum DatabaseType
     {
         MySQL = 1,
-        MSSQL = 2 
+        MSSQL = 2,
+        MySql = MySQL,
+        SqlServer = MSSQL
     }
     public interface IDapperRepository
     {

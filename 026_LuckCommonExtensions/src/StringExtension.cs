@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace Luck.Common.Extensions
@@ -147,21 +144,6 @@ namespace Luck.Common.Extensions
         public static List<string> SplitToList(this string str, char separator = ',')
         {
             return (str ?? string.Empty).Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries).ToList();
-        }
-
-        /// <summary>Base64 of a gzip body as text (UTF-8); a body that is not gzip is decoded as it is.</summary>
-        public static string GetGZipUnString(this string base64)
-        {
-            byte[] data = Convert.FromBase64String(base64);
-            if (data.Length < 2 || data[0] != 0x1F || data[1] != 0x8B)
-            {
-                return Encoding.UTF8.GetString(data);
-            }
-            using (GZipStream zip = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
-            using (StreamReader reader = new StreamReader(zip, Encoding.UTF8))
-            {
-                return reader.ReadToEnd();
-            }
         }
 
         private static bool TryParseNumber(string str, out DateTime time)

@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.Core
+{
+    /// <summary>
+    /// The type of the strategy object that LuckMessageQueue loads from its plug-in assembly in bin; the
+    /// loader calls none of its members.
+    /// </summary>
+    public interface IMessageQueueStrategy
+    {
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+
+namespace Luck.Garvetra.Data
+{
+    /// <summary>
+    /// Snowflake ids for the rows the program writes: milliseconds since 2015-01-01 UTC shifted
+    /// left 22, a 10-bit worker id (0: one process) at bit 12 and a
+    /// 12-bit sequence, as decimal text. Ids of one process rise strictly.
+    /// </summary>
+    public class IdWorkerUU
+    {
+        private const long Twepoch = 1420070400000L;
+        private const int WorkerIdBits = 10;
+        private const int SequenceBits = 12;
+        private const long SequenceMask = -1L ^ (-1L << SequenceBits);
+
+        private static IdWorkerUU current;
+        private readonly long workerId = 0L;
+        private long sequence;
+        private long lastTimestamp = -1L;
+
+        public static IdWorkerUU Current
+        {
+            get
+            {
+                return current ?? (current = new IdWorkerUU());
+            }
+        }
+
+        public string nextId()
+        {
+            lock (this)
+            {
+                long timestamp = TimeGen();
+                if (timestamp < lastTimestamp)
+                {
+                    // the clock went back: keep counting on the last millisecond so no id repeats
+                    timestamp = lastTimestamp;
+                }
+                if (timestamp == lastTimestamp)
+                {
+                    sequence = (sequence + 1L) & SequenceMask;
+                    if (sequence == 0L)
+                    {
+                        while ((timestamp = TimeGen()) <= lastTimestamp)
+                        {
+                            System.Threading.Thread.Sleep(0);
+                        }
+                    }
+                }
+                else
+                {
+                    sequence = 0L;
+                }
+                lastTimestamp = timestamp;
+                return (((timestamp - Twepoch) << (WorkerIdBits + SequenceBits)) | (workerId << SequenceBits) | sequence).ToString();
+            }
+        }
+
+        private static long TimeGen()
+        {
+            return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+        }
+    }
+}
