@@ -1,6 +1,4 @@
 using Luck.Common.Extensions;
-using Luck.Common.Quartz;
-using Provider.Common.Core.Interface;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 

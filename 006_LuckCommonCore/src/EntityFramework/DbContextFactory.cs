@@ -24,6 +24,11 @@ namespace Luck.Common.Core.EntityFramework
             _context.Database.Connection.ConnectionString = _connectionString;
         }
 
+        public TContext GetDbContext()
+        {
+            return _context;
+        }
+
         public void Dispose()
         {
             if (_context != null)
@@ -60,6 +65,16 @@ namespace Luck.Common.Core.EntityFramework
             _readConnectionString = readConnectionString;
             _readContext = new TContext();
             _readContext.Database.Connection.ConnectionString = _readConnectionString;
+        }
+
+        public TContext GetWriteDbContext()
+        {
+            return _writeContext;
+        }
+
+        public TContext GetReadDbContext()
+        {
+            return _readContext;
         }
 
         public void Dispose()

@@ -33,6 +33,16 @@ namespace Luck.Common.Core.EntityFramework
             this._readContext.Database.Connection.ConnectionString = this._readConnectionString;
         }
 
+        public TContext GetWriteDbContext()
+        {
+            return this._writeContext;
+        }
+
+        public TContext GetReadDbContext()
+        {
+            return this._readContext;
+        }
+
         /// <summary>
         /// Disposes both contexts, so any context handed out by this factory can no longer be used
         /// afterwards.
