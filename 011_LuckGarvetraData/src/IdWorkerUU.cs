@@ -4,8 +4,8 @@ namespace Luck.Garvetra.Data
 {
     /// <summary>
     /// Snowflake ids for the rows the program writes: milliseconds since 2015-01-01 UTC shifted
-    /// left 22, a 10-bit worker id (0: one process) at bit 12 and a
-    /// 12-bit sequence, as decimal text. Ids of one process rise strictly.
+    /// left 22, a 10-bit worker id at bit 12 and a 12-bit
+    /// sequence, as decimal text. Ids of one process rise strictly.
     /// </summary>
     public class IdWorkerUU
     {
@@ -13,6 +13,7 @@ namespace Luck.Garvetra.Data
         private const int WorkerIdBits = 10;
         private const int SequenceBits = 12;
         private const long SequenceMask = -1L ^ (-1L << SequenceBits);
+        private const long WorkerMask = -1L ^ (-1L << WorkerIdBits);
 
         private static IdWorkerUU current;
         private readonly long workerId = 0L;
@@ -27,8 +28,13 @@ namespace Luck.Garvetra.Data
             }
         }
 
-        public string nextId()
+        /// <summary>
+        /// The next id. The worker part is 0, or for isShop the shop number (modulo 1024), so the
+        /// ids of different shops differ in that part as well.
+        /// </summary>
+        public string nextId(bool isShop = false, long shopId = 0L)
         {
+            long worker = isShop ? shopId & WorkerMask : workerId;
             lock (this)
             {
                 long timestamp = TimeGen();
@@ -53,7 +59,7 @@ namespace Luck.Garvetra.Data
                     sequence = 0L;
                 }
                 lastTimestamp = timestamp;
-                return (((timestamp - Twepoch) << (WorkerIdBits + SequenceBits)) | (workerId << SequenceBits) | sequence).ToString();
+                return (((timestamp - Twepoch) << (WorkerIdBits + SequenceBits)) | (worker << SequenceBits) | sequence).ToString();
             }
         }
 
