@@ -1,4 +1,3 @@
-using Luck.Garvetra.Data.Entity;
 using System.Collections.Generic;
 
 namespace Luck.Garvetra.DTO

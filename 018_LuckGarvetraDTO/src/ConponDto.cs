@@ -1,5 +1,4 @@
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Entities.Values;
 
 namespace Luck.Garvetra.DTO
 {

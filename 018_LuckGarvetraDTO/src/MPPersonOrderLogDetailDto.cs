@@ -1,5 +1,3 @@
-using Luck.Common.Core.Enums.DataControlEnums;
-using Luck.Common.Core.Enums.OrderEnum;
 using System.Collections.Generic;
 
 namespace Luck.Garvetra.DTO

@@ -1,5 +1,3 @@
-using Luck.Common.Core.Enums.DataControlEnums;
-using Luck.Common.Core.Enums.OrderEnum;
 using Luck.Server.DTO;
 using System.Collections.Generic;
 

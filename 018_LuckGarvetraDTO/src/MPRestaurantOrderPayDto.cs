@@ -1,4 +1,3 @@
-using Luck.Common.Core.Enums.DataControlEnums;
 using System.Collections.Generic;
 
 namespace Luck.Garvetra.DTO

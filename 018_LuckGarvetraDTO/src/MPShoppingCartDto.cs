@@ -1,4 +1,3 @@
-using Luck.Common.Core.Enums.DataControlEnums;
 using Luck.Server.DTO;
 
 namespace Luck.Garvetra.DTO

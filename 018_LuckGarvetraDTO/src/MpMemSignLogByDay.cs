@@ -1,4 +1,3 @@
-using Luck.Common.Core.Extentions;
 
 namespace Luck.Garvetra.DTO
 {

@@ -1,11 +1,4 @@
-using com.belrovex.token;
 using Luck.Common.Core;
-using Luck.Common.Core.Enums.DataControlEnums;
-using Luck.Common.Core.Enums.OrderEnum;
-using Luck.Common.Core.Utils;
-using Luck.Pay.DTOs;
-using Luck.Server.XF.DASHBOARD.REPORT.Enum;
-using Luck.Server.XF.DASHBOARD.REPORT.Specs;
 using System.Collections.Generic;
 using System.Security.Policy;
 

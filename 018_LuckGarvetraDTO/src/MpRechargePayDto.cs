@@ -1,4 +1,3 @@
-using Luck.Common.Core.Enums.DataControlEnums;
 
 namespace Luck.Garvetra.DTO
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Luck.Server.Filter;
 using Luck.Garvetra.Core.ExcelExport.Config;
 using Luck.Garvetra.Core.PageExcelOutput.DataSourceParame;
-using Luck.Garvetra.DTO.Wxmall;
 
 namespace Luck.Garvetra.DTO.WeChat
 {
