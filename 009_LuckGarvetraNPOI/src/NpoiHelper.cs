@@ -117,8 +117,8 @@ namespace Luck.Garvetra.NPOI
             // The remark row is merged to the same width as the title.
             tSheet.AddMergedRegion(new CellRangeAddress(1, 1, 0, head.Count - 1));
 
-            IRow row = tSheet.CreateRow(2);
-            row.Height = 400;
+            IRow headRow = tSheet.CreateRow(2);
+            headRow.Height = 400;
             int columnIndex = 0;
             //必填项字体
             IFont redFont = wb.CreateFont();
@@ -128,7 +128,7 @@ namespace Luck.Garvetra.NPOI
             cellStyle.SetFont(redFont);
             foreach (var h in head)
             {
-                var cell = row.CreateCell(columnIndex);
+                var cell = headRow.CreateCell(columnIndex);
                 // A value of 1 marks a required field. It gets a leading * and red bold text.
                 // Every other value is treated as optional.
                 if (h.Value == 1)
@@ -179,8 +179,8 @@ namespace Luck.Garvetra.NPOI
             {
                 ISheet sheet = wb.CreateSheet("导入说明");
                 //////////////////// 主标题 ////////////////////	
-                var row1 = sheet.CreateRow(0);
-                var cellRow1 = row1.CreateCell(0);
+                var noteRow = sheet.CreateRow(0);
+                var cellRow1 = noteRow.CreateCell(0);
                 cellRow1.SetCellValue("录入说明");
                 cellRow1.CellStyle = TitleStyle(wb);//表头水平居中
                 // Rows 0 to 2 are each merged across columns 0 to 5 so that the long instruction
@@ -376,8 +376,8 @@ namespace Luck.Garvetra.NPOI
             remarkCell.SetCellValue(remark);
             tSheet.AddMergedRegion(new CellRangeAddress(1, 1, 0, head.Count - 1));
 
-            IRow row = tSheet.CreateRow(2);
-            row.Height = 400;
+            IRow headRow = tSheet.CreateRow(2);
+            headRow.Height = 400;
             int columnIndex = 0;
 
             //必填项字体
@@ -388,7 +388,7 @@ namespace Luck.Garvetra.NPOI
             cellStyle.SetFont(redFont);
             foreach (var h in head)
             {
-                var cell = row.CreateCell(columnIndex);
+                var cell = headRow.CreateCell(columnIndex);
                 if (h.Value == 1)
                 {
                     cell.SetCellValue($"*{h.Key}");
@@ -533,8 +533,8 @@ namespace Luck.Garvetra.NPOI
             remarkCell.SetCellValue(remark);
             tSheet.AddMergedRegion(new CellRangeAddress(1, 1, 0, head.Count - 1));
 
-            IRow row = tSheet.CreateRow(2);
-            row.Height = 400;
+            IRow headRow = tSheet.CreateRow(2);
+            headRow.Height = 400;
             int columnIndex = 0;
 
             //必填项字体
@@ -545,7 +545,7 @@ namespace Luck.Garvetra.NPOI
             cellStyle.SetFont(redFont);
             foreach (var h in head)
             {
-                var cell = row.CreateCell(columnIndex);
+                var cell = headRow.CreateCell(columnIndex);
                 if (h.Value == 1)
                 {
                     cell.SetCellValue($"*{h.Key}");
@@ -2696,8 +2696,8 @@ namespace Luck.Garvetra.NPOI
             remarkCell.SetCellValue(remark);
             tSheet.AddMergedRegion(new CellRangeAddress(1, 1, 0, head.Count - 1));
 
-            IRow row = tSheet.CreateRow(2);
-            row.Height = 400;
+            IRow headRow = tSheet.CreateRow(2);
+            headRow.Height = 400;
             int columnIndex = 0;
             //必填项字体
             IFont redFont = wb.CreateFont();
@@ -2707,7 +2707,7 @@ namespace Luck.Garvetra.NPOI
             cellStyle.SetFont(redFont);
             foreach (var h in head)
             {
-                var cell = row.CreateCell(columnIndex);
+                var cell = headRow.CreateCell(columnIndex);
                 if (h.Value == 1)
                 {
                     cell.SetCellValue($"*{h.Key}");
