@@ -62,5 +62,10 @@ namespace Luck.Garvetra.DTO
 		/// </summary>
 		public string GoodsTypeName { get; set; }
 		#endregion
+
+		/// <summary>
+		/// 商品图片
+		/// </summary>
+		public string ItemImg { get; set; }
 	}
 }

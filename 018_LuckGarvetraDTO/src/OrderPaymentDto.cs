@@ -24,5 +24,15 @@ namespace Luck.Garvetra.DTO
         /// 支付时间
         /// </summary>
         public long CreateTime { get; set; }
+
+        /// <summary>
+        /// 备注
+        /// </summary>
+        public string Remark { get; set; }
+
+        /// <summary>
+        /// 支付方式名称
+        /// </summary>
+        public string PaymentName { get; set; }
     }
 }

@@ -279,6 +279,11 @@ namespace Luck.Garvetra.DTO
         /// 开单课程价格的时间限制需倒回查询 例如 2026-03-30 08:00:00
         /// </summary>
         public string EndTime { get; set; }
+
+        /// <summary>
+        /// 计次卡消费是否允许使用核销券 1 允许
+        /// </summary>
+        public int IsAllowWriteOff { get; set; }
     }
     /// <summary>
     /// One payment choice for the self-service screen; code is the key, and name and icon are what

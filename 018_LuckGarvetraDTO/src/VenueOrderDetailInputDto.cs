@@ -53,6 +53,21 @@ namespace Luck.Garvetra.DTO
         /// 计费方式
         /// </summary>
         public string ChargeType { get; set; }
+
+        /// <summary>
+        /// 订单号
+        /// </summary>
+        public string BillCode { get; set; }
+
+        /// <summary>
+        /// 支付内容
+        /// </summary>
+        public string PayContent { get; set; }
+
+        /// <summary>
+        /// 商品类别ID
+        /// </summary>
+        public string GoodsClassID { get; set; }
     }
 
 

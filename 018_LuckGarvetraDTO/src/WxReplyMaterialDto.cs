@@ -154,4 +154,23 @@ namespace Luck.Garvetra.DTO
         /// </summary>
         public string WxImage { get; set; }
     }
+
+    /// <summary>
+    /// 图文素材列表行
+    /// </summary>
+    public class WxReplyMaterialDto
+    {
+        public string Id { get; set; }
+
+        public string Title { get; set; }
+
+        public string Author { get; set; }
+
+        /// <summary>
+        /// 素材类型(0.单图文素材、1.多图文素材)
+        /// </summary>
+        public int ArticleType { get; set; }
+
+        public long CreateTime { get; set; }
+    }
 }
