@@ -44,7 +44,7 @@ namespace Luck.Garvetra.Core
 
                 // Language key is the file name up to the first dot, e.g. "zh_CN.xml" gives
                 // "zh_CN".
-                string type = f.Substring(f.LastIndexOf('\\') + 1).Split('.')[0];
+                string type = Path.GetFileName(f).Split('.')[0];
                 // Only the first load of each language is kept; a second Init call does not reload
                 // it.
                 if (!dataConfig.ContainsKey(type))

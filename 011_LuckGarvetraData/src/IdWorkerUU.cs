@@ -5,7 +5,7 @@ namespace Luck.Garvetra.Data
     /// <summary>
     /// Snowflake ids for the rows the program writes: milliseconds since 2015-01-01 UTC shifted
     /// left 22, a 10-bit worker id at bit 12 and a 12-bit
-    /// sequence, as decimal text. Ids of one process rise strictly.
+    /// sequence, as decimal text. The ids of one worker part rise strictly.
     /// </summary>
     public class IdWorkerUU
     {
