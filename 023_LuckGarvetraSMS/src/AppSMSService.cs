@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using System.Linq;
 using Dapper;
 using Luck.Common.Extensions;
@@ -70,7 +70,7 @@ namespace Luck.Garvetra.SMS
             // dereferences it straight away.
             SmsInfo list = null;
             string sql = "select ID,SmsNumber,SmsPassword,State,Balance,UserSign,Gallery_Event_10086,Gallery_Event_10010,Gallery_Event_10000,Gallery_AD_10086,Gallery_AD_10010,Gallery_AD_10000 from SmsInfo where SmsNumber=@SmsNumber and SmsPassword=@SmsPassword";
-            using (var conn = new SqlConnection(DBConnectionStrings.LuckServerConnStr))
+            using (var conn = new MySqlConnection(DBConnectionStrings.LuckServerConnStr))
             {
                 conn.Open();
                 // SingleOrDefault throws if more than one row shares the same number and password.
@@ -213,7 +213,7 @@ namespace Luck.Garvetra.SMS
                 param.Add("@uStoreID", "");
                 try
                 {
-                    using (var conn = new SqlConnection(DBConnectionStrings.LuckServerConnStr))
+                    using (var conn = new MySqlConnection(DBConnectionStrings.LuckServerConnStr))
                     {
                         conn.Open();
                         conn.Execute(sql, param: param, commandType: System.Data.CommandType.StoredProcedure);
@@ -317,7 +317,7 @@ namespace Luck.Garvetra.SMS
                     param.Add("@uStoreID", "");
                     try
                     {
-                        using (var conn = new SqlConnection(DBConnectionStrings.LuckServerConnStr))
+                        using (var conn = new MySqlConnection(DBConnectionStrings.LuckServerConnStr))
                         {
                             conn.Open();
                             conn.Execute(sql, param, commandType: System.Data.CommandType.StoredProcedure);
@@ -612,19 +612,26 @@ namespace Luck.Garvetra.SMS
 
 
         /// <summary>
-        /// Writes all rows in one batch into the table named by the DataTable that ObjectHelper
-        /// builds from T. An empty list gives BatchSize 0.
+        /// Writes all rows in one transaction into the table named by the DataTable that
+        /// ObjectHelper builds from T, each column into the table column of the same name.
         /// </summary>
         public static void InsertBatchToSmsTimed<T>(List<T> list)
         {
-            using (SqlBulkCopy sbc = new SqlBulkCopy(DBConnectionStrings.LuckServerConnStr,
-                SqlBulkCopyOptions.UseInternalTransaction))
+            DataTable t = ObjectHelper.CreateDataTable(list);
+            var columns = t.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList();
+            //数据库的表名
+            var sql = "insert into " + t.TableName + " (" + string.Join(",", columns) + ") values (" + string.Join(",", columns.Select(c => "@" + c)) + ")";
+            using (var conn = new MySqlConnection(DBConnectionStrings.LuckServerConnStr))
             {
-                sbc.BatchSize = list.Count;
-                DataTable t = ObjectHelper.CreateDataTable(list);
-                //数据库的表名
-                sbc.DestinationTableName = t.TableName;
-                sbc.WriteToServer(t);
+                conn.Open();
+                using (var tran = conn.BeginTransaction())
+                {
+                    foreach (DataRow row in t.Rows)
+                    {
+                        conn.Execute(sql, new DynamicParameters(columns.ToDictionary(c => c, c => row[c])), tran);
+                    }
+                    tran.Commit();
+                }
             }
         }
         #region VCode
@@ -684,7 +691,7 @@ namespace Luck.Garvetra.SMS
             // ISNULL makes the result 0 when no pay row is newer than time.
             decimal Num = 0;
             var sql = "select ISNULL(Max(Number), 0) from SmsPay where SmsNumber=@SmsNumber and CreateTime>@CreateTime";
-            using (var conn = new SqlConnection(DBConnectionStrings.LuckServerConnStr))
+            using (var conn = new MySqlConnection(DBConnectionStrings.LuckServerConnStr))
             {
                 conn.Open();
                 Num = conn.Query<decimal>(sql, new { SmsNumber = serialNumber, CreateTime = time }).SingleOrDefault();
@@ -703,7 +710,7 @@ namespace Luck.Garvetra.SMS
             int Num = 0;
             // Strictly later than time; a row exactly at time is not counted.
             var sql = "select count(1) from SmsHis where SmsNumber=@SmsNumber and CreateTime>@CreateTime";
-            using (var conn = new SqlConnection(DBConnectionStrings.LuckServerConnStr))
+            using (var conn = new MySqlConnection(DBConnectionStrings.LuckServerConnStr))
             {
                 conn.Open();
                 Num = conn.Query<int>(sql, new { SmsNumber = serialNumber, CreateTime = time }).SingleOrDefault();
