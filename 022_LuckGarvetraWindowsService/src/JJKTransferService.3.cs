@@ -3,8 +3,6 @@ using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
-using Luck.Server.Application.JJKManager;
-using Luck.Server.Application.QYManger;
 using Luck.Server.Domain;
 using Luck.Server.Domain.Entities.JJKData;
 using Luck.Server.DTO;

@@ -115,7 +115,7 @@ namespace Luck.Garvetra.WindowsService
                                     ls_shop.Add(shopmodel);
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<ShopInfo>(ls_shop, "tbl_shop");
+                            var sqls = SqlDbTool.GetInsertSqlArray<ShopInfo>(ls_shop, "tbl_shop");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -162,7 +162,7 @@ namespace Luck.Garvetra.WindowsService
                                     ls_master.Add(master);
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<Master>(ls_master, "tbl_user");
+                            var sqls = SqlDbTool.GetInsertSqlArray<Master>(ls_master, "tbl_user");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -200,7 +200,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_masterrole.Add(masterrole);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<MasterRole>(ls_masterrole, "tbl_user_role");
+                            var sqls = SqlDbTool.GetInsertSqlArray<MasterRole>(ls_masterrole, "tbl_user_role");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -236,7 +236,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_staffclass.Add(scmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<StaffClass>(ls_staffclass, "tbl_staff_class");
+                            var sqls = SqlDbTool.GetInsertSqlArray<StaffClass>(ls_staffclass, "tbl_staff_class");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -279,7 +279,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_staffs.Add(storemodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<StaffInfo>(ls_staffs, "tbl_staff");
+                            var sqls = SqlDbTool.GetInsertSqlArray<StaffInfo>(ls_staffs, "tbl_staff");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -324,7 +324,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_stafflogs.Add(logmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<StaffCommissionLog>(ls_stafflogs, "tbl_staff_commission_log");
+                            var sqls = SqlDbTool.GetInsertSqlArray<StaffCommissionLog>(ls_stafflogs, "tbl_staff_commission_log");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -381,7 +381,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_commmissions.Add(commissionmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<StaffCommissionPlan>(ls_commmissions, "tbl_staff_commission_plan");
+                            var sqls = SqlDbTool.GetInsertSqlArray<StaffCommissionPlan>(ls_commmissions, "tbl_staff_commission_plan");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -473,7 +473,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_memlevelupgrades.Add(memlevelupgrademodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<MemberLevel>(ls_memlevels, "tbl_member_level");
+                            var sqls = SqlDbTool.GetInsertSqlArray<MemberLevel>(ls_memlevels, "tbl_member_level");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -599,7 +599,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_memaccounts.Add(memaccountmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<MemCard>(ls_memcards, "tbl_member_card");
+                            var sqls = SqlDbTool.GetInsertSqlArray<MemCard>(ls_memcards, "tbl_member_card");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -646,7 +646,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_moneylogs.Add(logmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<MoneyLog>(ls_moneylogs, "tbl_member_money_log");
+                            var sqls = SqlDbTool.GetInsertSqlArray<MoneyLog>(ls_moneylogs, "tbl_member_money_log");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -687,7 +687,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_pointlogs.Add(logmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<PointLog>(ls_pointlogs, "tbl_member_point_log");
+                            var sqls = SqlDbTool.GetInsertSqlArray<PointLog>(ls_pointlogs, "tbl_member_point_log");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -731,7 +731,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_memcards.Add(mempassdatecardmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<MemberCountCard>(ls_memcards, "tbl_member_count_card");
+                            var sqls = SqlDbTool.GetInsertSqlArray<MemberCountCard>(ls_memcards, "tbl_member_count_card");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -771,7 +771,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_delaylogs.Add(delaylogmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<MemberDelayLog>(ls_delaylogs, "tbl_member_delay_log");
+                            var sqls = SqlDbTool.GetInsertSqlArray<MemberDelayLog>(ls_delaylogs, "tbl_member_delay_log");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -821,7 +821,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_goodsclass.Add(gcmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<GoodsClass>(ls_goodsclass, "tbl_goods_class");
+                            var sqls = SqlDbTool.GetInsertSqlArray<GoodsClass>(ls_goodsclass, "tbl_goods_class");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -957,7 +957,7 @@ namespace Luck.Garvetra.WindowsService
                                     ls_goodstock.Add(goodstock);
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<GoodsInfo>(ls_goods, "tbl_goods");
+                            var sqls = SqlDbTool.GetInsertSqlArray<GoodsInfo>(ls_goods, "tbl_goods");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -1014,7 +1014,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_goodsstocks.Add(stockmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<GoodsStock>(ls_goodsstocks, "tbl_goods_stock");
+                            var sqls = SqlDbTool.GetInsertSqlArray<GoodsStock>(ls_goodsstocks, "tbl_goods_stock");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -1102,7 +1102,7 @@ namespace Luck.Garvetra.WindowsService
                                     }
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<ComboInfo>(ls_combos, "tbl_combo");
+                            var sqls = SqlDbTool.GetInsertSqlArray<ComboInfo>(ls_combos, "tbl_combo");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -1159,7 +1159,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_suppliers.Add(gsmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<SupplierInfo>(ls_suppliers, "tbl_supplier");
+                            var sqls = SqlDbTool.GetInsertSqlArray<SupplierInfo>(ls_suppliers, "tbl_supplier");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -1201,7 +1201,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_goodsbillss.Add(gbmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<InventoryOrder>(ls_goodsbillss, "tbl_inventory_order");
+                            var sqls = SqlDbTool.GetInsertSqlArray<InventoryOrder>(ls_goodsbillss, "tbl_inventory_order");
                             foreach (var sql in sqls)
                             {
                                 try
@@ -1246,7 +1246,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_goodsbillslists.Add(gbmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<InventoryOrderDetail>(ls_goodsbillslists, "tbl_inventory_order_detail");
+                            var sqls = SqlDbTool.GetInsertSqlArray<InventoryOrderDetail>(ls_goodsbillslists, "tbl_inventory_order_detail");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -1498,7 +1498,7 @@ namespace Luck.Garvetra.WindowsService
                                     }
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<RechargeCountOrder>(ls_countlogs, "tbl_recharge_count_log");
+                            var sqls = SqlDbTool.GetInsertSqlArray<RechargeCountOrder>(ls_countlogs, "tbl_recharge_count_log");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -1562,7 +1562,7 @@ namespace Luck.Garvetra.WindowsService
                                     ls_rcDetails.Add(rcmodel);
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<RechargeCountDetail>(ls_rcDetails, "tbl_recharge_count_detail");
+                            var sqls = SqlDbTool.GetInsertSqlArray<RechargeCountDetail>(ls_rcDetails, "tbl_recharge_count_detail");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -1905,7 +1905,7 @@ namespace Luck.Garvetra.WindowsService
                                     ls_wxmallorderreceivingwaies.Add(jjkwxactypemodel);
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<OrderLog>(ls_orderlogs, "tbl_order_log");
+                            var sqls = SqlDbTool.GetInsertSqlArray<OrderLog>(ls_orderlogs, "tbl_order_log");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -1960,7 +1960,7 @@ namespace Luck.Garvetra.WindowsService
                                     ls_olds.Add(resOrderDetail);
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<OrderDetail>(ls_olds, "tbl_order_detail");
+                            var sqls = SqlDbTool.GetInsertSqlArray<OrderDetail>(ls_olds, "tbl_order_detail");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -2141,7 +2141,7 @@ namespace Luck.Garvetra.WindowsService
                                     }
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<TopUpOrder>(ls_topuplogs, "tbl_topup_log");
+                            var sqls = SqlDbTool.GetInsertSqlArray<TopUpOrder>(ls_topuplogs, "tbl_topup_log");
                             foreach (var sql in sqls)
                             {
                                 try
@@ -2199,7 +2199,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                                 ls_customfieldss.Add(gsmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<CustomFields>(ls_customfieldss, "tbl_custom_fields");
+                            var sqls = SqlDbTool.GetInsertSqlArray<CustomFields>(ls_customfieldss, "tbl_custom_fields");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -2224,7 +2224,7 @@ namespace Luck.Garvetra.WindowsService
                                 };
                                 ls_customfieldvalues.Add(gsmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<CustomFieldValue>(ls_customfieldvalues, "tbl_custom_field_value");
+                            var sqls = SqlDbTool.GetInsertSqlArray<CustomFieldValue>(ls_customfieldvalues, "tbl_custom_field_value");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -2257,7 +2257,7 @@ namespace Luck.Garvetra.WindowsService
                                 };
                                 ls_referersetup.Add(gsmodel);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<SysRefererConfig>(ls_referersetup, "sys_referer_config");
+                            var sqls = SqlDbTool.GetInsertSqlArray<SysRefererConfig>(ls_referersetup, "sys_referer_config");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -2366,7 +2366,7 @@ namespace Luck.Garvetra.WindowsService
                                     ls_orderlogs.Add(orderlogmodel);
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<OrderLog>(ls_orderlogs, "tbl_order_log");
+                            var sqls = SqlDbTool.GetInsertSqlArray<OrderLog>(ls_orderlogs, "tbl_order_log");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -2406,7 +2406,7 @@ namespace Luck.Garvetra.WindowsService
                                     ls_olds.Add(orderDetail);
                                 }
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<OrderDetail>(ls_olds, "tbl_order_detail");
+                            var sqls = SqlDbTool.GetInsertSqlArray<OrderDetail>(ls_olds, "tbl_order_detail");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);
@@ -2441,7 +2441,7 @@ namespace Luck.Garvetra.WindowsService
                                 };
                                 ls_wxmallconsigneeaddresss.Add(model);
                             }
-                            string[] sqls = SqlDbTool.GetInsertSqlArray<WxMallConsigneeAddress>(ls_wxmallconsigneeaddresss, "wx_mall_consignee_address");
+                            var sqls = SqlDbTool.GetInsertSqlArray<WxMallConsigneeAddress>(ls_wxmallconsigneeaddresss, "wx_mall_consignee_address");
                             foreach (var sql in sqls)
                             {
                                 conn.Execute(sql, transaction: tran);

@@ -5,10 +5,7 @@ using Luck.Server.Domain.Entities;
 using Luck.Garvetra.DTO;
 using System;
 using Luck.Garvetra.Data;
-using Luck.Common.Core.Dapper;
-using Luck.Server.DTO.InputDto.WeChatDto;
 using Luck.Common.Extensions;
-using Luck.Common.Exceptions;
 
 namespace Luck.Server.Application
 {

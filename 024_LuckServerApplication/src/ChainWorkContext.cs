@@ -1,17 +1,12 @@
-using Luck.Common.Exceptions;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Data.Constants;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.SaleManageService;
 using Luck.Server.DTO;
-using Luck.Common.Core.Dapper;
 using Luck.Server.Domain;
 using Luck.Server.Application;
-using Luck.Server.DTO.InputDto;
 using Luck.Server.Domain.Entities;
 
 namespace Luck.Server.Application

@@ -9,8 +9,6 @@ using System.Threading;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using System.Linq.Expressions;
-using Luck.Common.Exceptions;
-using Luck.Common.Core.Dapper;
 
 
 namespace Luck.Server.Application

@@ -156,7 +156,7 @@ namespace Luck.Server.Application
 
                 if (SmsMessageContent.Trim() == "【】")
                 {
-                    SmsInfo smsinfo = AppSMSService.GetSmsInfoGallery(smsadkey, smssign);
+                    Luck.Garvetra.SMS.SmsInfo smsinfo = AppSMSService.GetSmsInfoGallery(smsadkey, smssign);
                     SmsMessageContent = !string.IsNullOrEmpty(agentSign) ? string.Format("【{0}】", agentSign) : smsinfo.UserSign;
                 }
                 string smsVCode = content.Substring(content.Length - 4, 4);
@@ -164,7 +164,7 @@ namespace Luck.Server.Application
                 List<string> receivernum = new List<string>();
                 receivernum.Add(mobile);
                 if (AppSMSService.SendSmsSame2016(SmsPropertyEnum.NonResponse, smsadkey, smssign,
-                   receivernum.ToArray(), content, 0, int.Parse(SmsVcodeCompID), SmsVcodeShopID, ref msgID) == "1")
+                   receivernum.ToArray(), content, 0, int.Parse(SmsVcodeCompID), SmsVcodeShopID, out msgID) == "1")
                 {
                     return new ToResultJson(1, "000000", "发送成功");
                 }

@@ -96,7 +96,7 @@ namespace Luck.Server.Application
             }
             string sqlStr = "SELECT SQL_CALC_FOUND_ROWS *  FROM  (" + sb.ToString() + ") tbl " + limitStr + " ; SELECT FOUND_ROWS() as total;";
             total = 0;
-            List<ExpressOutputDto> list = new MySqlDapperRepository(DBConnectionStrings.WelrelixManageCenterReadConnStr).GetPaged<ExpressOutputDto>(sqlStr, ref total, param);
+            List<ExpressOutputDto> list = new MySqlDapperRepository(DBConnectionStrings.WelrelixManageCenterReadConnStr).GetPaged<ExpressOutputDto>(sqlStr, out total, param);
             if (list == null || !list.Any())
             {
                 return new List<ExpressOutputDto>();

@@ -7,7 +7,6 @@ using Luck.Common.Log4Net;
 using Luck.Server.Domain;
 using Luck.Server.Domain.Entities;
 using Luck.Server.DTO;
-using Luck.Server.Domain.Repositories;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 

@@ -1,13 +1,10 @@
 using Luck.Common.Core;
-using Luck.Common.Exceptions;
 using Luck.Common.Extensions;
 using Luck.Garvetra.Core;
 using Luck.Server.Domain;
 using Luck.Server.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.SuperMall;
 using Luck.Server.DTO;
-using Luck.Server.DTO.InputDto;
 
 namespace Luck.Server.Application
 {

@@ -1,8 +1,5 @@
 using Luck.Common.Core;
-using Luck.Common.Page;
 using Luck.Server.Domain.Entities;
-using Luck.Server.Domain.IRepositories;
-using Luck.Server.Domain.IServices;
 using Luck.Server.DTO;
 using Luck.SqlSugarOrm.Core;
 using Luck.Garvetra.Core;
@@ -13,12 +10,10 @@ using System.Linq;
 using Luck.Common.Utility;
 using Newtonsoft.Json;
 using Luck.Common.Extensions;
-using Luck.Garvetra.Data.MultipleDatabase;
 using System.Data;
 using Dapper;
 using SqlSugar;
 using Newtonsoft.Json.Linq;
-using Luck.Garvetra.Domain.Entity;
 using Model = Luck.Server.Domain.Entities;
 namespace Luck.Server.Application
 {
@@ -52,7 +47,7 @@ namespace Luck.Server.Application
             // version.
             var noModelsId = modultes.Select(c => c.Permissions).ToList();
             // Every add-on service that exists, and the service records of this company and agent
-            // tag. A service counts as bought when a record's ValueServiceName equals the
+            // tag. A service counts as bought when a record's ServiceName equals the
             // service's ServiceName.
             var welrelixValueAddedServiceDtos = new CompService().GetValueAddedServices();
             var compvalueservicelogDtos = new CompService().GetCompValueServiceLogs(compId, agentTag);
@@ -62,7 +57,7 @@ namespace Luck.Server.Application
             foreach (var item in welrelixValueAddedServiceDtos)
             {
                 // The service has not been bought.
-                if (!compvalueservicelogDtos.Any(c => c.ValueServiceName == item.ServiceName))
+                if (!compvalueservicelogDtos.Any(c => c.ServiceName == item.ServiceName))
                 {
                     // A service that has not been bought is still kept when any one of its
                     // comma-separated permissions is already part of the base version, because the
@@ -92,7 +87,7 @@ namespace Luck.Server.Application
                 {
                     // When a company has several records for the same service name, only the first
                     // one decides whether it has expired.
-                    var log = compvalueservicelogDtos.FirstOrDefault(c => c.ValueServiceName == item.ServiceName);
+                    var log = compvalueservicelogDtos.FirstOrDefault(c => c.ServiceName == item.ServiceName);
                     if (log != null)
                     {
                         // Only IsPermanent values 0 and 3 have an expiry check. Any other value is
@@ -531,15 +526,15 @@ namespace Luck.Server.Application
             {
                 modultes = modultes.Where(c => !permissions.Any(d => d == c.Permissions)).ToList();
             }
-            // Only top-level modules (ParentId 0) of type 0 or 3 become menus, sorted by OrderNo.
+            // Only top-level modules (ParentId 0) of type 0 or 3 become menus, sorted by Sort.
             // Modules nested deeper than one child level are not placed in the tree.
-            data = modultes.Where(c => c.ParentId == 0 && (c.ModuleType == 0 || c.ModuleType == 3)).OrderBy(d => d.OrderNo).Select(a => new SoftModuleDto { Id = a.Id, Title = a.Title, Permissions = a.Permissions, ParentId = a.ParentId, ClientType = a.ClientType }).ToList();
+            data = modultes.Where(c => c.ParentId == 0 && (c.ModuleType == 0 || c.ModuleType == 3)).OrderBy(d => d.Sort).Select(a => new SoftModuleDto { Id = a.Id, Title = a.Title, Permissions = a.Permissions, ParentId = a.ParentId, ClientType = a.ClientType }).ToList();
             foreach (var item in data)
             {
                 item.ChildSoftModule = new List<SoftModuleDto>();
                 // Children are matched by parent Id and carry the same type rule as the top level,
-                // 0 or 3. Order follows OrderNo.
-                foreach (var tes in modultes.Where(c => c.ParentId == item.Id && (c.ModuleType == 0 || c.ModuleType == 3)).OrderBy(a => a.OrderNo).ToList().Where(c => c.ModuleType == 0 || c.ModuleType == 3))
+                // 0 or 3. Order follows Sort.
+                foreach (var tes in modultes.Where(c => c.ParentId == item.Id && (c.ModuleType == 0 || c.ModuleType == 3)).OrderBy(a => a.Sort).ToList().Where(c => c.ModuleType == 0 || c.ModuleType == 3))
                 {
                     var ta = new SoftModuleDto { Id = tes.Id, Title = tes.Title, Permissions = tes.Permissions, ParentId = tes.ParentId, ClientType = tes.ClientType };
                     // This report is shown only when the company has the

@@ -1,11 +1,9 @@
 using Luck.Common.Core;
-using Luck.Common.Exceptions;
 using Luck.Common.Extensions;
 using Luck.Garvetra.Core;
 using Luck.Server.Domain;
 using Luck.Server.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.SuperMall;
 using Luck.Server.DTO;
 
 namespace Luck.Server.Application

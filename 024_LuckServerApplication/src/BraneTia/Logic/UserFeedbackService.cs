@@ -135,7 +135,7 @@ namespace BraneTia.Logic {
             parameters.AddOrReplace("end", end);
             parameters.AddOrReplace("Code", inputDto.Code);
             parameters.AddOrReplace("MasterID", inputDto.MasterID);
-            return _ServerDapperHelper.Instance.GetPaged<FeedbackOutputDto>(sqlPager, ref total, parameters);
+            return _ServerDapperHelper.Instance.GetPaged<FeedbackOutputDto>(sqlPager, out total, parameters);
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace BraneTia.Logic {
             parameters.AddOrReplace("start", start);
             parameters.AddOrReplace("end", end);
             parameters.AddOrReplace("fId", fId);
-            return _ServerDapperHelper.Instance.GetPaged<FeedbackMessageOutputDto>(sqlPager, ref total, parameters);
+            return _ServerDapperHelper.Instance.GetPaged<FeedbackMessageOutputDto>(sqlPager, out total, parameters);
         }
         /// <summary>
         /// 回复消息

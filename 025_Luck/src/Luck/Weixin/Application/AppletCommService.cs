@@ -122,7 +122,7 @@ namespace Luck.Weixin.Application
                         var qrCode = WxCommService.GetWxaCodeUnlimit(createShopQRCodeInputDto, compInfo.AgentTag, hostPortUrl);
                         if (qrCode.status == 1)
                         {
-                            appQRCode = LuckObjectStorage.ObjectStorageInstance.GetFolderUrl(3, compInfo.ID, "mendian.jpg", qrCode.data);
+                            appQRCode = LuckObjectStorage.ObjectStorageInstance.GetFolderUrl(3, compInfo.ID, "mendian.jpg", (string)qrCode.data);
                         }
                         // A failure to save the QR URL is ignored. The freshly generated URL is
                         // still returned to the caller.
@@ -1381,7 +1381,7 @@ namespace Luck.Weixin.Application
                                             var qrCode = WxCommService.GetWxaCodeUnlimit(createShopQRCodeInputDto, compInfo.AgentTag, url);
                                             if (qrCode.status == 1)
                                             {
-                                                QRCodeUrl = LuckObjectStorage.ObjectStorageInstance.GetFolderUrl(3, compInfo.ID, "mendian.jpg", qrCode.data);
+                                                QRCodeUrl = LuckObjectStorage.ObjectStorageInstance.GetFolderUrl(3, compInfo.ID, "mendian.jpg", (string)qrCode.data);
                                             }
                                         }
                                         catch (Exception)
@@ -1504,7 +1504,7 @@ namespace Luck.Weixin.Application
                                             var qrCode = WxCommService.GetWxaCodeUnlimit(createShopQRCodeInputDto, compInfo.AgentTag, hostPortUrl);
                                             if (qrCode.status == 1)
                                             {
-                                                QRCodeUrl = LuckObjectStorage.ObjectStorageInstance.GetFolderUrl(3, compInfo.ID, "mendian.jpg", qrCode.data);
+                                                QRCodeUrl = LuckObjectStorage.ObjectStorageInstance.GetFolderUrl(3, compInfo.ID, "mendian.jpg", (string)qrCode.data);
                                             }
                                         }
                                         catch (Exception)
