@@ -64,16 +64,11 @@ namespace LocalServers
                         int eq = pair.IndexOf('=');
                         var k = eq < 0 ? pair : pair.Substring(0, eq);
                         var v = eq < 0 ? "" : pair.Substring(eq + 1);
-                        _form[k] = Unescape(v);
+                        _form[k] = HttpUtility.UrlDecode(v, ct.IndexOf("charset=gbk", StringComparison.OrdinalIgnoreCase) >= 0 ? Encoding.GetEncoding("GBK") : Encoding.UTF8);
                     }
                 }
                 return _form;
             }
-        }
-
-        static string Unescape(string v)
-        {
-            try { return Uri.UnescapeDataString(v.Replace('+', ' ')); } catch { return v; }
         }
 
         /// <summary>The body as JSON, or null when it is not JSON.</summary>

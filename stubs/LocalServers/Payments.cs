@@ -158,7 +158,7 @@ namespace LocalServers
                         var code = req.Arg("code") ?? req.Arg("refresh_token");
                         answer = string.IsNullOrEmpty(code)
                             ? new JObject { ["code"] = "40002", ["msg"] = "Invalid Arguments", ["sub_code"] = "isv.code-invalid" }
-                            : new JObject { ["user_id"] = "2088" + Store.Id("aliuser", req.Arg("app_id"), code).Substring(0, 12).Select(c => (char)('0' + c % 10)).Aggregate("", (s, c) => s + c), ["access_token"] = "authusrB" + Store.Id("alitoken", code), ["expires_in"] = 1296000, ["refresh_token"] = "authusrB" + Store.Id("alirefresh", code), ["re_expires_in"] = 2592000 };
+                            : new JObject { ["code"] = "10000", ["msg"] = "Success", ["user_id"] = "2088" + Store.Id("aliuser", req.Arg("app_id"), code).Substring(0, 12).Select(c => (char)('0' + c % 10)).Aggregate("", (s, c) => s + c), ["access_token"] = "authusrB" + Store.Id("alitoken", code), ["expires_in"] = 1296000, ["refresh_token"] = "authusrB" + Store.Id("alirefresh", code), ["re_expires_in"] = 2592000 };
                         break;
                     }
                 case "alipay.trade.pay":

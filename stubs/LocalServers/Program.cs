@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace LocalServers
 {
-    public static class Program
+    public static partial class Program
     {
         static readonly Dictionary<string, Func<StubRequest, StubResponse>> Hosts = new Dictionary<string, Func<StubRequest, StubResponse>>(StringComparer.OrdinalIgnoreCase)
         {
@@ -42,6 +42,9 @@ namespace LocalServers
 
         public static string ApiWebConfig;
 
+        /// <summary>Stand-ins built on the project's own classes (ManageCenter.cs) add their routes here.</summary>
+        static partial void RegisterProjectServices();
+
         public static int Main(string[] args)
         {
             if (args.Length < 2)
@@ -53,12 +56,24 @@ namespace LocalServers
             if (ApiWebConfig != null && System.IO.File.Exists(ApiWebConfig)
                 && !string.Equals(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, ApiWebConfig, StringComparison.Ordinal))
             {
-                // Run again under the API's Web.config, so the project's classes read its settings.
-                var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = ApiWebConfig };
+                // Run again as the API runs: its folder, its bin/ and its Web.config, so the project's
+                // classes read the same settings and Configs/ files; this program's own libraries
+                // come from its folder.
+                var setup = new AppDomainSetup { ApplicationBase = System.IO.Path.GetDirectoryName(ApiWebConfig), PrivateBinPath = "bin", ConfigurationFile = ApiWebConfig };
                 var domain = AppDomain.CreateDomain("LocalServers", null, setup);
+                domain.SetData("LocalServersDir", AppDomain.CurrentDomain.BaseDirectory);
                 return domain.ExecuteAssembly(typeof(Program).Assembly.Location, args);
             }
+            if (AppDomain.CurrentDomain.GetData("LocalServersDir") is string own)
+            {
+                AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+                {
+                    var file = System.IO.Path.Combine(own, new System.Reflection.AssemblyName(e.Name).Name + ".dll");
+                    return System.IO.File.Exists(file) ? System.Reflection.Assembly.LoadFrom(file) : null;
+                };
+            }
             var cert = new X509Certificate2(args[1], "", X509KeyStorageFlags.Exportable);
+            RegisterProjectServices();
             new ProxyServer(int.Parse(args[0]), cert, Route).Start();
             SmsGateway.Start();
             Console.WriteLine(DateTime.Now.ToString("s") + " stand-ins listening on 127.0.0.1:" + args[0] + ", keeping what they are sent under " + Store.Root);

@@ -1,0 +1,89 @@
+// Stand-in for the product's management center (stand-in code, not the project's): the one call
+// the API makes, POST WelrelixManageCenterAPIUrl + /api/RegComp/RegCompInfo, which opens a trial
+// company. It does what the project's own code around registration does, with the project's own
+// classes, under the API's Web.config: CompService.OpenCompInfo writes the company into
+// tbl_complist (trial state 1, the fourteen days that method gives, the default business database
+// server of sys_comp_default_config), then ChainInitService, the chain-store initialisation that
+// otherwise nothing starts, copies the version's template data into the company's business
+// database. Each registration is kept under DIR/managecenter/.
+using System;
+using System.Linq;
+using Luck.Common.Utility;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.WindowsService;
+using Luck.Server.Application;
+using Luck.Server.DTO;
+using Newtonsoft.Json.Linq;
+
+namespace LocalServers
+{
+    public static partial class Program
+    {
+        static partial void RegisterProjectServices()
+        {
+            Local["managecenter"] = ManageCenter.Handle;
+        }
+    }
+
+    public static class ManageCenter
+    {
+        static readonly object Gate = new object();
+
+        static StubResponse Answer(StubRequest req, int status, string code, string msg, object data = null)
+        {
+            var o = new JObject { ["status"] = status, ["code"] = code, ["msg"] = msg, ["data"] = data == null ? null : JToken.FromObject(data) };
+            Store.Keep("managecenter", "RegCompInfo", req, o);
+            return StubResponse.Json(o);
+        }
+
+        public static StubResponse Handle(StubRequest req)
+        {
+            if (!string.Equals(req.Path.TrimEnd('/'), "/api/RegComp/RegCompInfo", StringComparison.OrdinalIgnoreCase))
+                return StubResponse.NotFound("the management center stand-in answers /api/RegComp/RegCompInfo only");
+            var p = req.Json as JObject;
+            string F(string n) => (string)p?[n] ?? "";
+            var mobile = F("Mobiles");
+            if (F("CompName").Length == 0) return Answer(req, 0, "100021", "商户名称不能为空");
+            if (mobile.Length == 0) return Answer(req, 0, "990006", "注册手机号未填写");
+            int.TryParse(F("SystemType"), out var systemType);
+            int.TryParse(F("RegSource"), out var regSource);
+            int.TryParse(F("VersionType"), out var versionType);
+            lock (Gate)
+            {
+                var service = new CompService();
+                if (versionType == 0)
+                {
+                    // No version named: the trial version of the calling application.
+                    versionType = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<int>(
+                        "SELECT Id FROM tbl_v8_version WHERE IsTest=1 AND IsDelete=0 AND (AgentTag=@AgentTag OR IFNULL(AgentTag,'')='') ORDER BY AgentTag=@AgentTag DESC, Id LIMIT 1", new { AgentTag = F("AgentTag") });
+                }
+                var opened = service.OpenCompInfo(new CompInfoDto
+                {
+                    CompCode = mobile,
+                    CompName = F("CompName"),
+                    LinkName = F("CompName"),
+                    LinkMobile = mobile,
+                    UserNum = 1,
+                    Type = 1,
+                    SystemType = systemType,
+                    VersionType = versionType,
+                    RegSource = regSource,
+                    AgentAccount = F("AgentAccount"),
+                    AgentTag = F("AgentTag"),
+                    Content = "",
+                }, null);
+                if (opened.status != 1) return Answer(req, 0, opened.code, opened.msg);
+
+                // The chain-store initialisation, as its service runs it for a company waiting (CompStatus 0).
+                ConfigureManager.Init();
+                var init = new ChainInitService();
+                var comp = init.GetChainInitList().FirstOrDefault(c => c.CompCode == mobile);
+                if (comp == null) return Answer(req, 0, "009902", "企业账户已新增，但没有找到它的业务数据库");
+                var result = init.InitChainBasicDataForTrial(comp, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig, ConfigureManager.PaymentConfig,
+                    ConfigureManager.SystemFields, init.ReadGoodsFlavorJson(), init.GetSMSNumber(comp));
+                if (result.status != 1) return Answer(req, 0, result.code, "企业账户初始化失败：" + result.msg);
+                return Answer(req, 1, "000000", "企业账户新增成功", opened.data);
+            }
+        }
+    }
+}
