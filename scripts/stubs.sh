@@ -18,7 +18,7 @@ hosts="api.weixin.qq.com file.api.weixin.qq.com qyapi.weixin.qq.com api.mch.weix
  oss-cn-hangzhou.aliyuncs.com *.oss-cn-hangzhou.aliyuncs.com *.aliyuncs.com *.weixin.qq.com localhost"
 
 ping() { { exec 3<>/dev/tcp/127.0.0.1/$port; } 2>/dev/null || return 1
-  printf 'GET /_stubs/ping HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n' >&3; grep -q pong <&3; local r=$?; exec 3>&-; return $r; }
+  printf 'GET /_stubs/ping HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n' >&3; grep -q pong <&3 2>/dev/null; local r=$?; exec 3>&-; return $r; }
 
 certs() {
   mkdir -p "$state"
@@ -48,12 +48,16 @@ certs() {
 }
 
 start() {
-  if [ -f "$pidfile" ] && kill -0 "$(cat "$pidfile")" 2>/dev/null && ping; then return 0; fi
+  # Already running from this checkout and this build: nothing to do; else (re)start.
+  if [ -f "$pidfile" ] && kill -0 "$(cat "$pidfile")" 2>/dev/null && ping \
+     && [ "$(cat "$state/LocalServers.from" 2>/dev/null)" = "$(pwd)" ] && [ ! "$exe" -nt "$pidfile" ]; then return 0; fi
+  stop
   [ -f "$exe" ] || { echo "stubs.sh: $exe is missing: build Luck.sln first" >&2; return 1; }
   certs || { echo "stubs.sh: could not make the certificates" >&2; return 1; }
   mkdir -p "$data"
   MONO_IOMAP=all nohup mono "$exe" "$port" "$state/server.pfx" 013_LuckGarvetraAPI/Web.config >> "$data/LocalServers.log" 2>&1 &
   echo $! > "$pidfile"
+  pwd > "$state/LocalServers.from"
   for i in $(seq 1 60); do ping && return 0; sleep 0.5; done
   echo "stubs.sh: the stand-ins did not start (see $data/LocalServers.log)" >&2
   return 1
@@ -61,7 +65,9 @@ start() {
 
 stop() {
   if [ -f "$pidfile" ]; then
-    kill "$(cat "$pidfile")" 2>/dev/null
+    local pid; pid=$(cat "$pidfile")
+    kill "$pid" 2>/dev/null
+    for i in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
     rm -f "$pidfile"
   fi
   return 0
