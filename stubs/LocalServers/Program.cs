@@ -98,6 +98,13 @@ namespace LocalServers
                     req.Path = slash < 0 ? "/" : path.Substring(slash);
                     return l(req);
                 }
+                // A call readdressed to this machine that names its real host in the Host header.
+                var named = req.Header("Host");
+                if (!string.IsNullOrEmpty(named) && !named.StartsWith("127.0.0.1") && !named.StartsWith("localhost"))
+                {
+                    req.Host = named;
+                    return Route(req);
+                }
             }
             Store.Keep("unknown", "call", req, null);
             return StubResponse.NotFound("no stand-in for " + req.Method + " " + req.Url);
