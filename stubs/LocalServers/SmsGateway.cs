@@ -39,14 +39,31 @@ namespace LocalServers
             }) { IsBackground = true }.Start();
         }
 
+        /// <summary>The tables as the server database names them (its letter case), with their columns.</summary>
+        static Dictionary<string, (string Name, HashSet<string> Columns)> Tables(MySqlConnection conn)
+        {
+            var tables = new Dictionary<string, (string, HashSet<string>)>(StringComparer.OrdinalIgnoreCase);
+            using (var cmd = new MySqlCommand("SELECT TABLE_NAME, COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_SCHEMA=DATABASE() AND LOWER(TABLE_NAME) IN ('smstimed','smshis','smsinfo')", conn))
+            using (var r = cmd.ExecuteReader())
+                while (r.Read())
+                {
+                    var t = r.GetString(0);
+                    if (!tables.TryGetValue(t, out var entry)) tables[t] = entry = (t, new HashSet<string>(StringComparer.OrdinalIgnoreCase));
+                    entry.Item2.Add(r.GetString(1));
+                }
+            return tables;
+        }
+
         public static int SendDue(string connectionString)
         {
             int sent = 0;
             using (var conn = new MySqlConnection(connectionString))
             {
                 conn.Open();
+                var tables = Tables(conn);
+                if (!tables.TryGetValue("SmsTimed", out var timed)) return 0;
                 var rows = new List<Dictionary<string, object>>();
-                using (var cmd = new MySqlCommand("SELECT * FROM SmsTimed WHERE State=2 AND (SendTime=0 OR SendTime<=@now) ORDER BY ID LIMIT 100", conn))
+                using (var cmd = new MySqlCommand("SELECT * FROM `" + timed.Name + "` WHERE State=2 AND (SendTime=0 OR SendTime<=@now) ORDER BY ID LIMIT 100", conn))
                 {
                     cmd.Parameters.AddWithValue("@now", Project.ToLongValue(DateTime.Now));
                     using (var r = cmd.ExecuteReader())
@@ -56,35 +73,47 @@ namespace LocalServers
                 foreach (var row in rows)
                 {
                     string S(string n) => row.TryGetValue(n, out var v) && v != null ? v.ToString() : "";
+                    object O(string n, object dflt) => row.TryGetValue(n, out var v) && v != null ? v : dflt;
                     var mobiles = S("Mobile").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     using (var tx = conn.BeginTransaction())
                     {
-                        var del = new MySqlCommand("DELETE FROM SmsTimed WHERE ID=@id AND State=2", conn, tx);
+                        var del = new MySqlCommand("DELETE FROM `" + timed.Name + "` WHERE ID=@id AND State=2", conn, tx);
                         del.Parameters.AddWithValue("@id", row["ID"]);
                         if (del.ExecuteNonQuery() == 0) { tx.Rollback(); continue; }
-                        var his = new MySqlCommand(@"INSERT INTO SmsHis (SmsNumber,Gallery,SmsType,SmsCount,Mobile,MobileCount,Content,State,StateInfo,TimedID,CompID,ShopID,CreateTime,CreateTime2,uCompID,uShopID,uStoreID)
-VALUES (@SmsNumber,@Gallery,@SmsType,@SmsCount,@Mobile,@MobileCount,@Content,1,@StateInfo,@TimedID,@CompID,@ShopID,@CreateTime,@CreateTime2,@uCompID,@uShopID,@uStoreID)", conn, tx);
-                        his.Parameters.AddWithValue("@SmsNumber", S("SmsNumber"));
-                        his.Parameters.AddWithValue("@Gallery", S("Gallery_10086"));
-                        his.Parameters.AddWithValue("@SmsType", row.TryGetValue("MsgType", out var mt) && mt != null ? mt : 0);
-                        his.Parameters.AddWithValue("@SmsCount", row["SmsCount"] ?? 0);
-                        his.Parameters.AddWithValue("@Mobile", S("Mobile"));
-                        his.Parameters.AddWithValue("@MobileCount", mobiles.Length);
-                        his.Parameters.AddWithValue("@Content", S("Content"));
-                        his.Parameters.AddWithValue("@StateInfo", "sent to " + mobiles.Length + " number(s) by the local SMS gateway");
-                        his.Parameters.AddWithValue("@TimedID", row["ID"]);
-                        his.Parameters.AddWithValue("@CompID", row["CompID"] ?? 0);
-                        his.Parameters.AddWithValue("@ShopID", row["ShopID"] ?? 0);
-                        his.Parameters.AddWithValue("@CreateTime", Project.ToLongValue(DateTime.Now));
-                        his.Parameters.AddWithValue("@CreateTime2", DateTime.Now);
-                        his.Parameters.AddWithValue("@uCompID", S("uCompID"));
-                        his.Parameters.AddWithValue("@uShopID", S("uShopID"));
-                        his.Parameters.AddWithValue("@uStoreID", S("uStoreID"));
-                        his.ExecuteNonQuery();
-                        var charge = new MySqlCommand("UPDATE SmsInfo SET Balance=Balance-@n WHERE SmsNumber=@sn", conn, tx);
-                        charge.Parameters.AddWithValue("@n", row["SmsCount"] ?? 0);
-                        charge.Parameters.AddWithValue("@sn", S("SmsNumber"));
-                        charge.ExecuteNonQuery();
+                        if (tables.TryGetValue("SmsHis", out var his))
+                        {
+                            // The history row, in the columns the table has.
+                            var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+                            {
+                                ["SmsNumber"] = S("SmsNumber"),
+                                ["Gallery"] = S("Gallery_10086"),
+                                ["SmsType"] = O("MsgType", 0),
+                                ["SmsCount"] = O("SmsCount", 0),
+                                ["Mobile"] = S("Mobile"),
+                                ["MobileCount"] = mobiles.Length,
+                                ["Content"] = S("Content"),
+                                ["State"] = 1,
+                                ["StateInfo"] = "sent to " + mobiles.Length + " number(s) by the local SMS gateway",
+                                ["TimedID"] = row["ID"],
+                                ["CompID"] = O("CompID", 0),
+                                ["ShopID"] = O("ShopID", 0),
+                                ["CreateTime"] = Project.ToLongValue(DateTime.Now),
+                                ["CreateTime2"] = DateTime.Now,
+                                ["uCompID"] = S("uCompID"),
+                                ["uShopID"] = S("uShopID"),
+                                ["uStoreID"] = S("uStoreID"),
+                            }.Where(kv => his.Columns.Contains(kv.Key)).ToList();
+                            var insert = new MySqlCommand("INSERT INTO `" + his.Name + "` (" + string.Join(",", values.Select(kv => "`" + kv.Key + "`")) + ") VALUES (" + string.Join(",", values.Select((kv, i) => "@p" + i)) + ")", conn, tx);
+                            for (int i = 0; i < values.Count; i++) insert.Parameters.AddWithValue("@p" + i, values[i].Value);
+                            insert.ExecuteNonQuery();
+                        }
+                        if (tables.TryGetValue("SmsInfo", out var info))
+                        {
+                            var charge = new MySqlCommand("UPDATE `" + info.Name + "` SET Balance=Balance-@n WHERE SmsNumber=@sn", conn, tx);
+                            charge.Parameters.AddWithValue("@n", O("SmsCount", 0));
+                            charge.Parameters.AddWithValue("@sn", S("SmsNumber"));
+                            charge.ExecuteNonQuery();
+                        }
                         tx.Commit();
                     }
                     foreach (var m in mobiles)
