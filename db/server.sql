@@ -1,0 +1,886 @@
+-- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
+-- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
+CREATE TABLE IF NOT EXISTS `StaffQyUser` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `qy_userid` varchar(255) NULL,
+  `qy_corpid` varchar(255) NULL,
+  `openid` varchar(255) NULL,
+  `MasterId` varchar(255) NULL,
+  `ShopID` varchar(255) NULL,
+  `CompID` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_qywx_authorizer` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `Corpid` varchar(255) NULL,
+  `AuthCode` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `smshis` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `SmsNumber` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  `uShopID` varchar(255) NULL,
+  `smscount` int NULL,
+  `uCompID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `smsinfo` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `Balance` int NULL,
+  `SmsNumber` varchar(255) NULL,
+  `SmsPassword` varchar(255) NULL,
+  `State` int NULL,
+  `UserSign` text NULL,
+  `Gallery_Event_10086` varchar(255) NULL,
+  `Gallery_Event_10010` varchar(255) NULL,
+  `Gallery_Event_10000` varchar(255) NULL,
+  `Gallery_AD_10086` varchar(255) NULL,
+  `Gallery_AD_10010` varchar(255) NULL,
+  `Gallery_AD_10000` varchar(255) NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `smsonlinepaylog` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Remark` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_agent_client_downloadurl` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `AgentAccount` varchar(255) NULL,
+  `AgentTag` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_agent_info` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Account` varchar(255) NULL,
+  `IsOpenWelrelixPng` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_agent_orgno_info` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `AgentAccount` varchar(255) NULL,
+  `ChannelType` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_cloud_print_device` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `DeviceCode` varchar(255) NULL,
+  `BrandModel` varchar(255) NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_comp_default_config` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_express` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `simpleName` varchar(255) NULL,
+  `expName` varchar(255) NULL,
+  `phone` varchar(255) NULL,
+  `imgUrl` text NULL,
+  `url` text NULL,
+  `note` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_goods_unit` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_oils_class` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_oils_goods` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_speech_synthesis` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `app_id` varchar(255) NULL,
+  `app_key` text NULL,
+  `sercert_key` text NULL,
+  `package_name` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_user` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `UserName` varchar(255) NULL,
+  `Avatar` varchar(255) NULL,
+  `WeChatCode` varchar(255) NULL,
+  `NickName` varchar(255) NULL,
+  `DingDingCode` varchar(255) NULL,
+  `IsWelrelixKefu` int NULL,
+  `AgentID` varchar(255) NULL,
+  `IsDelete` int NULL,
+  `UserAccount` varchar(255) NULL,
+  `UserPwd` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_comp_marketingsms_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `User` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_comp_sys_merchant_create` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompCode` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_comp_transfer_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `Type` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_complist` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `SystemType` int NULL,
+  `CompCode` varchar(255) NULL,
+  `CompName` varchar(255) NULL,
+  `CompProvince` varchar(255) NULL,
+  `CompCity` varchar(255) NULL,
+  `CompArea` varchar(255) NULL,
+  `CompAddress` text NULL,
+  `CompTel` varchar(255) NULL,
+  `LinkName` varchar(255) NULL,
+  `LinkMobile` varchar(255) NULL,
+  `UserNum` int NULL,
+  `SmsState` int NULL,
+  `SmsEvent` varchar(255) NULL,
+  `SmsAd` varchar(255) NULL,
+  `SmsMMS` varchar(255) NULL,
+  `Remark` text NULL,
+  `CreateTime` bigint NULL,
+  `EndTime` bigint NULL,
+  `KefuUID` varchar(255) NULL,
+  `KefuUName` varchar(255) NULL,
+  `AgentAccount` varchar(255) NULL,
+  `DBServerID` int NULL,
+  `State` int NULL,
+  `CompSource` varchar(255) NULL,
+  `ClientID` int NULL,
+  `CustomSkin` int NULL,
+  `VersionType` int NULL,
+  `InterfaceKey` text NULL,
+  `ComIndustry` int NULL,
+  `IsEnableQuickPayment` int NULL,
+  `MerchantCode` varchar(255) NULL,
+  `SignKey` text NULL,
+  `MerchantManageID` varchar(255) NULL,
+  `LastLoginTime` varchar(255) NULL,
+  `M1Type` int NULL,
+  `CompStatus` int NULL,
+  `ShopNum` int NULL,
+  `AgentTag` varchar(255) NULL,
+  `CompSysType` int NULL,
+  `IsFullDataForMember` int NULL,
+  `CompState` int NULL,
+  `IsShangMiCashier` int NULL,
+  `CompType` int NULL,
+  `IsTest` int NULL,
+  `IsAlreadyLogin` int NULL,
+  `IsEnablelakalaPayment` int NULL,
+  `CreateUid` int NULL,
+  `ToOfficialTime` bigint NULL,
+  `InitchainTime` bigint NULL,
+  `ExpiryAt` bigint NULL,
+  `KefuID` int NULL,
+  `KefuName` varchar(255) NULL,
+  `EmailState` int NULL,
+  `VersionName` varchar(255) NULL,
+  `VersionLogo` varchar(255) NULL,
+  `Skin` varchar(255) NULL,
+  `ServerName` varchar(255) NULL,
+  `DbInfoOutside` text NULL,
+  `ReadDbInfoOutside` text NULL,
+  `LogDbInfoOutside` text NULL,
+  `ReadLogDbInfoOutside` text NULL,
+  `DbInfo` text NULL,
+  `ReadDbInfo` text NULL,
+  `LogDbInfo` text NULL,
+  `ReadLogDbInfo` text NULL,
+  `DbState` int NULL,
+  `AuthorizerAppID` varchar(255) NULL,
+  `OriginalAppID` varchar(255) NULL,
+  `QRCode` varchar(255) NULL,
+  `NickName` varchar(255) NULL,
+  `ServiceType` varchar(255) NULL,
+  `VerifyType` varchar(255) NULL,
+  `PrincipalName` varchar(255) NULL,
+  `Alias` varchar(255) NULL,
+  `AuthType` int NULL,
+  `AuthPlat` int NULL,
+  `IsCustomized` int NULL,
+  `IsShowAD` int NULL,
+  `IsWelrelixOil` int NULL,
+  `LinkEmail` varchar(255) NULL,
+  `EmailCode` varchar(255) NULL,
+  `MasterShopID` int NULL,
+  `WeChatCode` varchar(255) NULL,
+  `UseDog` varchar(255) NULL,
+  `CashNum` int NULL,
+  `PosDeviceType` varchar(255) NULL,
+  `WeChatToken` text NULL,
+  `SPNumber` int NULL,
+  `AppID` varchar(255) NULL,
+  `PublicNumberName` varchar(255) NULL,
+  `ValueService` tinyint unsigned NULL,
+  `RegSource` int NULL,
+  `CompCategory` varchar(255) NULL,
+  `IsOpenWelrelixPng` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_complist_logout` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `State` int NULL,
+  `CompID` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_custom_fields` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Type` int NULL,
+  `FieldName` varchar(255) NULL,
+  `FieldType` int NULL,
+  `FieldValue` text NULL,
+  `IsRequired` int NULL,
+  `IsUsed` int NULL,
+  `IsCustom` int NULL,
+  `IsDelete` int NULL,
+  `CreateUid` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  `CompID` int NULL,
+  `CanSetRequired` tinyint unsigned NULL,
+  `CanSetUsed` tinyint unsigned NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` varchar(255) NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` varchar(255) NULL,
+  `Sort` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_dbserver` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `WriteDBInfo_OutSide` text NULL,
+  `Sort` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_jjktransferlog` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `JJKCompID` int NULL,
+  `JJKCompCode` varchar(255) NULL,
+  `JJKCompName` varchar(255) NULL,
+  `V8CompID` int NULL,
+  `V8CompCode` varchar(255) NULL,
+  `V8CompName` varchar(255) NULL,
+  `JJKToV8Time` bigint NULL,
+  `V8ToJJKTime` bigint NULL,
+  `UserName` varchar(255) NULL,
+  `State` tinyint unsigned NULL,
+  `CreateTime` bigint NULL,
+  `Remark` text NULL,
+  `TaskOrderStartTime` bigint NULL,
+  `TaskOrderUserName` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_login_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Source` int NULL,
+  `VersionNumber` varchar(255) NULL,
+  `Brand` varchar(255) NULL,
+  `ModelNumber` varchar(255) NULL,
+  `OperationSystem` varchar(255) NULL,
+  `SystemVersion` varchar(255) NULL,
+  `IPAddress` text NULL,
+  `CompID` int NULL,
+  `LoginAccount` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  `UserAgent` varchar(255) NULL,
+  `Province` varchar(255) NULL,
+  `City` varchar(255) NULL,
+  `Address` text NULL,
+  `Operator` varchar(255) NULL,
+  `SystemType` varchar(255) NULL,
+  `CompCode` varchar(255) NULL,
+  `SourceType` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_merchant_manage` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `IsDelete` int NULL,
+  `ChannelType` varchar(255) NULL,
+  `MerchantCode` varchar(255) NULL,
+  `MerchantCodeStr` varchar(255) NULL,
+  `TerminalID` varchar(255) NULL,
+  `SignKey` text NULL,
+  `WeChatFee` decimal(18,2) NULL,
+  `AlipayFee` decimal(18,2) NULL,
+  `DebitCardFee` decimal(18,2) NULL,
+  `DebitCardFeeLimit` decimal(18,2) NULL,
+  `CreditCardFee` decimal(18,2) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_merchant_posdevice` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `DeviceSN` varchar(255) NULL,
+  `CompID` int NULL,
+  `IsDelete` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_relation` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `ShopID` varchar(255) NULL,
+  `IsDelete` int NULL,
+  `MerchantManageID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `CompID` int NULL,
+  `ShuntType` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt_details` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `MerchantShopShuntID` varchar(255) NULL,
+  `MerchantShopRelationID` varchar(255) NULL,
+  `CompID` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt_num` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `CompID` int NULL,
+  `ShuntType` int NULL,
+  `CreateTime` bigint NULL,
+  `UseNum` int NULL,
+  `ChannelType` varchar(255) NULL,
+  `MerchantCode` varchar(255) NULL,
+  `TerminalID` varchar(255) NULL,
+  `SignKey` text NULL,
+  `MerchantManageID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_order_freeze_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `TodoId` varchar(255) NULL,
+  `RevokeState` int NULL,
+  `RevokeTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_order_temp` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `OutTradeNo` varchar(255) NULL,
+  `MerchantNo` varchar(255) NULL,
+  `ChannelType` varchar(255) NULL,
+  `PayType` varchar(255) NULL,
+  `State` int NULL,
+  `ErrorMsg` text NULL,
+  `TerminalTrace` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_push_setting` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `IsCustomized` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_quickpaylog` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `OrderNum` varchar(255) NULL,
+  `OperateType` int NULL,
+  `FlowNo` varchar(255) NULL,
+  `CompID` int NULL,
+  `ShopID` varchar(255) NULL,
+  `MasterID` varchar(255) NULL,
+  `OrderID` varchar(255) NULL,
+  `OrderCode` varchar(255) NULL,
+  `OrderType` int NULL,
+  `PayFee` varchar(255) NULL,
+  `FeeRate` varchar(255) NULL,
+  `PayMode` int NULL,
+  `ShopName` varchar(255) NULL,
+  `CompCode` varchar(255) NULL,
+  `QuickPayLogID` varchar(255) NULL,
+  `CientID` varchar(255) NULL,
+  `StrAmmount` varchar(255) NULL,
+  `PayType` varchar(255) NULL,
+  `PayTime` varchar(255) NULL,
+  `CreateTime` varchar(255) NULL,
+  `ReturnCode` varchar(255) NULL,
+  `DetailErrorCode` text NULL,
+  `DetailErrorDesc` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_qyb_database` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_shop` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CreateUid` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  `CompID` int NULL,
+  `IsDelete` int NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` varchar(255) NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` varchar(255) NULL,
+  `ShopName` varchar(255) NULL,
+  `ShopProvince` varchar(255) NULL,
+  `ShopCity` varchar(255) NULL,
+  `ShopArea` varchar(255) NULL,
+  `Address` text NULL,
+  `Lng` decimal(18,2) NULL,
+  `Lat` decimal(18,2) NULL,
+  `LinkMan` varchar(255) NULL,
+  `LinkMobile` varchar(255) NULL,
+  `MessageNumber` int NULL,
+  `Remark` text NULL,
+  `IsMasterShop` int NULL,
+  `DoorPhoto` varchar(255) NULL,
+  `OperatorNum` int NULL,
+  `ExpirationTime` bigint NULL,
+  `State` int NULL,
+  `PayTerminalID` varchar(255) NULL,
+  `PaySignKey` text NULL,
+  `PayMerchantCode` varchar(255) NULL,
+  `Qrcode` varchar(255) NULL,
+  `WeChatAppID` varchar(255) NULL,
+  `EquipmentID` varchar(255) NULL,
+  `SmsSign` text NULL,
+  `BusinessLicenseName` varchar(255) NULL,
+  `IsVoiceReminder` int NULL,
+  `LastLoginTime` bigint NULL,
+  `StaffID` varchar(255) NULL,
+  `StaffName` varchar(255) NULL,
+  `ClassName` varchar(255) NULL,
+  `ClassID` varchar(255) NULL,
+  `ShopID` varchar(255) NULL,
+  `IndustryId` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `ShopID` varchar(255) NULL,
+  `IsDelete` int NULL,
+  `PayChannelType` varchar(255) NULL,
+  `PayMerchantCode` varchar(255) NULL,
+  `PayTerminalID` varchar(255) NULL,
+  `PaySignKey` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `CompID` int NULL,
+  `ShuntType` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt_details` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `ShopMerchantCodeShuntID` varchar(255) NULL,
+  `ShopMerchantCodeID` varchar(255) NULL,
+  `CompID` int NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt_num` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `CompID` int NULL,
+  `ShuntType` int NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_soft_menu_module` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Title` varchar(255) NULL,
+  `I18n` varchar(255) NULL,
+  `Sort` int NULL,
+  `State` int NULL,
+  `MenuKey` text NULL,
+  `Permissions` varchar(255) NULL,
+  `ParentId` varchar(255) NULL,
+  `IsModule` int NULL,
+  `Url` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_todo_order_info` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `OutTradeNo` varchar(255) NULL,
+  `State` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_user` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `UserName` varchar(255) NULL,
+  `CreateUid` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  `IsDelete` int NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` varchar(255) NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` varchar(255) NULL,
+  `Password` varchar(255) NULL,
+  `UserAccount` varchar(255) NULL,
+  `Mobile` varchar(255) NULL,
+  `Address` text NULL,
+  `State` int NULL,
+  `Remark` text NULL,
+  `RoleId` varchar(255) NULL,
+  `ShopID` varchar(255) NULL,
+  `IsSMS` int NULL,
+  `IsVoice` int NULL,
+  `IsProgram` int NULL,
+  `ConsumePayChannel` varchar(255) NULL,
+  `RechargePayChannel` varchar(255) NULL,
+  `MerchantShopNum` varchar(255) NULL,
+  `CanLogin` int NULL,
+  `ManageDataType` int NULL,
+  `RoleName` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Area` varchar(255) NULL,
+  `ActionType` int NULL,
+  `OldValue` text NULL,
+  `NewValue` text NULL,
+  `IpAddress` text NULL,
+  `CreateTime` bigint NULL,
+  `CompID` int NULL,
+  `ShopID` varchar(255) NULL,
+  `ShopName` varchar(255) NULL,
+  `UserID` varchar(255) NULL,
+  `UserAccount` varchar(255) NULL,
+  `UserName` varchar(255) NULL,
+  `Remark` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_user_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Area` varchar(255) NULL,
+  `ActionType` int NULL,
+  `OldValue` text NULL,
+  `NewValue` text NULL,
+  `IpAddress` text NULL,
+  `CreateTime` bigint NULL,
+  `CompID` int NULL,
+  `ShopID` varchar(255) NULL,
+  `ShopName` varchar(255) NULL,
+  `UserID` varchar(255) NULL,
+  `UserAccount` varchar(255) NULL,
+  `UserName` varchar(255) NULL,
+  `Remark` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Permissions` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `IsPermanent` tinyint unsigned NULL,
+  `AgentId` varchar(255) NULL,
+  `IsDelete` int NULL,
+  `PassDate` bigint NULL,
+  `CompId` int NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log_detail` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `AddvalueId` text NULL,
+  `ServiceName` varchar(255) NULL,
+  `ShopLogId` varchar(255) NULL,
+  `LogId` varchar(255) NULL,
+  `Permissions` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log_shopdetail` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `PassDate` bigint NULL,
+  `CompId` int NULL,
+  `ShopID` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  `LogId` varchar(255) NULL,
+  `IsDelete` int NULL,
+  `AddvalueId` text NULL,
+  `ServiceName` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_comp_mp_info` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `longitude` decimal(18,2) NULL,
+  `latitude` decimal(18,2) NULL,
+  `CompImage` text NULL,
+  `IsIndependent` int NULL,
+  `AppID` varchar(255) NULL,
+  `AppSecret` varchar(255) NULL,
+  `AuditState` int NULL,
+  `IsAuthorize` int NULL,
+  `IsNeedAuthorize` int NULL,
+  `CreateTime` bigint NULL,
+  `AuditTime` bigint NULL,
+  `AppletName` varchar(255) NULL,
+  `AppletCategory` varchar(255) NULL,
+  `AppletAuditID` varchar(255) NULL,
+  `AppletAuditFailReason` varchar(255) NULL,
+  `AppletQRCode` varchar(255) NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_comp_wx_info` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `AuthorizerAppID` varchar(255) NULL,
+  `OriginalAppID` varchar(255) NULL,
+  `NickName` varchar(255) NULL,
+  `QRCode` varchar(255) NULL,
+  `ServiceType` varchar(255) NULL,
+  `VerifyType` varchar(255) NULL,
+  `CompID` int NULL,
+  `IsDelete` int NULL,
+  `PrincipalName` varchar(255) NULL,
+  `Alias` varchar(255) NULL,
+  `AuthType` int NULL,
+  `AuthPlat` int NULL,
+  `AuthorizedTime` bigint NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_database` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `IsDelete` int NULL,
+  `IsCustomized` int NULL,
+  `ServerName` varchar(255) NULL,
+  `DbInfo` text NULL,
+  `DbInfoOutside` text NULL,
+  `LogDbInfo` text NULL,
+  `LogDbInfoOutside` text NULL,
+  `ReadDbInfo` text NULL,
+  `ReadDbInfoOutside` text NULL,
+  `ReadLogDbInfo` text NULL,
+  `ReadLogDbInfoOutside` text NULL,
+  `IsWelrelixOil` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_lbzs_user_info` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `OpenID` varchar(255) NULL,
+  `CompID` varchar(255) NULL,
+  `MasterId` varchar(255) NULL,
+  `CompCode` varchar(255) NULL,
+  `ShopID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_memberjiujiu` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `UnionID` varchar(255) NULL,
+  `OpenID` varchar(255) NULL,
+  `MemID` varchar(255) NULL,
+  `CompID` int NULL,
+  `NickName` varchar(255) NULL,
+  `HeadImgUrl` text NULL,
+  `CompName` varchar(255) NULL,
+  `CompCode` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_menu` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_module` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ModuleType` int NULL,
+  `SystemType` int NULL,
+  `State` int NULL,
+  `ParentId` varchar(255) NULL,
+  `ActionUrl` text NULL,
+  `Permissions` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_platform_mp_main_config` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `AppSecret` varchar(255) NULL,
+  `AppID` varchar(255) NULL,
+  `AgentTag` varchar(255) NULL,
+  `SProgramName` varchar(255) NULL,
+  `SProgramURL` text NULL,
+  `AgentAccount` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_platform_mp_paycode` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_platform_mp_run_mode` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `RunMode` varchar(255) NULL,
+  `AppID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_platform_mp_store_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `OpenID` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_qywx_staff_info` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `qy_corpid` varchar(255) NULL,
+  `qy_userid` varchar(255) NULL,
+  `openid` varchar(255) NULL,
+  `MasterId` varchar(255) NULL,
+  `ShopID` varchar(255) NULL,
+  `CompID` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_restaurant_applet_user_info` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `MasterAcc` varchar(255) NULL,
+  `CompID` int NULL,
+  `CompCode` varchar(255) NULL,
+  `ShopID` varchar(255) NULL,
+  `OpenID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_restaurant_code` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `DeskNo` varchar(255) NULL,
+  `CompCode` varchar(255) NULL,
+  `ShopId` varchar(255) NULL,
+  `Classify` int NULL,
+  `QRCodeUrl` text NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_authorizer` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `CollectMoneyID` int NULL,
+  `authorizer_origin_id` varchar(255) NULL,
+  `authorizer_appid` varchar(255) NULL,
+  `authorizer_access_token` text NULL,
+  `authorizer_refresh_token` text NULL,
+  `authorizer_info` text NULL,
+  `ExpirexIn` varchar(255) NULL,
+  `AddTime` bigint NULL,
+  `CreateTime` bigint NULL,
+  `user_version` varchar(255) NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_template` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Name` varchar(255) NULL,
+  `TemplateUrl` text NULL,
+  `ImgUrl` text NULL,
+  `UseNum` int NULL,
+  `PreviewUrl` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_template_class` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ClassName` varchar(255) NULL,
+  `Sort` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_smstemp_apply` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `TempCode` int NULL,
+  `State` tinyint unsigned NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_successful_case` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Title` varchar(255) NULL,
+  `Covers` varchar(255) NULL,
+  `Views` int NULL,
+  `Author` varchar(255) NULL,
+  `Content` text NULL,
+  `ClassID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_successful_case_class` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ClassName` varchar(255) NULL,
+  `Sort` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_version` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `VersionName` varchar(255) NULL,
+  `Skin` varchar(255) NULL,
+  `VersionLogo` varchar(255) NULL,
+  `IsDelete` int NULL,
+  `VersionRemark` text NULL,
+  `AgentTag` varchar(255) NULL,
+  `IsSelfReg` int NULL,
+  `VersionFlag` int NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_version_cashier_menu` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `MenuName` varchar(255) NULL,
+  `DefaultIcon` varchar(255) NULL,
+  `LightIcon` varchar(255) NULL,
+  `Permissions` varchar(255) NULL,
+  `MenuSort` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_version_datainfo` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_version_module` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ModuleId` int NULL,
+  `VersionId` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_wx_authorizer` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `InfoType` text NULL,
+  `CompID` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_authorizer` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `InfoType` text NULL,
+  `AppID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_platform_config_official` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `StoreManagement` int NULL,
+  `AgentTag` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_wxmall_prepayment_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `OutTradeNo` varchar(255) NULL,
+  `CompID` int NULL,
+  `BillCode` varchar(255) NULL,
+  `MemID` varchar(255) NULL,
+  `OpenID` varchar(255) NULL,
+  `Detail` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_wxserviceplatfrom_order_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `OrderId` varchar(255) NULL,
+  `EventId` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
