@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Text;
-using Luck.Framework.Extension;
 using YKPrintService;
 
 namespace Luck.Common.Print

@@ -629,9 +629,31 @@ namespace Luck.Garvetra.Data.Enums
 		/// 会员自助激活
 		/// </summary>
 		[Description("会员自助激活")]
-		VerificationAccount = 201
+		VerificationAccount = 201,
 
 		#endregion
+
+        // The names the ticket printer's order-type conversion uses: the same order types under
+        // their other names, and the order types that have no stored value here.
+        Quick = QuickConsume,
+        Goods = GoodsConsume,
+        GoodsReturn = ReturnGoods,
+        Gift = RedeemGift,
+        Venue = VenueConsume,
+        OilGun = OilsConsume,
+        ConsumeRest = ConsumeResting,
+        VenuePledge = VenueInventory,
+        MemberDelayAdd = MemDelay,
+        QuickTime = 950,
+        QuickCount = 951,
+        KeRuYun = 952,
+        Eos = 953,
+        SelfPay = 954,
+        GoodsRefund = 955,
+        BrandMemberDel = 956,
+        TopUpSchoolCard = 957,
+        CheckInAccountCharge = 958,
+        AggregatePay = 959
     }
 
     /// <summary>

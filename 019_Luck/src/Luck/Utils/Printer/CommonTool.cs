@@ -2,7 +2,7 @@ using Luck.Garvetra.Data.Enums;
 
 namespace Luck.Utils.Printer
 {
-    public class CommonTool
+    public static class CommonTool
     {
         /// <summary>
         /// 返回商品名/服务名/时长名(商品服务，商品套餐，计时计次等类型的根据类型带出扩展信息，普通带规格)
@@ -51,7 +51,7 @@ namespace Luck.Utils.Printer
         /// </summary>
         /// <param name="dto"></param>
         /// <returns></returns>
-        public static string GetGoodsNameNOType(OrderDetailPrintOutputDto dto)
+        public static string GetGoodsNameNOType(this OrderDetailPrintOutputDto dto)
         {
             // Type labels are never added here, only the specs name when there is one.
             string goodsName = dto.GoodsName;

@@ -152,6 +152,16 @@ namespace Luck.Utils.Printer
         }
 
         /// <summary>
+        /// Print modes for SetBigFont (ESC ! n): Font0 is the normal font, Font48 sets double
+        /// height (0x10) and double width (0x20).
+        /// </summary>
+        public enum PosOutFont
+        {
+            Font0 = 0,
+            Font48 = 48
+        }
+
+        /// <summary>
         /// 调整打印倍数
         /// </summary>
         /// <param name="mode"></param>

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
-using Luck.Server.Domain.Models.PushServer;
 
 namespace Luck.Utils.Printer
 {

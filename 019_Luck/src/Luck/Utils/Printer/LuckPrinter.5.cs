@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using Luck.Common.Extensions;
-using Luck.Server.Domain.MongoDb;
-using Luck.Garvetra.Core.Domain;
-using Luck.Garvetra.Data.MongoDb;
 
 namespace Luck.Utils.Printer
 {
@@ -20,7 +17,7 @@ namespace Luck.Utils.Printer
         /// <param name="pageWidth"></param>
         /// <param name="IsDetailSmall"></param>
         /// <returns></returns>
-        private static List<string> PrintTicketContent_Tag(TicketTypeEnum ticketType, Luck.Garvetra.Core.Domain.TicketMsg ticketMsg, eTicketPageWidth pageWidth, int IsDetailSmall)
+        private static List<string> PrintTicketContent_Tag(TicketTypeEnum ticketType, TicketMsg ticketMsg, eTicketPageWidth pageWidth, int IsDetailSmall)
         {
             List<string> contents = new List<string>();
             //头部标签
@@ -125,7 +122,7 @@ namespace Luck.Utils.Printer
         /// <param name="ticketMsg"></param>
         /// <param name="pageWidth"></param>
         /// <returns></returns>
-        private static List<string> PrintTopContent_Tag(Luck.Garvetra.Core.Domain.TicketMsg ticketMsg, eTicketPageWidth pageWidth)
+        private static List<string> PrintTopContent_Tag(TicketMsg ticketMsg, eTicketPageWidth pageWidth)
         {
             List<string> contents = new List<string>();
             //Logo
@@ -183,7 +180,7 @@ namespace Luck.Utils.Printer
         /// <param name="ticketMsg"></param>
         /// <param name="pageWidth"></param>
         /// <returns></returns>
-        private static List<string> PrintBottomContent_Tag(Luck.Garvetra.Core.Domain.TicketMsg ticketMsg, eTicketPageWidth pageWidth)
+        private static List<string> PrintBottomContent_Tag(TicketMsg ticketMsg, eTicketPageWidth pageWidth)
         {
             List<string> contents = new List<string>();
             //底部
@@ -239,7 +236,7 @@ namespace Luck.Utils.Printer
         /// <param name="field"></param>
         /// <param name="pageWidth"></param>
         /// <returns></returns>
-        private static List<string> PrintTicketField_Tag(int type, Garvetra.Core.Domain.TicketField field, eTicketPageWidth pageWidth)
+        private static List<string> PrintTicketField_Tag(int type, TicketField field, eTicketPageWidth pageWidth)
         {
             List<string> keyvalues = new List<string>();
             // A field size above 9 selects the double-size tags. Type 1 centres the value alone,
@@ -282,7 +279,7 @@ namespace Luck.Utils.Printer
         /// <param name="IsDoubleSize">true:2倍字体，false:单倍字体</param>
         /// <param name="IsNewLine">true:打印换行，false:不打印换行</param>
         /// <param name="IsCenter">true:字符信息居中打印，false:字符信息不居中打印</param>
-        private static List<string> PrintTicketAlignText_Tag(string value, bool IsDoubleSize, bool IsNewLine, bool IsCenter = false)
+        private static List<string> PrintTicketAlignText_Tag(string value, bool IsDoubleSize = false, bool IsNewLine = true, bool IsCenter = false)
         {
             List<string> contents = new List<string>();
             if (IsDoubleSize)//是否2倍字体

@@ -4,14 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
-using Luck.Server.Application.Services.Print;
-using Luck.Server.Application.Services.Third.IntegrationService.Print;
-using Luck.Utils.Printer.Converter;
 using Luck.Utils.Printer.Dto;
-using Luck.Utils.Printer.Enum;
-using Luck.Utils.Printer.Model;
-using Luck.Garvetra.Core.Helps;
-using Luck.Garvetra.Data.Common;
 #endregion
 
 namespace Luck.Utils.Printer

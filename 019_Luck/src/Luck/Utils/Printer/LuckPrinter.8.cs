@@ -1,7 +1,3 @@
-using Luck.Modules.OrderCenter.Model.ConstModel;
-using Luck.Modules.OrderCenter.Model.OutputDto.Order;
-using Luck.Modules.OrderCenter.Model.OutputDto.Ticket;
-using Luck.Modules.OrderCenter.Model.OutputDto.Ticket.Printer;
 using Luck.Common.Extensions;
 
 using System.Collections.Generic;

@@ -1,0 +1,15 @@
+namespace Luck.Garvetra.Data.Enums
+{
+    /// <summary>
+    /// Goods type of an order detail line (OrderDetailGoodsTypeEnum's numbers), under the names
+    /// the ticket printer labels the goods with.
+    /// </summary>
+    public enum GoodsTypeEnum
+    {
+        Normal = 1,
+        Service = 2,
+        Time = 3,
+        Count = 4,
+        SetMeal = 5
+    }
+}
