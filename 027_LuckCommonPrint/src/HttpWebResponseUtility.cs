@@ -65,6 +65,14 @@ namespace Luck.Common.Print
 
         #region Create Post Http Response
         /// <summary>
+        /// Posts the form parameters as UTF-8 with the default timeout and User-Agent.
+        /// </summary>
+        public static HttpWebResponse CreatePostHttpResponse(string url, IDictionary<string, string> parameters)
+        {
+            return CreatePostHttpResponse(url, parameters, null, null, Encoding.UTF8, null);
+        }
+
+        /// <summary>
         /// Creates a POST HttpWebResponse from the specified url.
         /// </summary>
         /// <param name="url">URL.</param>

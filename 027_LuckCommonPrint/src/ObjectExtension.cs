@@ -34,7 +34,7 @@ namespace Luck.Common.Print
         /// 左对齐一定位数并补齐(中文和半角字符对齐处理)
         /// </summary>
         /// <param name="str"></param>
-        public static string PadLeftChar(this string str, int totalWidth, char paddingChar)
+        public static string PadLeftChar(this string str, int totalWidth, char paddingChar = ' ')
         {
             int length = Encoding.Default.GetBytes(str.ToCharArray()).Length;
             if (totalWidth > length)
@@ -51,7 +51,7 @@ namespace Luck.Common.Print
         /// 右对齐一定位数并补齐(中文和半角字符对齐处理)
         /// </summary>
         /// <param name="str"></param>
-        public static string PadRightChar(this string str, int totalWidth, char paddingChar)
+        public static string PadRightChar(this string str, int totalWidth, char paddingChar = ' ')
         {
             int length = Encoding.Default.GetBytes(str.ToCharArray()).Length;
             if (totalWidth > length)
