@@ -52,7 +52,7 @@ namespace Luck.Common.Extensions
             return DateTime.ParseExact(value.ToString().PadRight(14, '0'), "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
         }
 
-        public static string ToDateTimeStrByLong(this long value, string format)
+        public static string ToDateTimeStrByLong(this long value, string format = "yyyy-MM-dd HH:mm:ss")
         {
             return value.ToDateTimeByLong().ToString(format);
         }

@@ -1,5 +1,6 @@
 using Luck.Garvetra.DTO;
 using Newtonsoft.Json;
+using BroadcastDto = Luck.Utils.Printer.BroadcastDto;
 
 namespace Luck.Common.Print
 {

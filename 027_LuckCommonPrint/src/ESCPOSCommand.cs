@@ -1,6 +1,9 @@
 using System.Drawing;
 using System.Text;
 using YKPrintService;
+using ESCPOSCmd = Luck.Utils.Printer.ESCPOSCmd;
+using HexHelper = Luck.Utils.Printer.HexHelper;
+using ImageHelper = Luck.Utils.Printer.ImageHelper;
 
 namespace Luck.Common.Print
 {

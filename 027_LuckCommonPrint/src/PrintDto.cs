@@ -7,6 +7,7 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json;
+using BroadcastDto = Luck.Utils.Printer.BroadcastDto;
 
 namespace Luck.Common.Print
 {

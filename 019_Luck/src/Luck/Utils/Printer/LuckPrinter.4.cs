@@ -266,7 +266,7 @@ namespace Luck.Utils.Printer
         /// </summary>
         /// <param name="bdto"></param>
         /// <returns></returns>
-        static string GetConsumeCallContent(eCloudPrinter printer, BroadcastDto bdto)
+        public static string GetConsumeCallContent(eCloudPrinter printer, BroadcastDto bdto)
         {
             var content = "";
             // HK504 shares the Sunmi plain-text format. Models without a case get a fixed generic
