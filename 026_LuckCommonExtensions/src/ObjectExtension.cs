@@ -111,9 +111,8 @@ namespace Luck.Common.Extensions
         /// <returns></returns>
         public static string SubStringByByte(this String RawString, int Length,string fill= "...")
         {
-            // Length counts bytes in the system ANSI code page, so the result depends on the
-            // machine's locale.
-            if (Encoding.Default.GetBytes(RawString.ToCharArray()).Length <= Length)
+            // Length counts GBK bytes (code page 936): 2 per Chinese character, 1 per letter.
+            if (Encoding.GetEncoding(936).GetBytes(RawString.ToCharArray()).Length <= Length)
             {
                 return RawString;
             }
@@ -121,7 +120,7 @@ namespace Luck.Common.Extensions
             {
                 // Cutting at a byte count can split a double-byte character, leaving a replacement
                 // character before the fill text.
-                return Encoding.Default.GetString(Encoding.Default.GetBytes(RawString.ToCharArray()), 0, Length)+ fill;
+                return Encoding.GetEncoding(936).GetString(Encoding.GetEncoding(936).GetBytes(RawString.ToCharArray()), 0, Length)+ fill;
             }
         }
 
@@ -136,7 +135,7 @@ namespace Luck.Common.Extensions
         /// <returns></returns>
         public static string PadLeftChar(this string str,int totalWidth,char paddingChar)
         {
-            var len = Encoding.Default.GetBytes(str.ToCharArray()).Length;
+            var len = Encoding.GetEncoding(936).GetBytes(str.ToCharArray()).Length;
             if (totalWidth > len)
             {
                 // The pad count is reduced by the extra bytes of wide characters, so the byte
@@ -152,7 +151,7 @@ namespace Luck.Common.Extensions
 
         public static string PadRightChar(this string str, int totalWidth, char paddingChar)
         {
-            var len = Encoding.Default.GetBytes(str.ToCharArray()).Length;
+            var len = Encoding.GetEncoding(936).GetBytes(str.ToCharArray()).Length;
             if (totalWidth > len)
             {
                 var newTotalWidth = str.Length + (totalWidth - len);

@@ -18,15 +18,15 @@ namespace Luck.Common.Print
         /// <returns></returns>
         public static string SubStringByByte(this string RawString, int Length, string fill = "...")
         {
-            // Widths are counted in Encoding.Default bytes, which the summary takes as 2 per
-            // Chinese character and 1 per letter. A string that fits is returned unchanged.
+            // Widths are counted in GBK bytes (code page 936), 2 per Chinese character and 1 per
+            // letter. A string that fits is returned unchanged.
             // Otherwise fill is appended after the cut, so the result is longer than Length:
             // "abcdef" with 4 gives "abcd...".
-            if (Encoding.Default.GetBytes(RawString.ToCharArray()).Length <= Length)
+            if (Encoding.GetEncoding(936).GetBytes(RawString.ToCharArray()).Length <= Length)
             {
                 return RawString;
             }
-            return Encoding.Default.GetString(Encoding.Default.GetBytes(RawString.ToCharArray()), 0, Length) + fill;
+            return Encoding.GetEncoding(936).GetString(Encoding.GetEncoding(936).GetBytes(RawString.ToCharArray()), 0, Length) + fill;
         }
 
 
@@ -36,7 +36,7 @@ namespace Luck.Common.Print
         /// <param name="str"></param>
         public static string PadLeftChar(this string str, int totalWidth, char paddingChar = ' ')
         {
-            int length = Encoding.Default.GetBytes(str.ToCharArray()).Length;
+            int length = Encoding.GetEncoding(936).GetBytes(str.ToCharArray()).Length;
             if (totalWidth > length)
             {
                 // Adds the byte shortfall as extra characters. "中a" is 3 bytes, so with totalWidth
@@ -53,7 +53,7 @@ namespace Luck.Common.Print
         /// <param name="str"></param>
         public static string PadRightChar(this string str, int totalWidth, char paddingChar = ' ')
         {
-            int length = Encoding.Default.GetBytes(str.ToCharArray()).Length;
+            int length = Encoding.GetEncoding(936).GetBytes(str.ToCharArray()).Length;
             if (totalWidth > length)
             {
                 // Same width rule as PadLeftChar, with padding on the right. A string already as
