@@ -1,7 +1,7 @@
 namespace Luck.Server.Domain.Mapping.VipServer.Weixin
 {
     using Luck.Server.Domain.Entities;
-    using System.Data.Entity.ModelConfiguration;
+    using global::System.Data.Entity.ModelConfiguration;
 
     /// <summary>
     /// 收钱吧公众号信息表

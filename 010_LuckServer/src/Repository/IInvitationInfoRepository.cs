@@ -1,0 +1,12 @@
+using Luck.Common.Core;
+using Luck.Server.Domain.Entities;
+
+namespace Luck.Server.Repository
+{
+    /// <summary>
+    /// Repository of InvitationInfo records, read and written through the generic read/write repository.
+    /// </summary>
+    public interface IInvitationInfoRepository : IGenericRepositoryOfAllowRW<InvitationInfo>
+    {
+    }
+}

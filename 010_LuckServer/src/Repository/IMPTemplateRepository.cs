@@ -1,0 +1,12 @@
+using Luck.Common.Core;
+using Luck.Server.Domain.Entities;
+
+namespace Luck.Server.Repository
+{
+    /// <summary>
+    /// Repository of MPTemplate records, read and written through the generic read/write repository.
+    /// </summary>
+    public interface IMPTemplateRepository : IGenericRepositoryOfAllowRW<MPTemplate>
+    {
+    }
+}

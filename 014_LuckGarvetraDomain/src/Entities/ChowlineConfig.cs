@@ -1,0 +1,13 @@
+namespace Luck.Garvetra.Domain.Entities
+{
+    public class ChowlineConfig : GarvetraCreateEntityBase
+    {
+        public string CallInfo { get; set; }
+        public string EndTime { get; set; }
+        public int IsAutoSeeCode { get; set; }
+        public string PrintInfo { get; set; }
+        public string ShopId { get; set; }
+        public string StartTime { get; set; }
+        public string TicketContent { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Luck.Garvetra.Domain.Entities
+{
+    public class HaveReadNotice : GarvetraCreateEntityBase
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Luck.Garvetra.Domain.Entities
+{
+    public class OrderCommissionLog : GarvetraCreateEntityBase
+    {
+        public int AssignType { get; set; }
+        public string OrderID { get; set; }
+        public string ShopID { get; set; }
+        public string StaffID { get; set; }
+        public string StaffName { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+namespace Luck.Garvetra.Domain.Entities
+{
+    public class OrderTemp : GarvetraCreateEntityBase
+    {
+        public string BillCode { get; set; }
+        public string ChannelType { get; set; }
+        public string CompCode { get; set; }
+        public string ErrorMsg { get; set; }
+        public string Key { get; set; }
+        public string MasterID { get; set; }
+        public string MerchantNo { get; set; }
+        public decimal Money { get; set; }
+        public string OrderInfoJson { get; set; }
+        public int OrderType { get; set; }
+        public string OutTradeNo { get; set; }
+        public string PayType { get; set; }
+        public string ShopID { get; set; }
+        public string ShopMerchantCodeID { get; set; }
+        public int Source { get; set; }
+        public int State { get; set; }
+        public string TerminalTrace { get; set; }
+        public string Terminalid { get; set; }
+    }
+}

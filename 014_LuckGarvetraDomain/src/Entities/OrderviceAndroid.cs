@@ -1,0 +1,14 @@
+namespace Luck.Garvetra.Domain.Entities
+{
+    public class OrderviceAndroid : GarvetraCreateEntityBase
+    {
+        public int OrderType { get; set; }
+        public string SN { get; set; }
+        public string ip { get; set; }
+        public string jsonStr { get; set; }
+        public string machine { get; set; }
+        public string orderid { get; set; }
+        public string outTradeNo { get; set; }
+        public string remark { get; set; }
+    }
+}

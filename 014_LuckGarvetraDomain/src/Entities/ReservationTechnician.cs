@@ -1,0 +1,16 @@
+namespace Luck.Garvetra.Domain.Entities
+{
+    public class ReservationTechnician : GarvetraCreateEntityBase
+    {
+        public string Avatar { get; set; }
+        public string Content { get; set; }
+        public int IsDelete { get; set; }
+        public string NickName { get; set; }
+        public string Projects { get; set; }
+        public string ShopID { get; set; }
+        public string StaffID { get; set; }
+        public string Summary { get; set; }
+        public int TechnicianState { get; set; }
+        public string TechnicianTitle { get; set; }
+    }
+}

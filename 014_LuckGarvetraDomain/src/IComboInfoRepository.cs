@@ -1,0 +1,12 @@
+using Luck.Common.Core;
+using Luck.Garvetra.Domain.Entities;
+
+namespace Luck.Garvetra.Domain
+{
+    /// <summary>
+    /// Repository of ComboInfo records, read and written through the generic read/write repository.
+    /// </summary>
+    public interface IComboInfoRepository : IGenericRepositoryOfAllowRW<ComboInfo>
+    {
+    }
+}
