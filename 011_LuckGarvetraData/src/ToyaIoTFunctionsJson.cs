@@ -16,11 +16,11 @@ namespace Luck.Garvetra.Data
         /// <summary>
         /// 开关
         /// </summary>
-        @switch = 1,
+        Switch = 1,
         /// <summary>
         /// 倒计时
         /// </summary>
-        countdown = 2
+        CountdownStart = 2
 
     }
     public class ToyaIoTFunctionsJson
