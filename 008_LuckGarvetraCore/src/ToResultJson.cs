@@ -44,6 +44,15 @@ namespace Luck.Garvetra.Core
             this.msg = I18n.E(this.code);
         }
 
+        /// <summary>status 1 for success, else 0.</summary>
+        public ToResultJson(bool success, string code) : this(success ? 1 : 0, code)
+        {
+        }
+
+        public ToResultJson(bool success, string code, string msg) : this(success ? 1 : 0, code, msg)
+        {
+        }
+
         public ToResultJson(int status, string code, string msg)
         {
             this.status = status;
