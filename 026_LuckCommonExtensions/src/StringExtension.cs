@@ -49,7 +49,7 @@ namespace Luck.Common.Extensions
             return DateTime.ParseExact(value.ToString().PadRight(14, '0'), "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
         }
 
-        public static string ToDateTimeStrByLong(this long value, string format)
+        public static string ToDateTimeStrByLong(this long value, string format = "yyyy-MM-dd HH:mm:ss")
         {
             return value.ToDateTimeByLong().ToString(format);
         }
@@ -131,7 +131,7 @@ namespace Luck.Common.Extensions
             return list == null ? string.Empty : string.Join(separator, list);
         }
 
-        public static string Join(this string[] array, string separator)
+        public static string Join(this IEnumerable<string> array, string separator)
         {
             return string.Join(separator, array);
         }

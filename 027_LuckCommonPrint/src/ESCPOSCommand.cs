@@ -1,7 +1,9 @@
 using System.Drawing;
 using System.Text;
-using Luck.Framework.Extension;
 using YKPrintService;
+using ESCPOSCmd = Luck.Utils.Printer.ESCPOSCmd;
+using HexHelper = Luck.Utils.Printer.HexHelper;
+using ImageHelper = Luck.Utils.Printer.ImageHelper;
 
 namespace Luck.Common.Print
 {
