@@ -12,7 +12,13 @@ namespace Luck.Garvetra.Core
         [Description("删除")]
         Delete = 2,
         [Description("修改")]
-        Edit = 4
+        Edit = 4,
+        // the names the services log under
+        Create = Add,
+        Insert = Add,
+        Remove = Delete,
+        Update = Edit,
+        Modify = Edit
     }
 
     /// <summary>
