@@ -8,6 +8,10 @@ namespace Luck.Common.Core
     /// </summary>
     public interface IUnitOfWork<TContext> : IDisposable where TContext : DbContext, new()
     {
+        /// <summary>写库上下文</summary>
+        TContext Context { get; }
+        /// <summary>读库上下文</summary>
+        TContext ReadContext { get; }
         bool Commit();
         void RollBack();
     }
