@@ -9,12 +9,18 @@ namespace Luck.Tests.Core
         [Fact]
         public void ResultsCarryTheShippedTextOfTheirCode()
         {
-            // the application path a web host gives, where I18n looks for Lan\
-            if (System.Web.HttpRuntime.AppDomainAppPath == null)
+            // the application path a web host gives, where I18n looks for Lan\ (the settings are
+            // read first: they come from the tests' App.config, not from a web host's Web.config)
+            Assert.NotNull(System.Configuration.ConfigurationManager.AppSettings["TokenSecret"]);
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/");
+            try
             {
-                AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/");
+                I18n.Init();
             }
-            I18n.Init();
+            finally
+            {
+                AppDomain.CurrentDomain.SetData(".appPath", null);
+            }
 
             Assert.Equal("操作成功", new ToResultJson(1, "000000").msg);
             Assert.Equal("账号或密码错误", new ToResultJson(0, "100003").msg);
