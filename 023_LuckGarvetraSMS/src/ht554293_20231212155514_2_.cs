@@ -102,6 +102,6 @@ namespace Luck.Garvetra.SMS
     {
         SmsEvent = 0,
         SmsAD = 1,
-       
+        NonResponse = 2,
     }
 }

@@ -25,14 +25,14 @@ namespace Luck.Server.Application
 
         public Master_BraneTia GetByBraneTiaAccount(string account, ChainWorkContext _WorkContext)
         {
-            return new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.SQLServer, _WorkContext.ReadConnectString).Instance.Single<Master_BraneTia>("SELECT * FROM [Master]  WHERE MasterAccount = @MasterAccount and CompID = @CompID", new { MasterAccount = account, CompID = _WorkContext.CompID });
+            return new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.SqlServer, _WorkContext.ReadConnectString).Instance.Single<Master_BraneTia>("SELECT * FROM [Master]  WHERE MasterAccount = @MasterAccount and CompID = @CompID", new { MasterAccount = account, CompID = _WorkContext.CompID });
         }
 
         public ToResultJson UpdateBraneTiaPassword(MasterInputDto inputDto, ChainWorkContext _WorkContext)
         {
             ToResultJson result = new ToResultJson();
             inputDto.Password = SecureHelper.MD5(inputDto.Password);
-            int success = new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.SQLServer, _WorkContext.ConnectString).Instance.Update("UPDATE [Master] SET Password = @Password WHERE Id = @Id and CompID = @CompID", new { Password = inputDto.Password, Id = inputDto.Id, CompID = _WorkContext.CompID });
+            int success = new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.SqlServer, _WorkContext.ConnectString).Instance.Update("UPDATE [Master] SET Password = @Password WHERE Id = @Id and CompID = @CompID", new { Password = inputDto.Password, Id = inputDto.Id, CompID = _WorkContext.CompID });
             if (success > 0)
             {
                 result.status = 1;
@@ -43,7 +43,7 @@ namespace Luck.Server.Application
 
         public ShopInfo_BraneTia GetByBraneTiaID(string Id, ChainWorkContext _WorkContext)
         {
-            return new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.SQLServer, _WorkContext.ReadConnectString).Instance.Single<ShopInfo_BraneTia>("SELECT * FROM [Shop]  WHERE Id = @Id and CompID = @CompID", new { Id = Id, CompID = _WorkContext.CompID });
+            return new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.SqlServer, _WorkContext.ReadConnectString).Instance.Single<ShopInfo_BraneTia>("SELECT * FROM [Shop]  WHERE Id = @Id and CompID = @CompID", new { Id = Id, CompID = _WorkContext.CompID });
         }
 
         #region 短信验证码发送

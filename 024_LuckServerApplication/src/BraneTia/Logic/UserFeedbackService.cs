@@ -19,7 +19,7 @@ namespace BraneTia.Logic {
     /// </summary>
     public class UserFeedbackService
     {
-        private ServerDapperHelper _ServerDapperHelper = new ServerDapperHelper(Luck.Common.Core.DatabaseType.MsSql, DBConnectionStrings.UserFeedbackDbContext);
+        private ServerDapperHelper _ServerDapperHelper = new ServerDapperHelper(Luck.Common.Core.DatabaseType.SqlServer, DBConnectionStrings.UserFeedbackDbContext);
         #region 用户意见反馈方法
         /// <summary>
         /// 新增工单
