@@ -2,69 +2,57 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 namespace Luck.Common.Utility
 {
     /// <summary>
-    /// Sends GET, form POST and JSON POST requests and hands back the response, also when the
-    /// server answers with an error status (callers read StatusCode).
+    /// HttpWebRequest helpers for the outside APIs (WeChat, printers, Tuya, coupon sync...). The
+    /// returned HttpWebResponse belongs to the caller; an error status throws WebException.
     /// </summary>
     public class HttpWebResponseUtility
     {
         private static readonly string DefaultUserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; SV1; .NET CLR 1.1.4322; .NET CLR 2.0.50727)";
 
-        public static HttpWebResponse CreateGetHttpResponse(string url, int? timeout = null, string userAgent = null, CookieCollection cookies = null, IDictionary<string, string> header = null)
+        public static HttpWebResponse CreateGetHttpResponse(string url, int? timeout = null, string userAgent = null, CookieCollection cookies = null, Dictionary<string, string> header = null)
         {
             HttpWebRequest request = CreateRequest(url, "GET", timeout, userAgent, cookies, header);
-            return GetResponse(request);
+            return request.GetResponse() as HttpWebResponse;
         }
 
         /// <summary>
-        /// Posts the parameters as a form, joined as key=value&amp;... in the dictionary's order
-        /// (values are sent as given; callers escape what needs it).
+        /// Posts the parameters as a form, joined as key=value with &amp; in the dictionary's order.
         /// </summary>
-        public static HttpWebResponse CreatePostHttpResponse(string url, IDictionary<string, string> parameters, int? timeout = null, string userAgent = null, Encoding encoding = null, CookieCollection cookies = null)
+        public static HttpWebResponse CreatePostHttpResponse(string url, IDictionary<string, string> parameters, int? timeout = null, string userAgent = null, Encoding requestEncoding = null, CookieCollection cookies = null)
         {
             HttpWebRequest request = CreateRequest(url, "POST", timeout, userAgent, cookies, null);
             request.ContentType = "application/x-www-form-urlencoded";
-            StringBuilder buffer = new StringBuilder();
-            if (parameters != null)
+            if (parameters != null && parameters.Count > 0)
             {
-                foreach (KeyValuePair<string, string> item in parameters)
+                var pairs = new List<string>();
+                foreach (var item in parameters)
                 {
-                    if (buffer.Length > 0)
-                    {
-                        buffer.Append('&');
-                    }
-                    buffer.AppendFormat("{0}={1}", item.Key, item.Value);
+                    pairs.Add(item.Key + "=" + item.Value);
                 }
+                Write(request, (requestEncoding ?? Encoding.UTF8).GetBytes(string.Join("&", pairs)));
             }
-            return Send(request, (encoding ?? Encoding.UTF8).GetBytes(buffer.ToString()));
+            return request.GetResponse() as HttpWebResponse;
         }
 
-        /// <summary>
-        /// Posts the JSON text as the body, with the extra request headers given.
-        /// </summary>
-        public static HttpWebResponse CreatePostHttpResponseByJson(string url, string jsonstr, int? timeout = null, string userAgent = null, Encoding encoding = null, CookieCollection cookies = null, IDictionary<string, string> header = null)
+        public static HttpWebResponse CreatePostHttpResponseByJson(string url, string jsonstr, int? timeout = null, string userAgent = null, Encoding encoding = null, CookieCollection cookies = null, Dictionary<string, string> header = null)
         {
+            encoding = encoding ?? Encoding.UTF8;
             HttpWebRequest request = CreateRequest(url, "POST", timeout, userAgent, cookies, header);
-            request.ContentType = "application/json;charset=UTF-8";
-            return Send(request, (encoding ?? Encoding.UTF8).GetBytes(jsonstr ?? ""));
+            request.ContentType = "application/json; charset=" + encoding.WebName;
+            Write(request, encoding.GetBytes(jsonstr ?? string.Empty));
+            return request.GetResponse() as HttpWebResponse;
         }
 
-        private static HttpWebRequest CreateRequest(string url, string method, int? timeout, string userAgent, CookieCollection cookies, IDictionary<string, string> header)
+        private static HttpWebRequest CreateRequest(string url, string method, int? timeout, string userAgent, CookieCollection cookies, Dictionary<string, string> header)
         {
             if (string.IsNullOrEmpty(url))
             {
                 throw new ArgumentNullException("url");
-            }
-            if (url.StartsWith("https", StringComparison.OrdinalIgnoreCase))
-            {
-                // As the other request helpers of this code base do: the certificate is not checked.
-                ServicePointManager.ServerCertificateValidationCallback = CheckValidationResult;
             }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = method;
@@ -80,7 +68,7 @@ namespace Luck.Common.Utility
             }
             if (header != null)
             {
-                foreach (KeyValuePair<string, string> item in header)
+                foreach (var item in header)
                 {
                     request.Headers[item.Key] = item.Value;
                 }
@@ -88,31 +76,13 @@ namespace Luck.Common.Utility
             return request;
         }
 
-        private static HttpWebResponse Send(HttpWebRequest request, byte[] body)
+        private static void Write(HttpWebRequest request, byte[] body)
         {
             request.ContentLength = body.Length;
             using (Stream stream = request.GetRequestStream())
             {
                 stream.Write(body, 0, body.Length);
             }
-            return GetResponse(request);
-        }
-
-        private static HttpWebResponse GetResponse(HttpWebRequest request)
-        {
-            try
-            {
-                return (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException e) when (e.Response is HttpWebResponse)
-            {
-                return (HttpWebResponse)e.Response;
-            }
-        }
-
-        private static bool CheckValidationResult(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
-        {
-            return true;
         }
     }
 }
