@@ -1,5 +1,6 @@
 using System;
 using Luck.Common.Print;
+using BroadcastDto = Luck.Utils.Printer.BroadcastDto;
 using Xunit;
 
 namespace Luck.Tests.Stubs
