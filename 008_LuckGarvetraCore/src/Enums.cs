@@ -33,6 +33,23 @@ namespace Luck.Garvetra.Core
         Cashier = 4,
         QyWechat = 6,
         BossAssistant = 7,
+        ApiOnline = 8,
+        WEB = 10,
+        WECHAT = 11,
+        OA = 12,
+        CC_API = 13,
+        MasterStore = 14,
+        FranchiseeWeb = 15,
+        // the same sources under the names other callers use
+        ShopDesk = PC,
+        ShopClient = Client,
+        Phone = Client,
+        AppClient = APP,
+        Pad = APP,
+        Welfare = ApiOnline,
+        QyWeixinClient = QyWechat,
+        QYWECHAT = QyWechat,
+        BossAssistClient = BossAssistant,
     }
     public enum LoginClientType
     {

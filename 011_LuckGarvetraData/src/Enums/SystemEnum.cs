@@ -244,7 +244,20 @@ namespace Luck.Garvetra.Data.Enums
 		/// <summary>
 		/// WebH5
 		/// </summary>
-        Other
+        Other,
+        API,
+        OA,
+        WECHAT,
+        Manager,
+        // the same client types under the names other callers use
+        ShopDesk = PC,
+        H5 = Client,
+        MobieWeiXin = Client,
+        Phone = Client,
+        APP = App,
+        MobieApp = App,
+        Pad = App,
+        ApiOrPOS = Other,
     }
 
     public enum MenuTypeEnum
