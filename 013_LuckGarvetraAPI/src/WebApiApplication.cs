@@ -24,6 +24,7 @@ namespace Luck.Garvetra.API
             I18n.Init();
             //系统参数设置 for webgarden reload on configchange
             ConfigureManager.Init();
+            Luck.Garvetra.WindowsService.ChainInitWorker.Start();
             // Web API registration runs after I18n and ConfigureManager are initialised.
             GlobalConfiguration.Configure(WebApiConfig.Register);
             //多线程连接池设置（处理最大多线程连接过多导致主动拒绝现象）
