@@ -25,6 +25,8 @@ namespace Luck.Garvetra.API
             //系统参数设置 for webgarden reload on configchange
             ConfigureManager.Init();
             // Web API registration runs after I18n and ConfigureManager are initialised.
+            // API 说明文档 swagger/docs/v1
+            SwaggerConfig.Register();
             GlobalConfiguration.Configure(WebApiConfig.Register);
             //多线程连接池设置（处理最大多线程连接过多导致主动拒绝现象）
             ThreadPool.SetMinThreads(Environment.ProcessorCount * 50, 100);
