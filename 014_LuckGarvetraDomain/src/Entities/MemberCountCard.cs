@@ -80,5 +80,9 @@ namespace Luck.Garvetra.Domain.Entities
 		/// 数据状态(0正常,1删除)
 		/// </summary>
 		public int IsDelete { get; set; }
+		/// <summary>
+		/// 是否套餐次卡(1是)
+		/// </summary>
+		public int IsCombo { get; set; }
 	}
 }

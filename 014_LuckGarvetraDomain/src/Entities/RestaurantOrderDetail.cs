@@ -141,5 +141,9 @@ namespace Luck.Garvetra.Domain.Entities
         /// 订单详情计时时间(可以用这个时间去计费，也可以用创建时间去计算等)大于0:计费商品
         /// </summary>
         public string ChargingDuration { get; set; }
+        /// <summary>
+        /// 是否已上传(0未上传)
+        /// </summary>
+        public int IsUpload { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using Luck.Common.Core.EntityFramework;
 using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.Domain.IRepository;
 
 
 namespace Luck.Garvetra.Domain.Repository

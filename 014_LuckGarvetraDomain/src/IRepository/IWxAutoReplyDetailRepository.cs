@@ -1,7 +1,7 @@
 using Luck.Common.Core;
 using Luck.Garvetra.Domain.Entities;
 
-namespace Luck.Garvetra.Domain
+namespace Luck.Garvetra.Domain.IRepository
 {
     /// <summary>
     /// Repository of WxAutoReplyDetail records, read and written through the generic read/write repository.
