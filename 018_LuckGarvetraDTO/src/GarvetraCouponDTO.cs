@@ -1,6 +1,5 @@
 using Luck.Server.DTO;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Enums;
 using System;
 using System.ComponentModel;
 
