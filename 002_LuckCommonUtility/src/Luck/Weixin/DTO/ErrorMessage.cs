@@ -57,5 +57,10 @@ namespace Luck.Weixin.DTO
                 return ChineseMessages.TryGetValue(errcode, out message) ? message : errmsg;
             }
         }
+
+        public override string ToString()
+        {
+            return errcode + ":" + errmsg;
+        }
     }
 }

@@ -1,7 +1,8 @@
-using System;
-using System.IO;
-using System.Net;
-using System.Text;
+using System.Collections.Generic;
+using System.Linq;
+using Luck.Garvetra.Data.Enums.Server;
+using Luck.Weixin.DTO;
+using Newtonsoft.Json;
 
 namespace Luck.Weixin.Application
 {
@@ -15,26 +16,56 @@ namespace Luck.Weixin.Application
         /// </summary>
         public static string UpLoadImg(string originalAppID, string fileName, byte[] data)
         {
-            string accessToken = WxCommService.GetAuthorizerAccessToken(WxCommService.GetCompInfo(originalAppID));
-            string url = "https://api.weixin.qq.com/cgi-bin/media/uploadimg?access_token=" + accessToken;
-            string boundary = "----" + DateTime.Now.Ticks.ToString("x");
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            request.Method = "POST";
-            request.ContentType = "multipart/form-data; boundary=" + boundary;
-            byte[] head = Encoding.UTF8.GetBytes(string.Format("--{0}\r\nContent-Disposition: form-data; name=\"media\"; filename=\"{1}\"\r\nContent-Type: application/octet-stream\r\n\r\n", boundary, fileName));
-            byte[] tail = Encoding.UTF8.GetBytes(string.Format("\r\n--{0}--\r\n", boundary));
-            request.ContentLength = head.Length + data.Length + tail.Length;
-            using (Stream stream = request.GetRequestStream())
+            return WxApi.Upload("cgi-bin/media/uploadimg", WxApi.TokenOf(originalAppID), fileName, data);
+        }
+
+        /// <summary>
+        /// 新增永久素材（图片或缩略图），返回 media_id 与 url
+        /// </summary>
+        public static ResponseNewsModelDto Add_Media(string originalAppID, MultiMediaTypeEnum type, string fileName, byte[] data, out ErrorMessage errorMessage)
+        {
+            string answer = WxApi.Upload("cgi-bin/material/add_material?type=" + type.ToString().ToLower(), WxApi.TokenOf(originalAppID), fileName, data);
+            errorMessage = WxApi.Error(answer);
+            return JsonConvert.DeserializeObject<ResponseNewsModelDto>(answer);
+        }
+
+        /// <summary>
+        /// 新增永久图文素材，返回其 media_id
+        /// </summary>
+        public static ResponseNewsModelDto UploadAdd_news(string originalAppID, IEnumerable<MultiMediaArticleDto> articles, ref ErrorMessage errorMessage)
+        {
+            var body = new
             {
-                stream.Write(head, 0, head.Length);
-                stream.Write(data, 0, data.Length);
-                stream.Write(tail, 0, tail.Length);
-            }
-            using (WebResponse response = request.GetResponse())
-            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-            {
-                return reader.ReadToEnd();
-            }
+                articles = articles.Select(a => new
+                {
+                    title = a.Title,
+                    thumb_media_id = a.ThumbMediaId,
+                    author = a.Author,
+                    digest = a.Digest,
+                    show_cover_pic = a.ShowCoverPic ? 1 : 0,
+                    content = a.Content,
+                    content_source_url = a.ContentSourceUrl
+                })
+            };
+            string answer = WxApi.Post("cgi-bin/material/add_news", WxApi.TokenOf(originalAppID), body);
+            errorMessage = WxApi.Error(answer);
+            return JsonConvert.DeserializeObject<ResponseNewsModelDto>(answer);
+        }
+
+        /// <summary>
+        /// 删除永久素材
+        /// </summary>
+        public static ErrorMessage DeleteMaterial(string originalAppID, string mediaId)
+        {
+            return WxApi.Error(WxApi.Post("cgi-bin/material/del_material", WxApi.TokenOf(originalAppID), new { media_id = mediaId }));
+        }
+
+        /// <summary>
+        /// 删除草稿
+        /// </summary>
+        public static ErrorMessage DeleteDraftMaterial(string originalAppID, string mediaId)
+        {
+            return WxApi.Error(WxApi.Post("cgi-bin/draft/delete", WxApi.TokenOf(originalAppID), new { media_id = mediaId }));
         }
     }
 }
