@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 预付款(定金)记录 (tbl_AdvanceChargeLog): deposits of a reservation and their settlement or refund.
+    /// </summary>
     public class AdvanceChargeLog : GarvetraCreateEntityBase
     {
         public string BillCode { get; set; }

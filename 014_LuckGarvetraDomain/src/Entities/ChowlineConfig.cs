@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 自助取餐配置 (tbl_chowline_config) of a shop.
+    /// </summary>
     public class ChowlineConfig : GarvetraCreateEntityBase
     {
         public string CallInfo { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 小程序订单打印记录 (tbl_MpConsume_printlog).
+    /// </summary>
     public class MpConsumePrintLog : GarvetraCreateEntityBase
     {
         public string OrderID { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 订单提成记录 (tbl_order_commission_log).
+    /// </summary>
     public class OrderCommissionLog : GarvetraCreateEntityBase
     {
         public int AssignType { get; set; }

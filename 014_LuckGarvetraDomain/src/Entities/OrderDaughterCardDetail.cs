@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 子卡消费明细 (tbl_order_daughtercard_detail).
+    /// </summary>
     public class OrderDaughterCardDetail : GarvetraCreateEntityBase
     {
         public string DauCardID { get; set; }

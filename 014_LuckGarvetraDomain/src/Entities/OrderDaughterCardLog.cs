@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 子卡消费记录 (tbl_order_daughtercard_log).
+    /// </summary>
     public class OrderDaughterCardLog : GarvetraCreateEntityBase
     {
         public string BillCode { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 消费订单明细 (tbl_order_detail).
+    /// </summary>
     public class OrderDetail : GarvetraCreateEntityBase
     {
         public string BatchCode { get; set; }

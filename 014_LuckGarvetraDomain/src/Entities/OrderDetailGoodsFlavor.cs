@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 订单商品口味 (tbl_order_detail_goodsflavor).
+    /// </summary>
     public class OrderDetailGoodsFlavor : GarvetraCreateEntityBase
     {
         public string GoodsFlavorJson { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 消费订单 (tbl_order_log): checkout, mall and restaurant orders.
+    /// </summary>
     public class OrderLog : GarvetraRevokeEntityBase
     {
         public decimal ActivityAmount { get; set; }

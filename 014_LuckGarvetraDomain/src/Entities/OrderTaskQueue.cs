@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 订单任务队列 (tbl_order_task_queue): work left to do after an order (commission, statistics).
+    /// </summary>
     public class OrderTaskQueue : GarvetraCreateEntityBase
     {
         public string CompCode { get; set; }

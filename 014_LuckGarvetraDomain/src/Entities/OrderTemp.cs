@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 临时支付订单 (tbl_order_temp): a payment started at a terminal, before it becomes a business order.
+    /// </summary>
     public class OrderTemp : GarvetraCreateEntityBase
     {
         public string BillCode { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 安卓补单记录 (tbl_ordervice_android): an order a terminal resent after a payment.
+    /// </summary>
     public class OrderviceAndroid : GarvetraCreateEntityBase
     {
         public int OrderType { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 支出类目 (tbl_outlay_cate).
+    /// </summary>
     public class OutlayCate : GarvetraEntityBase
     {
         public int Default { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 支出记录 (tbl_outlay_log).
+    /// </summary>
     public class OutlayLog : GarvetraEntityBase
     {
         public string CateId { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 充次明细 (tbl_recharge_count_detail): one count-card line of a recharge-count order.
+    /// </summary>
     public class RechargeCountDetail : GarvetraCreateEntityBase
     {
         public string BillCode { get; set; }

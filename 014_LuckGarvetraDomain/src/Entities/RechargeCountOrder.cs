@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 次卡充次单 (tbl_recharge_count_log).
+    /// </summary>
     public class RechargeCountOrder : GarvetraRevokeEntityBase
     {
         public decimal ActivityAmount { get; set; }

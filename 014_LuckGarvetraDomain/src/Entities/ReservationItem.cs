@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 预约项目 (tbl_reservation_item).
+    /// </summary>
     public class ReservationItem : GarvetraModifyEntityBase
     {
         public int AvailableTimes { get; set; }

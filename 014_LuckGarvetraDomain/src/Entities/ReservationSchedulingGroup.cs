@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 排班组 (tbl_reservation_scheduling_group): the shift of each weekday.
+    /// </summary>
     public class ReservationSchedulingGroup : GarvetraCreateEntityBase
     {
         public string FridayTSID { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 排班班次 (tbl_reservation_scheduling_shift).
+    /// </summary>
     public class ReservationSchedulingShift : GarvetraCreateEntityBase
     {
         public int IsDelete { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 预约设置 (tbl_reservation_settings) of a shop.
+    /// </summary>
     public class ReservationSettings : GarvetraCreateEntityBase
     {
         public int AvailableTimes { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 员工排班 (tbl_reservation_staff_scheduling): the shift group a staff member works in.
+    /// </summary>
     public class ReservationStaffScheduling : GarvetraCreateEntityBase
     {
         public string GroupID { get; set; }

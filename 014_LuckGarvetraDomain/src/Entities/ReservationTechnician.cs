@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 预约技师 (tbl_reservation_technician).
+    /// </summary>
     public class ReservationTechnician : GarvetraCreateEntityBase
     {
         public string Avatar { get; set; }

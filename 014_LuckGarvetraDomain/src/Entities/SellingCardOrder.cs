@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 售卡单 (tbl_member_sellingcard_log): the fee paid when a member card is opened.
+    /// </summary>
     public class SellingCardOrder : GarvetraRevokeEntityBase
     {
         public string BillCode { get; set; }

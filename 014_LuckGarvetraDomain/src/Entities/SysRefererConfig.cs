@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 推荐设置 (sys_referer_config) of a company.
+    /// </summary>
     public class SysRefererConfig : GarvetraCreateEntityBase
     {
         public int CkLevel { get; set; }

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 储值充值单 (tbl_topup_log).
+    /// </summary>
     public class TopUpOrder : GarvetraRevokeEntityBase
     {
         public int AccountType { get; set; }

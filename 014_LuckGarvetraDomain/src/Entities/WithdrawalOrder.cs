@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 提现单 (tbl_withdrawal_order): stored value paid back to a member.
+    /// </summary>
     public class WithdrawalOrder : GarvetraCreateEntityBase
     {
         public string BillCode { get; set; }

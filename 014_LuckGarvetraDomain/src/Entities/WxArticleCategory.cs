@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 微文章类别 (wx_article_category).
+    /// </summary>
     public class WxArticleCategory : GarvetraCreateEntityBase
     {
         public string Description { get; set; }
