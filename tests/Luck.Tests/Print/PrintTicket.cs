@@ -29,6 +29,9 @@ namespace Luck.Tests.Print
         public static System.Collections.Specialized.NameValueCollection Push(eCloudPrinter printer, string service, string sn, eTicketPageWidth width, string ticket, string appId = "luck-app", string appKey = "luck-key")
         {
             StandIns.Use();
+            // The printers read each answer but never close it; every call goes through the one
+            // proxy, so the default two connections a host would run out within a few tickets.
+            System.Net.ServicePointManager.DefaultConnectionLimit = 64;
             var result = LuckPrinter.PuchTicketMsg(TicketTypeEnum.QuickConsume, ticket, new PrinterPushData
             {
                 printer = printer,
