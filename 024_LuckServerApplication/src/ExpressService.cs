@@ -23,7 +23,7 @@ namespace Luck.Server.Application
         public static void AddExpress()
         {
             int code = 0;
-            dynamic objs = CommonUtil.GetAliCloudApi("2", string.Empty, string.Empty, string.Empty, out code);
+            dynamic objs = CommonUtil.GetAliCloudApi("2", string.Empty, string.Empty, string.Empty, ref code);
             if (code == 0)
             {
                 LoggerHelper.Redis("阿里云API调用快递公司信息出错");
@@ -142,7 +142,7 @@ namespace Luck.Server.Application
         public static ToResultJson GetExpressInfo(LogisticDto inputDto)
         {
             int code = 0;
-            dynamic obj = CommonUtil.GetAliCloudApi("1", inputDto.ExpressNumber, inputDto.ExpressType, inputDto.ExpressMobile, out code);
+            dynamic obj = CommonUtil.GetAliCloudApi("1", inputDto.ExpressNumber, inputDto.ExpressType, inputDto.ExpressMobile, ref code);
             if (code == 1)
             {
                 return new ToResultJson(1, "000000") { data = obj };
