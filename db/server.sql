@@ -1,22 +1,100 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
+-- version 20261214002453 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `StaffQyUser` (
   `Id` varchar(128) NOT NULL DEFAULT '',
-  `qy_userid` varchar(255) NULL,
-  `qy_corpid` varchar(255) NULL,
-  `openid` varchar(255) NULL,
-  `MasterId` varchar(255) NULL,
-  `ShopID` varchar(255) NULL,
+  `qy_userid` longtext NULL,
+  `qy_corpid` longtext NULL,
+  `openid` longtext NULL,
+  `MasterId` longtext NULL,
+  `ShopID` longtext NULL,
   `CompID` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_soft_value_added_module` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ModuleId` int NOT NULL DEFAULT 0,
+  `AddedId` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_comp_mp_info` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NOT NULL DEFAULT 0,
+  `longitude` decimal(18,2) NOT NULL DEFAULT 0,
+  `latitude` decimal(18,2) NOT NULL DEFAULT 0,
+  `CompImage` longtext NULL,
+  `CreateTime` bigint NOT NULL DEFAULT 0,
+  `AppID` longtext NULL,
+  `AppSecret` longtext NULL,
+  `IsIndependent` int NOT NULL DEFAULT 0,
+  `IsNeedAuthorize` int NOT NULL DEFAULT 0,
+  `IsAuthorize` int NOT NULL DEFAULT 0,
+  `AuditState` int NOT NULL DEFAULT 0,
+  `AuditTime` bigint NOT NULL DEFAULT 0,
+  `AppletName` longtext NULL,
+  `AppletCategory` longtext NULL,
+  `AppletAuditID` longtext NULL,
+  `AppletAuditFailReason` longtext NULL,
+  `AppletQRCode` longtext NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_database` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ServerName` longtext NULL,
+  `DbInfoOutside` longtext NULL,
+  `ReadDbInfoOutside` longtext NULL,
+  `LogDbInfoOutside` longtext NULL,
+  `ReadLogDbInfoOutside` longtext NULL,
+  `DbInfo` longtext NULL,
+  `ReadDbInfo` longtext NULL,
+  `LogDbInfo` longtext NULL,
+  `ReadLogDbInfo` longtext NULL,
+  `UserLogDbInfo` longtext NULL,
+  `Remark` longtext NULL,
+  `Sort` int NOT NULL DEFAULT 0,
+  `IsDelete` int NOT NULL DEFAULT 0,
+  `IsCustomized` int NOT NULL DEFAULT 0,
+  `IsOpenMultiMerchant` int NOT NULL DEFAULT 0,
+  `V8ApiPath` longtext NULL,
+  `IsWelrelixOil` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_qywx_authorizer` (
   `Id` varchar(128) NOT NULL DEFAULT '',
-  `Corpid` varchar(255) NULL,
-  `AuthCode` varchar(255) NULL,
+  `Corpid` longtext NULL,
+  `AuthCode` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `smshis` (
+CREATE TABLE IF NOT EXISTS `tbl_v8_version` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `VersionName` longtext NULL,
+  `State` int NOT NULL DEFAULT 0,
+  `IsDelete` int NOT NULL DEFAULT 0,
+  `CreateUid` int NOT NULL DEFAULT 0,
+  `CreateTime` bigint NOT NULL DEFAULT 0,
+  `ModifyTime` bigint NOT NULL DEFAULT 0,
+  `ModifyUid` int NOT NULL DEFAULT 0,
+  `DeleteTime` bigint NOT NULL DEFAULT 0,
+  `DeleteUid` int NOT NULL DEFAULT 0,
+  `LifetimePrice` decimal(18,2) NOT NULL DEFAULT 0,
+  `AnnualPrice` decimal(18,2) NOT NULL DEFAULT 0,
+  `IsTest` int NOT NULL DEFAULT 0,
+  `AgentTag` longtext NULL,
+  `VersionLogo` longtext NULL,
+  `ImageUrl` longtext NULL,
+  `Skin` varchar(255) NULL,
+  `VersionRemark` text NULL,
+  `IsSelfReg` int NULL,
+  `VersionFlag` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_version_module` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `VersionId` int NOT NULL DEFAULT 0,
+  `ModuleId` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `SmsHis` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` varchar(255) NULL,
   `CreateTime` bigint NULL,
@@ -25,7 +103,7 @@ CREATE TABLE IF NOT EXISTS `smshis` (
   `uCompID` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `smsinfo` (
+CREATE TABLE IF NOT EXISTS `SmsInfo` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `Balance` int NULL,
   `SmsNumber` varchar(255) NULL,
@@ -40,7 +118,7 @@ CREATE TABLE IF NOT EXISTS `smsinfo` (
   `Gallery_AD_10000` varchar(255) NULL,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `smsonlinepaylog` (
+CREATE TABLE IF NOT EXISTS `SmsOnlinePayLog` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Remark` text NULL,
   PRIMARY KEY (`Id`)
@@ -238,28 +316,6 @@ CREATE TABLE IF NOT EXISTS `tbl_complist_logout` (
   `CompID` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_custom_fields` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `Type` int NULL,
-  `FieldName` varchar(255) NULL,
-  `FieldType` int NULL,
-  `FieldValue` text NULL,
-  `IsRequired` int NULL,
-  `IsUsed` int NULL,
-  `IsCustom` int NULL,
-  `IsDelete` int NULL,
-  `CreateUid` varchar(255) NULL,
-  `CreateTime` bigint NULL,
-  `CompID` int NULL,
-  `CanSetRequired` tinyint unsigned NULL,
-  `CanSetUsed` tinyint unsigned NULL,
-  `ModifyTime` bigint NULL,
-  `ModifyUid` varchar(255) NULL,
-  `DeleteTime` bigint NULL,
-  `DeleteUid` varchar(255) NULL,
-  `Sort` int NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_dbserver` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `WriteDBInfo_OutSide` text NULL,
@@ -365,25 +421,6 @@ CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt_num` (
   `MerchantManageID` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_order_freeze_log` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `TodoId` varchar(255) NULL,
-  `RevokeState` int NULL,
-  `RevokeTime` bigint NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_order_temp` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `CompID` int NULL,
-  `OutTradeNo` varchar(255) NULL,
-  `MerchantNo` varchar(255) NULL,
-  `ChannelType` varchar(255) NULL,
-  `PayType` varchar(255) NULL,
-  `State` int NULL,
-  `ErrorMsg` text NULL,
-  `TerminalTrace` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_push_setting` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `CompID` int NULL,
@@ -419,50 +456,6 @@ CREATE TABLE IF NOT EXISTS `tbl_quickpaylog` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_qyb_database` (
   `Id` int NOT NULL AUTO_INCREMENT,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_shop` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `CreateUid` varchar(255) NULL,
-  `CreateTime` bigint NULL,
-  `CompID` int NULL,
-  `IsDelete` int NULL,
-  `ModifyTime` bigint NULL,
-  `ModifyUid` varchar(255) NULL,
-  `DeleteTime` bigint NULL,
-  `DeleteUid` varchar(255) NULL,
-  `ShopName` varchar(255) NULL,
-  `ShopProvince` varchar(255) NULL,
-  `ShopCity` varchar(255) NULL,
-  `ShopArea` varchar(255) NULL,
-  `Address` text NULL,
-  `Lng` decimal(18,2) NULL,
-  `Lat` decimal(18,2) NULL,
-  `LinkMan` varchar(255) NULL,
-  `LinkMobile` varchar(255) NULL,
-  `MessageNumber` int NULL,
-  `Remark` text NULL,
-  `IsMasterShop` int NULL,
-  `DoorPhoto` varchar(255) NULL,
-  `OperatorNum` int NULL,
-  `ExpirationTime` bigint NULL,
-  `State` int NULL,
-  `PayTerminalID` varchar(255) NULL,
-  `PaySignKey` text NULL,
-  `PayMerchantCode` varchar(255) NULL,
-  `Qrcode` varchar(255) NULL,
-  `WeChatAppID` varchar(255) NULL,
-  `EquipmentID` varchar(255) NULL,
-  `SmsSign` text NULL,
-  `BusinessLicenseName` varchar(255) NULL,
-  `IsVoiceReminder` int NULL,
-  `LastLoginTime` bigint NULL,
-  `StaffID` varchar(255) NULL,
-  `StaffName` varchar(255) NULL,
-  `ClassName` varchar(255) NULL,
-  `ClassID` varchar(255) NULL,
-  `ShopID` varchar(255) NULL,
-  `IndustryId` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode` (
@@ -519,54 +512,7 @@ CREATE TABLE IF NOT EXISTS `tbl_todo_order_info` (
   `State` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_user` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `CompID` int NULL,
-  `UserName` varchar(255) NULL,
-  `CreateUid` varchar(255) NULL,
-  `CreateTime` bigint NULL,
-  `IsDelete` int NULL,
-  `ModifyTime` bigint NULL,
-  `ModifyUid` varchar(255) NULL,
-  `DeleteTime` bigint NULL,
-  `DeleteUid` varchar(255) NULL,
-  `Password` varchar(255) NULL,
-  `UserAccount` varchar(255) NULL,
-  `Mobile` varchar(255) NULL,
-  `Address` text NULL,
-  `State` int NULL,
-  `Remark` text NULL,
-  `RoleId` varchar(255) NULL,
-  `ShopID` varchar(255) NULL,
-  `IsSMS` int NULL,
-  `IsVoice` int NULL,
-  `IsProgram` int NULL,
-  `ConsumePayChannel` varchar(255) NULL,
-  `RechargePayChannel` varchar(255) NULL,
-  `MerchantShopNum` varchar(255) NULL,
-  `CanLogin` int NULL,
-  `ManageDataType` int NULL,
-  `RoleName` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `Area` varchar(255) NULL,
-  `ActionType` int NULL,
-  `OldValue` text NULL,
-  `NewValue` text NULL,
-  `IpAddress` text NULL,
-  `CreateTime` bigint NULL,
-  `CompID` int NULL,
-  `ShopID` varchar(255) NULL,
-  `ShopName` varchar(255) NULL,
-  `UserID` varchar(255) NULL,
-  `UserAccount` varchar(255) NULL,
-  `UserName` varchar(255) NULL,
-  `Remark` text NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_user_log` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Area` varchar(255) NULL,
   `ActionType` int NULL,
@@ -619,27 +565,6 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log_shopdetail` (
   `ServiceName` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_comp_mp_info` (
-  `ID` int NOT NULL AUTO_INCREMENT,
-  `CompID` int NULL,
-  `longitude` decimal(18,2) NULL,
-  `latitude` decimal(18,2) NULL,
-  `CompImage` text NULL,
-  `IsIndependent` int NULL,
-  `AppID` varchar(255) NULL,
-  `AppSecret` varchar(255) NULL,
-  `AuditState` int NULL,
-  `IsAuthorize` int NULL,
-  `IsNeedAuthorize` int NULL,
-  `CreateTime` bigint NULL,
-  `AuditTime` bigint NULL,
-  `AppletName` varchar(255) NULL,
-  `AppletCategory` varchar(255) NULL,
-  `AppletAuditID` varchar(255) NULL,
-  `AppletAuditFailReason` varchar(255) NULL,
-  `AppletQRCode` varchar(255) NULL,
-  PRIMARY KEY (`ID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_comp_wx_info` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `AuthorizerAppID` varchar(255) NULL,
@@ -657,22 +582,6 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_comp_wx_info` (
   `AuthorizedTime` bigint NULL,
   `DeleteTime` bigint NULL,
   `DeleteUid` int NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_database` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `IsDelete` int NULL,
-  `IsCustomized` int NULL,
-  `ServerName` varchar(255) NULL,
-  `DbInfo` text NULL,
-  `DbInfoOutside` text NULL,
-  `LogDbInfo` text NULL,
-  `LogDbInfoOutside` text NULL,
-  `ReadDbInfo` text NULL,
-  `ReadDbInfoOutside` text NULL,
-  `ReadLogDbInfo` text NULL,
-  `ReadLogDbInfoOutside` text NULL,
-  `IsWelrelixOil` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_lbzs_user_info` (
@@ -819,18 +728,6 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_successful_case_class` (
   `Sort` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_version` (
-  `ID` int NOT NULL AUTO_INCREMENT,
-  `VersionName` varchar(255) NULL,
-  `Skin` varchar(255) NULL,
-  `VersionLogo` varchar(255) NULL,
-  `IsDelete` int NULL,
-  `VersionRemark` text NULL,
-  `AgentTag` varchar(255) NULL,
-  `IsSelfReg` int NULL,
-  `VersionFlag` int NULL,
-  PRIMARY KEY (`ID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_version_cashier_menu` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `MenuName` varchar(255) NULL,
@@ -842,12 +739,6 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_version_cashier_menu` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_version_datainfo` (
   `Id` int NOT NULL AUTO_INCREMENT,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_version_module` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `ModuleId` int NULL,
-  `VersionId` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_wx_authorizer` (
