@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214002453 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214004612 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -1454,6 +1454,7 @@ CREATE TABLE IF NOT EXISTS `tbl_goods_unit_log` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_have_read_notice` (
   `Id` varchar(128) NOT NULL DEFAULT '',
+  `NoticeID` int NOT NULL DEFAULT 0,
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
@@ -1954,6 +1955,7 @@ CREATE TABLE IF NOT EXISTS `tbl_member_count_card` (
   `CompID` int NOT NULL DEFAULT 0,
   `IsLimit` int NOT NULL DEFAULT 0,
   `IsDelete` int NOT NULL DEFAULT 0,
+  `IsCombo` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_member_count_log` (
@@ -2522,13 +2524,10 @@ CREATE TABLE IF NOT EXISTS `tbl_order_detail_goodsflavor` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_order_freeze_log` (
   `TodoId` varchar(128) NOT NULL DEFAULT '',
-  `RevokeState` int NOT NULL DEFAULT 0,
-  `RevokeTime` bigint NULL,
-  `RevokeUid` longtext NULL,
-  `CreateUid` longtext NULL,
-  `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `Id` longtext NULL,
+  `CreateTime` bigint NOT NULL DEFAULT 0,
+  `RevokeState` int NOT NULL DEFAULT 0,
+  `RevokeTime` bigint NOT NULL DEFAULT 0,
   PRIMARY KEY (`TodoId`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_order_goodstime_detail` (
@@ -3176,6 +3175,7 @@ CREATE TABLE IF NOT EXISTS `tbl_restaurant_order_detail` (
   `RestaurantOrderId` longtext NULL,
   `RestaurantUnionOrderId` longtext NULL,
   `ChargingDuration` longtext NULL,
+  `IsUpload` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_restaurant_order_log` (
@@ -4471,33 +4471,6 @@ CREATE TABLE IF NOT EXISTS `tbl_pointlog` (
   `CompID` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_quickpaylog` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `OrderNum` varchar(255) NULL,
-  `OperateType` int NULL,
-  `FlowNo` varchar(255) NULL,
-  `CompID` int NULL,
-  `ShopID` varchar(255) NULL,
-  `MasterID` varchar(255) NULL,
-  `OrderID` varchar(255) NULL,
-  `OrderCode` varchar(255) NULL,
-  `OrderType` int NULL,
-  `PayFee` varchar(255) NULL,
-  `FeeRate` varchar(255) NULL,
-  `PayMode` int NULL,
-  `ShopName` varchar(255) NULL,
-  `CompCode` varchar(255) NULL,
-  `QuickPayLogID` varchar(255) NULL,
-  `CientID` varchar(255) NULL,
-  `StrAmmount` varchar(255) NULL,
-  `PayType` varchar(255) NULL,
-  `PayTime` varchar(255) NULL,
-  `CreateTime` varchar(255) NULL,
-  `ReturnCode` varchar(255) NULL,
-  `DetailErrorCode` text NULL,
-  `DetailErrorDesc` text NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_referersetup` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `CompID` int NULL,
@@ -4532,16 +4505,6 @@ CREATE TABLE IF NOT EXISTS `tbl_tagprint_detail_user` (
   `tagid` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `IsPermanent` tinyint unsigned NULL,
-  `AgentId` varchar(255) NULL,
-  `IsDelete` int NULL,
-  `PassDate` bigint NULL,
-  `CompId` int NULL,
-  `CreateTime` bigint NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log_detail` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `AddvalueId` text NULL,
@@ -4561,14 +4524,5 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log_shopdetail` (
   `IsDelete` int NULL,
   `AddvalueId` text NULL,
   `ServiceName` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_template` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `Name` varchar(255) NULL,
-  `TemplateUrl` text NULL,
-  `ImgUrl` text NULL,
-  `UseNum` int NULL,
-  `PreviewUrl` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

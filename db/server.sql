@@ -1,6 +1,57 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214002453 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214004612 (scripts/db.sh loads a file anew into a database holding an older version)
+CREATE TABLE IF NOT EXISTS `smshis` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `SmsNumber` longtext NULL,
+  `Gallery` longtext NULL,
+  `SmsType` tinyint unsigned NOT NULL DEFAULT 0,
+  `SmsCount` int NOT NULL DEFAULT 0,
+  `Mobile` longtext NULL,
+  `MobileCount` int NOT NULL DEFAULT 0,
+  `Content` longtext NULL,
+  `State` int NOT NULL DEFAULT 0,
+  `StateInfo` longtext NULL,
+  `TimedID` int NOT NULL DEFAULT 0,
+  `CompID` int NOT NULL DEFAULT 0,
+  `ShopID` int NOT NULL DEFAULT 0,
+  `CreateTime` bigint NOT NULL DEFAULT 0,
+  `CreateTime2` datetime NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `uCompID` longtext NULL,
+  `uShopID` longtext NULL,
+  `uStoreID` longtext NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE OR REPLACE VIEW `SmsHis` AS SELECT * FROM `smshis`;
+CREATE TABLE IF NOT EXISTS `smsinfo` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `SmsNumber` longtext NULL,
+  `SmsPassword` longtext NULL,
+  `Gallery_Event_10086` longtext NULL,
+  `Gallery_Event_10010` longtext NULL,
+  `Gallery_Event_10000` longtext NULL,
+  `Gallery_AD_10086` longtext NULL,
+  `Gallery_AD_10010` longtext NULL,
+  `Gallery_AD_10000` longtext NULL,
+  `Balance` int NOT NULL DEFAULT 0,
+  `UserTitle` longtext NULL,
+  `UserName` longtext NULL,
+  `UserAddress` longtext NULL,
+  `UserTel` longtext NULL,
+  `UserEmail` longtext NULL,
+  `UserSign` longtext NULL,
+  `UserDesc` longtext NULL,
+  `AgentAccount` longtext NULL,
+  `KefuID` int NOT NULL DEFAULT 0,
+  `KefuName` longtext NULL,
+  `State` int NOT NULL DEFAULT 0,
+  `IsCustom` tinyint unsigned NOT NULL DEFAULT 0,
+  `CreateTime` datetime NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `Client` int NOT NULL DEFAULT 0,
+  `GivingSMS` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE OR REPLACE VIEW `SmsInfo` AS SELECT * FROM `smsinfo`;
 CREATE TABLE IF NOT EXISTS `StaffQyUser` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `qy_userid` longtext NULL,
@@ -11,10 +62,208 @@ CREATE TABLE IF NOT EXISTS `StaffQyUser` (
   `CompID` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_express` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `expName` longtext NULL,
+  `simpleName` longtext NULL,
+  `phone` longtext NULL,
+  `imgUrl` longtext NULL,
+  `url` longtext NULL,
+  `note` longtext NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_goods_unit` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `UnitName` longtext NULL,
+  `IsDelete` int NOT NULL DEFAULT 0,
+  `IsEnable` int NOT NULL DEFAULT 0,
+  `CreateTime` bigint NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_comp_transfer_log` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NOT NULL DEFAULT 0,
+  `Type` int NOT NULL DEFAULT 0,
+  `State` int NOT NULL DEFAULT 0,
+  `OldDBServerID` int NOT NULL DEFAULT 0,
+  `NewDBServerID` int NOT NULL DEFAULT 0,
+  `TransferOperatorID` int NOT NULL DEFAULT 0,
+  `TransferOperatorName` int NOT NULL DEFAULT 0,
+  `WithdrawOperatorID` int NOT NULL DEFAULT 0,
+  `WithdrawOperatorName` int NOT NULL DEFAULT 0,
+  `TransferTime` int NOT NULL DEFAULT 0,
+  `WithdrawTime` int NOT NULL DEFAULT 0,
+  `VersionType` int NOT NULL DEFAULT 0,
+  `SystemType` int NOT NULL DEFAULT 0,
+  `Remark` longtext NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_complist` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `CompCode` longtext NULL,
+  `CompName` longtext NULL,
+  `CompProvince` longtext NULL,
+  `CompCity` longtext NULL,
+  `CompArea` longtext NULL,
+  `CompAddress` longtext NULL,
+  `CompTel` longtext NULL,
+  `LinkName` longtext NULL,
+  `LinkMobile` longtext NULL,
+  `LinkEmail` longtext NULL,
+  `UserNum` int NOT NULL DEFAULT 0,
+  `SmsState` tinyint unsigned NOT NULL DEFAULT 0,
+  `SmsEvent` longtext NULL,
+  `SmsAd` longtext NULL,
+  `SmsMMS` longtext NULL,
+  `EmailState` tinyint unsigned NOT NULL DEFAULT 0,
+  `EmailCode` longtext NULL,
+  `Remark` longtext NULL,
+  `CreateTime` bigint NOT NULL DEFAULT 0,
+  `EndTime` bigint NOT NULL DEFAULT 0,
+  `KefuID` int NOT NULL DEFAULT 0,
+  `KefuName` longtext NULL,
+  `AgentAccount` longtext NULL,
+  `DBServerID` int NOT NULL DEFAULT 0,
+  `MasterShopID` int NOT NULL DEFAULT 0,
+  `State` int NOT NULL DEFAULT 0,
+  `From` int NOT NULL DEFAULT 0,
+  `WeChatCode` longtext NULL,
+  `ClientID` int NOT NULL DEFAULT 0,
+  `CustomSkin` tinyint unsigned NOT NULL DEFAULT 0,
+  `VersionType` int NOT NULL DEFAULT 0,
+  `InterfaceKey` longtext NULL,
+  `ComIndustry` int NOT NULL DEFAULT 0,
+  `UseDog` longtext NULL,
+  `SystemType` int NOT NULL DEFAULT 0,
+  `CashNum` int NOT NULL DEFAULT 0,
+  `IsEnableQuickPayment` tinyint unsigned NOT NULL DEFAULT 0,
+  `MerchantCode` longtext NULL,
+  `SignKey` longtext NULL,
+  `IsEnablelakalaPayment` int NOT NULL DEFAULT 0,
+  `PosDeviceType` longtext NULL,
+  `LastLoginTime` longtext NULL,
+  `CompStatus` tinyint unsigned NOT NULL DEFAULT 0,
+  `WeChatToken` longtext NULL,
+  `SPNumber` int NOT NULL DEFAULT 0,
+  `M1Type` int NOT NULL DEFAULT 0,
+  `AppID` longtext NULL,
+  `OriginalAppID` longtext NULL,
+  `QRCode` longtext NULL,
+  `PublicNumberName` longtext NULL,
+  `ServiceType` longtext NULL,
+  `VerifyType` longtext NULL,
+  `ValueService` tinyint unsigned NOT NULL DEFAULT 0,
+  `RegSource` int NOT NULL DEFAULT 0,
+  `AgentTag` longtext NULL,
+  `ShopNum` int NOT NULL DEFAULT 0,
+  `CompSysType` int NOT NULL DEFAULT 0,
+  `KefuUID` varchar(255) NULL,
+  `KefuUName` varchar(255) NULL,
+  `CompSource` varchar(255) NULL,
+  `MerchantManageID` varchar(255) NULL,
+  `IsFullDataForMember` int NULL,
+  `CompState` int NULL,
+  `IsShangMiCashier` int NULL,
+  `CompType` int NULL,
+  `IsTest` int NULL,
+  `IsAlreadyLogin` int NULL,
+  `CreateUid` int NULL,
+  `ToOfficialTime` bigint NULL,
+  `InitchainTime` bigint NULL,
+  `ExpiryAt` bigint NULL,
+  `VersionName` varchar(255) NULL,
+  `VersionLogo` varchar(255) NULL,
+  `Skin` varchar(255) NULL,
+  `ServerName` varchar(255) NULL,
+  `DbInfoOutside` text NULL,
+  `ReadDbInfoOutside` text NULL,
+  `LogDbInfoOutside` text NULL,
+  `ReadLogDbInfoOutside` text NULL,
+  `DbInfo` text NULL,
+  `ReadDbInfo` text NULL,
+  `LogDbInfo` text NULL,
+  `ReadLogDbInfo` text NULL,
+  `DbState` int NULL,
+  `AuthorizerAppID` varchar(255) NULL,
+  `NickName` varchar(255) NULL,
+  `PrincipalName` varchar(255) NULL,
+  `Alias` varchar(255) NULL,
+  `AuthType` int NULL,
+  `AuthPlat` int NULL,
+  `IsCustomized` int NULL,
+  `IsShowAD` int NULL,
+  `IsWelrelixOil` int NULL,
+  `CompCategory` varchar(255) NULL,
+  `IsOpenWelrelixPng` int NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_quickpaylog` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `PayType` longtext NULL,
+  `CientID` longtext NULL,
+  `TerminalSN` longtext NULL,
+  `OrderNum` longtext NULL,
+  `StrAmmount` longtext NULL,
+  `PayCode` longtext NULL,
+  `Subject` longtext NULL,
+  `CompID` int NOT NULL DEFAULT 0,
+  `CompCode` longtext NULL,
+  `ShopID` longtext NULL,
+  `ShopName` longtext NULL,
+  `MasterID` longtext NULL,
+  `Code` longtext NULL,
+  `Desc` longtext NULL,
+  `FlowNo` longtext NULL,
+  `Note` longtext NULL,
+  `SellerID` longtext NULL,
+  `BuyerID` longtext NULL,
+  `BuyerName` longtext NULL,
+  `Ammount` longtext NULL,
+  `ChannelFlowNo` longtext NULL,
+  `ReturnCode` longtext NULL,
+  `ChannelResultCode` longtext NULL,
+  `DetailErrorCode` longtext NULL,
+  `DetailErrorDesc` longtext NULL,
+  `CreateTime` longtext NULL,
+  `TerminalID` longtext NULL,
+  `ChannelType` longtext NULL,
+  `PayTime` longtext NULL,
+  `NotifyTime` longtext NULL,
+  `QueryTime` longtext NULL,
+  `NotifyType` int NOT NULL DEFAULT 0,
+  `NotifyUrl` longtext NULL,
+  `NotifyRemainder` int NOT NULL DEFAULT 0,
+  `LogType` int NOT NULL DEFAULT 0,
+  `SecretKey` longtext NULL,
+  `OrgNo` longtext NULL,
+  `Key` longtext NULL,
+  `OrderID` longtext NULL,
+  `OrderCode` longtext NULL,
+  `OrderType` int NOT NULL DEFAULT 0,
+  `PayFee` longtext NULL,
+  `FeeRate` longtext NULL,
+  `PayMode` int NOT NULL DEFAULT 0,
+  `OperateType` int NOT NULL DEFAULT 0,
+  `QuickPayLogID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_soft_value_added_module` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `ModuleId` int NOT NULL DEFAULT 0,
   `AddedId` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ServiceId` int NOT NULL DEFAULT 0,
+  `PassDate` longtext NULL,
+  `ServiceName` longtext NULL,
+  `CompId` int NOT NULL DEFAULT 0,
+  `CreateTime` longtext NULL,
+  `IsPermanent` tinyint unsigned NOT NULL DEFAULT 0,
+  `Type` tinyint unsigned NOT NULL DEFAULT 0,
+  `AgentId` longtext NULL,
+  `IsDelete` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_comp_mp_info` (
@@ -65,6 +314,39 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_qywx_authorizer` (
   `AuthCode` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_template` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `ClassID` longtext NULL,
+  `Name` longtext NULL,
+  `TemplateUrl` longtext NULL,
+  `ImgUrl` longtext NULL,
+  `UseNum` int NOT NULL DEFAULT 0,
+  `Sort` int NOT NULL DEFAULT 0,
+  `PreviewUrl` text NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_template_class` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `ClassName` longtext NULL,
+  `Sort` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_smstemp_apply` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `TempKey` longtext NULL,
+  `TempCode` int NOT NULL DEFAULT 0,
+  `TempName` longtext NULL,
+  `TempContent` longtext NULL,
+  `State` tinyint unsigned NOT NULL DEFAULT 0,
+  `Reason` longtext NULL,
+  `CompID` int NOT NULL DEFAULT 0,
+  `CompName` longtext NULL,
+  `CompCode` longtext NULL,
+  `CreateUid` longtext NULL,
+  `CreateTime` bigint NOT NULL DEFAULT 0,
+  `UId` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_version` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `VersionName` longtext NULL,
@@ -94,29 +376,26 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_version_module` (
   `ModuleId` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `SmsHis` (
+CREATE TABLE IF NOT EXISTS `tbl_v8_wx_authorizer` (
   `Id` int NOT NULL AUTO_INCREMENT,
-  `SmsNumber` varchar(255) NULL,
-  `CreateTime` bigint NULL,
-  `uShopID` varchar(255) NULL,
-  `smscount` int NULL,
-  `uCompID` varchar(255) NULL,
+  `AuthorizeInfo` longtext NULL,
+  `InfoType` longtext NULL,
+  `ExpirexIn` longtext NULL,
+  `AddTime` longtext NULL,
+  `CompID` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `SmsInfo` (
-  `ID` int NOT NULL AUTO_INCREMENT,
-  `Balance` int NULL,
-  `SmsNumber` varchar(255) NULL,
-  `SmsPassword` varchar(255) NULL,
-  `State` int NULL,
-  `UserSign` text NULL,
-  `Gallery_Event_10086` varchar(255) NULL,
-  `Gallery_Event_10010` varchar(255) NULL,
-  `Gallery_Event_10000` varchar(255) NULL,
-  `Gallery_AD_10086` varchar(255) NULL,
-  `Gallery_AD_10010` varchar(255) NULL,
-  `Gallery_AD_10000` varchar(255) NULL,
-  PRIMARY KEY (`ID`)
+CREATE TABLE IF NOT EXISTS `tbl_v8_wxmall_prepayment_log` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NOT NULL DEFAULT 0,
+  `OutTradeNo` longtext NULL,
+  `BillType` int NOT NULL DEFAULT 0,
+  `BillCode` longtext NULL,
+  `MemID` longtext NULL,
+  `OpenID` longtext NULL,
+  `PayMoney` longtext NULL,
+  `Detail` longtext NULL,
+  PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `SmsOnlinePayLog` (
   `Id` int NOT NULL AUTO_INCREMENT,
@@ -148,20 +427,6 @@ CREATE TABLE IF NOT EXISTS `sys_cloud_print_device` (
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_comp_default_config` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `sys_express` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `simpleName` varchar(255) NULL,
-  `expName` varchar(255) NULL,
-  `phone` varchar(255) NULL,
-  `imgUrl` text NULL,
-  `url` text NULL,
-  `note` text NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `sys_goods_unit` (
   `Id` int NOT NULL AUTO_INCREMENT,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -204,110 +469,6 @@ CREATE TABLE IF NOT EXISTS `tbl_comp_marketingsms_log` (
 CREATE TABLE IF NOT EXISTS `tbl_comp_sys_merchant_create` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `CompCode` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_comp_transfer_log` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `CompID` int NULL,
-  `Type` int NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_complist` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `SystemType` int NULL,
-  `CompCode` varchar(255) NULL,
-  `CompName` varchar(255) NULL,
-  `CompProvince` varchar(255) NULL,
-  `CompCity` varchar(255) NULL,
-  `CompArea` varchar(255) NULL,
-  `CompAddress` text NULL,
-  `CompTel` varchar(255) NULL,
-  `LinkName` varchar(255) NULL,
-  `LinkMobile` varchar(255) NULL,
-  `UserNum` int NULL,
-  `SmsState` int NULL,
-  `SmsEvent` varchar(255) NULL,
-  `SmsAd` varchar(255) NULL,
-  `SmsMMS` varchar(255) NULL,
-  `Remark` text NULL,
-  `CreateTime` bigint NULL,
-  `EndTime` bigint NULL,
-  `KefuUID` varchar(255) NULL,
-  `KefuUName` varchar(255) NULL,
-  `AgentAccount` varchar(255) NULL,
-  `DBServerID` int NULL,
-  `State` int NULL,
-  `CompSource` varchar(255) NULL,
-  `ClientID` int NULL,
-  `CustomSkin` int NULL,
-  `VersionType` int NULL,
-  `InterfaceKey` text NULL,
-  `ComIndustry` int NULL,
-  `IsEnableQuickPayment` int NULL,
-  `MerchantCode` varchar(255) NULL,
-  `SignKey` text NULL,
-  `MerchantManageID` varchar(255) NULL,
-  `LastLoginTime` varchar(255) NULL,
-  `M1Type` int NULL,
-  `CompStatus` int NULL,
-  `ShopNum` int NULL,
-  `AgentTag` varchar(255) NULL,
-  `CompSysType` int NULL,
-  `IsFullDataForMember` int NULL,
-  `CompState` int NULL,
-  `IsShangMiCashier` int NULL,
-  `CompType` int NULL,
-  `IsTest` int NULL,
-  `IsAlreadyLogin` int NULL,
-  `IsEnablelakalaPayment` int NULL,
-  `CreateUid` int NULL,
-  `ToOfficialTime` bigint NULL,
-  `InitchainTime` bigint NULL,
-  `ExpiryAt` bigint NULL,
-  `KefuID` int NULL,
-  `KefuName` varchar(255) NULL,
-  `EmailState` int NULL,
-  `VersionName` varchar(255) NULL,
-  `VersionLogo` varchar(255) NULL,
-  `Skin` varchar(255) NULL,
-  `ServerName` varchar(255) NULL,
-  `DbInfoOutside` text NULL,
-  `ReadDbInfoOutside` text NULL,
-  `LogDbInfoOutside` text NULL,
-  `ReadLogDbInfoOutside` text NULL,
-  `DbInfo` text NULL,
-  `ReadDbInfo` text NULL,
-  `LogDbInfo` text NULL,
-  `ReadLogDbInfo` text NULL,
-  `DbState` int NULL,
-  `AuthorizerAppID` varchar(255) NULL,
-  `OriginalAppID` varchar(255) NULL,
-  `QRCode` varchar(255) NULL,
-  `NickName` varchar(255) NULL,
-  `ServiceType` varchar(255) NULL,
-  `VerifyType` varchar(255) NULL,
-  `PrincipalName` varchar(255) NULL,
-  `Alias` varchar(255) NULL,
-  `AuthType` int NULL,
-  `AuthPlat` int NULL,
-  `IsCustomized` int NULL,
-  `IsShowAD` int NULL,
-  `IsWelrelixOil` int NULL,
-  `LinkEmail` varchar(255) NULL,
-  `EmailCode` varchar(255) NULL,
-  `MasterShopID` int NULL,
-  `WeChatCode` varchar(255) NULL,
-  `UseDog` varchar(255) NULL,
-  `CashNum` int NULL,
-  `PosDeviceType` varchar(255) NULL,
-  `WeChatToken` text NULL,
-  `SPNumber` int NULL,
-  `AppID` varchar(255) NULL,
-  `PublicNumberName` varchar(255) NULL,
-  `ValueService` tinyint unsigned NULL,
-  `RegSource` int NULL,
-  `CompCategory` varchar(255) NULL,
-  `IsOpenWelrelixPng` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_complist_logout` (
@@ -427,33 +588,6 @@ CREATE TABLE IF NOT EXISTS `tbl_push_setting` (
   `IsCustomized` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_quickpaylog` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `OrderNum` varchar(255) NULL,
-  `OperateType` int NULL,
-  `FlowNo` varchar(255) NULL,
-  `CompID` int NULL,
-  `ShopID` varchar(255) NULL,
-  `MasterID` varchar(255) NULL,
-  `OrderID` varchar(255) NULL,
-  `OrderCode` varchar(255) NULL,
-  `OrderType` int NULL,
-  `PayFee` varchar(255) NULL,
-  `FeeRate` varchar(255) NULL,
-  `PayMode` int NULL,
-  `ShopName` varchar(255) NULL,
-  `CompCode` varchar(255) NULL,
-  `QuickPayLogID` varchar(255) NULL,
-  `CientID` varchar(255) NULL,
-  `StrAmmount` varchar(255) NULL,
-  `PayType` varchar(255) NULL,
-  `PayTime` varchar(255) NULL,
-  `CreateTime` varchar(255) NULL,
-  `ReturnCode` varchar(255) NULL,
-  `DetailErrorCode` text NULL,
-  `DetailErrorDesc` text NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_qyb_database` (
   `Id` int NOT NULL AUTO_INCREMENT,
   PRIMARY KEY (`Id`)
@@ -532,16 +666,6 @@ CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
 CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Permissions` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `IsPermanent` tinyint unsigned NULL,
-  `AgentId` varchar(255) NULL,
-  `IsDelete` int NULL,
-  `PassDate` bigint NULL,
-  `CompId` int NULL,
-  `CreateTime` bigint NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log_detail` (
@@ -690,28 +814,6 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_authorizer` (
   `user_version` varchar(255) NULL,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_template` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `Name` varchar(255) NULL,
-  `TemplateUrl` text NULL,
-  `ImgUrl` text NULL,
-  `UseNum` int NULL,
-  `PreviewUrl` text NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_template_class` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `ClassName` varchar(255) NULL,
-  `Sort` int NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_smstemp_apply` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `CompID` int NULL,
-  `TempCode` int NULL,
-  `State` tinyint unsigned NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_successful_case` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Title` varchar(255) NULL,
@@ -741,12 +843,6 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_version_datainfo` (
   `Id` int NOT NULL AUTO_INCREMENT,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_wx_authorizer` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `InfoType` text NULL,
-  `CompID` int NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_authorizer` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `InfoType` text NULL,
@@ -757,16 +853,6 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_platform_config_official` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `StoreManagement` int NULL,
   `AgentTag` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_wxmall_prepayment_log` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `OutTradeNo` varchar(255) NULL,
-  `CompID` int NULL,
-  `BillCode` varchar(255) NULL,
-  `MemID` varchar(255) NULL,
-  `OpenID` varchar(255) NULL,
-  `Detail` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_wxserviceplatfrom_order_log` (
