@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214004612 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214005627 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -368,6 +368,7 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_version` (
   `VersionRemark` text NULL,
   `IsSelfReg` int NULL,
   `VersionFlag` int NULL,
+  `DataID` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_version_module` (
@@ -841,6 +842,8 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_version_cashier_menu` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_version_datainfo` (
   `Id` int NOT NULL AUTO_INCREMENT,
+  `DataName` varchar(255) NULL,
+  `DataValue` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_authorizer` (
@@ -860,4 +863,13 @@ CREATE TABLE IF NOT EXISTS `tbl_wxserviceplatfrom_order_log` (
   `OrderId` varchar(255) NULL,
   `EventId` int NULL,
   PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- the common dictionary (WelrelixCommonWriteConnStr) CompService reads the authorising companies of the
+-- official-account platforms from (label WelrelixMemCloudCompID / MemjiujiuCompID)
+CREATE TABLE IF NOT EXISTS `system_dict_data` (
+  `id` bigint NOT NULL AUTO_INCREMENT,
+  `label` varchar(100) NULL,
+  `value` varchar(100) NULL,
+  `status` tinyint NOT NULL DEFAULT 0,
+  PRIMARY KEY (`id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
