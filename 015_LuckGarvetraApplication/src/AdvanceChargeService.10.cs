@@ -2,22 +2,15 @@ using Dapper;
 using Luck.Common.Core;
 using Luck.Server.Application;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Report.IReportManage;
-using Luck.Garvetra.Data.ReportManage;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Enums;
-using Luck.Garvetra.Domain.Enums.WeixinSubShopEnum;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Shop;
-using Luck.Garvetra.Linq;
 using Luck.Garvetra.LogStrategy;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using all = Luck.Common.Extensions;
-using LMT = Luck.Garvetra.Core.LogManagementType;
 
 namespace Luck.Garvetra.Application
 {

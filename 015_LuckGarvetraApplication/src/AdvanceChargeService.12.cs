@@ -3,7 +3,6 @@ using Luck.Server.DTO;
 using Luck.Server.Domain;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
-using Luck.Garvetra.Application.RequestPars.CountCards;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
@@ -14,13 +13,11 @@ using System.Linq;
 using System.Text;
 using Luck.Common.Utility;
 using System.Data;
-using Luck.Aliyun.SMS;
 using System.Data.SqlClient;
 using Luck.Common.Redis;
 using StackExchange.Redis;
 using Luck.Common.Log4Net;
 using MySql.Data.MySqlClient;
-using Luck.Garvetra.Application.RequestPars.MemberCards;
 
 namespace Luck.Garvetra.Application
 {

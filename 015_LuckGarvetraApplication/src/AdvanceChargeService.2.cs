@@ -8,18 +8,11 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using System.Linq;
-using Luck.Garvetra.Application.Common;
 
 namespace Luck.Garvetra.Application
 {
     public partial class AdvanceChargeService:ServiceBase
     {
-        private readonly IReservationOrderRepository _ReservationOrderRepository;
-        private readonly IMemCardRepository _MemCardRepository;
-        private readonly IReservationItemRepository _ReservationItemRepository;
-        private readonly IGoodsInfoRepository _GoodsInfoRepository;
-        private readonly IGoodsClassRepository _GoodsClassRepository;
-        private readonly IGoodsTimeRuleRepository _GoodsTimeRuleRepository;
 
         /// <summary>
         /// Records deposit payments against a reservation order, moves it to ToBook and

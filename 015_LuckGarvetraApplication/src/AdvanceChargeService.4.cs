@@ -6,8 +6,6 @@ using Luck.Garvetra.Data.Enums;
 using Luck.Common.Core;
 using Luck.Common.Utility;
 using Luck.Common.Extensions;
-using Luck.Common.Pay.DTO;
-using Luck.Common.Pay.Modul;
 using Luck.Server.Application;
 using Luck.Server.DTO;
 using Luck.Garvetra.Core;

@@ -21,7 +21,6 @@ using Luck.Common.Extensions;
 using Luck.Common.Pay;
 using Luck.Utils.Printer;
 using System.Data.Entity;
-using OrderService = Luck.Garvetra.Application.OrderService;
 
 namespace Luck.Garvetra.Application
 {

@@ -12,11 +12,8 @@ using Luck.Common.Utility;
 
 namespace Luck.Garvetra.Application
 {
-    public class AdvanceChargeService : ServiceBase
+    public partial class AdvanceChargeService : ServiceBase
     {
-        private readonly IReservationOrderRepository _ReservationOrderRepository;//预约订单信息
-        private readonly IMemCardRepository _MemCardRepository;//会员信息
-        protected readonly IWxMemberRepository _WxMemberRepository; //会员-微信用表
 
         public ToResultJson CheckAppointmentOrderTemp(int orderType, string dataStr, string openID, decimal payMoney, out decimal orderTempPrice, bool isWechat = true)
         {

@@ -10,18 +10,11 @@ using Luck.Garvetra.DTO;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Common.Page;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Redis;
-using CacheResultType = Luck.Common.Redis.CacheResultType;
-using Luck.Garvetra.Cache;
-using Luck.Garvetra.DTO.Wechat.WechatMerchant;
 using Luck.Weixin.DTO;
-using Luck.Garvetra.Application.ThirdParty;
-using Luck.Aliyun.SMS;
-using Luck.Garvetra.Application.PrintUtility;
 
 namespace Luck.Garvetra.Application
 {

@@ -1,5 +1,4 @@
 using System;
-using Aop.Api.Domain;
 using Aop.Api.Request;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;

@@ -1,10 +1,5 @@
-using AlipaySDKNet.Business;
 using Jiguang.JPush.Model;
-using Luck.Pay.Common;
-using Luck.Pay.Domain.Entities;
-using Luck.Pay.Domain.Interface;
 using Luck.Server.Application;
-using Luck.Tuya.IOT;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data.Enums;
@@ -16,40 +11,15 @@ using Luck.Common.Extensions;
 using Luck.Garvetra.SMS;
 using Luck.Weixin;
 using Luck.Weixin.Application;
-using Luck.Weixin.Common;
 using Luck.Weixin.DTO;
-using Luck.Weixin.DTO.Card;
-using Luck.Weixin.DTO.DataCube;
-using Luck.Weixin.DTO.DataCube.AccounTyPeisTribution;
-using Luck.Weixin.DTO.DataCube.ArticleAnalytics;
-using Luck.Weixin.DTO.DataCube.UserAnalysis;
-using Luck.Weixin.DTO.Weixin;
-using Luck.Weixin.DTO.Weixin.Card.ConsumeCard;
-using Luck.Weixin.DTO.Weixin.Coupon.Create;
-using Luck.Weixin.DTO.Weixin.Coupon.Get;
-using Luck.Weixin.DTO.Weixin.Coupon.Model;
-using Luck.Weixin.DTO.Weixin.Coupon.Update;
-using Luck.Weixin.DTO.Weixin.Product;
-using Luck.Weixin.DTO.Weixin.UserTag;
-using Luck.Weixin.DTO.Weixin.WxPay;
-using Luck.Weixin.DTO.Weixin.WXWriteOff;
-using Luck.Weixin.Framework;
-using Luck.Weixin.OpenSdk;
-using Luck.Weixin.Service;
-using Luck.Weixin.Service.Service.Weixin;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Microsoft.JScript;
-using JPushBody = Luck.Garvetra.Domain.Entities.JPushBody;
 using Luck.Common.Log4Net;
-using Luck.Common.Utility.XService;
 using Omu.ValueInjecter;
 using System.Collections;
-using EmitMapper.Utils;
 using System.Drawing;
-using QRCoder;
 using Luck.Garvetra.LogStrategy.MySql;
 using Luck.Utils.Printer;
 using Luck.Common.Utility;
@@ -60,12 +30,8 @@ namespace Luck.Garvetra.Application
     /// Builds and sends the member text-message notices. Each SMSSend overload fills placeholder
     /// pairs for one template key and sends only when that template exists and IsAble is 1.
     /// </summary>
-    public class BusinessService : ServiceBase
+    public partial class BusinessService : ServiceBase
     {
-        private SysArgumentsDto _SysArguments;
-        protected readonly IOrderDetailRepository _OrderDetailRepository;
-        protected readonly IMemberCountCardRepository _MemberCountCardRepository;
-        protected readonly IOilsOrderDetailRepository _OilsOrderDetailRepository;
 
 
 

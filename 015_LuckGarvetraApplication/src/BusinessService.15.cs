@@ -2,7 +2,6 @@ using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Server.Application;
 using Luck.Server.DTO;
-using Luck.Server.Utility;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using System;
@@ -12,7 +11,6 @@ using System.Web;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using System.Collections.Generic;
-using Luck.Garvetra.Application.OrderDend;
 
 namespace Luck.Garvetra.Application
 {

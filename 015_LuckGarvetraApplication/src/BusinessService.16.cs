@@ -1,19 +1,15 @@
 using Luck.Common.Extensions;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Dapper.UnitOfWork;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.SMS;
 using Luck.Server.Domain;
-using Luck.Aliyun.SMS;
 using Newtonsoft.Json;
 using System.Linq;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Common.Core;
 using System.Web;
-using Luck.Aliyun.SMS.Request;
-using Luck.Garvetra.CacheStrategy.Enum;
 using Luck.Server.Application;
 using MySql.Data.MySqlClient;
 

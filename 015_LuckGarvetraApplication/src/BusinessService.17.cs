@@ -1,4 +1,3 @@
-using Luck.Aliyun.SMS;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
@@ -15,11 +14,7 @@ using System.Web;
 using Luck.Weixin.Application;
 using Luck.Weixin.DTO;
 using Luck.Garvetra.NPOI;
-using Luck.Weixin.DTO.EntityDTO;
-using Luck.Weixin.DTO.InputDTO;
-using Luck.Weixin.DTO.OutputDTO;
 using Newtonsoft.Json;
-using Luck.Garvetra.Domain.Helper;
 using System.Globalization;
 
 namespace Luck.Garvetra.Application

@@ -23,36 +23,29 @@ namespace Luck.Garvetra.Application
         /// <summary>
         /// 优惠券数据访问接口
         /// </summary>
-        protected readonly IConponInfoRepository _ConponInfoRepository;
         /// <summary>
         /// 畅饮卡项目数据访问接口
         /// </summary>
-        protected readonly IGoodsInfoRepository _GoodsCountComboInfoRepository;
 
         /// <summary>
         /// 会员充次数据访问接口
         /// </summary>
-        protected readonly IMemberCountCardRepository _MemberCountCardRepository;
 
         /// <summary>
         /// 会员充次变更数据访问接口
         /// </summary>
-        protected readonly IMemberCountChangeLogRepository _MemberCountChangeLogRepository;
 
         /// <summary>
         /// 会员等级数据访问接口
         /// </summary>
-        protected readonly IMemberLevelRepository _MemberLevelRepository;
 
         /// <summary>
         /// 会员升降数据访问接口
         /// </summary>
-        protected readonly IMemberLevelUpgradeRepository _MemberLevelUpgradeRepository;
 
         /// <summary>
         /// 商品门店设置数据访问接口
         /// </summary>
-        protected readonly IGoodsShopSettingRepository _GoodsShopSettingRepository;
         #endregion
 
         #region 会员升级

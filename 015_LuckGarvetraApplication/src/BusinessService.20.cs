@@ -3,7 +3,6 @@ using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Weixin.DTO.Result;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,18 +14,13 @@ using Omu.ValueInjecter.Injections;
 using Omu.ValueInjecter;
 using Luck.Common.Redis;
 using Luck.Common.Core;
-using Luck.Common.Utility.Serialize;
 
 namespace Luck.Garvetra.Application
 {
-    public class BusinessService : ServiceBase
+    public partial class BusinessService : ServiceBase
     {
         #region 领域仓储
 
-        protected readonly IOrderPaymentRepository _OrderPaymentRepository;
-        protected readonly GarvetraDapperHelper _GarvetraDapperWriteHelper;
-        protected readonly IHeadquartersFinancialSettlementRepository _HeadquartersFinancialSettlementRepository;
-        protected readonly IMemberBalanceChangesrecordRepository _MemberBalanceChangesrecordRepository;
         #endregion
 
         /// <summary>

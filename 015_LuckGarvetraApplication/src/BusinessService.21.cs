@@ -1,22 +1,13 @@
 using Dapper;
-using Dianzhu.Model;
-using EntityFramework.Extensions;
-using iTextSharp.text;
 using log4net;
-using Luck.Aliyun.AliPay.Enum;
-using Luck.Aliyun.OSS;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
-using Luck.Utils.Caching;
 using Luck.Utils.Printer;
-using Luck.Garvetra.Application.DTO;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Enums;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.LogStrategy.MySql.Model;
 using Luck.Garvetra.SMS;
 using System;
 using System.ComponentModel.Design;
@@ -25,11 +16,9 @@ using System.Linq;
 using System.Linq.Expressions;
 using Luck.Utils.Printer;
 using Luck.Garvetra.Data.Enums;
-using Msg = Luck.Garvetra.Domain.Entities.Msg;
 using Newtonsoft.Json;
 using NPOI.SS.Formula.Functions;
 using Luck.Common.Utility;
-using Luck.Garvetra.Application.Libraries;
 using System.Drawing.Drawing2D;
 namespace Luck.Garvetra.Application
 {

@@ -1,30 +1,17 @@
-using AlipaySDKNet.Domain;
 using Luck.Common.Core;
-using Luck.Common.InvokeStrategy;
 using Luck.Common.Log4Net;
 using Luck.Common.Pay;
-using Luck.Server.Dapper;
 using Luck.Server.Application;
-using Luck.Server.Core;
 using Luck.Server.Domain;
 using Luck.Server.Domain.Entities;
 using Luck.Server.DTO;
-using Luck.Server.QueryStack;
 using Luck.Garvetra.Application;
-using Luck.Garvetra.Application.Job;
-using Luck.Garvetra.Application.Job.Interface;
-using Luck.Garvetra.Application.QueryStack;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Entities.Device;
-using Luck.Garvetra.Domain.Entities.KingDee.DTO;
-using Luck.Garvetra.Domain.Entities.KingDee.Response;
-using Luck.Garvetra.Domain.InvokeStrategy;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.LogStrategy.MySql;
-using Luck.Weixin.DTO.QueryStack;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
@@ -33,15 +20,12 @@ using System.Web;
 using System.Configuration;
 using System.Text;
 using System.Security.Cryptography;
-using Luck.Aliyun.SMS;
 using Luck.Common.Redis;
 using Luck.Common.Extensions;
 using StackExchange.Redis;
 using Luck.Utils.Printer;
-using Luck.TuyaIoT.DeviceData;
 using Luck.Common.Utility;
 using Luck.Common.Couponsync;
-using Luck.Common.Couponsync.WebServiceClient;
 
 namespace Luck.Garvetra.Application
 {

@@ -13,12 +13,10 @@ using Luck.Garvetra.Data.Enums;
 using Luck.Common.Extensions;
 using Luck.Server.Application;
 using System.Transactions;
-using Luck.TuyaIoT.DTO;
 using Luck.Server.DTO;
 using Luck.TuyaIoT;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Common.Redis;
-using Luck.TuyaIoT.Entity;
 namespace Luck.Garvetra.Application
 {
     public partial class BusinessService : ServiceBase

@@ -7,7 +7,6 @@ using Luck.Utils.Printer;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.IRepositories;
 using Luck.Garvetra.DTO;
 using Newtonsoft.Json;
 using System;

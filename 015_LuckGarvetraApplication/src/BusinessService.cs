@@ -1,57 +1,21 @@
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Data.Staff;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.Entity;
 using Luck.Garvetra.Domain.IRepository;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Member;
 using Luck.Garvetra.DTO.Order;
-using Luck.Garvetra.DTO.SysConfig;
 using Luck.Garvetra.LogStrategy;
 using Luck.Common.Core;
 using Luck.Common.Log4Net;
-using Luck.Garvetra.DTO.MiniApps;
 using Luck.Common.Redis;
-using Luck.Common.Utility.CustomException;
-using Luck.Server.Application.Business;
-using Luck.Garvetra.DTO.Data;
 
 using Luck.Common.Utility;
 using Luck.Common.Extensions;
-using Luck.Garvetra.DTO.CardPackageSettlement;
-using Luck.Garvetra.DTO.RestaurantOrder;
 using Luck.Garvetra.DTO.Goods;
-using Luck.Garvetra.DTO.Activity;
-using Luck.Garvetra.DTO.Combo;
-using Luck.Garvetra.DTO.Common;
 using Luck.Server.DTO;
-using Luck.Garvetra.DTO.StaffInfo;
-using Luck.Garvetra.DTO.Award;
-using Luck.Garvetra.DTO.Shop;
-using Luck.Garvetra.DTO.Oils;
-using Luck.Garvetra.LogStrategy.Models;
 using Luck.Garvetra.DTO.Reservation;
-using Luck.Garvetra.DTO.VenueManager;
-using Luck.Garvetra.DTO.MpShopping;
-using Luck.Garvetra.Core.Helpers;
-using Luck.Garvetra.DTO.SellingCard;
-using Luck.Garvetra.DTO.DaughterCard;
-using Luck.Garvetra.DTO.OrderTaskQueue;
-using Luck.Garvetra.DTO.Business;
-using Luck.Garvetra.DTO.MpGroupBuying;
-using Luck.Server.Domain.RecurringJob;
-using Luck.Garvetra.DTO.SmallMarketing;
 
-using Luck.Garvetra.Data.Common;
 using Luck.Server.Domain;
-using Luck.Garvetra.DTO.Printer;
-using Luck.Garvetra.Data.Web;
-using Luck.Garvetra.DTO.GiftCard;
-using Luck.Garvetra.DTO.Merchant;
-using Luck.Garvetra.DTO.ConsumerPrizGank;
-using Luck.Garvetra.DTO.ConsumerCreditHealth;
-using Luck.Garvetra.DTO.Terminal;
 
 namespace Luck.Garvetra.Application
 {

@@ -11,7 +11,6 @@ using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Weixin.DTO.Core;
 using IdWorker = Luck.Garvetra.Core.IdWorker;
 using System.Data;
 using Luck.Common.Core;

@@ -11,7 +11,6 @@ using Luck.Garvetra.DTO.Restaurant;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Garvetra.Domain.Repository;
-using Luck.Utils.Printer;
 
 namespace Luck.Garvetra.Application
 {

@@ -12,9 +12,8 @@ using Luck.Garvetra.Domain.Entities;
 
 namespace Luck.Garvetra.Application
 {
-    public class ConponSendLogService : ServiceBase
+    public partial class ConponSendLogService : ServiceBase
     {
-        private GarvetraDapperHelper _GarvetraDapperHelper;
 
         /// <summary>
         /// 通用发送优惠券

@@ -16,7 +16,7 @@ using Luck.Common.Extensions;
 
 namespace Luck.Garvetra.Application
 {
-    public class ConponSendLogService : ServiceBase
+    public partial class ConponSendLogService : ServiceBase
     {
         private readonly IMemCardRepository _MemCardRepository;
         private readonly IConponSendLogRepository _ConponSendLogRepository;

@@ -1,16 +1,12 @@
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
-using Luck.Garvetra.Application.ServiceImpl;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Common.Helpers;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Weixin.Application.WxMiniCodeServiceImpl;
 using Luck.Weixin.DTO;
-using Luck.Weixin.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,3 @@
-using Luck.Aliyun.SMS;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
@@ -15,7 +14,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using Luck.Weixin.Application.OpenApi;
 using Newtonsoft.Json;
 using Omu.ValueInjecter;
 using System;

@@ -6,7 +6,6 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Enums;
 using Luck.Server.Application;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Luck.Common.Core;
-using Luck.Garvetra.AppCode;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;

@@ -1,11 +1,7 @@
 using Luck.Common.Utility;
 using Luck.Server.Domain.Entities;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.Main;
-using Luck.Garvetra.Domain.Repositories;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Request;
-using Luck.Garvetra.DTO.Request.ServiceModel;
 using Luck.Garvetra.Domain.Entities;
 using System;
 using System.Collections.Generic;
@@ -13,38 +9,24 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Web;
 using Luck.Common.Pay;
-using Luck.Garvetra.DTO.Request.ServiceModel.RechargeCallback;
 using Luck.Weixin.Application;
 using Luck.TuyaIoT;
-using Luck.TuyaIoT.TuyaIoTApiSDK;
-using Luck.TuyaIoT.TuyaIoTApiSDK.Entity;
-using Luck.Common.Log;
 using System.Runtime.Remoting.Messaging;
 using Luck.Common.Redis;
-using Luck.Garvetra.DTO.Application;
-using StackExchange.Redis.Extensions.Core;
-using RedisExtensions = Luck.Common.Redis.RedisExtensions;
 using Luck.Server.Application;
-using AlipaySDKNet.StandardSDK.Util;
 using Newtonsoft.Json;
 using StackExchange.Redis;
-using Luck.Server.Application.Services;
-using Luck.Garvetra.Application.Services;
 using MySql.Data;
 using System.Drawing.Printing;
 using Luck.Common.Core;
 
 namespace Luck.Garvetra.Application
 {
-    public class DataStatisticsService: ServiceBase
+    public partial class DataStatisticsService: ServiceBase
     {
-        protected readonly IOrderLogRepository _OrderLogRepository;
 
-        protected readonly IOrderPaymentRepository _OrderPaymentRepository;
 
-        protected readonly IMemCardRepository _MemCardRepository;
 
-        protected readonly GarvetraDapperHelper _GarvetraDapperHelper;
 
         private DailyConsumeStatisticsDto GetDailyConsumeStatisticsByDate(long _ST, long _ET,
             string shopId, string userId,Dictionary<string,string> payments,int searchType=0)

@@ -113,11 +113,6 @@ namespace Luck.Garvetra.Application
             }
             return res;
         }
-        private static string EscapeSqlValue(string value)
-        {
-            // Null and empty strings are passed through unchanged.
-            return string.IsNullOrEmpty(value) ? value : MySqlHelper.EscapeString(value);
-        }
         private DailyTotalInComeStatisticsDto GetPerformanceTotalInComeByDate(Int64 _ST, Int64 _ET, string shopId, string userId, Dictionary<string, string> payments)
         {
             DailyTotalInComeStatisticsDto totalInComeRes = new DailyTotalInComeStatisticsDto();

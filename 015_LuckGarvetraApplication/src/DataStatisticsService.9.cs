@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
-using Luck.Garvetra.Domain.Enums;
 
 
 namespace Luck.Garvetra.Application

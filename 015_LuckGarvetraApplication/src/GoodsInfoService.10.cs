@@ -8,7 +8,6 @@ using Luck.Common.Extensions;
 using Luck.Common.Utility;
 
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Basis;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
@@ -21,7 +20,7 @@ namespace Luck.Garvetra.Application
     /// <summary>
     /// 商品管理
     /// </summary>
-    public class GoodsInfoService : ServiceBase
+    public partial class GoodsInfoService : ServiceBase
     {
 
         #region 添加商品 - Create(GoodsInfoInputDto 输入数据对象)

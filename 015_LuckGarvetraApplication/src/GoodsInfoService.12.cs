@@ -1,28 +1,20 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Luck.Garvetra.Core.Enums;
-using Luck.Garvetra.Domain.IRepositories;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
 using Luck.Common.Core;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.Domain.Common;
-using Luck.Garvetra.Core.Extend;
 using Luck.Common.Extensions;
-using Luck.Garvetra.Core.Utils;
-using Luck.Aliyun.SMS;
 using Luck.Garvetra.LogStrategy;
 using Omu.ValueInjecter;
-using Luck.Garvetra.Core.Common;
 using System.IO;
 
 namespace Luck.Garvetra.Application
 {
-    public class GoodsInfoService : ServiceBase
+    public partial class GoodsInfoService : ServiceBase
     {
-        private readonly IGoodsSpecsDetailRepository _GoodsSpecsDetailRepository;
 
         private void BuildSpecs(string goodId, int num, string specsId, string key, string value, List<Domain.Entities.GoodsSpecsKey> keyList, List<Domain.Entities.GoodsSpecsValue> valueList, List<GoodsSpecsDetailDto> gsdList, List<GoodsSpecsListDto> gslList, List<Domain.Entities.GoodsSpecsList> listList)
         {

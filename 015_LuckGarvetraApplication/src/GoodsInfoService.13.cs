@@ -8,7 +8,6 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.CacheStrategy;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Home;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 

@@ -1,5 +1,4 @@
 using EmitMapper;
-using EmitMapper.MappingConfiguration;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;

@@ -2,24 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Common;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.DTO;
 using System.Data.SqlClient;
 using System.Linq.Expressions;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Common;
-using Luck.Common.Core.QueryObject;
-using Luck.Common.Core.Dapper;
-using Luck.Garvetra.Data.Common.Dapper;
 using Luck.Common.Utility;
 using Luck.Garvetra.NPOI;
 using System.Transactions;
-using Luck.Garvetra.Data.NativeQuery;
 using System.Data;
 using Newtonsoft.Json;
-using Luck.Garvetra.DTO.QueryParameter;
 using Luck.Common.Extensions;
 
 namespace Luck.Garvetra.Application

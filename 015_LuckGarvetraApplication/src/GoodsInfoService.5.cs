@@ -4,7 +4,6 @@ using System.Linq;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Domain.DomainService;
 using Luck.Garvetra.DTO;
 using System.Linq.Expressions;
 using Luck.Common.Redis;

@@ -14,13 +14,9 @@ namespace Luck.Garvetra.Application
     /// <summary>
     /// 商品管理
     /// </summary>
-    public class GoodsInfoService : ServiceBase
+    public partial class GoodsInfoService : ServiceBase
     {
 
-        private readonly IGoodsSpecsRepository _GoodsSpecsRepository;
-        private readonly GarvetraDapperHelper _GarvetraDapperHelper;
-        private readonly IMPMallShelvesGoodsRepository _MPMallShelvesGoodsRepository;
-        private readonly IGoodsShopSettingRepository _GoodsShopSettingRepository;
         public List<ExportGoodsDto> Export(SearchGoodsDto model, Dictionary<string, string> fileds, string key = "", bool isGift = false)
         {
             int CustomType = 2;

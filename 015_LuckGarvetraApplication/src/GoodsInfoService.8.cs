@@ -272,15 +272,6 @@ namespace Luck.Garvetra.Application
             return result;
         }
 
-        private static string EscapeSqlValue(string value)
-        {
-            if (string.IsNullOrEmpty(value))
-            {
-                return value;
-            }
-            return value.Replace("\\", "\\\\").Replace("'", "''");
-        }
-
         /// <summary>
         /// 导出商品信息（生成执行计划）
         /// </summary>

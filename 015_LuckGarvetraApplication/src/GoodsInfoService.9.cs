@@ -1,17 +1,14 @@
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
-using Luck.Common.Serializing;
 using Luck.Common.Utility;
 using Luck.Server.Domain;
 using Luck.TuyaIoT;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.LogDtos;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Extensions;
 using Luck.Garvetra.LogStrategy.MySql;
 using MySql.Data.MySqlClient;
 using Omu.ValueInjecter;
@@ -20,14 +17,11 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Text;
-using static Luck.Garvetra.Data.Enums.GlobalEnumHelper;
-using Attribute = Luck.Garvetra.Domain.Entities.FormAttribute;
 
 namespace Luck.Garvetra.Application
 {
   public partial class GoodsInfoService : ServiceBase
   {
-    private readonly IGoodsClassRepository _GoodsClassRepository;
     /// <summary>
     /// 获取改价商品
     /// </summary>

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Luck.Garvetra.Domain.Entities;
-using static Luck.Common.Enum.Enums;
 
 namespace Luck.Garvetra.Application
 {

@@ -7,7 +7,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.AliMiniProgram;
 using Luck.Garvetra.SMS;
 using System;
 using System.Collections.Generic;

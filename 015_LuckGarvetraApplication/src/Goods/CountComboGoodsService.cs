@@ -1,4 +1,3 @@
-using Luck.Garvetra.Application.FirstPurchaseRewards.Queries.Dtos;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;

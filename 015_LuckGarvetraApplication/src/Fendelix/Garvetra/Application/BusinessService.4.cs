@@ -1,92 +1,35 @@
-using AlipaySDKNet.Api;
 using Jiguang.JPush;
-using Luck.Aliyun.SMS;
-using Luck.Common.Caching;
-using Luck.Common.Caching.Factory;
 using Luck.Common.Couponsync;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
-using Luck.Common.Messages;
 using Luck.Common.Pay;
 using Luck.Common.Redis;
-using Luck.Common.Tasks;
-using Luck.Common.UnityOfWork;
 using Luck.Common.Utility;
-using Luck.Server.API.Client;
 using Luck.Server.Application;
 using Luck.Utils.Printer;
-using Luck.Garvetra.Application.ExpressDataMessageService;
-using Luck.Garvetra.Application.Statistic;
-using Luck.Garvetra.Application.Statistic.Employee;
-using Luck.Garvetra.Application.Util;
-using Luck.Garvetra.CacheKeyStrategy;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Enums;
-using Luck.Garvetra.Core.Enums.CouponPayFor;
-using Luck.Garvetra.Core.Messages;
-using Luck.Garvetra.Data.UnitOfWork;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.DTO;
-using Luck.Garvetra.Domain.DTO.CardsDataMessage;
-using Luck.Garvetra.Domain.DTO.CrossShop;
-using Luck.Garvetra.Domain.DTO.Distributor;
-using Luck.Garvetra.Domain.DTO.ExpressDataMessage;
-using Luck.Garvetra.Domain.DTO.GiftsDataMessage;
-using Luck.Garvetra.Domain.DTO.KPIStatistic;
-using Luck.Garvetra.Domain.DTO.ReceiptDataMessage;
-using Luck.Garvetra.Domain.DTO.Spell;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Service;
-using Luck.Garvetra.Domain.Service.CarWashInterface;
-using Luck.Garvetra.Domain.Service.ERPInterface;
-using Luck.Garvetra.Domain.Service.FoodcInterface;
-using Luck.Garvetra.Domain.Service.MemberInterface;
-using Luck.Garvetra.Domain.Service.OperateLog;
-using Luck.Garvetra.Domain.Service.YaoDianInterface;
-using Luck.Garvetra.DTO.Model.Payment;
-using Luck.Garvetra.IntegratedAuthorization.Application;
-using Luck.Garvetra.IntegratedAuthorization.Infrastructure.Client;
 using Luck.Garvetra.LogStrategy.MySql;
-using Luck.Garvetra.NPOIExport;
 using Luck.Garvetra.SMS;
 using Luck.Weixin.Application;
-using Luck.Weixin.Common.WeixinException;
 using Luck.Weixin.DTO;
-using Luck.Weixin.DTO.Message;
-using Luck.Weixin.DTO.TemplateMessage;
-using Luck.Weixin.DTO.TemplateMessage.Coupon;
-using Luck.Weixin.DTO.TemplateMessage.FellChick;
-using Luck.Weixin.DTO.TemplateMessage.Group;
-using Luck.Weixin.DTO.TemplateMessage.TimesCard;
-using Luck.Weixin.Entities.Model.Customer;
-using Luck.Weixin.Entities.Model.General;
-using Luck.Weixin.Entities.Model.Group;
-using Luck.Weixin.Entities.Model.Message;
-using Luck.Weixin.Entities.Model.PointOrder;
-using Luck.Weixin.Entities.Model.Project;
-using Luck.Weixin.Entities.Model.Technician;
-using Luck.Weixin.EntityConversion;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Omu.ValueInjecter;
-using QRCoder;
 using StackExchange.Redis;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Luck.Garvetra.Application.Printer;
-using Luck.Garvetra.CacheStrategy.Redis.MongoRedisPublish;
 
 
 namespace Luck.Garvetra.Application
 {
-    public class BusinessService : ServiceBase
+    public partial class BusinessService : ServiceBase
     {
-        protected readonly IOrderTempAccountLogRepository _OrderTempAccountLogRepository;
-         protected readonly IOrderTempRepository _OrderTempRepository;
 
         /// <param name="source">2020-4-13 添加下单来源参数 20:手机 30:pc</param>
         /// <param name="IsCheckOrderTemp">是否检查下单数据确保正确性</param>

@@ -10,22 +10,13 @@ using Luck.Garvetra.Core;
 using Luck.Common.Utility;
 using Luck.Server.DTO;
 using Luck.Garvetra.Domain.Repository;
-using Luck.Common.Pay.Alipay;
-using Luck.Common.Pay.Alipay.Business;
-using Luck.Common.Pay.Weixin;
 using Luck.Common.Pay;
 using System.Transactions;
 using Luck.Utils;
 using NPOI.SS.Util;
-using Luck.Garvetra.Domain.Entity;
-using Luck.TuyaIoT.Models;
 using Luck.Garvetra.SMS;
 using Luck.Weixin.DTO;
-using Luck.Garvetra.Domain.Enums;
-using Luck.Garvetra.Core.Enums;
-using Luck.Garvetra.Application.Member;
 using Luck.Garvetra.Domain.Repository.Restaurant;
-using Luck.Garvetra.Application.SelfPaySetting;
 using Luck.Garvetra.Application.Goods;
 
 namespace Luck.Garvetra.Application

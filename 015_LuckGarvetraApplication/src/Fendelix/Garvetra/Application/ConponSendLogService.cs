@@ -9,7 +9,6 @@ using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Newtonsoft.Json;
 using Luck.Common.Log4Net;
-using Luck.Garvetra.Data.Dapper;
 using Luck.Weixin.DTO;
 using Luck.Weixin.Application;
 using Luck.Common.Couponsync;
