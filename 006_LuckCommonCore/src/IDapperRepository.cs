@@ -12,6 +12,7 @@ namespace Luck.Common.Core
         MySQL = 1,
         MSSQL = 2,
         MySql = MySQL,
+        MYSQL = MySQL,
         SqlServer = MSSQL
     }
     public interface IDapperRepository

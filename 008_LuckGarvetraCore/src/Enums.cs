@@ -18,7 +18,12 @@ namespace Luck.Garvetra.Core
         Insert = Add,
         Remove = Delete,
         Update = Edit,
-        Modify = Edit
+        Modify = Edit,
+        ADD = Add,
+        DELETE = Delete,
+        UPDATE = Edit,
+        EditData = Edit,
+        DelData = Delete
     }
 
     /// <summary>

@@ -36,6 +36,12 @@ namespace Luck.Garvetra.Core
             this.status = 0;
         }
 
+        /// <summary>Only the status: 1 success, 0 refused.</summary>
+        public ToResultJson(int status)
+        {
+            this.status = status;
+        }
+
         public ToResultJson(int status, string code)
         {
             this.status = status;

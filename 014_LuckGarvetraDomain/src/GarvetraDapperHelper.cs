@@ -34,9 +34,9 @@ namespace Luck.Garvetra.Domain
             _DapperRepository = GetDapperRepository(connectionString);
         }
 
-        public GarvetraDapperHelper(DatabaseType dbType, string connectionString)
+        public GarvetraDapperHelper(DatabaseType dbType, string ConnectString)
         {
-            _DapperRepository = GetDapperRepository(dbType, connectionString);
+            _DapperRepository = GetDapperRepository(dbType, ConnectString);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Data.Entity;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Data.Transaction;
 using Luck.Garvetra.Core;
 using EmitMapper;
 using Luck.Garvetra.DTO;

@@ -4,28 +4,19 @@ using System.Data;
 using System.Linq;
 using Dapper;
 using Luck.Garvetra.Domain.Entities;
-using Luck.WeixinJSSDK;
 using Omu.ValueInjecter;
 using Luck.Common.Utility;
-using Luck.MySql.FrameWork;
 using Luck.Garvetra.Data;
 using Luck.Weixin.Application;
-using Luck.Weixin.Application.Base;
-using Luck.Aliyun.SMS;
 using Luck.Common.Extensions;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Pay;
 using Newtonsoft.Json;
-using Luck.Aliyun.SMS.Modle;
 using Luck.Garvetra.DTO;
 using Luck.Weixin.DTO;
 using Luck.Common.Core;
 using Luck.Server.Domain.Entities;
 using Luck.Utils.Printer;
 using Luck.Garvetra.CacheStrategy.Redis;
-using Luck.WeixinJSSDK.MessageTemplate;
-using Luck.WeixinJSSDK.MessageHandler;
-using Luck.Common.Utility.Logs;
 using Luck.Common.Log4Net;
 using Luck.Common.Redis;
 using Luck.Garvetra.Domain;
@@ -34,7 +25,6 @@ using Luck.TuyaIoT;
 using Luck.Garvetra.SMS;
 using Luck.Common.Couponsync;
 using Luck.Server.Application;
-using Luck.Garvetra.CacheStrategy.Cluster;
 namespace Luck.Garvetra.Application
 {
     public partial class OilsOrderService : BusinessService

@@ -6,11 +6,8 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Common.Utility;
 using Luck.Garvetra.Data.Enums;
-using Luck.Garvetra.Data.Helpers;
 using Luck.Common.Extensions;
-using Luck.Common.Pay.DTO;
 using Luck.Utils.Printer;
-using Luck.Utils.Printer.BaiWang;
 using Newtonsoft.Json;
 using Luck.Common.Log4Net;
 using Luck.Common.Core;
@@ -25,11 +22,8 @@ using QRCoder;
 using Luck.Common.Couponsync;
 using Luck.Server.Domain.Entities;
 using Luck.Garvetra.Data;
-using Luck.Common.Extensions.PayNoticeTemplate;
 using Omu.ValueInjecter;
 using Luck.Common.Pay;
-using Luck.Garvetra.DTO.Garvetra;
-using Luck.Garvetra.DTO.Ding;
 
 namespace Luck.Garvetra.Application
 {

@@ -2,16 +2,12 @@ using Luck.Common.Core;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using Luck.Server.Application;
-using Luck.Server.Application.Interface;
 using Luck.Server.Domain.Entities;
-using Luck.Garvetra.Application.Interface;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Enums;
-using Luck.Weixin.Application.Interface;
 using LinqUtility = Luck.Common.Utility.LinqUtility;
 
 namespace Luck.Garvetra.Application

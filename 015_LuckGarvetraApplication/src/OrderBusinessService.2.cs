@@ -1,10 +1,7 @@
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
-using Luck.Common.Redis.Interface;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Container;
-using Luck.Garvetra.Data.DapperExtensions;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;

@@ -8,7 +8,6 @@ using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Server.Domain.Entities;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.exceptions;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Common.Log4Net;

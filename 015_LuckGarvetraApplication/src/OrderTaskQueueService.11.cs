@@ -7,15 +7,11 @@ using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Server.DTO;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.CrossCutting.Logging;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using System.Data;
-using Luck.Garvetra.Application.Tuya.Request;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.Lib;
-using Luck.Garvetra.Domain.Entities.Staff;
 using static Luck.Common.Core.EnumexTension;
 
 namespace Luck.Garvetra.Application

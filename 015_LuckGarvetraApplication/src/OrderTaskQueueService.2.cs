@@ -9,15 +9,10 @@ using Luck.Common.Utility;
 using Luck.Garvetra.CacheStrategy;
 using Luck.Server.DTO;
 using Luck.Garvetra.Data;
-using Luck.Weixin.DTO.Messages;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Drawing;
-using Luck.Weixin.DTO.Consts;
-using Luck.Server.DTO.Consts;
-using Luck.Garvetra.CacheStrategy.WorkContext;
 using Newtonsoft.Json;
-using Luck.Garvetra.Core.OutputModels;
 
 namespace Luck.Garvetra.Application
 {

@@ -1,6 +1,5 @@
 using Luck.Common.Core;
 using Luck.Common.Utility;
-using Luck.Garvetra.Application.Service;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Data.Enums;

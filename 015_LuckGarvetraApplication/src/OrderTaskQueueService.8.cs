@@ -1,10 +1,8 @@
 using Dapper;
-using Luck.Aliyun.SMS;
 using Luck.Common.Utility;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Core;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.LogStrategy.MySql;

@@ -1,26 +1,17 @@
 namespace Luck.Garvetra.Application
 {
-    using Data.Enums;
-    using Domain.Entities;
-    using DTO;
     using System.Collections.Generic;
     using System.Linq;
     using Luck.Garvetra.Core;
-    using Luck.Garvetra.Core.Exceptions;
     using Luck.Common.Log4Net;
-    using Luck.Garvetra.DTO.Weixin;
     using Luck.Common.Extensions;
     using Luck.Common.Utility;
     using System.Web.UI.WebControls;
-    using Models;
     using Luck.Common.Pay;
     using Luck.Garvetra.Data;
     using Luck.Common.Redis;
-    using Luck.Garvetra.Data.Utils;
-    using Luck.Common.Pay.Client.Weixin.V2;
     using Luck.Garvetra.CacheStrategy.Redis;
     using Dapper;
-    using Pay;
     using Luck.Common.Couponsync;
 
     /// <summary>

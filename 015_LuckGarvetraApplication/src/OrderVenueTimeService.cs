@@ -8,26 +8,14 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Luck.Garvetra.Data.BusinessObject;
 using Luck.Server.Domain;
 using Luck.Server.DTO;
-using Luck.Server.SoaProxyFactory;
-using Luck.Garvetra.Domain.Validator;
 using Luck.Common.Core;
-using Luck.Garvetra.Domain.Command;
-using Luck.Garvetra.Domain.CommandHandler;
 using Luck.Common.Utility;
-using Luck.Garvetra.Domain.ServiceInterface;
-using Luck.Weixin.DTO.Messages;
 using Luck.Garvetra.Data.Enums;
-using Luck.Garvetra.DTO.RequestModel;
 using Luck.Garvetra.SMS;
 using HttpRequestJson = Luck.Server.DTO.HttpRequestJson;
-using Luck.Garvetra.Data.BusinessObject.VenueType;
-using Luck.Garvetra.DTO.RequestModel.VenueDevice;
-using Luck.Weixin.DTO.TemplateMessages;
 using Luck.Common.Extensions;
-using Luck.Garvetra.Domain.ZeroMQ;
 using System.Web;
 namespace Luck.Garvetra.Application
 {

@@ -2,14 +2,11 @@ using Luck.Common.Extensions;
 using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.BusinessObject;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.IRepository;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.RequestModel;
-using Luck.Garvetra.LogUtils;
 using HttpRequestJson = Luck.Server.DTO.HttpRequestJson;
 using Luck.Weixin.Application;
 using MySql.Data.MySqlClient;
@@ -20,15 +17,10 @@ using System.IO;
 using System.Web;
 using System.Linq;
 using StackExchange.Redis;
-using Luck.Server.Enums;
 using Luck.Server.DTO;
-using Luck.Garvetra.Domain.CommandHandler;
 using Luck.Garvetra.Data.Enums;
 using Luck.Common.Core;
 using Luck.Server.Domain;
-using Luck.Garvetra.Domain.Command;
-using Luck.Garvetra.Domain.ServiceInterface;
-using Luck.Garvetra.Domain.ZeroMQ;
 
 namespace Luck.Garvetra.Application
 {

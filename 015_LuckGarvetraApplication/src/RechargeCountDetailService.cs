@@ -2,7 +2,6 @@ using Luck.Common.Core;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using Luck.Server.Application;
-using Luck.Server.Application.Interface;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;

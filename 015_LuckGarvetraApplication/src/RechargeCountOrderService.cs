@@ -1,6 +1,5 @@
 using Luck.Common.Core;
 using Luck.Server.Application;
-using Luck.Utils.Paging;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Weixin.Application;

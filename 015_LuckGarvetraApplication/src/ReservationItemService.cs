@@ -14,7 +14,6 @@ using Luck.Common.Core;
 using Luck.Common.Utility;
 using Luck.Common.Extensions;
 using Luck.Common.Redis;
-using Luck.TuyaIoT.Service;
 using System.Web;
 using System.Linq.Expressions;
 using Newtonsoft.Json;

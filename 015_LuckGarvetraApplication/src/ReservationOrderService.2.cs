@@ -11,8 +11,6 @@ using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Garvetra.DTO.Report;
-using Luck.Common.Pay.Ali;
-using Luck.Common.Configuration;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.SMS;

@@ -10,7 +10,7 @@ using Luck.Garvetra.DTO;
 
 namespace Luck.Garvetra.Application
 {
-    public class ReservationOrderService : BusinessService
+    public partial class ReservationOrderService : BusinessService
     {
         public List<ReservationOrderPageOutDto> GetReservationOrderPage(int page, int rows, ReservationOrderSearchDto dto, out int total)
         {

@@ -7,7 +7,6 @@ using Jiguang.JPush.Model;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
-using Luck.Common.ValueInjector;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;

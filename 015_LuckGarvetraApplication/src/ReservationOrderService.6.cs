@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using Luck.Common.Core;
 using Luck.Common.Log4Net;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Classes;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;

@@ -9,7 +9,6 @@ using QRCoder;
 using Newtonsoft.Json;
 using System.Data;
 using Dapper;
-using Luck.TuyaIoT.Quickstart.Model;
 using System.Linq.Expressions;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
@@ -20,8 +19,6 @@ using Luck.Common.Redis;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.SMS;
-using Luck.Garvetra.Domain.Entities.BigData;
-using Luck.Garvetra.Domain.Entities.Biz;
 using Luck.Common.Pay;
 using Luck.Utils.Printer;
 

@@ -6,7 +6,6 @@ using Luck.Common.Redis;
 using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Server.Domain.Entities;
-using Luck.Garvetra.Application.Aspect;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain;

@@ -4,16 +4,12 @@ namespace Luck.Garvetra.Application
     using Luck.Garvetra.Domain.Entities;
     using Luck.Garvetra.Domain.Repository;
     using Luck.Garvetra.Core;
-    using Server.Application;
     using Luck.Garvetra.DTO.Restaurant;
     using System.Collections.Generic;
     using System.Linq;
-    using Server.Domain;
     using Luck.Garvetra.DTO;
-    using Server.DTO;
     using MySql.Data.MySqlClient;
     using System.Data;
-    using Server.DTO.Restaurant;
     
     public partial class RestaurantOrderDetailService : BusinessService
 	{

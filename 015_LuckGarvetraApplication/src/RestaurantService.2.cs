@@ -1,28 +1,16 @@
-using Luck.Aliyun.SMS;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
-using Luck.Common.Extensions.ConstPara;
-using Luck.Common.Extensions.ExceptionExtensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Pay;
 using Luck.Common.Utility;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Analysis;
-using Luck.Garvetra.DTO.Base;
-using Luck.Garvetra.DTO.Common;
-using Luck.Garvetra.DTO.Fan;
-using Luck.Garvetra.DTO.Levels;
 using Luck.Garvetra.DTO.Order;
-using Luck.Garvetra.DTO.Payment;
 using Luck.Garvetra.DTO.Restaurant;
-using Luck.Garvetra.Paycenter;
-using Luck.Garvetra.PaycenterApiClient;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.SMS;
 using Luck.Weixin.Application;
-using Luck.Weixin.DTO.Response.MarketingToolReportDto;
 using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;
@@ -31,16 +19,12 @@ using System.Linq;
 using System.Text;
 using System.Transactions;
 using System.Web;
-using Luck.Common.Extensions.DecimalExtensions;
 using Luck.Garvetra.LogStrategy.MySql;
 using Luck.Garvetra.CacheStrategy.Redis;
-using Luck.Garvetra.DTO.Printcenter;
 using Luck.Utils.Printer;
-using Luck.Garvetra.DTO.Weixin;
 using Newtonsoft.Json;
 using System.IO;
 using Luck.Common.Couponsync;
-using Luck.Garvetra.DTO.Logistics;
 
 namespace Luck.Garvetra.Application
 {

@@ -3,12 +3,12 @@ using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using Luck.Server.Application;
+using Luck.Server.Domain;
 using Luck.Server.Domain.Entities;
 using Luck.Server.Domain.Entities.LuckServer.CompInfo;
 using Luck.Server.DTO;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.Dapper;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
@@ -2158,7 +2158,7 @@ namespace Luck.Garvetra.Application
             try
             {
                 MySqlDapperRepository _MyDapperRepository = new MySqlDapperRepository(_WorkContext.ConnectString);
-                ClientSNLoginLog clientLoginLog = _MyDapperRepository.Single<ClientSNLoginLog>($"select * from tbl_clientsn_login_log where clientSn='{global::MySql.Data.MySqlClient.MySqlHelper.EscapeString(clientsn ?? string.Empty)}' and compId={workContext.CompID} and compCode='{workContext.CompCode}' and shopId='{workContext.ShopID}' order by createTime desc limit 1");
+                ClientSNLoginLog clientLoginLog = _MyDapperRepository.Single<ClientSNLoginLog>($"select * from tbl_clientsn_login_log where clientSn='{(global::MySql.Data.MySqlClient.MySqlHelper.EscapeString(clientsn ?? string.Empty))}' and compId={workContext.CompID} and compCode='{workContext.CompCode}' and shopId='{workContext.ShopID}' order by createTime desc limit 1");
                 if (clientLoginLog == null || string.IsNullOrEmpty(clientLoginLog.id))
                 {
                     clientLoginLog = new ClientSNLoginLog()

@@ -391,7 +391,14 @@ namespace Luck.Garvetra.Data.Enums
         [Description("充值充次提成")]
         IsCount = 3,
         [Description("油品消费提成")]
-        IsOils = 4
+        IsOils = 4,
+        // the staff lists by role name: each picks the staff of its commission type
+        前台 = IsReg,
+        消费 = IsSales,
+        售卡 = IsPay,
+        市场 = IsCount,
+        结算人 = 5,
+        全部员工 = -1
     }
 
     public enum LogicOperators

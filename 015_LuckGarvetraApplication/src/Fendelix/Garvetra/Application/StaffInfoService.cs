@@ -10,7 +10,6 @@ using Luck.Server.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.Dapper;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
