@@ -15,6 +15,9 @@ namespace Luck.Garvetra.Core
         /// </summary>
         public string code { get; set; }
 
+        /// <summary>The code under the name some services set it.</summary>
+        public string errcode { get { return code; } set { code = value; } }
+
         /// <summary>
         /// code解析出来的描述
         /// </summary>

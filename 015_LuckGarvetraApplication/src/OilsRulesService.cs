@@ -8,7 +8,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using LinqUtility = Luck.Common.Utility.LinqUtility;
 
 namespace Luck.Garvetra.Application
 {

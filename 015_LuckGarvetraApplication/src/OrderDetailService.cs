@@ -10,8 +10,6 @@ using Luck.Garvetra.DTO.Order;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using PaymentAlgorithm = Luck.Garvetra.DTO.PaymentAlgorithm;
-using LinqUtility = Luck.Common.Utility.LinqUtility;
 
 namespace Luck.Garvetra.Application
 {

@@ -14,7 +14,6 @@ using Luck.Common.Core;
 using Luck.Common.Utility;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.SMS;
-using HttpRequestJson = Luck.Server.DTO.HttpRequestJson;
 using Luck.Common.Extensions;
 using System.Web;
 namespace Luck.Garvetra.Application

@@ -1,5 +1,4 @@
 using Dapper;
-using EmitMapper.Utils;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
@@ -29,7 +28,6 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
-using static Luck.TuyaIoT.OpenApi.Openapi;
 
 namespace Luck.Garvetra.Application
 {
