@@ -126,7 +126,7 @@ namespace Luck.Garvetra.Application
             return new ToResultJson
             {
                 status = 1,
-                data = new cj<MemberQuickOutDto, List<OrderVenueDetailPartDto>>(memberQuickOutDto, orderVenueDetailPartList)
+                data = new { memberQuickOutDto, orderVenueDetailPartList }
             };
         }
 

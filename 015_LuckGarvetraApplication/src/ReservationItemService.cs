@@ -676,15 +676,15 @@ namespace Luck.Garvetra.Application
             List<string> goodsIdList = PageList.Select(s => s.GoodsID).ToList();
             List<string> goodsClassIdList = new List<string>();
             //服务项目数据
-            List<GoodsInfo> GoodsList = _GoodsRepository.Get(s => goodsIdList.Contains(s.Id), isNoTracking: true);
+            List<GoodsInfo> GoodsList = _GoodsRepository.Get(s => goodsIdList.Contains(s.Id), isUsedRW: true);
             goodsClassIdList = GoodsList.Count > 0 ? GoodsList.Select(s => s.GoodsClass).ToList() : null;
             //商品类型数据
-            List<GoodsClass> goodsClassList = goodsClassIdList != null && goodsClassIdList.Count > 0 ? _GoodsClassRepository.Get(s => goodsClassIdList.Contains(s.Id), isNoTracking: true) : null;
+            List<GoodsClass> goodsClassList = goodsClassIdList != null && goodsClassIdList.Count > 0 ? _GoodsClassRepository.Get(s => goodsClassIdList.Contains(s.Id), isUsedRW: true) : null;
             // Time rules are loaded only for timed products. With no products, goodsIdList becomes
             // null and the rule query's Contains runs on null.
             goodsIdList = GoodsList.Count > 0 ? GoodsList.Where(s => s.GoodsType == 3).Select(r => r.Id).ToList() : null;
             //计时规则数据
-            List<GoodsTimeRule> GoodsTimeRuleList = _GoodsTimeRuleRepository.Get(s => goodsIdList.Contains(s.GoodsID) && s.CompID == this._WorkContext.CompID, isNoTracking: true);
+            List<GoodsTimeRule> GoodsTimeRuleList = _GoodsTimeRuleRepository.Get(s => goodsIdList.Contains(s.GoodsID) && s.CompID == this._WorkContext.CompID, isUsedRW: true);
             //预约项目的区域
             List<RoomRegion> roomRegionList = new List<RoomRegion>();
             //房间集合
@@ -694,7 +694,7 @@ namespace Luck.Garvetra.Application
             if (roomIdList != null && roomIdList.Count > 0)
             {
                 //房间
-                rooomList = _RoomInfoRepository.Get(s => roomIdList.Contains(s.Id), isNoTracking: true).ToList();
+                rooomList = _RoomInfoRepository.Get(s => roomIdList.Contains(s.Id), isUsedRW: true).ToList();
                 if (rooomList != null && rooomList.Count > 0)
                 {
                     //获取房间类型Id集合
@@ -702,7 +702,7 @@ namespace Luck.Garvetra.Application
                     if (roomRegionIdList != null && roomRegionIdList.Count > 0)
                     {
                         //房间类型
-                        roomRegionList = _RoomRegionRepository.Get(s => roomRegionIdList.Contains(s.Id), isNoTracking: true).ToList();
+                        roomRegionList = _RoomRegionRepository.Get(s => roomRegionIdList.Contains(s.Id), isUsedRW: true).ToList();
                     }
                 }
             }
@@ -1597,7 +1597,7 @@ namespace Luck.Garvetra.Application
             List<string> goodsIds = items.Where(p => p.GoodsType == 3).Select(p => p.GoodsID).ToList();
             if (goodsIds != null && goodsIds.Any())
             {
-                goodsTimeRules = _GoodsTimeRuleRepository.Get(p => p.CompID == _WorkContext.CompID && goodsIds.Contains(p.GoodsID), isNoTracking: true);
+                goodsTimeRules = _GoodsTimeRuleRepository.Get(p => p.CompID == _WorkContext.CompID && goodsIds.Contains(p.GoodsID), isUsedRW: true);
             }
             foreach (var item in items)
             {

@@ -6,6 +6,7 @@ using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Core;
+using Omu.ValueInjecter;
 using Luck.Common.Extensions;
 using Newtonsoft.Json;
 

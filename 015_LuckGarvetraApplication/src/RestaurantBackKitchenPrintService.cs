@@ -69,7 +69,7 @@ namespace Luck.Garvetra.Application
         /// </summary>
         /// <param name="orderId"></param>
         /// <returns></returns>
-        public ToResultJson RestaurantBackKitchenPrint(string orderId,string type)
+        public ToResultJson RestaurantBackKitchenPrint(string orderId,string type = "0")
         {
             var order = _GarvetraDapperWriteHelper.Instance.Single<RestaurantOrderLog>(string.Format("select * from tbl_restaurant_order_log where Id='{0}' and CompID={1} ", EscapeSqlValue(orderId),_WorkContext.CompID));
             if (order == null)

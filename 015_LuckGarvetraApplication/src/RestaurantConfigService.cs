@@ -18,7 +18,7 @@ namespace Luck.Garvetra.Application
 
         public RestaurantConfigService(ChainWorkContext _WorkContext) : base(_WorkContext)
         {
-            _IRestaurantConfigRepository = new Repository.RestaurantConfigRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
+            _IRestaurantConfigRepository = new Domain.Repository.RestaurantConfigRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
         }
 
         public ToResultJson Add(RestaurantConfigDto param)

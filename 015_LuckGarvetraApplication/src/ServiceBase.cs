@@ -84,6 +84,14 @@ namespace Luck.Garvetra.Application
 
 
         /// <summary>
+        /// 写入日志: the typed form of CreateLog, for callers that name the logged entity type.
+        /// </summary>
+        public void CreateLog<T>(T oldv, T newv, ActionsType actions, string areaName, string remark = null, byte status = 1) where T : class
+        {
+            CreateLog((object)oldv, (object)newv, actions, areaName, remark, status);
+        }
+
+        /// <summary>
         /// 写入用户操作流水日志
         /// </summary>
         /// <param name="model"></param>

@@ -26,7 +26,7 @@ namespace Luck.Garvetra.Domain.Entities
         public string ShopID { get; set; }
         public int Sort { get; set; }
         public int State { get; set; }
-        public int TimeInterval { get; set; }
+        public decimal TimeInterval { get; set; }
         public string UsedShopID { get; set; }
     }
 }
