@@ -147,7 +147,7 @@ namespace Luck.Garvetra.Application
             toResultJson.status = _UnitOfWork.Commit() ? 1 : 0;
             // The log is written whether or not the commit succeeded. The status byte records the
             // outcome.
-            CreateLog(null, activity, ActionsType.New, I18n.T("优惠活动"), string.Format("新增优惠活动【{0}】", activity.ActName), (byte)toResultJson.status);
+            CreateLog(null, activity, ActionsType.Add, I18n.T("优惠活动"), string.Format("新增优惠活动【{0}】", activity.ActName), (byte)toResultJson.status);
             if (toResultJson.status == 1)
             {
                 //更新缓存  

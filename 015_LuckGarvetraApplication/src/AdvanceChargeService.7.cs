@@ -244,7 +244,7 @@ namespace Luck.Garvetra.Application
                             // external refund cannot be rolled back, so if a later log fails,
                             // refunds already sent remain in place even though nothing is
                             // committed.
-                            CreateLog(null, new { advanceChargeLogItem, memCard, memberAccount }, ActionsType.REFUND, I18n.T("取消预约预在线支付退款"), string.Format(toResultJsonTemp.status == 1 ? "订单在线支付退款成功,{0}" : "订单在线支付退款失败,{0}", toResultJsonTemp.msg), (byte)toResultJsonTemp.status);
+                            CreateLog(null, new { advanceChargeLogItem, memCard, memberAccount }, ActionsType.Add, I18n.T("取消预约预在线支付退款"), string.Format(toResultJsonTemp.status == 1 ? "订单在线支付退款成功,{0}" : "订单在线支付退款失败,{0}", toResultJsonTemp.msg), (byte)toResultJsonTemp.status);
                             if (toResultJsonTemp.status != 1)
                             {
                                 return new ToResultJson(0, "300907", string.Format("订单在线支付退款失败,{0}", toResultJsonTemp.msg));

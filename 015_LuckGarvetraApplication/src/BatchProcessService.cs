@@ -97,7 +97,7 @@ namespace Luck.Garvetra.Application
 
             // The request is logged before the task row is added, so a failed insert still leaves
             // a trace.
-            CreateLog(null, model.ToJson(), Core.ActionsType.Query, "批量处理".T(), TaskName);
+            CreateLog(null, model.ToJson(), Core.ActionsType.Add, "批量处理".T(), TaskName);
             // The task is only stored in the waiting state; the job itself runs elsewhere from the
             // serialized request kept in OperationScript.
             return new DoTaskLogService(_WorkContext).Add(new Luck.Garvetra.Domain.Entities.DoTaskLog

@@ -81,7 +81,7 @@ namespace Luck.Garvetra.Application
             // update logs Set, a first save logs Add.
             if (entity != null)
             {
-                CreateLog(entity, entity2, ActionsType.Set, I18n.T("排队规则设置"), "", (Byte)resultJson.status);
+                CreateLog(entity, entity2, ActionsType.Edit, I18n.T("排队规则设置"), "", (Byte)resultJson.status);
             }
             else
             {

@@ -223,7 +223,7 @@ namespace Luck.Garvetra.Application
             result.status = _UnitOfWork.Commit() ? 1 : 0;
             // The audit log is written whether or not the commit succeeded, with the result
             // recorded as its status.
-            CreateLog(null, saveDto, ActionsType.ADD, I18n.T("优惠券发送"), "", Convert.ToByte(result.status));
+            CreateLog(null, saveDto, ActionsType.Add, I18n.T("优惠券发送"), "", Convert.ToByte(result.status));
             if (result.status == 1)
             {
                 return new ToResultJson(1, "000000");
@@ -252,7 +252,7 @@ namespace Luck.Garvetra.Application
             this._ConponSendLogRepository.Update(planInfo);
 
             result.status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(null, planInfo, ActionsType.REMOVE, I18n.T("优惠券管理"), "", Convert.ToByte(result.status));
+            CreateLog(null, planInfo, ActionsType.Delete, I18n.T("优惠券管理"), "", Convert.ToByte(result.status));
             if (result.status == 1)
             {
                 return new ToResultJson(1, "000000");
@@ -287,7 +287,7 @@ namespace Luck.Garvetra.Application
 
             var result = new ToResultJson();
             result.status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(null, entity, ActionsType.REMOVE, I18n.T("优惠券管理"), "删除会员优惠券", Convert.ToByte(result.status));
+            CreateLog(null, entity, ActionsType.Delete, I18n.T("优惠券管理"), "删除会员优惠券", Convert.ToByte(result.status));
 
             // The Redis quota is raised only after the commit succeeds, so a failed delete leaves
             // the cached quota unchanged.

@@ -174,7 +174,7 @@ namespace Luck.Garvetra.Application
                 retJson.status = _UnitOfWork.Commit() ? 1 : 0;
 
                 //发送日志记录  
-                CreateLog(null, volumeInfo, ActionsType.Send, I18n.T("优惠券发送"), "", (byte)retJson.status);
+                CreateLog(null, volumeInfo, ActionsType.Add, I18n.T("优惠券发送"), "", (byte)retJson.status);
 
                 if (retJson.status == 1)
                 {

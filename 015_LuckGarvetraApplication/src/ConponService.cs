@@ -677,7 +677,7 @@ namespace Luck.Garvetra.Application
             info.SetTenantId(_WorkContext.User);
             _ConponInfoRepository.Create(info);
             msg.status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(null, info, ActionsType.新增, I18n.T("优惠券管理"), "", (byte)msg.status);
+            CreateLog(null, info, ActionsType.Add, I18n.T("优惠券管理"), "", (byte)msg.status);
             if (msg.status == 1)
             {
                 //优惠券发送队列
@@ -953,7 +953,7 @@ namespace Luck.Garvetra.Application
                 }
             }
             msg.status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(old, model, ActionsType.编辑, I18n.T("优惠券管理"), "", (byte)msg.status);
+            CreateLog(old, model, ActionsType.Edit, I18n.T("优惠券管理"), "", (byte)msg.status);
             if (msg.status == 1)
             {
                 RemoveCacheList();
@@ -1014,7 +1014,7 @@ namespace Luck.Garvetra.Application
             model.Remove(_WorkContext.User);
             _ConponInfoRepository.Update(model);
             msg.status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(null, model, ActionsType.删除, I18n.T("优惠券管理"), "", (byte)msg.status);
+            CreateLog(null, model, ActionsType.Delete, I18n.T("优惠券管理"), "", (byte)msg.status);
             if (msg.status == 1)
             {
                 RemoveCacheList();
@@ -1840,7 +1840,7 @@ namespace Luck.Garvetra.Application
                 LuckCache.CacheInstance.ListRightPush<int>($"SendConponMQ:{_WorkContext.CompCode}:{conponModel.Id}", num2);
             }
 
-            CreateLog(null, null, ActionsType.新增, "优惠券", "微信手动领取", (byte)result);
+            CreateLog(null, null, ActionsType.Add, "优惠券", "微信手动领取", (byte)result);
             if (result <= 0)
             {
                 return new ToResultJson(0, "000000", "领取失败");
@@ -2803,7 +2803,7 @@ namespace Luck.Garvetra.Application
                 LuckCache.CacheInstance.ListRightPush<int>(queueKey, num_int + 1);
             }
 
-            CreateLog(null, null, ActionsType.新增, "优惠券", "小程序手动领取", (byte)result);
+            CreateLog(null, null, ActionsType.Add, "优惠券", "小程序手动领取", (byte)result);
             if (result <= 0)
             {
                 return new ToResultJson(0, "000000", "领取失败");

@@ -67,12 +67,12 @@ namespace Luck.Garvetra.Application
             var info = this.GetAllList().FirstOrDefault(p => p.Id == id);
             if (info == null)
             {
-                return new ToResultJson(0, GarvetraRetCode.Ret_000000, "该自定义字段不存在");
+                return new ToResultJson(0, "000000", "该自定义字段不存在");
             }
 
             if (info.CanSetRequired == (byte)0)
             {
-                return new ToResultJson() { status = 0, code = GarvetraRetCode.Ret_000000, msg = "该属性不允许修改必填状态" };
+                return new ToResultJson() { status = 0, code = "000000", msg = "该属性不允许修改必填状态" };
             }
 
 
@@ -95,13 +95,13 @@ namespace Luck.Garvetra.Application
             // The log entry is written whether or not the commit succeeded, with the outcome
             // stored as 1 or 0; the cache is cleared only on success.
             var result = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(info_copy, info, ActionsType.修改, I18n.T("自定义字段"), $"{((info.IsCustom == (byte)1) ? "自定义" : "系统")}字段【{info.FieldName}】设置{((required) ? "必填" : "不必填")}", (byte)result);
+            CreateLog(info_copy, info, ActionsType.Edit, I18n.T("自定义字段"), $"{((info.IsCustom == (byte)1) ? "自定义" : "系统")}字段【{info.FieldName}】设置{((required) ? "必填" : "不必填")}", (byte)result);
             if (result == 1)
             {
                 RemoveCacheList();
-                return new ToResultJson(1, GarvetraRetCode.Ret_000000);
+                return new ToResultJson(1, "000000");
             }
-            return new ToResultJson(0, GarvetraRetCode.Ret_009902);
+            return new ToResultJson(0, "009902");
         }
 
         /// <summary>
@@ -115,14 +115,14 @@ namespace Luck.Garvetra.Application
             var info = this.GetAllList().FirstOrDefault(p => p.Id == id);
             if (info == null)
             {
-                return new ToResultJson(0, GarvetraRetCode.Ret_000000, "该自定义字段不存在");
+                return new ToResultJson(0, "000000", "该自定义字段不存在");
             }
             // Copy is taken before the permission check, so a rejected call still builds a copy
             // but writes nothing.
             var info_copy = info.DeepCopyByReflect();
             if (info.CanSetUsed == (byte)0)
             {
-                return new ToResultJson() { status = 0, code = GarvetraRetCode.Ret_000000, msg = "该属性不允许修改启用状态" };
+                return new ToResultJson() { status = 0, code = "000000", msg = "该属性不允许修改启用状态" };
             }
 
             if (isUsed)
@@ -144,13 +144,13 @@ namespace Luck.Garvetra.Application
 
 
             var result = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(info_copy, info, ActionsType.修改, I18n.T("自定义字段"), $"{((info.IsCustom == (byte)1) ? "自定义" : "系统")}字段【{info.FieldName}】设置{((isUsed) ? "启用" : "禁用")}", (byte)result);
+            CreateLog(info_copy, info, ActionsType.Edit, I18n.T("自定义字段"), $"{((info.IsCustom == (byte)1) ? "自定义" : "系统")}字段【{info.FieldName}】设置{((isUsed) ? "启用" : "禁用")}", (byte)result);
             if (result == 1)
             {
                 RemoveCacheList();
-                return new ToResultJson(1, GarvetraRetCode.Ret_000000);
+                return new ToResultJson(1, "000000");
             }
-            return new ToResultJson(0, GarvetraRetCode.Ret_009902);
+            return new ToResultJson(0, "009902");
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace Luck.Garvetra.Application
             // simply discarded on that path.
             if (_CustomFieldsRepository.Contains(k => k.Type == 3 && k.FieldValue == "Price" && k.CompID == model.CompID))
             {
-                return new ToResultJson(1, GarvetraRetCode.Ret_000000);
+                return new ToResultJson(1, "000000");
             }
 
             _CustomFieldsRepository.Create(model);
@@ -175,9 +175,9 @@ namespace Luck.Garvetra.Application
             var result = _UnitOfWork.Commit() ? 1 : 0;
             if (result == 1)
             {
-                return new ToResultJson(1, GarvetraRetCode.Ret_000000);
+                return new ToResultJson(1, "000000");
             }
-            return new ToResultJson(0, GarvetraRetCode.Ret_009902);
+            return new ToResultJson(0, "009902");
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Luck.Garvetra.Application
             // non-deleted fields; the same name may exist under another Type.
             if (this.GetAllList().Any(p => p.Type == model.Type && p.FieldName == model.FieldName))
             {
-                return new ToResultJson(0, GarvetraRetCode.Ret_000000, "字段名称已存在");
+                return new ToResultJson(0, "000000", "字段名称已存在");
             }
             CustomFields info = new CustomFields();
             // InjectFrom copies matching properties from the DTO, so the flags and Id assigned
@@ -216,13 +216,13 @@ namespace Luck.Garvetra.Application
             _CustomFieldsRepository.Create(info);
 
             var result = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(model, null, ActionsType.添加, I18n.T("自定义字段"), $"新增字段【{model.FieldName}】", (byte)result);
+            CreateLog(model, null, ActionsType.Add, I18n.T("自定义字段"), $"新增字段【{model.FieldName}】", (byte)result);
             if (result == 1)
             {
                 RemoveCacheList();
-                return new ToResultJson(1, GarvetraRetCode.Ret_000000);
+                return new ToResultJson(1, "000000");
             }
-            return new ToResultJson(0, GarvetraRetCode.Ret_009902);
+            return new ToResultJson(0, "009902");
         }
 
         /// <summary>
@@ -235,13 +235,13 @@ namespace Luck.Garvetra.Application
             var info = this.GetAllList().FirstOrDefault(p => p.Id == model.Id);
             if (info == null)
             {
-                return new ToResultJson(0, GarvetraRetCode.Ret_000000, "该自定义字段不存在");
+                return new ToResultJson(0, "000000", "该自定义字段不存在");
             }
             // Excludes the field's own Id so saving an unchanged name does not count as a
             // duplicate.
             if (this.GetAllList().Any(p => p.Type == model.Type && p.Id != model.Id && p.FieldName == model.FieldName))
             {
-                return new ToResultJson(0, GarvetraRetCode.Ret_000000, "该自定义字段名称已存在");
+                return new ToResultJson(0, "000000", "该自定义字段名称已存在");
             }
 
 
@@ -277,13 +277,13 @@ namespace Luck.Garvetra.Application
 
 
             var result = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(info_copy, info, ActionsType.修改, I18n.T("自定义字段"), $"修改字段【{model.FieldName}】", (byte)result);
+            CreateLog(info_copy, info, ActionsType.Edit, I18n.T("自定义字段"), $"修改字段【{model.FieldName}】", (byte)result);
             if (result == 1)
             {
                 RemoveCacheList();
-                return new ToResultJson(1, GarvetraRetCode.Ret_000000);
+                return new ToResultJson(1, "000000");
             }
-            return new ToResultJson(0, GarvetraRetCode.Ret_009902);
+            return new ToResultJson(0, "009902");
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace Luck.Garvetra.Application
             var info = this.GetAllList().FirstOrDefault(p => p.Id == ID);
             if (info == null)
             {
-                return new ToResultJson(0, GarvetraRetCode.Ret_000000, "该自定义字段不存在");
+                return new ToResultJson(0, "000000", "该自定义字段不存在");
             }
 
             // Soft delete: the row is updated rather than removed, and GetAllList filters it out
@@ -306,13 +306,13 @@ namespace Luck.Garvetra.Application
 
 
             var result = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(null, info, ActionsType.删除, I18n.T("自定义字段"), $"删除字段【{info.FieldName}】", (byte)result);
+            CreateLog(null, info, ActionsType.Delete, I18n.T("自定义字段"), $"删除字段【{info.FieldName}】", (byte)result);
             if (result == 1)
             {
                 RemoveCacheList();
-                return new ToResultJson(1, GarvetraRetCode.Ret_000000);
+                return new ToResultJson(1, "000000");
             }
-            return new ToResultJson(0, GarvetraRetCode.Ret_009902);
+            return new ToResultJson(0, "009902");
         }
         /// <summary>
         /// 获取自定义字段
@@ -331,7 +331,7 @@ namespace Luck.Garvetra.Application
                 ret = ret.Where(x => x.Type == (int)customType);
             }
             bool isAdd = false;
-            if (customType == CustomTypeEnum.普通会员)
+            if (customType == CustomTypeEnum.Member)
             {
                 // Checked against the unfiltered list, so the isCustom and isUsed filters do not
                 // affect whether the "CardMoney" entry is synthesised. The added entry has a fresh
@@ -382,7 +382,7 @@ namespace Luck.Garvetra.Application
             }
             // Preset rules from configuration override the stored CanSetUsed, CanSetRequired and
             // IsRequired for matching codes in the returned DTOs only; stored rows are unchanged.
-            if (customType == CustomTypeEnum.商品 || customType == CustomTypeEnum.订单)
+            if (customType == CustomTypeEnum.Goods || customType == CustomTypeEnum.Member)
             {
                 CustomFieldsConfig systemFields = ConfigureManager.SystemFields;
                 if (systemFields != null)
@@ -404,7 +404,7 @@ namespace Luck.Garvetra.Application
             List<CustomFieldsOutputDto> discount_outputDTOList = new List<CustomFieldsOutputDto>();
             // For goods, a non-persisted "规格" entry is inserted right after the field named
             // "商品分类", so its position follows that field's place in the Sort then Id order.
-            if (customType == CustomTypeEnum.商品)
+            if (customType == CustomTypeEnum.Goods)
             {
                 foreach (CustomFieldsOutputDto outputDTO in outputDTOList)
                 {

@@ -26,7 +26,7 @@ namespace Luck.Garvetra.Application
         {
             this._DailyStatementStatisticsRepository = new DailyStatementStatisticsRepository<GarvetraDbContext>(this._UnitOfWork.Context, this._UnitOfWork.ReadContext);
             // Dapper helper uses the read connection string against MySQL.
-            this._GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.Mysql, _WorkContext.ReadConnectString);
+            this._GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ReadConnectString);
         }
 
         /// <summary>

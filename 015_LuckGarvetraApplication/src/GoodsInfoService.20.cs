@@ -104,7 +104,7 @@ namespace Luck.Garvetra.Application
             {
                 logD = "添加赠品失败";
             }
-            CreateLog(null, model, ActionsType.Added, I18n.T("赠品管理"), logD, (byte)changedRows);
+            CreateLog(null, model, ActionsType.Add, I18n.T("赠品管理"), logD, (byte)changedRows);
             if (changedRows <= 0)
             {
                 return new ToResultJson(0, "009902");
@@ -161,7 +161,7 @@ namespace Luck.Garvetra.Application
             _GoodsInfoRepository.Update(model);
             int changedRows = _UnitOfWork.Commit() == true ? 1 : 0;
             var gd = $"赠品修改{(changedRows > 0 ? "成功" : "失败")}:{model.GoodsName} : (编码) {model.GoodsCode}";
-            CreateLog(oldGoodsInfo, model, ActionsType.Updated, I18n.T("赠品管理"), gd, (byte)changedRows);
+            CreateLog(oldGoodsInfo, model, ActionsType.Edit, I18n.T("赠品管理"), gd, (byte)changedRows);
 
             if (changedRows <= 0)
             {
@@ -197,7 +197,7 @@ namespace Luck.Garvetra.Application
             }
 
             var gd = $"赠品{(model.IsShelf == 0 ? "下架" : "上架")}{(toResultJson.status == 1 ? "成功" : "失败")}";
-            CreateLog(oldGoodsInfo, model, ActionsType.Updated, I18n.T("赠品管理"), gd, (byte)toResultJson.status);
+            CreateLog(oldGoodsInfo, model, ActionsType.Edit, I18n.T("赠品管理"), gd, (byte)toResultJson.status);
             return toResultJson;
         }
 
@@ -235,7 +235,7 @@ namespace Luck.Garvetra.Application
             }
 
             var gd = $"赠品删除{(toResultJson.status == 1 ? "成功" : "失败")}";
-            CreateLog(oldGoodsInfo, model, ActionsType.Deleted, I18n.T("赠品管理"), gd, (byte)toResultJson.status);
+            CreateLog(oldGoodsInfo, model, ActionsType.Delete, I18n.T("赠品管理"), gd, (byte)toResultJson.status);
             return toResultJson;
         }
 

@@ -239,9 +239,9 @@ namespace Luck.Garvetra.Application
                                        .GetPaged<GoodsInfoDto>(sqlStr, out total);
 
 
-            int CustomType = (int)CustomTypeEnum.Product;
+            int CustomType = (int)CustomTypeEnum.Goods;
             CustomFieldsService customFields = new CustomFieldsService(_WorkContext);
-            var fieldsList = customFields.GetCustomFields(CustomTypeEnum.Product);
+            var fieldsList = customFields.GetCustomFields(CustomTypeEnum.Goods);
 
             //批量查询数据 
             if (goodslist.Count > 0 && fieldsList.Count() > 0)
@@ -279,7 +279,7 @@ namespace Luck.Garvetra.Application
                 return SearchStockPage(page, rows, out total, stockNum);
 
 
-            int CustomType = (int)CustomTypeEnum.Product;
+            int CustomType = (int)CustomTypeEnum.Goods;
             string sql = "SELECT SQL_CALC_FOUND_ROWS *  FROM  `tbl_goods` WHERE IsDelete = 0 {0} {1} {2} ; SELECT FOUND_ROWS() as total;";
             // Same paging rule as the stock search. Pages 0 and 1 both start at offset 0.
             string sqlLimit = string.Format("ORDER BY ID DESC LIMIT {0}, {1}  ", page == 0 ? 0 : (page - 1) * rows, rows);
@@ -294,7 +294,7 @@ namespace Luck.Garvetra.Application
                 // CustomType decides which custom-field values are filtered on and loaded. The
                 // existence check of field definitions further down always uses the Product
                 // definitions.
-                CustomType = (int)CustomTypeEnum.GiftProduct;//两个产品类型都是同一个属性 商品属性里面包含了礼品属性
+                CustomType = (int)CustomTypeEnum.Gift;//两个产品类型都是同一个属性 商品属性里面包含了礼品属性
             }
             else
             {
@@ -434,7 +434,7 @@ namespace Luck.Garvetra.Application
                                        .GetPaged<GoodsInfoDto>(sqlStr, out total, parameters);
 
             CustomFieldsService customFields = new CustomFieldsService(_WorkContext);
-            var fieldsList = customFields.GetCustomFields(CustomTypeEnum.Product);
+            var fieldsList = customFields.GetCustomFields(CustomTypeEnum.Goods);
             //批量查询数据 
             if (goodslist.Count > 0 && fieldsList.Count() > 0)
             {

@@ -244,7 +244,7 @@ namespace Luck.Garvetra.Application
 
             #region 自定义字段
             var customFieldService = new CustomFieldsService(_WorkContext);
-            var customType = IsGift == 1 ? CustomTypeEnum.GoodsGift : CustomTypeEnum.GoodsFields;
+            var customType = IsGift == 1 ? CustomTypeEnum.Gift : CustomTypeEnum.Goods;
             var customFields = customFieldService.GetCustomFields(customType, true, true);
             #endregion
             //门店设置共享

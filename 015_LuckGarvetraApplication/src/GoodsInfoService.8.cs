@@ -265,7 +265,7 @@ namespace Luck.Garvetra.Application
                 }
                 if (condition.Length > 0)
                 {
-                    var customType = IsGift == 1 ? CustomTypeEnum.AffairToGift : CustomTypeEnum.MerchantGoods;
+                    var customType = IsGift == 1 ? CustomTypeEnum.Gift : CustomTypeEnum.Goods;
                     result = string.Format("select ModelID FROM (SELECT ModelID {0} FROM `tbl_custom_field_value` where CompID = {1} AND CustomType = {2} GROUP BY ModelID) o WHERE {3}", queryColumns.ToString(), _WorkContext.CompID, (int)customType, condition.ToString().Substring(4));
                 }
             }
@@ -278,7 +278,7 @@ namespace Luck.Garvetra.Application
         public ToResultJson GetGoodsListByExport_Plan(GoodsAdvancedFilterDto filterDto, int IsGift, IDictionary<string, string> parameters, string key = "", int IsAdvancedFilter = 0)
         {
             var customfieldsService = new CustomFieldsService(this._WorkContext);
-            var customType = IsGift == 1 ? CustomTypeEnum.AffairToGift : CustomTypeEnum.MerchantGoods;
+            var customType = IsGift == 1 ? CustomTypeEnum.Gift : CustomTypeEnum.Goods;
             var customDataSource = customfieldsService.GetCustomFields(customType, true, true);
 
             string queryCondition = "";

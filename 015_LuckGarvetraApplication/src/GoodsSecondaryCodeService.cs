@@ -61,7 +61,7 @@ namespace Luck.Garvetra.Application
             result.status = _UnitOfWork.Commit() ? 1 : 0;
             // The log is written whether or not the commit succeeded, with the outcome passed as
             // the status byte.
-            CreateLog(oldModel: null, newModel: entity, ActionsType.Insert, I18n.T("副码"), "", (byte)result.status);
+            CreateLog(null, entity, ActionsType.Insert, I18n.T("副码"), "", (byte)result.status);
             if (result.status == 1)
             {
                 // The cache is cleared only after a successful commit, so a failed save leaves the
@@ -85,7 +85,7 @@ namespace Luck.Garvetra.Application
             }
             _GoodsSecondaryCodeRepository.Delete(entity);
             result.status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(oldModel: null, newModel: entity, ActionsType.Delete, I18n.T("副码"), "", (byte)result.status);
+            CreateLog(null, entity, ActionsType.Delete, I18n.T("副码"), "", (byte)result.status);
             if (result.status == 1)
             {
                 RemoveCacheList();

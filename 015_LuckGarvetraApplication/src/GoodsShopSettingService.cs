@@ -274,7 +274,7 @@ namespace Luck.Garvetra.Application
             // this call is saved, except the cache clear.
             ToResultJson toResult = _UnitOfWork.Commit() ? new ToResultJson(1, "000000") : new ToResultJson(0, "009902");
 
-            this.CreateLog(null, null, ActionsType.UPD, I18n.T("商品管理", "zh_CN"), "线下收银商品上下架", (byte)toResult.status);
+            this.CreateLog(null, null, ActionsType.Edit, I18n.T("商品管理", "zh_CN"), "线下收银商品上下架", (byte)toResult.status);
 
             return toResult;
         }
@@ -349,7 +349,7 @@ namespace Luck.Garvetra.Application
 
             ToResultJson toResult = _UnitOfWork.Commit() ? new ToResultJson(1, "000000") : new ToResultJson(0, "009902");
 
-            this.CreateLog(null, null, ActionsType.UPD, I18n.T("商品管理", "zh_CN"), "线上商城商品上下架", (byte)toResult.status);
+            this.CreateLog(null, null, ActionsType.Edit, I18n.T("商品管理", "zh_CN"), "线上商城商品上下架", (byte)toResult.status);
 
             return toResult;
         }
@@ -772,7 +772,7 @@ namespace Luck.Garvetra.Application
             // pending changes uncommitted.
             var result = _UnitOfWork.Commit() ? 1 : 0;
 
-            this.CreateLog(null, null, ActionsType.UPD, I18n.T("商品门店价格设置", "zh_CN"), "商品门店价格设置", (byte)result);
+            this.CreateLog(null, null, ActionsType.Edit, I18n.T("商品门店价格设置", "zh_CN"), "商品门店价格设置", (byte)result);
 
             if (result == 1)
             {
@@ -945,7 +945,7 @@ namespace Luck.Garvetra.Application
 
             var descLog = $"同步商品多门店售价{(result > 0 ? "成功" : "失败")}";
 
-            this.CreateLog(null, null, ActionsType.UPD, I18n.T("商品管理", "zh_CN"), descLog, (byte)result);
+            this.CreateLog(null, null, ActionsType.Edit, I18n.T("商品管理", "zh_CN"), descLog, (byte)result);
 
             if (result > 0)
             {

@@ -1,3 +1,4 @@
+using Luck.Common.Extensions;
 using Luck.Common.Core;
 using Luck.Server.Application;
 using Luck.Garvetra.Core;
@@ -35,7 +36,7 @@ namespace Luck.Garvetra.Application
             var times = GetAll(false).Where(m => m.SpecsValue.Equals(inputDto.SpecsValue) && m.SpecsId == inputDto.SpecsId).ToList();
             if (times != null && times.Count > 0)
             {
-                return new ToResultJson(0, Resources.Result._220405);
+                return new ToResultJson(0, "220405");
             }
             var result = new ToResultJson();
             var t = new GoodsSpecsValue();
@@ -47,16 +48,16 @@ namespace Luck.Garvetra.Application
             result.status = _UnitOfWork.Commit() ? 1 : 0;
             // The log is written whether or not the commit succeeded, and the commit status is
             // passed along with it.
-            CreateLog(null, t, ActionsType.新增, I18n.T("规格设置值", "zh_CN"), "", (byte)result.status);
+            CreateLog(null, t, ActionsType.Add, I18n.T("规格设置值", "zh_CN"), "", (byte)result.status);
             if (result.status == 1)
             {
                 // The cache is cleared only after a successful commit, so the next read reloads
                 // the list from the database. If it were not cleared, readers would keep seeing
                 // the old list.
                 RemoveCacheList();
-                return new ToResultJson(1, Resources.Result._000000, "", t.Id);
+                return new ToResultJson(1, "000000", "", t.Id);
             }
-            return new ToResultJson(0, Resources.Result._009902);
+            return new ToResultJson(0, "009902");
         }
 
         /// <summary>
@@ -71,7 +72,7 @@ namespace Luck.Garvetra.Application
             var times = GetAll(false).Where(m => m.SpecsValue.Equals(inputDto.SpecsValue) && m.SpecsId == inputDto.SpecsId && m.Id != inputDto.Id).ToList();
             if (times != null && times.Count > 0)
             {
-                return new ToResultJson(0, Resources.Result._220405);
+                return new ToResultJson(0, "220405");
             }
             var result = new ToResultJson();
             // GetByID reads from the cached list without deleted values, so a deleted or unknown
@@ -79,7 +80,7 @@ namespace Luck.Garvetra.Application
             var t = GetByID(inputDto.Id);
             if (t == null)
             {
-                return new ToResultJson(0, Resources.Result._250001);
+                return new ToResultJson(0, "250001");
             }
             // The copy is taken before InjectFrom overwrites the tracked entity, so the log can
             // record the values from before the change.
@@ -88,13 +89,13 @@ namespace Luck.Garvetra.Application
             t.Modify(this._WorkContext.User);
             _GoodsSpecsValueRepository.Update(t);
             result.status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(oldData, t, ActionsType.更新, I18n.T("规格设置值", "zh_CN"), "", (byte)result.status);
+            CreateLog(oldData, t, ActionsType.Edit, I18n.T("规格设置值", "zh_CN"), "", (byte)result.status);
             if (result.status == 1)
             {
                 RemoveCacheList();
-                return new ToResultJson(1, Resources.Result._000000);
+                return new ToResultJson(1, "000000");
             }
-            return new ToResultJson(0, Resources.Result._009902);
+            return new ToResultJson(0, "009902");
         }
 
         /// <summary>
@@ -110,31 +111,31 @@ namespace Luck.Garvetra.Application
             var GoodsSpecsLists = _GoodsSpecsListRepository.GetAll(true).Where(m => m.CompID == _WorkContext.CompID && m.SpecsValueID == id).ToList();
             if (GoodsSpecsLists != null && GoodsSpecsLists.Count > 0)
             {
-                return new ToResultJson(0, Resources.Result._220402);
+                return new ToResultJson(0, "220402");
             }
             var GoodsSpecsDetails = _GoodsSpecsDetailRepository.GetAll(true).Where(m => m.CompID == _WorkContext.CompID && m.SpecsValueID == id).ToList();
             if (GoodsSpecsDetails != null && GoodsSpecsDetails.Count > 0)
             {
-                return new ToResultJson(0, Resources.Result._220402);
+                return new ToResultJson(0, "220402");
             }
             var result = new ToResultJson();
             var t = GetByID(id);
             if (t == null)
             {
-                return new ToResultJson(0, Resources.Result._250001);
+                return new ToResultJson(0, "250001");
             }
             // This is a soft delete. The row stays in place and is saved through Update, and
             // GetAll(false) filters it out afterwards.
             t.Remove(this._WorkContext.User);
             _GoodsSpecsValueRepository.Update(t);
             result.status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(null, t, ActionsType.删除, I18n.T("规格设置值", "zh_CN"), "", (byte)result.status);
+            CreateLog(null, t, ActionsType.Delete, I18n.T("规格设置值", "zh_CN"), "", (byte)result.status);
             if (result.status == 1)
             {
                 RemoveCacheList();
-                return new ToResultJson(1, Resources.Result._000000);
+                return new ToResultJson(1, "000000");
             }
-            return new ToResultJson(0, Resources.Result._009902);
+            return new ToResultJson(0, "009902");
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace Luck.Garvetra.Application.Goods
             _CountComboInfoRepository.Update(info);
             // The log entry is written whether the commit succeeded or failed, with result 1 or 0.
             var result =this._UnitOfWork.Commit()==true?1:0;//（save结果:0失败，1成功）
-            CreateLog(oldCountCombo, info, ActionsType.UPDATE, "充次套餐".T("zh_CN"), "设置是否启用", (byte)result);
+            CreateLog(oldCountCombo, info, ActionsType.Edit, "充次套餐".T("zh_CN"), "设置是否启用", (byte)result);
             if (result == 1)
             {
                 // The cache is cleared only after a successful commit, so a failed save keeps the
@@ -229,7 +229,7 @@ namespace Luck.Garvetra.Application.Goods
             var result =this._UnitOfWork.Commit()==true?1:0;//（save结果:0失败，1成功）
             // The input model is logged instead of the saved entity, so the log shows the request
             // as it was sent.
-            CreateLog(model, null, ActionsType.CREATE, "新增计次套餐".T("zh_CN"), "", (byte)result);
+            CreateLog(model, null, ActionsType.Add, "新增计次套餐".T("zh_CN"), "", (byte)result);
             if (result == 1)
             {
                 RemoveCacheList();
@@ -312,7 +312,7 @@ namespace Luck.Garvetra.Application.Goods
             // The content string records the shop and operator along with whether the save
             // succeeded.
             var content = $"计次套餐修改{(result == 1 ? "成功".T("zh_CN") : "失败".T("zh_CN"))}，分店【{_WorkContext.ShopName}】，操作员【{_WorkContext.UserName}】";
-            CreateLog(oldCountCombo, model, ActionsType.UPDATE, "修改计次套餐".T("zh_CN"), content, (byte)result);
+            CreateLog(oldCountCombo, model, ActionsType.Edit, "修改计次套餐".T("zh_CN"), content, (byte)result);
             if (result == 1)
             {
                 RemoveCacheList();
@@ -442,7 +442,7 @@ namespace Luck.Garvetra.Application.Goods
             _CountComboInfoRepository.Update(market);
             var result = this._UnitOfWork.Commit() ? new ToResultJson(1, "000000") : new ToResultJson(0, "009902");
             // A null old value with the entity as the new value marks this log entry as a delete.
-            CreateLog(null, market, ActionsType.DELETE, "计次套餐".T("zh_CN"), string.Format("删除计次套餐{0}".T("zh_CN"), result.status == 1 ? "成功" : "失败"), (byte)result.status);
+            CreateLog(null, market, ActionsType.Delete, "计次套餐".T("zh_CN"), string.Format("删除计次套餐{0}".T("zh_CN"), result.status == 1 ? "成功" : "失败"), (byte)result.status);
             if (result.status == 1)
             {
                 RemoveCacheList();
