@@ -195,16 +195,16 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
                     switch (inputDto.ListType)
                     {
                         case 1:
-                            model.BillCode = SingleNumGenerator.AutoGenerateBillCode("" + model.Id, BillTypeEnum.CreateWantCargoId);
+                            model.BillCode = SingleNumGenerator.AutoGenerateBillCode("" + model.Id, BillTypeEnum.WantCargo);
                             break;
                         case 2:
-                            model.BillCode = SingleNumGenerator.AutoGenerateBillCode("" + model.Id, BillTypeEnum.CreateAllocateCargoId);
+                            model.BillCode = SingleNumGenerator.AutoGenerateBillCode("" + model.Id, BillTypeEnum.Allocation);
                             break;
                         case 3:
-                            model.BillCode = SingleNumGenerator.AutoGenerateBillCode("" + model.Id, BillTypeEnum.CreateDeliveryCargoId);
+                            model.BillCode = SingleNumGenerator.AutoGenerateBillCode("" + model.Id, BillTypeEnum.Delivery);
                             break;
                         case 4:
-                            model.BillCode = SingleNumGenerator.AutoGenerateBillCode("" + model.Id, BillTypeEnum.ReturnGoodsId);
+                            model.BillCode = SingleNumGenerator.AutoGenerateBillCode("" + model.Id, BillTypeEnum.ReturnGoods);
                             break;
                     }
                     model.ListType = inputDto.ListType;
@@ -321,7 +321,7 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
                                 }
                                 GoodsStockChangeLog model1 = new GoodsStockChangeLog
                                 {
-                                    ActionType = (int)ActionTypeEnum.CargolistLog_Delivery,
+                                    ActionType = (int)StockChangeTypeEnum.DeliveryOut,
                                     Id = Core.IdWorker.Current.nextId(),
                                     BatchCode = "",
                                     BillCode = model.BillCode,
@@ -501,7 +501,7 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
 
                                     GoodsStockChangeLog model1 = new GoodsStockChangeLog
                                     {
-                                        ActionType = (int)ActionTypeEnum.CargolistLog_Delivery_BackStock,
+                                        ActionType = (int)StockChangeTypeEnum.DeliveryIn,
                                         Id = Core.IdWorker.Current.nextId(),
                                         BatchCode = "",
                                         BillCode = model.BillCode,
@@ -594,7 +594,7 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
 
                                         GoodsStockChangeLog model1 = new GoodsStockChangeLog
                                         {
-                                            ActionType = (int)ActionTypeEnum.CargolistLog_ConfirmReturn,
+                                            ActionType = (int)StockChangeTypeEnum.ReturnGoodsInto,
                                             Id = Core.IdWorker.Current.nextId(),
                                             BatchCode = "",
                                             BillCode = model.BillCode,
@@ -617,7 +617,7 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
                                     {
                                         GoodsStockChangeLog model1 = new GoodsStockChangeLog
                                         {
-                                            ActionType = (int)ActionTypeEnum.CargolistLog_Delivery_BackStock,
+                                            ActionType = (int)StockChangeTypeEnum.DeliveryIn,
                                             Id = Core.IdWorker.Current.nextId(),
                                             BatchCode = "",
                                             BillCode = model.BillCode,
@@ -708,23 +708,23 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC ;", _builder.ToSt
             int rep = 0;
             if (inputDto.ListType == 1)
             {
-                taskname = TaskReportTypeEnum.GetWantGoodsList.ConvertToDesc() + "导出";
-                rep = (int)TaskReportTypeEnum.GetWantGoodsList;
+                taskname = TaskReportTypeEnum.Type33.ConvertToDesc() + "导出";
+                rep = (int)TaskReportTypeEnum.Type33;
             }
             else if (inputDto.ListType == 2)
             {
-                taskname = TaskReportTypeEnum.GetCycleGoodList.ConvertToDesc() + "导出";
-                rep = (int)TaskReportTypeEnum.GetCycleGoodList;
+                taskname = TaskReportTypeEnum.Type34.ConvertToDesc() + "导出";
+                rep = (int)TaskReportTypeEnum.Type34;
             }
             else if (inputDto.ListType == 3)
             {
-                taskname = TaskReportTypeEnum.GetOutGoodsList.ConvertToDesc() + "导出";
-                rep = (int)TaskReportTypeEnum.GetOutGoodsList;
+                taskname = TaskReportTypeEnum.Type35.ConvertToDesc() + "导出";
+                rep = (int)TaskReportTypeEnum.Type35;
             }
             else if (inputDto.ListType == 4)
             {
-                taskname = TaskReportTypeEnum.GetGoodsReturnList.ConvertToDesc() + "导出";
-                rep = (int)TaskReportTypeEnum.GetGoodsReturnList;
+                taskname = TaskReportTypeEnum.Type36.ConvertToDesc() + "导出";
+                rep = (int)TaskReportTypeEnum.Type36;
             }
             string childCloumns = "导出时间:" + DateTime.Now.ToString("yyyy年MM月dd日");
 
@@ -735,10 +735,10 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC ;", _builder.ToSt
                 ChildCloumns = childCloumns,
                 OperationScript = inputDto.STime.ToString(),
                 OperationScriptSub = inputDto.ETime.ToString(),
-                TaskType = (int)TaskDisposeTypeEnum.NormalQuery,
+                TaskType = (int)DoTaskType.Export,
                 TaskName = taskname,
                 ReportType = rep,
-                TaskState = (int)TaskReportTypeStateEnum.ProcessPending
+                TaskState = (int)DoTaskLogState.Pending
             });
             return rs;
 

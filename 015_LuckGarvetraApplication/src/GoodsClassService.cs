@@ -334,7 +334,7 @@ namespace Luck.Garvetra.Application
                 RemoveCacheList();
                 //操作日志
                 CreateLog(null, model, ActionsType.Create, I18n.T("商品分类", "zh_CN"), "", (byte)result);
-                return new ToResultJson(1);
+                return new ToResultJson { status = 1 };
 
             }
             else
@@ -417,7 +417,7 @@ namespace Luck.Garvetra.Application
                 //重置缓存
                 RemoveCacheList();
                 CreateLog(oldEntity, good, ActionsType.Update, I18n.T("商品分类", "zh_CN"), "", (byte)result);
-                return new ToResultJson(1);
+                return new ToResultJson { status = 1 };
             }
             else
             {
@@ -570,7 +570,7 @@ namespace Luck.Garvetra.Application
                     inputDto.Id = good.ParentID;
                     return UpdateShelves(inputDto);
                 }
-                return new ToResultJson(1);
+                return new ToResultJson { status = 1 };
             }
             else
             {
@@ -630,7 +630,7 @@ namespace Luck.Garvetra.Application
                 //执行缓存重置
                 RemoveCacheList();
                 CreateLog(null, GoodsClass, ActionsType.Delete, I18n.T("删除商品分类", "zh_CN"), "", (byte)result);
-                return new ToResultJson(1);
+                return new ToResultJson { status = 1 };
 
             }
             else
