@@ -562,10 +562,10 @@ namespace Luck.Garvetra.Application
             {
                 MainCloumns = sql,
                 ChildCloumns = date,
-                TaskType = (int)TaskTypeEnum.Export,
-                TaskState = (int)TaskStateEnum.WaitHandle,
-                TaskName = LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.ReportAdvanceChargeLogsReportType) + "导出",
-                ReportType = (int)TaskReportTypeEnum.ReportAdvanceChargeLogsReportType
+                TaskType = (int)DoTaskType.Export,
+                TaskState = (int)DoTaskLogState.Pending,
+                TaskName = LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.Type53) + "导出",
+                ReportType = (int)TaskReportTypeEnum.Type53
             };
             // The result of adding the task is what the caller receives. It does not contain the
             // exported rows.

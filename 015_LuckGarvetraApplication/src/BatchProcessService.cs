@@ -105,7 +105,7 @@ namespace Luck.Garvetra.Application
                 OperationScript = model.ToJson(),
                 ErrorInfo = "",
                 TaskType = model.TaskType,
-                TaskState = (int)TaskState.WaitProcess,
+                TaskState = (int)DoTaskLogState.Pending,
                 TaskName = TaskName
             });
         }

@@ -302,11 +302,11 @@ namespace Luck.Garvetra.Application
             {
                 MainCloumns = mainCloumns.ToString(),
                 ChildCloumns = date,
-                TaskType = (int)TaskTypeEnum.QUERY,
-                TaskState = (int)TaskStateEnum.EXECUTING,
-                IsExportDetail = (int)IsExportDetailEnum.NO_EXPORT_DETAIL,
-                TaskName = Garvetra.Core.LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.GOODS_GIVEAWAY) + "导出",
-                ReportType = (int)TaskReportTypeEnum.GOODS_GIVEAWAY
+                TaskType = (int)DoTaskType.Export,
+                TaskState = (int)DoTaskLogState.Pending,
+                IsExportDetail = 0,
+                TaskName = Garvetra.Core.LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.Type38) + "导出",
+                ReportType = (int)TaskReportTypeEnum.Type38
             };
 
             return new DoTaskLogService(_WorkContext).Add(dotask);

@@ -382,8 +382,8 @@ WHERE a.SpecsType = 0 and {0} ", "a.CompID = " + _WorkContext.CompID.ToString() 
             {
                 MainCloumns = sql,
                 ChildCloumns = queryCaptions.ToString(),
-                TaskType = (int)EnumTaskType.GenerateReport,
-                TaskState = (int)EnumTaskState.NoDone,
+                TaskType = (int)DoTaskType.Export,
+                TaskState = (int)DoTaskLogState.Pending,
                 TaskName = (IsGift == 1 ? (LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.GiftInfo)) : LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.GoodsInfo)) + "导出",
                 ReportType = IsGift == 1 ? (int)TaskReportTypeEnum.GiftInfo : (int)TaskReportTypeEnum.GoodsInfo
             });

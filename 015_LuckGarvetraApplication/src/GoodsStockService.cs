@@ -631,10 +631,10 @@ WHERE 1=1  AND g.SpecsType=0  {1}
             {
                 MainCloumns = str,
                 ChildCloumns = ChildCloumns,
-                TaskType = (int)TaskTypeEnume.Export,
-                TaskState = (int)TaskStateEnume.Process,
-                TaskName = TaskReportTypeEnum.GooodsStock.ConvertToDesc() + "导出",
-                ReportType = (byte)TaskReportTypeEnum.GooodsStock
+                TaskType = (int)DoTaskType.Export,
+                TaskState = (int)DoTaskLogState.Pending,
+                TaskName = TaskReportTypeEnum.Type3.ConvertToDesc() + "导出",
+                ReportType = (byte)TaskReportTypeEnum.Type3
             });
 
         }

@@ -311,9 +311,9 @@ namespace Luck.Garvetra.Application.Statistics
                 MainCloumns = sql1.ToString(),
                 ChildCloumns = operateRemark,
                 TaskType = 1,
-                TaskState = (int)TaskStateEnum.执行中,
-                TaskName = TaskReportTypeEnum.会员分析.ConvertToDesc() + "导出",
-                ReportType = (int)TaskReportTypeEnum.会员分析
+                TaskState = (int)DoTaskLogState.Pending,
+                TaskName = TaskReportTypeEnum.Type7.ConvertToDesc() + "导出",
+                ReportType = (int)TaskReportTypeEnum.Type7
             };
             return new DoTaskLogService(_WorkContext).Add(exportEntity);
         }
@@ -480,7 +480,7 @@ namespace Luck.Garvetra.Application.Statistics
                 }).OrderByDescending(p => p.TotalMoney).FirstOrDefault();
             if (maxgoods != null && !string.IsNullOrWhiteSpace(maxgoods.GoodsID))
             {
-                if (maxgoods.GoodsType == (int)GoodsTypeEnum.超市套餐)
+                if (maxgoods.GoodsType == (int)GoodsTypeEnum.SetMeal)
                 {
                     var goods = _ComboGoodsRepository.Single(p => p.Id == maxgoods.GoodsID);
                     if (goods != null)
@@ -558,7 +558,7 @@ namespace Luck.Garvetra.Application.Statistics
             }
             foreach (var itm in res)
             {
-                if (itm.GoodsType == (int)GoodsTypeEnum.超市套餐)
+                if (itm.GoodsType == (int)GoodsTypeEnum.SetMeal)
                 {
                     var goods = _ComboGoodsRepository.Single(p => p.Id == itm.GoodsID&&p.CompID==_WorkContext.CompID);
                     if (goods != null)
@@ -995,9 +995,9 @@ ORDER BY tb.SaleMoney desc,tb.ShopName asc;", _WorkContext.CompID, where, scopSq
                 MainCloumns = sql,
                 ChildCloumns = date,
                 TaskType = 1,
-                TaskState = (int)TaskStateEnum.执行中,
-                TaskName = TaskReportTypeEnum.门店分析.ConvertToDesc() + "导出",
-                ReportType = (int)TaskReportTypeEnum.门店分析
+                TaskState = (int)DoTaskLogState.Pending,
+                TaskName = TaskReportTypeEnum.Type6.ConvertToDesc() + "导出",
+                ReportType = (int)TaskReportTypeEnum.Type6
             };
             return new DoTaskLogService(_WorkContext).Add(exportEntity);
         }
@@ -1097,9 +1097,9 @@ ORDER BY tb.SaleMoney desc,tb.ShopName asc;", _WorkContext.CompID, where, scopSq
                 MainCloumns = sql,
                 ChildCloumns = date,
                 TaskType = 1,
-                TaskState = (int)TaskStateEnum.执行中,
-                TaskName = TaskReportTypeEnum.门店销售分析.ConvertToDesc() + "导出",
-                ReportType = (int)TaskReportTypeEnum.门店销售分析
+                TaskState = (int)DoTaskLogState.Pending,
+                TaskName = TaskReportTypeEnum.Type52.ConvertToDesc() + "导出",
+                ReportType = (int)TaskReportTypeEnum.Type52
             };
             return new DoTaskLogService(_WorkContext).Add(exportEntity);
         }
@@ -1213,7 +1213,7 @@ ORDER BY tb.SaleMoney desc,tb.ShopName asc;", _WorkContext.CompID, where, scopSq
                 MainCloumns = where.ToString(),
                 ChildCloumns = date,
                 TaskType = 1,
-                TaskState = (int)TaskStateEnum.执行中,
+                TaskState = (int)DoTaskLogState.Pending,
                 TaskName = ((TaskReportTypeEnum)151).ConvertToDesc() + "导出",
                 ReportType = 151
             };
@@ -1288,9 +1288,9 @@ ORDER BY tb.SaleMoney desc,tb.ShopName asc;", _WorkContext.CompID, where, scopSq
                 MainCloumns = sql,
                 ChildCloumns = date,
                 TaskType = 1,
-                TaskState = (int)TaskStateEnum.执行中,
-                TaskName = TaskReportTypeEnum.油品类销售排行分析.ConvertToDesc() + "导出",
-                ReportType = (int)TaskReportTypeEnum.油品类销售排行分析
+                TaskState = (int)DoTaskLogState.Pending,
+                TaskName = TaskReportTypeEnum.Type45.ConvertToDesc() + "导出",
+                ReportType = (int)TaskReportTypeEnum.Type45
             };
             return new DoTaskLogService(_WorkContext).Add(exportEntity);
         }
