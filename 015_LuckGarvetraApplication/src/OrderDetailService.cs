@@ -2,20 +2,14 @@ using Luck.Common.Core;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using Luck.Server.Application;
-using Luck.Server.Application.Interface;
-using Luck.Garvetra.Application.Interface;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Order;
-using Luck.Weixin.Application.Interface;
-using Luck.Weixin.DTO.WeixinPay.Response;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using PaymentAlgorithm = Luck.Garvetra.DTO.PaymentAlgorithm;
-using LinqUtility = Luck.Common.Utility.LinqUtility;
 
 namespace Luck.Garvetra.Application
 {
