@@ -1,16 +1,12 @@
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
-using Luck.Garvetra.Application.ServiceImpl;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Common.Helpers;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Weixin.Application.WxMiniCodeServiceImpl;
 using Luck.Weixin.DTO;
-using Luck.Weixin.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -178,7 +174,7 @@ namespace Luck.Garvetra.Application
                 retJson.status = _UnitOfWork.Commit() ? 1 : 0;
 
                 //发送日志记录  
-                CreateLog(null, volumeInfo, ActionsType.Send, I18n.T("优惠券发送"), "", (byte)retJson.status);
+                CreateLog(null, volumeInfo, ActionsType.Add, I18n.T("优惠券发送"), "", (byte)retJson.status);
 
                 if (retJson.status == 1)
                 {
