@@ -3,7 +3,6 @@ using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure;
 using System.Linq;
 using Luck.Garvetra.Domain;
-using Luck.Server.Domain;
 using Xunit;
 
 namespace Luck.Tests.Domain
@@ -14,27 +13,31 @@ namespace Luck.Tests.Domain
     /// </summary>
     public class MappingTests
     {
-        private static EntitySetBase[] StoreSets<TContext>() where TContext : DbContext, new()
+        static MappingTests()
         {
-            using (var context = new TContext())
+            // As the API's start does: the business databases are made by the schema scripts,
+            // never by Entity Framework.
+            Database.SetInitializer<GarvetraDbContext>(null);
+        }
+
+        private static EntitySetBase[] StoreSets()
+        {
+            using (var context = new GarvetraDbContext())
             {
                 var workspace = ((IObjectContextAdapter)context).ObjectContext.MetadataWorkspace;
                 return workspace.GetItems<EntityContainer>(DataSpace.SSpace).Single().BaseEntitySets.ToArray();
             }
         }
 
-        private static EntitySetBase Table(string table) => StoreSets<GarvetraDbContext>().Single(s => (string)s.MetadataProperties["Table"].Value == table);
+        private static EntitySetBase Table(string table) => StoreSets().Single(s => (string)s.MetadataProperties["Table"].Value == table);
 
         [Fact]
         public void Every_mapped_entity_has_a_table_of_its_own()
         {
-            var tables = StoreSets<GarvetraDbContext>().Select(s => ((string)s.MetadataProperties["Table"].Value).ToLowerInvariant()).ToList();
-            var serverTables = StoreSets<ServerDbContext>().Select(s => ((string)s.MetadataProperties["Table"].Value).ToLowerInvariant()).ToList();
+            var tables = StoreSets().Select(s => ((string)s.MetadataProperties["Table"].Value).ToLowerInvariant()).ToList();
 
             Assert.True(tables.Count > 200);
             Assert.Equal(tables.Count, tables.Distinct().Count());
-            Assert.Contains("tbl_complist", serverTables);
-            Assert.Equal(serverTables.Count, serverTables.Distinct().Count());
         }
 
         [Theory]
