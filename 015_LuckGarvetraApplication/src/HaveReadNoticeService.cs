@@ -2,7 +2,6 @@
 
 using Luck.Common.Core;
 using Luck.Server.Application;
-using Luck.Server.Application.Wechat;
 using Luck.Server.Domain;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;

@@ -9,7 +9,6 @@ using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Luck.Common.Utility.Net;
 
 namespace Luck.Garvetra.Application
 {

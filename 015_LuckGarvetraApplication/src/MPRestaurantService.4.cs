@@ -2,13 +2,8 @@ using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Enums;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Ext;
 using Luck.Weixin.Application;
-using Luck.Weixin.DTO.Enums;
-using Microsoft.JScript;
-using QRCoder;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -17,7 +12,6 @@ using Luck.Server.Application;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.LogStrategy.MySql;
-using Microsoft.JScript.Vsa;
 
 namespace Luck.Garvetra.Application
 {

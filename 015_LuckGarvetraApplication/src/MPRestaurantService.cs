@@ -13,7 +13,7 @@ namespace Luck.Garvetra.Application
     /// <summary>
     /// 餐饮-Service
     /// </summary>
-    public class MPRestaurantService : BusinessService
+    public partial class MPRestaurantService : BusinessService
     {
         /// <summary>
         /// 构造函数

@@ -9,23 +9,16 @@ using System.Data.Entity;
 using System.Linq.Expressions;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Common.Core;
-using Luck.Garvetra.DTO.ApiContract;
 using Luck.Common.Log4Net;
 using Luck.Common.Extensions;
-using Luck.Garvetra.CacheStrategy.EnyimMemcached;
-using Luck.Garvetra.Core.Extensions;
 using Luck.Common.Utility;
 using Luck.Common.Redis;
-using Luck.Garvetra.CacheStrategy.Redis.Repository;
 using Luck.Common.Pay;
 using Luck.Garvetra.SMS;
 using Luck.Server.Application;
-using Luck.Garvetra.Core.ExportNPOI;
 using Luck.Utils.Printer;
 using Luck.Garvetra.CacheStrategy.Redis;
 using System.Transactions;
-using Luck.Garvetra.DTO.ApiContract.Order;
-using Luck.Garvetra.Domain.Entities.ConstKey;
 
 namespace Luck.Garvetra.Application
 {

@@ -5,20 +5,13 @@ using System.Linq;
 using System.Linq.Expressions;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Entities.MPMall;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.MpShoppingMall;
-using Luck.Garvetra.DTO.SuperMarket;
 using Luck.Garvetra.LogStrategy;
-using Luck.Garvetra.Log;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
 using Luck.Common.Pay;
-using Luck.Garvetra.Domain.Entities.RetailMarket;
-using Luck.Common.Utility.HTTP;
 using Newtonsoft.Json;
-using Luck.Garvetra.DTO.MpSpecial;
 
 namespace Luck.Garvetra.Application
 {

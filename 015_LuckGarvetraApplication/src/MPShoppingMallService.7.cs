@@ -1,6 +1,5 @@
 using Luck.Common.Extensions;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Models;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;

@@ -5,7 +5,6 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.BaseInput;
 using Luck.Weixin.DTO;
 using Omu.ValueInjecter;
 using System;

@@ -4,11 +4,9 @@ using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Redis;
 using Luck.Common.Utility;
-using Luck.NPOI;
 using Luck.Server.Application;
 using Luck.Server.DTO;
 using Luck.TuyaIoT;
-using Luck.Utils.Printer.PrintPublicMethod;
 using Luck.Weixin.Application;
 using Luck.Weixin.DTO;
 using MySql.Data.MySqlClient;
@@ -29,7 +27,7 @@ namespace Luck.Garvetra.Application
     /// <summary>
     /// 营销-礼品卡服务类
     /// </summary>
-    public class MarketingGiftcardService : ServiceBase
+    public partial class MarketingGiftcardService : ServiceBase
     {
         /// <summary>
         /// 礼品卡兑换

@@ -17,12 +17,8 @@ namespace Luck.Garvetra.Application
     /// <summary>
     /// 礼品券
     /// </summary>
-    public class MarketingGiftcardService : ServiceBase
+    public partial class MarketingGiftcardService : ServiceBase
     {
-        private readonly IMarketingGiftcardRepository _MarketingGiftcardRepository;
-        private readonly IMarketingGiftCardWriteOffLogRepository _MarketingGiftCardWriteOffLogRepository;
-        private readonly IMarketingGiftCardWriteOffDetailRepository _MarketingGiftCardWriteOffDetailRepository;
-        private readonly IMarketingGiftCardExpressRepository _MarketingGiftCardExpressRepository;
         ///<summary>
         /// 微信端获取礼品券核销记录物流信息列表
         ///</summary>

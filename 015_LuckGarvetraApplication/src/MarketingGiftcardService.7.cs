@@ -6,18 +6,14 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Utility;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Dapper;
-using Luck.Garvetra.Meituan;
 using Luck.Server.Application;
 using Luck.Common.Log4Net;
 using Newtonsoft.Json;
 using Luck.Weixin.DTO;
 using Luck.Weixin.Application;
-using Luck.Weixin.DTO.WeChat;
-using Luck.Aliyun.SMS;
 
 namespace Luck.Garvetra.Application
 {

@@ -6,7 +6,6 @@ using Luck.Server.DTO;
 using Luck.Utils.Printer;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Data.Common;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Luck.Weixin.Application;

@@ -6,9 +6,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Luck.Garvetra.Domain;
-using Luck.Common.Core.Extensions;
 using Luck.Garvetra.CacheStrategy.Redis;
-using Luck.Garvetra.Core.Cache;
 using Luck.Common.Core;
 
 namespace Luck.Garvetra.Application

@@ -6,7 +6,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.BaseInput;
 using Omu.ValueInjecter;
 using System;
 using System.Collections.Generic;

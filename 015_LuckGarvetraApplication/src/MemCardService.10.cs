@@ -1,8 +1,5 @@
-using AlipaySDKNet.Request;
-using AlipaySDKNet.Util.Request;
 using Dapper;
 using EmitMapper;
-using EmitMapper.MappingConfiguration;
 using Jiguang.JPush.Model;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
@@ -14,9 +11,7 @@ using Luck.Garvetra.Data;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Extensions;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Outputs;
 using Luck.Garvetra.SMS;
 using Luck.Weixin.Application;
 using Luck.Weixin.DTO;

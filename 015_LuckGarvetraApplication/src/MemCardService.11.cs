@@ -9,8 +9,6 @@ using Luck.Garvetra.Domain;
 using Luck.Common.Log4Net;
 using System.Dynamic;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Data.AbsObj;
-using Luck.Common.Extensions.File;
 
 namespace Luck.Garvetra.Application
 {

@@ -9,9 +9,7 @@ using Luck.Garvetra.Data.Enums;
 using Luck.Utils.Printer;
 using Luck.Weixin.DTO;
 using Luck.Server.DTO;
-using Luck.Common.Pay.AliPay.Util;
 using Luck.Common.Pay;
-using Luck.Common.Pay.AliPay;
 using Aop.Api;
 using Luck.Garvetra.Core;
 using Luck.Common.Extensions;
@@ -20,11 +18,6 @@ namespace Luck.Garvetra.Application
 {
     public partial class MemCardService : ServiceBase
     {
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? null : value.Replace("\\", "\\\\").Replace("'", "''");
-        }
-
         /// <summary>
         /// 用户管理方案
         /// </summary>

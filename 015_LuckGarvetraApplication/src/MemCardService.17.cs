@@ -6,7 +6,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Data;
 using System.Collections.Generic;
 using System.Linq;
-using Luck.Garvetra.DTO.Enums;
 using System.Text;
 using System.Text.RegularExpressions;
 using Luck.Common.Extensions;
@@ -14,8 +13,6 @@ using Luck.Common.Utility;
 using Luck.Common.Core;
 using Luck.Garvetra.SMS;
 using Luck.TuyaIoT;
-using Luck.Garvetra.DTO.SmsTask;
-using Luck.Aliyun.SMS;
 using Jiguang.JPush;
 using Luck.Server.Application;
 using Luck.Garvetra.Data.Enums;
@@ -25,11 +22,6 @@ namespace Luck.Garvetra.Application
     //会员卡服务
     public partial class MemCardService : ServiceBase
     {
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? null : value.Replace("\\", "\\\\").Replace("'", "''");
-        }
-
         private static string BuildSortClause(string sortField, string order)
         {
             if (string.IsNullOrEmpty(sortField) || !Regex.IsMatch(sortField, @"^[A-Za-z0-9_.]+$"))

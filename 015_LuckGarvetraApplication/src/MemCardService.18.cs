@@ -1,16 +1,9 @@
 using Luck.Common.Core;
 using Luck.Common.Extensions;
-using Luck.TuyaIoT.Common.Util;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Extensions;
-using Luck.Garvetra.Core.Threadings;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.Commands;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.SpecificationPattern;
-using Luck.Garvetra.Domain.SpecificationPattern.Specifications;
-using Luck.Garvetra.Domain.Utility;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,17 +1,9 @@
-using AlipaySDKNet.Business;
-using AlipaySDKNet.Config;
-using AliPayTemplate;
-using DapperExtensions;
-using DapperExtensions.Mapper;
-using DapperExtensions.Sql;
 using Jiguang.JPush;
 using Jiguang.JPush.Model;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Pay;
-using Luck.Common.Pay.WeiXinPay;
-using Luck.Common.Pay.WeiXinPay.lib;
 using Luck.Common.Redis;
 using Luck.Common.Utility;
 using Luck.Server.Application;
@@ -33,16 +25,12 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using System.Transactions;
-using Microsoft.JScript;
-using MemberCardInfoDto = Luck.Garvetra.DTO.MemberCardInfoDto;
 using MemCardInfoDto = Luck.Garvetra.DTO.MemCardInfoDto;
-using WeiXinPayUtil = Luck.Common.Pay.WeiXinPayUtil;
 using MySqlHelper = MySql.Data.MySqlClient.MySqlHelper;
 using EmitMapper;
 using Omu.ValueInjecter;
 using System.Drawing;
 using Luck.Garvetra.LogStrategy;
-using QRCoder;
 
 namespace Luck.Garvetra.Application
 {

@@ -27,19 +27,14 @@ using Luck.Garvetra.DTO.Report;
 using Luck.Garvetra.CacheStrategy.Redis;
 using System.Linq.Expressions;
 using StackExchange.Redis;
-using Luck.Garvetra.SMS.FullTimes;
 using System.Dynamic;
 using Luck.Server.Domain;
 using Luck.Common.Couponsync;
-using Luck.Garvetra.Data.MemCard;
 using Luck.Common.Pay;
 using EmitMapper;
 using Luck.Garvetra.Domain.Enum;
-using Luck.Garvetra.NPOI.NPOIHelper;
-using monthtype = Luck.Garvetra.Domain.Entities.Monthtype;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Luck.TuyaIoT.PhysicalModel.ApiRequest;
 
 namespace Luck.Garvetra.Application
 {

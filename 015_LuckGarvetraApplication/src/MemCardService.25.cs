@@ -7,7 +7,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Luck.Weixin.DTO;
-using Luck.Weixin.DTO.VipComp;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;
 using System.Text;

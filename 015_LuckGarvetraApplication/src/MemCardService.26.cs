@@ -1,27 +1,14 @@
 using Dapper;
-using Luck.Aliyun;
 using Luck.Common.Core;
 using Luck.Common.Couponsync;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
-using Luck.Common.Serialization;
 using Luck.Common.Utility;
-using Luck.JPush.Common;
 using Luck.Server.Domain.Entities;
-using Luck.TuyaIoT.Core;
-using Luck.TuyaIoT.Entity.res;
-using Luck.Utils.Printer.EscPosEthernet;
-using Luck.Garvetra.Application.Garvetra.Coupon;
-using Luck.Garvetra.Application.Garvetra.Finance;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Repositories;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Interfaces;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.Pay;
-using Luck.Garvetra.ThirdParty;
-using Luck.Weixin.Core;
 using Luck.Weixin.DTO;
 using Newtonsoft.Json;
 using Omu.ValueInjecter;
@@ -34,7 +21,7 @@ using System.Linq.Expressions;
 
 namespace Luck.Garvetra.Application
 {
-    public class MemCardService : ServiceBase
+    public partial class MemCardService : ServiceBase
     {
         /// <summary>
         /// 会员刷卡

@@ -1,4 +1,3 @@
-using Demo.Helper.EmitMapper;
 using EmitMapper;
 using Luck.Common.Core;
 using Luck.Common.Utility;
@@ -6,7 +5,6 @@ using Luck.TuyaIoT;
 using Luck.Utils.Printer;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data.Enums;
-using Luck.Garvetra.Data.Responsitory;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain.Entities;
@@ -20,10 +18,6 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Transactions;
 using Luck.Common.Extensions;
-using Luck.TuyaIoT.Request;
-using static Luck.Garvetra.DTO.YunOpen;
-using Luck.TuyaIoT.Response.DTO;
-using Luck.TuyaIoT.Response;
 using System.Drawing;
 using System.IO;
 using Luck.Common.Log4Net;
@@ -33,7 +27,7 @@ using Luck.Garvetra.CacheStrategy.Redis;
 
 namespace Luck.Garvetra.Application
 {
-    public class MemCardService : ServiceBase
+    public partial class MemCardService : ServiceBase
     {
         #region 会员管理
         /// <summary>

@@ -4,52 +4,12 @@ using System.Linq;
 
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Services;
 
 using Luck.Common.Extensions;
-using Luck.Common.Exceptions;
-using Luck.Common.Locks;
 using Luck.Common.Redis;
-using Luck.Common.Tuya;
-using Luck.Common.Tuya.Request;
-using Luck.Common.Tuya.Response;
-using Luck.Common.Utilities;
 using Luck.Common.Utility;
 using Luck.Common.Log4Net;
-using LuckUtilities= Luck.Common.Utilities.Utilities;
-using Luck.Common.DataMask;
-using Luck.Common.Enums;
-using Luck.Common.Yeepay.Response;
-using Luck.Common.Yeepay.Request;
-using Luck.Common.Sso.Models;
-using Luck.Common.Sso.Request;
-using Luck.Common.Sso.Response;
-using Luck.Common.Sso;
-using Luck.Common.Employee.Response;
-using Luck.Common.Employee.Request;
-using Luck.Common.NewShop.Response;
-using Luck.Common.NewShop.Request;
-using Luck.Common.NewShop.Models;
-using Luck.Common.NewShop.VO;
-using Luck.Garvetra.DTO.Merchant;
-using Luck.Garvetra.DTO.Member;
-using Luck.Garvetra.DTO.HomePage;
-using Luck.Garvetra.DTO.Shop;
-using Luck.Garvetra.DTO.LuckyDrawBatch;
 using Luck.Garvetra.DTO.Goods;
-using Luck.Common.Yomoxing.VO;
-using Luck.Common.Yomoxing.Request;
-using Luck.Common.Yomoxing.Response;
-using Luck.Common.ErpPoint.Response;
-using Luck.Common.ErpPoint.Request;
-using Luck.Garvetra.Domain.Helper;
-using Luck.Garvetra.Printer.Services.PrintDto.Response;
-using Luck.Garvetra.DTO.Setting.WeiXinSite;
-using Luck.Garvetra.DTO.Setting.MiniSite;
-using Luck.Common.Weixin.XiaoChengXu.Response;
-using Luck.Common.Weixin.XiaoChengXu;
-using Luck.Common.Weixin.XiaoChengXu.Request;
-using Luck.Common.RetailShop.Request;
 
 namespace Luck.Garvetra.Application
 {

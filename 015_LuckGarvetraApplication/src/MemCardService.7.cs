@@ -1,15 +1,12 @@
 using Luck.Common.Core;
-using Luck.Common.Core.Interfaces;
 using Luck.Common.Log4Net;
 using Luck.Server.Application;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.CouponWriteOff.Dto;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Message;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

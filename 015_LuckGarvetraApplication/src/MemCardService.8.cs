@@ -1,8 +1,6 @@
 using EmitMapper;
 using Luck.Server.Application;
-using Luck.Garvetra.Application.Cache;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Dapper;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
@@ -17,7 +15,6 @@ using System.Linq;
 
 using System.Security.Cryptography;
 using Omu.ValueInjecter;
-using Microsoft.JScript;
 using Luck.Weixin.Application;
 using System.Linq.Expressions;
 using Luck.Garvetra.Data;
@@ -29,24 +26,14 @@ using Luck.Garvetra.NPOI;
 
 namespace Luck.Garvetra.Application
 {
-    public class MemCardService : ServiceBase
+    public partial class MemCardService : ServiceBase
     {
-        private readonly IMemCardRepository _MemCardRepository;
 
-        private readonly ITopUpOrderRepository _TopUpOrderRepository;
 
-        private readonly IMoneyLogRepository _MoneyLogRepository;
 
-        private readonly ICustomFieldValueRepository _CustomFieldValueRepository;
 
-        private readonly IOrderLogRepository _OrderLogRepository;
 
-        private readonly IMemberAccountRepository _MemberAccountRepository;
 
-        private readonly IPointLogRepository _PointLogRepository;
-        private readonly IOrderPaymentRepository _OrderPaymentRepository;
-        private readonly ISellingCardOrderRepository _SellingCardOrderRepository;
-        private readonly IMemberDaughterCardRepository _MemberDaughterCardRepository;
 
         #region 批量会员管理
 

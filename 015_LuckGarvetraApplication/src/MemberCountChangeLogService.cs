@@ -1,6 +1,5 @@
 using Luck.Server.Application;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.IRepositories;
 using Luck.Garvetra.Domain.Repository;
 
 namespace Luck.Garvetra.Application

@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using Luck.Garvetra.Domain.Entities;
 using System.Text;
 using Luck.Common.Extensions;
-using Luck.Garvetra.Core.Enums;
 using Omu.ValueInjecter;
 using Luck.Weixin.Application;
 using Luck.Garvetra.Data;

@@ -9,7 +9,6 @@ using System.Text;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Data.Enums;
-using Luck.Garvetra.Domain.IRepositories;
 using Luck.Common.Core;
 
 namespace Luck.Garvetra.Application

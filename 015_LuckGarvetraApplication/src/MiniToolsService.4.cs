@@ -30,7 +30,7 @@ namespace Luck.Garvetra.Application
     /// walk-in member level, card and account all reuse item.ID as their Id, so a second seed into
     /// tables that were not emptied first would collide on that key.
     /// </summary>
-    public class MiniToolsService : ServiceBase
+    public partial class MiniToolsService : ServiceBase
     {
         /// <summary>
         /// log.MainCloumns picks the scope. Null or empty means a full reset, which also rebuilds

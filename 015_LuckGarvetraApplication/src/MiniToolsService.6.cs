@@ -14,35 +14,8 @@ namespace Luck.Garvetra.Application
     /// Each public method wipes one business's rows, commits once, writes one audit entry, and
     /// returns status 1 with "000000" or status 0 with "009902".
     /// </summary>
-    public class MiniToolsService : ServiceBase
+    public partial class MiniToolsService : ServiceBase
     {
-        protected readonly IStaffCommissionLogRepository _StaffCommissionLogRepository;
-        protected readonly IUserLogRepository _UserLogRepository;
-        protected readonly IMPConsigneeAddressRepository _MPConsigneeAddressRepository;
-        protected readonly IMpDelayDeliveryLogRepository _MpDelayDeliveryLogRepository;
-        protected readonly IMPDeliveryInfoRepository _MPDeliveryInfoRepository;
-        protected readonly IMPDeliveryRuleSettingRepository _MPDeliveryRuleSettingRepository;
-        protected readonly IMPEvaluateLogRepository _MPEvaluateLogRepository;
-        protected readonly IMPFreightRulesTemplateRepository _MPFreightRulesTemplateRepository;
-        protected readonly IMpGroupBuyingGroupLogRepository _MpGroupBuyingGroupLogRepository;
-        protected readonly IMpGroupBuyingLogRepository _MpGroupBuyingLogRepository;
-        protected readonly IMpGroupBuyingSettingRepository _MpGroupBuyingSettingRepository;
-        protected readonly IMpHomeSettingGoodRepository _MpHomeSettingGoodRepository;
-        protected readonly IMpHomeSettingGroupRepository _MpHomeSettingGroupRepository;
-        protected readonly IMpHomeSettingNoticeRepository _MpHomeSettingNoticeRepository;
-        protected readonly IMpHomeSettingRechargeRepository _MpHomeSettingRechargeRepository;
-        protected readonly IMpHomeSettingRepository _MpHomeSettingRepository;
-        protected readonly IMPMallOrderReceivingWayRepository _MPMallOrderReceivingWayRepository;
-        protected readonly IMpMallOrderSettingRepository _MpMallOrderSettingRepository;
-        protected readonly IMPMallShelvesGoodsInfoRepository _MPMallShelvesGoodsInfoRepository;
-        protected readonly IMPMallShelvesGoodsRepository _MPMallShelvesGoodsRepository;
-        protected readonly IMpNoticeRepository _MpNoticeRepository;
-        protected readonly IMpPrintSettingRepository _MpPrintSettingRepository;
-        protected readonly IMPShoppingCartRepository _MPShoppingCartRepository;
-        protected readonly IMpSignContinuityLogRepository _MpSignContinuityLogRepository;
-        protected readonly IMpSignLogConponRepository _MpSignLogConponRepository;
-        protected readonly IMpSignLogRepository _MpSignLogRepository;
-        protected readonly IMpSignRuleRepository _MpSignRuleRepository;
         public ToResultJson ClearStaffComm(int CompId)
         {
             ToResultJson ret = new ToResultJson();

@@ -8,7 +8,6 @@ using Luck.Garvetra.Domain;
 
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Request;
 
 namespace Luck.Garvetra.Application
 {

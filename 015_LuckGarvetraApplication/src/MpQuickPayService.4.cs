@@ -21,7 +21,7 @@ namespace Luck.Garvetra.Application
     using System.Dynamic;
     using Luck.Common.Log4Net;
 
-    public class MpQuickPayService : BusinessService
+    public partial class MpQuickPayService : BusinessService
     {
         /// <summary>
         /// 小程序快速买单--快速买单

@@ -5,7 +5,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Common.Core;
-using Luck.Service;
 using System;
 using System.Text;
 using System.Linq;

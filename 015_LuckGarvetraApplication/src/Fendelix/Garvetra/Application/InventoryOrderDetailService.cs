@@ -5,7 +5,6 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Entities.QuerySpecifications;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
 using Newtonsoft.Json;

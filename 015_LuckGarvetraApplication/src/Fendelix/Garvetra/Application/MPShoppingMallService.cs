@@ -1,20 +1,14 @@
 using Luck.Garvetra.Core;
-using Luck.Garvetra.CouponService;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Data.DataAccess;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.FullPay;
-using Luck.Garvetra.MoneyPool;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using Luck.Common.Extensions;
 using Luck.Common.Core;
-using Luck.Garvetra.MPIntegralWeLfare;
-using Luck.Garvetra.GoodsSell.SendFlowWater;
 using Luck.Common.Utility;
 using Omu.ValueInjecter;
 
