@@ -1036,7 +1036,7 @@ namespace Luck.Garvetra.Application
             var payresult = LuckPayUtility.JsPay(jsparam);
             if (payresult.return_code == "01")
             {
-                MySqlDapperRepository _mysqlRepository = new MySqlDapperRepository(DBConnectionStrings.DorleZoDbContextStr);
+                MySqlDapperRepository _mysqlRepository = new MySqlDapperRepository(DBConnectionStrings.LuckPaymentDbContextStr);
                 QuickPayLog model = _mysqlRepository.Single<QuickPayLog>("select * from tbl_quickpaylog where FlowNo=@FlowNo", new { FlowNo = payresult.out_trade_no });
                 if (model != null && (decimal.Parse(model.Ammount) / 100) != orderTemp.Money)
                 {
@@ -1308,7 +1308,7 @@ namespace Luck.Garvetra.Application
 
             if (new string[] { "010", "020", "200" }.Contains(orderPayment.PaymentCode))
             {
-                MySqlDapperRepository _mysqlRepository = new MySqlDapperRepository(DBConnectionStrings.DorleZoDbContextStr);
+                MySqlDapperRepository _mysqlRepository = new MySqlDapperRepository(DBConnectionStrings.LuckPaymentDbContextStr);
                 QuickPayLog quickPayLog = _mysqlRepository.Single<QuickPayLog>("select * from tbl_quickpaylog where FlowNo=@FlowNo", new { FlowNo = orderPayment.PayContent });
                 if (quickPayLog != null && (decimal.Parse(quickPayLog.Ammount) / 100) != orderPayment.PayAmount)
                 {
@@ -1323,7 +1323,7 @@ namespace Luck.Garvetra.Application
 
             if (result.status == 1)
             {
-                new ShopMerchantCodeService(_WorkContext).DorleZoQuickPayEditNew(sellingCardOrder.Id, sellingCardOrder.BillCode, sellingCardOrder.OrderType, sellingCardOrder.Source);
+                new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(sellingCardOrder.Id, sellingCardOrder.BillCode, sellingCardOrder.OrderType, sellingCardOrder.Source);
                 result.extend = sellingCardOrder.BillCode;
                 result.code = ErrorsCode.Msg.V000000;
                 result.msg = I18n.T("操作成功");

@@ -666,7 +666,10 @@ namespace Luck.Garvetra.Data.Enums
         BrandMemberDel = 956,
         TopUpSchoolCard = 957,
         CheckInAccountCharge = 958,
-        AggregatePay = 959
+        AggregatePay = 959,
+        // the online level-up and renewal orders of the member-level service
+        MemLevelUpPaymentOnline = MemLevelUp,
+        MemContinuationOnline = MemDelay
     }
 
     /// <summary>
@@ -826,5 +829,14 @@ namespace Luck.Garvetra.Data.Enums
         /// 盘点单
         /// </summary>
         Inventory = 32,
+        // the bill types under the names the inventory and member-card services use
+        PurchaseInWare = StockIn,
+        AssignGoods = Allot,
+        InventoryAdjustments = Loss,
+        OverflowAdjustments = Overflow,
+        ProfitAndLossNormally = Inventory,
+        BuyCard_Online = SellingCard,
+        MemLevelUpPaymentOnline = SellingCard,
+        MemContinuationOnline = DelayDate,
     }
 }

@@ -198,6 +198,30 @@ namespace Luck.Garvetra.Data.Enums
         [Description("支付交易记录")]
         Type57 = 157,
 
+        // the report types under the names the services export them by
+        [Description("会员列表")]
+        MemberList = Type0,
+        [Description("进退货明细")]
+        InventoryReportExport = Type14,
+        [Description("库存调拨明细")]
+        AllotReportExport = Type15,
+        [Description("库存盘点明细")]
+        StockInventReportExport = Type16,
+        [Description("余额变动明细")]
+        MoneyLog = Type26,
+        [Description("会员延期记录")]
+        MemberDelayReport = Type27,
+        [Description("子卡消费明细统计")]
+        补充餐卡购物卡子卡消费 = Type29,
+        [Description("礼品卡核销记录")]
+        ExportGiftWriteOffLog = Type42,
+        [Description("礼品卡核销记录")]
+        礼品卡核销记录报表 = Type42,
+        [Description("会员刷卡记录")]
+        SwingCardLog = Type55,
+        [Description("会员次卡明细")]
+        会员计次项目汇总 = Type56,
+
         #endregion
     }
 }
