@@ -29,6 +29,8 @@ namespace Luck.Garvetra.Application
 {
     public partial class MemCardService : ServiceBase
     {
+        /// <summary>The work context under the name this piece reads it by.</summary>
+        private Luck.Server.Application.ChainWorkContext WorkContext => _WorkContext;
         #region 会员管理
         /// <summary>
         /// 新增会员管理

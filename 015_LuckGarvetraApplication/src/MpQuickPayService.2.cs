@@ -21,6 +21,8 @@ namespace Luck.Garvetra.Application
 {
     public partial class MpQuickPayService : BusinessService
     {
+        /// <summary>The work context under the name this piece reads it by.</summary>
+        private Luck.Server.Application.ChainWorkContext WorkContext => _WorkContext;
         public ToResultJson SaveMpQuickPay(QuickConsumeBillDto inputDto)
         {
             // Amount still owed before coupons and payments: discount money less activity,

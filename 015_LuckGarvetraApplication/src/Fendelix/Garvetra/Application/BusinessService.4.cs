@@ -90,7 +90,7 @@ namespace Luck.Garvetra.Application
 
         /// <param name="source">2020-4-13 添加下单来源参数 20:手机 30:pc</param>
         /// <param name="IsCheckOrderTemp">是否检查下单数据确保正确性</param>
-        public ToResultJson SaveOrderTemp(OrderTemp orderTemp, int orderType, string payDetail, int source, bool IsCheckOrderTemp, decimal paymoney = 0)
+        public ToResultJson SaveOrderTemp(OrderTemp orderTemp, int orderType, string payDetail, int source, bool IsCheckOrderTemp = true, decimal paymoney = 0)
         {
             // Returned unchanged only if no later step replaces it; every path below reassigns it.
             var result = new ToResultJson(0, "009901");
