@@ -1,0 +1,8 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>State of a WeChat push template: 1 shown (in use).</summary>
+    public enum WxPushMsgTempState
+    {
+        Show = 1
+    }
+}
