@@ -15,6 +15,9 @@ namespace Luck.Garvetra.Core
         /// </summary>
         public string code { get; set; }
 
+        /// <summary>The code under the name some services set it.</summary>
+        public string errcode { get { return code; } set { code = value; } }
+
         /// <summary>
         /// code解析出来的描述
         /// </summary>
@@ -34,6 +37,12 @@ namespace Luck.Garvetra.Core
         {
             // Starts as 0, the warning state, until set.
             this.status = 0;
+        }
+
+        /// <summary>Only the status: 1 success, 0 refused.</summary>
+        public ToResultJson(int status)
+        {
+            this.status = status;
         }
 
         public ToResultJson(int status, string code)

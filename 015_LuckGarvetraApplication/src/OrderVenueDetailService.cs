@@ -5,13 +5,11 @@ using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
 using Luck.Server.Application;
 using Luck.Server.DTO;
-using Luck.Garvetra.Domain.ServiceInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Luck.Garvetra.Domain.IRepository;
-using Luck.Garvetra.Data.BusinessObject;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Luck.Common.Extensions;
@@ -128,7 +126,7 @@ namespace Luck.Garvetra.Application
             return new ToResultJson
             {
                 status = 1,
-                data = new cj<MemberQuickOutDto, List<OrderVenueDetailPartDto>>(memberQuickOutDto, orderVenueDetailPartList)
+                data = new { memberQuickOutDto, orderVenueDetailPartList }
             };
         }
 
