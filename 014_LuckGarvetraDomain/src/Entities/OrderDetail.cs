@@ -7,6 +7,7 @@ namespace Luck.Garvetra.Domain.Entities
     {
         public string BatchCode { get; set; }
         public decimal ClsDiscount { get; set; }
+        public string ComboDetail { get; set; }
         public decimal CouponAmount { get; set; }
         public decimal DiscountAmount { get; set; }
         public decimal DiscountPrice { get; set; }

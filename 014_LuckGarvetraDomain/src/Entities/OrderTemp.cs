@@ -3,8 +3,13 @@ namespace Luck.Garvetra.Domain.Entities
     /// <summary>
     /// 临时支付订单 (tbl_order_temp): a payment started at a terminal, before it becomes a business order.
     /// </summary>
-    public class OrderTemp : GarvetraCreateEntityBase
+    public class OrderTemp : Luck.Common.Core.EntityBase<string>
     {
+        /// <summary>
+        /// 商户ID, kept as text in this table.
+        /// </summary>
+        public string CompID { get; set; }
+        public long CreateTime { get; set; }
         public string BillCode { get; set; }
         public string ChannelType { get; set; }
         public string CompCode { get; set; }
