@@ -10,7 +10,7 @@ port=${LUCK_STUBS_PORT:-18080}
 state=${LUCK_STUBS_STATE:-/var/lib/luck-stubs}
 data=${LUCK_STUBS_DIR:-/tmp/luck-stubs}
 exe=stubs/LocalServers/bin/LocalServers.exe
-pidfile=$state/LocalServers.pid
+pidfile=$state/LocalServers-$port.pid
 
 hosts="api.weixin.qq.com file.api.weixin.qq.com qyapi.weixin.qq.com api.mch.weixin.qq.com open.weixin.qq.com
  api.feieyun.cn open.xpyun.net iot-device.trenditiot.com openapi.sunmi.com speaker.17laimai.cn openapi.tuyacn.com
@@ -48,16 +48,19 @@ certs() {
 }
 
 start() {
-  # Already running from this checkout and this build: nothing to do; else (re)start.
-  if [ -f "$pidfile" ] && kill -0 "$(cat "$pidfile")" 2>/dev/null && ping \
-     && [ "$(cat "$state/LocalServers.from" 2>/dev/null)" = "$(pwd)" ] && [ ! "$exe" -nt "$pidfile" ]; then return 0; fi
+  # Running already: from this checkout and this build, or from another checkout (its instance is
+  # shared); a stale build of this checkout is restarted.
+  if [ -f "$pidfile" ] && kill -0 "$(cat "$pidfile")" 2>/dev/null && ping; then
+    [ "$(cat "$state/LocalServers-$port.from" 2>/dev/null)" != "$(pwd)" ] && return 0
+    [ ! "$exe" -nt "$pidfile" ] && return 0
+  fi
   stop
   [ -f "$exe" ] || { echo "stubs.sh: $exe is missing: build Luck.sln first" >&2; return 1; }
   certs || { echo "stubs.sh: could not make the certificates" >&2; return 1; }
   mkdir -p "$data"
   MONO_IOMAP=all nohup mono "$exe" "$port" "$state/server.pfx" 013_LuckGarvetraAPI/Web.config >> "$data/LocalServers.log" 2>&1 &
   echo $! > "$pidfile"
-  pwd > "$state/LocalServers.from"
+  pwd > "$state/LocalServers-$port.from"
   for i in $(seq 1 60); do ping && return 0; sleep 0.5; done
   echo "stubs.sh: the stand-ins did not start (see $data/LocalServers.log)" >&2
   return 1
@@ -73,6 +76,9 @@ stop() {
   return 0
 }
 
+mkdir -p "$state"
+exec 9>"$state/lock"
+flock 9
 case "$1" in
   start) start ;;
   stop) stop ;;

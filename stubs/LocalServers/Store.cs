@@ -39,6 +39,12 @@ namespace LocalServers
                 o["method"] = req.Method;
                 o["url"] = req.Url;
                 o["body"] = req.BodyText;
+                if (req.Form.Count > 0)
+                {
+                    var form = new JObject();
+                    foreach (string k in req.Form) if (k != null) form[k] = req.Form[k];
+                    o["form"] = form;
+                }
             }
             if (fields != null) o["fields"] = JToken.FromObject(fields);
             var name = DateTime.Now.ToString("yyyyMMddHHmmssfff") + "-" + Interlocked.Increment(ref _seq).ToString("D6") + "-" + Safe(what) + ".json";

@@ -40,7 +40,10 @@ namespace Luck.Tests.Print
             });
             if (result.status != 1) throw new InvalidOperationException($"print refused: {result.code} {result.msg}");
             JObject kept = StandIns.Find(service, sn);
-            return HttpUtility.ParseQueryString((string)kept["body"]);
+            // the form as the stand-in read it (HttpUtility here would turn this process's settings to System.Web's)
+            var form = new System.Collections.Specialized.NameValueCollection();
+            foreach (var field in (JObject)kept["form"]) form[field.Key] = (string)field.Value;
+            return form;
         }
     }
 }

@@ -14,15 +14,28 @@ namespace Luck.Tests.Stubs
     /// </summary>
     public static class StandIns
     {
-        public const string Proxy = "http://127.0.0.1:18080";
+        /// <summary>The stand-ins' address (scripts/stubs.sh: port LUCK_STUBS_PORT, default 18080).</summary>
+        public static readonly string Proxy = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("LUCK_STUBS_PORT") is string p && p.Length > 0 ? p : "18080");
         static readonly string Root = Environment.GetEnvironmentVariable("LUCK_STUBS_DIR") is string d && d.Length > 0 ? d : "/tmp/luck-stubs";
+        static readonly object Gate = new object();
         static bool _started;
 
         /// <summary>Starts the stand-ins if they are not running and routes this process's HTTP calls through them.</summary>
         public static void Use()
         {
             WebRequest.DefaultWebProxy = new WebProxy(Proxy, true);
-            if (_started) return;
+            // Every outside host shares the proxy's connections; the default two would be held by
+            // the responses the project's code leaves open (Web.config: connectionManagement).
+            ServicePointManager.DefaultConnectionLimit = 100;
+            ServicePointManager.FindServicePoint(new Uri(Proxy)).ConnectionLimit = 100;
+            lock (Gate)
+            {
+                if (!_started) Start();
+            }
+        }
+
+        static void Start()
+        {
             var repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
             var start = Process.Start(new ProcessStartInfo("bash", "scripts/stubs.sh start") { WorkingDirectory = repo, UseShellExecute = false });
             start.WaitForExit();
