@@ -24,6 +24,7 @@ namespace Luck.Garvetra.API
             I18n.Init();
             //系统参数设置 for webgarden reload on configchange
             ConfigureManager.Init();
+            Luck.Garvetra.WindowsService.ChainInitWorker.Start();
             // Web API registration runs after I18n and ConfigureManager are initialised.
             // API 说明文档 swagger/docs/v1
             SwaggerConfig.Register();

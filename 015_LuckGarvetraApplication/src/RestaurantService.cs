@@ -1,8 +1,6 @@
 using Dapper;
-using EmitMapper.Utils;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
-using Luck.Common.Implements;
 using Luck.Common.Log4Net;
 using Luck.Common.Pay;
 using Luck.Common.Redis;
@@ -10,13 +8,9 @@ using Luck.Server.Application;
 using Luck.Server.Domain;
 using Luck.Server.Domain.Entities;
 using Luck.Server.DTO;
-using Luck.TuyaIoT.OpenApi;
-using Luck.Garvetra.Application.Utility;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Restaurant;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Entities.Product.Restaurant;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.Domain.Repository.Restaurant;
 using Luck.Garvetra.DTO;
@@ -34,7 +28,6 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
-using static Luck.TuyaIoT.OpenApi.Openapi;
 
 namespace Luck.Garvetra.Application
 {

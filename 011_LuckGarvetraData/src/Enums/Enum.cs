@@ -391,7 +391,14 @@ namespace Luck.Garvetra.Data.Enums
         [Description("充值充次提成")]
         IsCount = 3,
         [Description("油品消费提成")]
-        IsOils = 4
+        IsOils = 4,
+        // the staff lists by role name: each picks the staff of its commission type
+        前台 = IsReg,
+        消费 = IsSales,
+        售卡 = IsPay,
+        市场 = IsCount,
+        结算人 = 5,
+        全部员工 = -1
     }
 
     public enum LogicOperators
@@ -400,7 +407,39 @@ namespace Luck.Garvetra.Data.Enums
         less = 2,
         equal = 3,
         gltequal = 4,
-        lessequal = 5
+        lessequal = 5,
+        // the same operators under the names the member filters compare with
+        大于 = glt,
+        Greater = glt,
+        More = glt,
+        GreaterThan = glt,
+        GreatThan = glt,
+        GREATER_THAN = glt,
+        小于 = less,
+        Less = less,
+        LessThan = less,
+        LESS_THAN = less,
+        等于 = equal,
+        Equals = equal,
+        Equal = equal,
+        EqualTo = equal,
+        EqualThan = equal,
+        EQUAL_TO = equal,
+        大于等于 = gltequal,
+        GreaterOrEquals = gltequal,
+        MoreOrEquals = gltequal,
+        GreaterOrEqual = gltequal,
+        GreaterThanOrEqual = gltequal,
+        GreaterThanOrEquelTo = gltequal,
+        GreaterThanOrEqualTo = gltequal,
+        GREATER_THAN_EQUAL_TO = gltequal,
+        小于等于 = lessequal,
+        LessOrEquals = lessequal,
+        LessOrEqual = lessequal,
+        LessThanOrEqual = lessequal,
+        LessThanOrEquelTo = lessequal,
+        LessThanOrEqualTo = lessequal,
+        LESS_THAN_EQUAL_TO = lessequal
     }
 
     public enum ReturnClassifyEnum

@@ -1,5 +1,8 @@
 namespace Luck.Garvetra.Domain.Entities
 {
+    /// <summary>
+    /// 预约项目 (tbl_reservation_item).
+    /// </summary>
     public class ReservationItem : GarvetraModifyEntityBase
     {
         public int AvailableTimes { get; set; }
@@ -23,7 +26,7 @@ namespace Luck.Garvetra.Domain.Entities
         public string ShopID { get; set; }
         public int Sort { get; set; }
         public int State { get; set; }
-        public int TimeInterval { get; set; }
+        public decimal TimeInterval { get; set; }
         public string UsedShopID { get; set; }
     }
 }
