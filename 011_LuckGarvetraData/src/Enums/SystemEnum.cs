@@ -838,5 +838,13 @@ namespace Luck.Garvetra.Data.Enums
         BuyCard_Online = SellingCard,
         MemLevelUpPaymentOnline = SellingCard,
         MemContinuationOnline = DelayDate,
+        // The bill types SingleNumGenerator gives a code prefix (入库单 JH, 退货 TH... ); the same bill as above where one stands there.
+        Instock = StockIn,
+        Return = ReturnGoods,
+        Display = 40, Sales = 41, SalesOrder = 42, Outorder = 43, EditCamera = 44, Recharge = 45, BindingMember = 46,
+        CardConsume = 47, Exchange = 48, InitialSales = 49, IntegralGiveout = 50, IntegralGift = 51, CheckGoods = 52,
+        AllocateGoods = 53, CardReChange = 54, AccountInfoSurplus = 55, AccountInfoCost = 56, AccountInfoDebt = 57,
+        AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
+        Stockin = 63, BatchGoodsAppend = 64,
     }
 }
