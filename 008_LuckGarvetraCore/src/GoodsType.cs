@@ -7,6 +7,9 @@ namespace Luck.Garvetra.Core
         Service = 2,
         Timing = 3,
         Count = 4,
-        Combo = 5
+        Combo = 5,
+        // a reservation item is a service, a bookable room a timed goods
+        ReservationItem = Service,
+        RoomType = Timing
     }
 }

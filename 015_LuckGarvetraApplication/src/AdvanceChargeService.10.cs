@@ -108,7 +108,7 @@ namespace Luck.Garvetra.Application
             {
 
                 var paylist = new List<PaymentTypeDto>();
-                paylist = GetPayList().data.list;
+                paylist = ((dynamic)GetPayList().data).list;
 
                 foreach (var item in datalist)
                 {

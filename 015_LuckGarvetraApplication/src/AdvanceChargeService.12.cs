@@ -44,6 +44,22 @@ namespace Luck.Garvetra.Application
         }
 
         /// <summary>
+        /// Returns true when an advance-charge record of this bill (as its own bill or as its
+        /// reservation bill) belongs to a member whose card is deleted or gone.
+        /// </summary>
+        public bool CheckIsDeleteMember(string billCode)
+        {
+            var memIds = _AdvanceChargeLogRepository.GetAll().Where(s => s.CompID == _WorkContext.CompID &&
+            (s.BillCode == billCode || s.ReservationBillCode == billCode)).Select(s => s.MemID).Distinct().ToList();
+            if (memIds.Count == 0)
+            {
+                return false;
+            }
+            var liveIds = _MemCardRepository.GetAll().Where(m => m.CompID == _WorkContext.CompID && memIds.Contains(m.Id) && m.IsDelete == 0).Select(m => m.Id).ToList();
+            return memIds.Any(id => !liveIds.Contains(id));
+        }
+
+        /// <summary>
         ///检测当前计次是否存在于其他删分卡中
         /// </summary>
         /// <param name="reservationOrderID"></param>

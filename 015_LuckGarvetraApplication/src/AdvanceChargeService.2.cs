@@ -107,9 +107,9 @@ namespace Luck.Garvetra.Application
                             // only links the returned CountID.
                             advanceMoney += payment.PayAmount;
                         }
-                        if (payment.ChangeType == 1 && result.data != null && !string.IsNullOrWhiteSpace(result.data))
+                        if (payment.ChangeType == 1 && result.data != null && !string.IsNullOrWhiteSpace(Convert.ToString(result.data)))
                         {
-                            reservationOrderInfo.CountID = result.data;
+                            reservationOrderInfo.CountID = Convert.ToString(result.data);
                         }
                     }
                 }

@@ -191,10 +191,10 @@ namespace Luck.Garvetra.Application
                         tran.Rollback();
                         return res;
                     }
-                    var shopId = res.data;
+                    var shopId = Convert.ToString(res.data);
                     if (shopId != null && !string.IsNullOrWhiteSpace(shopId) && orderType == (int)YSTOrderType.CreateRefund)
                     {
-                        orderTemp.ShopID = res.data;
+                        orderTemp.ShopID = shopId;
                     }
                 }
                 catch
@@ -204,7 +204,7 @@ namespace Luck.Garvetra.Application
                     return new ToResultJson(0, "009902");
                 }
                 orderTemp.CompCode = _WorkContext.CompCode;
-                orderTemp.CompID = _WorkContext.CompID.ToString();
+                orderTemp.CompID = _WorkContext.CompID;
                 orderTemp.OrderInfoJson = payDetail;
                 orderTemp.OrderType = orderType;
                 orderTemp.Source = source;

@@ -3,6 +3,7 @@ using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
 using Luck.Garvetra.Core;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;

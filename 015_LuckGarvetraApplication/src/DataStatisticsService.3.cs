@@ -30,7 +30,7 @@ namespace Luck.Garvetra.Application
             DailyRechargeCountStatisticsDto _DailyRechargeCountStatisticsDto = this.GetDailyRechargeCountStatisticsByDate(_ST, _ET, shopId, userId, payments);
 
             DailyConsumeStatisticsDto _DailyConsumeStatisticsDto = this.GetDailyConsumeStatisticsByDate(_ST, _ET, shopId, userId, payments, 0);
-            DailyConsumeStatisticsDto _DailyConsumeReturnStatisticsDto = this.GetDailyConsumeReturnStatisticsByDate(_ST, _ET, shopId, userId, payments, 0);
+            DailyConsumeReturnStatisticsDto _DailyConsumeReturnStatisticsDto = this.GetDailyConsumeReturnStatisticsByDate(_ST, _ET, shopId, userId, payments, 0);
 
             DailyTotalInComeStatisticsDto _DailyPerformanceStatisticsDto = this.GetPerformanceTotalInComeByDate(_ST, _ET, shopId, userId, payments);
 

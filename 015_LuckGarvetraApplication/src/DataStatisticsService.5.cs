@@ -8,7 +8,6 @@ using Luck.Common.Core;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Utils.Printer;
 using Luck.Common.Redis;
 using Luck.Common.Utility;
 using Luck.Garvetra.CacheStrategy.Redis;

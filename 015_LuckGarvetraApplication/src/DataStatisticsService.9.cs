@@ -1,6 +1,7 @@
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Garvetra.Core;
+using Luck.Garvetra.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;

@@ -5,6 +5,8 @@ namespace Luck.Garvetra.DTO
     /// </summary>
     public class ReservationOrderStatus
     {
+        // the Status values of a reservation order: 0 waiting for the deposit, 1 booked, 2 cancelled, 5 consumed
+        public const int WaitDeposit = 0, ToBook = 1, Cancel = 2, Completed = 5;
         /// <summary>
         /// ID
         /// </summary>

@@ -138,6 +138,16 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("预付款撤销余额")]
         AdvanceChargeRevokeMoney = 22,
+        // the same changes under the names the advance-charge and coupon services use
+        预付款支付余额变动 = AdvanceChargeMoney,
+        DepositSettlement = AdvanceChargeMoney,
+        预付款退还余额变动 = AdvanceChargeRefundMoney,
+        ReturnAdvanceCharge = AdvanceChargeRefundMoney,
+        OrderReturnDeposit = AdvanceChargeRefundMoney,
+        ReactiveDeposit = AdvanceChargeRefundMoney,
+        PrepaymentRefund = AdvanceChargeRevokeMoney,
+        会员兑换优惠券 = ReceiveConpon,
+        会员充值 = Recharge,
 
     }
 	/// <summary>

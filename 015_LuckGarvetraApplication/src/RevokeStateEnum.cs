@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>RevokeState of an order: 0 standing, 1 revoked.</summary>
+    public enum RevokeStateEnum
+    {
+        None = 0,
+        NoRevoke = 0,
+        Revoked = 1
+    }
+}
