@@ -13,7 +13,8 @@ namespace Luck.Common.Core
         MSSQL = 2,
         MySql = MySQL,
         MYSQL = MySQL,
-        SqlServer = MSSQL
+        SqlServer = MSSQL,
+        Garvetra = MySQL
     }
     public interface IDapperRepository
     {

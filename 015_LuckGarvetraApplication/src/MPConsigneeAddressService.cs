@@ -1,4 +1,6 @@
 using Luck.Common.Extensions;
+using Luck.Common.Utility;
+using static Luck.Common.Utility.Net;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;

@@ -32,7 +32,7 @@ namespace Luck.Garvetra.Application
         {
             return new MpConsumePrintLog
             {
-                Id = IdWorker.Current.nextId().ToLong(0),
+                Id = IdWorker.Current.nextId(),
                 OrderID = order.Id,
                 PrintState = MpConsumePrintState.待打印状态,
                 OrderOperatorID = order.CreateUid,

@@ -266,5 +266,38 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("微信会员卡设置")]
         WxCardSetting = 80,
+
+        [Description("商城评价")]
+        WxMallEvaluation = 81,
+
+        [Description("商城订单收货方式")]
+        WxMallOrderReceivingWay = 82,
+
+        [Description("微信会员")]
+        WxMember = 83,
+
+        [Description("模版消息")]
+        WxPushMsgTemplate = 84,
+
+        [Description("规则")]
+        Rule = 85,
+
+        [Description("货架")]
+        Shelves = 86,
+
+        [Description("提成记录")]
+        StaffCommissionLog = 87,
+
+        // the tables under the names the mini tools use
+        CashierAdvertise = CashierAdvert,
+        Combo = ComboGoods,
+        Conpon = ConponInfo,
+        GoodsSecondary = GoodsSecondaryCode,
+        ShopInfo = Shop,
+        StaffInfo = Staff,
+        SysArgument = SysArguments,
+        MemberTag = MemTag,
+        MemberRemind = Remind,
+        WxCard = WxCardSetting,
     }
 }
