@@ -1,7 +1,6 @@
 using Luck.Server.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.Api.Public;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;

@@ -2,7 +2,6 @@ using Luck.Common.Extensions;
 using Luck.Server.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.Api.Public;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using Luck.Common.Core;
-using EntityFramework.Extensions;
 using Luck.Common.Extensions;
 using System.Linq.Expressions;
 using System.Text;
@@ -21,8 +20,6 @@ namespace Luck.Garvetra.Application
     public partial class TopUpOrderService : BusinessService
     {
         #region "查询"
-
-        private readonly ITopUpOrderRepository _TopUpOrderRepository;
 
         /// <summary>
         /// 根据条件获取分页充值记录

@@ -1,17 +1,11 @@
 using Luck.Garvetra.Application;
-using Luck.Garvetra.Application.Cache;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Local;
-using Luck.Garvetra.DTO.ManageDto;
-using Luck.Garvetra.DTO.ManageDto.Order;
 using Luck.Garvetra.DTO.Order;
-using Luck.Garvetra.DTO.Order.TopUp;
 using Luck.Garvetra.LogStrategy.MySql;
-using Luck.Weixin.Common.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +13,6 @@ using System.Text;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
-using Luck.Common.Utility.Extensions;
 
 namespace Luck.Garvetra.Application
 {
@@ -28,7 +21,6 @@ namespace Luck.Garvetra.Application
     /// </summary>
     public partial class TopUpOrderService : BusinessService
     {
-        private readonly GarvetraDapperHelper _GarvetraLogDapperHelper;
 
         private static string SqlText(string value)
         {

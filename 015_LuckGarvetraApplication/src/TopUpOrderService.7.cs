@@ -6,9 +6,7 @@ using Luck.Garvetra.Data;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
-using Luck.Garvetra.Domain.Dto.Custom;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Service;
 using Luck.Weixin.Application;
 using System.Collections.Generic;
 using System.Data;
@@ -19,8 +17,6 @@ using System;
 using Luck.Common.Extensions;
 using Luck.Utils.Printer;
 using Luck.Common.Utility;
-using Luck.Garvetra.Application.Service.Printer;
-using Luck.Common.Couponsync.Entity;
 using Luck.Garvetra.CacheStrategy.Redis;
 using System.Drawing;
 
@@ -28,8 +24,6 @@ namespace Luck.Garvetra.Application
 {
     public partial class TopUpOrderService : BusinessService
     {
-        private readonly ITopUpOrderRepository _TopUpOrderRepository;
-        private readonly GarvetraDapperHelper _GarvetraLogDapperHelper;
         /// <summary>
         /// 满包消费车次计划导出
         /// </summary>

@@ -1,16 +1,9 @@
 using Luck.Common.Core;
-using Luck.Common.Extenions;
 using Luck.Common.Utility;
 using Luck.Server.Application;
-using Luck.Garvetra.Application.Queries;
-using Luck.Garvetra.Application.TopUp;
-using Luck.Garvetra.Application.TopUp.Commands;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Queries;
-using Luck.Garvetra.DTO.Queries.Base;
-using Luck.Garvetra.DTO.TopUp;
 using Luck.Weixin.Application;
 
 namespace Luck.Garvetra.Application

@@ -1,8 +1,4 @@
-using Luck.Garvetra.Domain.Server;
-using Luck.Aliyun.SMS.Core.Model;
-using Luck.Aliyun.SMS;
 using StackExchange.Redis;
-using Luck.Garvetra.Caching;
 
 namespace Luck.Garvetra.Application
 {

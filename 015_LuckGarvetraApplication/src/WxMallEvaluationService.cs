@@ -11,6 +11,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
+using Luck.Garvetra.DTO.WeChat;
 
 namespace Luck.Garvetra.Application
 {

@@ -10,6 +10,7 @@ using Omu.ValueInjecter;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Luck.Garvetra.DTO.WeChat;
 
 namespace Luck.Garvetra.Application
 {

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Luck.Weixin.DTO;
 using Luck.Weixin.Application;
+using Luck.Garvetra.DTO.WeChat;
 
 namespace Luck.Garvetra.Application
 {

@@ -1,14 +1,11 @@
 using Luck.Common.Core;
-using Luck.Common.Core.Exceptions;
 using Luck.Common.Extensions;
 using Luck.Common.Pay;
 using Luck.Common.Redis;
 using Luck.Common.Utility;
-using Luck.Common.Utility.Extensions;
 using Luck.Server.Application;
 using Luck.Server.Domain.Entities;
 using Luck.Server.DTO;
-using Luck.Garvetra.BusinessLogAop.Attribute;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
@@ -22,19 +19,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Web;
-using Luck.Garvetra.Data.Core;
-using Luck.Garvetra.DTO.Compound;
 using Luck.Weixin.Application;
-using Luck.Garvetra.CacheStrategy.Redis.Redis;
-using Luck.Server.DTO.Couponsync;
 using Luck.Garvetra.SMS;
-using Luck.Common.Extensions.CollectionExtension;
-using Luck.Server.DTO.BarLink;
-using Luck.Garvetra.Domain.Entities.Settings;
-using Luck.Common.Extensions.ObjectExtensions;
-using Luck.Aliyun.Sms;
-using Luck.Garvetra.Domain.Entities.PulseMiniOpenModel;
-using Luck.Server.DTO.NewWeixin;
 using Dapper;
 namespace Luck.Garvetra.Application
 {

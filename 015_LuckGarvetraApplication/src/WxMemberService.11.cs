@@ -6,7 +6,6 @@ using Luck.Weixin.Application;
 using Omu.ValueInjecter;
 using Luck.Common.Pay;
 using Luck.Common.Utility;
-using Luck.Garvetra.Data.Repositories;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using System;

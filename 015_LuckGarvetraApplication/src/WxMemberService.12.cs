@@ -5,16 +5,13 @@ using System.ComponentModel.Design;
 using System.Linq;
 using System.Text;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Core.Filters;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Common.Log4Net;
-using Luck.Garvetra.Core.DataAccess;
 using Luck.Weixin.Application;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using System.Web;
-using Luck.Garvetra.DTO.Enums;
 using System.IO;
 using Luck.Common.Utility;
 using Luck.Common.Extensions;
@@ -23,10 +20,7 @@ using Luck.Server.Domain.Entities;
 using Luck.Weixin.DTO;
 using Luck.Garvetra.Application.WeChat;
 using Luck.Server.Application;
-using static Luck.Garvetra.Core.Constants;
-using Luck.Common.TuyaIoT;
 using Newtonsoft.Json;
-using Luck.Garvetra.UnitOfWork;
 using Luck.Common.Redis;
 namespace Luck.Garvetra.Application
 {

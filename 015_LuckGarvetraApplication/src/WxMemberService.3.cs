@@ -12,7 +12,6 @@ using Luck.Server.Domain;
 using Luck.Weixin.Application;
 using Luck.Weixin.DTO;
 using Luck.Common.Log4Net;
-using Luck.Aliyun.SMS;
 using Luck.Common.Extensions;
 
 namespace Luck.Garvetra.Application

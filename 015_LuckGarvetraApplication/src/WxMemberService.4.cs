@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Common.Core.Helpers;
-using Common.Core.IdGenerator;
-using Common.Core.Mvc;
 using Luck.Common.Core;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
@@ -13,8 +10,6 @@ using Luck.Common.Pay;
 using Luck.Server.Application;
 using Luck.Server.Domain;
 using Luck.Server.Domain.Entities;
-using Luck.Utils.ConvertUtils;
-using Luck.Garvetra.Domain.Command;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Luck.Common.Extensions;
@@ -392,16 +387,6 @@ namespace Luck.Garvetra.Application
                 info.PayChannelType,
                 info.ShopMerchantCodeID
             };
-        }
-
-        /// <summary>
-        /// SQL字符串值转义
-        /// </summary>
-        private static string EscapeSqlValue(string value)
-        {
-            // Null becomes an empty string, so a null id matches only rows whose value is empty.
-            // It is used for every value concatenated into SQL in this file.
-            return MySql.Data.MySqlClient.MySqlHelper.EscapeString(value ?? string.Empty);
         }
 
         #endregion

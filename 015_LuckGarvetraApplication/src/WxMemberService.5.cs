@@ -1,41 +1,23 @@
 using Luck.Common.Utility;
-using Luck.Garvetra.Application.ViewModels;
-using Luck.Garvetra.Core.Exceptions;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Order;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Enums;
-using Luck.Weixin.Application.Factories;
-using Luck.Weixin.Application.States;
-using Luck.Weixin.DTO.ApiReturnResult;
-using Luck.Weixin.DTO.ApiReturnResult.CardApi;
-using Luck.Weixin.DTO.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
 using Luck.Common.Extensions;
-using Luck.Garvetra.DTO.WeChatDto;
 using System.Data;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Omu.ValueInjecter;
-using Luck.Garvetra.SMS.Factories;
-using Luck.Weixin.DTO.Enums.UserGrowth;
 
 namespace Luck.Garvetra.Application
 {
     public partial class WxMemberService : BusinessService
     {
-        private static string EscapeSqlValue(string value)
-        {
-            // Null stays null, and string interpolation then writes it as nothing between the
-            // quotes. Every caller below depends on this escaping for any value it places inside
-            // quoted SQL literals.
-            return value == null ? null : MySql.Data.MySqlClient.MySqlHelper.EscapeString(value);
-        }
 
         /// <summary>
         /// 判断该会员是否已经绑定微信

@@ -1,31 +1,18 @@
 using Dapper;
 using Luck.Common.Core;
-using Luck.Common.Core.Converter;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Pay;
 using Luck.Common.Utility;
-using Luck.Printer;
-using Luck.Printer.MyCat.Core.Model;
-using Luck.Printer.MyCat.Core.Model.Data;
 using Luck.Server.Application;
 using Luck.Server.Domain.Entities;
-using Luck.Garvetra.Application.ThreadEvent.New;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.Data.CustomEntity;
-using Luck.Garvetra.Data.Entities;
-using Luck.Garvetra.Data.EnumList;
-using Luck.Garvetra.Data.IService;
-using Luck.Garvetra.DTO.WxMem;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO.Order;
-using Luck.Garvetra.DTO.Product;
-using Luck.Garvetra.DTO.Shop;
 using Luck.Garvetra.DTO.WeChat;
 using Luck.Weixin.Application;
-using Luck.Weixin.DTO.CustKefu.Text;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using System;
@@ -462,11 +449,5 @@ namespace Luck.Garvetra.Application
             return returnList;
         }
 
-        private static string EscapeSqlValue(string value)
-        {
-            // A null value passes through as null. When it is formatted into the SQL string, the
-            // clause becomes ='', not IS NULL.
-            return value == null ? null : MySqlHelper.EscapeString(value);
-        }
     }
 }

@@ -11,9 +11,8 @@ using Luck.Server.Application;
 using Omu.ValueInjecter;
 using Newtonsoft.Json;
 using Luck.Common.Utility;
-using Luck.Aliyun.SMS;
 using Luck.Weixin.DTO;
-using static Luck.Garvetra.Application.MessageQueueService;
+using Luck.Garvetra.DTO.WeChat;
 
 namespace Luck.Garvetra.Application
 {

@@ -8,6 +8,7 @@ using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
 using Omu.ValueInjecter;
+using Luck.Garvetra.DTO.WeChat;
 
 namespace Luck.Garvetra.Application
 {

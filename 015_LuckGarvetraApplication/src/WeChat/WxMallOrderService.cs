@@ -14,14 +14,11 @@ using Luck.Garvetra.DTO.WeChat;
 using System.Data;
 using Omu.ValueInjecter;
 using Luck.Common.Extensions;
-using Luck.Garvetra.Data.CompanyEnum;
-using Luck.Garvetra.Core.ConfigureManager;
 using Luck.Garvetra.Data.SMS;
 using Newtonsoft.Json;
 using Luck.Common.Utility;
 using System.Text;
 using Luck.Weixin.Application;
-using Luck.Weixin.ApiModel;
 
 namespace Luck.Garvetra.Application.WeChat
 {

@@ -3,7 +3,6 @@ using Luck.Common.Extensions;
 using Luck.Common.Redis;
 using Luck.Common.Utility;
 using Luck.Server.Application;
-using Luck.Server.DTO.Model;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
@@ -15,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using Luck.Garvetra.DTO.WeChat;
 
 namespace Luck.Garvetra.Application
 {
