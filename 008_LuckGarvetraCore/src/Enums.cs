@@ -51,7 +51,9 @@ namespace Luck.Garvetra.Core
         Updated = Edit,
         edit = Edit,
         update = Edit,
-        修改 = Edit
+        修改 = Edit,
+        Save = Edit,
+        Change = Edit
     }
 
     /// <summary>

@@ -10,6 +10,11 @@ using Luck.Garvetra.DTO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Drawing;
+using Luck.Weixin.DTO;
+using Luck.Weixin.Application;
+using Omu.ValueInjecter;
+using Luck.Garvetra.DTO.Order;
 
 namespace Luck.Garvetra.Application
 {
@@ -208,5 +213,115 @@ namespace Luck.Garvetra.Application
         }
 
      
+        /// <summary>
+        /// 启用或停用公司全部模板消息
+        /// </summary>
+        public ToResultJson EnableAllWxTempMsg(int state)
+        {
+            var res = new ToResultJson(0, "009902");
+            res.status = _GarvetraWriteDapperHelper.Instance.Update("update wx_push_msg_template set State=@State where CompID=@CompID", new { State = state, CompID = _WorkContext.CompID }) > 0 ? 1 : 0;
+            if (res.status == 1)
+            {
+                res.code = "000000";
+                res.msg = I18n.T("操作成功");
+            }
+            RemoveCacheList();
+            CreateLog(null, null, ActionsType.Edit, I18n.T("启用停用模板消息"), state.ToString(), (byte)res.status);
+            return res;
+        }
+
+        /// <summary>
+        /// 公司某一模板消息；没有时为空对象
+        /// </summary>
+        public WxPushMsgTemplateOutputDto GetTemplateMsg(int compId, string tempKey)
+        {
+            var templateMsg = new WxPushMsgTemplateOutputDto();
+            var template = GetCacheList().Find(p => p.CompID == compId && p.TempKey == tempKey);
+            if (template != null)
+            {
+                templateMsg.InjectFrom(template);
+            }
+            return templateMsg;
+        }
+
+        /// <summary>
+        /// 发送模板消息：first 为模板的回复语，keyword1.. 依次为 data 的各值（ExpandoObject 的各项、对象的各属性；会员通知为卡号、姓名、时间），
+        /// remark 为 remark；data 带 Id 时链接到该单的详情
+        /// </summary>
+        public ErrorMessage GetWaChartNew(object data, string tempKey, MemCard member, string openId, string token, string tempCode, string remark)
+        {
+            var template = GetTemplateMsg(_WorkContext.CompID, tempKey);
+            var textColor = HtmlColor(template.TextColor);
+            var fields = new List<Tuple<string, string, Color>> { Tuple.Create("first", template.ReplyMsg ?? string.Empty, textColor) };
+            string orderId = null;
+            var values = new List<object>();
+            if (data == null || data is MemCard)
+            {
+                values.Add(member?.CardID);
+                values.Add(member?.CardName);
+                values.Add(DateTime.Now.ToLongValue());
+            }
+            else if (data is IDictionary<string, object> items)
+            {
+                foreach (var item in items)
+                {
+                    if (item.Key == "Id") orderId = Convert.ToString(item.Value); else values.Add(item.Value);
+                }
+            }
+            else
+            {
+                foreach (var property in data.GetType().GetProperties())
+                {
+                    if (property.Name == "Id") orderId = Convert.ToString(property.GetValue(data)); else values.Add(property.GetValue(data));
+                }
+            }
+            for (int i = 0; i < values.Count; i++)
+            {
+                fields.Add(Tuple.Create("keyword" + (i + 1), TemplateText(values[i]), textColor));
+            }
+            if (!string.IsNullOrEmpty(remark))
+            {
+                fields.Add(Tuple.Create("remark", remark, textColor));
+            }
+            string url = string.IsNullOrWhiteSpace(orderId) ? string.Empty : $"{Configs.AppSettingsValue("WeChatDomain")}/ThirdOAuth2/Authorize?WeChatCompID={_WorkContext.CompID}&type=MemCard&action=MPBillDetail&tempkey={tempKey}&orderid={orderId}";
+            var errorMessage = new ErrorMessage();
+            TemplateMessageService.Send(token, openId, tempCode, url, HtmlColor(template.HeadColor), fields.ToArray(), ref errorMessage);
+            return errorMessage;
+        }
+
+        private static Color HtmlColor(string color)
+        {
+            return string.IsNullOrWhiteSpace(color) ? Color.Black : ColorTranslator.FromHtml(color);
+        }
+
+        /// <summary>
+        /// 时间数（yyyyMMddHHmmss）写成时间，金额去掉多余的 0，商品明细写成“名称：数量单位”
+        /// </summary>
+        private static string TemplateText(object value)
+        {
+            if (value is long number) return number.ToString().NumberToDate();
+            if (value is decimal money) return money.RemoveZero();
+            if (value is IEnumerable<MemWxOrderDetailDto> details) return string.Join("，", details.Select(p => p.GoodsName + "：" + p.Number.RemoveZero() + p.Unit));
+            return Convert.ToString(value) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// 公司的全部模板消息
+        /// </summary>
+        public List<WxPushMsgTemplate> GetList()
+        {
+            return _wx_push_msg_templateRepository.Get(p => p.CompID == _WorkContext.CompID).ToList();
+        }
+
+        private List<WxPushMsgTemplate> GetCacheList()
+        {
+            return LuckCache.CacheInstance.Get($"{_WorkContext.CompCode.ToLower()}:WxPushMsgTemplate:All", () => GetList());
+        }
+
+        public void RemoveCacheList()
+        {
+            LuckCache.CacheInstance.Remove($"{_WorkContext.CompCode.ToLower()}:WxPushMsgTemplate:All");
+        }
+
     }
 }
