@@ -5,7 +5,6 @@ using Luck.Server.DTO;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Datas.DbAccess;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Luck.Weixin.Application;
@@ -16,7 +15,6 @@ using System.IO;
 using System.Web.Http;
 using Newtonsoft.Json;
 using Luck.Server.Domain.Entities;
-using Luck.Server.Domain.Enumerations;
 using Luck.Common.Extensions;
 
 namespace Luck.Garvetra.API.Controllers

@@ -15,7 +15,6 @@ using System.Net.Http;
 using System.Web;
 using System.Web.Http;
 using Luck.Server.Domain.Entities;
-using Luck.Garvetra.DTO.OnlineOrder;
 
 namespace Luck.Garvetra.API.Controllers
 {

@@ -16,10 +16,8 @@ namespace Luck.Garvetra.API.Controllers
     using System.Text;
     using System.Web.Http;
 
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        private ChainWorkContext _WorkContext;
-
         [HttpPost]
         public ToResultJson GetRestingOrderList([FromBody] string param_style)
         {

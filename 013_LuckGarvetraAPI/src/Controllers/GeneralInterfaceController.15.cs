@@ -1,18 +1,13 @@
 using Luck.Server.Application;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
-using Luck.Garvetra.Application.Base;
-using Luck.Garvetra.Common;
-using Luck.Garvetra.Common.domain;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Schedule;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.SMS;
 using Luck.Garvetra.WindowsService;
 using Newtonsoft.Json;
-using Swashbuckle.Swagger.Annotations;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +16,6 @@ using System.Web.Http;
 using System.Text.RegularExpressions;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
-using Luck.Garvetra.Domain.Entities.Charge;
 
 namespace Luck.Garvetra.API.Controllers
 {

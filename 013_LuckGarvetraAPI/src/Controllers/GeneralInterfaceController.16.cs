@@ -2,7 +2,6 @@ using Luck.Server.Application;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Data.Models;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Goods;
 using Luck.Garvetra.Domain;
@@ -18,14 +17,8 @@ namespace Luck.Garvetra.API.Controllers
     /// <summary>
     /// 一般接口操作,所有Http Action需使用[HttpPost]形式
     /// </summary>
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        /// <summary>
-        /// Set at the top of every action from the request properties, so no value is carried
-        /// between actions.
-        /// </summary>
-        private ChainWorkContext _WorkContext;
-
         #region GoodsInfo
         /// <summary>
         /// 保存货品档案

@@ -22,14 +22,8 @@ namespace Luck.Garvetra.API.Controllers
     /// result code instead of throwing, except the export planners, which rethrow parse failures as
     /// CustomValidException.
     /// </summary>
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        /// <summary>
-        /// ASP.NET Web API builds a new controller for each request, so this field only carries the
-        /// current request's session context. Each action sets it again before using it.
-        /// </summary>
-        private ChainWorkContext _WorkContext = null;
-
         #region 行情10
 
         #region 查询

@@ -22,10 +22,8 @@ namespace Luck.Garvetra.API.Controllers
     /// <summary>
     /// 通用接口
     /// </summary>
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        private ChainWorkContext _WorkContext;
-
         #region 优惠券
 
         /// <summary>

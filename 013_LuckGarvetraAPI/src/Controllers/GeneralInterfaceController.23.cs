@@ -1,11 +1,8 @@
-using Luck.Common.Domain;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Data.Mappings;
-using Luck.Garvetra.Data.Trans;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;

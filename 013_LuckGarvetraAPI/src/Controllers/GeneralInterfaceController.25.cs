@@ -1,16 +1,8 @@
 using Luck.Common.Log4Net;
 using Luck.Server.Application;
 using Luck.Garvetra.Application;
-using Luck.Garvetra.Common.AttributeDefine;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.Chargingprinting;
-using Luck.Garvetra.DTO.Package;
-using Luck.Garvetra.DTO.Sms_Batch;
-using Luck.Garvetra.DTO.Sms_Email;
-using Luck.Garvetra.DTO.Sms_Interior;
-using Luck.Garvetra.Query;
-using Luck.Weixin.DTO.Authorization;
 using Newtonsoft.Json;
 using Omu.ValueInjecter;
 using System;
@@ -19,7 +11,6 @@ using System.Net.Http;
 using System.Security.Cryptography;
 using System.Web;
 using System.Web.Http;
-using static Luck.Garvetra.Domain.Enum.Sms_EnumList;
 
 namespace Luck.Garvetra.API.Controllers
 {

@@ -4,12 +4,10 @@ using System.Linq;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
-using Luck.Garvetra.API.ApiServices;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Server.Application;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Domain.QueryObject;
 using Luck.Garvetra.API.Filters;
 using Luck.Common.Extensions;
 using Luck.Garvetra.Domain.Entities;
@@ -17,9 +15,6 @@ using Newtonsoft.Json;
 using Luck.Garvetra.Application;
 using System.Text.RegularExpressions;
 using Luck.Garvetra.Data.Enums;
-using Luck.Garvetra.Core.Extension;
-using Luck.Garvetra.Application.Helps;
-using Luck.Garvetra.Application.Validation;
 
 namespace Luck.Garvetra.API.Controllers
 {

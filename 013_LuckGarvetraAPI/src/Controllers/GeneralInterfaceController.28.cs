@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using System.Web.Http;
 using Luck.Server.Application;
-using Luck.Garvetra.API.Base;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.CacheStrategy.Redis;
 using System.Linq;
 using Luck.Garvetra.DTO;
-using Luck.Garvetra.DTO.PublicParam;
 using Luck.Garvetra.Data;
 using Luck.Common.Log4Net;
 using System;

@@ -23,10 +23,8 @@ namespace Luck.Garvetra.API.Controllers
 	/// <summary>
 	/// 会员相关接口
 	/// </summary>
-	public class GeneralInterfaceController : ApiController
+	public partial class GeneralInterfaceController : ApiController
 	{
-        private ChainWorkContext _WorkContext;
-
         /// <summary>
         /// 获取人员列表
         /// </summary>

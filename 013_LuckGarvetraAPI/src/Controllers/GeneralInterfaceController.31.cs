@@ -18,10 +18,9 @@ using System.Web.Http;
 
 namespace Luck.Garvetra.API.Controllers
 {
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
         #region 全局属性
-        private ChainWorkContext _WorkContext;
         /// <summary>
         /// 构造全局对象
         /// </summary>

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Application;
-using Luck.Garvetra.Application.Oil;
 using Luck.Common.Log4Net;
 using Luck.Garvetra.Domain.Enum;
 using System.Collections.Generic;
@@ -17,7 +16,6 @@ using Newtonsoft.Json;
 using Luck.Common.Pay;
 using Luck.Common.Core;
 using Luck.Garvetra.API.Filters;
-using Luck.Garvetra.Application.WeiXin;
 using Luck.Garvetra.Domain.Entities;
 using System.Net.Http.Headers;
 using System.Drawing.Imaging;
@@ -27,7 +25,6 @@ using System.Web.UI;
 using Luck.Garvetra.Application.Statistics;
 using Luck.Garvetra.DTO.Statistics;
 using Luck.Garvetra.Data;
-using Luck.Garvetra.Application.TaskPool;
 
 namespace Luck.Garvetra.API.Controllers
 {

@@ -12,7 +12,6 @@ using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Report;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.WindowsService.Common;
 using Luck.Weixin.Application;
 using Luck.Weixin.DTO;
 using Newtonsoft.Json;

@@ -1,25 +1,19 @@
 using System.Web.Http;
 using System.Linq;
-using Luck.Common.Pay.WeChat;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
-using Luck.Garvetra.Common.Utility;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain.Entities;
-using Luck.Garvetra.Domain.Entities.WeChat;
-using Luck.Garvetra.Domain.Params;
 using System;
 using System.Collections.Generic;
 using Luck.Server.Application;
 using System.Web;
-using Luck.Garvetra.Core.Enums;
 using Newtonsoft.Json;
 using Luck.Weixin.Application;
 using Luck.Weixin.DTO;
 using System.Drawing.Imaging;
 using Luck.Garvetra.Data;
-using Luck.Common.Pay.KuaiQian;
 using Luck.Garvetra.DTO.Reservation;
 
 namespace Luck.Garvetra.API.Controllers

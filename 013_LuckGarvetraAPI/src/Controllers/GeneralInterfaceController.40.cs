@@ -4,7 +4,6 @@ using System.Linq;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
-using Luck.Common.Utility.Serializer;
 using Luck.Server.Application;
 using Luck.Server.DTO;
 using Luck.Garvetra.API.Filters;
@@ -22,14 +21,8 @@ namespace Luck.Garvetra.API.Controllers
     /// Each action reads its company context from the request properties under "ApiWorkContext" and
     /// rejects the call with 009901 when that entry is missing or is not a ChainWorkContext.
     /// </summary>
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        /// <summary>
-        /// This field is overwritten at the start of every action, so no value carries over between
-        /// actions.
-        /// </summary>
-        private Luck.Server.Application.ChainWorkContext _WorkContext;
-
         [HttpPost]
         public ToResultJson GetSmsProductJson([FromBody]string param_style)
         {

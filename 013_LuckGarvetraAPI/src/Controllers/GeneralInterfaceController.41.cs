@@ -6,7 +6,6 @@ using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Venue;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.WindowsService;
-using Luck.Garvetra.WindowsService.Jobs;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -16,11 +16,9 @@ namespace Luck.Garvetra.API.Controllers
     /// <summary>
     /// 通用接口
     /// </summary>
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
         #region  GeneralInterfaceController
-        private ChainWorkContext _WorkContext;
-
         #region   场地--重构优化版本
 
         /// <summary>

@@ -16,10 +16,8 @@ using System.Web.Http;
 
 namespace Luck.Garvetra.API.Controllers
 {
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        ChainWorkContext _WorkContext;
-       
         /// <summary>
         /// 获取运费模板
         /// </summary>

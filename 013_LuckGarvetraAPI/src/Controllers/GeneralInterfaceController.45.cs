@@ -12,14 +12,8 @@ using System.Web.Http;
 
 namespace Luck.Garvetra.API.Controllers
 {
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        /// <summary>
-        /// Set at the start of each action from the request properties; Web API creates a
-        /// controller per request, so it does not carry over between calls.
-        /// </summary>
-        ChainWorkContext _WorkContext;
-
         /// <summary>
         /// 领取微信卡券
         /// </summary>

@@ -20,15 +20,9 @@ using System.Web.Http;
 
 namespace Luck.Garvetra.API.Controllers
 {
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
         #region 微信群发消息
-        /// <summary>
-        /// Web API creates a controller per request, and every action reassigns this field from the
-        /// request before using it.
-        /// </summary>
-        private ChainWorkContext _WorkContext = null;
-
         [HttpPost]
         public ToResultJson GetNameByopenId()
         {

@@ -16,9 +16,6 @@ using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Weixin.DTO;
 using Luck.Common.Log4Net;
-using Luck.Garvetra.Core.Util;
-using Luck.Garvetra.SMS.Implementions;
-using Luck.Garvetra.SMS.Interfaces;
 
 namespace Luck.Garvetra.API.Controllers
 {

@@ -15,13 +15,8 @@ using Luck.Common.Utility;
 
 namespace Luck.Garvetra.API.Controllers
 {
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        /// <summary>
-        /// Each request assigns this field before it is used. It is never read across requests.
-        /// </summary>
-        private ChainWorkContext _WorkContext;
-
         /// <summary>
         /// 初始化数据
         /// </summary>

@@ -19,7 +19,7 @@ namespace Luck.Garvetra.API.Controllers
     /// <summary>
     /// 系统通用接口
     /// </summary>
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
         private ChainWorkContext _WorkContext;
 

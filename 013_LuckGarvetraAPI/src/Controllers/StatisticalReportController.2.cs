@@ -8,7 +8,6 @@ using Luck.Server.Application;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Application.Statistics;
-using Luck.Garvetra.Application.Store;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Order;

@@ -17,10 +17,8 @@ namespace Luck.Garvetra.API.Controllers
     /// <summary>
     /// 统计报表
     /// </summary>
-    public class StatisticalReportController : ApiController
+    public partial class StatisticalReportController : ApiController
     {
-        ChainWorkContext _WorkContext;
-
 
         /// <summary>
         /// 短信发送列表-子表

@@ -6,17 +6,13 @@ using System.Web.Http;
 using Luck.Common.Extensions;
 using Luck.Common.Pay;
 using Luck.Server.Application;
-using Luck.Server.Domain.Agg;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.Domain.Agg;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Order;
-using Luck.Weixin.Application.Order;
 using Newtonsoft.Json;
 using log4net;
-using Luck.Garvetra.DTO.Order.Account;
 
 namespace Luck.Garvetra.API.Controllers
 {

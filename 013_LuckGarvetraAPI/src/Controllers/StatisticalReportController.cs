@@ -17,7 +17,6 @@ namespace Luck.Garvetra.API.Controllers
     using Luck.Common.Core;
     using Luck.Common.Extensions;
     using Luck.Common.Log4Net;
-    using Luck.Common.Log4Net.Model;
     public partial class StatisticalReportController : ApiController
     {
         private ChainWorkContext _WorkContext;

@@ -19,13 +19,8 @@ namespace Luck.Garvetra.API.Controllers
     /// <summary>
     /// 通用接口
     /// </summary>
-    public class GeneralInterfaceController : ApiController
+    public partial class GeneralInterfaceController : ApiController
     {
-        /// <summary>
-        /// 创建上下文
-        /// </summary>
-        private ChainWorkContext _WorkContext;
-
         /// <summary>
         /// 验证餐饮核销
         /// </summary>

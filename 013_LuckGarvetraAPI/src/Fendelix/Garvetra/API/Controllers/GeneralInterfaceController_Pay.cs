@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Web.Http;
-using Luck.Garvetra.API.Common;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
