@@ -39,6 +39,10 @@ namespace Luck.Garvetra.Domain
             _DapperRepository = GetDapperRepository(dbType, ConnectString);
         }
 
+        public GarvetraDapperHelper(string connectString, DatabaseType type) : this(type, connectString)
+        {
+        }
+
         /// <summary>
         /// An empty or missing setting throws here. Enum.Parse is case-sensitive and throws
         /// ArgumentException for a name that is not a DatabaseType member.

@@ -12,8 +12,6 @@ using Luck.Garvetra.SMS;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
-using static Luck.Garvetra.Core.Enums;
-using static Luck.Garvetra.SMS.AliSMS;
 
 namespace Luck.Garvetra.Application
 {  

@@ -21,7 +21,6 @@ using System.Configuration;
 using Luck.Server.DTO;
 using Luck.Server.Domain;
 using MySql.Data.MySqlClient;
-using AlipaySDKNet.BatteryChange.MySelfHelper.Helper;
 
 namespace Luck.Garvetra.Application
 {

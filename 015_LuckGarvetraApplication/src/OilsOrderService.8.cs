@@ -1,4 +1,3 @@
-using EmitMapper.Utils;
 using Luck.Common.Core;
 using Luck.Common.Log4Net;
 using Luck.Common.Pay;
@@ -11,8 +10,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using PaymentAlgorithm = Luck.Garvetra.DTO.PaymentAlgorithm;
-using LinqUtility = Luck.Common.Utility.LinqUtility;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.DTO.Order;
 using System.Data.SqlClient;

@@ -11,8 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using static Luck.Garvetra.Core.CommonEnumHelper;
-using static Luck.Garvetra.Data.DbMain;
 
 namespace Luck.Garvetra.Application
 {

@@ -10,7 +10,6 @@ using System;
 using System.Linq;
 using LuckCommonParameterResult = Luck.Common.Pay.LuckCommonParameterResult;
 using ConponSendLog = Luck.Garvetra.Domain.Entities.ConponSendLog;
-using CouponReceiveParaDto = Luck.Garvetra.DTO.CouponReceiveParaDto;
 
 namespace Luck.Garvetra.Application
 {

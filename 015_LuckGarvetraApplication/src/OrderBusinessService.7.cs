@@ -16,7 +16,7 @@ namespace Luck.Garvetra.Application
 {
     public partial class OrderBusinessService : BusinessService
     {
-        private static String OnlinePayTodoOrder = Configs.AppSettingsValue("OnlinePayTodoOrder", "");//线上支付门店临时订单标识配置
+        private static String OnlinePayTodoOrder = Configs.AppSettingsValue("OnlinePayTodoOrder", "OnlinePayTodoOrder");//线上支付门店临时订单标识配置
 
         public ToResultJson OnlinePrePayByBarcodePay(OnlinePayTempOrderDto inputDto)
         {
@@ -297,7 +297,7 @@ namespace Luck.Garvetra.Application
 
         public TodoOrder GetTodoOrderByOutTradeNo(String out_trade_no)
         {
-            // The table name comes from the OnlinePayTodoOrder app setting, which defaults to "".
+            // The table name comes from the OnlinePayTodoOrder app setting, which defaults to "OnlinePayTodoOrder".
             // The code is inserted as a quoted literal after escaping, and no State filter is
             // applied.
             string sql = String.Format("select * from {1} where OutTradeNo='{0}'", EscapeSqlValue(out_trade_no), OnlinePayTodoOrder);

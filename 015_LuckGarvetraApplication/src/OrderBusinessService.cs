@@ -23,7 +23,6 @@ using Luck.Server.Application;
 using Luck.Garvetra.DTO.WeChat;
 using Newtonsoft.Json;
 using Luck.Utils.Printer;
-using Microsoft.Ajax.Utilities;
 using Luck.Garvetra.CacheStrategy.Redis;
 using Luck.Common.Couponsync;
 using Luck.TuyaIoT;

@@ -12,7 +12,6 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using System.Data;
 using Luck.Garvetra.DTO;
-using static Luck.Common.Core.EnumexTension;
 
 namespace Luck.Garvetra.Application
 {

@@ -16,7 +16,7 @@ using Newtonsoft.Json;
 
 namespace Luck.Garvetra.Application
 {
-    public class OrderTaskQueueService : BusinessService
+    public partial class OrderTaskQueueService : BusinessService
     {
         /// <summary>
         /// 商品消费保存员工提成

@@ -3,6 +3,8 @@ namespace Luck.Garvetra.Application
     using System.Collections.Generic;
     using System.Linq;
     using Luck.Garvetra.Core;
+    using Luck.Garvetra.Domain.Entities;
+    using Luck.Garvetra.DTO;
     using Luck.Common.Log4Net;
     using Luck.Common.Extensions;
     using Luck.Common.Utility;

@@ -7,7 +7,6 @@ using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.IRepository;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
-using HttpRequestJson = Luck.Server.DTO.HttpRequestJson;
 using Luck.Weixin.Application;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;

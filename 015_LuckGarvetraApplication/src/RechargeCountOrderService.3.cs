@@ -1,4 +1,3 @@
-using AlipaySDKNet.Util;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
@@ -13,7 +12,6 @@ using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.LogStrategy;
 using Luck.Garvetra.LogStrategy.MySql;
 using Luck.Garvetra.SMS;
-using Microsoft.JScript.Vsa;
 using QRCoder;
 using System;
 using System.Collections.Generic;

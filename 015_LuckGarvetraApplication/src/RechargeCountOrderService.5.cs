@@ -11,7 +11,6 @@ using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Enum;
 using System.Data;
 using Luck.Garvetra.DTO;
-using Jiguang.NET.SDK.Notification.Payload.ApnsPayload;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using EmitMapper;

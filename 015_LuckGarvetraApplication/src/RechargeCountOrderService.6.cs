@@ -157,15 +157,6 @@ namespace Luck.Garvetra.Application
         }
 
         /// <summary>
-        /// Backslashes are doubled and single quotes doubled for a quoted MySQL literal: "a\b"
-        /// becomes "a\\b", "O'Neil" becomes "O''Neil". Null is returned as null.
-        /// </summary>
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? value : value.Replace("\\", "\\\\").Replace("'", "''");
-        }
-
-        /// <summary>
         /// 获取充次详情
         /// </summary>
         /// <param name="orderId"></param>

@@ -18,8 +18,6 @@ using Luck.Utils.Printer;
 using Luck.Garvetra.SMS;
 using Newtonsoft.Json;
 using Luck.Common.Redis;
-using Com.Alipay;
-using Com.Alipay.Domain;
 using Luck.Server.Application;
 using Luck.Server.DTO;
 using Luck.Common.Pay;

@@ -4,6 +4,7 @@ namespace Luck.Garvetra.Application
     using Luck.Garvetra.Domain.Entities;
     using Luck.Garvetra.Domain.Repository;
     using Luck.Garvetra.Core;
+    using Luck.Server.Application;
     using Luck.Garvetra.DTO.Restaurant;
     using System.Collections.Generic;
     using System.Linq;

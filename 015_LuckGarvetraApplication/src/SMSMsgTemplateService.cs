@@ -16,7 +16,7 @@ namespace Luck.Garvetra.Application
     /// <summary>
     /// 短信模板管理
     /// </summary>
-    public class SMSMsgTemplateService : Server.Application.ServiceBase
+    public class SMSMsgTemplateService : ServiceBase
     {
         private readonly ISMSMsgTemplateRepository _SMSMsgTemplateRepository;
         private GarvetraDapperHelper _GarvetraDapperHelper;

@@ -221,6 +221,20 @@ namespace Luck.Garvetra.Data.Enums
         SwingCardLog = Type55,
         [Description("会员次卡明细")]
         会员计次项目汇总 = Type56,
+        [Description("积分变动明细")]
+        PointLog = Type25,
+        [Description("赠品赠送明细")]
+        Oil_Giveaway_List = Type39,
+        [Description("门店结算明细")]
+        ShopMoneyDetail = Type46,
+        [Description("门店结算报表")]
+        ShopSettlement = Type47,
+        [Description("总部财务结算")]
+        HeadquartersFinancial = Type48,
+        [Description("门店储值余额")]
+        ShopMoneySummary = Type51,
+        [Description("支付交易记录")]
+        导出交易流水表 = Type57,
 
         #endregion
     }

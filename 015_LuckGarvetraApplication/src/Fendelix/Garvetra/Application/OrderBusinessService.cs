@@ -18,7 +18,7 @@ using System.Configuration;
 
 namespace Luck.Garvetra.Application
 {
-    public class OrderBusinessService : BusinessService
+    public partial class OrderBusinessService : BusinessService
     {
         #region 属性
         private ServerDapperHelper _TodoOrderDapperWriteHelper = new ServerDapperHelper(DatabaseType.MySql, ConfigurationManager.ConnectionStrings["TodoOrderWriteConnStr"].ConnectionString);
@@ -30,7 +30,6 @@ namespace Luck.Garvetra.Application
             _OrderFreezeLogRepository = new OrderFreezeLogRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
         }
         #endregion
-        private static string OnlinePayTodoOrder = "OnlinePayTodoOrder";
         #region Mysql创建待处理订单带 需要验证
         /// <summary>
         /// 订单接单不使用事务，可选择同时验证订单
