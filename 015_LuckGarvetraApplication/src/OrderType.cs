@@ -26,6 +26,10 @@ namespace Luck.Garvetra.Application
         BuyMemCard = 20,
         TYPE_NEW = 20,
         GroupBuyRefundOrderType = 24,
-        GroupBuySuccessDistributionOrderType = 25
+        GroupBuySuccessDistributionOrderType = 25,
+        // an order or a payment under the names other services use: 22 a restaurant order
+        // (OrderTypeEnum.Restaurant), 15 a reservation's payment
+        点餐单 = 22,
+        ReservationOrder = 15
     }
 }
