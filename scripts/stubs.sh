@@ -58,7 +58,7 @@ start() {
   [ -f "$exe" ] || { echo "stubs.sh: $exe is missing: build Luck.sln first" >&2; return 1; }
   certs || { echo "stubs.sh: could not make the certificates" >&2; return 1; }
   mkdir -p "$data"
-  MONO_IOMAP=all nohup mono "$exe" "$port" "$state/server.pfx" 013_LuckGarvetraAPI/Web.config >> "$data/LocalServers.log" 2>&1 &
+  MONO_IOMAP=all nohup mono "$exe" "$port" "$state/server.pfx" 013_LuckGarvetraAPI/Web.config >> "$data/LocalServers.log" 2>&1 9>&- &
   echo $! > "$pidfile"
   pwd > "$state/LocalServers-$port.from"
   for i in $(seq 1 60); do ping && return 0; sleep 0.5; done
@@ -77,8 +77,9 @@ stop() {
 }
 
 mkdir -p "$state"
-exec 9>"$state/lock"
-flock 9
+# One start or stop at a time; the stand-ins themselves do not keep the lock (9>&- below).
+exec 9>"$state/start.lock"
+flock -w 120 9
 case "$1" in
   start) start ;;
   stop) stop ;;
