@@ -8,7 +8,7 @@
 // database. Each registration is kept under DIR/managecenter/.
 using System;
 using System.Linq;
-using Luck.Common.Utility;
+using Luck.SqlSugarOrm.Core;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.WindowsService;
 using Luck.Server.Application;
@@ -57,21 +57,30 @@ namespace LocalServers
                     versionType = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<int>(
                         "SELECT Id FROM tbl_v8_version WHERE IsTest=1 AND IsDelete=0 AND (AgentTag=@AgentTag OR IFNULL(AgentTag,'')='') ORDER BY AgentTag=@AgentTag DESC, Id LIMIT 1", new { AgentTag = F("AgentTag") });
                 }
-                var opened = service.OpenCompInfo(new CompInfoDto
+                ToResultJson opened;
+                try
                 {
-                    CompCode = mobile,
-                    CompName = F("CompName"),
-                    LinkName = F("CompName"),
-                    LinkMobile = mobile,
-                    UserNum = 1,
-                    Type = 1,
-                    SystemType = systemType,
-                    VersionType = versionType,
-                    RegSource = regSource,
-                    AgentAccount = F("AgentAccount"),
-                    AgentTag = F("AgentTag"),
-                    Content = "",
-                }, null);
+                    opened = service.OpenCompInfo(new CompInfoDto
+                    {
+                        CompCode = mobile,
+                        CompName = F("CompName"),
+                        LinkName = F("CompName"),
+                        LinkMobile = mobile,
+                        UserNum = 1,
+                        Type = 1,
+                        SystemType = systemType,
+                        VersionType = versionType,
+                        RegSource = regSource,
+                        AgentAccount = F("AgentAccount"),
+                        AgentTag = F("AgentTag"),
+                        Content = "",
+                    }, null);
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine(DateTime.Now.ToString("s") + " registration of " + mobile + ": " + ex);
+                    return Answer(req, 0, "009902", "企业账户新增失败：" + ex.Message);
+                }
                 if (opened.status != 1) return Answer(req, 0, opened.code, opened.msg);
 
                 // The chain-store initialisation, as its service runs it for a company waiting (CompStatus 0).
@@ -79,8 +88,18 @@ namespace LocalServers
                 var init = new ChainInitService();
                 var comp = init.GetChainInitList().FirstOrDefault(c => c.CompCode == mobile);
                 if (comp == null) return Answer(req, 0, "009902", "企业账户已新增，但没有找到它的业务数据库");
-                var result = init.InitChainBasicDataForTrial(comp, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig, ConfigureManager.PaymentConfig,
-                    ConfigureManager.SystemFields, init.ReadGoodsFlavorJson(), init.GetSMSNumber(comp));
+                ToResultJson result;
+                try
+                {
+                    result = init.InitChainBasicDataForTrial(comp, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig, ConfigureManager.PaymentConfig,
+                        ConfigureManager.SystemFields, init.ReadGoodsFlavorJson(), init.GetSMSNumber(comp));
+                }
+                catch (Exception ex)
+                {
+                    // The service marks the company's initialisation as failed (99) before it throws.
+                    Console.Error.WriteLine(DateTime.Now.ToString("s") + " chain initialisation of " + mobile + ": " + ex);
+                    return Answer(req, 0, "009902", "企业账户初始化失败：" + ex.Message);
+                }
                 if (result.status != 1) return Answer(req, 0, result.code, "企业账户初始化失败：" + result.msg);
                 return Answer(req, 1, "000000", "企业账户新增成功", opened.data);
             }
