@@ -7,6 +7,7 @@ namespace Luck.Garvetra.Core
         Service = 2,
         Timing = 3,
         Count = 4,
-        Combo = 5
+        Combo = 5,
+        Material = 6
     }
 }

@@ -33,7 +33,7 @@ namespace Luck.Garvetra.Application {
                     // code is ignored.
                     payMentInfo = Payments.Where(it => it.PaymentCode == "010" || it.PaymentCode == "020" || it.PaymentCode == "021" || it.PaymentCode == "200" || it.PaymentCode == "300").FirstOrDefault();
                     if (payMentInfo != null) {
-                        var orderTempList = _IOrderTempRepository.Get(it => it.OutTradeNo == payMentInfo.PayContent && it.CompID == CompID);
+                        var orderTempList = _IOrderTempRepository.Get(it => it.OutTradeNo == payMentInfo.PayContent && it.CompID == _WorkContext.CompID);
                         if (orderTempList != null && orderTempList.Any()) {
                             hasOrderTemp = true;
                         }
@@ -59,7 +59,7 @@ namespace Luck.Garvetra.Application {
                         // OutTradeNo.
                         var outTradeNo = MySqlHelper.EscapeString(payMentInfo.PayContent ?? "");
                         var compId = MySqlHelper.EscapeString(CompID ?? "");
-                        var todoOrderList = dyv.Instance.Get<TodoOrder>($"SELECT * FROM {tableName} WHERE OutTradeNo='{outTradeNo}' and CompID='{compId}'");
+                        var todoOrderList = _ServerReadDapperHelper.Instance.Get<TodoOrder>($"SELECT * FROM {tableName} WHERE OutTradeNo='{outTradeNo}' and CompID='{compId}'");
                         if (todoOrderList != null && todoOrderList.Any()) {
                             hasOrderTemp = true;
                         }

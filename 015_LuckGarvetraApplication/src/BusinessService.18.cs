@@ -7,6 +7,7 @@ using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Newtonsoft.Json;
 using OrderPayment = Luck.Garvetra.Domain.Entities.OrderPayment;
+using OrderPaymentPrintOutputDto = Luck.Utils.Printer.OrderPaymentPrintOutputDto;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -182,14 +183,14 @@ namespace Luck.Garvetra.Application
             string sqlCenterPermanent = string.Format(@"SELECT a.Id,b.Id AS ShopLogId,c.AddvalueId AS ServiceId,b.PassDate,c.ServiceName,b.CompId,b.ShopID,b.CreateTime,a.IsPermanent,a.AgentId FROM tbl_v8_addedvalue_log_shopdetail b LEFT JOIN tbl_v8_addedvalue_log a ON a.Id = b.LogId AND a.IsDelete=0 AND a.IsPermanent IN (2,3) INNER JOIN tbl_v8_addedvalue_log_detail c ON c.ShopLogId = b.Id WHERE b.CompId ={0} AND b.ShopID = '{1}' AND b.IsDelete = 0 and c.ServiceName='小程序订单云打印' and ((b.PassDate >= {2} and a.IsPermanent=3) or a.IsPermanent=2)", _WorkContext.CompID, shopIdSql, DateTimeExtension.ToLongValue(DateTime.Now));
             // Shop-level grants: type 2 has no expiry, type 3 is valid while PassDate is not
             // earlier than the current time value.
-            var orderService = dyu.Instance.Single<WelrelixValueServiceLog>(sqlCenterPermanent);
+            var orderService = _ServerDapperHelper.Instance.Single<WelrelixValueServiceLog>(sqlCenterPermanent);
 
             // The shop-level grant is checked first; only when no shop row matches does the
             // company-wide grant (IsPermanent 0 or 1) apply.
             if (orderService == null || string.IsNullOrWhiteSpace(orderService.Id))
             {
                 string sqlCompPermanent = string.Format(@"SELECT a.Id,b.AddvalueId AS ServiceId,a.PassDate,b.ServiceName,a.CompId,a.CreateTime,a.IsPermanent,a.AgentId FROM tbl_v8_addedvalue_log_detail b LEFT JOIN tbl_v8_addedvalue_log a ON a.Id = b.LogId AND a.IsPermanent IN (0,1) AND a.IsDelete = 0 WHERE a.CompId ={0} and b.ServiceName='小程序订单云打印' and ((a.PassDate >= {1} and a.IsPermanent=0) or a.IsPermanent=1)", _WorkContext.CompID, DateTimeExtension.ToLongValue(DateTime.Now));
-                orderService = dyu.Instance.Single<WelrelixValueServiceLog>(sqlCompPermanent);
+                orderService = _ServerDapperHelper.Instance.Single<WelrelixValueServiceLog>(sqlCompPermanent);
             }
 
             // Only IsPermanent 0 and 3 expire. PassDate is widened to the end of its day, so a

@@ -102,7 +102,7 @@ namespace Luck.Garvetra.Application
             #endregion
             #region 充次单（充次）
             case TicketTypeEnum.FrequencyStorage:
-               var rechargeCountOrderInfo = this.dys.Find(p => p.Id == dto.OrderID && p.CompID == _WorkContext.CompID);
+               var rechargeCountOrderInfo = this._RechargeCountOrderRepository.Find(p => p.Id == dto.OrderID && p.CompID == _WorkContext.CompID);
                if (rechargeCountOrderInfo == null)
                {
                   return new ToResultJson(0, "009905", "单据信息不存在");
@@ -113,7 +113,7 @@ namespace Luck.Garvetra.Application
             #endregion
             #region 售卡单（开卡，售卡，赠送）
             case TicketTypeEnum.OpenSellingCard:
-               var openSellingCardOdrInfo = this.dyt.Find(p =>  p.CompID == this._WorkContext.CompID && p.Id == dto.OrderID);
+               var openSellingCardOdrInfo = this._SellingCardOrderRepository.Find(p =>  p.CompID == this._WorkContext.CompID && p.Id == dto.OrderID);
                if (openSellingCardOdrInfo == null)
                {
                   return new ToResultJson(0, "009905", "单据信息不存在");
@@ -150,7 +150,7 @@ namespace Luck.Garvetra.Application
                // Delay and card-refund cases use Single with a second argument of true instead of
                // Find; the delay record is then reached through IndustryObjectID, not through the
                // order id itself.
-               var sellCardLog = this.dyt.Single(p => p.CompID == this._WorkContext.CompID && p.Id == dto.OrderID, true);
+               var sellCardLog = this._SellingCardOrderRepository.Single(p => p.CompID == this._WorkContext.CompID && p.Id == dto.OrderID, true);
                if (sellCardLog == null)
                {
                   return new ToResultJson(0, "009905", "单据信息不存在");
@@ -158,7 +158,7 @@ namespace Luck.Garvetra.Application
                // Member card and account are loaded and checked before building the delay ticket;
                // each missing piece returns its own message so the caller can tell which link is
                // broken.
-               var memberDelayInfo = this.dyo.Find(p =>p.CompID==this._WorkContext.CompID && p.Id == sellCardLog.IndustryObjectID);
+               var memberDelayInfo = this._MemberDelayLogRepository.Find(p =>p.CompID==this._WorkContext.CompID && p.Id == sellCardLog.IndustryObjectID);
                if (memberDelayInfo == null)
                {
                   return new ToResultJson(0, "009905", "会员延期信息不存在");
@@ -180,7 +180,7 @@ namespace Luck.Garvetra.Application
             #endregion
             #region 售卡单（退卡，赠送）
             case TicketTypeEnum.RefundSellingCard:
-               var sellingCardOdrInfo = this.dyt.Single(p =>p.CompID==this._WorkContext.CompID && p.Id == dto.OrderID, true);
+               var sellingCardOdrInfo = this._SellingCardOrderRepository.Single(p =>p.CompID==this._WorkContext.CompID && p.Id == dto.OrderID, true);
                if (sellingCardOdrInfo == null)
                {
                   return new ToResultJson(0, "009905", "单据信息不存在");

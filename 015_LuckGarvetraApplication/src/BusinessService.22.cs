@@ -8,6 +8,7 @@ using Luck.Server.DTO;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
@@ -447,7 +448,7 @@ namespace Luck.Garvetra.Application
             StringBuilder details = new StringBuilder();
             var comArguments = new SysArgumentService(_WorkContext).GetCacheByCompID(false);
             //获取订单详单
-            var records = dyq.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id).ToList();
+            var records = _RechargeCountDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id).ToList();
             int s = 0;
             foreach (var item in records)
             {
@@ -501,7 +502,7 @@ namespace Luck.Garvetra.Application
         {
             StringBuilder details = new StringBuilder();
             var comArguments = new SysArgumentService(_WorkContext).GetCacheByCompID(false);
-            var records = dyq.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id).ToList();
+            var records = _RechargeCountDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id).ToList();
             // More than one line returns the marker 1 whether the count or the expiry was asked
             // for.
             if (records.Any() && records.Count > 1)

@@ -165,7 +165,7 @@ namespace Luck.Garvetra.Application
                 case OrderTypeEnum.Deposit:
                 case OrderTypeEnum.Refund:
                 case OrderTypeEnum.CateringAdditional:
-                    orderDetailGoodsFlavors = _OrderDetailGoodsFlavorRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id, isAsNoTracking: true);
+                    orderDetailGoodsFlavors = _OrderDetailGoodsFlavorRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id);
                     var detailDtos = new List<OrderDetailPrintOutputDto>();
                     foreach (var item in details)
                     {
@@ -246,9 +246,9 @@ namespace Luck.Garvetra.Application
                             detailDto.IsWeighable = goods.IsWeighable;
 
                         }
-                        else if (!String.IsNullOrWhiteSpace(item.ComboDetail))
+                        else
                         {
-                            var list = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ComboGoodsDetail>>(item.ComboDetail);
+                            var list = _ComboDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.ComboID == item.GoodsID);
                             if (list != null && list.Any())
                             {
                                 //套餐明细
@@ -502,9 +502,9 @@ namespace Luck.Garvetra.Application
                                         detailDto.IsWeighable = goods.IsWeighable;
 
                                     }
-                                    else if (!String.IsNullOrWhiteSpace(itm.ComboDetail))
+                                    else
                                     {
-                                        var list = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ComboGoodsDetail>>(itm.ComboDetail);
+                                        var list = _ComboDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.ComboID == itm.GoodsID);
                                         if (list != null && list.Any())
                                         {
                                             //套餐明细

@@ -4,6 +4,8 @@ using System.Dynamic;
 using System.Linq;
 using Luck.Common.Core;
 using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;

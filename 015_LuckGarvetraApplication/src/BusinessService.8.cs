@@ -353,7 +353,7 @@ namespace Luck.Garvetra.Application
                             TotalMoney = item.TotalMoney.RemoveZeroNum(),
                             Price = item.Price.RemoveZeroNum(),
                             MeasureUnit = item.Unit,
-                            OilGunNum = orderOilsDetails.Where(p => p.NozzleId == item.NozzleId).FirstOrDefault() != null ? orderOilsDetails.Where(p => p.NozzleId == item.NozzleId).FirstOrDefault().OilGunNum : string.Empty,
+                            OilGunNum = orderOilsDetails.Where(p => p.Id == item.IndustryObjectID).FirstOrDefault() != null ? orderOilsDetails.Where(p => p.Id == item.IndustryObjectID).FirstOrDefault().OilGunNum : string.Empty,
                             ActivityInfo = ActivityInfo,
                         };
                         oilsDetails.Add(oild);

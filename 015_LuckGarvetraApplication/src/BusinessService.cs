@@ -257,6 +257,9 @@ namespace Luck.Garvetra.Application
         /// </summary>
         protected readonly ServerDapperHelper _ServerSubjectDapperHelper = new ServerDapperHelper();
 
+        /// <summary>The pending online-payment orders' database (TodoOrderWriteConnStr), set by the constructor.</summary>
+        protected readonly ServerDapperHelper _ServerReadDapperHelper;
+
         protected readonly IOrderCommissionLogRepository _OrderCommissionLogRepository = GarvetraDomainFactory.Default.CreateDomain<IOrderCommissionLogRepository>();
 
         protected readonly ISysMemberConfigRepository _SysMemberConfigRepository = GarvetraDomainFactory.Default.CreateDomain<ISysMemberConfigRepository>();

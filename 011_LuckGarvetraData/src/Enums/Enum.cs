@@ -138,6 +138,11 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("预付款撤销余额")]
         AdvanceChargeRevokeMoney = 22,
+        // The balance changes BusinessService's balance updates switch on: the ones above where one
+        // stands there (top-up, consume, gifts), else their own number.
+        储值充值 = Recharge, Topup = Recharge, 消费扣减 = UseMoney, 赠送充值 = TopUpManualGive, Give = ActivityGive,
+        OfflineGiveMoney = TopUpManualGive,
+        储值扣减 = 101, 充值返现 = 102, 上门充值 = 103, 赠送扣减 = 104, 余额转储值 = 105, 修改明细扣款 = 106, 修改明细充值 = 107,
 
     }
 	/// <summary>
@@ -283,6 +288,11 @@ namespace Luck.Garvetra.Data.Enums
 		/// </summary>
 		[Description("会员刷卡获得积分")]
 		MemSwingCardGivePoint = 24,
+		// The point changes BusinessService.UpdateMemberPoint switches on: the ones above where one
+		// stands there, else their own number.
+		赠送积分 = ActivityGive, 消费抵扣积分 = UsePoint, 扣减积分 = ManualDeductPoint, 推荐人消费奖励积分 = RefererPoint,
+		取消订单返还积分 = Revoke, 储值积分 = 101, 推广会员消费赠送积分 = 102, 推广会员储值赠送积分 = 103, 推荐奖励积分 = 104,
+		推荐人储值奖励积分 = 105, 修改明细获得积分 = 106, 修改明细扣除积分 = 107,
 	}
 
     /// <summary>

@@ -10,6 +10,7 @@ namespace Luck.Garvetra.Data.Enums
         Service = 2,
         Time = 3,
         Count = 4,
-        SetMeal = 5
+        SetMeal = 5,
+        Combo = SetMeal
     }
 }

@@ -669,7 +669,19 @@ namespace Luck.Garvetra.Data.Enums
         AggregatePay = 959,
         // the online level-up and renewal orders of the member-level service
         MemLevelUpPaymentOnline = MemLevelUp,
-        MemContinuationOnline = MemDelay
+        MemContinuationOnline = MemDelay,
+        // The order types BusinessService's ticket builders switch on, as the orders above where one
+        // stands there (goods sale, quick cashier, top-up, count recharge, oil, venue...), else their own number.
+        Cashier = QuickConsume, Retail = GoodsConsume, Refund = ReturnGoods, Recharge = TopUp, Oils = OilsConsume,
+        Rest = ConsumeResting, MemberBiling = ConsumeResting, MPReal = MpConsume, ConsumeVenueEarnestMoney = VenueDeposit,
+        GoodsSale = GoodsConsume, MemCardPay = TopUp, MemCountCardPay = RechargeCount, MemIntegral = RedeemGift,
+        OilsOilFilling = OilsConsume, ConsumeVenue = VenueConsume, CheckingRefundOrder = ReturnGoods,
+        商品销售 = GoodsConsume, 快速收银 = QuickConsume, 餐饮销售 = Restaurant, 场地销售 = VenueConsume, 加油 = OilsConsume,
+        实体卡销售 = SellingCard,
+        WaiMai = 960, CateringReturnTickets = 961, CateringEndReturnTickets = 962, CateringAdditional = 963, SessionBilled = 964,
+        Profit = 965, PointPay = 966, MemCouponPay = 967, PromotionPay = 968, 商品销售_点餐 = 969, 电子卡销售 = 970,
+        进销退_销售 = 971, 通用场景_商品销售 = 972, 通用场景_电子卡交易 = 973, 场地卡销售 = 974, ConsumeVenueWithConsume = 975,
+        MemberSettlement = 976, Takethings = 977
     }
 
     /// <summary>

@@ -916,6 +916,15 @@ namespace Luck.Utils.Printer
         VenueDeposit=26,//场地押金充值小票
         VenueInventory=27,
         MemLevelUp =28,
+        // The ticket kinds BusinessService.NewPrintTicket switches on: the tickets above where one stands
+        // there (sale, consume, return, top-up, count recharge, card sale, points, withdrawal, transfer, shift), else their own number.
+        Sale = GoodsConsume, Consume = QuickConsume, ReverseSale = ReturnGoods, BalanceStorage = TopUp, FrequencyStorage = RechargeCount,
+        OpenSellingCard = SellingCard, AddPoint = PointAdjust, WithdrawMoney = MemberMoneyWithdrawal, TransferMoney = MoneyTransfer,
+        UserShiftStatistics = ShiftTurnOver,
+        OpenCard = 101, BanlanceRecharge = 102, ManualAdjust = 103, ReverseConsume = 104, CloudBankroll = 105, CloudBillingPayCode = 106,
+        CloudBillingPayCodeReverse = 107, CloudBankrollTips = 108, BanlanceTransfer = 109, ReverseBanlanceTransfer = 110, CloudAccount = 111,
+        ReverseCloudAccount = 112, CloudBankrollAppOnlineVip = 113, RefundSellingCard = 114, VenueCreate = 115, InverseVenueCreate = 116,
+        PayCode = 117, ProductCopy = 118, BackFoodCopy = 119,
     }
 
     /// <summary>
