@@ -8,6 +8,9 @@ namespace Luck.Garvetra.Core
         Timing = 3,
         Count = 4,
         Combo = 5,
-        Material = 6
+        Material = 6,
+        // a reservation item is a service, a bookable room a timed goods
+        ReservationItem = Service,
+        RoomType = Timing
     }
 }

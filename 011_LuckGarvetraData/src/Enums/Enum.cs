@@ -143,6 +143,16 @@ namespace Luck.Garvetra.Data.Enums
         储值充值 = Recharge, Topup = Recharge, 消费扣减 = UseMoney, 赠送充值 = TopUpManualGive, Give = ActivityGive,
         OfflineGiveMoney = TopUpManualGive,
         储值扣减 = 101, 充值返现 = 102, 上门充值 = 103, 赠送扣减 = 104, 余额转储值 = 105, 修改明细扣款 = 106, 修改明细充值 = 107,
+        // the same changes under the names the advance-charge and coupon services use
+        预付款支付余额变动 = AdvanceChargeMoney,
+        DepositSettlement = AdvanceChargeMoney,
+        预付款退还余额变动 = AdvanceChargeRefundMoney,
+        ReturnAdvanceCharge = AdvanceChargeRefundMoney,
+        OrderReturnDeposit = AdvanceChargeRefundMoney,
+        ReactiveDeposit = AdvanceChargeRefundMoney,
+        PrepaymentRefund = AdvanceChargeRevokeMoney,
+        会员兑换优惠券 = ReceiveConpon,
+        会员充值 = Recharge,
 
     }
 	/// <summary>
