@@ -14,6 +14,11 @@ namespace Luck.Garvetra.Application
         TransferOut = StockChangeTypeEnum.StockTransferOut,
         InventoryHappyTreasure = StockChangeTypeEnum.StockOverflowInto,
         InventoryDefol = StockChangeTypeEnum.StockLossOut,
-        StockWarningInventoryNormal = StockChangeTypeEnum.StockInventory
+        StockWarningInventoryNormal = StockChangeTypeEnum.StockInventory,
+        // ChangeType of a count-card change log under the app report's names (CountChangeTypeEnum):
+        // counts bought, given with a top-up, and taken back by a revoke
+        Buy = CountChangeTypeEnum.RechargeCount,
+        Reset = CountChangeTypeEnum.TopUpGiveRechargeCount,
+        Extend = CountChangeTypeEnum.RevokeRechargeCount
     }
 }

@@ -195,7 +195,7 @@ namespace Luck.Garvetra.Application
 
 
             //2020-04-07 增加商品 预约项目价格设置 同步修改服务项目的价格
-            if (model.GoodsType == GoodsTypeEnum.Services)
+            if (model.GoodsType == (int)GoodsTypeEnum.Services)
             {
                 // Service goods mirror their price and name into reservation items. The item cache
                 // is cleared only when at least one item was updated.
@@ -747,7 +747,7 @@ namespace Luck.Garvetra.Application
 
             // In the shop-price case the owner's time rule is left alone; a per-shop rule is
             // written further down instead.
-            if (inputDto.GoodsType == GoodsTypeEnum.TimeProduct && !isAddShopPrice)
+            if (inputDto.GoodsType == (int)GoodsTypeEnum.TimeProduct && !isAddShopPrice)
             {
                 //更新时间计费规则
                 var rule = _GoodsTimeRuleRepository.Find(p => p.CompID == this._WorkContext.CompID && p.GoodsID == model.Id && p.ShopID == model.ShopID);
@@ -817,7 +817,7 @@ namespace Luck.Garvetra.Application
                 else
                 {
                     //时间商品的时间规则
-                    if (inputDto.GoodsType == GoodsTypeEnum.TimeProduct)
+                    if (inputDto.GoodsType == (int)GoodsTypeEnum.TimeProduct)
                     {
                         //价格不在区间内
                         if ((inputDto.BillingRules.Price < inputDto.LowSellingPrice && inputDto.LowSellingPrice > 0) || (inputDto.BillingRules.Price > inputDto.MaxSellingPrice && inputDto.MaxSellingPrice > 0))
@@ -923,7 +923,7 @@ namespace Luck.Garvetra.Application
                 }
                 else
                 {
-                    if (model.GoodsType == GoodsTypeEnum.TimeProduct)
+                    if (model.GoodsType == (int)GoodsTypeEnum.TimeProduct)
                     {
                         //更新时间计费规则
                         var rule = _GoodsTimeRuleRepository.Find(p => p.CompID == this._WorkContext.CompID && p.GoodsID == model.Id && p.ShopID == _WorkContext.ShopID);

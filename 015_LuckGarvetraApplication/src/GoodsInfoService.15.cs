@@ -47,7 +47,7 @@ namespace Luck.Garvetra.Application
                         // back to the product's own values.
                         if (goodshopsetting != null && goodshopsetting.status == 1)
                         {
-                            goodsShipInfo = goodshopsetting.data; 
+                            goodsShipInfo = goodshopsetting.data as GoodsShopPriceSettingDto; 
                         }
                     }
                 }

@@ -23,7 +23,7 @@ namespace Luck.Garvetra.Application
         /// because a level-3 call reaches into temp.Item without a null check and fails if no
         /// level-2 child was added before it.
         /// </summary>
-        private List<GoodsSpecsPriceStockNumAPINewDto> setItem(List<GoodsSpecsPriceStockNumAPINewDto> list, GoodsSpecsDetailDto item, GoodsSpecs specs, List<GoodsStock> gsInfoAll, GoodsSpecsDetailDto item1, GoodsSpecsDetailDto item2)
+        private List<GoodsSpecsPriceStockNumAPINewDto> setItem(List<GoodsSpecsPriceStockNumAPINewDto> list, GoodsSpecsDetailDto item, GoodsSpecs specs, List<GoodsStock> gsInfoAll, GoodsSpecsDetailDto item1 = null, GoodsSpecsDetailDto item2 = null)
         {
             if (item.SoftNum==1)
             {

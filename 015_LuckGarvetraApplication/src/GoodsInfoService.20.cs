@@ -366,7 +366,7 @@ namespace Luck.Garvetra.Application
                 ClassId = InPutDto.ClassId
             };
 
-            IDapperSqlRepository<string> reservationGoodsRepository = new MySqlDapperRepository(_WorkContext.ReadConnectString);
+            IDapperRepository reservationGoodsRepository = new MySqlDapperRepository(_WorkContext.ReadConnectString);
 
             var goodsOutput = reservationGoodsRepository.GetPaged<GetReservationItemGoodsOutPutDto>(sqlCount, out total, sqlParams); ;
 

@@ -14,6 +14,7 @@ using System.Transactions;
 using System.Data;
 using Newtonsoft.Json;
 using Luck.Common.Extensions;
+using Omu.ValueInjecter;
 
 namespace Luck.Garvetra.Application
 {

@@ -1,6 +1,7 @@
 using System;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
+using Luck.Garvetra.Data.Enums;
 using Luck.Common.Log4Net;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Goods;
@@ -736,7 +737,7 @@ namespace Luck.Garvetra.Application
                 var comboIds = list.Select(p => p.Id).ToArray();
                 var combodetials = _ComboDetailRepository.Get(p => comboIds.Contains(p.ComboID) && p.CompID == _WorkContext.CompID && p.ShopID == _WorkContext.ShopID);
                 var ids_combogoods = combodetials.Select(p => p.GoodsID);
-                var combogoods = _GoodsInfoRepository.Get(p => ids_combogoods.Contains(p.Id) && p.CompID == _WorkContext.CompID && p.IsDelete == (int)Common.Enum.Enums.YesOrNoEnum.NO && p.IsShelf == 1);
+                var combogoods = _GoodsInfoRepository.Get(p => ids_combogoods.Contains(p.Id) && p.CompID == _WorkContext.CompID && p.IsDelete == (int)YesOrNoEnum.NO && p.IsShelf == 1);
                 var ids_NormalGoods = combogoods.Where(p => p.GoodsType == 1).Select(p => p.Id);
                 var stocks = _GoodsStockRepository.Get(p => p.CompID == _WorkContext.CompID && p.ShopID == _WorkContext.ShopID && ids_NormalGoods.Contains(p.GoodsID));
                 foreach (var item in list)
@@ -833,7 +834,7 @@ namespace Luck.Garvetra.Application
                 var comboIds = list.Select(p => p.Id).ToArray();
                 var combodetials = _ComboDetailRepository.Get(p => comboIds.Contains(p.ComboID) && p.CompID == _WorkContext.CompID && p.ShopID == _WorkContext.ShopID);
                 var ids_combogoods = combodetials.Select(p => p.GoodsID);
-                var combogoods = _GoodsInfoRepository.Get(p => ids_combogoods.Contains(p.Id) && p.CompID == _WorkContext.CompID && p.IsDelete == (int)Common.Enum.Enums.YesOrNoEnum.NO && p.IsShelf == 1);
+                var combogoods = _GoodsInfoRepository.Get(p => ids_combogoods.Contains(p.Id) && p.CompID == _WorkContext.CompID && p.IsDelete == (int)YesOrNoEnum.NO && p.IsShelf == 1);
                 var ids_NormalGoods = combogoods.Where(p => p.GoodsType == 1).Select(p => p.Id);
                 var stocks = _GoodsStockRepository.Get(p => p.CompID == _WorkContext.CompID && p.ShopID == _WorkContext.ShopID && ids_NormalGoods.Contains(p.GoodsID));
                 foreach (var item in list)

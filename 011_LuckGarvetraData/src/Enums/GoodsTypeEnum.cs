@@ -10,6 +10,15 @@ namespace Luck.Garvetra.Data.Enums
         Service = 2,
         Time = 3,
         Count = 4,
-        SetMeal = 5
+        SetMeal = 5,
+        // the same types under the names the goods and report services use
+        NormalGoods = Normal,
+        Services = Service,
+        ProjectGoods = Service,
+        TimeProduct = Time,
+        TimeGoods = Time,
+        ItemCardGoods = Count,
+        Combo = SetMeal,
+        ComboGoods = SetMeal
     }
 }

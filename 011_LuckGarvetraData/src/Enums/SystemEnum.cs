@@ -221,6 +221,10 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("选择项")]
         Select = 4,
+        Radio = Select,
+        // the custom field values' CustomType (CustomTypeEnum) under the goods service's names
+        CommodityInformationActual = 2,
+        CommodityInformationGift = 3,
     }
     /// <summary>
     /// 客户端按钮
@@ -669,7 +673,13 @@ namespace Luck.Garvetra.Data.Enums
         AggregatePay = 959,
         // the online level-up and renewal orders of the member-level service
         MemLevelUpPaymentOnline = MemLevelUp,
-        MemContinuationOnline = MemDelay
+        MemContinuationOnline = MemDelay,
+        // the order types the app report leaves out of consumption
+        TopUpOrder = TopUp,
+        RechargeOrder = RechargeCount,
+        GrantOrder = RedeemGift,
+        CardOpenOrder = SellingCard,
+        CardDelayOrder = MemDelay
     }
 
     /// <summary>
@@ -838,5 +848,8 @@ namespace Luck.Garvetra.Data.Enums
         BuyCard_Online = SellingCard,
         MemLevelUpPaymentOnline = SellingCard,
         MemContinuationOnline = DelayDate,
+        Purchase = StockIn,
+        PurchaseOrder = StockIn,
+        进货单 = StockIn,
     }
 }

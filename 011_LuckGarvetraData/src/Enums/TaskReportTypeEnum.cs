@@ -201,6 +201,10 @@ namespace Luck.Garvetra.Data.Enums
         // the report types under the names the services export them by
         [Description("会员列表")]
         MemberList = Type0,
+        [Description("商品列表")]
+        GoodsInfo = Type1,
+        [Description("礼品列表")]
+        GiftInfo = Type2,
         [Description("进退货明细")]
         InventoryReportExport = Type14,
         [Description("库存调拨明细")]

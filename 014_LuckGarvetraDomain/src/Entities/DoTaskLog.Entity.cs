@@ -5,7 +5,7 @@ namespace Luck.Garvetra.Domain.Entities
     /// success or 2 on error, and FinishTime, DownloadAddress, ErrorInfo and ErrorPath are set only
     /// when the task ends.
     /// </summary>
-    public class DoTaskLog: Luck.Common.Core.EntityBase<string>
+    public partial class DoTaskLog: Luck.Common.Core.EntityBase<string>
     {
         /// <summary>
         /// 任务类型 1查询生成导出表 2调用存储过程

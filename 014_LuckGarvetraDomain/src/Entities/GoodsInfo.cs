@@ -5,7 +5,7 @@ namespace Luck.Garvetra.Domain.Entities
     /// <summary>
     /// 商品信息
     /// </summary>
-    public class GoodsInfo : GarvetraEntityBase
+    public partial class GoodsInfo : GarvetraEntityBase
     {
         /// <summary>
         /// 商品编码

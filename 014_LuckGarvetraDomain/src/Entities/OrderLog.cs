@@ -49,5 +49,18 @@ namespace Luck.Garvetra.Domain.Entities
         public string WaterBillCode { get; set; }
         public int WriteOffStatus { get; set; }
         public decimal ZeroAmount { get; set; }
+
+        /// <summary>IsResting of an order, as the int column is compared: 0 resting, 1 checked out (无: not resting).</summary>
+        public static class IsRestingEnum
+        {
+            public const int 挂单 = 0;
+            public const int 无 = 1;
+        }
+
+        /// <summary>Status of an order, as the int column is compared: 5 cancelled.</summary>
+        public static class StatusEnum
+        {
+            public const int 已取消 = 5;
+        }
     }
 }

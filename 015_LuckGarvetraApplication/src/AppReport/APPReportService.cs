@@ -1,5 +1,6 @@
 using Luck.Server.Application;
 using Luck.Common.Extensions;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;

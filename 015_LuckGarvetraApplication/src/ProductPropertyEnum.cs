@@ -1,0 +1,9 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>IsGift of a goods row: 0 goods on sale, 1 gift.</summary>
+    public enum ProductPropertyEnum
+    {
+        Goods = 0,
+        Gift = 1
+    }
+}
