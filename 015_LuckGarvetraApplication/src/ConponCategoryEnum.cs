@@ -1,0 +1,11 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>Category of a coupon: 1 cash, 2 discount, 3 goods (exchange, DiscountGoodsCode names the goods), 6 oil.</summary>
+    public enum ConponCategoryEnum
+    {
+        代金券 = 1,
+        折扣券 = 2,
+        折扣商品 = 3,
+        油品优惠券 = 6
+    }
+}
