@@ -11,6 +11,8 @@ using Luck.Garvetra.DTO.Restaurant;
 using Luck.Common.Core;
 using Luck.Common.Extensions;
 using Luck.Garvetra.Domain.Repository;
+using Luck.Utils.Printer;
+using ChowlineOrderTicketDto = Luck.Garvetra.DTO.ChowlineOrderTicketDto;
 
 namespace Luck.Garvetra.Application
 {
@@ -345,7 +347,7 @@ namespace Luck.Garvetra.Application
                     rj = new ShopInfoService(_WorkContext).GetShopOrderImg(localid); //读取小票二维码
                     if (rj.status == 1)
                     {
-                        qrcode = rj.data;
+                        qrcode = Convert.ToString(rj.data);
                     }
                 }
                 var countinfoResult = ChowlineOrderTotal(classifyCount.ClassifyId).FirstOrDefault();

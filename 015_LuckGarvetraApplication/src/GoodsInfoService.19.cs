@@ -21,7 +21,7 @@ namespace Luck.Garvetra.Application
         /// 获取需要上线的商品
         /// </summary>
         /// <returns></returns>
-        public List<string> GetOnShelfGoodsIds(SysArgumentsDto sysArg, int IsOnLine)
+        public List<string> GetOnShelfGoodsIds(SysArgumentsDto sysArg, int IsOnLine = 0)
         {
             // Returns distinct product ids to show for the current shop: IsOnLine == 1 works out
             // the online mall shelf, any other value the in-store shelf. The result is never null,

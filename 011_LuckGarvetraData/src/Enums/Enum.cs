@@ -293,6 +293,7 @@ namespace Luck.Garvetra.Data.Enums
 		/// </summary>
 		[Description("会员刷卡获得积分")]
 		MemSwingCardGivePoint = 24,
+		会员兑换优惠券 = ReceiveConpon,
 	}
 
     /// <summary>
@@ -367,6 +368,8 @@ namespace Luck.Garvetra.Data.Enums
         /// 未核销
         /// </summary>
         NoWriteOff = 8,
+        // on the payment row of a coupon bought on WeChat: the standing payment (0)
+        待配送 = 0,
     }
 
     public enum StaffType

@@ -679,7 +679,10 @@ namespace Luck.Garvetra.Data.Enums
         RechargeOrder = RechargeCount,
         GrantOrder = RedeemGift,
         CardOpenOrder = SellingCard,
-        CardDelayOrder = MemDelay
+        CardDelayOrder = MemDelay,
+        // a coupon bought on WeChat: its temporary order, and the top-up it is booked as
+        微信购买优惠券 = WxPayVolume,
+        购买优惠券 = TopUp
     }
 
     /// <summary>

@@ -916,6 +916,8 @@ namespace Luck.Utils.Printer
         VenueDeposit=26,//场地押金充值小票
         VenueInventory=27,
         MemLevelUp =28,
+        会员充值小票 = TopUp,
+        Ticket = Chowline,
     }
 
     /// <summary>
