@@ -51,7 +51,13 @@ namespace Luck.Garvetra.Core
         Updated = Edit,
         edit = Edit,
         update = Edit,
-        修改 = Edit
+        修改 = Edit,
+        // a state change (lock, unlock) and an extension are edits; an import adds; the data
+        // initialisation deletes
+        State = Edit,
+        操作 = Edit,
+        import = Add,
+        型_数据初始化 = Delete
     }
 
     /// <summary>

@@ -6,6 +6,8 @@ using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using Luck.Utils.Printer;
+using TicketField = Luck.Garvetra.Data.TicketField;
+using TicketTemplateConfig = Luck.Garvetra.Data.TicketTemplateConfig;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Data.Enums;

@@ -416,5 +416,13 @@ namespace Luck.Garvetra.Application
         }
         #endregion
 
+        /// <summary>
+        /// 写入日志: the named form the card-swipe rule actions log with (title is the module,
+        /// msg the remark, result the status).
+        /// </summary>
+        private void CreateLog(ActionsType action, string title, object newmodel = null, string msg = null, byte result = 1, object oldmodel = null)
+        {
+            CreateLog(oldmodel, newmodel, action, title, msg, result);
+        }
     }
 }

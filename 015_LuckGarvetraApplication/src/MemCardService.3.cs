@@ -121,7 +121,7 @@ namespace Luck.Garvetra.Application
 
             #region 日志*****
             // Written whether or not the commit succeeded, with the outcome passed as its status.
-            CreateLog(_after, new { Model = Model, Model_CustomFieldValue = inputDto.CustomFields }, ActionsType.修改, "会员管理".T(), string.Format("修改会员【{0}】信息", Model.CardID), _result.status);
+            CreateLog(_after, new { Model = Model, Model_CustomFieldValue = inputDto.CustomFields }, ActionsType.修改, "会员管理".T(), string.Format("修改会员【{0}】信息", Model.CardID), (byte)_result.status);
             #endregion
             if (_result.status == ResultCode.SUCCESS)
             {

@@ -1,3 +1,4 @@
+using Luck.Common.Extensions;
 using Luck.Common.Utility;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.CacheStrategy;

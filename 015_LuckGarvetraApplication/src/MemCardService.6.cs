@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
 
 using Luck.Common.Extensions;

@@ -1,6 +1,8 @@
 using Luck.Common.Core;
+using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Server.Application;
+using Luck.Server.DTO;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Data.Enums;

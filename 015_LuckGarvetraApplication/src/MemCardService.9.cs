@@ -175,7 +175,7 @@ namespace Luck.Garvetra.Application
             }
 
             //会员升级
-            var memberLevelEntity = _MemberLevelRepository.Single(p => p.CompID == base._WorkContext.CompID && p.Id == memEntity.LevelID, true);
+            var memberLevelEntity = _MemberLevelRepository.Single(p => p.CompID == this._WorkContext.CompID && p.Id == memEntity.LevelID, true);
             if (memberLevelEntity == null)
             {
                 return new ToResultJson(0, "300101");

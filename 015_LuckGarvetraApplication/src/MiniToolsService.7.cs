@@ -16,7 +16,7 @@ namespace Luck.Garvetra.Application
         /// 清除指定表的缓存
         /// </summary>
         /// <param name="tableList"></param>
-        public void RemoveCacheList(List<TableEnum> tableList)
+        public void RemoveCacheList(List<TableEnum> tableList = null)
         {
             //无传入参数时，清空当前门店所有缓存
             if (tableList == null ||tableList.Count<1)

@@ -86,6 +86,11 @@ namespace Luck.Common.Extensions
         }
 
         /// <summary>A mainland mobile number: 11 digits beginning with 1.</summary>
+        public static bool IsNullOrWhiteSpace(this string str)
+        {
+            return string.IsNullOrWhiteSpace(str);
+        }
+
         public static bool IsMobile(this string str)
         {
             return !string.IsNullOrEmpty(str) && Regex.IsMatch(str, @"^1\d{10}$");

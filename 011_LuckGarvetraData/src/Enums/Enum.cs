@@ -139,6 +139,7 @@ namespace Luck.Garvetra.Data.Enums
         [Description("预付款撤销余额")]
         AdvanceChargeRevokeMoney = 22,
 
+        RegisterInitial = RegisterInitialMoney
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -357,6 +358,9 @@ namespace Luck.Garvetra.Data.Enums
         /// 未核销
         /// </summary>
         NoWriteOff = 8,
+        // OrderStatus of a payment (tbl_order_payment): 0 while the payment stands
+        UnAccount = Unpaid,
+        Normal = Unpaid
     }
 
     public enum StaffType
@@ -377,7 +381,9 @@ namespace Luck.Garvetra.Data.Enums
         /// 商品
         /// </summary>
         GoodsConsume = 4,
-        ComboConsume = 5
+        ComboConsume = 5,
+        // the staff who brought in a new member (StaffType 1 of the commission log)
+        FirstStaff = 1
     }
 
     public enum StaffTypeEnum
@@ -478,7 +484,9 @@ namespace Luck.Garvetra.Data.Enums
         /// <summary>
         /// 积分清空
         /// </summary>
-        Clear = 2
+        Clear = 2,
+        Add = Increase,
+        Zero = Clear
     }
     /// <summary>
     /// 提成类型
@@ -537,5 +545,9 @@ namespace Luck.Garvetra.Data.Enums
         VenueConsume = 10,
         [Description("房台消费提成")]
         RoomConsume = 11,
+        // the card-sale commission under the names the member-card pieces use
+        售卡提成 = SaleCard,
+        NewCardCommission = SaleCard,
+        Card = SaleCard
     }
 }

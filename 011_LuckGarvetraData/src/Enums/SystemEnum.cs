@@ -166,7 +166,14 @@ namespace Luck.Garvetra.Data.Enums
         /// 积分翻倍
         /// </summary>
         [Description("积分翻倍")]
-        OrderGavePoint = 5
+        OrderGavePoint = 5,
+        // ActType of an activity (tbl_activity) as the member and order services pass it: 1 a
+        // consumption activity, 2 a top-up activity, 3 the new-member gift, 4 the referral gift
+        充值优惠 = 2,
+        TopUp = 2,
+        CardingGift = 3,
+        ConsumptionGift = 4,
+        BirthDayGift = 6
     }
 
     /// <summary>
@@ -190,7 +197,10 @@ namespace Luck.Garvetra.Data.Enums
         /// 礼品
         /// </summary>
         [Description("礼品")]
-        Gift = 3
+        Gift = 3,
+        // the member fields under the names the member-card pieces use
+        CustomMem = Member,
+        会员 = Member
     }
 
     /// <summary>
@@ -669,7 +679,12 @@ namespace Luck.Garvetra.Data.Enums
         AggregatePay = 959,
         // the online level-up and renewal orders of the member-level service
         MemLevelUpPaymentOnline = MemLevelUp,
-        MemContinuationOnline = MemDelay
+        MemContinuationOnline = MemDelay,
+        // the order types under the names the member-card pieces use
+        DelayTime = MemDelay,
+        MemberRegister = SellingCard,
+        CleanAccount = GoodsConsume,
+        ConsumeSellingCard = RechargeCount
     }
 
     /// <summary>
@@ -838,5 +853,24 @@ namespace Luck.Garvetra.Data.Enums
         BuyCard_Online = SellingCard,
         MemLevelUpPaymentOnline = SellingCard,
         MemContinuationOnline = DelayDate,
+        // the bill types under the names the member-card, evaluation and gift-card pieces use
+        会员续期 = DelayDate,
+        激活单 = SellingCard,
+        SellingCardOrder = SellingCard,
+        Card = SellingCard,
+        SKD = SellingCard,
+        TopUp = PayLog,
+        TopUpOrder = PayLog,
+        CZD = PayLog,
+        Point = PointLog,
+        PointTransfer = PointLog,
+        CountCard = PayCountLog,
+        RechargeCount = PayCountLog,
+        RechargeCountOrder = PayCountLog,
+        ProjectCountRecharge = PayCountLog,
+        AG = WxMall,
+        // BillType 24 of a pre-payment log: the freight of a gift-card exchange (the payment
+        // callback matches 24)
+        TempOrder_H5Exchange_GiftCard = 24,
     }
 }

@@ -1,0 +1,9 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>AuthType of the company's WeChat authorisation: 1 delegated, using the platform's templates.</summary>
+    public enum AuthType
+    {
+        CrossType = 1,
+        MicroMsgElteVo = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>Sex of a member card (tbl_member_card): 0 none, 1 male, 2 female.</summary>
+    public enum EnumSex
+    {
+        Male = 1,
+        Female = 2
+    }
+}

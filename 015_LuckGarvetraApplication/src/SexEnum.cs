@@ -1,0 +1,11 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>Sex of a member card (tbl_member_card): 0 none, 1 male, 2 female.</summary>
+    public enum SexEnum
+    {
+        Male = 1,
+        男 = 1,
+        Female = 2,
+        女 = 2
+    }
+}

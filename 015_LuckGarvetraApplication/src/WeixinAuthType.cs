@@ -1,0 +1,8 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>AuthType of the company's WeChat authorisation: 1 delegated, using the platform's templates.</summary>
+    public enum WeixinAuthType
+    {
+        ZSJY = 1
+    }
+}
