@@ -57,7 +57,9 @@ namespace Luck.Garvetra.Core
         State = Edit,
         操作 = Edit,
         import = Add,
-        型_数据初始化 = Delete
+        型_数据初始化 = Delete,
+        Save = Edit,
+        Change = Edit
     }
 
     /// <summary>

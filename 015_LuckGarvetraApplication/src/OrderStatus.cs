@@ -1,8 +1,11 @@
 namespace Luck.Garvetra.Application
 {
-    /// <summary>OrderStatus of a payment (tbl_order_payment, 0 standing) and Status of a mall order (the twin OrderStatusEnum).</summary>
+    /// <summary>OrderStatus of tbl_order_payment (0 the payment stands, 1 revoked) and Status of a mall order (the twin OrderStatusEnum).</summary>
     public enum OrderStatus
     {
+        Normal = 0,
+        EffectivePayment = 0,
+        Revoke = 1,
         Payment = 0,
         PENDINGPAYMENT = 0,
         TOBERECEIVED = 2,

@@ -859,9 +859,9 @@ namespace Luck.Garvetra.Data.Enums
         SellingCardOrder = SellingCard,
         Card = SellingCard,
         SKD = SellingCard,
-        TopUp = PayLog,
-        TopUpOrder = PayLog,
-        CZD = PayLog,
+        TopUp = Recharge,
+        TopUpOrder = Recharge,
+        CZD = Recharge,
         Point = PointLog,
         PointTransfer = PointLog,
         CountCard = PayCountLog,
@@ -872,5 +872,14 @@ namespace Luck.Garvetra.Data.Enums
         // BillType 24 of a pre-payment log: the freight of a gift-card exchange (the payment
         // callback matches 24)
         TempOrder_H5Exchange_GiftCard = 24,
+
+        // The bill types SingleNumGenerator gives a code prefix (入库单 JH, 退货 TH... ); the same bill as above where one stands there.
+        Instock = StockIn,
+        Return = ReturnGoods,
+        Display = 40, Sales = 41, SalesOrder = 42, Outorder = 43, EditCamera = 44, Recharge = 45, BindingMember = 46,
+        CardConsume = 47, Exchange = 48, InitialSales = 49, IntegralGiveout = 50, IntegralGift = 51, CheckGoods = 52,
+        AllocateGoods = 53, CardReChange = 54, AccountInfoSurplus = 55, AccountInfoCost = 56, AccountInfoDebt = 57,
+        AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
+        Stockin = 63, BatchGoodsAppend = 64,
     }
 }
