@@ -247,8 +247,8 @@ namespace Luck.Garvetra.Application
                                         model.GiftCardWriteOffCode = info.GiftCardCode;
                                         model.CreateTime = System.DateTime.Now.ToLongValue();
 
-                                        var ret3 = new WxPushMsgCategoryTemplateService(_WorkContext).SendCategoryTemplate(model, toOpenID: opid, authAppID: _WorkContext.OriginalAppID,
-                                               msgKey: "LPKTHTZ", tempCode: tempalte.temp_code, receiveRURL: "");
+                                        var ret3 = new WxPushMsgCategoryTemplateService(_WorkContext).SendCategoryTemplate(model, opid, _WorkContext.OriginalAppID,
+                                               "LPKTHTZ", tempalte.temp_code, "");
 
                                         // A failed send is only logged, with the app ID, error
                                         // code and company ID.

@@ -373,7 +373,7 @@ namespace Luck.Garvetra.Application
                                 memCardShopDto.Id = memEntity.Id;
                                 memCardShopDto.CardID = memEntity.CardID;
                                 memCardShopDto.ShopName = _WorkContext.ShopName;
-                                ErrorMessage result = wxPushMsgTemplateService.GetWaChartNew(pointLog, "HYJFBDTZ", memCardShopDto, openId, wxPush.Token, wxPush.TempCode, null);
+                                ErrorMessage result = wxPushMsgTemplateService.GetWaChartNew(pointLog, "HYJFBDTZ", memEntity, openId, wxPush.Token, wxPush.TempCode, null);
                                 if (!result.IsSuccess)
                                 {
                                     LoggerHelper.Redis("模板消息HYJFBDTZ发送失败,code:" + result.errcode + ",msg:" + result.ChineseMessage);

@@ -32,7 +32,7 @@ namespace Luck.Tests.Stubs
         /// The texts of the result codes, as I18n.Init loads them from the API's Lan\ folder (here
         /// beside the tests: Init itself looks for it through the web host's path).
         /// </summary>
-        private static void ProjectTexts()
+        internal static void ProjectTexts()
         {
             lock (I18n.dataConfig)
             {
