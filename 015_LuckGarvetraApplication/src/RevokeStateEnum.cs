@@ -5,6 +5,8 @@ namespace Luck.Garvetra.Application
     {
         None = 0,
         NoRevoke = 0,
-        Revoked = 1
+        Revoked = 1,
+        未作废 = 0,
+        是 = 1
     }
 }

@@ -149,6 +149,7 @@ namespace Luck.Garvetra.Data.Enums
         会员兑换优惠券 = ReceiveConpon,
         会员充值 = Recharge,
 
+        RegisterInitial = RegisterInitialMoney
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -370,6 +371,9 @@ namespace Luck.Garvetra.Data.Enums
         NoWriteOff = 8,
         // on the payment row of a coupon bought on WeChat: the standing payment (0)
         待配送 = 0,
+        // OrderStatus of a payment (tbl_order_payment): 0 while the payment stands
+        UnAccount = Unpaid,
+        Normal = Unpaid
     }
 
     public enum StaffType
@@ -390,7 +394,9 @@ namespace Luck.Garvetra.Data.Enums
         /// 商品
         /// </summary>
         GoodsConsume = 4,
-        ComboConsume = 5
+        ComboConsume = 5,
+        // the staff who brought in a new member (StaffType 1 of the commission log)
+        FirstStaff = 1
     }
 
     public enum StaffTypeEnum
@@ -491,7 +497,9 @@ namespace Luck.Garvetra.Data.Enums
         /// <summary>
         /// 积分清空
         /// </summary>
-        Clear = 2
+        Clear = 2,
+        Add = Increase,
+        Zero = Clear
     }
     /// <summary>
     /// 提成类型
@@ -550,5 +558,9 @@ namespace Luck.Garvetra.Data.Enums
         VenueConsume = 10,
         [Description("房台消费提成")]
         RoomConsume = 11,
+        // the card-sale commission under the names the member-card pieces use
+        售卡提成 = SaleCard,
+        NewCardCommission = SaleCard,
+        Card = SaleCard
     }
 }
