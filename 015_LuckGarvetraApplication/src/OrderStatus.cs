@@ -1,10 +1,18 @@
 namespace Luck.Garvetra.Application
 {
-    /// <summary>OrderStatus of tbl_order_payment as the statistics read it: 0 the payment stands, 1 revoked.</summary>
+    /// <summary>OrderStatus of tbl_order_payment (0 the payment stands, 1 revoked) and Status of a mall order (the twin OrderStatusEnum).</summary>
     public enum OrderStatus
     {
         Normal = 0,
         EffectivePayment = 0,
-        Revoke = 1
+        Revoke = 1,
+        Payment = 0,
+        PENDINGPAYMENT = 0,
+        TOBERECEIVED = 2,
+        RECEIVEDGOODS = 3,
+        TODEVALUATE = 3,
+        COMPLETEDORDER = 4,
+        CANCELTHEORDER = 5,
+        APPLYFORREFUND = 6
     }
 }

@@ -154,6 +154,7 @@ namespace Luck.Garvetra.Data.Enums
         会员兑换优惠券 = ReceiveConpon,
         会员充值 = Recharge,
 
+        RegisterInitial = RegisterInitialMoney
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -303,6 +304,7 @@ namespace Luck.Garvetra.Data.Enums
 		赠送积分 = ActivityGive, 消费抵扣积分 = UsePoint, 扣减积分 = ManualDeductPoint, 推荐人消费奖励积分 = RefererPoint,
 		取消订单返还积分 = Revoke, 储值积分 = 101, 推广会员消费赠送积分 = 102, 推广会员储值赠送积分 = 103, 推荐奖励积分 = 104,
 		推荐人储值奖励积分 = 105, 修改明细获得积分 = 106, 修改明细扣除积分 = 107,
+		会员兑换优惠券 = ReceiveConpon,
 	}
 
     /// <summary>
@@ -377,6 +379,11 @@ namespace Luck.Garvetra.Data.Enums
         /// 未核销
         /// </summary>
         NoWriteOff = 8,
+        // on the payment row of a coupon bought on WeChat: the standing payment (0)
+        待配送 = 0,
+        // OrderStatus of a payment (tbl_order_payment): 0 while the payment stands
+        UnAccount = Unpaid,
+        Normal = Unpaid
     }
 
     public enum StaffType
@@ -397,7 +404,9 @@ namespace Luck.Garvetra.Data.Enums
         /// 商品
         /// </summary>
         GoodsConsume = 4,
-        ComboConsume = 5
+        ComboConsume = 5,
+        // the staff who brought in a new member (StaffType 1 of the commission log)
+        FirstStaff = 1
     }
 
     public enum StaffTypeEnum
@@ -498,7 +507,9 @@ namespace Luck.Garvetra.Data.Enums
         /// <summary>
         /// 积分清空
         /// </summary>
-        Clear = 2
+        Clear = 2,
+        Add = Increase,
+        Zero = Clear
     }
     /// <summary>
     /// 提成类型
@@ -557,5 +568,9 @@ namespace Luck.Garvetra.Data.Enums
         VenueConsume = 10,
         [Description("房台消费提成")]
         RoomConsume = 11,
+        // the card-sale commission under the names the member-card pieces use
+        售卡提成 = SaleCard,
+        NewCardCommission = SaleCard,
+        Card = SaleCard
     }
 }

@@ -166,7 +166,14 @@ namespace Luck.Garvetra.Data.Enums
         /// 积分翻倍
         /// </summary>
         [Description("积分翻倍")]
-        OrderGavePoint = 5
+        OrderGavePoint = 5,
+        // ActType of an activity (tbl_activity) as the member and order services pass it: 1 a
+        // consumption activity, 2 a top-up activity, 3 the new-member gift, 4 the referral gift
+        充值优惠 = 2,
+        TopUp = 2,
+        CardingGift = 3,
+        ConsumptionGift = 4,
+        BirthDayGift = 6
     }
 
     /// <summary>
@@ -190,7 +197,10 @@ namespace Luck.Garvetra.Data.Enums
         /// 礼品
         /// </summary>
         [Description("礼品")]
-        Gift = 3
+        Gift = 3,
+        // the member fields under the names the member-card pieces use
+        CustomMem = Member,
+        会员 = Member
     }
 
     /// <summary>
@@ -221,6 +231,10 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("选择项")]
         Select = 4,
+        Radio = Select,
+        // the custom field values' CustomType (CustomTypeEnum) under the goods service's names
+        CommodityInformationActual = 2,
+        CommodityInformationGift = 3,
     }
     /// <summary>
     /// 客户端按钮
@@ -681,7 +695,21 @@ namespace Luck.Garvetra.Data.Enums
         WaiMai = 960, CateringReturnTickets = 961, CateringEndReturnTickets = 962, CateringAdditional = 963, SessionBilled = 964,
         Profit = 965, PointPay = 966, MemCouponPay = 967, PromotionPay = 968, 商品销售_点餐 = 969, 电子卡销售 = 970,
         进销退_销售 = 971, 通用场景_商品销售 = 972, 通用场景_电子卡交易 = 973, 场地卡销售 = 974, ConsumeVenueWithConsume = 975,
-        MemberSettlement = 976, Takethings = 977
+        MemberSettlement = 976, Takethings = 977,
+        // the order types the app report leaves out of consumption
+        TopUpOrder = TopUp,
+        RechargeOrder = RechargeCount,
+        GrantOrder = RedeemGift,
+        CardOpenOrder = SellingCard,
+        CardDelayOrder = MemDelay,
+        // a coupon bought on WeChat: its temporary order, and the top-up it is booked as
+        微信购买优惠券 = WxPayVolume,
+        购买优惠券 = TopUp,
+        // the order types under the names the member-card pieces use
+        DelayTime = MemDelay,
+        MemberRegister = SellingCard,
+        CleanAccount = GoodsConsume,
+        ConsumeSellingCard = RechargeCount,
     }
 
     /// <summary>
@@ -850,6 +878,29 @@ namespace Luck.Garvetra.Data.Enums
         BuyCard_Online = SellingCard,
         MemLevelUpPaymentOnline = SellingCard,
         MemContinuationOnline = DelayDate,
+        Purchase = StockIn,
+        PurchaseOrder = StockIn,
+        进货单 = StockIn,
+        // the bill types under the names the member-card, evaluation and gift-card pieces use
+        会员续期 = DelayDate,
+        激活单 = SellingCard,
+        SellingCardOrder = SellingCard,
+        Card = SellingCard,
+        SKD = SellingCard,
+        TopUp = Recharge,
+        TopUpOrder = Recharge,
+        CZD = Recharge,
+        Point = PointLog,
+        PointTransfer = PointLog,
+        CountCard = PayCountLog,
+        RechargeCount = PayCountLog,
+        RechargeCountOrder = PayCountLog,
+        ProjectCountRecharge = PayCountLog,
+        AG = WxMall,
+        // BillType 24 of a pre-payment log: the freight of a gift-card exchange (the payment
+        // callback matches 24)
+        TempOrder_H5Exchange_GiftCard = 24,
+
         // The bill types SingleNumGenerator gives a code prefix (入库单 JH, 退货 TH... ); the same bill as above where one stands there.
         Instock = StockIn,
         Return = ReturnGoods,
@@ -858,5 +909,6 @@ namespace Luck.Garvetra.Data.Enums
         AllocateGoods = 53, CardReChange = 54, AccountInfoSurplus = 55, AccountInfoCost = 56, AccountInfoDebt = 57,
         AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
         Stockin = 63, BatchGoodsAppend = 64,
+        会员充值 = Recharge,
     }
 }
