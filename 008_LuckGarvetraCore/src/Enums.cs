@@ -58,6 +58,7 @@ namespace Luck.Garvetra.Core
         操作 = Edit,
         import = Add,
         型_数据初始化 = Delete,
+        Cancel = Edit,
         Save = Edit,
         Change = Edit
     }

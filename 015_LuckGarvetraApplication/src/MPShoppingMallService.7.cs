@@ -1,6 +1,7 @@
 using Luck.Common.Extensions;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;

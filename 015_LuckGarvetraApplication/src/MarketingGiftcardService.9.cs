@@ -156,7 +156,7 @@ namespace Luck.Garvetra.Application
                             {
                                 if (nvsItem.IsPermanent == (byte)IsPermanentType.ClosedYes || nvsItem.IsPermanent == (byte)IsPermanentType.ClosedDiscount || (nvsItem.PassDate > 0 && nvsItem.PassDate.ToDateTimeByLong().ToShortValue() >= DateTime.Now.ToShortValue()))
                                 {
-                                    new BusinessService(_WorkContext).AddMemberBalanceChangesrecord(moneyLog.ChangeMoney, moneyLog.MemID, moneyLog.ShopID, (byte)moneyLog.ChangeType, moneyLog.AccountType, moneyLog.BillCode, moneyLog.CreateTime, isSkipFilter: false);
+                                    new BusinessService(_WorkContext).AddMemberBalanceChangesrecord(moneyLog.ChangeMoney, moneyLog.MemID, moneyLog.ShopID, (byte)moneyLog.ChangeType, moneyLog.AccountType, moneyLog.BillCode, moneyLog.CreateTime, false);
                                 }
                             }
                         }

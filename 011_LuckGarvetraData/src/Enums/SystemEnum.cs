@@ -684,7 +684,11 @@ namespace Luck.Garvetra.Data.Enums
         DelayTime = MemDelay,
         MemberRegister = SellingCard,
         CleanAccount = GoodsConsume,
-        ConsumeSellingCard = RechargeCount
+        ConsumeSellingCard = RechargeCount,
+        // the mini-program orders under the names the mall pieces use
+        SHOP = MpConsume,
+        GROUPBUYING = MpGroup,
+        INTEGRALGOODS = WxRedeemGift
     }
 
     /// <summary>
