@@ -294,6 +294,7 @@ namespace Luck.Garvetra.Data.Enums
 		/// </summary>
 		[Description("会员刷卡获得积分")]
 		MemSwingCardGivePoint = 24,
+		会员兑换优惠券 = ReceiveConpon,
 	}
 
     /// <summary>
@@ -370,7 +371,9 @@ namespace Luck.Garvetra.Data.Enums
         NoWriteOff = 8,
         // OrderStatus of a payment (tbl_order_payment): 0 while the payment stands
         UnAccount = Unpaid,
-        Normal = Unpaid
+        Normal = Unpaid,
+        // on the payment row of a coupon bought on WeChat: the standing payment (0)
+        待配送 = 0,
     }
 
     public enum StaffType

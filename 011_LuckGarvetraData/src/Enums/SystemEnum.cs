@@ -231,6 +231,10 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("选择项")]
         Select = 4,
+        Radio = Select,
+        // the custom field values' CustomType (CustomTypeEnum) under the goods service's names
+        CommodityInformationActual = 2,
+        CommodityInformationGift = 3,
     }
     /// <summary>
     /// 客户端按钮
@@ -688,7 +692,16 @@ namespace Luck.Garvetra.Data.Enums
         // the mini-program orders under the names the mall pieces use
         SHOP = MpConsume,
         GROUPBUYING = MpGroup,
-        INTEGRALGOODS = WxRedeemGift
+        INTEGRALGOODS = WxRedeemGift,
+        // the order types the app report leaves out of consumption
+        TopUpOrder = TopUp,
+        RechargeOrder = RechargeCount,
+        GrantOrder = RedeemGift,
+        CardOpenOrder = SellingCard,
+        CardDelayOrder = MemDelay,
+        // a coupon bought on WeChat: its temporary order, and the top-up it is booked as
+        微信购买优惠券 = WxPayVolume,
+        购买优惠券 = TopUp
     }
 
     /// <summary>
@@ -876,7 +889,9 @@ namespace Luck.Garvetra.Data.Enums
         // BillType 24 of a pre-payment log: the freight of a gift-card exchange (the payment
         // callback matches 24)
         TempOrder_H5Exchange_GiftCard = 24,
-
+        Purchase = StockIn,
+        PurchaseOrder = StockIn,
+        进货单 = StockIn,
         // The bill types SingleNumGenerator gives a code prefix (入库单 JH, 退货 TH... ); the same bill as above where one stands there.
         Instock = StockIn,
         Return = ReturnGoods,
@@ -885,5 +900,6 @@ namespace Luck.Garvetra.Data.Enums
         AllocateGoods = 53, CardReChange = 54, AccountInfoSurplus = 55, AccountInfoCost = 56, AccountInfoDebt = 57,
         AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
         Stockin = 63, BatchGoodsAppend = 64,
+        会员充值 = Recharge,
     }
 }
