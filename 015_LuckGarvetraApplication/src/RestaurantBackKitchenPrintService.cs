@@ -161,7 +161,7 @@ namespace Luck.Garvetra.Application
             }
             //获取支付类型
             var payments = _GarvetraDapperWriteHelper.Instance.Get<OrderPayment>(string.Format("select * from tbl_order_payment where OrderID='{0}' and CompID={1} ", order.OrderId, _WorkContext.CompID));
-            var paytypes = new CustomPaymentTypeService(_WorkContext).AllPaymentList(isWithDes: true);
+            var paytypes = new CustomPaymentTypeService(_WorkContext).AllPaymentList(true);
             var orderpayments = new List<OrderPaymentPrintOutputDto>();
             foreach (var item in payments)
             {

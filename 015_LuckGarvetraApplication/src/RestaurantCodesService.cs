@@ -10,6 +10,7 @@ using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO.Restaurant;
 using System.Linq.Expressions;
+using Repository = Luck.Garvetra.Domain.Repository;
 namespace Luck.Garvetra.Application
 {
     public class RestaurantCodesService : BusinessService
