@@ -53,7 +53,15 @@ namespace Luck.Garvetra.Core
         update = Edit,
         修改 = Edit,
         Save = Edit,
-        Change = Edit
+        Change = Edit,
+        Changed = Edit,
+        Write = Edit,
+        Close = Edit,
+        Operate = Edit,
+        Get = Edit,
+        SignOut = Edit,
+        ResetPwd = Edit,
+        充值消费撤单 = Delete
     }
 
     /// <summary>

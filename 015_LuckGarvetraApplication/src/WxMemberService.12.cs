@@ -19,6 +19,7 @@ using Luck.Common.Couponsync;
 using Luck.Server.Domain.Entities;
 using Luck.Weixin.DTO;
 using Luck.Garvetra.Application.WeChat;
+using static Luck.Garvetra.Core.Constants;
 using Luck.Server.Application;
 using Newtonsoft.Json;
 using Luck.Common.Redis;

@@ -131,7 +131,7 @@ namespace Luck.Common.Extensions
             return list == null ? string.Empty : string.Join(separator, list);
         }
 
-        public static string Join(this IEnumerable<string> array, string separator = ",")
+        public static string Join<T>(this IEnumerable<T> array, string separator = ",")
         {
             return string.Join(separator, array);
         }

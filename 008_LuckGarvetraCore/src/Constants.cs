@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.Core
+{
+    /// <summary>
+    /// Separators the services split their field lists on.
+    /// </summary>
+    public static class Constants
+    {
+        public const char COMMA = ',';
+    }
+}
