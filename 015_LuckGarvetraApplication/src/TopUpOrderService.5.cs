@@ -36,7 +36,7 @@ namespace Luck.Garvetra.Application
             }
 
             // A deleted member stops the reprint even though the order still exists.
-            var mem = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.IsDelete == (byte)DataStatus.Normal && p.Id == orderInfo.MemID, false);
+            var mem = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.IsDelete == (byte)DeleteEnum.Normal && p.Id == orderInfo.MemID, false);
             if (mem == null)
             {
                 return new ToResultJson(0, "300001");

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Luck.Garvetra.Data.Enums;
 
 namespace Luck.Garvetra.Application
 {

@@ -37,6 +37,12 @@ namespace Luck.Common.Extensions
             }
         }
 
+        /// <summary>The number of an enum value.</summary>
+        public static int ToInt(this Enum value)
+        {
+            return Convert.ToInt32(value);
+        }
+
         public static T ToType<T>(this object obj, T defaultValue)
         {
             // DBNull is treated like null so database values fall back to the default.

@@ -26,7 +26,7 @@ namespace Luck.Garvetra.Application
         public VenueDeviceService(ChainWorkContext _WorkContext)
             : base(_WorkContext)
         {
-            _GarvetraDapperHelper = new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.SqlServer2012, _WorkContext.ReadConnectString);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(Luck.Common.Core.DatabaseType.MySql, _WorkContext.ReadConnectString);
             _VenueDeviceInfoRepository = new VenueDeviceInfoRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
         }
 
