@@ -123,7 +123,7 @@ namespace Luck.Garvetra.Application
                 {
                     result.msg = "添加成功！";
                 }
-                CreateLog(null, model, ActionsType.Add, I18n.T("添加微文章类别"), "", result.status);
+                CreateLog(null, model, ActionsType.Add, I18n.T("添加微文章类别"), "", (byte)result.status);
             }
             else
             {
@@ -154,7 +154,7 @@ namespace Luck.Garvetra.Application
                 {
                     result.msg = "修改成功！";
                 }
-                CreateLog(log, Wx_article_categoryinfo, ActionsType.Update, I18n.T("修改微文章类别"), "", result.status);
+                CreateLog(log, Wx_article_categoryinfo, ActionsType.Update, I18n.T("修改微文章类别"), "", (byte)result.status);
             }
             // The cache is cleared even when the commit failed, so the next read reloads from the
             // database either way.
@@ -189,7 +189,7 @@ namespace Luck.Garvetra.Application
 
             // The log and the cache clear run whatever the commit result was; the message carries
             // success or failure.
-            CreateLog(null, Wx_article_categoryResult, ActionsType.Delete, I18n.T("删除微文章类别"), result.msg, result.status);
+            CreateLog(null, Wx_article_categoryResult, ActionsType.Delete, I18n.T("删除微文章类别"), result.msg, (byte)result.status);
             RemoveCacheList();
             return result;
         }

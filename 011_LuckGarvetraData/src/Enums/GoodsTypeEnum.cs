@@ -10,6 +10,8 @@ namespace Luck.Garvetra.Data.Enums
         Service = 2,
         Time = 3,
         Count = 4,
-        SetMeal = 5
+        SetMeal = 5,
+        // timed goods, billed from a start to an end time
+        LeibieLvYuan = Time
     }
 }

@@ -283,7 +283,17 @@ namespace Luck.Garvetra.Data.Enums
         img = 15,
         video = 16,
         voice = 17,
-        news = 18
+        news = 18,
+        // the names the menu builder uses
+        KeyClick = click,
+        ScanPrompt = view,
+        MiniprogramProgram = miniprogram,
+        ScanCodePush = scancode_push,
+        ScanCodeWaitMsg = scancode_waitmsg,
+        PicSysPhoto = pic_sysphoto,
+        PicPhotoOrAlbum = pic_photo_or_album,
+        PicWexinPhoto = pic_weixin,
+        LocationSelect = location_select
     }
     /// <summary>
     /// 延期支付方式

@@ -235,6 +235,15 @@ namespace Luck.Garvetra.Data.Enums
         ShopMoneySummary = Type51,
         [Description("支付交易记录")]
         导出交易流水表 = Type57,
+        Daochuyejitongjibaobiao = Type12,
+        DaochuChegnJingjiTongJibaobiao = Type43,
+        DaochuChegnJingjiKaTongJibaobiao = Type44,
+        DaochuYuangongTichengtongji = Type54,
+        Tichengmingxibiao = Type11,
+        Yuangongshangpinshoujijilubiao = Type13,
+        UserShiftTurnover = Type10,
+        MenPackageConsumer = Type30,
+        MemberCountChange = Type56,
 
         #endregion
     }

@@ -33,7 +33,8 @@ namespace Luck.Garvetra.Data.Enums.Server
         /// <summary>
         /// 卡券
         /// </summary>
-        wxcard
+        wxcard,
+        Mpnews = mpnews
 
     }
 }

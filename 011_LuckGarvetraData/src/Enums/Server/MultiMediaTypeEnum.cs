@@ -24,7 +24,9 @@ namespace Luck.Garvetra.Data.Enums.Server
         /// <summary>
         /// 图文
         /// </summary>
-        news
+        news,
+        Image = image,
+        Thumb = thumb
     }
 
 }
