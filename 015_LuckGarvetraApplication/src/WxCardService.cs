@@ -14,7 +14,7 @@ namespace Luck.Garvetra.Application
     /// <summary>
     /// 微信会员卡设置（一个公司一条记录）
     /// </summary>
-    public class WxCardService : Luck.Server.Application.ServiceBase
+    public class WxCardService : ServiceBase
     {
         /// <summary>
         /// Writes go through the unit of work's contexts, so nothing reaches the database until
@@ -61,15 +61,15 @@ namespace Luck.Garvetra.Application
                 };
                 // The company id is compared as a string because GetElnobexCompID returns a
                 // string.
-                string elnobexCompID = new Luck.Server.Application.CompService().GetElnobexCompID(_WorkContext.CompID);
+                string elnobexCompID = new Luck.Server.Application.CompService().GetMemjiujiuCompID(_WorkContext.CompID);
                 // An agent's non-zero ElnobexCompID replaces the one looked up for the company. A
                 // missing agent or a zero value keeps the company's own.
                 if (!string.IsNullOrEmpty(_WorkContext.AgentAccount))
                 {
                     var agent = new Luck.Server.Application.CompService().GetAgentByAccount(_WorkContext.AgentAccount);
-                    if (agent != null && agent.ElnobexCompID != 0)
+                    if (agent != null && agent.MemjiujiuCompID != 0)
                     {
-                        elnobexCompID = agent.ElnobexCompID.ToString();
+                        elnobexCompID = agent.MemjiujiuCompID.ToString();
                     }
                 }
                 // For AuthType 1, or for the company matching elnobexCompID, self-service starts
@@ -124,13 +124,13 @@ namespace Luck.Garvetra.Application
             model.BgValue = "#C0A06E";
             model.MemCenter = "积分,余额,优惠券";
             model.MemServiceTitle = "会员服务";
-            string elnobexCompID = new Luck.Server.Application.CompService().GetElnobexCompID(_WorkContext.CompID);
+            string elnobexCompID = new Luck.Server.Application.CompService().GetMemjiujiuCompID(_WorkContext.CompID);
             if (!string.IsNullOrEmpty(_WorkContext.AgentAccount))
             {
                 var agent = new Luck.Server.Application.CompService().GetAgentByAccount(_WorkContext.AgentAccount);
-                if (agent != null && agent.ElnobexCompID != 0)
+                if (agent != null && agent.MemjiujiuCompID != 0)
                 {
-                    elnobexCompID = agent.ElnobexCompID.ToString();
+                    elnobexCompID = agent.MemjiujiuCompID.ToString();
                 }
             }
             if (_WorkContext.AuthType == 1 || _WorkContext.CompID.ToString() == elnobexCompID)

@@ -23,7 +23,7 @@ using System.Text;
 
 namespace Luck.Garvetra.Application
 {
-    public class WxGroupSendMsgService : Luck.Server.Application.ServiceBase
+    public class WxGroupSendMsgService : ServiceBase
     {
 
         private readonly IWxGroupSendMsgRepository _wx_group_send_msgRepository;

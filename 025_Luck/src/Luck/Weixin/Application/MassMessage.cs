@@ -18,7 +18,7 @@ namespace Luck.Weixin.Application
         /// <summary>
         /// 按 OpenID 列表群发图文或卡券，返回群发的 msg_id，失败时为 -1
         /// </summary>
-        public static long Send(string originalAppID, List<string> openIds, MassMessageTypeEnum type, string mediaId, ref ErrorMessage errorMessage)
+        public static long Send(string originalAppID, IEnumerable<string> openIds, MassMessageTypeEnum type, string mediaId, ref ErrorMessage errorMessage)
         {
             var body = new JObject { ["touser"] = JArray.FromObject(openIds), ["msgtype"] = type.ToString().ToLower(), [type.ToString().ToLower()] = JObject.FromObject(Content(type, mediaId)), ["send_ignore_reprint"] = 0 };
             return MsgId(WxApi.Post("cgi-bin/message/mass/send", WxApi.TokenOf(originalAppID), body.ToString()), ref errorMessage);
