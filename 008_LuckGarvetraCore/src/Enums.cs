@@ -60,7 +60,15 @@ namespace Luck.Garvetra.Core
         型_数据初始化 = Delete,
         Cancel = Edit,
         Save = Edit,
-        Change = Edit
+        Change = Edit,
+        Changed = Edit,
+        Write = Edit,
+        Close = Edit,
+        Operate = Edit,
+        Get = Edit,
+        SignOut = Edit,
+        ResetPwd = Edit,
+        充值消费撤单 = Delete
     }
 
     /// <summary>

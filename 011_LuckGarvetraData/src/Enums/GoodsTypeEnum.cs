@@ -19,6 +19,8 @@ namespace Luck.Garvetra.Data.Enums
         TimeGoods = Time,
         ItemCardGoods = Count,
         Combo = SetMeal,
-        ComboGoods = SetMeal
+        ComboGoods = SetMeal,
+        // timed goods, billed from a start to an end time
+        LeibieLvYuan = Time
     }
 }
