@@ -4,6 +4,8 @@ namespace Luck.Garvetra.Application
     public enum ConponCategoryEnum
     {
         代金券 = 1,
+        // a cash coupon with a spending threshold (WithUseAmount)
+        满减券 = 1,
         折扣券 = 2,
         折扣商品 = 3,
         油品优惠券 = 6

@@ -11,6 +11,7 @@ using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Data;
 using System.Data;
 using Omu.ValueInjecter;
+using Luck.Common.Couponsync;
 using Luck.Common.Extensions;
 using MySql.Data.MySqlClient;
 using Luck.Common.Log4Net;
@@ -72,7 +73,7 @@ namespace Luck.Garvetra.Application
             // currentDate is the day-only form that is compared with PassDate and the coupon
             // Begin/EndDate.
             DateTime date = currentTime.ToString().ToDate().ToDateTime(DateTime.Now);
-            int currentDate = date.ToShortValue();
+            long currentDate = date.ToShortValue();
             if (member.CardID != "0000")
             {
                 // A PassDate of 0 means the card never expires.
@@ -387,15 +388,15 @@ namespace Luck.Garvetra.Application
                 {
                     return new ToResultJson(0, "300030", string.Format("优惠活动[{0}]不满足使用条件", useActivities.Where(p => p.IsEnable == 0).Select(p => p.ActName).ToList().ListToString("，")));
                 }
-                // ShopIDs and LeveIDs are comma lists. They are only used when the matching IsAll
-                // flag is 0.
-                if (useActivities.Any(p => p.ShopIDsIsAll == 0 && (p.ShopIDs.Split(',').Any(shopid => shopid == WorkContext.ShopID) == false)))
+                // LimitShop and LimitLevel are comma lists. They are only used when the matching way
+                // is not 1 (all).
+                if (useActivities.Any(p => p.LimitShopWay != 1 && (p.LimitShop.Split(',').Any(shopid => shopid == WorkContext.ShopID) == false)))
                 {
-                    return new ToResultJson(0, "300042", string.Format("优惠活动[{0}]指定门店不包含当前门店", useActivities.Where(p => p.ShopIDsIsAll == 0 && (p.ShopIDs.Split(',').Any(shopid => shopid == WorkContext.ShopID) == false)).Select(p => p.ActName).ToList().ListToString("，")));
+                    return new ToResultJson(0, "300042", string.Format("优惠活动[{0}]指定门店不包含当前门店", useActivities.Where(p => p.LimitShopWay != 1 && (p.LimitShop.Split(',').Any(shopid => shopid == WorkContext.ShopID) == false)).Select(p => p.ActName).ToList().ListToString("，")));
                 }
-                if (useActivities.Any(p => p.LeveIDsIsAll == 0 && (p.LeveIDs.Split(',').Any(lid => lid == member.LevelID) == false)))
+                if (useActivities.Any(p => p.LimitLevelWay != 1 && (p.LimitLevel.Split(',').Any(lid => lid == member.LevelID) == false)))
                 {
-                    return new ToResultJson(0, "300043", string.Format("优惠活动[{0}]指定等级不包含当前会员等级", useActivities.Where(p => p.LeveIDsIsAll == 0 && (p.LeveIDs.Split(',').Any(lid => lid == member.LevelID) == false)).Select(p => p.ActName).ToList().ListToString("，")));
+                    return new ToResultJson(0, "300043", string.Format("优惠活动[{0}]指定等级不包含当前会员等级", useActivities.Where(p => p.LimitLevelWay != 1 && (p.LimitLevel.Split(',').Any(lid => lid == member.LevelID) == false)).Select(p => p.ActName).ToList().ListToString("，")));
                 }
                 // ValidType 4 is checked against the member's birthday month and day on the order
                 // date. Walk-ins are excluded, and only one such activity may be used.
@@ -424,9 +425,9 @@ namespace Luck.Garvetra.Application
                     {
                         return new ToResultJson(0, "300028");
                     }
-                    if (useActivities.Any(p => p.EffectiveTime > currentTime || p.ExpireTime < currentTime))
+                    if (useActivities.Any(p => p.ValidStartTime > currentTime || p.ValidEndTime < currentTime))
                     {
-                        return new ToResultJson(0, "300038", string.Format("优惠活动[{0}]不在有效期内", useActivities.Where(p => p.EffectiveTime > currentTime || p.ExpireTime < currentTime).Select(p => p.ActName).ToList().ListToString("，")));
+                        return new ToResultJson(0, "300038", string.Format("优惠活动[{0}]不在有效期内", useActivities.Where(p => p.ValidStartTime > currentTime || p.ValidEndTime < currentTime).Select(p => p.ActName).ToList().ListToString("，")));
                     }
                     string currentDayOfWeek = ((int)date.DayOfWeek).ToString();
                     if (useActivities.Any(p => p.ValidType == 2 && p.ValidDays.Split(',').Contains(currentDayOfWeek) == false))
@@ -550,9 +551,9 @@ namespace Luck.Garvetra.Application
                 }
 
                 //如果有范围外的不能使用
-                if (confriendlylogarr.Any(p => p.EndDate < currentDate || p.BeginDate > currentDate))
+                if (confriendlylogarr.Any(p => p.EndTime < currentDate || p.StartTime > currentDate))
                 {
-                    return new ToResultJson(0, "300141", string.Format("电子优惠券号[{0}]不在有效期内", confriendlylogarr.Where(p => p.EndDate < currentDate || p.BeginDate > currentDate).ToList().Select(p => p.ConponCode).ListToString("，")));
+                    return new ToResultJson(0, "300141", string.Format("电子优惠券号[{0}]不在有效期内", confriendlylogarr.Where(p => p.EndTime < currentDate || p.StartTime > currentDate).ToList().Select(p => p.ConponCode).ListToString("，")));
                 }
 
                 List<string> conponIds = confriendlylogarr.Select(p => p.ConponID).ToList();
@@ -567,9 +568,9 @@ namespace Luck.Garvetra.Application
                 }
                 //如果满金额不足，那么不允许消费
                 decimal discountMoney = model.DiscountMoney - model.ActivityAmount - model.ZeroAmount - model.SingleAmount;
-                if (conponarr.Any(p => p.FilledAmount > discountMoney))
+                if (conponarr.Any(p => p.WithUseAmount > discountMoney))
                 {
-                    return new ToResultJson(0, "300143", string.Format("电子优惠券[{0}]不满足使用门槛", conponarr.Where(p => p.FilledAmount > discountMoney).ToList().Select(p => p.Title).ListToString("，")));
+                    return new ToResultJson(0, "300143", string.Format("电子优惠券[{0}]不满足使用门槛", conponarr.Where(p => p.WithUseAmount > discountMoney).ToList().Select(p => p.Title).ListToString("，")));
                 }
                 //如果不是所有商品都可用，那么不允许消费
                 if (conponarr.Any(p => p.LimitGoodsWay != 1))
@@ -577,9 +578,9 @@ namespace Luck.Garvetra.Application
                     return new ToResultJson(0, "300142", string.Format("电子优惠券[{0}]存在限制条件不能使用", conponarr.Where(p => p.LimitGoodsWay != 1).ToList().Select(p => p.Title).ListToString("，")));
                 }
                 //指定商品不可用不能使用
-                if (conponarr.Any(p => p.LimitGoodsIDs != ""))
+                if (conponarr.Any(p => p.LimitGoods != ""))
                 {
-                    return new ToResultJson(0, "300142", string.Format("电子优惠券[{0}]存在限制条件不能使用", conponarr.Where(p => p.LimitGoodsIDs != "").ToList().Select(p => p.Title).ListToString("，")));
+                    return new ToResultJson(0, "300142", string.Format("电子优惠券[{0}]存在限制条件不能使用", conponarr.Where(p => p.LimitGoods != "").ToList().Select(p => p.Title).ListToString("，")));
                 }
                 //现场使用时间检查
                 foreach (ConponInfo conpon in conponarr)

@@ -149,7 +149,12 @@ namespace Luck.Garvetra.Data.Enums
         会员兑换优惠券 = ReceiveConpon,
         会员充值 = Recharge,
 
-        RegisterInitial = RegisterInitialMoney
+        RegisterInitial = RegisterInitialMoney,
+        // the balance changes under the names the quick-pay pieces use
+        会员消费 = UseMoney,
+        会员余额支付 = UseMoney,
+        有奖消费赠送 = ActivityGive,
+        赠送金额活动 = ActivityGive
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -295,6 +300,10 @@ namespace Luck.Garvetra.Data.Enums
 		[Description("会员刷卡获得积分")]
 		MemSwingCardGivePoint = 24,
 		会员兑换优惠券 = ReceiveConpon,
+        // the point changes under the names the quick-pay pieces use
+        积分支付 = UsePoint,
+        消费获得 = Order,
+        有奖消费赠送 = ActivityGive
 	}
 
     /// <summary>
@@ -374,6 +383,10 @@ namespace Luck.Garvetra.Data.Enums
         Normal = Unpaid,
         // on the payment row of a coupon bought on WeChat: the standing payment (0)
         待配送 = 0,
+        // a quick-pay piece's finished order, and the consumption order a quick payment is booked
+        // with, which stays out of the order lists as a cancelled one does
+        已完成 = Completed,
+        已失效 = Cancelled
     }
 
     public enum StaffType
@@ -480,6 +493,7 @@ namespace Luck.Garvetra.Data.Enums
         Express = 0,
         PickedUp = 1,
         WriteOff = 2,
+        自提 = PickedUp
     }
     /// <summary>
     /// 积分调整类型
@@ -561,6 +575,7 @@ namespace Luck.Garvetra.Data.Enums
         // the card-sale commission under the names the member-card pieces use
         售卡提成 = SaleCard,
         NewCardCommission = SaleCard,
-        Card = SaleCard
+        Card = SaleCard,
+        快速消费 = QuickConsume
     }
 }

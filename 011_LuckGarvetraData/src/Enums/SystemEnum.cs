@@ -768,7 +768,11 @@ namespace Luck.Garvetra.Data.Enums
         PointForTopUp = 977,
         ProjectOrderTransfer = 978,
         CustomerOrderTransfer = 979,
-        CustomerTransfer = 980
+        CustomerTransfer = 980,
+        // the quick payment under the names the quick-pay pieces use
+        纳钱小程序 = QuickPay,
+        快速买单 = QuickPay,
+        会员充值 = TopUp
     }
 
     /// <summary>
@@ -956,6 +960,11 @@ namespace Luck.Garvetra.Data.Enums
         // BillType 24 of a pre-payment log: the freight of a gift-card exchange (the payment
         // callback matches 24)
         TempOrder_H5Exchange_GiftCard = 24,
+        // the quick payment's consumption order (its code falls to the XF prefix), and BillType 9
+        // of the quick payment's pre-payment log (the payment callback matches 9)
+        Consume = OrderLog,
+        SalesBill = OrderLog,
+        TC4 = 9,
         Purchase = StockIn,
         PurchaseOrder = StockIn,
         进货单 = StockIn,

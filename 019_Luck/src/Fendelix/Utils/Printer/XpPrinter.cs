@@ -918,6 +918,9 @@ namespace Luck.Utils.Printer
         MemLevelUp =28,
         会员充值小票 = TopUp,
         Ticket = Chowline,
+        // the tickets under the names the quick-pay pieces print with
+        快速消费单 = QuickConsume,
+        player = TopUp
     }
 
     /// <summary>

@@ -1,0 +1,9 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>State of an order task queue row: 0 not yet run, 1 running.</summary>
+    public enum OrderTaskStateEnum
+    {
+        UnBegin = 0,
+        正在进行 = 1
+    }
+}
