@@ -4,6 +4,8 @@ using Luck.Common.Utility;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Luck.Weixin.Application;
+using Microsoft.JScript;
+using QRCoder;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -25,6 +25,8 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using System.Transactions;
+using Microsoft.JScript;
+using QRCoder;
 using MemCardInfoDto = Luck.Garvetra.DTO.MemCardInfoDto;
 using MySqlHelper = MySql.Data.MySqlClient.MySqlHelper;
 using EmitMapper;

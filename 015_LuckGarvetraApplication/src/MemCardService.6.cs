@@ -10,6 +10,7 @@ using Luck.Common.Extensions;
 using Luck.Common.Redis;
 using Luck.Common.Utility;
 using Luck.Common.Log4Net;
+using Luck.Common.Enums;
 using Luck.Garvetra.DTO.Goods;
 
 namespace Luck.Garvetra.Application

@@ -15,6 +15,7 @@ using System.Linq;
 
 using System.Security.Cryptography;
 using Omu.ValueInjecter;
+using Microsoft.JScript;
 using Luck.Weixin.Application;
 using System.Linq.Expressions;
 using Luck.Garvetra.Data;
