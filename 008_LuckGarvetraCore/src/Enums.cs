@@ -58,8 +58,17 @@ namespace Luck.Garvetra.Core
         操作 = Edit,
         import = Add,
         型_数据初始化 = Delete,
+        Cancel = Edit,
         Save = Edit,
-        Change = Edit
+        Change = Edit,
+        Changed = Edit,
+        Write = Edit,
+        Close = Edit,
+        Operate = Edit,
+        Get = Edit,
+        SignOut = Edit,
+        ResetPwd = Edit,
+        充值消费撤单 = Delete
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ namespace Luck.Garvetra.Application
     public enum EnumActionType
     {
         领取兑换 = (int)StockChangeTypeEnum.GiftExchangeOut,
-        ChangeOut = StockChangeTypeEnum.StockInInto
+        ChangeOut = StockChangeTypeEnum.StockInInto,
+    /// <summary>ActionType of a stock change log under the names the goods import's opening stock (StockChangeTypeEnum's stock-in) and the gift-card write-off use.</summary>
     }
 }

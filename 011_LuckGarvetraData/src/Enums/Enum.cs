@@ -154,7 +154,12 @@ namespace Luck.Garvetra.Data.Enums
         会员兑换优惠券 = ReceiveConpon,
         会员充值 = Recharge,
 
-        RegisterInitial = RegisterInitialMoney
+        RegisterInitial = RegisterInitialMoney,
+        // the balance changes under the names the quick-pay pieces use
+        会员消费 = UseMoney,
+        会员余额支付 = UseMoney,
+        有奖消费赠送 = ActivityGive,
+        赠送金额活动 = ActivityGive
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -299,6 +304,11 @@ namespace Luck.Garvetra.Data.Enums
 		/// </summary>
 		[Description("会员刷卡获得积分")]
 		MemSwingCardGivePoint = 24,
+		会员兑换优惠券 = ReceiveConpon,
+        // the point changes under the names the quick-pay pieces use
+        积分支付 = UsePoint,
+        消费获得 = Order,
+        有奖消费赠送 = ActivityGive,
 		// The point changes BusinessService.UpdateMemberPoint switches on: the ones above where one
 		// stands there, else their own number.
 		赠送积分 = ActivityGive, 消费抵扣积分 = UsePoint, 扣减积分 = ManualDeductPoint, 推荐人消费奖励积分 = RefererPoint,
@@ -383,7 +393,11 @@ namespace Luck.Garvetra.Data.Enums
         待配送 = 0,
         // OrderStatus of a payment (tbl_order_payment): 0 while the payment stands
         UnAccount = Unpaid,
-        Normal = Unpaid
+        Normal = Unpaid,
+        // a quick-pay piece's finished order, and the consumption order a quick payment is booked
+        // with, which stays out of the order lists as a cancelled one does
+        已完成 = Completed,
+        已失效 = Cancelled,
     }
 
     public enum StaffType
@@ -490,6 +504,7 @@ namespace Luck.Garvetra.Data.Enums
         Express = 0,
         PickedUp = 1,
         WriteOff = 2,
+        自提 = PickedUp
     }
     /// <summary>
     /// 积分调整类型
@@ -571,6 +586,7 @@ namespace Luck.Garvetra.Data.Enums
         // the card-sale commission under the names the member-card pieces use
         售卡提成 = SaleCard,
         NewCardCommission = SaleCard,
-        Card = SaleCard
+        Card = SaleCard,
+        快速消费 = QuickConsume
     }
 }

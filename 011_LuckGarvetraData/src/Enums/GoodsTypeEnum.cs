@@ -20,5 +20,8 @@ namespace Luck.Garvetra.Data.Enums
         TimeGoods = Time,
         ItemCardGoods = Count,
         ComboGoods = SetMeal,
+        Combo = SetMeal,
+        // timed goods, billed from a start to an end time
+        LeibieLvYuan = Time,
     }
 }

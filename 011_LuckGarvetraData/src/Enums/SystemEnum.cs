@@ -297,7 +297,17 @@ namespace Luck.Garvetra.Data.Enums
         img = 15,
         video = 16,
         voice = 17,
-        news = 18
+        news = 18,
+        // the names the menu builder uses
+        KeyClick = click,
+        ScanPrompt = view,
+        MiniprogramProgram = miniprogram,
+        ScanCodePush = scancode_push,
+        ScanCodeWaitMsg = scancode_waitmsg,
+        PicSysPhoto = pic_sysphoto,
+        PicPhotoOrAlbum = pic_photo_or_album,
+        PicWexinPhoto = pic_weixin,
+        LocationSelect = location_select
     }
     /// <summary>
     /// 延期支付方式
@@ -684,9 +694,88 @@ namespace Luck.Garvetra.Data.Enums
         // the online level-up and renewal orders of the member-level service
         MemLevelUpPaymentOnline = MemLevelUp,
         MemContinuationOnline = MemDelay,
+        // the order types under the names the member-card pieces use
+        DelayTime = MemDelay,
+        MemberRegister = SellingCard,
+        CleanAccount = GoodsConsume,
+        ConsumeSellingCard = RechargeCount,
+        // the mini-program orders under the names the mall pieces use
+        SHOP = MpConsume,
+        GROUPBUYING = MpGroup,
+        INTEGRALGOODS = WxRedeemGift,
+        // the order types the app report leaves out of consumption
+        TopUpOrder = TopUp,
+        RechargeOrder = RechargeCount,
+        GrantOrder = RedeemGift,
+        CardOpenOrder = SellingCard,
+        CardDelayOrder = MemDelay,
+        // a coupon bought on WeChat: its temporary order, and the top-up it is booked as
+        微信购买优惠券 = WxPayVolume,
+        购买优惠券 = TopUp,
+        // the paid online orders (TodoOrder.OrderType) under the names the order business
+        // handles them by
+        QuickConsumption = QuickConsume,
+        GoodsConsumption = GoodsConsume,
+        WxMallConsumption = WxMallConsume,
+        VenueFee = VenueConsume,
+        OilConsumption = OilsConsume,
+        OrderOilCost = OilsConsume,
+        SelfOils = OilsConsume,
+        OnlineRecharge = TopUp,
+        Recharge = TopUp,
+        RechargeCountCard = RechargeCount,
+        RechargeCountOrder = RechargeCount,
+        充次单 = RechargeCount,
+        会员销次 = DeductFixedCount,
+        MPIndependentReservationDeposit = AppointOrder,
+        WxMallMpConsumption = MpConsume,
+        WxMallGroupBuyConsumption = MpGroup,
+        WxMallMpQuickPay = QuickPay,
+        WxMemTimeExtended = MemDelay,
+        MemberManagement = SellingCard,
+        MPIndependentPayPublicOrder = MPIndependentPay,
+        WxMemLevelUP = MemLevelUp,
+        ExchangeGiftCardWriteOff = ExchangeGiftCard,
+        CouponWehchat = WxPayVolume,
+        PaymentDeposit = Deposit,
+        ReservationDeposit = AppointmentDeposit,
+        PrepaidCardPhoneSelfService = SelfRechargeSms,
+        OpenInverseVenue = VenueDeposit,
+        ActivateCardSelfService = VerificationAccount,
+        OrderSelfPay = SelfPay,
+        // the order kinds the staff-commission, tag and draw queue tells apart
+        Consume = GoodsConsume,
+        Topup = TopUp,
+        Oil = OilsConsume,
+        OnlineQuick = QuickPay,
+        OnlineConsume = MpConsume,
+        Mall = WxMallConsume,
+        GroupBuy = MpGroup,
+        GeneralOrder = GoodsConsume,
+        Member = SellingCard,
+        MemRechargeCount = RechargeCount,
+        TopUpDeduction = TopUp,
+        GiftOrder = RedeemGift,
+        BackBill = ReturnGoods,
+        GeneralOrderTransfer = MoneyTransfer,
+        Package = 970,
+        Coupon = 971,
+        LightningQuick = 972,
+        LightningConsume = 973,
+        TopupConsume = 974,
+        ProjectCusts = 975,
+        ProjectRecharge = 976,
+        PointForTopUp = 977,
+        ProjectOrderTransfer = 978,
+        CustomerOrderTransfer = 979,
+        CustomerTransfer = 980,
+        // the quick payment under the names the quick-pay pieces use
+        纳钱小程序 = QuickPay,
+        快速买单 = QuickPay,
+        会员充值 = TopUp,
         // The order types BusinessService's ticket builders switch on, as the orders above where one
         // stands there (goods sale, quick cashier, top-up, count recharge, oil, venue...), else their own number.
-        Cashier = QuickConsume, Retail = GoodsConsume, Refund = ReturnGoods, Recharge = TopUp, Oils = OilsConsume,
+        Cashier = QuickConsume, Retail = GoodsConsume, Refund = ReturnGoods, Oils = OilsConsume,
         Rest = ConsumeResting, MemberBiling = ConsumeResting, MPReal = MpConsume, ConsumeVenueEarnestMoney = VenueDeposit,
         GoodsSale = GoodsConsume, MemCardPay = TopUp, MemCountCardPay = RechargeCount, MemIntegral = RedeemGift,
         OilsOilFilling = OilsConsume, ConsumeVenue = VenueConsume, CheckingRefundOrder = ReturnGoods,
@@ -901,6 +990,14 @@ namespace Luck.Garvetra.Data.Enums
         // callback matches 24)
         TempOrder_H5Exchange_GiftCard = 24,
 
+        // the quick payment's consumption order (its code falls to the XF prefix), and BillType 9
+        // of the quick payment's pre-payment log (the payment callback matches 9)
+        Consume = OrderLog,
+        SalesBill = OrderLog,
+        TC4 = 9,
+        Purchase = StockIn,
+        PurchaseOrder = StockIn,
+        进货单 = StockIn,
         // The bill types SingleNumGenerator gives a code prefix (入库单 JH, 退货 TH... ); the same bill as above where one stands there.
         Instock = StockIn,
         Return = ReturnGoods,

@@ -916,6 +916,11 @@ namespace Luck.Utils.Printer
         VenueDeposit=26,//场地押金充值小票
         VenueInventory=27,
         MemLevelUp =28,
+        会员充值小票 = TopUp,
+        Ticket = Chowline,
+        // the tickets under the names the quick-pay pieces print with
+        快速消费单 = QuickConsume,
+        player = TopUp,
         // The ticket kinds BusinessService.NewPrintTicket switches on: the tickets above where one stands
         // there (sale, consume, return, top-up, count recharge, card sale, points, withdrawal, transfer, shift), else their own number.
         Sale = GoodsConsume, Consume = QuickConsume, ReverseSale = ReturnGoods, BalanceStorage = TopUp, FrequencyStorage = RechargeCount,
