@@ -53,7 +53,11 @@ namespace Luck.Garvetra.Core
         update = Edit,
         修改 = Edit,
         Save = Edit,
-        Change = Edit
+        Change = Edit,
+        // an order revoked, a payment refunded, an online payment started
+        Revoke = 8,
+        Refund = 16,
+        PayStart = 32
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Enum;
+using Luck.Garvetra.Data.Enums;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

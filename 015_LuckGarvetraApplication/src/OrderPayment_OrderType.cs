@@ -1,7 +1,7 @@
 namespace Luck.Garvetra.Application
 {
     /// <summary>
-    /// OrderType of a payment row (tbl_order_payment): 15 a reservation's payment.
+    /// OrderType of a payment row (tbl_order_payment): 15 the balance given back for a cancelled reservation (OrderTypeEnum.UnAppointOrder).
     /// </summary>
     public enum OrderPayment_OrderType
     {

@@ -5,6 +5,12 @@ namespace Luck.Garvetra.Application
     {
         Normal = 0,
         EffectivePayment = 0,
-        Revoke = 1
+        Revoke = 1,
+        // a payment just written
+        Succ = 0,
+        // Status of a restaurant order (tbl_restaurant_order_log): 4 paid, 5 given up, 6 done
+        已付款 = 4,
+        已取消 = 5,
+        已完成 = 6
     }
 }

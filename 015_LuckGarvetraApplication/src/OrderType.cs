@@ -28,8 +28,8 @@ namespace Luck.Garvetra.Application
         GroupBuyRefundOrderType = 24,
         GroupBuySuccessDistributionOrderType = 25,
         // an order or a payment under the names other services use: 22 a restaurant order
-        // (OrderTypeEnum.Restaurant), 15 a reservation's payment
+        // (OrderTypeEnum.Restaurant), 14 a reservation paid (AppointOrder)
         点餐单 = 22,
-        ReservationOrder = 15
+        ReservationOrder = 14
     }
 }

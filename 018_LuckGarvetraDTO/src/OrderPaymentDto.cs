@@ -3,7 +3,7 @@ namespace Luck.Garvetra.DTO
     /// <summary>
     /// 订单支付信息
     /// </summary>
-    public class OrderPaymentDto
+    public partial class OrderPaymentDto
     {
         /// <summary>
         ///支付编号

@@ -148,7 +148,14 @@ namespace Luck.Garvetra.Data.Enums
         PrepaymentRefund = AdvanceChargeRevokeMoney,
         会员兑换优惠券 = ReceiveConpon,
         会员充值 = Recharge,
-
+        // the changes under the names the order services write them by
+        TopUpAdd = Recharge,
+        Consume = UseMoney,
+        ConsumeReduce = UseMoney,
+        撤单 = Revoke,
+        ActGift = ActivityGive,
+        TopUpGiveAdd = ActivityGive,
+        RevAccount = RefundMoney
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -293,7 +300,21 @@ namespace Luck.Garvetra.Data.Enums
 		/// </summary>
 		[Description("会员刷卡获得积分")]
 		MemSwingCardGivePoint = 24,
-	}
+        // the changes under the names the order services write them by
+        Normal = Order,
+        Needer = Order,
+        UsedPint = UsePoint,
+        抵扣消费 = UsePoint,
+        RevokeCount = Revoke,
+        撤单 = Revoke,
+        ActGift = ActivityGive,
+        优惠卷赠送 = ActivityGive,
+        OtherPoint = RefererPoint,
+        获赠退回 = Returned,
+        优惠劵消费 = ReceiveConpon,
+        交易返券 = ReceiveConpon,
+        点餐训赠 = MpRestaurant
+    }
 
     /// <summary>
     /// 提醒类型
@@ -345,7 +366,12 @@ namespace Luck.Garvetra.Data.Enums
         /// <summary>
         /// 消费项目
         /// </summary>
-        ConsumeItem=1
+        ConsumeItem=1,
+        // the same two kinds under the names the commission reckonings use
+        MultiMethod = PaymentType,
+        Fixed = PaymentType,
+        GroupMethod = ConsumeItem,
+        Scale = ConsumeItem
     }
     /// <summary>
     /// 订单状态
@@ -367,6 +393,11 @@ namespace Luck.Garvetra.Data.Enums
         /// 未核销
         /// </summary>
         NoWriteOff = 8,
+        // a payment row (tbl_order_payment): 0 it stands, 1 revoked
+        Normal = 0,
+        正常 = 0,
+        已支付 = 0,
+        已撤单 = 1
     }
 
     public enum StaffType
@@ -471,6 +502,8 @@ namespace Luck.Garvetra.Data.Enums
         Express = 0,
         PickedUp = 1,
         WriteOff = 2,
+        // an order written off at the shop, not sent
+        None = WriteOff
     }
     /// <summary>
     /// 积分调整类型
@@ -547,5 +580,25 @@ namespace Luck.Garvetra.Data.Enums
         VenueConsume = 10,
         [Description("房台消费提成")]
         RoomConsume = 11,
+        // the plan kinds under the names the commission queue and the order services use (0 all kinds)
+        全部 = 0,
+        HYCC = RechargeCount,
+        CountService = RechargeCount,
+        CPHZ = CountComboConsume,
+        Combo = CountComboConsume,
+        CountCard = CountConsume,
+        ConsumeProject = CountConsume,
+        计次项目消费提成 = CountConsume,
+        ProductPackage = ComboConsume,
+        ConsumeCombo = ComboConsume,
+        项目套餐消费提成 = ComboConsume,
+        GoodsSale = GoodsConsume,
+        ConsumeGoods = GoodsConsume,
+        商品零售提成 = GoodsConsume,
+        OillsConsume = OilsConsume,
+        油品 = OilsConsume,
+        RechargePresent = TopUp,
+        Venue = VenueConsume,
+        OperationRevenue = VenueConsume
     }
 }

@@ -166,7 +166,10 @@ namespace Luck.Garvetra.Data.Enums
         /// 积分翻倍
         /// </summary>
         [Description("积分翻倍")]
-        OrderGavePoint = 5
+        OrderGavePoint = 5,
+        // the gifts of a card opened and of a member recommended
+        CardingGift = 6,
+        ConsumptionGift = 7
     }
 
     /// <summary>
@@ -221,6 +224,9 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("选择项")]
         Select = 4,
+        // under the names the card opening reads them by
+        Data = Date,
+        DropDown = Select
     }
     /// <summary>
     /// 客户端按钮
@@ -392,7 +398,15 @@ namespace Luck.Garvetra.Data.Enums
         /// 油品
         /// </summary>
         [Description("油品")]
-        Oils = 6
+        Oils = 6,
+        // the line kinds under the names the commission queue uses
+        GoodsTimes = Timing,
+        CountCard = Count,
+        CountClass = Count,
+        计次商品 = Count,
+        Collocation = Combo,
+        Package = Combo,
+        套餐商品 = Combo
     }
 
     /// <summary>
@@ -903,5 +917,12 @@ namespace Luck.Garvetra.Data.Enums
         AllocateGoods = 53, CardReChange = 54, AccountInfoSurplus = 55, AccountInfoCost = 56, AccountInfoDebt = 57,
         AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
         Stockin = 63, BatchGoodsAppend = 64,
+        // the bill types under the names the top-up, count, oil and reservation orders use
+        TopUp = PayLog,
+        RechargeCountOrder = PayCountLog,
+        SelfOils = OilOrder,
+        预约 = RecOrder,
+        预约单 = RecOrder,
+        F_YYZXDZD = RecOrder
     }
 }

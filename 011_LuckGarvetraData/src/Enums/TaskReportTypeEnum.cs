@@ -235,6 +235,8 @@ namespace Luck.Garvetra.Data.Enums
         ShopMoneySummary = Type51,
         [Description("支付交易记录")]
         导出交易流水表 = Type57,
+        [Description("油品销售明细")]
+        油品销售报表 = Type18,
 
         #endregion
     }

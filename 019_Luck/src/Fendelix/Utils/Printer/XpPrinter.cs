@@ -916,6 +916,7 @@ namespace Luck.Utils.Printer
         VenueDeposit=26,//场地押金充值小票
         VenueInventory=27,
         MemLevelUp =28,
+        预约订单打印 = ReservationOrder, OilMemberConsumptionTicket = OilsConsume,//预约订单、自助加油的会员消费小票
     }
 
     /// <summary>

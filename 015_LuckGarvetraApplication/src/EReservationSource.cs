@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>
+    /// Source of a reservation: 3 the mini program.
+    /// </summary>
+    public enum EReservationSource
+    {
+        微信小程序 = 3
+    }
+}

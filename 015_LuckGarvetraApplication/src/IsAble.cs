@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>
+    /// IsAble of an SMS template: 1 on.
+    /// </summary>
+    public enum IsAble
+    {
+        Open = 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>
+    /// Kind of spending a luck-draw activity counts: 1 consumption, 2 top-up.
+    /// </summary>
+    public enum LuckDrawTypeEnum
+    {
+        Consume = 1,
+        Topup = 2
+    }
+}

@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>
+    /// State of an oil product: 1 enabled.
+    /// </summary>
+    public enum OilsGoodState
+    {
+        Enable = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>
+    /// IsResting of an order: 1 settled.
+    /// </summary>
+    public enum OrderRestingEnum
+    {
+        Carded = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace Luck.Garvetra.Application
+{
+    /// <summary>
+    /// A 1/0 setting: 1 on.
+    /// </summary>
+    public enum YesNoEnum
+    {
+        Yes = 1
+    }
+}
