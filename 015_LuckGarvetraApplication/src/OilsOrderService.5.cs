@@ -7,6 +7,7 @@ using Luck.Server.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.Domain;
+using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.SMS;
 using Newtonsoft.Json;

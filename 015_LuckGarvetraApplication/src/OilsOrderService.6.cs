@@ -887,7 +887,7 @@ namespace Luck.Garvetra.Application
             if (result.status == 1)
             {
                 result.extend = orderLog.BillCode;
-                var resultpay = new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(orderInfo.Id, orderInfo.BillCode, (int)OrderTypeEnum.Recharge, orderInfo.Source);
+                new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(orderInfo.Id, orderInfo.BillCode, (int)OrderTypeEnum.Recharge, orderInfo.Source);
 
                 var selfPayInfo = !string.IsNullOrEmpty(inputDto.PayDetail.SelfpayId)
                     ? _ISelfPayRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == inputDto.PayDetail.SelfpayId && p.IsDelete == 0 && p.QRCodeType == (int)SelfPayTypeEnum.OilMemberConsumption, true)

@@ -12,6 +12,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Luck.Weixin.Application;
+using Luck.Garvetra.Data.Enums;
+
 namespace Luck.Garvetra.Application
 {
     public partial class RechargeCountOrderService : BusinessService

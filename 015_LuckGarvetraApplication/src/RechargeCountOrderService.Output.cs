@@ -24,6 +24,7 @@ using Luck.Common.Pay;
 using Aop.Api;
 using Aop.Api.Response;
 using Aop.Api.Request;
+using Luck.Garvetra.Data.Enums;
 
 namespace Luck.Garvetra.Application
 {

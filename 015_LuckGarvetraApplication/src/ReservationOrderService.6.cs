@@ -48,7 +48,7 @@ namespace Luck.Garvetra.Application
                 // Every customer notice, SMS and WeChat alike, is gated by IsSuccessRemind.
                 if (setting.IsSuccessRemind == 1)
                 {
-                    SysArgument sarg = new SysArgumentService(_WorkContext).GetCacheByCompID();
+                    SysArgumentsDto sarg = new SysArgumentService(_WorkContext).GetCacheByCompID();
 
                     // The SMS is sent only when system SMS is on for the company and the YYCGTZ
                     // template is enabled.

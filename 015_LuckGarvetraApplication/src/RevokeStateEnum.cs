@@ -5,6 +5,9 @@ namespace Luck.Garvetra.Application
     {
         None = 0,
         NoRevoke = 0,
-        Revoked = 1
+        Revoked = 1,
+        // under the names the count and restaurant orders read it by
+        未作废 = 0,
+        是 = 1
     }
 }

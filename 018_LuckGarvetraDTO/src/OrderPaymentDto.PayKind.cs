@@ -2,10 +2,19 @@ namespace Luck.Garvetra.DTO
 {
     /// <summary>
     /// The kind of a payment as the commission reckonings read it, from its payment code
-    /// (Configs/SoftPaymentConfig.config); not sent or read as JSON.
+    /// (Configs/SoftPaymentConfig.config), and its amount under another name; not sent or read as JSON.
     /// </summary>
     public partial class OrderPaymentDto
     {
+        /// <summary>
+        /// The amount paid (PayAmount) under the name the commission queue reads it by.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public decimal PayMoney
+        {
+            get { return PayAmount; }
+        }
+
         /// <summary>
         /// 1 cash (001), 2 WeChat (010), 3 Alipay (020), 4 bank card (004), 5 points (003), 6 any
         /// other way (the application's PayTypeEnum).
