@@ -110,7 +110,7 @@ namespace Luck.Garvetra.Application
                 }
             }
             item.OrgNo = pay.orgNo;
-            ToResultJson resultTemporary = CreateTodoOrder(item, is_push: true);
+            ToResultJson resultTemporary = CreateTodoOrder(item, true);
             resultPay = new ToResultJson(0, "999999");
             var flag = true;
             if (resultTemporary.status == 1)//订单生成成功
@@ -284,7 +284,7 @@ namespace Luck.Garvetra.Application
             }
 
             item.OrgNo = pay.orgNo;
-            ToResultJson resultTemporary = CreateTodoOrder(item, is_push: true);
+            ToResultJson resultTemporary = CreateTodoOrder(item, true);
             resultPay = new ToResultJson(0, "999999");
             if (resultTemporary.status == 1)//订单生成成功
             {
@@ -476,7 +476,7 @@ namespace Luck.Garvetra.Application
                 }
             }
             item.OrgNo = pay.orgNo;
-            ToResultJson resultTemporary = CreateTodoOrder(item, is_push: true);
+            ToResultJson resultTemporary = CreateTodoOrder(item, true);
             resultPay = new ToResultJson(0, "999999");
             if (resultTemporary.status == 1)//订单生成成功
             {

@@ -11,6 +11,7 @@ namespace Luck.Garvetra.Application
     using System.Web.UI.WebControls;
     using Luck.Common.Pay;
     using Luck.Garvetra.Data;
+    using Luck.Garvetra.Data.Enums;
     using Luck.Common.Redis;
     using Luck.Garvetra.CacheStrategy.Redis;
     using Dapper;
