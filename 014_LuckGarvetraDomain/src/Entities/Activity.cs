@@ -139,5 +139,11 @@ namespace Luck.Garvetra.Domain.Entities
 		/// 奖励时间点
 		/// </summary>
 		public decimal Awarding { get; set; }
+		///<summary>
+		/// 活动开始、结束日期 (yyyyMMdd): the days of ValidStartTime and ValidEndTime, as the count
+		/// orders compare them; an activity with no end time never ends
+		///</summary>
+		public long ActStartDate { get { return ValidStartTime / 1000000; } }
+		public long ActEndDate { get { return ValidEndTime == 0 ? long.MaxValue : ValidEndTime / 1000000; } }
 	}
 }

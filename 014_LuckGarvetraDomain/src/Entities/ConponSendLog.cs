@@ -71,5 +71,9 @@ namespace Luck.Garvetra.Domain.Entities
 		/// 优惠券是否已赠送
 		/// </summary>
 		public int IsTransferred { get; set; }
+		/// <summary>
+		/// 过期日期 (yyyyMMdd): EndTime under the name the count orders read it by; a coupon with no end never expires
+		/// </summary>
+		public long OutDate { get { return EndTime == 0 ? long.MaxValue : EndTime; } }
 	}
 }
