@@ -1273,7 +1273,7 @@ namespace Luck.Garvetra.Application
             result = SaveOrderTemp(orderTemp, orderTemp.OrderType, orderTemp.OrderInfoJson, (int)PosSource.WechatMallCashier, true, inputDto.PayMoney);
             if (result.status == 1)
             {
-                var orderTempId = result.data;
+                var orderTempId = Convert.ToString(result.data);
                 model.orgNo = string.Empty;
                 if (!string.IsNullOrWhiteSpace(this._WorkContext.AgentAccount))
                 {

@@ -27,7 +27,7 @@ namespace Luck.Garvetra.Application
         /// 发送客户短信消息
         /// </summary>
         /// <returns></returns>
-        private string SendMsg(ReservationOrder model,string NickName, WxMemCardDto memModel)
+        private string SendMsg(ReservationOrder model,string NickName, WxMemCardDto memModel = null)
         {
             var msg = string.Empty;
             SMSMsgTemplateService SMSMsgTemplateService = new SMSMsgTemplateService(this._WorkContext);

@@ -465,7 +465,7 @@ namespace Luck.Garvetra.Application
                             {
                                 paymentAmount += payItem.PayAmount;
                             }
-                            if (payItem.ChangeType == 1 && billToResultJson.data != null && !string.IsNullOrWhiteSpace(billToResultJson.data))
+                            if (payItem.ChangeType == 1 && billToResultJson.data != null && !string.IsNullOrWhiteSpace(billToResultJson.data as string))
                             {
                                 dbmodel.CountID = (string)billToResultJson.data;
                             }
