@@ -68,7 +68,11 @@ namespace Luck.Garvetra.Core
         Get = Edit,
         SignOut = Edit,
         ResetPwd = Edit,
-        充值消费撤单 = Delete
+        充值消费撤单 = Delete,
+        // an order revoked, a payment refunded, an online payment started
+        Revoke = 8,
+        Refund = 16,
+        PayStart = 32,
     }
 
     /// <summary>

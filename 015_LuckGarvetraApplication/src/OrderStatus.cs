@@ -13,6 +13,12 @@ namespace Luck.Garvetra.Application
         TODEVALUATE = 3,
         COMPLETEDORDER = 4,
         CANCELTHEORDER = 5,
-        APPLYFORREFUND = 6
+        APPLYFORREFUND = 6,
+        // a payment just written
+        Succ = 0,
+        // Status of a restaurant order (tbl_restaurant_order_log): 4 paid, 5 given up, 6 done
+        已付款 = 4,
+        已取消 = 5,
+        已完成 = 6,
     }
 }

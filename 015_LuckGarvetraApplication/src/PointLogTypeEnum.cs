@@ -7,6 +7,9 @@ namespace Luck.Garvetra.Application
     {
         PointAdjust = (int)PointChangeTypeEnum.ManualAddPoint,
         PointConsume = (int)PointChangeTypeEnum.ManualDeductPoint,
-        赠送 = (int)PointChangeTypeEnum.ActivityGive
+        赠送 = (int)PointChangeTypeEnum.ActivityGive,
+    /// <summary>
+    /// PointType of a point log: 8 the points an activity gives.
+    /// </summary>
     }
 }

@@ -4,6 +4,9 @@ namespace Luck.Garvetra.Application
     public enum TrueOrFalse
     {
         False = 0,
-        True = 1
+        True = 1,
+    /// <summary>
+    /// A 1/0 flag: 1 yes.
+    /// </summary>
     }
 }

@@ -159,7 +159,15 @@ namespace Luck.Garvetra.Data.Enums
         会员消费 = UseMoney,
         会员余额支付 = UseMoney,
         有奖消费赠送 = ActivityGive,
-        赠送金额活动 = ActivityGive
+        赠送金额活动 = ActivityGive,
+        // the changes under the names the order services write them by
+        TopUpAdd = Recharge,
+        Consume = UseMoney,
+        ConsumeReduce = UseMoney,
+        撤单 = Revoke,
+        ActGift = ActivityGive,
+        TopUpGiveAdd = ActivityGive,
+        RevAccount = RefundMoney,
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -309,6 +317,20 @@ namespace Luck.Garvetra.Data.Enums
         积分支付 = UsePoint,
         消费获得 = Order,
         有奖消费赠送 = ActivityGive,
+        // the changes under the names the order services write them by
+        Normal = Order,
+        Needer = Order,
+        UsedPint = UsePoint,
+        抵扣消费 = UsePoint,
+        RevokeCount = Revoke,
+        撤单 = Revoke,
+        ActGift = ActivityGive,
+        优惠卷赠送 = ActivityGive,
+        OtherPoint = RefererPoint,
+        获赠退回 = Returned,
+        优惠劵消费 = ReceiveConpon,
+        交易返券 = ReceiveConpon,
+        点餐训赠 = MpRestaurant,
 		// The point changes BusinessService.UpdateMemberPoint switches on: the ones above where one
 		// stands there, else their own number.
 		赠送积分 = ActivityGive, 消费抵扣积分 = UsePoint, 扣减积分 = ManualDeductPoint, 推荐人消费奖励积分 = RefererPoint,
@@ -367,7 +389,12 @@ namespace Luck.Garvetra.Data.Enums
         /// <summary>
         /// 消费项目
         /// </summary>
-        ConsumeItem=1
+        ConsumeItem=1,
+        // the same two kinds under the names the commission reckonings use
+        MultiMethod = PaymentType,
+        Fixed = PaymentType,
+        GroupMethod = ConsumeItem,
+        Scale = ConsumeItem
     }
     /// <summary>
     /// 订单状态
@@ -398,6 +425,10 @@ namespace Luck.Garvetra.Data.Enums
         // with, which stays out of the order lists as a cancelled one does
         已完成 = Completed,
         已失效 = Cancelled,
+        // a payment row (tbl_order_payment): 0 it stands, 1 revoked
+        正常 = 0,
+        已支付 = 0,
+        已撤单 = 1,
     }
 
     public enum StaffType
@@ -504,7 +535,9 @@ namespace Luck.Garvetra.Data.Enums
         Express = 0,
         PickedUp = 1,
         WriteOff = 2,
-        自提 = PickedUp
+        自提 = PickedUp,
+        // an order written off at the shop, not sent
+        None = WriteOff,
     }
     /// <summary>
     /// 积分调整类型
@@ -587,6 +620,26 @@ namespace Luck.Garvetra.Data.Enums
         售卡提成 = SaleCard,
         NewCardCommission = SaleCard,
         Card = SaleCard,
-        快速消费 = QuickConsume
+        快速消费 = QuickConsume,
+        // the plan kinds under the names the commission queue and the order services use (0 all kinds)
+        全部 = 0,
+        HYCC = RechargeCount,
+        CountService = RechargeCount,
+        CPHZ = CountComboConsume,
+        Combo = CountComboConsume,
+        CountCard = CountConsume,
+        ConsumeProject = CountConsume,
+        计次项目消费提成 = CountConsume,
+        ProductPackage = ComboConsume,
+        ConsumeCombo = ComboConsume,
+        项目套餐消费提成 = ComboConsume,
+        GoodsSale = GoodsConsume,
+        ConsumeGoods = GoodsConsume,
+        商品零售提成 = GoodsConsume,
+        OillsConsume = OilsConsume,
+        油品 = OilsConsume,
+        RechargePresent = TopUp,
+        Venue = VenueConsume,
+        OperationRevenue = VenueConsume,
     }
 }

@@ -173,7 +173,8 @@ namespace Luck.Garvetra.Data.Enums
         TopUp = 2,
         CardingGift = 3,
         ConsumptionGift = 4,
-        BirthDayGift = 6
+        BirthDayGift = 6,
+        // the gifts of a card opened and of a member recommended
     }
 
     /// <summary>
@@ -235,6 +236,9 @@ namespace Luck.Garvetra.Data.Enums
         // the custom field values' CustomType (CustomTypeEnum) under the goods service's names
         CommodityInformationActual = 2,
         CommodityInformationGift = 3,
+        // under the names the card opening reads them by
+        Data = Date,
+        DropDown = Select,
     }
     /// <summary>
     /// 客户端按钮
@@ -416,7 +420,15 @@ namespace Luck.Garvetra.Data.Enums
         /// 油品
         /// </summary>
         [Description("油品")]
-        Oils = 6
+        Oils = 6,
+        // the line kinds under the names the commission queue uses
+        GoodsTimes = Timing,
+        CountCard = Count,
+        CountClass = Count,
+        计次商品 = Count,
+        Collocation = Combo,
+        Package = Combo,
+        套餐商品 = Combo
     }
 
     /// <summary>
@@ -722,7 +734,6 @@ namespace Luck.Garvetra.Data.Enums
         OrderOilCost = OilsConsume,
         SelfOils = OilsConsume,
         OnlineRecharge = TopUp,
-        Recharge = TopUp,
         RechargeCountCard = RechargeCount,
         RechargeCountOrder = RechargeCount,
         充次单 = RechargeCount,
@@ -1007,5 +1018,12 @@ namespace Luck.Garvetra.Data.Enums
         AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
         Stockin = 63, BatchGoodsAppend = 64,
         会员充值 = Recharge,
+        // the bill types under the names the top-up, count, oil and reservation orders use
+        TopUp = PayLog,
+        RechargeCountOrder = PayCountLog,
+        SelfOils = OilOrder,
+        预约 = RecOrder,
+        预约单 = RecOrder,
+        F_YYZXDZD = RecOrder,
     }
 }

@@ -248,6 +248,8 @@ namespace Luck.Garvetra.Data.Enums
         UserShiftTurnover = Type10,
         MenPackageConsumer = Type30,
         MemberCountChange = Type56,
+        [Description("油品销售明细")]
+        油品销售报表 = Type18,
 
         #endregion
     }

@@ -921,6 +921,7 @@ namespace Luck.Utils.Printer
         // the tickets under the names the quick-pay pieces print with
         快速消费单 = QuickConsume,
         player = TopUp,
+        预约订单打印 = ReservationOrder, OilMemberConsumptionTicket = OilsConsume,//预约订单、自助加油的会员消费小票
         // The ticket kinds BusinessService.NewPrintTicket switches on: the tickets above where one stands
         // there (sale, consume, return, top-up, count recharge, card sale, points, withdrawal, transfer, shift), else their own number.
         Sale = GoodsConsume, Consume = QuickConsume, ReverseSale = ReturnGoods, BalanceStorage = TopUp, FrequencyStorage = RechargeCount,
