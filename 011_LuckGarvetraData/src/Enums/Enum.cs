@@ -547,5 +547,16 @@ namespace Luck.Garvetra.Data.Enums
         VenueConsume = 10,
         [Description("房台消费提成")]
         RoomConsume = 11,
+        // the plan templates by number, as the commission-plan service names them
+        Model1 = 1,
+        Model2 = 2,
+        Model3 = 3,
+        Model4 = 4,
+        Model5 = 5,
+        Model6 = 6,
+        Model7 = 7,
+        Model8 = 8,
+        Model9 = 9,
+        Model10 = 10
     }
 }

@@ -402,7 +402,8 @@ namespace Luck.Garvetra.Data.Enums
         /// 油品
         /// </summary>
         [Description("油品")]
-        Oils = 6
+        Oils = 6,
+        Package = Count
     }
 
     /// <summary>
