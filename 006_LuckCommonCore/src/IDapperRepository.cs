@@ -14,7 +14,8 @@ namespace Luck.Common.Core
         MySql = MySQL,
         MYSQL = MySQL,
         SqlServer = MSSQL,
-        Garvetra = MySQL
+        Garvetra = MySQL,
+        Mysql = MySQL
     }
     public interface IDapperRepository
     {

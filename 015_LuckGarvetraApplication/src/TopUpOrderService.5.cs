@@ -14,6 +14,7 @@ using System.Data.Entity.Infrastructure;
 using System.Diagnostics.CodeAnalysis;
 using System.Dynamic;
 using System.Linq;
+using Luck.Garvetra.Data.Enums;
 
 namespace Luck.Garvetra.Application
 {

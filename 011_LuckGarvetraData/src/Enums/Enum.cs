@@ -148,7 +148,10 @@ namespace Luck.Garvetra.Data.Enums
         PrepaymentRefund = AdvanceChargeRevokeMoney,
         会员兑换优惠券 = ReceiveConpon,
         会员充值 = Recharge,
-
+        // the balance changes of a top-up,
+        Charge = Recharge,
+        GiveMoney = TopUpManualGive,
+        ActivityGiveMoney = ActivityGive
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -367,6 +370,8 @@ namespace Luck.Garvetra.Data.Enums
         /// 未核销
         /// </summary>
         NoWriteOff = 8,
+        // OrderStatus of a payment that stands,
+        DefaultPay = Unpaid
     }
 
     public enum StaffType

@@ -166,7 +166,9 @@ namespace Luck.Garvetra.Data.Enums
         /// 积分翻倍
         /// </summary>
         [Description("积分翻倍")]
-        OrderGavePoint = 5
+        OrderGavePoint = 5,
+        // ActType of a top-up activity (the oil top-up reads 2 too),
+        TopUp = 2
     }
 
     /// <summary>
@@ -680,7 +682,8 @@ namespace Luck.Garvetra.Data.Enums
         AggregatePay = 959,
         // the online level-up and renewal orders of the member-level service
         MemLevelUpPaymentOnline = MemLevelUp,
-        MemContinuationOnline = MemDelay
+        MemContinuationOnline = MemDelay,
+        Topup = TopUp
     }
 
     /// <summary>
@@ -857,5 +860,9 @@ namespace Luck.Garvetra.Data.Enums
         AllocateGoods = 53, CardReChange = 54, AccountInfoSurplus = 55, AccountInfoCost = 56, AccountInfoDebt = 57,
         AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
         Stockin = 63, BatchGoodsAppend = 64,
+        // a top-up's bill code (CZ) and, as the client sends it, a top-up that asks for its ticket back,
+        TopUpOrder = Recharge,
+        TopUpCloudPrinting = 5,
+        POINTCHANGE = PointLog
     }
 }
