@@ -235,7 +235,7 @@ namespace Luck.Garvetra.Application
                         // else leaves the balance unchanged and records strTemp as the failure
                         // reason.
                         if (AppSMSService.SendSmsSame2016(SmsPropertyEnum.notify, smsmsg.serialNumber, smsmsg.serialPassword, mobiles,
-                            _Content, senddatatime, _WorkContext.CompID, _WorkContext.ShopID, ref strTemp) == "1")
+                            _Content, senddatatime, _WorkContext.CompID, _WorkContext.ShopID, out strTemp) == "1")
                         {
                             //减掉分店对应的短信数量
                             new ShopInfoService(_WorkContext).SubtractSmsNumberByShop(messagenum, _WorkContext.ShopID);
@@ -424,7 +424,7 @@ namespace Luck.Garvetra.Application
                     #region 发送短信方式二 定时尽快发送
                     long senddatatime = 0;
                     if (AppSMSService.SendSms2016(SmsPropertyEnum.notify, smsmsg.serialNumber, smsmsg.serialPassword, mcDic,
-                        senddatatime, _WorkContext.CompID, _WorkContext.ShopID, ref strTemp) == "1")
+                        senddatatime, _WorkContext.CompID, _WorkContext.ShopID, out strTemp) == "1")
                     {
                         new ShopInfoService(_WorkContext).SubtractSmsNumberByShop(messagenum, _WorkContext.ShopID);
                     }
@@ -493,7 +493,7 @@ namespace Luck.Garvetra.Application
                     #region 发送短信方式二 定时尽快发送
                     long senddatatime = 0;
                     if (AppSMSService.SendSms2016(SmsPropertyEnum.notify, smsmsg.serialNumber, smsmsg.serialPassword, mcDicnew,
-                        senddatatime, _WorkContext.CompID, _WorkContext.ShopID, ref strTemp) == "1")
+                        senddatatime, _WorkContext.CompID, _WorkContext.ShopID, out strTemp) == "1")
                     {
                         new ShopInfoService(_WorkContext).SubtractSmsNumberByShop(messagenum, _WorkContext.ShopID);
                     }
@@ -567,8 +567,8 @@ namespace Luck.Garvetra.Application
                 {
                     #region 发送短信方式二 定时尽快发送
                     long senddatatime = 0;
-                    if (AppSMSService.SendSms2016(gcode: SmsPropertyEnum.promotion, serialNumber: smsmsg.serialNumber, serialPassword: smsmsg.serialPassword, mcDic: mcDicnew,
-                        datatime: senddatatime, compId: _WorkContext.CompID, shopId: _WorkContext.ShopID, msg: ref strTemp) == "1")
+                    if (AppSMSService.SendSms2016(sendType: SmsPropertyEnum.promotion, serialNumber: smsmsg.serialNumber, serialPwd: smsmsg.serialPassword, mc: mcDicnew,
+                        time: senddatatime, CompID: _WorkContext.CompID, ShopID: _WorkContext.ShopID, error: out strTemp) == "1")
                     {
                         new ShopInfoService(_WorkContext).SubtractSmsNumberByShop(messagenum, _WorkContext.ShopID);
                     }
@@ -646,9 +646,9 @@ namespace Luck.Garvetra.Application
                         }
                         // The gateway writes its failure text into errorMsg, which the log text
                         // then replaces at the end.
-                        if (AppSMSService.SendSmsSame2016(gcode: SmsPropertyEnum.promotion,
-                            serialNumber: smsmsg.serialNumber, serialPassword: smsmsg.serialPassword, mobiles: mobiles,
-                            content: content, datatime: senddatatime, compId: _WorkContext.CompID, shopId: _WorkContext.ShopID, msg: ref errorMsg) == "1")
+                        if (AppSMSService.SendSmsSame2016(sendType: SmsPropertyEnum.promotion,
+                            serialNumber: smsmsg.serialNumber, serialPwd: smsmsg.serialPassword, mobile: mobiles,
+                            content: content, time: senddatatime, CompID: _WorkContext.CompID, ShopID: _WorkContext.ShopID, error: out errorMsg) == "1")
                         {
                             new ShopInfoService(_WorkContext).SubtractSmsNumberByShop(messagenum, _WorkContext.ShopID);
                         }
@@ -711,9 +711,9 @@ namespace Luck.Garvetra.Application
                 {
                     #region 发送短信方式二 定时尽快发送
                     long senddatatime = 0;
-                    if (AppSMSService.SendSmsSame2016(gcode: SmsPropertyEnum.promotion, serialNumber: smsmsg.serialNumber, serialPassword: smsmsg.serialPassword, mobiles: mobiles,
-                        content: content, datatime: senddatatime, compId: _WorkContext.CompID, shopId: _WorkContext.ShopID,
-                        msg: ref errorMsg) == "1")
+                    if (AppSMSService.SendSmsSame2016(sendType: SmsPropertyEnum.promotion, serialNumber: smsmsg.serialNumber, serialPwd: smsmsg.serialPassword, mobile: mobiles,
+                        content: content, time: senddatatime, CompID: _WorkContext.CompID, ShopID: _WorkContext.ShopID,
+                        error: out errorMsg) == "1")
                     {
                         new ShopInfoService(_WorkContext).SubtractSmsNumberByShop(messagenum, _WorkContext.ShopID);
                     }
@@ -820,7 +820,7 @@ namespace Luck.Garvetra.Application
                         long senddatatime = 0;
                         if (AppSMSService.SendSmsSame2016(SmsPropertyEnum.notify,
                             smsmsg.serialNumber, smsmsg.serialPassword, toContentMobiles.ToArray(),
-                        content, senddatatime, compInfo.ID, shopId, ref strTemp) == "1")
+                        content, senddatatime, compInfo.ID, shopId, out strTemp) == "1")
                         {
                             // Read, subtract and write: the new balance is computed from the value
                             // read above.
@@ -974,7 +974,7 @@ namespace Luck.Garvetra.Application
                     return new ToResultJson(0, "999999", string.Format("【{0}】分店短信余额不足，发送失败！", _WorkContext.ShopName));
                 }
                 if (AppSMSService.SendSmsSame2016(SmsPropertyEnum.notify, smsmsg.serialNumber, smsmsg.serialPassword, toContentMobiles.ToArray(),
-                        content, 0, _WorkContext.CompID, _WorkContext.MShopID, ref strTemp) == "1")
+                        content, 0, _WorkContext.CompID, _WorkContext.MShopID, out strTemp) == "1")
                 {
                     new ShopInfoService(_WorkContext).SubtractSmsNumberByShop(messagenum, _WorkContext.MShopID);
                     if (validationObj != null)

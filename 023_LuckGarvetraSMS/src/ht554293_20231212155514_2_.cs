@@ -103,5 +103,8 @@ namespace Luck.Garvetra.SMS
         SmsEvent = 0,
         SmsAD = 1,
         NonResponse = 2,
+        // the names the SMS helper sends under: a notice, a promotion
+        notify = SmsEvent,
+        promotion = SmsAD,
     }
 }
