@@ -122,6 +122,14 @@ namespace Luck.Garvetra.Core
         }
 
         /// <summary>
+        /// The language the texts are read in: zh_CN, the default of T and E (the program ships that one alone).
+        /// </summary>
+        public static string GetLanguage()
+        {
+            return "zh_CN";
+        }
+
+        /// <summary>
         /// Returns "" for null or empty keys and the key itself when it has no translation; an
         /// unloaded language throws KeyNotFoundException.
         /// </summary>

@@ -108,11 +108,11 @@ namespace Luck.Garvetra.Application
             {
                 // Both the add and the edit are logged as Update; only the log title tells them
                 // apart.
-                CreateLog(null, tmodel, ActionsType.Update, I18n.T("新增卡券活动规则"), result.msg, result.status);
+                CreateLog(null, tmodel, ActionsType.Update, I18n.T("新增卡券活动规则"), result.msg, (byte)result.status);
             }
             else
             {
-                CreateLog(tolog, tmodel, ActionsType.Update, I18n.T("修改卡券活动规则"), result.msg, result.status);
+                CreateLog(tolog, tmodel, ActionsType.Update, I18n.T("修改卡券活动规则"), result.msg, (byte)result.status);
             }
             return result;
         }
@@ -155,7 +155,7 @@ namespace Luck.Garvetra.Application
                 result.code = "009902";
                 result.msg = "设置失败";
             }
-            CreateLog(tolog, tmodel, ActionsType.Update, I18n.T("设置卡券活动规则状态"), result.msg, result.status);
+            CreateLog(tolog, tmodel, ActionsType.Update, I18n.T("设置卡券活动规则状态"), result.msg, (byte)result.status);
             return result;
         }
 

@@ -589,10 +589,10 @@ namespace Luck.Garvetra.Application
                 }
                 // openIds is split on commas as given. MassMessage.Send returns -1 on failure, and
                 // only a real msgId triggers a status query.
-                msgId = MassMessage.Send(_WorkContext.OriginalAppID, list, MassMessageTypeEnum.wxcard, cardInfo.card_id, out errorMsg);
+                msgId = MassMessage.Send(_WorkContext.OriginalAppID, list, MassMessageTypeEnum.wxcard, cardInfo.card_id, ref errorMsg);
                 if (msgId != -1)
                 {
-                    MassMessage.GetStatus(_WorkContext.OriginalAppID, msgId, out errorMsg);
+                    MassMessage.GetStatus(_WorkContext.OriginalAppID, msgId, ref errorMsg);
                 }
                 // When GetStatus runs, its errorMsg replaces the one from Send, so the result
                 // reflects the status query.

@@ -12,6 +12,10 @@ namespace Luck.Garvetra.Data.Enums
         Count = 4,
         SetMeal = 5,
         // timed goods, billed from a start to an end time
-        LeibieLvYuan = Time
+        LeibieLvYuan = Time,
+        // the names the price-change orders label goods with,
+        Meal = SetMeal,
+        Number = Count,
+        Timing = Time
     }
 }

@@ -863,6 +863,7 @@ namespace Luck.Garvetra.Data.Enums
         // a top-up's bill code (CZ) and, as the client sends it, a top-up that asks for its ticket back,
         TopUpOrder = Recharge,
         TopUpCloudPrinting = 5,
-        POINTCHANGE = PointLog
+        POINTCHANGE = PointLog,
+        GoodsPriceUpdate = BatchPricesUp
     }
 }
