@@ -168,6 +168,10 @@ namespace Luck.Garvetra.Data.Enums
         ActGift = ActivityGive,
         TopUpGiveAdd = ActivityGive,
         RevAccount = RefundMoney,
+        // the balance changes of a top-up,
+        Charge = Recharge,
+        GiveMoney = TopUpManualGive,
+        ActivityGiveMoney = ActivityGive,
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -429,6 +433,8 @@ namespace Luck.Garvetra.Data.Enums
         正常 = 0,
         已支付 = 0,
         已撤单 = 1,
+        // OrderStatus of a payment that stands,
+        DefaultPay = Unpaid,
     }
 
     public enum StaffType
@@ -641,5 +647,16 @@ namespace Luck.Garvetra.Data.Enums
         RechargePresent = TopUp,
         Venue = VenueConsume,
         OperationRevenue = VenueConsume,
+        // the plan templates by number, as the commission-plan service names them
+        Model1 = 1,
+        Model2 = 2,
+        Model3 = 3,
+        Model4 = 4,
+        Model5 = 5,
+        Model6 = 6,
+        Model7 = 7,
+        Model8 = 8,
+        Model9 = 9,
+        Model10 = 10,
     }
 }

@@ -23,5 +23,9 @@ namespace Luck.Garvetra.Data.Enums
         Combo = SetMeal,
         // timed goods, billed from a start to an end time
         LeibieLvYuan = Time,
+        // the names the price-change orders label goods with,
+        Meal = SetMeal,
+        Number = Count,
+        Timing = Time,
     }
 }

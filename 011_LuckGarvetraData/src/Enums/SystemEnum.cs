@@ -175,6 +175,7 @@ namespace Luck.Garvetra.Data.Enums
         ConsumptionGift = 4,
         BirthDayGift = 6,
         // the gifts of a card opened and of a member recommended
+        // ActType of a top-up activity (the oil top-up reads 2 too),
     }
 
     /// <summary>
@@ -428,7 +429,7 @@ namespace Luck.Garvetra.Data.Enums
         计次商品 = Count,
         Collocation = Combo,
         Package = Combo,
-        套餐商品 = Combo
+        套餐商品 = Combo,
     }
 
     /// <summary>
@@ -1025,5 +1026,10 @@ namespace Luck.Garvetra.Data.Enums
         预约 = RecOrder,
         预约单 = RecOrder,
         F_YYZXDZD = RecOrder,
+        // a top-up's bill code (CZ) and, as the client sends it, a top-up that asks for its ticket back,
+        TopUpOrder = Recharge,
+        TopUpCloudPrinting = 5,
+        POINTCHANGE = PointLog,
+        GoodsPriceUpdate = BatchPricesUp,
     }
 }
