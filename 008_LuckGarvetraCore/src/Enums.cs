@@ -13,6 +13,9 @@ namespace Luck.Garvetra.Core
         Delete = 2,
         [Description("修改")]
         Edit = 4,
+        [Description("登录")]
+        LOGIN = 8,
+        MasterLogin = LOGIN,
         // the names the services log under
         Create = Add,
         Insert = Add,

@@ -6,5 +6,7 @@ namespace Luck.Garvetra.Core
         public const int Success = StatusCode.Success;
         public const int Fail = StatusCode.Error;
         public const int Failed = StatusCode.Error;
+        public const int otherFail = StatusCode.Error;
+        public const int success = StatusCode.Success;
     }
 }

@@ -23,6 +23,22 @@ namespace Luck.Garvetra.Core
         /// </summary>
         public string msg { get; set; }
 
+        /// <summary>The status, code, message and data under the other names the controllers set them (not serialized twice).</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public int Status { get { return status; } set { status = value; } }
+        [Newtonsoft.Json.JsonIgnore]
+        public string Code { get { return code; } set { code = value; } }
+        [Newtonsoft.Json.JsonIgnore]
+        public string message_code { get { return code; } set { code = value; } }
+        [Newtonsoft.Json.JsonIgnore]
+        public string message { get { return msg; } set { msg = value; } }
+        [Newtonsoft.Json.JsonIgnore]
+        public string Message { get { return msg; } set { msg = value; } }
+        [Newtonsoft.Json.JsonIgnore]
+        public string errmsg { get { return msg; } set { msg = value; } }
+        [Newtonsoft.Json.JsonIgnore]
+        public object Data { get { return data; } set { data = value; } }
+
         /// <summary>
         /// 数据，通常是获取或提交后的结果
         /// </summary>

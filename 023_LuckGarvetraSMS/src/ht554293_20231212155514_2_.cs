@@ -84,7 +84,8 @@ namespace Luck.Garvetra.SMS
         Opt = 2,
         Mem = 3,
         Cutom = 4,
-        MMs = 5
+        MMs = 5,
+        SendSms = Cutom
     }
     /// <summary>
     /// 发送短信类型

@@ -190,7 +190,14 @@ namespace Luck.Garvetra.Data.Enums
         /// 礼品
         /// </summary>
         [Description("礼品")]
-        Gift = 3
+        Gift = 3,
+
+        // the names the controllers use
+        会员 = Member,
+        MemberCustom = Member,
+        MEMBER_FIELDS = Member,
+        货品档案信息 = Goods,
+        GoodsInfo = Goods
     }
 
     /// <summary>
@@ -221,6 +228,22 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("选择项")]
         Select = 4,
+
+        // the names the controllers use
+        文本 = Text,
+        _文本 = Text,
+        Varchar = Text,
+        INPUT = Text,
+        数字 = Number,
+        _数值 = Number,
+        NUMBERIC = Number,
+        日期 = Date,
+        _日期 = Date,
+        DATEPICKER = Date,
+        选择 = Select,
+        _单选多选 = Select,
+        Option = Select,
+        SELECT = Select,
     }
     /// <summary>
     /// 客户端按钮
@@ -669,7 +692,8 @@ namespace Luck.Garvetra.Data.Enums
         AggregatePay = 959,
         // the online level-up and renewal orders of the member-level service
         MemLevelUpPaymentOnline = MemLevelUp,
-        MemContinuationOnline = MemDelay
+        MemContinuationOnline = MemDelay,
+        Recharge = TopUp
     }
 
     /// <summary>

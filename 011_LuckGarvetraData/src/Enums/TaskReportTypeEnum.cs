@@ -221,6 +221,12 @@ namespace Luck.Garvetra.Data.Enums
         SwingCardLog = Type55,
         [Description("会员次卡明细")]
         会员计次项目汇总 = Type56,
+        [Description("优惠券核销统计")]
+        WriteOffConponLogs = Type31,
+        [Description("优惠券记录")]
+        ConponLogs = Type40,
+        [Description("油品销售分析")]
+        OilAnalysisReport = Type45,
 
         #endregion
     }

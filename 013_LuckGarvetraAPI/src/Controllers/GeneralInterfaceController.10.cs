@@ -2,6 +2,7 @@ using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using Luck.Server.Application;
+using ServiceBase = Luck.Garvetra.Application.ServiceBase;
 using Luck.Server.DTO;
 using Luck.Server.Domain.Entities;
 using Luck.Garvetra.API.Filters;

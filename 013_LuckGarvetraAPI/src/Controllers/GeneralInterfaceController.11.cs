@@ -1,6 +1,7 @@
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using Luck.Server.Application;
+using ResultCode = Luck.Server.Domain.Enumerations.ResultCode;
 using Luck.Server.DTO;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.API.Filters;

@@ -357,7 +357,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(input.Order.MemID))
                 {
                     var memCard = new MemCardService(_WorkContext).GetByID(input.Order.MemID);
-                    if (memCard != null && memCard.State == (byte)Enums.CardStateEnum.未激活)
+                    if (memCard != null && memCard.State == MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
@@ -431,7 +431,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(input.Order.MemID))
                 {
                     var memCard = new MemCardService(_WorkContext).GetByID(input.Order.MemID);
-                    if (memCard != null && memCard.State == (byte)Enums.CardStateEnum.未激活)
+                    if (memCard != null && memCard.State == MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
@@ -590,7 +590,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(input.Order.MemID))
                 {
                     var memCard = new MemCardService(_WorkContext).GetByID(input.Order.MemID);
-                    if (memCard != null && memCard.State == (byte)Enums.CardStateEnum.未激活)
+                    if (memCard != null && memCard.State == MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }

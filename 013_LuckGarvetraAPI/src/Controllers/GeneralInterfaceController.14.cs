@@ -513,7 +513,7 @@ namespace Luck.Garvetra.API.Controllers
                     }
                 }
 
-                jsonStr = dto.OrderInfoJson;
+                jsonStr = Convert.ToString(dto.OrderInfoJson);
                 jsonStr = jsonStr.Replace("\\", "")
                     .Replace("\"{", "{")
                     .Replace("\"[", "[")

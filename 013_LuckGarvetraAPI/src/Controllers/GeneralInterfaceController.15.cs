@@ -180,7 +180,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(dto.CardID))
                 {
                     var memInfo = new MemCardService(_WorkContext).GetByCardID(dto.CardID);
-                    if (memInfo != null && memInfo.State == (int)CardStateEnum.未激活)
+                    if (memInfo != null && memInfo.State == MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
@@ -251,7 +251,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(dto.CardID))
                 {
                     var memInfo = new MemCardService(_WorkContext).GetByCardID(dto.CardID);
-                    if (memInfo != null && memInfo.State == (int)CardStateEnum.未激活)
+                    if (memInfo != null && memInfo.State == MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }

@@ -227,7 +227,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "990002");
             int total = 0;
             // mkey may be null when Key is absent. It is passed as is to the service.
-            var list = new GoodsSpecsKeyService(_WorkContext).GetByPaged(iPage, iRows, ref total, mkey);
+            var list = new GoodsSpecsKeyService(_WorkContext).GetByPaged(iPage, iRows, out total, mkey);
             return new ToResultJson(1, "000000", "操作成功", new { total = total, rows = list });
         }
         /// <summary>
@@ -647,7 +647,7 @@ namespace Luck.Garvetra.API.Controllers
             if (!int.TryParse(sRows, out iRows))
                 return new ToResultJson(0, "990002");
             int total = 0;
-            var list = new CountComboGoodsService(_WorkContext).GetGoodsCountComboPage(iPage, iRows, ref total, key, IsEnable);
+            var list = new CountComboGoodsService(_WorkContext).GetGoodsCountComboPage(iPage, iRows, out total, key, IsEnable);
             return new ToResultJson(1, "000000", "操作成功", new { total = total, rows = list });
         }
         #endregion

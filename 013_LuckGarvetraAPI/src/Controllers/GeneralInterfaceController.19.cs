@@ -644,7 +644,7 @@ namespace Luck.Garvetra.API.Controllers
             try
             {
                 int totalCount = 0;
-                var list = new GoodsFlavorService(_WorkContext).GetGoodsFlavorTemplatePage(pnum, prow, SearchKey, ref totalCount);
+                var list = new GoodsFlavorService(_WorkContext).GetGoodsFlavorTemplatePage(pnum, prow, SearchKey, out totalCount);
 
                 ToResultJson result = new ToResultJson(1, "000000", "操作成功",
                     new

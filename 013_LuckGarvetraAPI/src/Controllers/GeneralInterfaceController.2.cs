@@ -14,6 +14,7 @@ using Luck.Common.Utility;
 using Luck.Common.Log4Net;
 using Luck.Common.Extensions;
 using Luck.Server.Application;
+using ServiceBase = Luck.Garvetra.Application.ServiceBase;
 using Luck.Weixin.Application;
 using Luck.Server.DTO;
 using Luck.Weixin.DTO;

@@ -202,7 +202,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 // total is filled in by the service through the ref parameter and is returned next
                 // to the page so the client can page.
-                var goodsInfoList = new GoodsInfoService(_WorkContext).GetReservationItemGoodsPage(paramDto, ref total);
+                var goodsInfoList = new GoodsInfoService(_WorkContext).GetReservationItemGoodsPage(paramDto, out total);
                 if (goodsInfoList != null && goodsInfoList.Any())
                 {
                     // Each item's image path is rewritten in place before it is returned. This is
@@ -222,7 +222,7 @@ namespace Luck.Garvetra.API.Controllers
             }
             catch (Exception ex)
             {
-                LogManager.WriteException(ex.ToString());
+                LoggerHelper.Error(ex.ToString());
                 return new ToResultJson(0, "009901");
             }
         }

@@ -637,7 +637,7 @@ namespace Luck.Garvetra.API.Controllers
             string msg = string.Empty;
             // The helper sends to the whole group in one call and reports its reason through msg,
             // which is appended to the failure text.
-            if (!new SmsSendHelper(_WorkContext).SendSmsByGroup(SmsType.SendSms, mobiles, sendContent, sendTimeLong, ref msg))
+            if (!new SmsSendHelper(_WorkContext).SendSmsByGroup(SmsType.SendSms, mobiles, sendContent, sendTimeLong, out msg))
             {
                 return new ToResultJson(0, "160201") { msg= "短信发送失败,"+msg };
             }

@@ -55,7 +55,7 @@ namespace Luck.Garvetra.API.Controllers
             }
             // parms is built before the null check below, so a body that deserializes to null
             // reaches ConvertToDic before the 009901 return is tried.
-            var parms = model.ConvertToDic<DTO.MemCardInputDto>();
+            var parms = model.ConvertToDic();
             if (model == null)
             {
                 return new ToResultJson(0, "009901");

@@ -67,7 +67,7 @@ namespace Luck.Garvetra.API.Controllers
             try
             {   //判断是否有正在执行的任务
                 DoTaskLogService dtservice = new DoTaskLogService(this._WorkContext);
-                bool hasTask = dtservice.HasTask((int)TaskTypes.BatchAdjustmentLevel);
+                bool hasTask = dtservice.HasTaskDoing((int)TaskTypes.BatchAdjustmentLevel);
                 if (hasTask)
                 {
                     return new ToResultJson(0, "009901", "已存在进行中的任务，请等待完成");
@@ -117,7 +117,7 @@ namespace Luck.Garvetra.API.Controllers
             try
             {   //判断是否有正在执行的任务
                 DoTaskLogService dtservice = new DoTaskLogService(this._WorkContext);
-                bool hasTask = dtservice.HasTask((int)TaskTypes.MemberDelayBatch);
+                bool hasTask = dtservice.HasTaskDoing((int)TaskTypes.MemberDelayBatch);
                 if (hasTask)
                 {
                     return new ToResultJson(0, "009901", "已存在进行中的任务，请等待完成");

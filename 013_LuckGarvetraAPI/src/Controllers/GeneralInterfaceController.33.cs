@@ -52,7 +52,7 @@ namespace Luck.Garvetra.API.Controllers
                     var memCard = new MemCardService(_WorkContext).GetByID(billDto.Order.MemID);
                     // Only the not-activated state blocks the order here. Other card states are
                     // passed on to the limit service.
-                    if (memCard != null && memCard.State == (int)MmemCardStatus.NOTACTIVATED)
+                    if (memCard != null && memCard.State == MemberState.NotActivated)
                     {
                         return new ToResultJson(ResultType.otherFail, ConstCodeService.errorCode_009001, "会员未激活");
                     }

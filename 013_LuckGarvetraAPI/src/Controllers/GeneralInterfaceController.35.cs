@@ -810,7 +810,7 @@ namespace Luck.Garvetra.API.Controllers
             var OilsOrderService = new Luck.Garvetra.Application.OilsOrderService(_WorkContext);
             // The template is read for the shop held by the work context, and the request body is
             // not used.
-            TicketTemplateConfig TicketTemplateConfig = OilsOrderService.GetShopTicketTemplateInfo();
+            Luck.Garvetra.Data.TicketTemplateConfig TicketTemplateConfig = OilsOrderService.GetShopTicketTemplateInfo();
 
             return new ToResultJson(1, "000000", "操作成功", TicketTemplateConfig);
         }

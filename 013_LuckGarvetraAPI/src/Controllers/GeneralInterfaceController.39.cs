@@ -863,7 +863,7 @@ namespace Luck.Garvetra.API.Controllers
             int IsAuthority = 0;
             // SMSKillripeAgent is a comma-separated list of agent accounts. An empty setting gives
             // an empty array, so no agent matches through the list.
-            string[] agentArray = Configs.AppSettingsValue("SMSKillripeAgent", "").IsNullOrEmpty() ? new string[] { } : Configs.AppSettingsValue("SMSKillripeAgent", "").Split(',');
+            string[] agentArray = string.IsNullOrEmpty(Configs.AppSettingsValue("SMSKillripeAgent", "")) ? new string[] { } : Configs.AppSettingsValue("SMSKillripeAgent", "").Split(',');
 
 
             // comp is looked up but not used below, so its result does not affect the response.

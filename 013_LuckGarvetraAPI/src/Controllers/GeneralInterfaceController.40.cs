@@ -11,6 +11,7 @@ using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Data.SMS;
+using Luck.Garvetra.Data.Enums;
 using Newtonsoft.Json;
 using System.Web.Http;
 using Luck.Garvetra.Domain.Entities;
@@ -214,7 +215,7 @@ namespace Luck.Garvetra.API.Controllers
             {
                 // Only one batch sync may run at a time. This check comes before any parameter
                 // parsing, so a busy task log rejects even well-formed requests.
-                if (new DoTaskLogService(_WorkContext).HasTask(TaskType.BatchSyncCommissionPlan))
+                if (new DoTaskLogService(_WorkContext).HasTaskDoing((int)TaskType.BatchSyncCommissionPlan))
                 {
                     return new ToResultJson(0, "009901", "已存在进行中的任务，请等待完成");
                 }
@@ -588,7 +589,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(bill.Order.MemID))
                 {
                     var memCard = new MemCardService(_WorkContext).GetByID(bill.Order.MemID);
-                    if (memCard != null && memCard.State == (int)MemberCardState.UnActivated)
+                    if (memCard != null && memCard.State == MemberState.NotActivated)
                     { return new ToResultJson(0, "009001", "会员未激活"); }
                 }
                 // RefundOrder is always called with the top-up result and the submitted payments,

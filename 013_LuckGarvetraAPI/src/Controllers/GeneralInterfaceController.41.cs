@@ -102,7 +102,7 @@ namespace Luck.Garvetra.API.Controllers
                 {
                     var memCardService = new MemCardService(_WorkContext);
                     var memCardModel = memCardService.GetByID(parameter.Order.MemID);
-                    if (memCardModel != null && memCardModel.State == (int)MemCardState.NotActive)
+                    if (memCardModel != null && memCardModel.State == MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }

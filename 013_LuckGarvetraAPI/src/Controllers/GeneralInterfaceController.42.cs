@@ -6,6 +6,7 @@ using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
+using Luck.Garvetra.DTO.WeChat;
 using Luck.Garvetra.DTO.Venue;
 using Luck.Garvetra.Domain.Entities;
 using Newtonsoft.Json;

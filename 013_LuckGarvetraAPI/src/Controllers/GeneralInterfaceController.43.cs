@@ -5,6 +5,7 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
+using Luck.Garvetra.DTO.WeChat;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -2,6 +2,7 @@ using Luck.Server.Application;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
+using Luck.Garvetra.DTO.WeChat;
 using Luck.Garvetra.Domain.Entities;
 using Newtonsoft.Json;
 using System;
@@ -59,7 +60,7 @@ namespace Luck.Garvetra.API.Controllers
             // Convert.ToInt32 throws if MemShopType or RegisterType is not numeric, and the cast
             // to string throws if MemShop is not a string, so malformed values fail here rather
             // than returning an error code.
-            global::Luck.Garvetra.DTO.WxMemRegInputDto vipConfig = new WxMemRegInputDto()
+            global::Luck.Garvetra.DTO.WeChat.WxMemRegInputDto vipConfig = new WxMemRegInputDto()
             {
                 MemShopType = Convert.ToInt32(MemShopType),
                 MemShop = (string)MemShop,

@@ -315,7 +315,7 @@ namespace Luck.Garvetra.API.Controllers
                     if (sms_arr.Length >= 2)
                     {
                         //获取短信信息
-                        SmsInfo info = AppSMSService.GetSmsInfoGallery(sms_arr[0], sms_arr[1]);
+                        Luck.Garvetra.SMS.SmsInfo info = AppSMSService.GetSmsInfoGallery(sms_arr[0], sms_arr[1]);
                         if (info != null)
                         {
                             //直接更新数据库

@@ -1,6 +1,5 @@
 using Luck.Common.Core;
 using Luck.Common.Log4Net;
-using Luck.Common.Pay;
 using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Server.DTO;

@@ -4,6 +4,7 @@ using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Application.Statistics;
 using Luck.Garvetra.Core;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Statistics;
 using Newtonsoft.Json;

@@ -1,5 +1,6 @@
 using Luck.Common.Extensions;
 using Luck.Server.Application;
+using ResultCode = Luck.Server.Domain.Enumerations.ResultCode;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
@@ -702,7 +703,7 @@ namespace Luck.Garvetra.API.Controllers
                 MoneyLogService moneyLogService = new MoneyLogService(_WorkContext);
                 // The service sets total by reference to the count of all matches, not just the
                 // rows on this page.
-                var list = moneyLogService.GetMoneyReportList(page, rows, ref total, searchModel);
+                var list = moneyLogService.GetMoneyReportList(page, rows, out total, searchModel);
                 var data = new
                 {
                     total = total,

@@ -130,7 +130,7 @@ namespace Luck.Garvetra.API.Controllers
                 MemberDelayLogService delayLogService = new MemberDelayLogService(_WorkContext);
                 // recordCount is filled by the service with the total number of matching rows, not
                 // just the rows on this page.
-                var list_other = delayLogService.GetDelayReportList(_pageIndex, _pageSize, ref recordCount, arg_request);
+                var list_other = delayLogService.GetDelayReportList(_pageIndex, _pageSize, out recordCount, arg_request);
                 SumOrderGoodsDto result_stat = null;
                 // Totals are computed only for the first page, and only when it has rows. Later
                 // pages and empty results return SumStat as null, so a client must keep the totals
@@ -482,7 +482,7 @@ namespace Luck.Garvetra.API.Controllers
                 // The same service instance backs the list and the totals.
                 InventoryOrderDetailService inventOrder = new InventoryOrderDetailService(_WorkContext);
                 // recordCount is the total number of matching rows across all pages.
-                var list_other = inventOrder.GetInventoryReportList(_pageIndex, _pageSize, ref recordCount, arg_request);
+                var list_other = inventOrder.GetInventoryReportList(_pageIndex, _pageSize, out recordCount, arg_request);
                 SumInventOrderDto result_stat = null;
                 // Stock totals come back only with a non-empty first page. Paging forward does not
                 // repeat the aggregate query.
@@ -597,7 +597,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 int recordCount = 0;
                 // The detail list has no totals block. Count and ItemList are the whole payload.
-                var list_other = new InventoryOrderDetailService(_WorkContext).GetDetailListByCode(_pageIndex, _pageSize, ref recordCount, billCode);
+                var list_other = new InventoryOrderDetailService(_WorkContext).GetDetailListByCode(_pageIndex, _pageSize, out recordCount, billCode);
                 var result_dic = new
                 {
                     Count = recordCount,
@@ -654,7 +654,7 @@ namespace Luck.Garvetra.API.Controllers
                 // The list and the totals share one service instance and the same filter object.
                 InventoryOrderDetailService inventOrder = new InventoryOrderDetailService(_WorkContext);
                 // recordCount is set by the service to the total number of matching rows.
-                var list_other = inventOrder.GetAllotReportList(_pageIndex, _pageSize, ref recordCount, arg_request);
+                var list_other = inventOrder.GetAllotReportList(_pageIndex, _pageSize, out recordCount, arg_request);
                 SumInventOrderDto result_stat = null;
                 // Transfer totals are attached only to a non-empty first page. On any other page
                 // SumStat is null.

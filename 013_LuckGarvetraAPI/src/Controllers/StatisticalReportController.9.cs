@@ -94,7 +94,7 @@ namespace Luck.Garvetra.API.Controllers
                 var recordCount = 0;
                 InventoryOrderDetailService _InventOrderService = new InventoryOrderDetailService(_WorkContext);
                 //列表
-                var lstReports = _InventOrderService.GetStockInventReportList(iPageIndex, iPageSize, ref recordCount, paramDto);
+                var lstReports = _InventOrderService.GetStockInventReportList(iPageIndex, iPageSize, out recordCount, paramDto);
                 //当前条件所有数据
                 var lstSummaryReports = _InventOrderService.ExportStockInventReportList(paramDto);
                 // The four totals are taken from the full unpaged result for the same filter, so

@@ -927,7 +927,10 @@ namespace Luck.Utils.Printer
         Xprinter = 2,
         Feie = 3,
         HK504 = 4,
-        Trendit = 5
+        Trendit = 5,
+        // the short names of the cloud-printer registration
+        XY = Xprinter,
+        FE = Feie
     }
 
     /// <summary>

@@ -348,7 +348,7 @@ namespace Luck.Garvetra.API.Controllers
                     intRows = 100;
                 }
                 int totalCount = 0;
-                var pageResult = new RestaurantEquipmentService(_WorkContext).GetEquipmentPage(intPage, intRows, searchKey, ref totalCount);
+                var pageResult = new RestaurantEquipmentService(_WorkContext).GetEquipmentPage(intPage, intRows, searchKey, out totalCount);
                 if (string.IsNullOrWhiteSpace(isPaging))
                 {
                     return new ToResultJson(1, "000000", "操作成功", new { DataRows = pageResult });

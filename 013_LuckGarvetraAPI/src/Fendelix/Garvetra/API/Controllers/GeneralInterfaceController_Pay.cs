@@ -56,7 +56,7 @@ namespace Luck.Garvetra.API.Controllers
             #endregion
 
             //获取公司支付信息
-            CompPaymentInfo compPaymentInfo = new CompService().GetCompPaymentInfo(_WorkContext.CompCode);
+            Luck.Server.DTO.CompPaymentDto compPaymentInfo = new CompService().GetCompPaymentInfo(_WorkContext.CompCode);
             string signKey = string.Empty;
             string terminal_id = string.Empty;
             string merchant_no = string.Empty;
@@ -157,7 +157,7 @@ namespace Luck.Garvetra.API.Controllers
             #region 获取支付配置信息
 
             //获取公司支付信息
-            CompPaymentInfo compPaymentInfo = new CompService().GetCompPaymentInfo(_WorkContext.CompCode);
+            Luck.Server.DTO.CompPaymentDto compPaymentInfo = new CompService().GetCompPaymentInfo(_WorkContext.CompCode);
             string signKey = string.Empty;
             string terminal_id = string.Empty;
             string merchant_no = string.Empty;
