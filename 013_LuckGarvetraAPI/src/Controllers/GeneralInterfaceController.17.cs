@@ -415,7 +415,7 @@ namespace Luck.Garvetra.API.Controllers
             int total = 0;
             // Page size 1000000 fetches effectively every supplier in one page. The total count is
             // filled in but not returned.
-            var list = new SupplierInfoService(_WorkContext).GetByPaged(1, 1000000, ref total, "", "");
+            var list = new SupplierInfoService(_WorkContext).GetByPaged(1, 1000000, out total, "", "");
             return new ToResultJson(1, "000000", "操作成功", list);
         }
         #endregion

@@ -5,6 +5,7 @@ using Luck.Server.Application;
 using Luck.Server.Domain.Entities;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
+using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain.Entities;

@@ -8,6 +8,7 @@ using Luck.Server.Application;
 using Luck.Server.DTO;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
+using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Data.SMS;

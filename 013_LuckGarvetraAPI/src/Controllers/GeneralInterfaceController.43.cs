@@ -60,7 +60,7 @@ namespace Luck.Garvetra.API.Controllers
 
 
             int total = 0;
-            var tpyeList = new WxFreightRulesTemplateService(_WorkContext).GetWxFreightRulesTemplatePage(page, pagesize, ref total);
+            var tpyeList = new WxFreightRulesTemplateService(_WorkContext).GetWxFreightRulesTemplatePage(page, pagesize, out total);
             var result = new ToResultJson() { status = 1, data = new { total = total, rows = tpyeList } };
 
             return result;

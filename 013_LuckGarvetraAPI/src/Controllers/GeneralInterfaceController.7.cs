@@ -14,6 +14,7 @@ using Luck.Common.Extensions;
 using Luck.Server.Domain.Entities.LuckServer.System;
 using System.Data;
 using Luck.Garvetra.Application;
+using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Data.Enums;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;

@@ -8,6 +8,7 @@ using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
+using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Data;
 using Luck.Garvetra.DTO;

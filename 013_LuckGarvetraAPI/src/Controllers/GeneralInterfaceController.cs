@@ -4,6 +4,7 @@ using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Server.DTO;
 using Luck.Garvetra.Application;
+using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using System;
