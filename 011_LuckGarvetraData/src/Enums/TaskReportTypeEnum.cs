@@ -227,6 +227,20 @@ namespace Luck.Garvetra.Data.Enums
         ConponLogs = Type40,
         [Description("油品销售分析")]
         OilAnalysisReport = Type45,
+        [Description("积分变动明细")]
+        PointLog = Type25,
+        [Description("赠品赠送明细")]
+        Oil_Giveaway_List = Type39,
+        [Description("门店结算明细")]
+        ShopMoneyDetail = Type46,
+        [Description("门店结算报表")]
+        ShopSettlement = Type47,
+        [Description("总部财务结算")]
+        HeadquartersFinancial = Type48,
+        [Description("门店储值余额")]
+        ShopMoneySummary = Type51,
+        [Description("支付交易记录")]
+        导出交易流水表 = Type57,
 
         #endregion
     }
