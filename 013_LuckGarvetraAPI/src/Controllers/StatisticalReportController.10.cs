@@ -908,7 +908,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 // total is filled through ref with the count of all matching settlements, not the
                 // number of rows on this page.
-                var list = new ShopSettlementService(_WorkContext).GetShopSettlementList(curIndex, curSize, searchParam, ref total);
+                var list = new ShopSettlementService(_WorkContext).GetShopSettlementList(curIndex, curSize, searchParam, out total);
 
                 return new ToResultJson() { Status = 1, Code = "000000", Message = "操作成功", Data = new { total, list } };
 
@@ -972,7 +972,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 // The same filter and paging are used as in the settlement list, but only
                 // consumption rows are read, via GetConsumeMoneByPage.
-                var list = new ShopSettlementService(_WorkContext).GetConsumeMoneByPage(curIndex, curSize, searchParam, ref total);
+                var list = new ShopSettlementService(_WorkContext).GetConsumeMoneByPage(curIndex, curSize, searchParam, out total);
 
                 return new ToResultJson() { Status = 1, Code = "000000", Message = "操作成功", Data = new { total, list } };
 

@@ -588,7 +588,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 int total = 0;
                 PointLogService pointLogService = new PointLogService(_WorkContext);
-                var list = pointLogService.GetPointChangeReportList(page, rows, ref total, searchModel);
+                var list = pointLogService.GetPointChangeReportList(page, rows, out total, searchModel);
 
                 var data = new
                 {
