@@ -202,7 +202,13 @@ namespace Luck.Garvetra.Data.Enums
         Gift = 3,
         // the member fields under the names the member-card pieces use
         CustomMem = Member,
-        会员 = Member
+        会员 = Member,
+
+        // the names the controllers use
+        MemberCustom = Member,
+        MEMBER_FIELDS = Member,
+        货品档案信息 = Goods,
+        GoodsInfo = Goods,
     }
 
     /// <summary>
@@ -240,6 +246,22 @@ namespace Luck.Garvetra.Data.Enums
         // under the names the card opening reads them by
         Data = Date,
         DropDown = Select,
+
+        // the names the controllers use
+        文本 = Text,
+        _文本 = Text,
+        Varchar = Text,
+        INPUT = Text,
+        数字 = Number,
+        _数值 = Number,
+        NUMBERIC = Number,
+        日期 = Date,
+        _日期 = Date,
+        DATEPICKER = Date,
+        选择 = Select,
+        _单选多选 = Select,
+        Option = Select,
+        SELECT = Select,
     }
     /// <summary>
     /// 客户端按钮
@@ -811,6 +833,7 @@ namespace Luck.Garvetra.Data.Enums
         MemberRegister = SellingCard,
         CleanAccount = GoodsConsume,
         ConsumeSellingCard = RechargeCount,
+        Recharge = TopUp,
     }
 
     /// <summary>
