@@ -446,7 +446,7 @@ namespace Luck.Server.Application
                 comp.EndTime = DateTime.Now.AddYears(1).ToLongValue();
             }
 
-            excSqlList.Add(SqlDbTool.GetInsertSqlForMSSQL<CompList>(comp, "tbl_complist", "ID"));
+            excSqlList.Add(SqlDbTool.GetInsertSql<CompList>(comp, "tbl_complist", "ID"));
 
             ToResultJson result = new ToResultJson(0, "");
             if (SqlSugarTools.ExecuteList(excSqlList, SqlSugarTools._ServerWriteDapperHelper.Instance))
@@ -891,7 +891,7 @@ WHERE
                 return new ToResultJson(0, "990115");
             }
             param.Id = Garvetra.Core.IdWorker.Current.nextId();
-            string sql = SqlDbTool.GetInsertSqlForMSSQL<QyAuthCode>(param, "tbl_v8_qywx_authorizer", "");
+            string sql = SqlDbTool.GetInsertSql<QyAuthCode>(param, "tbl_v8_qywx_authorizer", "");
             ToResultJson result = new ToResultJson(0, "");
             if (SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.ExecuteCommand(sql) > 0)
             {
