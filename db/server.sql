@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214005808 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214012917 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -790,9 +790,16 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_module` (
   `ModuleType` int NULL,
   `SystemType` int NULL,
   `State` int NULL,
-  `ParentId` varchar(255) NULL,
+  `ParentId` int NOT NULL DEFAULT 0,
   `ActionUrl` text NULL,
   `Permissions` varchar(255) NULL,
+  `Title` varchar(255) NULL,
+  `I18n` varchar(255) NULL,
+  `Sort` int NOT NULL DEFAULT 0,
+  `ModuleKey` varchar(255) NULL,
+  `IsModule` int NOT NULL DEFAULT 0,
+  `ClientType` int NOT NULL DEFAULT 0,
+  `IsOperatorAuth` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_platform_mp_main_config` (
