@@ -13,6 +13,9 @@ namespace Luck.Garvetra.Core
         Delete = 2,
         [Description("修改")]
         Edit = 4,
+        [Description("登录")]
+        LOGIN = 8,
+        MasterLogin = LOGIN,
         // the names the services log under
         Create = Add,
         Insert = Add,
@@ -68,7 +71,11 @@ namespace Luck.Garvetra.Core
         Get = Edit,
         SignOut = Edit,
         ResetPwd = Edit,
-        充值消费撤单 = Delete
+        充值消费撤单 = Delete,
+        // an order revoked, a payment refunded, an online payment started
+        Revoke = 8,
+        Refund = 16,
+        PayStart = 32,
     }
 
     /// <summary>

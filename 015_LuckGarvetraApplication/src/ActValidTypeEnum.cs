@@ -6,6 +6,10 @@ namespace Luck.Garvetra.Application
         时间范围 = 1,
         星期范围 = 2,
         日期范围 = 3,
-        生日期质保 = 4
+        生日期质保 = 4,
+    /// <summary>
+    /// ValidType of an activity: 4 the member's birthday (the valid type the activity checks treat as the birthday one).
+    /// </summary>
+        DateRangeBirthday = 4,
     }
 }

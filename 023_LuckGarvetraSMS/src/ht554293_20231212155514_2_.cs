@@ -84,7 +84,8 @@ namespace Luck.Garvetra.SMS
         Opt = 2,
         Mem = 3,
         Cutom = 4,
-        MMs = 5
+        MMs = 5,
+        SendSms = Cutom
     }
     /// <summary>
     /// 发送短信类型
@@ -103,5 +104,8 @@ namespace Luck.Garvetra.SMS
         SmsEvent = 0,
         SmsAD = 1,
         NonResponse = 2,
+        // the names the SMS helper sends under: a notice, a promotion
+        notify = SmsEvent,
+        promotion = SmsAD,
     }
 }

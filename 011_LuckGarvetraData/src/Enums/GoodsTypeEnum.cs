@@ -11,6 +11,7 @@ namespace Luck.Garvetra.Data.Enums
         Time = 3,
         Count = 4,
         SetMeal = 5,
+        Combo = SetMeal,
         // the same types under the names the goods and report services use
         NormalGoods = Normal,
         Services = Service,
@@ -18,9 +19,12 @@ namespace Luck.Garvetra.Data.Enums
         TimeProduct = Time,
         TimeGoods = Time,
         ItemCardGoods = Count,
-        Combo = SetMeal,
         ComboGoods = SetMeal,
         // timed goods, billed from a start to an end time
-        LeibieLvYuan = Time
+        LeibieLvYuan = Time,
+        // the names the price-change orders label goods with,
+        Meal = SetMeal,
+        Number = Count,
+        Timing = Time,
     }
 }

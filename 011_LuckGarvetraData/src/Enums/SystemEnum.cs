@@ -173,7 +173,9 @@ namespace Luck.Garvetra.Data.Enums
         TopUp = 2,
         CardingGift = 3,
         ConsumptionGift = 4,
-        BirthDayGift = 6
+        BirthDayGift = 6,
+        // the gifts of a card opened and of a member recommended
+        // ActType of a top-up activity (the oil top-up reads 2 too),
     }
 
     /// <summary>
@@ -200,7 +202,13 @@ namespace Luck.Garvetra.Data.Enums
         Gift = 3,
         // the member fields under the names the member-card pieces use
         CustomMem = Member,
-        会员 = Member
+        会员 = Member,
+
+        // the names the controllers use
+        MemberCustom = Member,
+        MEMBER_FIELDS = Member,
+        货品档案信息 = Goods,
+        GoodsInfo = Goods,
     }
 
     /// <summary>
@@ -235,6 +243,25 @@ namespace Luck.Garvetra.Data.Enums
         // the custom field values' CustomType (CustomTypeEnum) under the goods service's names
         CommodityInformationActual = 2,
         CommodityInformationGift = 3,
+        // under the names the card opening reads them by
+        Data = Date,
+        DropDown = Select,
+
+        // the names the controllers use
+        文本 = Text,
+        _文本 = Text,
+        Varchar = Text,
+        INPUT = Text,
+        数字 = Number,
+        _数值 = Number,
+        NUMBERIC = Number,
+        日期 = Date,
+        _日期 = Date,
+        DATEPICKER = Date,
+        选择 = Select,
+        _单选多选 = Select,
+        Option = Select,
+        SELECT = Select,
     }
     /// <summary>
     /// 客户端按钮
@@ -416,7 +443,15 @@ namespace Luck.Garvetra.Data.Enums
         /// 油品
         /// </summary>
         [Description("油品")]
-        Oils = 6
+        Oils = 6,
+        // the line kinds under the names the commission queue uses
+        GoodsTimes = Timing,
+        CountCard = Count,
+        CountClass = Count,
+        计次商品 = Count,
+        Collocation = Combo,
+        Package = Combo,
+        套餐商品 = Combo,
     }
 
     /// <summary>
@@ -722,7 +757,6 @@ namespace Luck.Garvetra.Data.Enums
         OrderOilCost = OilsConsume,
         SelfOils = OilsConsume,
         OnlineRecharge = TopUp,
-        Recharge = TopUp,
         RechargeCountCard = RechargeCount,
         RechargeCountOrder = RechargeCount,
         充次单 = RechargeCount,
@@ -784,7 +818,11 @@ namespace Luck.Garvetra.Data.Enums
         WaiMai = 960, CateringReturnTickets = 961, CateringEndReturnTickets = 962, CateringAdditional = 963, SessionBilled = 964,
         Profit = 965, PointPay = 966, MemCouponPay = 967, PromotionPay = 968, 商品销售_点餐 = 969, 电子卡销售 = 970,
         进销退_销售 = 971, 通用场景_商品销售 = 972, 通用场景_电子卡交易 = 973, 场地卡销售 = 974, ConsumeVenueWithConsume = 975,
-        MemberSettlement = 976, Takethings = 977
+        MemberSettlement = 976, Takethings = 977,
+        // the order types the app report leaves out of consumption
+        // a coupon bought on WeChat: its temporary order, and the top-up it is booked as
+        // the order types under the names the member-card pieces use
+        Recharge = TopUp,
     }
 
     /// <summary>
@@ -953,6 +991,9 @@ namespace Luck.Garvetra.Data.Enums
         BuyCard_Online = SellingCard,
         MemLevelUpPaymentOnline = SellingCard,
         MemContinuationOnline = DelayDate,
+        Purchase = StockIn,
+        PurchaseOrder = StockIn,
+        进货单 = StockIn,
         // the bill types under the names the member-card, evaluation and gift-card pieces use
         会员续期 = DelayDate,
         激活单 = SellingCard,
@@ -972,14 +1013,12 @@ namespace Luck.Garvetra.Data.Enums
         // BillType 24 of a pre-payment log: the freight of a gift-card exchange (the payment
         // callback matches 24)
         TempOrder_H5Exchange_GiftCard = 24,
+
         // the quick payment's consumption order (its code falls to the XF prefix), and BillType 9
         // of the quick payment's pre-payment log (the payment callback matches 9)
         Consume = OrderLog,
         SalesBill = OrderLog,
         TC4 = 9,
-        Purchase = StockIn,
-        PurchaseOrder = StockIn,
-        进货单 = StockIn,
         // The bill types SingleNumGenerator gives a code prefix (入库单 JH, 退货 TH... ); the same bill as above where one stands there.
         Instock = StockIn,
         Return = ReturnGoods,
@@ -989,5 +1028,14 @@ namespace Luck.Garvetra.Data.Enums
         AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
         Stockin = 63, BatchGoodsAppend = 64,
         会员充值 = Recharge,
+        // the bill types under the names the top-up, count, oil and reservation orders use
+        SelfOils = OilOrder,
+        预约 = RecOrder,
+        预约单 = RecOrder,
+        F_YYZXDZD = RecOrder,
+        // a top-up's bill code (CZ) and, as the client sends it, a top-up that asks for its ticket back,
+        TopUpCloudPrinting = 5,
+        POINTCHANGE = PointLog,
+        GoodsPriceUpdate = BatchPricesUp,
     }
 }

@@ -225,6 +225,12 @@ namespace Luck.Garvetra.Data.Enums
         SwingCardLog = Type55,
         [Description("会员次卡明细")]
         会员计次项目汇总 = Type56,
+        [Description("优惠券核销统计")]
+        WriteOffConponLogs = Type31,
+        [Description("优惠券记录")]
+        ConponLogs = Type40,
+        [Description("油品销售分析")]
+        OilAnalysisReport = Type45,
         [Description("积分变动明细")]
         PointLog = Type25,
         [Description("赠品赠送明细")]
@@ -248,6 +254,8 @@ namespace Luck.Garvetra.Data.Enums
         UserShiftTurnover = Type10,
         MenPackageConsumer = Type30,
         MemberCountChange = Type56,
+        [Description("油品销售明细")]
+        油品销售报表 = Type18,
 
         #endregion
     }
