@@ -13,6 +13,9 @@ namespace Luck.Garvetra.Core
         Delete = 2,
         [Description("修改")]
         Edit = 4,
+        [Description("登录")]
+        LOGIN = 8,
+        MasterLogin = LOGIN,
         // the names the services log under
         Create = Add,
         Insert = Add,
@@ -52,12 +55,27 @@ namespace Luck.Garvetra.Core
         edit = Edit,
         update = Edit,
         修改 = Edit,
+        // a state change (lock, unlock) and an extension are edits; an import adds; the data
+        // initialisation deletes
+        State = Edit,
+        操作 = Edit,
+        import = Add,
+        型_数据初始化 = Delete,
+        Cancel = Edit,
         Save = Edit,
         Change = Edit,
+        Changed = Edit,
+        Write = Edit,
+        Close = Edit,
+        Operate = Edit,
+        Get = Edit,
+        SignOut = Edit,
+        ResetPwd = Edit,
+        充值消费撤单 = Delete,
         // an order revoked, a payment refunded, an online payment started
         Revoke = 8,
         Refund = 16,
-        PayStart = 32
+        PayStart = 32,
     }
 
     /// <summary>

@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
 
 using Luck.Common.Extensions;
 using Luck.Common.Redis;
 using Luck.Common.Utility;
 using Luck.Common.Log4Net;
+using Luck.Common.Enums;
 using Luck.Garvetra.DTO.Goods;
 
 namespace Luck.Garvetra.Application

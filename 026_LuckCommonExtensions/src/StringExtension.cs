@@ -86,6 +86,11 @@ namespace Luck.Common.Extensions
         }
 
         /// <summary>A mainland mobile number: 11 digits beginning with 1.</summary>
+        public static bool IsNullOrWhiteSpace(this string str)
+        {
+            return string.IsNullOrWhiteSpace(str);
+        }
+
         public static bool IsMobile(this string str)
         {
             return !string.IsNullOrEmpty(str) && Regex.IsMatch(str, @"^1\d{10}$");
@@ -131,7 +136,7 @@ namespace Luck.Common.Extensions
             return list == null ? string.Empty : string.Join(separator, list);
         }
 
-        public static string Join(this IEnumerable<string> array, string separator = ",")
+        public static string Join<T>(this IEnumerable<T> array, string separator = ",")
         {
             return string.Join(separator, array);
         }

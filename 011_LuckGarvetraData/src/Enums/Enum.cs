@@ -153,6 +153,13 @@ namespace Luck.Garvetra.Data.Enums
         PrepaymentRefund = AdvanceChargeRevokeMoney,
         会员兑换优惠券 = ReceiveConpon,
         会员充值 = Recharge,
+
+        RegisterInitial = RegisterInitialMoney,
+        // the balance changes under the names the quick-pay pieces use
+        会员消费 = UseMoney,
+        会员余额支付 = UseMoney,
+        有奖消费赠送 = ActivityGive,
+        赠送金额活动 = ActivityGive,
         // the changes under the names the order services write them by
         TopUpAdd = Recharge,
         Consume = UseMoney,
@@ -160,7 +167,11 @@ namespace Luck.Garvetra.Data.Enums
         撤单 = Revoke,
         ActGift = ActivityGive,
         TopUpGiveAdd = ActivityGive,
-        RevAccount = RefundMoney
+        RevAccount = RefundMoney,
+        // the balance changes of a top-up,
+        Charge = Recharge,
+        GiveMoney = TopUpManualGive,
+        ActivityGiveMoney = ActivityGive,
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -305,6 +316,11 @@ namespace Luck.Garvetra.Data.Enums
 		/// </summary>
 		[Description("会员刷卡获得积分")]
 		MemSwingCardGivePoint = 24,
+		会员兑换优惠券 = ReceiveConpon,
+        // the point changes under the names the quick-pay pieces use
+        积分支付 = UsePoint,
+        消费获得 = Order,
+        有奖消费赠送 = ActivityGive,
         // the changes under the names the order services write them by
         Normal = Order,
         Needer = Order,
@@ -403,11 +419,21 @@ namespace Luck.Garvetra.Data.Enums
         /// 未核销
         /// </summary>
         NoWriteOff = 8,
+        // on the payment row of a coupon bought on WeChat: the standing payment (0)
+        待配送 = 0,
+        // OrderStatus of a payment (tbl_order_payment): 0 while the payment stands
+        UnAccount = Unpaid,
+        Normal = Unpaid,
+        // a quick-pay piece's finished order, and the consumption order a quick payment is booked
+        // with, which stays out of the order lists as a cancelled one does
+        已完成 = Completed,
+        已失效 = Cancelled,
         // a payment row (tbl_order_payment): 0 it stands, 1 revoked
-        Normal = 0,
         正常 = 0,
         已支付 = 0,
-        已撤单 = 1
+        已撤单 = 1,
+        // OrderStatus of a payment that stands,
+        DefaultPay = Unpaid,
     }
 
     public enum StaffType
@@ -428,7 +454,9 @@ namespace Luck.Garvetra.Data.Enums
         /// 商品
         /// </summary>
         GoodsConsume = 4,
-        ComboConsume = 5
+        ComboConsume = 5,
+        // the staff who brought in a new member (StaffType 1 of the commission log)
+        FirstStaff = 1
     }
 
     public enum StaffTypeEnum
@@ -512,8 +540,9 @@ namespace Luck.Garvetra.Data.Enums
         Express = 0,
         PickedUp = 1,
         WriteOff = 2,
+        自提 = PickedUp,
         // an order written off at the shop, not sent
-        None = WriteOff
+        None = WriteOff,
     }
     /// <summary>
     /// 积分调整类型
@@ -531,7 +560,9 @@ namespace Luck.Garvetra.Data.Enums
         /// <summary>
         /// 积分清空
         /// </summary>
-        Clear = 2
+        Clear = 2,
+        Add = Increase,
+        Zero = Clear
     }
     /// <summary>
     /// 提成类型
@@ -590,6 +621,11 @@ namespace Luck.Garvetra.Data.Enums
         VenueConsume = 10,
         [Description("房台消费提成")]
         RoomConsume = 11,
+        // the card-sale commission under the names the member-card pieces use
+        售卡提成 = SaleCard,
+        NewCardCommission = SaleCard,
+        Card = SaleCard,
+        快速消费 = QuickConsume,
         // the plan kinds under the names the commission queue and the order services use (0 all kinds)
         全部 = 0,
         HYCC = RechargeCount,
@@ -609,6 +645,17 @@ namespace Luck.Garvetra.Data.Enums
         油品 = OilsConsume,
         RechargePresent = TopUp,
         Venue = VenueConsume,
-        OperationRevenue = VenueConsume
+        OperationRevenue = VenueConsume,
+        // the plan templates by number, as the commission-plan service names them
+        Model1 = 1,
+        Model2 = 2,
+        Model3 = 3,
+        Model4 = 4,
+        Model5 = 5,
+        Model6 = 6,
+        Model7 = 7,
+        Model8 = 8,
+        Model9 = 9,
+        Model10 = 10,
     }
 }

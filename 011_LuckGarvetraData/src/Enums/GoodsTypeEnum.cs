@@ -11,6 +11,20 @@ namespace Luck.Garvetra.Data.Enums
         Time = 3,
         Count = 4,
         SetMeal = 5,
-        Combo = SetMeal
+        Combo = SetMeal,
+        // the same types under the names the goods and report services use
+        NormalGoods = Normal,
+        Services = Service,
+        ProjectGoods = Service,
+        TimeProduct = Time,
+        TimeGoods = Time,
+        ItemCardGoods = Count,
+        ComboGoods = SetMeal,
+        // timed goods, billed from a start to an end time
+        LeibieLvYuan = Time,
+        // the names the price-change orders label goods with,
+        Meal = SetMeal,
+        Number = Count,
+        Timing = Time,
     }
 }

@@ -167,9 +167,15 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("积分翻倍")]
         OrderGavePoint = 5,
+        // ActType of an activity (tbl_activity) as the member and order services pass it: 1 a
+        // consumption activity, 2 a top-up activity, 3 the new-member gift, 4 the referral gift
+        充值优惠 = 2,
+        TopUp = 2,
+        CardingGift = 3,
+        ConsumptionGift = 4,
+        BirthDayGift = 6,
         // the gifts of a card opened and of a member recommended
-        CardingGift = 6,
-        ConsumptionGift = 7
+        // ActType of a top-up activity (the oil top-up reads 2 too),
     }
 
     /// <summary>
@@ -193,7 +199,16 @@ namespace Luck.Garvetra.Data.Enums
         /// 礼品
         /// </summary>
         [Description("礼品")]
-        Gift = 3
+        Gift = 3,
+        // the member fields under the names the member-card pieces use
+        CustomMem = Member,
+        会员 = Member,
+
+        // the names the controllers use
+        MemberCustom = Member,
+        MEMBER_FIELDS = Member,
+        货品档案信息 = Goods,
+        GoodsInfo = Goods,
     }
 
     /// <summary>
@@ -224,9 +239,29 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("选择项")]
         Select = 4,
+        Radio = Select,
+        // the custom field values' CustomType (CustomTypeEnum) under the goods service's names
+        CommodityInformationActual = 2,
+        CommodityInformationGift = 3,
         // under the names the card opening reads them by
         Data = Date,
-        DropDown = Select
+        DropDown = Select,
+
+        // the names the controllers use
+        文本 = Text,
+        _文本 = Text,
+        Varchar = Text,
+        INPUT = Text,
+        数字 = Number,
+        _数值 = Number,
+        NUMBERIC = Number,
+        日期 = Date,
+        _日期 = Date,
+        DATEPICKER = Date,
+        选择 = Select,
+        _单选多选 = Select,
+        Option = Select,
+        SELECT = Select,
     }
     /// <summary>
     /// 客户端按钮
@@ -289,7 +324,17 @@ namespace Luck.Garvetra.Data.Enums
         img = 15,
         video = 16,
         voice = 17,
-        news = 18
+        news = 18,
+        // the names the menu builder uses
+        KeyClick = click,
+        ScanPrompt = view,
+        MiniprogramProgram = miniprogram,
+        ScanCodePush = scancode_push,
+        ScanCodeWaitMsg = scancode_waitmsg,
+        PicSysPhoto = pic_sysphoto,
+        PicPhotoOrAlbum = pic_photo_or_album,
+        PicWexinPhoto = pic_weixin,
+        LocationSelect = location_select
     }
     /// <summary>
     /// 延期支付方式
@@ -406,7 +451,7 @@ namespace Luck.Garvetra.Data.Enums
         计次商品 = Count,
         Collocation = Combo,
         Package = Combo,
-        套餐商品 = Combo
+        套餐商品 = Combo,
     }
 
     /// <summary>
@@ -684,6 +729,24 @@ namespace Luck.Garvetra.Data.Enums
         // the online level-up and renewal orders of the member-level service
         MemLevelUpPaymentOnline = MemLevelUp,
         MemContinuationOnline = MemDelay,
+        // the order types under the names the member-card pieces use
+        DelayTime = MemDelay,
+        MemberRegister = SellingCard,
+        CleanAccount = GoodsConsume,
+        ConsumeSellingCard = RechargeCount,
+        // the mini-program orders under the names the mall pieces use
+        SHOP = MpConsume,
+        GROUPBUYING = MpGroup,
+        INTEGRALGOODS = WxRedeemGift,
+        // the order types the app report leaves out of consumption
+        TopUpOrder = TopUp,
+        RechargeOrder = RechargeCount,
+        GrantOrder = RedeemGift,
+        CardOpenOrder = SellingCard,
+        CardDelayOrder = MemDelay,
+        // a coupon bought on WeChat: its temporary order, and the top-up it is booked as
+        微信购买优惠券 = WxPayVolume,
+        购买优惠券 = TopUp,
         // the paid online orders (TodoOrder.OrderType) under the names the order business
         // handles them by
         QuickConsumption = QuickConsume,
@@ -729,20 +792,24 @@ namespace Luck.Garvetra.Data.Enums
         GiftOrder = RedeemGift,
         BackBill = ReturnGoods,
         GeneralOrderTransfer = MoneyTransfer,
-        Package = 980,
-        Coupon = 981,
-        LightningQuick = 982,
-        LightningConsume = 983,
-        TopupConsume = 984,
-        ProjectCusts = 985,
-        ProjectRecharge = 986,
-        PointForTopUp = 987,
-        ProjectOrderTransfer = 988,
-        CustomerOrderTransfer = 989,
-        CustomerTransfer = 990,
+        Package = 970,
+        Coupon = 971,
+        LightningQuick = 972,
+        LightningConsume = 973,
+        TopupConsume = 974,
+        ProjectCusts = 975,
+        ProjectRecharge = 976,
+        PointForTopUp = 977,
+        ProjectOrderTransfer = 978,
+        CustomerOrderTransfer = 979,
+        CustomerTransfer = 980,
+        // the quick payment under the names the quick-pay pieces use
+        纳钱小程序 = QuickPay,
+        快速买单 = QuickPay,
+        会员充值 = TopUp,
         // The order types BusinessService's ticket builders switch on, as the orders above where one
         // stands there (goods sale, quick cashier, top-up, count recharge, oil, venue...), else their own number.
-        Cashier = QuickConsume, Retail = GoodsConsume, Refund = ReturnGoods, Recharge = TopUp, Oils = OilsConsume,
+        Cashier = QuickConsume, Retail = GoodsConsume, Refund = ReturnGoods, Oils = OilsConsume,
         Rest = ConsumeResting, MemberBiling = ConsumeResting, MPReal = MpConsume, ConsumeVenueEarnestMoney = VenueDeposit,
         GoodsSale = GoodsConsume, MemCardPay = TopUp, MemCountCardPay = RechargeCount, MemIntegral = RedeemGift,
         OilsOilFilling = OilsConsume, ConsumeVenue = VenueConsume, CheckingRefundOrder = ReturnGoods,
@@ -751,7 +818,11 @@ namespace Luck.Garvetra.Data.Enums
         WaiMai = 960, CateringReturnTickets = 961, CateringEndReturnTickets = 962, CateringAdditional = 963, SessionBilled = 964,
         Profit = 965, PointPay = 966, MemCouponPay = 967, PromotionPay = 968, 商品销售_点餐 = 969, 电子卡销售 = 970,
         进销退_销售 = 971, 通用场景_商品销售 = 972, 通用场景_电子卡交易 = 973, 场地卡销售 = 974, ConsumeVenueWithConsume = 975,
-        MemberSettlement = 976, Takethings = 977
+        MemberSettlement = 976, Takethings = 977,
+        // the order types the app report leaves out of consumption
+        // a coupon bought on WeChat: its temporary order, and the top-up it is booked as
+        // the order types under the names the member-card pieces use
+        Recharge = TopUp,
     }
 
     /// <summary>
@@ -920,6 +991,34 @@ namespace Luck.Garvetra.Data.Enums
         BuyCard_Online = SellingCard,
         MemLevelUpPaymentOnline = SellingCard,
         MemContinuationOnline = DelayDate,
+        Purchase = StockIn,
+        PurchaseOrder = StockIn,
+        进货单 = StockIn,
+        // the bill types under the names the member-card, evaluation and gift-card pieces use
+        会员续期 = DelayDate,
+        激活单 = SellingCard,
+        SellingCardOrder = SellingCard,
+        Card = SellingCard,
+        SKD = SellingCard,
+        TopUp = Recharge,
+        TopUpOrder = Recharge,
+        CZD = Recharge,
+        Point = PointLog,
+        PointTransfer = PointLog,
+        CountCard = PayCountLog,
+        RechargeCount = PayCountLog,
+        RechargeCountOrder = PayCountLog,
+        ProjectCountRecharge = PayCountLog,
+        AG = WxMall,
+        // BillType 24 of a pre-payment log: the freight of a gift-card exchange (the payment
+        // callback matches 24)
+        TempOrder_H5Exchange_GiftCard = 24,
+
+        // the quick payment's consumption order (its code falls to the XF prefix), and BillType 9
+        // of the quick payment's pre-payment log (the payment callback matches 9)
+        Consume = OrderLog,
+        SalesBill = OrderLog,
+        TC4 = 9,
         // The bill types SingleNumGenerator gives a code prefix (入库单 JH, 退货 TH... ); the same bill as above where one stands there.
         Instock = StockIn,
         Return = ReturnGoods,
@@ -928,12 +1027,15 @@ namespace Luck.Garvetra.Data.Enums
         AllocateGoods = 53, CardReChange = 54, AccountInfoSurplus = 55, AccountInfoCost = 56, AccountInfoDebt = 57,
         AllotInventory = 58, SellChannelExchange = 59, StockStorageExchange = 60, Stockout = 61, Waybill = 62,
         Stockin = 63, BatchGoodsAppend = 64,
+        会员充值 = Recharge,
         // the bill types under the names the top-up, count, oil and reservation orders use
-        TopUp = PayLog,
-        RechargeCountOrder = PayCountLog,
         SelfOils = OilOrder,
         预约 = RecOrder,
         预约单 = RecOrder,
-        F_YYZXDZD = RecOrder
+        F_YYZXDZD = RecOrder,
+        // a top-up's bill code (CZ) and, as the client sends it, a top-up that asks for its ticket back,
+        TopUpCloudPrinting = 5,
+        POINTCHANGE = PointLog,
+        GoodsPriceUpdate = BatchPricesUp,
     }
 }

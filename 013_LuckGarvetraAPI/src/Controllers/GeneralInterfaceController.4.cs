@@ -1,11 +1,11 @@
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
-using Luck.Common.Pay;
 using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Server.Domain.Entities;
 using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
+using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain.Entities;

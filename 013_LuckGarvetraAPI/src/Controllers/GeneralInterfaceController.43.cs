@@ -5,6 +5,7 @@ using Luck.Garvetra.Core;
 using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
+using Luck.Garvetra.DTO.WeChat;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -59,7 +60,7 @@ namespace Luck.Garvetra.API.Controllers
 
 
             int total = 0;
-            var tpyeList = new WxFreightRulesTemplateService(_WorkContext).GetWxFreightRulesTemplatePage(page, pagesize, ref total);
+            var tpyeList = new WxFreightRulesTemplateService(_WorkContext).GetWxFreightRulesTemplatePage(page, pagesize, out total);
             var result = new ToResultJson() { status = 1, data = new { total = total, rows = tpyeList } };
 
             return result;

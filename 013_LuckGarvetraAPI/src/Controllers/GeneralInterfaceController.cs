@@ -1,10 +1,10 @@
 using Luck.Common.Core;
 using Luck.Common.Log4Net;
-using Luck.Common.Pay;
 using Luck.Common.Utility;
 using Luck.Server.Application;
 using Luck.Server.DTO;
 using Luck.Garvetra.Application;
+using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using System;

@@ -916,6 +916,11 @@ namespace Luck.Utils.Printer
         VenueDeposit=26,//场地押金充值小票
         VenueInventory=27,
         MemLevelUp =28,
+        会员充值小票 = TopUp,
+        Ticket = Chowline,
+        // the tickets under the names the quick-pay pieces print with
+        快速消费单 = QuickConsume,
+        player = TopUp,
         预约订单打印 = ReservationOrder, OilMemberConsumptionTicket = OilsConsume,//预约订单、自助加油的会员消费小票
         // The ticket kinds BusinessService.NewPrintTicket switches on: the tickets above where one stands
         // there (sale, consume, return, top-up, count recharge, card sale, points, withdrawal, transfer, shift), else their own number.
@@ -937,7 +942,10 @@ namespace Luck.Utils.Printer
         Xprinter = 2,
         Feie = 3,
         HK504 = 4,
-        Trendit = 5
+        Trendit = 5,
+        // the short names of the cloud-printer registration
+        XY = Xprinter,
+        FE = Feie
     }
 
     /// <summary>
