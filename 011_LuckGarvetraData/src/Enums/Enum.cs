@@ -138,6 +138,11 @@ namespace Luck.Garvetra.Data.Enums
         /// </summary>
         [Description("预付款撤销余额")]
         AdvanceChargeRevokeMoney = 22,
+        // The balance changes BusinessService's balance updates switch on: the ones above where one
+        // stands there (top-up, consume, gifts), else their own number.
+        储值充值 = Recharge, Topup = Recharge, 消费扣减 = UseMoney, 赠送充值 = TopUpManualGive, Give = ActivityGive,
+        OfflineGiveMoney = TopUpManualGive,
+        储值扣减 = 101, 充值返现 = 102, 上门充值 = 103, 赠送扣减 = 104, 余额转储值 = 105, 修改明细扣款 = 106, 修改明细充值 = 107,
         // the same changes under the names the advance-charge and coupon services use
         预付款支付余额变动 = AdvanceChargeMoney,
         DepositSettlement = AdvanceChargeMoney,
@@ -148,10 +153,25 @@ namespace Luck.Garvetra.Data.Enums
         PrepaymentRefund = AdvanceChargeRevokeMoney,
         会员兑换优惠券 = ReceiveConpon,
         会员充值 = Recharge,
+
+        RegisterInitial = RegisterInitialMoney,
+        // the balance changes under the names the quick-pay pieces use
+        会员消费 = UseMoney,
+        会员余额支付 = UseMoney,
+        有奖消费赠送 = ActivityGive,
+        赠送金额活动 = ActivityGive,
+        // the changes under the names the order services write them by
+        TopUpAdd = Recharge,
+        Consume = UseMoney,
+        ConsumeReduce = UseMoney,
+        撤单 = Revoke,
+        ActGift = ActivityGive,
+        TopUpGiveAdd = ActivityGive,
+        RevAccount = RefundMoney,
         // the balance changes of a top-up,
         Charge = Recharge,
         GiveMoney = TopUpManualGive,
-        ActivityGiveMoney = ActivityGive
+        ActivityGiveMoney = ActivityGive,
     }
 	/// <summary>
 	/// 会员积分变化类型
@@ -296,6 +316,31 @@ namespace Luck.Garvetra.Data.Enums
 		/// </summary>
 		[Description("会员刷卡获得积分")]
 		MemSwingCardGivePoint = 24,
+		会员兑换优惠券 = ReceiveConpon,
+        // the point changes under the names the quick-pay pieces use
+        积分支付 = UsePoint,
+        消费获得 = Order,
+        有奖消费赠送 = ActivityGive,
+        // the changes under the names the order services write them by
+        Normal = Order,
+        Needer = Order,
+        UsedPint = UsePoint,
+        抵扣消费 = UsePoint,
+        RevokeCount = Revoke,
+        撤单 = Revoke,
+        ActGift = ActivityGive,
+        优惠卷赠送 = ActivityGive,
+        OtherPoint = RefererPoint,
+        获赠退回 = Returned,
+        优惠劵消费 = ReceiveConpon,
+        交易返券 = ReceiveConpon,
+        点餐训赠 = MpRestaurant,
+		// The point changes BusinessService.UpdateMemberPoint switches on: the ones above where one
+		// stands there, else their own number.
+		赠送积分 = ActivityGive, 消费抵扣积分 = UsePoint, 扣减积分 = ManualDeductPoint, 推荐人消费奖励积分 = RefererPoint,
+		取消订单返还积分 = Revoke, 储值积分 = 101, 推广会员消费赠送积分 = 102, 推广会员储值赠送积分 = 103, 推荐奖励积分 = 104,
+		推荐人储值奖励积分 = 105, 修改明细获得积分 = 106, 修改明细扣除积分 = 107,
+		会员兑换优惠券 = ReceiveConpon,
 	}
 
     /// <summary>
@@ -348,7 +393,12 @@ namespace Luck.Garvetra.Data.Enums
         /// <summary>
         /// 消费项目
         /// </summary>
-        ConsumeItem=1
+        ConsumeItem=1,
+        // the same two kinds under the names the commission reckonings use
+        MultiMethod = PaymentType,
+        Fixed = PaymentType,
+        GroupMethod = ConsumeItem,
+        Scale = ConsumeItem
     }
     /// <summary>
     /// 订单状态
@@ -370,8 +420,21 @@ namespace Luck.Garvetra.Data.Enums
         /// 未核销
         /// </summary>
         NoWriteOff = 8,
+        // on the payment row of a coupon bought on WeChat: the standing payment (0)
+        待配送 = 0,
+        // OrderStatus of a payment (tbl_order_payment): 0 while the payment stands
+        UnAccount = Unpaid,
+        Normal = Unpaid,
+        // a quick-pay piece's finished order, and the consumption order a quick payment is booked
+        // with, which stays out of the order lists as a cancelled one does
+        已完成 = Completed,
+        已失效 = Cancelled,
+        // a payment row (tbl_order_payment): 0 it stands, 1 revoked
+        正常 = 0,
+        已支付 = 0,
+        已撤单 = 1,
         // OrderStatus of a payment that stands,
-        DefaultPay = Unpaid
+        DefaultPay = Unpaid,
     }
 
     public enum StaffType
@@ -392,7 +455,9 @@ namespace Luck.Garvetra.Data.Enums
         /// 商品
         /// </summary>
         GoodsConsume = 4,
-        ComboConsume = 5
+        ComboConsume = 5,
+        // the staff who brought in a new member (StaffType 1 of the commission log)
+        FirstStaff = 1
     }
 
     public enum StaffTypeEnum
@@ -476,6 +541,9 @@ namespace Luck.Garvetra.Data.Enums
         Express = 0,
         PickedUp = 1,
         WriteOff = 2,
+        自提 = PickedUp,
+        // an order written off at the shop, not sent
+        None = WriteOff,
     }
     /// <summary>
     /// 积分调整类型
@@ -493,7 +561,9 @@ namespace Luck.Garvetra.Data.Enums
         /// <summary>
         /// 积分清空
         /// </summary>
-        Clear = 2
+        Clear = 2,
+        Add = Increase,
+        Zero = Clear
     }
     /// <summary>
     /// 提成类型
@@ -552,6 +622,31 @@ namespace Luck.Garvetra.Data.Enums
         VenueConsume = 10,
         [Description("房台消费提成")]
         RoomConsume = 11,
+        // the card-sale commission under the names the member-card pieces use
+        售卡提成 = SaleCard,
+        NewCardCommission = SaleCard,
+        Card = SaleCard,
+        快速消费 = QuickConsume,
+        // the plan kinds under the names the commission queue and the order services use (0 all kinds)
+        全部 = 0,
+        HYCC = RechargeCount,
+        CountService = RechargeCount,
+        CPHZ = CountComboConsume,
+        Combo = CountComboConsume,
+        CountCard = CountConsume,
+        ConsumeProject = CountConsume,
+        计次项目消费提成 = CountConsume,
+        ProductPackage = ComboConsume,
+        ConsumeCombo = ComboConsume,
+        项目套餐消费提成 = ComboConsume,
+        GoodsSale = GoodsConsume,
+        ConsumeGoods = GoodsConsume,
+        商品零售提成 = GoodsConsume,
+        OillsConsume = OilsConsume,
+        油品 = OilsConsume,
+        RechargePresent = TopUp,
+        Venue = VenueConsume,
+        OperationRevenue = VenueConsume,
         // the plan templates by number, as the commission-plan service names them
         Model1 = 1,
         Model2 = 2,
@@ -562,6 +657,6 @@ namespace Luck.Garvetra.Data.Enums
         Model7 = 7,
         Model8 = 8,
         Model9 = 9,
-        Model10 = 10
+        Model10 = 10,
     }
 }

@@ -201,6 +201,10 @@ namespace Luck.Garvetra.Data.Enums
         // the report types under the names the services export them by
         [Description("会员列表")]
         MemberList = Type0,
+        [Description("商品列表")]
+        GoodsInfo = Type1,
+        [Description("礼品列表")]
+        GiftInfo = Type2,
         [Description("进退货明细")]
         InventoryReportExport = Type14,
         [Description("库存调拨明细")]
@@ -221,6 +225,12 @@ namespace Luck.Garvetra.Data.Enums
         SwingCardLog = Type55,
         [Description("会员次卡明细")]
         会员计次项目汇总 = Type56,
+        [Description("优惠券核销统计")]
+        WriteOffConponLogs = Type31,
+        [Description("优惠券记录")]
+        ConponLogs = Type40,
+        [Description("油品销售分析")]
+        OilAnalysisReport = Type45,
         [Description("积分变动明细")]
         PointLog = Type25,
         [Description("赠品赠送明细")]
@@ -244,6 +254,8 @@ namespace Luck.Garvetra.Data.Enums
         UserShiftTurnover = Type10,
         MenPackageConsumer = Type30,
         MemberCountChange = Type56,
+        [Description("油品销售明细")]
+        油品销售报表 = Type18,
 
         #endregion
     }

@@ -14,6 +14,7 @@ using Luck.Common.Extensions;
 using Luck.Server.Domain.Entities.LuckServer.System;
 using System.Data;
 using Luck.Garvetra.Application;
+using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Data.Enums;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
@@ -315,7 +316,7 @@ namespace Luck.Garvetra.API.Controllers
                     if (sms_arr.Length >= 2)
                     {
                         //获取短信信息
-                        SmsInfo info = AppSMSService.GetSmsInfoGallery(sms_arr[0], sms_arr[1]);
+                        Luck.Garvetra.SMS.SmsInfo info = AppSMSService.GetSmsInfoGallery(sms_arr[0], sms_arr[1]);
                         if (info != null)
                         {
                             //直接更新数据库
