@@ -141,11 +141,6 @@ namespace Luck.Common.Extensions
             return string.Join(separator, array);
         }
 
-        public static bool IsNullOrWhiteSpace(this string str)
-        {
-            return string.IsNullOrWhiteSpace(str);
-        }
-
         public static string[] SplitRemoveEmpty(this string str, string separator)
         {
             return (str ?? string.Empty).Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries);

@@ -20,7 +20,6 @@ namespace Luck.Garvetra.Data.Enums
         TimeGoods = Time,
         ItemCardGoods = Count,
         ComboGoods = SetMeal,
-        Combo = SetMeal,
         // timed goods, billed from a start to an end time
         LeibieLvYuan = Time,
         // the names the price-change orders label goods with,

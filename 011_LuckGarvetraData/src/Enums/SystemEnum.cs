@@ -820,19 +820,8 @@ namespace Luck.Garvetra.Data.Enums
         进销退_销售 = 971, 通用场景_商品销售 = 972, 通用场景_电子卡交易 = 973, 场地卡销售 = 974, ConsumeVenueWithConsume = 975,
         MemberSettlement = 976, Takethings = 977,
         // the order types the app report leaves out of consumption
-        TopUpOrder = TopUp,
-        RechargeOrder = RechargeCount,
-        GrantOrder = RedeemGift,
-        CardOpenOrder = SellingCard,
-        CardDelayOrder = MemDelay,
         // a coupon bought on WeChat: its temporary order, and the top-up it is booked as
-        微信购买优惠券 = WxPayVolume,
-        购买优惠券 = TopUp,
         // the order types under the names the member-card pieces use
-        DelayTime = MemDelay,
-        MemberRegister = SellingCard,
-        CleanAccount = GoodsConsume,
-        ConsumeSellingCard = RechargeCount,
         Recharge = TopUp,
     }
 
@@ -1030,9 +1019,6 @@ namespace Luck.Garvetra.Data.Enums
         Consume = OrderLog,
         SalesBill = OrderLog,
         TC4 = 9,
-        Purchase = StockIn,
-        PurchaseOrder = StockIn,
-        进货单 = StockIn,
         // The bill types SingleNumGenerator gives a code prefix (入库单 JH, 退货 TH... ); the same bill as above where one stands there.
         Instock = StockIn,
         Return = ReturnGoods,
@@ -1043,14 +1029,11 @@ namespace Luck.Garvetra.Data.Enums
         Stockin = 63, BatchGoodsAppend = 64,
         会员充值 = Recharge,
         // the bill types under the names the top-up, count, oil and reservation orders use
-        TopUp = PayLog,
-        RechargeCountOrder = PayCountLog,
         SelfOils = OilOrder,
         预约 = RecOrder,
         预约单 = RecOrder,
         F_YYZXDZD = RecOrder,
         // a top-up's bill code (CZ) and, as the client sends it, a top-up that asks for its ticket back,
-        TopUpOrder = Recharge,
         TopUpCloudPrinting = 5,
         POINTCHANGE = PointLog,
         GoodsPriceUpdate = BatchPricesUp,

@@ -931,8 +931,6 @@ namespace Luck.Utils.Printer
         CloudBillingPayCodeReverse = 107, CloudBankrollTips = 108, BanlanceTransfer = 109, ReverseBanlanceTransfer = 110, CloudAccount = 111,
         ReverseCloudAccount = 112, CloudBankrollAppOnlineVip = 113, RefundSellingCard = 114, VenueCreate = 115, InverseVenueCreate = 116,
         PayCode = 117, ProductCopy = 118, BackFoodCopy = 119,
-        会员充值小票 = TopUp,
-        Ticket = Chowline,
     }
 
     /// <summary>
