@@ -4,6 +4,7 @@ namespace Luck.Garvetra.Application
     public enum IsEnableSpecsEnum
     {
         No = 0,
-        Yes = 1
+        Yes = 1,
+        Active = Yes
     }
 }

@@ -30,6 +30,9 @@ namespace Luck.Garvetra.Application
         // an order or a payment under the names other services use: 22 a restaurant order
         // (OrderTypeEnum.Restaurant), 14 a reservation paid (AppointOrder)
         点餐单 = 22,
-        ReservationOrder = 14
+        ReservationOrder = 14,
+        // a WeChat mall order, sent or picked up in the shop (LogisticsWay tells them apart): 7 (OrderTypeEnum.WxMallConsume)
+        WxMallDeliver = 7,
+        WxMallPickup = 7
     }
 }
