@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214012917 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214014153 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -638,6 +638,11 @@ CREATE TABLE IF NOT EXISTS `tbl_push_setting` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `CompID` int NULL,
   `IsCustomized` int NULL,
+  `PackageName` varchar(255) NULL,
+  `Name` varchar(255) NULL,
+  `AppKey` varchar(255) NULL,
+  `MasterSecret` varchar(255) NULL,
+  `PushType` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_qyb_database` (

@@ -33,7 +33,7 @@ namespace Luck.Garvetra.Application {
                     // code is ignored.
                     payMentInfo = Payments.Where(it => it.PaymentCode == "010" || it.PaymentCode == "020" || it.PaymentCode == "021" || it.PaymentCode == "200" || it.PaymentCode == "300").FirstOrDefault();
                     if (payMentInfo != null) {
-                        var orderTempList = _IOrderTempRepository.Get(it => it.OutTradeNo == payMentInfo.PayContent && it.CompID == _WorkContext.CompID);
+                        var orderTempList = _IOrderTempRepository.Get(it => it.OutTradeNo == payMentInfo.PayContent && it.CompID == CompID);
                         if (orderTempList != null && orderTempList.Any()) {
                             hasOrderTemp = true;
                         }

@@ -215,7 +215,7 @@ namespace Luck.Garvetra.Application
             try
             {
                 //获取加油推送设置
-                var _luckServerReadHelper = new ServerDapperHelper(DatabaseType.SqlServer, DBConnectionStrings.LuckServerReadConnStr);
+                var _luckServerReadHelper = new ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.LuckServerReadConnStr);
 
                 var sql = "SELECT * FROM tbl_push_setting WHERE CompID=0 AND IsCustomized=0";
 

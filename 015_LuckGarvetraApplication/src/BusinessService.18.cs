@@ -23,7 +23,7 @@ namespace Luck.Garvetra.Application
         /// <summary>
         /// 消费成功播报语音
         /// </summary>
-        public void ConsumeVoiceAnnouncements(string orderId, string shopId, string oilsGunNum, string equipmentId = "")
+        public void ConsumeVoiceAnnouncements(string orderId, string shopId, string oilsGunNum = "", string equipmentId = "")
         {
             #region 定义
 

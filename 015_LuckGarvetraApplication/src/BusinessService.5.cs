@@ -246,9 +246,9 @@ namespace Luck.Garvetra.Application
                             detailDto.IsWeighable = goods.IsWeighable;
 
                         }
-                        else
+                        else if (!String.IsNullOrWhiteSpace(item.ComboDetail))
                         {
-                            var list = _ComboDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.ComboID == item.GoodsID);
+                            var list = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ComboGoodsDetail>>(item.ComboDetail);
                             if (list != null && list.Any())
                             {
                                 //套餐明细
@@ -502,9 +502,9 @@ namespace Luck.Garvetra.Application
                                         detailDto.IsWeighable = goods.IsWeighable;
 
                                     }
-                                    else
+                                    else if (!String.IsNullOrWhiteSpace(itm.ComboDetail))
                                     {
-                                        var list = _ComboDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.ComboID == itm.GoodsID);
+                                        var list = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ComboGoodsDetail>>(itm.ComboDetail);
                                         if (list != null && list.Any())
                                         {
                                             //套餐明细

@@ -51,7 +51,7 @@ namespace Luck.Garvetra.Application
         /// <param name="billId">对应的单据ID</param>
         /// <param name="bt">单据类型（销售单、进货单）</param>
         /// <returns>[string]</returns>
-        public static string AutoGenerateBillCode(string billId, BillTypeEnum bt)
+        public static string AutoGenerateBillCode(string billId, BillTypeEnum bt = BillTypeEnum.SellingCard)
         {
             string str = string.Empty;
             // billId is appended as given, with no date or padding, so these codes are only as

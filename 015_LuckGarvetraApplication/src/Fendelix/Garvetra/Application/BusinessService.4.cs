@@ -73,10 +73,10 @@ namespace Luck.Garvetra.Application
                     // ShopID.
                     if (result.data != null)//如果是检查储值卡下单才需要操作账户流水日志
                     {
-                        logList = result.data.OrderTempAccountLogList;
+                        logList = ((dynamic)result.data).OrderTempAccountLogList;
                         if (orderType == (int)OrderTempType.TopupOrder)
                         {
-                            orderTemp.ShopID = result.data.topupShopID;
+                            orderTemp.ShopID = ((dynamic)result.data).topupShopID;
                         }
                     }
                 }
