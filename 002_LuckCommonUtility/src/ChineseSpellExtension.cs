@@ -2,10 +2,10 @@ namespace Luck.Common.Utility
 {
     public static class ChineseSpellExtension
     {
-        /// <summary>StringUtil.GetChineseSpell as an extension: the first letters of the text's pinyin.</summary>
+        /// <summary>The first letters of the text's pinyin as an extension (PinYinHelper's, which hold under any culture, where StringUtil.GetChineseSpell needs a pinyin-ordered one).</summary>
         public static string GetChineseSpell(this string text)
         {
-            return StringUtil.GetChineseSpell(text);
+            return PinYinHelper.GetSpellCode(text);
         }
     }
 }
