@@ -9,6 +9,7 @@ using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.SMS;
 using Luck.Weixin.DTO;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Luck.Common.Utility;
@@ -41,6 +42,28 @@ namespace Luck.Garvetra.Application
                 return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// Returns true when the bill (as its own bill or as its reservation bill) still holds a
+        /// deposit: a record open (status 0) or refunded only in part.
+        /// </summary>
+        public bool IsExistDeposit(string billCode)
+        {
+            return _AdvanceChargeLogRepository.GetAll().Any(s => s.CompID == _WorkContext.CompID &&
+            (s.BillCode == billCode || s.ReservationBillCode == billCode) &&
+            (s.Status == 0 || (s.Status == 1 && (s.PaymentAmount - s.RefundAmount) > 0)));
+        }
+
+        /// <summary>
+        /// The deposit records of the bill (as its own bill or as its reservation bill) that took
+        /// counts from the member's count cards (SecondaryCardDetail holds them).
+        /// </summary>
+        public List<AdvanceChargeLog> GetCardCountDepositList(string billCode)
+        {
+            return _AdvanceChargeLogRepository.GetAll().Where(s => s.CompID == _WorkContext.CompID &&
+            (s.BillCode == billCode || s.ReservationBillCode == billCode) &&
+            s.SecondaryCardDetail != null && s.SecondaryCardDetail != "").ToList();
         }
 
         /// <summary>

@@ -204,7 +204,7 @@ namespace Luck.Garvetra.Application
                     return new ToResultJson(0, "009902");
                 }
                 orderTemp.CompCode = _WorkContext.CompCode;
-                orderTemp.CompID = _WorkContext.CompID;
+                orderTemp.CompID = _WorkContext.CompID.ToString();
                 orderTemp.OrderInfoJson = payDetail;
                 orderTemp.OrderType = orderType;
                 orderTemp.Source = source;

@@ -2533,7 +2533,7 @@ namespace Luck.Garvetra.Application
                 try
                 {
                     var billCode = new TopUpOrderService(_WorkContext).TopUpOrderRePrint(topUpOrder.Id).data;
-                    new BusinessService(_WorkContext).MPConsumeCloudPrinting(billCode, (int)TicketTypeEnum.会员充值小票);
+                    new BusinessService(_WorkContext).MPConsumeCloudPrinting(billCode, TicketTypeEnum.会员充值小票);
                 }
                 catch (Exception ex)
                 {

@@ -710,7 +710,7 @@ WHERE
             #region 当前门店会员具体信息
             MemCardService _MemCardService = new MemCardService(workContext);
             // Orders from the walk-in guest returned by GetGuest are left out.
-            int RetailGuestID = _MemCardService.GetGuest();
+            string RetailGuestID = _MemCardService.GetGuest().Id;
             string ordersql = $@"select l.DiscountMoney,l.Profit,m.Sex,l.RevokeState,l.OrderType from tbl_member_card m LEFT JOIN tbl_order_log l on m.CompID=l.CompID and m.Id=l.MemID WHERE m.Id!='{RetailGuestID}' and l.IsResting=1 and l.`Status` not in(0,5,7) and l.OrderType not in(6,8,13,15) and l.CompID={_WorkContext.CompID} and l.CreateTime>={dto.StartTime.ToLongValue()} and l.CreateTime<={dto.EndTime.ToLongValue()} {stringwhere}";
             var result = _GarvetraDapperHelper.Instance.Get<MemSexDataAnalysisDto>(ordersql);
             MemSexDataAnalysisShowDto data = new MemSexDataAnalysisShowDto();
