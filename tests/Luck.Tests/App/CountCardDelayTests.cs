@@ -48,15 +48,12 @@ namespace Luck.Tests.App
                 conn.Execute("DELETE FROM sys_consume_config WHERE CompID = @CompId", new { CompId });
             }
             LuckCache.CacheInstance.Remove(CompCode.ToLower() + ":SysArguments");
-            LuckCache.CacheInstance.Remove("CompModule:" + CompCode.ToLower() + ":All");
         }
 
         [Fact]
         public void The_expiry_moves_to_the_date_asked_and_only_the_cards_shop_may_move_it_when_goods_are_not_shared()
         {
             Clean();
-            // the company's modules as the login leaves them in the cache (no extra module bought)
-            LuckCache.CacheInstance.Add("CompModule:" + CompCode.ToLower() + ":All", "[]");
             using (var conn = new MySqlConnection(Business()))
             {
                 conn.Execute("INSERT INTO sys_consume_config (Id, CompID, GoodsIsSharedBetweenShop) VALUES ('hm-cfg', @CompId, 0)", new { CompId });
