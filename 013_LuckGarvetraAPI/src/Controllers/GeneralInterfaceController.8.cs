@@ -18,6 +18,8 @@ namespace Luck.Garvetra.API.Controllers
 {
     public partial class GeneralInterfaceController : ApiController
     {
+        private ChainWorkContext _WorkContext;
+
         [HttpPost]
         public ToResultJson NewCloudPrint([FromBody]string param_style)
         {

@@ -21,8 +21,6 @@ namespace Luck.Garvetra.API.Controllers
     /// </summary>
     public partial class GeneralInterfaceController : ApiController
     {
-        private ChainWorkContext _WorkContext;
-
         #region 通用接口
 
         /// <summary>

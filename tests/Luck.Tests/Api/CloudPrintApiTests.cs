@@ -1,0 +1,62 @@
+using System;
+using Dapper;
+using Luck.Garvetra.API.Controllers;
+using Luck.Garvetra.Application;
+using Luck.Tests.Print;
+using Luck.Tests.Stubs;
+using Luck.Utils.Printer;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Luck.Tests.Api
+{
+    /// <summary>
+    /// Job 26, printing: NewCloudPrint finds the shop's printer among its restaurant equipment and
+    /// sends the ticket to that printer's cloud service (the Feie stand-in); an unknown equipment
+    /// id gets the action's own refusal.
+    /// </summary>
+    public class CloudPrintApiTests
+    {
+        private const int CompId = 981326;
+        private const string ShopId = "api-shop-26";
+
+        public CloudPrintApiTests()
+        {
+            StandIns.Use();
+            FeieUrl.USER = "feie-user";
+            FeieUrl.UKEY = "feie-key";
+        }
+
+        [Fact]
+        public void A_ticket_goes_to_the_printer_the_equipment_names_and_an_unknown_equipment_is_refused()
+        {
+            var sn = "FE" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("DELETE FROM tbl_restaurant_equipment WHERE CompID=@CompId", new { CompId });
+                conn.Execute("INSERT INTO tbl_restaurant_equipment (Id, ShopId, Name, Classify, Number, Brand, VoiceType, TicketSize, CompID) VALUES ('api-eq-1', @ShopId, '前台', 1, @Sn, '飞鹅', 0, 0, @CompId)", new { ShopId, Sn = sn, CompId });
+            }
+            try
+            {
+                var context = ApiCall.Company(CompId, ShopId);
+                // the equipment list is cached per shop; saving equipment clears it the same way
+                new RestaurantEquipmentService(context).RemoveCacheList();
+                var body = "{\"num\":\"1\",\"type\":\"1\",\"equipmentId\":\"api-eq-1\",\"ticketMsg\":" + PrintTicket.Json("Api Tea", "Oolong") + "}";
+                var printed = ApiCall.With(new GeneralInterfaceController(), body, context).NewCloudPrint(null);
+                Assert.True(printed.status == 1, printed.code + " " + printed.msg);
+                var kept = StandIns.Find("feie", sn);
+                Assert.NotNull(kept);
+                Assert.Contains("Oolong", Uri.UnescapeDataString((string)kept["form"]["content"]));
+
+                var unknown = ApiCall.With(new GeneralInterfaceController(), body.Replace("api-eq-1", "api-eq-x"), context).NewCloudPrint(null);
+                Assert.Equal(0, unknown.status);
+                Assert.Equal("009905", unknown.code);
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    conn.Execute("DELETE FROM tbl_restaurant_equipment WHERE CompID=@CompId", new { CompId });
+            }
+        }
+    }
+}
