@@ -1,10 +1,10 @@
 namespace Luck.Garvetra.Application
 {
-    /// <summary>LimitType of a coupon's blocked time: 1 weekdays, 2 days of the month, 3 dates.</summary>
+    /// <summary>LimitType of a coupon's blocked time (as CheckLimitDateTime reads it): 1 a date range, 2 weekdays, 3 days of the month.</summary>
     public enum ConponLimitTimeEnum
     {
-        每周 = 1,
-        每月 = 2,
-        指定日期 = 3
+        指定日期 = 1,
+        每周 = 2,
+        每月 = 3
     }
 }
