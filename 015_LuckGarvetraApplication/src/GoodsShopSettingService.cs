@@ -991,7 +991,7 @@ namespace Luck.Garvetra.Application
         /// <param name="specials"></param>
         /// <param name="IsShelf"></param>
         /// <param name="IsOnLine">是否线上门店</param>
-        public void GetGoodsShopSettingInfoByShopID(string goodsId, string specsId, int type, ref decimal price, ref decimal specials, ref int IsShelf, int IsOnLine)
+        public void GetGoodsShopSettingInfoByShopID(string goodsId, string specsId, int type, ref decimal price, ref decimal specials, ref int IsShelf, int IsOnLine = 0)
         {
 
             GoodsShopSetting shopSetting = new GoodsShopSetting();

@@ -555,7 +555,7 @@ namespace Luck.Garvetra.Application
             return _GarvetraDapperHelper.Instance.GetPaged<StaffCommissionPlanOutputDto>(page, rows, tableName, strWhere.ToString(), out total, new string[] { "*" });
         }
 
-        public Domain.Entities.StaffCommissionPlan GetPlanByCondition(List<Domain.Entities.StaffCommissionPlan> planList, ComissionModel comissionModel, string shopid, string levelid, string staffclassid, string goodsId, string goodsclassid)
+        public Domain.Entities.StaffCommissionPlan GetPlanByCondition(List<Domain.Entities.StaffCommissionPlan> planList, ComissionModel comissionModel, string shopid, string levelid, string staffclassid, string goodsId = "", string goodsclassid = "")
         {
             Domain.Entities.StaffCommissionPlan plan = null;
             switch (comissionModel)
