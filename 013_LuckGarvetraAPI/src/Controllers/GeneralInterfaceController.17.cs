@@ -142,7 +142,7 @@ namespace Luck.Garvetra.API.Controllers
                 // AddLog takes the list by ref so the seeded rows come back in the same call
                 // without a second query.
                 var lsT = new GoodsUnitService().GetAll(false);
-                new VIPGoodsUnitService(_WorkContext).AddLog(lsT, ref list);
+                new VIPGoodsUnitService(_WorkContext).AddLog(lsT, out list);
             }
             // Only units with IsEnable equal to 0 are kept. The filter runs after seeding, so
             // freshly seeded units are filtered the same way.
@@ -180,7 +180,7 @@ namespace Luck.Garvetra.API.Controllers
             int Total = 0;
             // page and rows are parsed with int.Parse, unlike the other paged endpoints. A missing
             // or non-numeric value throws, and nothing in this method catches it.
-            var list = new VIPGoodsUnitService(_WorkContext).GetListAll(int.Parse(page), int.Parse(rows), searchKey, ref Total);
+            var list = new VIPGoodsUnitService(_WorkContext).GetListAll(int.Parse(page), int.Parse(rows), searchKey, out Total);
             // Seeding runs only when the unfiltered first query is empty. An empty result for a
             // search key just means no match and must not trigger a copy of the shared units.
             if ((list.Count == 0) && (string.IsNullOrEmpty(searchKey)))
@@ -189,7 +189,7 @@ namespace Luck.Garvetra.API.Controllers
                 new VIPGoodsUnitService(_WorkContext).AddLog(lsT);
                 // The page is queried again after seeding because this AddLog overload does not
                 // hand back the new rows, and Total has to be recounted too.
-                list = new VIPGoodsUnitService(_WorkContext).GetListAll(int.Parse(page), int.Parse(rows), searchKey, ref Total);
+                list = new VIPGoodsUnitService(_WorkContext).GetListAll(int.Parse(page), int.Parse(rows), searchKey, out Total);
             }
             if (_WorkContext.Source == LoginSource.MasterStore)
             {

@@ -96,7 +96,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 // totalPage is passed by reference for the service to fill. It is not read again
                 // in this method.
-                return new MemCardService(_WorkContext).GetQuickMemberListPage(memberQuickInputDto, page, rows, ref totalPage);
+                return new MemCardService(_WorkContext).GetQuickMemberListPage(memberQuickInputDto, page, rows, out totalPage);
             }
             // An empty parameter string returns the 990037 "no records" result instead of running
             // a search.

@@ -299,7 +299,7 @@ namespace Luck.Garvetra.API.Controllers {
                 SearchCriteria=  memberInfo.CardID
             };
             var totalrows = 0;
-            var memList=new MemCardService(_WorkContext).GetQuickMemberListPage(memSearch, 1,10,ref totalrows);
+            var memList=new MemCardService(_WorkContext).GetQuickMemberListPage(memSearch, 1,10,out totalrows);
 
 
             return new ToResultJson
@@ -550,7 +550,7 @@ namespace Luck.Garvetra.API.Controllers {
             }
             MemberCountCardService service = new MemberCountCardService(_WorkContext);
             int totalrows = 0;
-            var list = service.GetMemberCountCardPage(index, rows, memberId, ref totalrows, statusDto);
+            var list = service.GetMemberCountCardPage(index, rows, memberId, out totalrows, statusDto);
             return new ToResultJson
             {
                 status = 1,

@@ -12,7 +12,6 @@ using ValidationCodeModel = Luck.Garvetra.Application.ValidationCodeModel;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Data.SMS;
-using Luck.Garvetra.Data.Enums;
 using Newtonsoft.Json;
 using System.Web.Http;
 using Luck.Garvetra.Domain.Entities;

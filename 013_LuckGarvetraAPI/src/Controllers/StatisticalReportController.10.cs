@@ -196,7 +196,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 // The service fills total through ref with the full match count, so the caller can
                 // work out the page count, for example 45 rows at 20 per page gives 3 pages.
-                var list = service.StaffGoodsDetailPageList(curIndex, curSize, ref total, searchParams);
+                var list = service.StaffGoodsDetailPageList(curIndex, curSize, out total, searchParams);
 
                
                  SumOrderGoodsDto info = null;

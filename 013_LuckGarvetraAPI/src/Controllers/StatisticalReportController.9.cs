@@ -269,7 +269,7 @@ namespace Luck.Garvetra.API.Controllers
                 var recordCount = 0;
                 StaffCommissionLogService _CommService = new StaffCommissionLogService(_WorkContext);
                 //取当页数据
-                var sales = _CommService.GetStaffCommissionLogReportPage(iPageIndex, iPageSize, ref recordCount, paramDto);
+                var sales = _CommService.GetStaffCommissionLogReportPage(iPageIndex, iPageSize, out recordCount, paramDto);
 
                 SumOrderGoodsDto sumsale = null;
                 // The grand total is computed only for the first page, and only when that page has
@@ -414,7 +414,7 @@ namespace Luck.Garvetra.API.Controllers
                 var recordCount = 0;
                 StaffCommissionLogService _CService = new StaffCommissionLogService(_WorkContext);
                 //取当页数据
-                var lstData = _CService.GetCommissionReportList(iPageIndex, iPageSize, ref recordCount, paramDto);
+                var lstData = _CService.GetCommissionReportList(iPageIndex, iPageSize, out recordCount, paramDto);
 
                 SumOrderGoodsDto sumInfo = null;
                 // The totals follow the same rule as the detail report: first page only, and only
@@ -589,7 +589,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 StaffCommissionLogService _CService = new StaffCommissionLogService(_WorkContext);
                 //取当页数据
-                var staffachievement = _CService.GetStaffCommissionLogPage(iPageIndex, iPageSize, paramDto, ref recordCount);
+                var staffachievement = _CService.GetStaffCommissionLogPage(iPageIndex, iPageSize, paramDto, out recordCount);
 
                 // No totals are sent for this report, only the page rows and the full match count.
                 return new ToResultJson(1, "000000", "操作成功", new { recordCount = recordCount, staffachievement = staffachievement });
@@ -650,7 +650,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 StaffCommissionLogService _CService = new StaffCommissionLogService(_WorkContext);
                 //取当页数据
-                var staffCommissionDetail = _CService.GetStaffCommissionDetailListPage(iPageIndex, iPageSize, paramDto, ref recordCount);
+                var staffCommissionDetail = _CService.GetStaffCommissionDetailListPage(iPageIndex, iPageSize, paramDto, out recordCount);
 
                 return new ToResultJson(1, "000000", "操作成功", new { recordCount = recordCount, staffCommissionDetail = staffCommissionDetail });
             }
@@ -710,7 +710,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 StaffCommissionLogService _CService = new StaffCommissionLogService(_WorkContext);
                 //取当页数据
-                var staffCommissionDetail = _CService.GetSalesCardDetailListPage(iPageIndex, iPageSize, paramDto, ref recordCount);
+                var staffCommissionDetail = _CService.GetSalesCardDetailListPage(iPageIndex, iPageSize, paramDto, out recordCount);
 
                 return new ToResultJson(1, "000000", "操作成功", new { recordCount = recordCount, staffCommissionDetail = staffCommissionDetail });
             }
