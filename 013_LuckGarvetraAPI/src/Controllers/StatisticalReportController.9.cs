@@ -20,6 +20,8 @@ namespace Luck.Garvetra.API.Controllers
     /// </summary>
     public partial class StatisticalReportController : ApiController
     {
+        private ChainWorkContext _WorkContext;
+
         #region 盘点详情报表
 
         /// <summary>

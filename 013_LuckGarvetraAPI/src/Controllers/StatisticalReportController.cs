@@ -19,8 +19,6 @@ namespace Luck.Garvetra.API.Controllers
     using Luck.Common.Log4Net;
     public partial class StatisticalReportController : ApiController
     {
-        private ChainWorkContext _WorkContext;
-
         #region 会员分析报告
         [HttpPost]
         public ToResultJson GetPCMemAnalysisHeadData([FromBody] string param_style)
