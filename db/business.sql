@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214005250 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214013823 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -544,6 +544,8 @@ CREATE TABLE IF NOT EXISTS `tbl_activity` (
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
+  `ActStartDate` bigint NULL,
+  `ActEndDate` bigint NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_activity_log` (
@@ -863,6 +865,7 @@ CREATE TABLE IF NOT EXISTS `tbl_conpon_send_log` (
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
+  `OutDate` bigint NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_conpon_transfer_log` (
@@ -2476,6 +2479,7 @@ CREATE TABLE IF NOT EXISTS `tbl_order_detail` (
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `BatchCode` longtext NULL,
   `ClsDiscount` decimal(18,2) NOT NULL DEFAULT 0,
+  `ComboDetail` longtext NULL,
   `CouponAmount` decimal(18,2) NOT NULL DEFAULT 0,
   `DiscountAmount` decimal(18,2) NOT NULL DEFAULT 0,
   `DiscountPrice` decimal(18,2) NOT NULL DEFAULT 0,
@@ -2672,6 +2676,8 @@ CREATE TABLE IF NOT EXISTS `tbl_order_task_queue` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_order_temp` (
   `Id` varchar(128) NOT NULL DEFAULT '',
+  `CompID` longtext NOT NULL DEFAULT '',
+  `CreateTime` bigint NOT NULL DEFAULT 0,
   `BillCode` longtext NULL,
   `ChannelType` longtext NULL,
   `CompCode` longtext NULL,
@@ -2690,9 +2696,11 @@ CREATE TABLE IF NOT EXISTS `tbl_order_temp` (
   `State` int NOT NULL DEFAULT 0,
   `TerminalTrace` longtext NULL,
   `Terminalid` longtext NULL,
-  `CreateUid` longtext NULL,
-  `CreateTime` bigint NOT NULL DEFAULT 0,
-  `CompID` int NOT NULL DEFAULT 0,
+  `KeyMain` text NULL,
+  `ip` varchar(255) NULL,
+  `deviceNo` varchar(255) NULL,
+  `SN` varchar(255) NULL,
+  `machine` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_order_venue_detail` (
@@ -2898,7 +2906,7 @@ CREATE TABLE IF NOT EXISTS `tbl_reservation_item` (
   `ShopID` varchar(50) NOT NULL DEFAULT '',
   `Sort` int NOT NULL DEFAULT 0,
   `State` int NOT NULL DEFAULT 0,
-  `TimeInterval` int NOT NULL DEFAULT 0,
+  `TimeInterval` decimal(18,2) NOT NULL DEFAULT 0,
   `UsedShopID` longtext NULL,
   `ModifyTime` bigint NULL,
   `ModifyUid` longtext NULL,
@@ -4456,6 +4464,20 @@ CREATE TABLE IF NOT EXISTS `tbl_new_room_area_rule` (
   `rule_id` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_oils_order_push_log` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `PushUID` varchar(255) NULL,
+  `PushContent` text NULL,
+  `PushData` text NULL,
+  `CreateTime` bigint NULL,
+  `CompID` int NULL,
+  `State` int NULL,
+  `ErrMsg` text NULL,
+  `PushType` int NULL,
+  `AppKey` text NULL,
+  `PackageName` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_orderdetail` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `CompID` int NULL,
@@ -4504,27 +4526,6 @@ CREATE TABLE IF NOT EXISTS `tbl_tagprint_detail_user` (
   `shop_id` varchar(255) NULL,
   `create_uid` varchar(255) NULL,
   `tagid` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log_detail` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `AddvalueId` text NULL,
-  `ServiceName` varchar(255) NULL,
-  `ShopLogId` varchar(255) NULL,
-  `LogId` varchar(255) NULL,
-  `Permissions` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log_shopdetail` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `PassDate` bigint NULL,
-  `CompId` int NULL,
-  `ShopID` varchar(255) NULL,
-  `CreateTime` bigint NULL,
-  `LogId` varchar(255) NULL,
-  `IsDelete` int NULL,
-  `AddvalueId` text NULL,
-  `ServiceName` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- the shift-turnover row ChainInitService writes for a new company's administrator

@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214012917 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214013823 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -49,6 +49,7 @@ CREATE TABLE IF NOT EXISTS `smsinfo` (
   `CreateTime` datetime NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `Client` int NOT NULL DEFAULT 0,
   `GivingSMS` int NOT NULL DEFAULT 0,
+  `SmsPasword` varchar(255) NULL,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE OR REPLACE VIEW `SmsInfo` AS SELECT * FROM `smsinfo`;
@@ -398,10 +399,75 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_wxmall_prepayment_log` (
   `Detail` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `im531_Order` (
+  `id` int NOT NULL AUTO_INCREMENT,
+  `OrderName` varchar(255) NULL,
+  `Client` int NULL,
+  `ClientName` varchar(255) NULL,
+  `zDate` datetime NULL,
+  `jDate` datetime NULL,
+  `Caseno` decimal(18,2) NULL,
+  `Express` decimal(18,2) NULL,
+  `uid` int NULL,
+  `uName` varchar(255) NULL,
+  `uDept` varchar(255) NULL,
+  `AddTime` datetime NULL,
+  `oDate` datetime NULL,
+  `ClientTime` datetime NULL,
+  `Tax` decimal(18,2) NULL,
+  `exType` varchar(255) NULL,
+  `exno` varchar(255) NULL,
+  `Info` text NULL,
+  `IsFirst` tinyint unsigned NULL,
+  `RegionId` int NULL,
+  PRIMARY KEY (`id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `SmsOnlinePayLog` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Remark` text NULL,
+  `SmsNumber` varchar(255) NULL,
+  `PayMoney` decimal(18,2) NULL,
+  `Number` int NULL,
+  `BillCode` varchar(255) NULL,
+  `PayAccount` varchar(255) NULL,
+  `KefuID` int NULL,
+  `KefuName` varchar(255) NULL,
+  `CreateTime` bigint NULL,
   PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `SmsPay` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `SmsNumber` varchar(255) NULL,
+  `PayMoney` decimal(18,2) NULL,
+  `Number` int NULL,
+  `PayType` int NULL,
+  `AgentAccount` varchar(255) NULL,
+  `KefuName` varchar(255) NULL,
+  `CreateTime` datetime NULL,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `SmsTimed` (
+  `ID` int NOT NULL AUTO_INCREMENT,
+  `SmsNumber` varchar(255) NULL,
+  `Gallery_10086` varchar(255) NULL,
+  `Gallery_10010` varchar(255) NULL,
+  `Gallery_10000` varchar(255) NULL,
+  `SmsCount` int NULL,
+  `Mobile` longtext NULL,
+  `MobileCount` int NULL,
+  `Content` text NULL,
+  `State` int NULL,
+  `CompID` int NULL,
+  `ShopID` int NULL,
+  `SendTime` bigint NULL,
+  `CreateTime` bigint NULL,
+  `TryCount` int NULL,
+  `MsgType` tinyint unsigned NULL,
+  `ErrorMsg` text NULL,
+  `uCompID` varchar(255) NULL,
+  `uShopID` varchar(255) NULL,
+  `uStoreID` varchar(255) NULL,
+  PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_agent_client_downloadurl` (
   `Id` int NOT NULL AUTO_INCREMENT,
@@ -473,10 +539,19 @@ CREATE TABLE IF NOT EXISTS `sys_agent_orgno_info` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_cloud_print_device` (
-  `ID` int NOT NULL AUTO_INCREMENT,
+  `ID` varchar(128) NOT NULL DEFAULT '',
   `DeviceCode` varchar(255) NULL,
   `BrandModel` varchar(255) NULL,
   PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `sys_cloud_print_log` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `Printer` varchar(255) NULL,
+  `SN` varchar(255) NULL,
+  `PrinterPushData` text NULL,
+  `ResultData` text NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_comp_default_config` (
   `Id` int NOT NULL AUTO_INCREMENT,
@@ -536,7 +611,7 @@ CREATE TABLE IF NOT EXISTS `tbl_dbserver` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_jjktransferlog` (
-  `Id` int NOT NULL AUTO_INCREMENT,
+  `Id` varchar(128) NOT NULL DEFAULT '',
   `JJKCompID` int NULL,
   `JJKCompCode` varchar(255) NULL,
   `JJKCompName` varchar(255) NULL,
@@ -621,17 +696,22 @@ CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt_details` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt_num` (
-  `Id` int NOT NULL AUTO_INCREMENT,
+  `Id` varchar(128) NOT NULL DEFAULT '',
   `ShopID` varchar(255) NULL,
   `CompID` int NULL,
   `ShuntType` int NULL,
   `CreateTime` bigint NULL,
-  `UseNum` int NULL,
+  `MerchantManageID` varchar(255) NULL,
   `ChannelType` varchar(255) NULL,
   `MerchantCode` varchar(255) NULL,
   `TerminalID` varchar(255) NULL,
   `SignKey` text NULL,
-  `MerchantManageID` varchar(255) NULL,
+  `WeChatFee` decimal(18,2) NULL,
+  `AlipayFee` decimal(18,2) NULL,
+  `DebitCardFee` decimal(18,2) NULL,
+  `DebitCardFeeLimit` decimal(18,2) NULL,
+  `CreditCardFee` decimal(18,2) NULL,
+  `UseNum` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_push_setting` (
@@ -692,12 +772,37 @@ CREATE TABLE IF NOT EXISTS `tbl_soft_menu_module` (
   `Url` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_todo_order_info` (
-  `Id` int NOT NULL AUTO_INCREMENT,
+CREATE TABLE IF NOT EXISTS `OnlinePayTodoOrder` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
   `OutTradeNo` varchar(255) NULL,
   `State` int NULL,
+  `CreateUid` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  `CompID` int NULL,
+  `Amount` decimal(18,2) NULL,
+  `BillCode` varchar(255) NULL,
+  `BuyerID` varchar(255) NULL,
+  `ChannelType` varchar(255) NULL,
+  `CheckTime` bigint NULL,
+  `CompCode` varchar(255) NULL,
+  `ErrorMsg` text NULL,
+  `MasterID` varchar(255) NULL,
+  `MemID` varchar(255) NULL,
+  `MerchantNo` varchar(255) NULL,
+  `OrderInfoJson` text NULL,
+  `OrderType` int NULL,
+  `OrgNo` varchar(255) NULL,
+  `PayTime` bigint NULL,
+  `QueryTime` bigint NULL,
+  `PayType` varchar(255) NULL,
+  `ShopID` varchar(255) NULL,
+  `ShopMerchantCodeID` varchar(255) NULL,
+  `SignKey` text NULL,
+  `Source` int NULL,
+  `TerminalId` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE OR REPLACE VIEW `tbl_todo_order_info` AS SELECT * FROM `OnlinePayTodoOrder`;
 CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Area` varchar(255) NULL,
@@ -889,6 +994,13 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_successful_case_class` (
   `Sort` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_v8_templatejump_Log` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `Template` varchar(255) NULL,
+  `Action` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_version_cashier_menu` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `MenuName` varchar(255) NULL,
@@ -908,6 +1020,10 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_authorizer` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `InfoType` text NULL,
   `AppID` varchar(255) NULL,
+  `AuthorizeInfo` text NULL,
+  `ExpirexIn` varchar(255) NULL,
+  `AddTime` bigint NULL,
+  `AppSecret` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_platform_config_official` (
@@ -931,3 +1047,17 @@ CREATE TABLE IF NOT EXISTS `system_dict_data` (
   `status` tinyint NOT NULL DEFAULT 0,
   PRIMARY KEY (`id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- The queue write of AppSMSService.SendSmsSame2016/2023 (023), which the verification-code texts go
+-- through: one SmsTimed row, the numbers comma-joined, waiting (State as given: 2) for the gateway.
+DELIMITER $$
+CREATE OR REPLACE PROCEDURE `P_InsertSmsTimed_2016`(IN SmsNumber varchar(255), IN Gallery_10086 varchar(255),
+  IN Gallery_10010 varchar(255), IN Gallery_10000 varchar(255), IN SmsCount int, IN Mobile longtext, IN MobileCount int,
+  IN Content text, IN State int, IN CompID int, IN ShopID int, IN SendTime bigint, IN CreateTime bigint,
+  IN ucompID varchar(255), IN ushopID varchar(255), IN uStoreID varchar(255))
+BEGIN
+  INSERT INTO `SmsTimed` (`SmsNumber`, `Gallery_10086`, `Gallery_10010`, `Gallery_10000`, `SmsCount`, `Mobile`, `MobileCount`,
+    `Content`, `State`, `CompID`, `ShopID`, `SendTime`, `CreateTime`, `TryCount`, `MsgType`, `ErrorMsg`, `uCompID`, `uShopID`, `uStoreID`)
+  VALUES (SmsNumber, Gallery_10086, Gallery_10010, Gallery_10000, SmsCount, Mobile, MobileCount,
+    Content, State, CompID, ShopID, SendTime, CreateTime, 0, 0, '', ucompID, ushopID, uStoreID);
+END$$
+DELIMITER ;
