@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214013823 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214014501 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -470,10 +470,13 @@ CREATE TABLE IF NOT EXISTS `SmsTimed` (
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_agent_client_downloadurl` (
-  `Id` int NOT NULL AUTO_INCREMENT,
+  `ID` int NOT NULL AUTO_INCREMENT,
   `AgentAccount` varchar(255) NULL,
   `AgentTag` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
+  `ClientDownloadUrl` text NULL,
+  `StrnodeDic` varchar(255) NULL,
+  `PosCashierUpdateUrl` text NULL,
+  PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_agent_info` (
   `Id` int NOT NULL AUTO_INCREMENT,
@@ -555,14 +558,28 @@ CREATE TABLE IF NOT EXISTS `sys_cloud_print_log` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_comp_default_config` (
   `Id` int NOT NULL AUTO_INCREMENT,
+  `Gallery_Event_10086` varchar(255) NULL,
+  `Gallery_Event_10010` varchar(255) NULL,
+  `Gallery_Event_10000` varchar(255) NULL,
+  `Gallery_AD_10086` varchar(255) NULL,
+  `Gallery_AD_10010` varchar(255) NULL,
+  `Gallery_AD_10000` varchar(255) NULL,
+  `DBServer` int NULL,
+  `JYZDBServer` int NULL,
+  `VSDBServer` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_oils_class` (
   `Id` int NOT NULL AUTO_INCREMENT,
+  `ClassName` varchar(255) NULL,
+  `IsDelete` tinyint unsigned NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_oils_goods` (
   `Id` int NOT NULL AUTO_INCREMENT,
+  `OilsName` varchar(255) NULL,
+  `ClassID` varchar(255) NULL,
+  `IsDelete` tinyint unsigned NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `sys_speech_synthesis` (
@@ -596,6 +613,12 @@ CREATE TABLE IF NOT EXISTS `tbl_comp_marketingsms_log` (
 CREATE TABLE IF NOT EXISTS `tbl_comp_sys_merchant_create` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `CompCode` varchar(255) NULL,
+  `Msgid` text NULL,
+  `IndustryName` varchar(255) NULL,
+  `DeviceSN` varchar(255) NULL,
+  `CreateData` text NULL,
+  `CreateTime` bigint NULL,
+  `MerchantShopNum` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_complist_logout` (
@@ -653,6 +676,7 @@ CREATE TABLE IF NOT EXISTS `tbl_login_log` (
 CREATE TABLE IF NOT EXISTS `tbl_merchant_manage` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `IsDelete` int NULL,
+  `MerchantName` varchar(255) NULL,
   `ChannelType` varchar(255) NULL,
   `MerchantCode` varchar(255) NULL,
   `MerchantCodeStr` varchar(255) NULL,
@@ -663,6 +687,15 @@ CREATE TABLE IF NOT EXISTS `tbl_merchant_manage` (
   `DebitCardFee` decimal(18,2) NULL,
   `DebitCardFeeLimit` decimal(18,2) NULL,
   `CreditCardFee` decimal(18,2) NULL,
+  `Remark` text NULL,
+  `AgentID` int NULL,
+  `AgentAccount` varchar(255) NULL,
+  `CreateUid` int NULL,
+  `CreateTime` bigint NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` int NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_merchant_posdevice` (
@@ -670,6 +703,15 @@ CREATE TABLE IF NOT EXISTS `tbl_merchant_posdevice` (
   `DeviceSN` varchar(255) NULL,
   `CompID` int NULL,
   `IsDelete` int NULL,
+  `DeviceBrand` varchar(255) NULL,
+  `MerchantManageID` varchar(255) NULL,
+  `Remark` text NULL,
+  `CreateUid` int NULL,
+  `CreateTime` bigint NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` int NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_relation` (
@@ -678,6 +720,13 @@ CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_relation` (
   `ShopID` varchar(255) NULL,
   `IsDelete` int NULL,
   `MerchantManageID` varchar(255) NULL,
+  `IsDefault` int NULL,
+  `CreateUid` int NULL,
+  `CreateTime` bigint NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` int NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt` (
@@ -685,6 +734,11 @@ CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt` (
   `ShopID` varchar(255) NULL,
   `CompID` int NULL,
   `ShuntType` int NULL,
+  `ShuntRule` int NULL,
+  `CreateUid` int NULL,
+  `CreateTime` bigint NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_merchant_shop_shunt_details` (
@@ -722,6 +776,20 @@ CREATE TABLE IF NOT EXISTS `tbl_push_setting` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_qyb_database` (
   `Id` int NOT NULL AUTO_INCREMENT,
+  `ServerName` varchar(255) NULL,
+  `DBInfo` text NULL,
+  `Remark` text NULL,
+  `DBInfoOutside` text NULL,
+  `Sort` int NULL,
+  `DeadDBInfo` text NULL,
+  `SnapshotDBInfo` text NULL,
+  `UserLogDBInfo` text NULL,
+  `DbStatus` int NULL,
+  `UserLogTable` varchar(255) NULL,
+  `UserLogHisTable` varchar(255) NULL,
+  `DeadDBInfoOutSide` text NULL,
+  `SnapshotDBInfoOutSide` text NULL,
+  `UserLogDBInfoOutSide` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode` (
@@ -733,6 +801,13 @@ CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode` (
   `PayMerchantCode` varchar(255) NULL,
   `PayTerminalID` varchar(255) NULL,
   `PaySignKey` text NULL,
+  `IsDefault` int NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` varchar(255) NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` varchar(255) NULL,
+  `CreateUid` varchar(255) NULL,
+  `CreateTime` bigint NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt` (
@@ -740,6 +815,11 @@ CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt` (
   `ShopID` varchar(255) NULL,
   `CompID` int NULL,
   `ShuntType` int NULL,
+  `ShuntRule` int NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` varchar(255) NULL,
+  `CreateUid` varchar(255) NULL,
+  `CreateTime` bigint NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt_details` (
@@ -757,6 +837,12 @@ CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt_num` (
   `CompID` int NULL,
   `ShuntType` int NULL,
   `CreateTime` bigint NULL,
+  `ShopMerchantCodeID` varchar(255) NULL,
+  `PayChannelType` varchar(255) NULL,
+  `PayMerchantCode` varchar(255) NULL,
+  `PayTerminalID` varchar(255) NULL,
+  `PaySignKey` text NULL,
+  `UseNum` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_soft_menu_module` (
@@ -888,23 +974,34 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_memberjiujiu` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_menu` (
   `Id` int NOT NULL AUTO_INCREMENT,
+  `RouteUrl` text NULL,
+  `MenuName` varchar(255) NULL,
+  `I18n` varchar(255) NULL,
+  `ParentId` int NULL,
+  `Sort` int NULL,
+  `State` int NULL,
+  `Permissions` varchar(255) NULL,
+  `SystemType` int NULL,
+  `Category` int NULL,
+  `IsPage` int NULL,
+  `Icon` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_module` (
   `Id` int NOT NULL AUTO_INCREMENT,
-  `ModuleType` int NULL,
-  `SystemType` int NULL,
-  `State` int NULL,
-  `ParentId` int NOT NULL DEFAULT 0,
-  `ActionUrl` text NULL,
-  `Permissions` varchar(255) NULL,
   `Title` varchar(255) NULL,
   `I18n` varchar(255) NULL,
+  `ActionUrl` text NULL,
   `Sort` int NOT NULL DEFAULT 0,
+  `State` int NULL,
   `ModuleKey` varchar(255) NULL,
+  `Permissions` varchar(255) NULL,
+  `ParentId` int NOT NULL DEFAULT 0,
   `IsModule` int NOT NULL DEFAULT 0,
+  `SystemType` int NULL,
   `ClientType` int NOT NULL DEFAULT 0,
   `IsOperatorAuth` int NOT NULL DEFAULT 0,
+  `ModuleType` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_platform_mp_main_config` (
@@ -967,7 +1064,6 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_restaurant_code` (
 CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_authorizer` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `CollectMoneyID` int NULL,
-  `authorizer_origin_id` varchar(255) NULL,
   `authorizer_appid` varchar(255) NULL,
   `authorizer_access_token` text NULL,
   `authorizer_refresh_token` text NULL,
@@ -975,6 +1071,7 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_single_mp_authorizer` (
   `ExpirexIn` varchar(255) NULL,
   `AddTime` bigint NULL,
   `CreateTime` bigint NULL,
+  `authorizer_origin_id` varchar(255) NULL,
   `user_version` varchar(255) NULL,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

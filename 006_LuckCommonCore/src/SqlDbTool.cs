@@ -56,7 +56,7 @@ namespace Luck.Common.Core
             var item = typeof(T)
                 .GetProperties()
                 .Where(s => !s.Name.Equals(autoPrimaryKey, System.StringComparison.InvariantCultureIgnoreCase))
-                .Select(s => new { key = s.Name, value = GetValue<T>(s, model) })
+                .Select(s => new { key = "`" + s.Name + "`", value = GetValue<T>(s, model) })
                 .ToDictionary(s => s.key, s => s.value);
             if (isIgnoreNull)
             {

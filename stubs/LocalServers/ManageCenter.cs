@@ -29,6 +29,24 @@ namespace LocalServers
     {
         static readonly object Gate = new object();
 
+        // The texts of the refusals' codes, as the API's start loads them (I18n: Lan\ under the
+        // application path a web host gives, here this domain's base, the API's folder). Under Mono
+        // the first use of System.Web puts the web configuration in place of this domain's (the
+        // API's Web.config), so that is read first and put back (as the tests' TestSettings does).
+        static ManageCenter()
+        {
+            System.Configuration.ConfigurationManager.GetSection("appSettings");
+            var field = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            var appConfig = field?.GetValue(null);
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/");
+            try { I18n.Init(); }
+            finally
+            {
+                AppDomain.CurrentDomain.SetData(".appPath", null);
+                if (appConfig != null) field.SetValue(null, appConfig);
+            }
+        }
+
         static StubResponse Answer(StubRequest req, int status, string code, string msg, object data = null)
         {
             var o = new JObject { ["status"] = status, ["code"] = code, ["msg"] = msg, ["data"] = data == null ? null : JToken.FromObject(data) };
