@@ -772,6 +772,11 @@ CREATE TABLE IF NOT EXISTS `tbl_push_setting` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `CompID` int NULL,
   `IsCustomized` int NULL,
+  `PackageName` varchar(255) NULL,
+  `Name` varchar(255) NULL,
+  `AppKey` varchar(255) NULL,
+  `MasterSecret` varchar(255) NULL,
+  `PushType` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_qyb_database` (
