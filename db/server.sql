@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214014501 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214014919 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -421,6 +421,38 @@ CREATE TABLE IF NOT EXISTS `im531_Order` (
   `IsFirst` tinyint unsigned NULL,
   `RegionId` int NULL,
   PRIMARY KEY (`id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `OnlinePayTodoOrderLog` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `CompCode` varchar(255) NULL,
+  `State` int NULL,
+  `ErrorMsg` text NULL,
+  `ChannelType` varchar(255) NULL,
+  `OrgNo` varchar(255) NULL,
+  `MerchantNo` varchar(255) NULL,
+  `TerminalId` varchar(255) NULL,
+  `SignKey` text NULL,
+  `PayType` varchar(255) NULL,
+  `Amount` decimal(18,2) NULL,
+  `OutTradeNo` varchar(255) NULL,
+  `PayTime` bigint NULL,
+  `BuyerID` varchar(255) NULL,
+  `ShopID` varchar(255) NULL,
+  `MasterID` varchar(255) NULL,
+  `MemID` varchar(255) NULL,
+  `OrderType` int NULL,
+  `BillCode` varchar(255) NULL,
+  `Source` int NULL,
+  `OrderInfoJson` text NULL,
+  `CreateTime` bigint NULL,
+  `CheckTime` bigint NULL,
+  `QueryTime` bigint NULL,
+  `SpeechTime` bigint NULL,
+  `OrderTime` bigint NULL,
+  `RevokeTime` bigint NULL,
+  `ShopMerchantCodeID` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `SmsOnlinePayLog` (
   `Id` int NOT NULL AUTO_INCREMENT,
@@ -891,6 +923,9 @@ CREATE TABLE IF NOT EXISTS `OnlinePayTodoOrder` (
   `SignKey` text NULL,
   `Source` int NULL,
   `TerminalId` varchar(255) NULL,
+  `SpeechTime` bigint NULL,
+  `OrderTime` bigint NULL,
+  `RevokeTime` bigint NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE OR REPLACE VIEW `tbl_todo_order_info` AS SELECT * FROM `OnlinePayTodoOrder`;
