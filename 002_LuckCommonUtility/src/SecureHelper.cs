@@ -15,7 +15,7 @@ namespace Luck.Common.Utility
         private const string DefaultKey = "Luck.Garvetra";
 
         /// <summary>32 lowercase hex characters of the MD5 of the UTF-8 bytes (stored passwords).</summary>
-        public static string MD5(string text)
+        public static string MD5(this string text)
         {
             return Hex(System.Security.Cryptography.MD5.Create(), text, false);
         }

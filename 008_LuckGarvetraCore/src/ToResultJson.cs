@@ -78,18 +78,18 @@ namespace Luck.Garvetra.Core
         {
         }
 
-        public ToResultJson(int status, string code, string msg)
+        public ToResultJson(int status, string code, string message)
         {
             this.status = status;
             this.code = code;
-            this.msg = msg;
+            this.msg = message;
         }
 
-        public ToResultJson(int status, string code, string msg, object data)
+        public ToResultJson(int status, string code, string message, object data)
         {
             this.status = status;
             this.code = code;
-            this.msg = msg;
+            this.msg = message;
             this.data = data;
         }
 

@@ -6,6 +6,8 @@ namespace Luck.Garvetra.Application
         Forever = 1,
         Date = 2,
         SendDay = 3,
-        DayAfterSend = 4
+        DayAfterSend = 4,
+        // the custom period, between two dates, as the WeChat coupon list names it
+        自定义 = Date
     }
 }

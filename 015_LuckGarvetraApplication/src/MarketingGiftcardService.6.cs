@@ -123,7 +123,7 @@ namespace Luck.Garvetra.Application
                         dicMsg.Add("快递公司", item.ExpressName);
                         dicMsg.Add("快递单号", item.ExpressNo);
 
-                        var smsResult = new SmsSendHelper(_WorkContext).SendSysSMS("FHTX", dicMsg, info.ConsigneeMobile);
+                        new SmsSendHelper(_WorkContext).SendSysSMS("FHTX", dicMsg, info.ConsigneeMobile);
                     }
                 }
                 if (!string.IsNullOrWhiteSpace(info.WriteOffMemID))

@@ -1,8 +1,12 @@
 namespace Luck.Garvetra.Application
 {
-    /// <summary>IsAble of an SMS template: 1 enabled.</summary>
-    public enum SMSMsgTemplateEnum
+    /// <summary>
+    /// SMS template values as the callers compare and send them: IsAble 1 (enabled), and the key of
+    /// the delivery notice (the "FHTX" template, 收货人姓名|快递公司|快递单号).
+    /// </summary>
+    public static class SMSMsgTemplateEnum
     {
-        启用 = 1
+        public const int 启用 = 1;
+        public const string Deliver = "FHTX";
     }
 }

@@ -555,7 +555,16 @@ namespace Luck.Garvetra.Application
             return _GarvetraDapperHelper.Instance.GetPaged<StaffCommissionPlanOutputDto>(page, rows, tableName, strWhere.ToString(), out total, new string[] { "*" });
         }
 
-        public Domain.Entities.StaffCommissionPlan GetPlanByCondition(List<Domain.Entities.StaffCommissionPlan> planList, ComissionModel comissionModel, string shopid, string levelid, string staffclassid, string goodsId, string goodsclassid)
+        /// <summary>
+        /// 获取最匹配的提成方案(按对象): the company's plans of the model, matched by shop, member
+        /// level and the object (goods) id, with no staff class
+        /// </summary>
+        public Domain.Entities.StaffCommissionPlan GetPlanByCondition(string goodsId, ComissionModel comissionModel, string shopid, string levelid)
+        {
+            return GetPlanByCondition(GetPlanListByCompID((byte)comissionModel), comissionModel, shopid, levelid, string.Empty, goodsId, string.Empty);
+        }
+
+        public Domain.Entities.StaffCommissionPlan GetPlanByCondition(List<Domain.Entities.StaffCommissionPlan> planList, ComissionModel comissionModel, string shopid, string levelid, string staffclassid, string goodsId = "", string goodsclassid = "")
         {
             Domain.Entities.StaffCommissionPlan plan = null;
             switch (comissionModel)
@@ -690,7 +699,7 @@ namespace Luck.Garvetra.Application
                         // and 5 for everything else.
                         switch ((OrderDetailGoodsTypeEnum)detail.GoodsType)
                         {
-                            case OrderDetailGoodsTypeEnum.Package:
+                            case OrderDetailGoodsTypeEnum.Count:
                                 dic.StaffType = 6; //计次消费
                                 typeStr = I18n.T("计次消费");
                                 break;
@@ -734,7 +743,7 @@ namespace Luck.Garvetra.Application
                         {
                             switch ((OrderDetailGoodsTypeEnum)detail.GoodsType)
                             {
-                                case OrderDetailGoodsTypeEnum.Package:
+                                case OrderDetailGoodsTypeEnum.Count:
                                     // Package lines always use a fixed amount per unit: the plan's
                                     // Project multiplied by the quantity, whatever ProjectUnit the
                                     // plan holds.
@@ -999,12 +1008,12 @@ namespace Luck.Garvetra.Application
         /// <param name="totalMoney">商品金额</param>
         /// <param name="number">商品数量</param>
         /// <param name="commissionRate">员工提成设置的比例值</param>
-        /// <param name="unit">员工提成设置的单位</param>
+        /// <param name="comissionGuideConfigModel">员工提成设置的单位</param>
         /// <returns></returns>
-        public decimal CaculateProjectCommission(decimal totalMoney, decimal number, decimal commissionRate, int unit, AddInComissionBaseDto addInComissionBase = null)
+        public decimal CaculateProjectCommission(decimal totalMoney, decimal number, decimal commissionRate, int comissionGuideConfigModel, AddInComissionBaseDto addInComissionBase = null)
         {
             decimal result = 0;
-            switch (unit)
+            switch (comissionGuideConfigModel)
             {
                 case 0: // 按比例
                     if (totalMoney > 0)

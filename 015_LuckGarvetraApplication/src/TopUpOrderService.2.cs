@@ -496,7 +496,7 @@ namespace Luck.Garvetra.Application
             {
                 new OrderTaskQueueService(_WorkContext).OrderLogicDealwithAsync(
                     (int)OrderStyleEnum.TopUp, null, orderInfo, null, null, null, null, inputDto.Staffs, null, inputDto.Payments, memInfo,
-                    memAccountInfo, out OrderTaskMemCards, out OrderTaskMemberAccounts);
+                    memAccountInfo, ref OrderTaskMemCards, ref OrderTaskMemberAccounts);
             }
             //消费结算员工销售业绩
             new OrderTaskQueueService(_WorkContext).ConsumeCalculateStaffCommissionSynchro((int)OrderStyleEnum.TopUp, null, orderInfo, null, null, null, null, inputDto.Staffs, null, inputDto.Payments, memInfo);

@@ -1,5 +1,6 @@
 using Luck.Common.Utility;
 using Luck.Garvetra.Data;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Order;
 using Luck.Garvetra.Domain;

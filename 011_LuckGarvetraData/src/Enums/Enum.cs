@@ -434,6 +434,11 @@ namespace Luck.Garvetra.Data.Enums
         已撤单 = 1,
         // OrderStatus of a payment that stands,
         DefaultPay = Unpaid,
+        // a paid mall order being made up for sending, one to be picked up (written off), and a
+        // restaurant order just placed (已创建)
+        Distributing = Paid,
+        WriteOff = NoWriteOff,
+        Requested = Unpaid,
     }
 
     public enum StaffType

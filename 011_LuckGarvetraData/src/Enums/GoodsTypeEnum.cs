@@ -26,5 +26,10 @@ namespace Luck.Garvetra.Data.Enums
         Meal = SetMeal,
         Number = Count,
         Timing = Time,
+        // the names the WeChat mall order shows goods types by
+        Ordinary = Normal,
+        Package = SetMeal,
+        TimeCharge = Count,
+        TimeLimit = Time,
     }
 }

@@ -472,7 +472,8 @@ namespace Luck.Garvetra.Data.Enums
 
         WeChat = 4,
 
-        MP = 5
+        MP = 5,
+        WeChatMiniProgram = MP
     }
     /// <summary>
     /// 订单类型
@@ -726,6 +727,8 @@ namespace Luck.Garvetra.Data.Enums
         TopUpSchoolCard = 957,
         CheckInAccountCharge = 958,
         AggregatePay = 959,
+        // the ticket-collection order the member's own order list leaves out; no stored order has it
+        收票 = 960,
         // the online level-up and renewal orders of the member-level service
         MemLevelUpPaymentOnline = MemLevelUp,
         MemContinuationOnline = MemDelay,

@@ -256,6 +256,11 @@ namespace Luck.Garvetra.Data.Enums
         MemberCountChange = Type56,
         [Description("油品销售明细")]
         油品销售报表 = Type18,
+        // the staff commission statistics and their detail, as the statistics service exports them
+        [Description("员工业绩统计报表")]
+        StaffCommission_StatisticsExport = Type12,
+        [Description("员工提成明细")]
+        StaffCommissionDetail_StatisticsExport = Type11,
 
         #endregion
     }

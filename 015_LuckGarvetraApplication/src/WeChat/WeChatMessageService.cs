@@ -21,6 +21,7 @@ using System.Text;
 using System.Xml;
 using Newtonsoft.Json;
 using System.Text.RegularExpressions;
+using SysArgument = Luck.Garvetra.DTO.SysArgumentsDto;
 
 namespace Luck.Garvetra.Application.WeChat
 {

@@ -14,6 +14,8 @@ using Luck.Garvetra.DTO.WeChat;
 using System.Data;
 using Omu.ValueInjecter;
 using Luck.Common.Extensions;
+using Luck.Garvetra.Data.CompanyEnum;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.Data.SMS;
 using Newtonsoft.Json;
 using Luck.Common.Utility;
@@ -161,7 +163,7 @@ where {0} {1}; SELECT FOUND_ROWS() as total; ";
             outputDto.InjectFrom(model);
             if (model.RefundTime != null)
             {
-                outputDto.RefundTime = model.RefundTime.Value;
+                outputDto.RefundTime = model.RefundTime;
             }
             outputDto.Source = model.Source;
             outputDto.IsMasterShop = _WorkContext.MShopID == _WorkContext.ShopID ? 1 : 0;
@@ -173,7 +175,7 @@ where {0} {1}; SELECT FOUND_ROWS() as total; ";
             outputDto.ShopName = shop.ShopName;
             outputDto.ShopId = model.ShopID;
             outputDto.Avatar = member.Avatar;
-            outputDto.LogisticsWay = model.LogisticsWay;
+            outputDto.LogisticsWay = (byte)model.LogisticsWay;
 
             if (!((model.OrderType == 8 || model.OrderType == 7) && model.Source != 5))
             {

@@ -8,6 +8,7 @@ using Luck.Server.Domain.Entities;
 using Luck.TuyaIoT;
 using Luck.Utils.Printer;
 using Luck.Garvetra.Core;
+using Luck.Garvetra.Data.Enums;
 using Luck.Garvetra.DTO;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
