@@ -3,12 +3,11 @@ namespace Luck.Garvetra.Domain.Entities
     /// <summary>
     /// 排班组 (tbl_reservation_scheduling_group): the shift of each weekday.
     /// </summary>
-    public class ReservationSchedulingGroup : GarvetraCreateEntityBase
+    public class ReservationSchedulingGroup : GarvetraEntityBase
     {
         public string FridayTSID { get; set; }
         public string FridayTSName { get; set; }
         public string GroupName { get; set; }
-        public int IsDelete { get; set; }
         public string MondayTSID { get; set; }
         public string MondayTSName { get; set; }
         public string SaturdayTSID { get; set; }
