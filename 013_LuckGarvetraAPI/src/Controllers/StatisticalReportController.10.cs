@@ -372,7 +372,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 var staffCommissionStatisticsService = new StaffCommissionStatisticsService(_WorkContext);
 
-                var dic = staffCommissionStatisticsService.StaffCommissionReport(shopId, STime, ETime, staffId, staffType, index, size, ref total);
+                var dic = staffCommissionStatisticsService.StaffCommissionReport(shopId, STime, ETime, staffId, staffType, index, size, out total);
                 return new ToResultJson() { Status = 1, Code = "000000", Message = "操作成功", Data = new { total, dic } };
             }
             catch (Exception ex)
@@ -572,7 +572,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 // Unlike StaffCommissionReport, the time strings go to the service unparsed, and
                 // there is no default to today here.
-                var dic = new StaffCommissionStatisticsService(_WorkContext).StaffCommissionDetailReport(shopId, startCreateTime, endCreateTime, staffId, orderCode, staffType, index, size, ref total);
+                var dic = new StaffCommissionStatisticsService(_WorkContext).StaffCommissionDetailReport(shopId, startCreateTime, endCreateTime, staffId, orderCode, staffType, index, size, out total);
                 decimal commissionNum = 0;
                 // The commission sum is a separate query, run only for a non-empty first page. On
                 // other pages commissionNum stays 0, so callers should keep the page-1 value.
