@@ -51,12 +51,13 @@ namespace Luck.Garvetra.Application
         }
 
         /// <summary>
-        /// The member, its account and level, the payments' checks and the order's head. A bill
+        /// The member, its account and level, the payments' checks and the order's head (an
+        /// unpaid order, one a customer pays later, is not checked against its payments). A bill
         /// with no member is booked to the company's guest card ("0000"), which may pay neither
         /// with balance nor with points. Returns the refusal, or null when the bill may go on.
         /// </summary>
         private ToResultJson BeginConsumeSave(ConsumeOrderInputDto input, ConsumeBillBaseDto bill, string memberPwd, string daughterId,
-            int orderType, BillTypeEnum billType, int IsSupplement, out ConsumeSave save)
+            int orderType, BillTypeEnum billType, int IsSupplement, out ConsumeSave save, bool unpaid = false)
         {
             save = null;
             if (input == null)
@@ -104,12 +105,12 @@ namespace Luck.Garvetra.Application
             var payments = bill.Payments ?? new List<OrderPaymentDto>();
             bill.Payments = payments;
             decimal payable = input.DiscountMoney - (input.CouponAmount + input.SingleAmount + input.ZeroAmount + input.ActivityAmount);
-            if (payable > 0.00M && !payments.Any())
+            if (payable > 0.00M && !payments.Any() && !unpaid)
             {
                 return new ToResultJson(0, "300019");
             }
             //优惠后的金额=支付方式金额之和
-            if (payable != payments.Sum(p => p.PayAmount))
+            if (payable != payments.Sum(p => p.PayAmount) && !unpaid)
             {
                 return new ToResultJson(0, "300032");
             }
