@@ -39,6 +39,7 @@ namespace Luck.Garvetra.Application
             public MemberDaughterCard DaughterCard;
             public bool IsOnline;
             public decimal Percent = decimal.One;
+            public bool TakeStock = true;
             public List<OrderPaymentDto> Payments;
             public List<OrderStaffCommissionDto> Staffs;
             public List<ConsumeOrderDetailInputDto> InputDetails = new List<ConsumeOrderDetailInputDto>();
@@ -57,7 +58,7 @@ namespace Luck.Garvetra.Application
         /// with balance nor with points. Returns the refusal, or null when the bill may go on.
         /// </summary>
         private ToResultJson BeginConsumeSave(ConsumeOrderInputDto input, ConsumeBillBaseDto bill, string memberPwd, string daughterId,
-            int orderType, BillTypeEnum billType, int IsSupplement, out ConsumeSave save, bool unpaid = false)
+            int orderType, BillTypeEnum billType, int IsSupplement, out ConsumeSave save, bool unpaid = false, decimal postage = 0)
         {
             save = null;
             if (input == null)
@@ -110,7 +111,7 @@ namespace Luck.Garvetra.Application
                 return new ToResultJson(0, "300019");
             }
             //优惠后的金额=支付方式金额之和
-            if (payable != payments.Sum(p => p.PayAmount) && !unpaid)
+            if (payable != payments.Sum(p => p.PayAmount) && payable + postage != payments.Sum(p => p.PayAmount) && !unpaid)
             {
                 return new ToResultJson(0, "300032");
             }
@@ -270,7 +271,7 @@ namespace Luck.Garvetra.Application
                     {
                         detail.Point = detail.PointPercent == 0.00M ? realMoney * s.Level.PointPercent : detail.PointPercent * item.Number;
                     }
-                    if (item.GoodsType == (int)OrderDetailGoodsTypeEnum.Ordinary)
+                    if (item.GoodsType == (int)OrderDetailGoodsTypeEnum.Ordinary && s.TakeStock)
                     {
                         var stocked = TakeGoodsStock(model, item, checkStock);
                         if (stocked != null)
@@ -899,6 +900,36 @@ namespace Luck.Garvetra.Application
                 LoggerHelper.Error(string.Format("消费播报异常：OrderID-{0}", model.Id), ex);
             }
             return result;
+        }
+
+        /// <summary>
+        /// An order placed to be paid later (a mall order before its payment): written as resting
+        /// (IsResting 0) with its lines and nothing taken from the member; the answer carries its
+        /// id and bill code for the payment to name.
+        /// </summary>
+        private ToResultJson EndUnpaidConsumeSave(ConsumeSave s)
+        {
+            var model = s.Order;
+            model.IsResting = OrderLog.IsRestingEnum.挂单;
+            model.Status = (int)OrderStatusEnum.Unpaid;
+            if (s.Resting != null)
+            {
+                s.Resting.InjectFrom(model);
+                _OrderLogRepository.Update(s.Resting);
+            }
+            else
+            {
+                _OrderLogRepository.Create(model);
+            }
+            if (!_UnitOfWork.Commit())
+            {
+                return new ToResultJson(0, "009902");
+            }
+            return new ToResultJson(1, "000000")
+            {
+                data = new { OrderID = model.Id, model.BillCode, model.TotalMoney, model.DiscountMoney, model.Postage },
+                extend = model.BillCode
+            };
         }
 
         /// <summary>
