@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214021500 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214021600 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -2910,6 +2910,8 @@ CREATE TABLE IF NOT EXISTS `tbl_reservation_item` (
   `UsedShopID` longtext NULL,
   `ModifyTime` bigint NULL,
   `ModifyUid` longtext NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` longtext NULL,
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
@@ -2988,6 +2990,10 @@ CREATE TABLE IF NOT EXISTS `tbl_reservation_scheduling_shift` (
   `ShiftName` longtext NULL,
   `ShopID` varchar(50) NOT NULL DEFAULT '',
   `TimeSlot` longtext NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` longtext NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` longtext NULL,
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
@@ -3059,6 +3065,10 @@ CREATE TABLE IF NOT EXISTS `tbl_reservation_technician` (
   `Summary` longtext NULL,
   `TechnicianState` int NOT NULL DEFAULT 0,
   `TechnicianTitle` longtext NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` longtext NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` longtext NULL,
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,

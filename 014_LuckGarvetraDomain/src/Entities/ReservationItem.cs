@@ -3,7 +3,7 @@ namespace Luck.Garvetra.Domain.Entities
     /// <summary>
     /// 预约项目 (tbl_reservation_item).
     /// </summary>
-    public class ReservationItem : GarvetraModifyEntityBase
+    public class ReservationItem : GarvetraEntityBase
     {
         public int AvailableTimes { get; set; }
         public int BillMode { get; set; }
@@ -14,7 +14,6 @@ namespace Luck.Garvetra.Domain.Entities
         public string GoodsID { get; set; }
         public string GoodsImg { get; set; }
         public string GoodsName { get; set; }
-        public int IsDelete { get; set; }
         public decimal MaxAppointmentDuration { get; set; }
         public decimal MinAppointmentDuration { get; set; }
         public decimal Price { get; set; }

@@ -3,11 +3,10 @@ namespace Luck.Garvetra.Domain.Entities
     /// <summary>
     /// 预约技师 (tbl_reservation_technician).
     /// </summary>
-    public class ReservationTechnician : GarvetraCreateEntityBase
+    public class ReservationTechnician : GarvetraEntityBase
     {
         public string Avatar { get; set; }
         public string Content { get; set; }
-        public int IsDelete { get; set; }
         public string NickName { get; set; }
         public string Projects { get; set; }
         public string ShopID { get; set; }
