@@ -121,7 +121,7 @@ namespace Luck.Garvetra.Application
             }
             var payOnType = IsSupplement == 1
                 ? new CustomPaymentTypeService(_WorkContext).AllPaymentList(true).Select(p => p.PaymentCode).ToList()
-                : new SysArgumentService(_WorkContext).PayOnList().Select(p => p.code).ToList();
+                : (new SysArgumentService(_WorkContext).PayOnList() ?? new List<PaymentConfigDto>()).Select(p => p.code).ToList();
             payOnType.Add("011");
             if (payOnType.Any(p => ConsumeOnlinePayCodes.Contains(p)))
             {
