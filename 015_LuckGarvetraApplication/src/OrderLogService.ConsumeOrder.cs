@@ -39,7 +39,7 @@ namespace Luck.Garvetra.Application
             public MemberDaughterCard DaughterCard;
             public bool IsOnline;
             public decimal Percent = decimal.One;
-            public bool TakeStock = true;
+            public bool TakeGoods = true;
             public List<OrderPaymentDto> Payments;
             public List<OrderStaffCommissionDto> Staffs;
             public List<ConsumeOrderDetailInputDto> InputDetails = new List<ConsumeOrderDetailInputDto>();
@@ -222,7 +222,8 @@ namespace Luck.Garvetra.Application
         /// <summary>
         /// The goods lines: one order detail a line, priced and pointed by its goods; a count-card
         /// line takes its times off the member's card (held in the cache while the bill is saved,
-        /// the hold handed back in countCardUseIds), a goods line its quantity off the shop's stock.
+        /// the hold handed back in countCardUseIds), a goods line its quantity off the shop's stock
+        /// (neither for an order that is not settled yet).
         /// </summary>
         private ToResultJson AddConsumeDetails(ConsumeSave s, List<ConsumeOrderDetailInputDto> inputDetails, ref List<string> countCardUseIds, bool checkStock = true)
         {
@@ -244,7 +245,7 @@ namespace Luck.Garvetra.Application
 
                 if (item.GoodsType == (int)OrderDetailGoodsTypeEnum.CountCard)
                 {
-                    var counted = UseMemberCountCard(s, item, ref countCardUseIds);
+                    var counted = s.TakeGoods ? UseMemberCountCard(s, item, ref countCardUseIds) : null;
                     if (counted != null)
                     {
                         return counted;
@@ -271,7 +272,7 @@ namespace Luck.Garvetra.Application
                     {
                         detail.Point = detail.PointPercent == 0.00M ? realMoney * s.Level.PointPercent : detail.PointPercent * item.Number;
                     }
-                    if (item.GoodsType == (int)OrderDetailGoodsTypeEnum.Ordinary && s.TakeStock)
+                    if (item.GoodsType == (int)OrderDetailGoodsTypeEnum.Ordinary && s.TakeGoods)
                     {
                         var stocked = TakeGoodsStock(model, item, checkStock);
                         if (stocked != null)
@@ -600,35 +601,31 @@ namespace Luck.Garvetra.Application
         }
 
         /// <summary>
-        /// The coupons the bill uses: each must be the member's (or unowned), not handed on, in
-        /// date, not deleted, a voucher (1) or a discount coupon (2) within its threshold, its
-        /// goods and its use limit. A discount coupon is used up; a voucher loses the amount used
-        /// and stays usable while quota is left if it may be used many times.
+        /// The checks of the coupons a bill names: each must be the member's (or unowned), not
+        /// handed on, in date, not deleted, a voucher (1) or a discount coupon (2) within its
+        /// threshold, its goods and its use limit. Hands back their send logs and coupons.
         /// </summary>
-        private ToResultJson UseConsumeConpons(ConsumeSave s, List<OrderUseConponDto> conpons)
+        private ToResultJson CheckConsumeConpons(OrderLog model, MemCard member, List<OrderDetail> details, bool isOnline, List<OrderUseConponDto> conpons,
+            out List<ConponSendLog> sendLogs, out List<ConponInfo> infos)
         {
-            if (conpons == null || !conpons.Any())
-            {
-                return null;
-            }
-            var model = s.Order;
-            var member = s.Member;
+            sendLogs = null;
+            infos = null;
             if (SysArguments.IsAllowUseManyConpon == 0 && conpons.Count > 1)
             {
                 return new ToResultJson(0, "300139");
             }
             var sendIds = conpons.Select(p => p.ConponSendId).ToList();
             var memberId = model.MemID;
-            var sendLogs = _ConponSendLogRepository.Get(p => p.CompID == _WorkContext.CompID && sendIds.Contains(p.Id)
+            sendLogs = _ConponSendLogRepository.Get(p => p.CompID == _WorkContext.CompID && sendIds.Contains(p.Id)
                 && (p.MemID == "0" || p.MemID == memberId) && p.IsTransferred == 0, null, false).ToList();
             foreach (var item in conpons)
             {
                 var sendLog = sendLogs.FirstOrDefault(p => p.Id == item.ConponSendId);
-                if (sendLog == null || (!s.IsOnline && sendLog.State == 1))
+                if (sendLog == null || (!isOnline && sendLog.State == 1))
                 {
                     return new ToResultJson(0, "300140", string.Format("电子优惠券号[{0}]不存在", item.ConponCode));
                 }
-                if (!s.IsOnline && sendLog.Category == 1 && sendLog.Quota < item.CouponAmount)
+                if (!isOnline && sendLog.Category == 1 && sendLog.Quota < item.CouponAmount)
                 {
                     return new ToResultJson(0, "300147", string.Format("电子优惠券号[{0}]可抵扣额度不足", item.ConponCode));
                 }
@@ -647,7 +644,7 @@ namespace Luck.Garvetra.Application
                 return new ToResultJson(0, "300141", string.Format("电子优惠券号[{0}]不在有效期内", sendLogs.Where(p => p.OutDate < currentDate).Select(p => p.ConponCode).ToList().ListToString("，")));
             }
             var conponIds = sendLogs.Select(p => p.ConponID).Distinct().ToList();
-            var infos = _ConponInfoRepository.Get(p => p.CompID == _WorkContext.CompID && conponIds.Contains(p.Id), null, false).ToList();
+            infos = _ConponInfoRepository.Get(p => p.CompID == _WorkContext.CompID && conponIds.Contains(p.Id), null, false).ToList();
             if (infos.Count != conponIds.Count || infos.Any(p => p.IsDelete == 1))
             {
                 return new ToResultJson(0, "300146", string.Format("电子优惠券[{0}]可用状态异常", infos.Where(p => p.IsDelete == 1).Select(p => p.Title).ToList().ListToString("，")));
@@ -674,9 +671,9 @@ namespace Luck.Garvetra.Application
                         return new ToResultJson(0, "300145", string.Format("电子优惠券[{0}]超出限用张数", conpon.Title));
                     }
                 }
-                if (s.Details.Any())
+                if (details.Any())
                 {
-                    var goodsMoney = s.Details.Where(p => conpon.LimitGoodsWay == 1
+                    var goodsMoney = details.Where(p => conpon.LimitGoodsWay == 1
                         || (conpon.LimitGoodsWay == 2 && (conpon.LimitGoods ?? "").Contains(p.GoodsID))
                         || (conpon.LimitGoodsWay == 3 && !(conpon.LimitGoods ?? "").Contains(p.GoodsID))).ToList();
                     if (!goodsMoney.Any())
@@ -688,6 +685,28 @@ namespace Luck.Garvetra.Application
                         return new ToResultJson(0, "300143", string.Format("电子优惠券[{0}]不满足使用门槛", conpon.Title));
                     }
                 }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The coupons the bill uses, once checked: a discount coupon is used up; a voucher loses
+        /// the amount used and stays usable while quota is left if it may be used many times.
+        /// </summary>
+        private ToResultJson UseConsumeConpons(ConsumeSave s, List<OrderUseConponDto> conpons)
+        {
+            if (conpons == null || !conpons.Any())
+            {
+                return null;
+            }
+            var model = s.Order;
+            var member = s.Member;
+            List<ConponSendLog> sendLogs;
+            List<ConponInfo> infos;
+            var refused = CheckConsumeConpons(model, member, s.Details, s.IsOnline, conpons, out sendLogs, out infos);
+            if (refused != null)
+            {
+                return refused;
             }
 
             foreach (var item in conpons)
@@ -907,10 +926,10 @@ namespace Luck.Garvetra.Application
         /// (IsResting 0) with its lines and nothing taken from the member; the answer carries its
         /// id and bill code for the payment to name.
         /// </summary>
-        private ToResultJson EndUnpaidConsumeSave(ConsumeSave s)
+        private ToResultJson EndUnpaidConsumeSave(ConsumeSave s, int isResting = OrderLog.IsRestingEnum.挂单)
         {
             var model = s.Order;
-            model.IsResting = OrderLog.IsRestingEnum.挂单;
+            model.IsResting = isResting;
             model.Status = (int)OrderStatusEnum.Unpaid;
             if (s.Resting != null)
             {

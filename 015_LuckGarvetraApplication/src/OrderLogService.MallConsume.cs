@@ -181,7 +181,7 @@ namespace Luck.Garvetra.Application
             {
                 s.Order.OpenID = openId;
             }
-            s.TakeStock = !unpaid;
+            s.TakeGoods = !unpaid;
             var countCardUseIds = new List<string>();
             refused = AddConsumeDetails(s, details, ref countCardUseIds, false);
             ReleaseCountCards(countCardUseIds);
