@@ -166,7 +166,7 @@ namespace Luck.Garvetra.Application
                             data.CustomerName = model.CustomerName;
                             data.Mobile = model.Mobile;
                             data.ShopName = ShopInfoService.GetByID(model.ShopID).ShopName;
-                            ErrorMessage rt = msgTemplateService.GetWaChartNew(data, "YYCGTZ", memModel, model.OpenID, wx.Token, wx.TempCode, null);
+                            ErrorMessage rt = msgTemplateService.GetWaChartNew(data, "YYCGTZ", memModel == null ? null : (MemCard)new MemCard().InjectFrom(memModel), model.OpenID, wx.Token, wx.TempCode, null);
                             if (rt.errcode != 0)
                             {
                                 // Only the plain template's error is returned to the caller.
