@@ -22,6 +22,7 @@ namespace LocalServers
         static partial void RegisterProjectServices()
         {
             Local["managecenter"] = ManageCenter.Handle;
+            ManageCenter.Init();
         }
     }
 
@@ -29,11 +30,14 @@ namespace LocalServers
     {
         static readonly object Gate = new object();
 
-        // The texts of the refusals' codes, as the API's start loads them (I18n: Lan\ under the
-        // application path a web host gives, here this domain's base, the API's folder). Under Mono
-        // the first use of System.Web puts the web configuration in place of this domain's (the
-        // API's Web.config), so that is read first and put back (as the tests' TestSettings does).
-        static ManageCenter()
+        /// <summary>
+        /// At the start: the texts of the refusals' codes, as the API's start loads them (I18n: Lan\
+        /// under the application path a web host gives, here this domain's base, the API's folder).
+        /// Under Mono the first use of System.Web (here, or later in any stand-in) puts the web
+        /// configuration in place of this domain's, the API's Web.config, which the project's classes
+        /// read on every call; so that is read first and put back (as the tests' TestSettings does).
+        /// </summary>
+        public static void Init()
         {
             System.Configuration.ConfigurationManager.GetSection("appSettings");
             var field = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
