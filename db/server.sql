@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214014919 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214020910 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -399,8 +399,23 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_wxmall_prepayment_log` (
   `Detail` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `base_category_template` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `temp_key` text NULL,
+  `temp_name` varchar(255) NULL,
+  `sort` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `category_template_custom_filed` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `temp_key` text NULL,
+  `wild_card` varchar(255) NULL,
+  `type` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `im531_Order` (
   `id` int NOT NULL AUTO_INCREMENT,
+  `status` varchar(255) NULL,
   `OrderName` varchar(255) NULL,
   `Client` int NULL,
   `ClientName` varchar(255) NULL,
@@ -421,6 +436,15 @@ CREATE TABLE IF NOT EXISTS `im531_Order` (
   `IsFirst` tinyint unsigned NULL,
   `RegionId` int NULL,
   PRIMARY KEY (`id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `ipaddress` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Province` varchar(255) NULL,
+  `City` varchar(255) NULL,
+  `Address` text NULL,
+  `Operator` varchar(255) NULL,
+  `IpIntStart` bigint NULL,
+  PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `OnlinePayTodoOrderLog` (
   `Id` int NOT NULL AUTO_INCREMENT,
@@ -462,6 +486,7 @@ CREATE TABLE IF NOT EXISTS `SmsOnlinePayLog` (
   `Number` int NULL,
   `BillCode` varchar(255) NULL,
   `PayAccount` varchar(255) NULL,
+  `Status` tinyint unsigned NULL,
   `KefuID` int NULL,
   `KefuName` varchar(255) NULL,
   `CreateTime` bigint NULL,
@@ -627,6 +652,7 @@ CREATE TABLE IF NOT EXISTS `sys_user` (
   `UserName` varchar(255) NULL,
   `Avatar` varchar(255) NULL,
   `WeChatCode` varchar(255) NULL,
+  `WeChatQrCode` varchar(255) NULL,
   `NickName` varchar(255) NULL,
   `DingDingCode` varchar(255) NULL,
   `IsWelrelixKefu` int NULL,
@@ -634,6 +660,15 @@ CREATE TABLE IF NOT EXISTS `sys_user` (
   `IsDelete` int NULL,
   `UserAccount` varchar(255) NULL,
   `UserPwd` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- the common dictionary (WelrelixCommonWriteConnStr) CompService reads the authorising companies of the
+-- official-account platforms from (label WelrelixMemCloudCompID / MemjiujiuCompID)
+CREATE TABLE IF NOT EXISTS `system_dict_data` (
+  `id` bigint NOT NULL AUTO_INCREMENT,
+  `value` varchar(100) NULL,
+  `label` varchar(100) NULL,
+  `status` tinyint NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_comp_marketingsms_log` (
@@ -944,6 +979,7 @@ CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
   `UserAccount` varchar(255) NULL,
   `UserName` varchar(255) NULL,
   `Remark` text NULL,
+  `Status` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue` (
@@ -1145,6 +1181,8 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_version_cashier_menu` (
   `LightIcon` varchar(255) NULL,
   `Permissions` varchar(255) NULL,
   `MenuSort` int NULL,
+  `VersionId` int NOT NULL DEFAULT 0,
+  `IsEnable` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_version_datainfo` (
@@ -1174,15 +1212,6 @@ CREATE TABLE IF NOT EXISTS `tbl_wxserviceplatfrom_order_log` (
   `OrderId` varchar(255) NULL,
   `EventId` int NULL,
   PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
--- the common dictionary (WelrelixCommonWriteConnStr) CompService reads the authorising companies of the
--- official-account platforms from (label WelrelixMemCloudCompID / MemjiujiuCompID)
-CREATE TABLE IF NOT EXISTS `system_dict_data` (
-  `id` bigint NOT NULL AUTO_INCREMENT,
-  `label` varchar(100) NULL,
-  `value` varchar(100) NULL,
-  `status` tinyint NOT NULL DEFAULT 0,
-  PRIMARY KEY (`id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- The queue write of AppSMSService.SendSmsSame2016/2023 (023), which the verification-code texts go
 -- through: one SmsTimed row, the numbers comma-joined, waiting (State as given: 2) for the gateway.
