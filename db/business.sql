@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214020910 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214021039 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -4904,6 +4904,25 @@ CREATE TABLE IF NOT EXISTS `tbl_tagprint_detail_user` (
   `shop_id` varchar(255) NULL,
   `create_uid` varchar(255) NULL,
   `tagid` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `Area` varchar(255) NULL,
+  `ActionType` int NULL,
+  `OldValue` text NULL,
+  `NewValue` text NULL,
+  `IpAddress` text NULL,
+  `CreateTime` bigint NULL,
+  `CompID` int NULL,
+  `ShopID` varchar(255) NULL,
+  `ShopName` varchar(255) NULL,
+  `UserID` varchar(255) NULL,
+  `UserAccount` varchar(255) NULL,
+  `UserName` varchar(255) NULL,
+  `Remark` text NULL,
+  `Status` tinyint unsigned NULL,
+  `ConnectionString` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- the shift-turnover row ChainInitService writes for a new company's administrator

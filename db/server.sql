@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214020910 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214021039 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -964,24 +964,6 @@ CREATE TABLE IF NOT EXISTS `OnlinePayTodoOrder` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE OR REPLACE VIEW `tbl_todo_order_info` AS SELECT * FROM `OnlinePayTodoOrder`;
-CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `Area` varchar(255) NULL,
-  `ActionType` int NULL,
-  `OldValue` text NULL,
-  `NewValue` text NULL,
-  `IpAddress` text NULL,
-  `CreateTime` bigint NULL,
-  `CompID` int NULL,
-  `ShopID` varchar(255) NULL,
-  `ShopName` varchar(255) NULL,
-  `UserID` varchar(255) NULL,
-  `UserAccount` varchar(255) NULL,
-  `UserName` varchar(255) NULL,
-  `Remark` text NULL,
-  `Status` int NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Permissions` varchar(255) NULL,
