@@ -196,7 +196,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 // The service fills total through ref with the full match count, so the caller can
                 // work out the page count, for example 45 rows at 20 per page gives 3 pages.
-                var list = service.StaffGoodsDetailPageList(curIndex, curSize, ref total, searchParams);
+                var list = service.StaffGoodsDetailPageList(curIndex, curSize, out total, searchParams);
 
                
                  SumOrderGoodsDto info = null;
@@ -372,7 +372,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 var staffCommissionStatisticsService = new StaffCommissionStatisticsService(_WorkContext);
 
-                var dic = staffCommissionStatisticsService.StaffCommissionReport(shopId, STime, ETime, staffId, staffType, index, size, ref total);
+                var dic = staffCommissionStatisticsService.StaffCommissionReport(shopId, STime, ETime, staffId, staffType, index, size, out total);
                 return new ToResultJson() { Status = 1, Code = "000000", Message = "操作成功", Data = new { total, dic } };
             }
             catch (Exception ex)
@@ -572,7 +572,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 // Unlike StaffCommissionReport, the time strings go to the service unparsed, and
                 // there is no default to today here.
-                var dic = new StaffCommissionStatisticsService(_WorkContext).StaffCommissionDetailReport(shopId, startCreateTime, endCreateTime, staffId, orderCode, staffType, index, size, ref total);
+                var dic = new StaffCommissionStatisticsService(_WorkContext).StaffCommissionDetailReport(shopId, startCreateTime, endCreateTime, staffId, orderCode, staffType, index, size, out total);
                 decimal commissionNum = 0;
                 // The commission sum is a separate query, run only for a non-empty first page. On
                 // other pages commissionNum stays 0, so callers should keep the page-1 value.
