@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214021626 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214022013 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -731,7 +731,6 @@ CREATE TABLE IF NOT EXISTS `tbl_chowline_order` (
   `CompID` int NOT NULL DEFAULT 0,
   `Status` int NOT NULL DEFAULT 0,
   `OpenID` longtext NULL,
-  `OrderId` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_clockstoprecordlog` (
@@ -776,7 +775,6 @@ CREATE TABLE IF NOT EXISTS `tbl_combo` (
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `SellingPriceType` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_combo_detail` (
@@ -928,7 +926,6 @@ CREATE TABLE IF NOT EXISTS `tbl_count_combo` (
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `Images` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_count_combo_detail` (
@@ -949,8 +946,6 @@ CREATE TABLE IF NOT EXISTS `tbl_custom_field_value` (
   `CustomType` int NOT NULL DEFAULT 0,
   `ModelID` longtext NULL,
   `ModelValue` longtext NULL,
-  `FieldId` varchar(255) NULL,
-  `FieldValue` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_custom_fields` (
@@ -1217,8 +1212,6 @@ CREATE TABLE IF NOT EXISTS `tbl_goods_class` (
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `SalesNum` decimal(18,2) NULL,
-  `ConsumeAmount` decimal(18,2) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_goods_class_shelves` (
@@ -1565,7 +1558,6 @@ CREATE TABLE IF NOT EXISTS `tbl_marketing_game_log` (
   `IsWinning` tinyint unsigned NOT NULL DEFAULT 0,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `GameLogID` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_marketing_game_memnum` (
@@ -2513,6 +2505,7 @@ CREATE TABLE IF NOT EXISTS `tbl_order_detail` (
   `WriteOffUid` longtext NULL,
   `CreateUid` longtext NULL,
   `CompID` int NOT NULL DEFAULT 0,
+  `CardMoney` decimal(18,2) NULL,
   PRIMARY KEY (`Id`, `CreateTime`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_order_detail_goodsflavor` (
@@ -2551,6 +2544,8 @@ CREATE TABLE IF NOT EXISTS `tbl_order_goodstime_detail` (
   `Staff` longtext NULL,
   `StartTime` bigint NOT NULL DEFAULT 0,
   `OrderCode` varchar(255) NULL,
+  `CouponAmount` decimal(18,2) NULL,
+  `DiscountAmount` decimal(18,2) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_order_goodstime_pricetime` (
@@ -3384,6 +3379,7 @@ CREATE TABLE IF NOT EXISTS `tbl_shop` (
   `ClassID` varchar(255) NULL,
   `ShopID` varchar(255) NULL,
   `IndustryId` varchar(255) NULL,
+  `ConsumeShopId` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_shop_print_template` (
