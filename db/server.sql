@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214022400 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214022431 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -1207,5 +1207,26 @@ BEGIN
     `Content`, `State`, `CompID`, `ShopID`, `SendTime`, `CreateTime`, `TryCount`, `MsgType`, `ErrorMsg`, `uCompID`, `uShopID`, `uStoreID`)
   VALUES (SmsNumber, Gallery_10086, Gallery_10010, Gallery_10000, SmsCount, Mobile, MobileCount,
     Content, State, CompID, ShopID, SendTime, CreateTime, 0, 0, '', ucompID, ushopID, uStoreID);
+END$$
+DELIMITER ;
+-- The paged reads of the SMS queue and history (SmsService, 024): Fields of Table (a table or a derived
+-- one), WhereString applied, one page (PageIndex from 1) in the order of SortField, descending unless
+-- OrderType is 0, and the rows in all in doCount. CP_Page2 is the same under its parameter names.
+DELIMITER $$
+CREATE OR REPLACE PROCEDURE `QueryDataByPaging`(IN `Table` text, IN Fields text, IN SortField varchar(255), IN PageIndex int,
+  IN PageSize int, OUT doCount int, IN OrderType int, IN WhereString text)
+BEGIN
+  SET @luck_where = IF(IFNULL(WhereString, '') = '', '', CONCAT(' WHERE ', WhereString));
+  SET @luck_sql = CONCAT('SELECT COUNT(*) INTO @luck_total FROM ', `Table`, @luck_where);
+  PREPARE luck_page FROM @luck_sql; EXECUTE luck_page; DEALLOCATE PREPARE luck_page;
+  SET doCount = @luck_total;
+  SET @luck_sql = CONCAT('SELECT ', Fields, ' FROM ', `Table`, @luck_where, ' ORDER BY ', SortField, IF(OrderType <> 0, ' DESC', ' ASC'),
+    ' LIMIT ', GREATEST(PageIndex - 1, 0) * PageSize, ',', PageSize);
+  PREPARE luck_page FROM @luck_sql; EXECUTE luck_page; DEALLOCATE PREPARE luck_page;
+END$$
+CREATE OR REPLACE PROCEDURE `CP_Page2`(IN tblName varchar(255), IN strGetFields text, IN OrderfldName varchar(255), IN PageIndex int,
+  IN PageSize int, OUT doCount int, IN OrderType int, IN strWhere text)
+BEGIN
+  CALL QueryDataByPaging(tblName, strGetFields, OrderfldName, PageIndex, PageSize, doCount, OrderType, strWhere);
 END$$
 DELIMITER ;
