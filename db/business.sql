@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214022431 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214022649 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -14,8 +14,8 @@ CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `IsDefault` int NOT NULL DEFAULT 0,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `AreaCode` longtext NULL,
-  `Lng` decimal(18,2) NOT NULL DEFAULT 0,
-  `Lat` decimal(18,2) NOT NULL DEFAULT 0,
+  `Lng` decimal(18,6) NOT NULL DEFAULT 0,
+  `Lat` decimal(18,6) NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `mp_delaydelivery_log` (
@@ -223,8 +223,8 @@ CREATE TABLE IF NOT EXISTS `mp_mall_order_receiving_way` (
   `CityExpressEndTime` bigint NOT NULL DEFAULT 0,
   `WriteOffStartTime` bigint NOT NULL DEFAULT 0,
   `WriteOffEndTime` bigint NOT NULL DEFAULT 0,
-  `Lng` decimal(18,2) NOT NULL DEFAULT 0,
-  `Lat` decimal(18,2) NOT NULL DEFAULT 0,
+  `Lng` decimal(18,6) NOT NULL DEFAULT 0,
+  `Lat` decimal(18,6) NOT NULL DEFAULT 0,
   `AreaCode` longtext NULL,
   `DeliveryCode` longtext NULL,
   PRIMARY KEY (`Id`)
@@ -3354,8 +3354,8 @@ CREATE TABLE IF NOT EXISTS `tbl_shop` (
   `ShopCity` longtext NULL,
   `ShopArea` longtext NULL,
   `Address` longtext NULL,
-  `Lng` decimal(18,2) NOT NULL DEFAULT 0,
-  `Lat` decimal(18,2) NOT NULL DEFAULT 0,
+  `Lng` decimal(18,6) NOT NULL DEFAULT 0,
+  `Lat` decimal(18,6) NOT NULL DEFAULT 0,
   `LinkMan` longtext NULL,
   `LinkMobile` longtext NULL,
   `MessageNumber` int NOT NULL DEFAULT 0,
@@ -4976,3 +4976,11 @@ CREATE TABLE IF NOT EXISTS `user_shift_turnover_statistics` (
   `MemberDelayDetail` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- The distance the code's SQL computes between two points (ShopInfoService: the shops nearest a member
+-- first; CompService.GetNearbyCompShop): from (lng1, lat1) to (lng2, lat2), on the sphere and in the unit
+-- of ShopInfoService.getDistanceNone, its own computation of it (tenths of a metre).
+DELIMITER $$
+CREATE OR REPLACE FUNCTION `getDistance`(lng1 double, lat1 double, lng2 double, lat2 double) RETURNS double DETERMINISTIC
+RETURN ROUND(2 * ASIN(SQRT(POW(SIN(RADIANS(lat1 - lat2) / 2), 2)
+  + COS(RADIANS(lat1)) * COS(RADIANS(lat2)) * POW(SIN(RADIANS(lng1 - lng2) / 2), 2))) * 6378.137 * 10000)$$
+DELIMITER ;

@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214022431 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214022649 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -270,8 +270,8 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log` (
 CREATE TABLE IF NOT EXISTS `tbl_v8_comp_mp_info` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `CompID` int NOT NULL DEFAULT 0,
-  `longitude` decimal(18,2) NOT NULL DEFAULT 0,
-  `latitude` decimal(18,2) NOT NULL DEFAULT 0,
+  `longitude` decimal(18,6) NOT NULL DEFAULT 0,
+  `latitude` decimal(18,6) NOT NULL DEFAULT 0,
   `CompImage` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `AppID` longtext NULL,
@@ -1229,4 +1229,12 @@ CREATE OR REPLACE PROCEDURE `CP_Page2`(IN tblName varchar(255), IN strGetFields 
 BEGIN
   CALL QueryDataByPaging(tblName, strGetFields, OrderfldName, PageIndex, PageSize, doCount, OrderType, strWhere);
 END$$
+DELIMITER ;
+-- The distance the code's SQL computes between two points (ShopInfoService: the shops nearest a member
+-- first; CompService.GetNearbyCompShop): from (lng1, lat1) to (lng2, lat2), on the sphere and in the unit
+-- of ShopInfoService.getDistanceNone, its own computation of it (tenths of a metre).
+DELIMITER $$
+CREATE OR REPLACE FUNCTION `getDistance`(lng1 double, lat1 double, lng2 double, lat2 double) RETURNS double DETERMINISTIC
+RETURN ROUND(2 * ASIN(SQRT(POW(SIN(RADIANS(lat1 - lat2) / 2), 2)
+  + COS(RADIANS(lat1)) * COS(RADIANS(lat2)) * POW(SIN(RADIANS(lng1 - lng2) / 2), 2))) * 6378.137 * 10000)$$
 DELIMITER ;
