@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214014919 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214022649 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -245,7 +245,7 @@ CREATE TABLE IF NOT EXISTS `tbl_quickpaylog` (
   `FeeRate` longtext NULL,
   `PayMode` int NOT NULL DEFAULT 0,
   `OperateType` int NOT NULL DEFAULT 0,
-  `QuickPayLogID` varchar(255) NULL,
+  `DescInfo` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_soft_value_added_module` (
@@ -270,8 +270,8 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue_log` (
 CREATE TABLE IF NOT EXISTS `tbl_v8_comp_mp_info` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `CompID` int NOT NULL DEFAULT 0,
-  `longitude` decimal(18,2) NOT NULL DEFAULT 0,
-  `latitude` decimal(18,2) NOT NULL DEFAULT 0,
+  `longitude` decimal(18,6) NOT NULL DEFAULT 0,
+  `latitude` decimal(18,6) NOT NULL DEFAULT 0,
   `CompImage` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `AppID` longtext NULL,
@@ -399,8 +399,23 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_wxmall_prepayment_log` (
   `Detail` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `base_category_template` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `temp_key` text NULL,
+  `temp_name` varchar(255) NULL,
+  `sort` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `category_template_custom_filed` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `temp_key` text NULL,
+  `wild_card` varchar(255) NULL,
+  `type` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `im531_Order` (
   `id` int NOT NULL AUTO_INCREMENT,
+  `status` varchar(255) NULL,
   `OrderName` varchar(255) NULL,
   `Client` int NULL,
   `ClientName` varchar(255) NULL,
@@ -421,6 +436,15 @@ CREATE TABLE IF NOT EXISTS `im531_Order` (
   `IsFirst` tinyint unsigned NULL,
   `RegionId` int NULL,
   PRIMARY KEY (`id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `ipaddress` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `Province` varchar(255) NULL,
+  `City` varchar(255) NULL,
+  `Address` text NULL,
+  `Operator` varchar(255) NULL,
+  `IpIntStart` bigint NULL,
+  PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `OnlinePayTodoOrderLog` (
   `Id` int NOT NULL AUTO_INCREMENT,
@@ -462,6 +486,7 @@ CREATE TABLE IF NOT EXISTS `SmsOnlinePayLog` (
   `Number` int NULL,
   `BillCode` varchar(255) NULL,
   `PayAccount` varchar(255) NULL,
+  `Status` tinyint unsigned NULL,
   `KefuID` int NULL,
   `KefuName` varchar(255) NULL,
   `CreateTime` bigint NULL,
@@ -627,6 +652,7 @@ CREATE TABLE IF NOT EXISTS `sys_user` (
   `UserName` varchar(255) NULL,
   `Avatar` varchar(255) NULL,
   `WeChatCode` varchar(255) NULL,
+  `WeChatQrCode` varchar(255) NULL,
   `NickName` varchar(255) NULL,
   `DingDingCode` varchar(255) NULL,
   `IsWelrelixKefu` int NULL,
@@ -634,6 +660,15 @@ CREATE TABLE IF NOT EXISTS `sys_user` (
   `IsDelete` int NULL,
   `UserAccount` varchar(255) NULL,
   `UserPwd` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- the common dictionary (WelrelixCommonWriteConnStr) CompService reads the authorising companies of the
+-- official-account platforms from (label WelrelixMemCloudCompID / MemjiujiuCompID)
+CREATE TABLE IF NOT EXISTS `system_dict_data` (
+  `id` bigint NOT NULL AUTO_INCREMENT,
+  `value` varchar(100) NULL,
+  `label` varchar(100) NULL,
+  `status` tinyint NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_comp_marketingsms_log` (
@@ -929,23 +964,6 @@ CREATE TABLE IF NOT EXISTS `OnlinePayTodoOrder` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE OR REPLACE VIEW `tbl_todo_order_info` AS SELECT * FROM `OnlinePayTodoOrder`;
-CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `Area` varchar(255) NULL,
-  `ActionType` int NULL,
-  `OldValue` text NULL,
-  `NewValue` text NULL,
-  `IpAddress` text NULL,
-  `CreateTime` bigint NULL,
-  `CompID` int NULL,
-  `ShopID` varchar(255) NULL,
-  `ShopName` varchar(255) NULL,
-  `UserID` varchar(255) NULL,
-  `UserAccount` varchar(255) NULL,
-  `UserName` varchar(255) NULL,
-  `Remark` text NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_addedvalue` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Permissions` varchar(255) NULL,
@@ -1145,6 +1163,8 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_version_cashier_menu` (
   `LightIcon` varchar(255) NULL,
   `Permissions` varchar(255) NULL,
   `MenuSort` int NULL,
+  `VersionId` int NOT NULL DEFAULT 0,
+  `IsEnable` int NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_v8_version_datainfo` (
@@ -1175,15 +1195,6 @@ CREATE TABLE IF NOT EXISTS `tbl_wxserviceplatfrom_order_log` (
   `EventId` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
--- the common dictionary (WelrelixCommonWriteConnStr) CompService reads the authorising companies of the
--- official-account platforms from (label WelrelixMemCloudCompID / MemjiujiuCompID)
-CREATE TABLE IF NOT EXISTS `system_dict_data` (
-  `id` bigint NOT NULL AUTO_INCREMENT,
-  `label` varchar(100) NULL,
-  `value` varchar(100) NULL,
-  `status` tinyint NOT NULL DEFAULT 0,
-  PRIMARY KEY (`id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- The queue write of AppSMSService.SendSmsSame2016/2023 (023), which the verification-code texts go
 -- through: one SmsTimed row, the numbers comma-joined, waiting (State as given: 2) for the gateway.
 DELIMITER $$
@@ -1197,4 +1208,33 @@ BEGIN
   VALUES (SmsNumber, Gallery_10086, Gallery_10010, Gallery_10000, SmsCount, Mobile, MobileCount,
     Content, State, CompID, ShopID, SendTime, CreateTime, 0, 0, '', ucompID, ushopID, uStoreID);
 END$$
+DELIMITER ;
+-- The paged reads of the SMS queue and history (SmsService, 024): Fields of Table (a table or a derived
+-- one), WhereString applied, one page (PageIndex from 1) in the order of SortField, descending unless
+-- OrderType is 0, and the rows in all in doCount. CP_Page2 is the same under its parameter names.
+DELIMITER $$
+CREATE OR REPLACE PROCEDURE `QueryDataByPaging`(IN `Table` text, IN Fields text, IN SortField varchar(255), IN PageIndex int,
+  IN PageSize int, OUT doCount int, IN OrderType int, IN WhereString text)
+BEGIN
+  SET @luck_where = IF(IFNULL(WhereString, '') = '', '', CONCAT(' WHERE ', WhereString));
+  SET @luck_sql = CONCAT('SELECT COUNT(*) INTO @luck_total FROM ', `Table`, @luck_where);
+  PREPARE luck_page FROM @luck_sql; EXECUTE luck_page; DEALLOCATE PREPARE luck_page;
+  SET doCount = @luck_total;
+  SET @luck_sql = CONCAT('SELECT ', Fields, ' FROM ', `Table`, @luck_where, ' ORDER BY ', SortField, IF(OrderType <> 0, ' DESC', ' ASC'),
+    ' LIMIT ', GREATEST(PageIndex - 1, 0) * PageSize, ',', PageSize);
+  PREPARE luck_page FROM @luck_sql; EXECUTE luck_page; DEALLOCATE PREPARE luck_page;
+END$$
+CREATE OR REPLACE PROCEDURE `CP_Page2`(IN tblName varchar(255), IN strGetFields text, IN OrderfldName varchar(255), IN PageIndex int,
+  IN PageSize int, OUT doCount int, IN OrderType int, IN strWhere text)
+BEGIN
+  CALL QueryDataByPaging(tblName, strGetFields, OrderfldName, PageIndex, PageSize, doCount, OrderType, strWhere);
+END$$
+DELIMITER ;
+-- The distance the code's SQL computes between two points (ShopInfoService: the shops nearest a member
+-- first; CompService.GetNearbyCompShop): from (lng1, lat1) to (lng2, lat2), on the sphere and in the unit
+-- of ShopInfoService.getDistanceNone, its own computation of it (tenths of a metre).
+DELIMITER $$
+CREATE OR REPLACE FUNCTION `getDistance`(lng1 double, lat1 double, lng2 double, lat2 double) RETURNS double DETERMINISTIC
+RETURN ROUND(2 * ASIN(SQRT(POW(SIN(RADIANS(lat1 - lat2) / 2), 2)
+  + COS(RADIANS(lat1)) * COS(RADIANS(lat2)) * POW(SIN(RADIANS(lng1 - lng2) / 2), 2))) * 6378.137 * 10000)$$
 DELIMITER ;
