@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214021600 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214022649 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -14,8 +14,8 @@ CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `IsDefault` int NOT NULL DEFAULT 0,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `AreaCode` longtext NULL,
-  `Lng` decimal(18,2) NOT NULL DEFAULT 0,
-  `Lat` decimal(18,2) NOT NULL DEFAULT 0,
+  `Lng` decimal(18,6) NOT NULL DEFAULT 0,
+  `Lat` decimal(18,6) NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `mp_delaydelivery_log` (
@@ -223,8 +223,8 @@ CREATE TABLE IF NOT EXISTS `mp_mall_order_receiving_way` (
   `CityExpressEndTime` bigint NOT NULL DEFAULT 0,
   `WriteOffStartTime` bigint NOT NULL DEFAULT 0,
   `WriteOffEndTime` bigint NOT NULL DEFAULT 0,
-  `Lng` decimal(18,2) NOT NULL DEFAULT 0,
-  `Lat` decimal(18,2) NOT NULL DEFAULT 0,
+  `Lng` decimal(18,6) NOT NULL DEFAULT 0,
+  `Lat` decimal(18,6) NOT NULL DEFAULT 0,
   `AreaCode` longtext NULL,
   `DeliveryCode` longtext NULL,
   PRIMARY KEY (`Id`)
@@ -731,7 +731,6 @@ CREATE TABLE IF NOT EXISTS `tbl_chowline_order` (
   `CompID` int NOT NULL DEFAULT 0,
   `Status` int NOT NULL DEFAULT 0,
   `OpenID` longtext NULL,
-  `OrderId` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_clockstoprecordlog` (
@@ -776,7 +775,6 @@ CREATE TABLE IF NOT EXISTS `tbl_combo` (
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `SellingPriceType` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_combo_detail` (
@@ -928,7 +926,6 @@ CREATE TABLE IF NOT EXISTS `tbl_count_combo` (
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `Images` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_count_combo_detail` (
@@ -949,8 +946,6 @@ CREATE TABLE IF NOT EXISTS `tbl_custom_field_value` (
   `CustomType` int NOT NULL DEFAULT 0,
   `ModelID` longtext NULL,
   `ModelValue` longtext NULL,
-  `FieldId` varchar(255) NULL,
-  `FieldValue` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_custom_fields` (
@@ -1217,8 +1212,6 @@ CREATE TABLE IF NOT EXISTS `tbl_goods_class` (
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `SalesNum` decimal(18,2) NULL,
-  `ConsumeAmount` decimal(18,2) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_goods_class_shelves` (
@@ -1565,7 +1558,6 @@ CREATE TABLE IF NOT EXISTS `tbl_marketing_game_log` (
   `IsWinning` tinyint unsigned NOT NULL DEFAULT 0,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
-  `GameLogID` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_marketing_game_memnum` (
@@ -2513,6 +2505,7 @@ CREATE TABLE IF NOT EXISTS `tbl_order_detail` (
   `WriteOffUid` longtext NULL,
   `CreateUid` longtext NULL,
   `CompID` int NOT NULL DEFAULT 0,
+  `CardMoney` decimal(18,2) NULL,
   PRIMARY KEY (`Id`, `CreateTime`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_order_detail_goodsflavor` (
@@ -2551,6 +2544,8 @@ CREATE TABLE IF NOT EXISTS `tbl_order_goodstime_detail` (
   `Staff` longtext NULL,
   `StartTime` bigint NOT NULL DEFAULT 0,
   `OrderCode` varchar(255) NULL,
+  `CouponAmount` decimal(18,2) NULL,
+  `DiscountAmount` decimal(18,2) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_order_goodstime_pricetime` (
@@ -3359,8 +3354,8 @@ CREATE TABLE IF NOT EXISTS `tbl_shop` (
   `ShopCity` longtext NULL,
   `ShopArea` longtext NULL,
   `Address` longtext NULL,
-  `Lng` decimal(18,2) NOT NULL DEFAULT 0,
-  `Lat` decimal(18,2) NOT NULL DEFAULT 0,
+  `Lng` decimal(18,6) NOT NULL DEFAULT 0,
+  `Lat` decimal(18,6) NOT NULL DEFAULT 0,
   `LinkMan` longtext NULL,
   `LinkMobile` longtext NULL,
   `MessageNumber` int NOT NULL DEFAULT 0,
@@ -3394,6 +3389,7 @@ CREATE TABLE IF NOT EXISTS `tbl_shop` (
   `ClassID` varchar(255) NULL,
   `ShopID` varchar(255) NULL,
   `IndustryId` varchar(255) NULL,
+  `ConsumeShopId` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_shop_print_template` (
@@ -4920,6 +4916,25 @@ CREATE TABLE IF NOT EXISTS `tbl_tagprint_detail_user` (
   `tagid` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
+  `Id` varchar(128) NOT NULL DEFAULT '',
+  `Area` varchar(255) NULL,
+  `ActionType` int NULL,
+  `OldValue` text NULL,
+  `NewValue` text NULL,
+  `IpAddress` text NULL,
+  `CreateTime` bigint NULL,
+  `CompID` int NULL,
+  `ShopID` varchar(255) NULL,
+  `ShopName` varchar(255) NULL,
+  `UserID` varchar(255) NULL,
+  `UserAccount` varchar(255) NULL,
+  `UserName` varchar(255) NULL,
+  `Remark` text NULL,
+  `Status` tinyint unsigned NULL,
+  `ConnectionString` varchar(255) NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- the shift-turnover row ChainInitService writes for a new company's administrator
 CREATE TABLE IF NOT EXISTS `user_shift_turnover_statistics` (
   `Id` varchar(128) NOT NULL DEFAULT '',
@@ -4961,3 +4976,11 @@ CREATE TABLE IF NOT EXISTS `user_shift_turnover_statistics` (
   `MemberDelayDetail` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- The distance the code's SQL computes between two points (ShopInfoService: the shops nearest a member
+-- first; CompService.GetNearbyCompShop): from (lng1, lat1) to (lng2, lat2), on the sphere and in the unit
+-- of ShopInfoService.getDistanceNone, its own computation of it (tenths of a metre).
+DELIMITER $$
+CREATE OR REPLACE FUNCTION `getDistance`(lng1 double, lat1 double, lng2 double, lat2 double) RETURNS double DETERMINISTIC
+RETURN ROUND(2 * ASIN(SQRT(POW(SIN(RADIANS(lat1 - lat2) / 2), 2)
+  + COS(RADIANS(lat1)) * COS(RADIANS(lat2)) * POW(SIN(RADIANS(lng1 - lng2) / 2), 2))) * 6378.137 * 10000)$$
+DELIMITER ;
