@@ -1,0 +1,317 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Luck.Common.Extensions;
+using Luck.Common.Utility;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.DTO;
+using Omu.ValueInjecter;
+
+namespace Luck.Garvetra.Application
+{
+    public partial class OrderLogService
+    {
+        private static readonly string[] ReturnOnlineCodes = { "010", "020", "200", "300" };
+
+        /// <summary>
+        /// 退货付款方式: what a return of a line's quantity gives back, split over the order's
+        /// payments in their shares (the last takes what rounding leaves): the line's paid value
+        /// (after its discount and coupon) for the quantity returned.
+        /// </summary>
+        public ToResultJson GetRefundPayments(ReturnGoodsPayMentDto inputDto)
+        {
+            OrderLog order;
+            OrderDetail source;
+            var refused = FindReturnLine(inputDto.OrderID, inputDto.OrderDetailID, inputDto.GoodsID, inputDto.Number, out order, out source);
+            if (refused != null)
+            {
+                return refused;
+            }
+            decimal value = source.Number == 0 ? 0 : Math.Round((source.TotalMoney - source.DiscountAmount - source.CouponAmount) * inputDto.Number / source.Number, 2);
+            var orderId = order.Id;
+            var payments = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0 && p.PayAmount > 0).ToList();
+            var names = new CustomPaymentTypeService(_WorkContext).AllPaymentList(true);
+            decimal paid = payments.Sum(p => p.PayAmount);
+            var list = new List<OrderRefundPayInputDto>();
+            decimal given = 0;
+            for (int i = 0; i < payments.Count; i++)
+            {
+                decimal share = i == payments.Count - 1 ? value - given : Math.Round(value * payments[i].PayAmount / paid, 2);
+                given += share;
+                var code = payments[i].PaymentCode;
+                list.Add(new OrderRefundPayInputDto
+                {
+                    PaymentCode = code,
+                    PaymentName = names.Where(p => p.PaymentCode == code).Select(p => p.PaymentName).FirstOrDefault() ?? code,
+                    PayAmount = share,
+                    PayContent = payments[i].PayContent
+                });
+            }
+            return new ToResultJson(1, "000000", "", list) { extend = value };
+        }
+
+        /// <summary>
+        /// 退货 (the revoke password asked when the company sets one).
+        /// </summary>
+        public ToResultJson SaveReturnGoodsOrder(ReturnGoodsBillDto inputDto)
+        {
+            return ReturnGoods(inputDto, true);
+        }
+
+        /// <summary>
+        /// A return of a line's quantity: a return order (its own bill code, the sales order's as
+        /// its source) with the line returned and one payment a refund: online ways back through
+        /// the order's channel, balance (002), gift balance (011) and oil accounts (006-008) back to
+        /// the member, points (003) back at the offset rate, other ways only booked. The points the
+        /// quantity earned are taken back, count-card times and stock come back, and the sales line
+        /// can be returned that much less. The refunds must add up to the amount returned.
+        /// </summary>
+        internal ToResultJson ReturnGoods(ReturnGoodsBillDto inputDto, bool checkRevokePwd)
+        {
+            if (checkRevokePwd && SysArguments.IsEnableRevokePwd == 1 && inputDto.RevokePwd != SecureHelper.Decrypt(SysArguments.RevokePwd))
+            {
+                return new ToResultJson(0, "300018");
+            }
+            OrderLog order;
+            OrderDetail source;
+            var refused = FindReturnLine(inputDto.OrderID, inputDto.OrderDetailID, inputDto.GoodsID, inputDto.Number, out order, out source);
+            if (refused != null)
+            {
+                return refused;
+            }
+            var refunds = inputDto.RefundPayments != null && inputDto.RefundPayments.Any()
+                ? inputDto.RefundPayments
+                : new List<OrderRefundPayInputDto> { new OrderRefundPayInputDto { PaymentCode = inputDto.PaymentCode, PayAmount = inputDto.TotalMoney } };
+            if (refunds.Sum(p => p.PayAmount) != inputDto.TotalMoney)
+            {
+                return new ToResultJson(0, "300005");
+            }
+            var memId = order.MemID;
+            var member = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == memId);
+            var account = member == null ? null : _MemberAccountRepository.Single(p => p.CompID == _WorkContext.CompID && p.MemID == memId);
+            if (account == null)
+            {
+                return new ToResultJson(0, "300002");
+            }
+            if (member.CardID == "0000" && refunds.Any(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011"))
+            {
+                return new ToResultJson(0, "300039");
+            }
+
+            var returnOrder = new OrderLog();
+            returnOrder.Create(_WorkContext.User);
+            returnOrder.Id = IdWorker.Current.nextId();
+            returnOrder.CompID = _WorkContext.CompID;
+            returnOrder.BillCode = SingleNumGenerator.AutoGenerateBillCode(returnOrder.Id, BillTypeEnum.OrderLogReturn);
+            returnOrder.SourceBillCode = order.BillCode;
+            returnOrder.OrderType = (int)OrderTypeEnum.ReturnGoods;
+            returnOrder.MemID = order.MemID;
+            returnOrder.ShopID = _WorkContext.ShopID ?? order.ShopID;
+            returnOrder.RoomID = order.RoomID;
+            returnOrder.OpenID = order.OpenID;
+            returnOrder.Source = inputDto.Source;
+            returnOrder.IsResting = OrderLog.IsRestingEnum.无;
+            returnOrder.Status = (int)OrderStatusEnum.Completed;
+            returnOrder.TotalMoney = inputDto.TotalMoney;
+            returnOrder.DiscountMoney = inputDto.TotalMoney;
+            returnOrder.TotalNum = inputDto.Number;
+
+            var orderId = order.Id;
+            var paid = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0).ToList();
+            foreach (var refund in refunds.Where(p => p.PayAmount > 0))
+            {
+                var code = refund.PaymentCode;
+                if (ReturnOnlineCodes.Contains(code) || code == "021")
+                {
+                    var online = paid.FirstOrDefault(p => p.PaymentCode == code && (string.IsNullOrEmpty(refund.PayContent) || p.PayContent == refund.PayContent));
+                    if (online == null)
+                    {
+                        return new ToResultJson(0, "300904");
+                    }
+                    var merchant = new ShopMerchantCodeService(_WorkContext).GetRefundMerchatInfo(online.PayContent);
+                    var channel = Refund(merchant, online.PayContent, Convert.ToInt32(refund.PayAmount * 100).ToString(), online.PaymentCode, online.CreateTime);
+                    if (channel.status != 1)
+                    {
+                        return new ToResultJson(0, "300907", channel.msg);
+                    }
+                    refund.PayContent = online.PayContent;
+                }
+                else if (code == "002" || code == "011" || OilsAccountPayCodes.Contains(code))
+                {
+                    int accountType = code == "011" ? 4 : code == "006" ? 1 : code == "007" ? 2 : code == "008" ? 3 : 0;
+                    UpdateMemberMoney(returnOrder, account, MoneyChangeTypeEnum.Returned, refund.PayAmount, I18n.T("会员退货退还余额"), false, accountType);
+                }
+                else if (code == "003")
+                {
+                    if (SysArguments.PointOffsetCashPrecent == 0.00M)
+                    {
+                        return new ToResultJson(0, "300057");
+                    }
+                    UpdateMemberPoint(returnOrder, account, PointChangeTypeEnum.Returned, CommonUtil.Precision(refund.PayAmount / SysArguments.PointOffsetCashPrecent, SysArguments.PointPrecision), I18n.T("会员退货退还积分"));
+                }
+                var payment = new OrderPayment
+                {
+                    Id = IdWorker.Current.nextId(),
+                    OrderID = returnOrder.Id,
+                    OrderType = returnOrder.OrderType,
+                    OrderTime = returnOrder.CreateTime,
+                    OrderStatus = 0,
+                    PaymentCode = code,
+                    PayAmount = refund.PayAmount,
+                    PayContent = refund.PayContent,
+                    ShopID = returnOrder.ShopID,
+                    MemID = returnOrder.MemID,
+                    CompID = _WorkContext.CompID
+                };
+                payment.Create(_WorkContext.User);
+                _OrderPaymentRepository.Create(payment);
+            }
+
+            var detail = new OrderDetail();
+            detail.InjectFrom(source);
+            detail.Id = IdWorker.Current.nextId();
+            detail.OrderID = returnOrder.Id;
+            detail.OrderCode = returnOrder.BillCode;
+            detail.CreateTime = returnOrder.CreateTime;
+            detail.Number = inputDto.Number;
+            detail.TotalMoney = inputDto.TotalMoney;
+            detail.DiscountAmount = 0;
+            detail.CouponAmount = 0;
+            detail.RefundableQty = 0;
+            detail.Point = source.Number == 0 ? 0 : CommonUtil.Precision(source.Point * inputDto.Number / source.Number, SysArguments.PointPrecision);
+            detail.Profit = source.Number == 0 ? 0 : source.Profit * inputDto.Number / source.Number;
+            _OrderDetailRepository.Create(detail);
+            source.RefundableQty -= inputDto.Number;
+            _OrderDetailRepository.Update(source);
+            returnOrder.TotalPoint = detail.Point;
+            returnOrder.Profit = detail.Profit;
+            if (member.CardID != "0000" && detail.Point > 0)
+            {
+                UpdateMemberPoint(returnOrder, account, PointChangeTypeEnum.Returned, detail.Point * -1, I18n.T("会员退货扣减积分"));
+            }
+
+            if (source.GoodsType == (int)OrderDetailGoodsTypeEnum.CountCard)
+            {
+                var sourceBill = order.BillCode;
+                var goodsId = source.GoodsID;
+                var used = _MemberCountChangeLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.BillCode == sourceBill && p.GoodsID == goodsId && p.ChangeType == (int)CountChangeTypeEnum.GoodsConsume).FirstOrDefault();
+                var countId = used == null ? null : used.CountID;
+                var card = countId == null ? null : _MemberCountCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == countId);
+                if (card != null)
+                {
+                    var back = new MemberCountChangeLog
+                    {
+                        Id = IdWorker.Current.nextId(),
+                        BillCode = returnOrder.BillCode,
+                        MemID = card.MemID,
+                        CountID = card.Id,
+                        GoodsID = card.GoodsID,
+                        ChangeType = (int)CountChangeTypeEnum.ReturnGoods,
+                        ChangeCount = inputDto.Number,
+                        StartCount = card.Number,
+                        EndCount = card.Number,
+                        ChangeInfo = I18n.T("会员退货退还次数"),
+                        ShopID = returnOrder.ShopID
+                    };
+                    if (card.IsLimit == 1)
+                    {
+                        card.Number += inputDto.Number;
+                        back.EndCount = card.Number;
+                        account.RemainingCount += inputDto.Number;
+                        _MemberCountCardRepository.Update(card);
+                    }
+                    back.Create(_WorkContext.User);
+                    _MemberCountChangeLogRepository.Create(back);
+                }
+            }
+            else if (source.GoodsType == (int)OrderDetailGoodsTypeEnum.Ordinary)
+            {
+                var shopId = order.ShopID;
+                var goodsId = source.GoodsID;
+                var specsId = string.IsNullOrWhiteSpace(source.SpecsId) ? null : source.SpecsId;
+                var stock = _GoodsStockRepository.Single(p => p.CompID == _WorkContext.CompID && p.ShopID == shopId && p.GoodsID == goodsId && (specsId == null || p.SpecsId == specsId));
+                if (stock != null)
+                {
+                    var log = new GoodsStockChangeLog
+                    {
+                        Id = IdWorker.Current.nextId(),
+                        BillCode = returnOrder.BillCode,
+                        BatchCode = "0",
+                        ActionType = (int)StockChangeTypeEnum.ReturnGoodsInto,
+                        GoodsID = source.GoodsID,
+                        GoodsCode = source.GoodsCode,
+                        GoodsName = source.GoodsName,
+                        OldQty = stock.StockNum,
+                        ChangeQty = inputDto.Number,
+                        NewQty = stock.StockNum + inputDto.Number,
+                        ShopID = shopId,
+                        ChangeShopID = shopId,
+                        SpecsId = specsId,
+                        Remark = I18n.T("会员退货入库")
+                    };
+                    stock.StockNum = log.NewQty;
+                    log.Create(_WorkContext.User);
+                    _GoodsStockChangeLogRepository.Create(log);
+                    _GoodsStockRepository.Update(stock);
+                }
+            }
+
+            account.TotalBuy -= refunds.Where(p => p.PaymentCode != "003").Sum(p => p.PayAmount);
+            if (account.TotalBuy < 0)
+            {
+                account.TotalBuy = 0;
+            }
+            returnOrder.CurrentMoney = account.Money;
+            returnOrder.CurrentPoint = account.Point;
+            _MemberAccountRepository.Update(account);
+            _OrderLogRepository.Create(returnOrder);
+            int status = _UnitOfWork.Commit() ? 1 : 0;
+            CreateLog(null, returnOrder, ActionsType.Insert, I18n.T("会员退货"), "", (byte)status);
+            if (status != 1)
+            {
+                return new ToResultJson(0, "009902");
+            }
+            new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(returnOrder.Id, returnOrder.BillCode, returnOrder.OrderType, returnOrder.Source);
+            return new ToResultJson(1, "000000")
+            {
+                extend = returnOrder.BillCode,
+                data = inputDto.APIVersionNumber > 0
+                    ? (object)new ConsumeResultDto { OrderID = returnOrder.Id, BillCode = returnOrder.BillCode, OrderType = returnOrder.OrderType, CreateTime = returnOrder.CreateTime, TotalMoney = returnOrder.TotalMoney, Payments = GetCustomOrderPaymentList(returnOrder.Id), APIVersionNumber = inputDto.APIVersionNumber }
+                    : CreateTicketMsg(returnOrder)
+            };
+        }
+
+        /// <summary>
+        /// The sales line a return is of (by its id, else the order's line of that goods with the
+        /// most left to return), refused when the order is unknown or revoked or the quantity is
+        /// more than can still be returned.
+        /// </summary>
+        private ToResultJson FindReturnLine(string orderId, string orderDetailId, string goodsId, decimal number, out OrderLog order, out OrderDetail source)
+        {
+            source = null;
+            order = _OrderLogRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == orderId);
+            if (order == null)
+            {
+                return new ToResultJson(0, "300006");
+            }
+            if (order.RevokeState == 1)
+            {
+                return new ToResultJson(0, "300007");
+            }
+            source = string.IsNullOrWhiteSpace(orderDetailId) ? null
+                : _OrderDetailRepository.Single(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.Id == orderDetailId);
+            if (source == null)
+            {
+                source = _OrderDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.GoodsID == goodsId)
+                    .OrderByDescending(p => p.RefundableQty).FirstOrDefault();
+            }
+            if (source == null || number <= 0 || source.RefundableQty < number)
+            {
+                return new ToResultJson(0, "000001", I18n.T("退货数量超过可退数量"));
+            }
+            return null;
+        }
+    }
+}
