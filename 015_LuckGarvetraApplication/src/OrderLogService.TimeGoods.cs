@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Luck.Common.Extensions;
 using Luck.Common.Log4Net;
+using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 
@@ -156,6 +157,146 @@ namespace Luck.Garvetra.Application
             {
                 LoggerHelper.Error("计时暂停自动恢复保存失败：" + orderId, null);
             }
+        }
+
+        /// <summary>
+        /// 计时暂停: a timed line stops from the time given (its price and the charge so far kept
+        /// with the stop), for the minutes planned, recovering by itself when asked to. A line
+        /// already stopped, or unknown, is refused.
+        /// </summary>
+        public ToResultJson SaveClockStopRecordLog(SaveClockStopRecordLogInputDto inputDto)
+        {
+            OrderGoodsTimeDetail line;
+            var refused = FindTimedLine(inputDto.GoodsTimeDetailID, out line);
+            if (refused != null)
+            {
+                return refused;
+            }
+            var lineId = inputDto.GoodsTimeDetailID;
+            if (_ClockStopRecordLogRepository.Contains(p => p.CompID == _WorkContext.CompID && p.GoodsTimeDetailID == lineId && p.IsOverdue == 0))
+            {
+                return new ToResultJson(0, "350004", I18n.T("计时商品已暂停"));
+            }
+            var orderId = line.OrderID;
+            var order = _OrderLogRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == orderId);
+            int duration;
+            int.TryParse(inputDto.ClockStopDuration, out duration);
+            var stop = new ClockStopRecordLog
+            {
+                Id = long.Parse(IdWorker.Current.nextId()),
+                GoodsTimeDetailID = lineId,
+                StartTime = ParseOrderTime(inputDto.StartTime),
+                EndTime = ParseOrderTime(inputDto.EndTime),
+                Price = inputDto.Price,
+                TotalPrice = inputDto.TotalPrice,
+                CreateTime = DateTime.Now.ToLongValue(),
+                CompID = _WorkContext.CompID,
+                OrderID = orderId,
+                ShopID = order == null ? _WorkContext.ShopID : order.ShopID,
+                RoomID = order == null ? null : order.RoomID,
+                MasterID = _WorkContext.UID,
+                GoodsID = line.GoodsID,
+                ClockStopDuration = duration,
+                IsAutoRecovery = inputDto.IsAutoRecovery == "1" ? 1 : 0,
+                IsOverdue = 0
+            };
+            _ClockStopRecordLogRepository.Create(stop);
+            return _UnitOfWork.Commit() ? new ToResultJson(1, "000000", "", new { stop.Id }) : new ToResultJson(0, "009902");
+        }
+
+        /// <summary>
+        /// 计时暂停延长: the standing stop of a timed line gets the minutes planned (and whether it
+        /// recovers by itself, and its end when given).
+        /// </summary>
+        public ToResultJson ClockStopDelayed(ClockStopDelayedInputDto inputDto)
+        {
+            var stop = GetStandingClockStop(inputDto.GoodsTimeDetailID);
+            if (stop == null)
+            {
+                return new ToResultJson(0, "350004", I18n.T("计时商品未暂停"));
+            }
+            int duration;
+            int.TryParse(inputDto.ClockStopDuration, out duration);
+            stop.ClockStopDuration = duration;
+            if (!string.IsNullOrWhiteSpace(inputDto.IsAutoRecovery))
+            {
+                stop.IsAutoRecovery = inputDto.IsAutoRecovery == "1" ? 1 : 0;
+            }
+            if (!string.IsNullOrWhiteSpace(inputDto.EndTime))
+            {
+                stop.EndTime = ParseOrderTime(inputDto.EndTime);
+            }
+            _ClockStopRecordLogRepository.Update(stop);
+            return _UnitOfWork.Commit() ? new ToResultJson(1, "000000") : new ToResultJson(0, "009902");
+        }
+
+        /// <summary>
+        /// 恢复计时: the standing stop of a timed line ends at the time given; the line is billed
+        /// again from there.
+        /// </summary>
+        public ToResultJson RecoveryClockStop(string goodsTimeDetailID, string endTime)
+        {
+            var stop = GetStandingClockStop(goodsTimeDetailID);
+            if (stop == null)
+            {
+                return new ToResultJson(0, "350004", I18n.T("计时商品未暂停"));
+            }
+            stop.EndTime = ParseOrderTime(endTime);
+            if (stop.EndTime == 0 || stop.EndTime < stop.StartTime)
+            {
+                stop.EndTime = DateTime.Now.ToLongValue();
+            }
+            stop.ClockStopDuration = (int)stop.EndTime.ToDateTimeByLong().Subtract(stop.StartTime.ToDateTimeByLong()).TotalMinutes;
+            stop.IsOverdue = 1;
+            _ClockStopRecordLogRepository.Update(stop);
+            return _UnitOfWork.Commit() ? new ToResultJson(1, "000000") : new ToResultJson(0, "009902");
+        }
+
+        /// <summary>
+        /// The stop state of a timed line: 2 while it stands stopped (with its planned end), 1 once
+        /// it has been stopped, 0 never; the minutes it stood stopped; and its charge so far.
+        /// </summary>
+        public ClockStopInfoDto GetClockStopRecordLog(string goodsTimeDetailID)
+        {
+            var info = new ClockStopInfoDto { ClockStopEndTime = "" };
+            OrderGoodsTimeDetail line;
+            if (FindTimedLine(goodsTimeDetailID, out line) != null)
+            {
+                return info;
+            }
+            var stops = _ClockStopRecordLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.GoodsTimeDetailID == goodsTimeDetailID).OrderBy(p => p.StartTime).ToList();
+            var standing = stops.FirstOrDefault(p => p.IsOverdue == 0);
+            long now = line.EndTime > 0 ? line.EndTime : DateTime.Now.ToLongValue();
+            info.ClockStopState = standing != null ? 2 : stops.Any() ? 1 : 0;
+            info.ClockStopDuration = stops.Sum(p => (int)((p.EndTime > 0 ? p.EndTime : now).ToDateTimeByLong().Subtract(p.StartTime.ToDateTimeByLong()).TotalMinutes));
+            if (standing != null)
+            {
+                info.IsAutoRecovery = standing.IsAutoRecovery;
+                info.ClockStopEndTime = standing.StartTime.ToDateTimeByLong().AddMinutes(standing.ClockStopDuration).ToString("yyyy-MM-dd HH:mm:ss");
+            }
+            var goodsId = line.GoodsID;
+            var rules = _GoodsTimeRuleRepository.Get(p => p.CompID == _WorkContext.CompID && p.GoodsID == goodsId);
+            var rule = rules.FirstOrDefault(p => p.ShopID == _WorkContext.ShopID) ?? rules.FirstOrDefault();
+            info.timeMoney = CalculateClockStopTimeGoodsTimingAmount(line.Id, line.StartTime, now, rule, stops);
+            return info;
+        }
+
+        private ToResultJson FindTimedLine(string goodsTimeDetailID, out OrderGoodsTimeDetail line)
+        {
+            long id;
+            line = null;
+            if (!long.TryParse(goodsTimeDetailID, out id))
+            {
+                return new ToResultJson(0, "350004");
+            }
+            line = _OrderGoodsTimeDetailRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == id);
+            return line == null ? new ToResultJson(0, "350004") : null;
+        }
+
+        private ClockStopRecordLog GetStandingClockStop(string goodsTimeDetailID)
+        {
+            return _ClockStopRecordLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.GoodsTimeDetailID == goodsTimeDetailID && p.IsOverdue == 0)
+                .OrderByDescending(p => p.StartTime).FirstOrDefault();
         }
     }
 }
