@@ -21,8 +21,8 @@ namespace Luck.Garvetra.Application
         /// activities gave are taken away (refused once used), its online payment is refunded
         /// through its channel (or, when a refund way is chosen, to that way: 002 the balance),
         /// each payment gets its mirror row, its staff commission its negative rows, and the order
-        /// is marked revoked. A resting order is only marked revoked. The revoke password is asked
-        /// when the company sets one.
+        /// is marked revoked. A resting order is only marked revoked. An order goods were returned
+        /// from is not revoked. The revoke password is asked when the company sets one.
         /// </summary>
         public ToResultJson RevokeConsumeOrder(RevokeOrderBillDto inputDto)
         {
@@ -45,6 +45,11 @@ namespace Luck.Garvetra.Application
             if (model.RevokeState == 1)
             {
                 return new ToResultJson(0, "300903");
+            }
+            var billCodeOfOrder = model.BillCode;
+            if (_OrderLogRepository.Contains(p => p.CompID == _WorkContext.CompID && p.SourceBillCode == billCodeOfOrder && p.RevokeState == 0))
+            {
+                return new ToResultJson(0, "300051", I18n.T("订单已退货，不能撤单"));
             }
             long now = DateTime.Now.ToLongValue();
             model.RevokeState = 1;
