@@ -54,6 +54,7 @@ namespace Luck.Garvetra.Application
             var goodsLines = new List<ConsumeOrderDetailInputDto>();
             foreach (var item in details)
             {
+                item.BillCode = string.IsNullOrEmpty(item.BillCode) ? model.BillCode : item.BillCode;
                 var session = sessions.FirstOrDefault(p => p.Id == item.IndustryObjectID);
                 if (session != null && (string.IsNullOrEmpty(item.GoodsID) || item.GoodsID == session.VenueID))
                 {
@@ -177,7 +178,7 @@ namespace Luck.Garvetra.Application
             SetVenueStatus(new List<string> { venue.Id }, 2);
             s.VenueDetails = new List<VenueOrderDetailInputDto>
             {
-                new VenueOrderDetailInputDto { GoodsID = venue.Id, GoodsName = venue.VenueName, Number = 1, TotalMoney = inputDto.TotalMoney, IndustryObjectID = session.Id, StartTime = session.StartTime, EndTime = session.EndTime, Staffs = new List<OrderStaffCommissionDto>() }
+                new VenueOrderDetailInputDto { BillCode = model.BillCode, GoodsID = venue.Id, GoodsName = venue.VenueName, Number = 1, TotalMoney = inputDto.TotalMoney, IndustryObjectID = session.Id, StartTime = session.StartTime, EndTime = session.EndTime, Staffs = new List<OrderStaffCommissionDto>() }
             };
             refused = PayConsumeOrder(s);
             if (refused != null)
