@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214022649 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214025550 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -832,6 +832,7 @@ CREATE TABLE IF NOT EXISTS `tbl_conpon` (
   `IsNeedUpdate` int NOT NULL DEFAULT 0,
   `IsTransfer` int NOT NULL DEFAULT 0,
   `ExchangeType` int NOT NULL DEFAULT 0,
+  `BillType` int NOT NULL DEFAULT 0,
   `IsDelete` int NOT NULL DEFAULT 0,
   `ModifyTime` bigint NULL,
   `ModifyUid` longtext NULL,
@@ -3506,6 +3507,7 @@ CREATE TABLE IF NOT EXISTS `tbl_staff_commission_log` (
   `ComissionBase` int NOT NULL DEFAULT 0,
   `DeductCosts` decimal(18,2) NOT NULL DEFAULT 0,
   `DeductCostsUnit` int NOT NULL DEFAULT 0,
+  `TradeCount` int NOT NULL DEFAULT 0,
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,

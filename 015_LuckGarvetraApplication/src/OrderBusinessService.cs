@@ -151,7 +151,7 @@ namespace Luck.Garvetra.Application
                         SelfOilsOrderDto oilData = JsonConvert.DeserializeObject<SelfOilsOrderDto>(order.OrderInfoJson);
                         if (oilData.PayDetail != null && !string.IsNullOrWhiteSpace(oilData.PayDetail.SelfpayId))
                         {
-                            SelfPay selfPayInfo = SelfPayRepository.Single(s => s.CompID == _WorkContext.CompID && s.Id == oilData.PayDetail.SelfpayId);
+                            SelfPay selfPayInfo = _SelfPayRepository.Single(s => s.CompID == _WorkContext.CompID && s.Id == oilData.PayDetail.SelfpayId);
                             if (selfPayInfo != null && !string.IsNullOrWhiteSpace(selfPayInfo.BroadcastEquipmentID))
                             {
                                 RestaurantEquipment restaurantEquipment = _RestaurantEquipmentRepository.GetAll().Where(s => s.CompID == _WorkContext.CompID && s.Id == selfPayInfo.BroadcastEquipmentID).FirstOrDefault();
@@ -214,7 +214,7 @@ namespace Luck.Garvetra.Application
                     List<FTDPushVoiceDto> pushVList2 = new List<FTDPushVoiceDto>();
                     if (MPIndependentPayData.PayDetail != null && !string.IsNullOrWhiteSpace(MPIndependentPayData.PayDetail.SelfpayId))
                     {
-                        SelfPay selfPayInfo = SelfPayRepository.Single(s => s.CompID == _WorkContext.CompID && s.Id == MPIndependentPayData.PayDetail.SelfpayId);
+                        SelfPay selfPayInfo = _SelfPayRepository.Single(s => s.CompID == _WorkContext.CompID && s.Id == MPIndependentPayData.PayDetail.SelfpayId);
                         if (selfPayInfo != null && !string.IsNullOrWhiteSpace(selfPayInfo.BroadcastEquipmentID))
                         {
                             RestaurantEquipment restaurantEquipment = _RestaurantEquipmentRepository.GetAll().Where(s => s.CompID == _WorkContext.CompID && s.Id == selfPayInfo.BroadcastEquipmentID).FirstOrDefault();

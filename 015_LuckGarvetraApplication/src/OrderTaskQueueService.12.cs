@@ -11,6 +11,7 @@ using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Data.Enums;
 using System.Linq.Expressions;
+using Luck.Common.Extensions;
 
 namespace Luck.Garvetra.Application
 {
@@ -19,6 +20,13 @@ namespace Luck.Garvetra.Application
     /// </summary>
     public partial class OrderTaskQueueService : BusinessService
     {
+        /// <summary>
+        /// The staff the order names for commission (read by CaculateStaffCommission).
+        /// </summary>
+        private List<OrderStaffCommissionDto> inputStaffs = new List<OrderStaffCommissionDto>();
+
+        private StaffCommissionPlanService _CommissionPlanService => new StaffCommissionPlanService(_WorkContext);
+
         #region 计算员工提成-订单水吧执行
         /// <summary>
         /// 计算员工提成-订单水吧执行

@@ -253,7 +253,7 @@ namespace Luck.Garvetra.Application
                                 p.Point = point;
                                 p.Other = other;
                                 p.Project = project;
-                                _StaffCommissionLogRepository.Insert(p);
+                                _StaffCommissionLogRepository.Create(p);
                             });
                         }
                     }
@@ -261,7 +261,7 @@ namespace Luck.Garvetra.Application
                     {
                         staffCommissionLogs.ForEach((dtoItem) =>
                         {
-                            _StaffCommissionLogRepository.Insert(dtoItem);
+                            _StaffCommissionLogRepository.Create(dtoItem);
                         });
                     }
                 }
@@ -294,7 +294,7 @@ namespace Luck.Garvetra.Application
                     var staffCommissionLogItem = new StaffCommissionLog
                     {
                         Id = IdWorker.Current.nextId(),
-                        GoodsID = goodDetailItem.GoodsId,
+                        GoodsID = goodDetailItem.GoodsID,
                         ClassID = goodDetailItem.GoodsClassID,
                         LevelID = member.LevelID,
                         OrderCode = model.BillCode,
@@ -436,7 +436,7 @@ namespace Luck.Garvetra.Application
                             // Each goods record counts as one completed trade for the staff
                             // completion count.
                             p.TradeCount = 1;
-                            _StaffCommissionLogRepository.Insert(p);
+                            _StaffCommissionLogRepository.Create(p);
                         });
                     }
                 }

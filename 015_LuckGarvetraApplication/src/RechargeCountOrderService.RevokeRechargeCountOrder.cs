@@ -411,7 +411,7 @@ namespace Luck.Garvetra.Application
                 MemberLevel dtoLevel = _GarvetraDapperHelper.Instance.Single<MemberLevel>("tbl_member_level", " Id='" + (member.LevelID ?? string.Empty).Replace("\\", "\\\\").Replace("'", "''") + "'", new string[] { "*" });
                 if (dtoLevel != null)
                 {
-                    receivedCardBagService.UpdateCardPointInfo(member, newPointLogs, dtoLevel, account, "");
+                    receivedCardBagService.UpdateCardPointInfo(member, newPointLogs.ToList(), dtoLevel, account, "");
                 }
                 if (!string.IsNullOrEmpty(member.Mobile) && member.Mobile.IsMobile() && SysArguments.IsSystemSMS == 1)
                 {

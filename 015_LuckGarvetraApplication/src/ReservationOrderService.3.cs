@@ -189,7 +189,7 @@ namespace Luck.Garvetra.Application
 
             //获取定金支付方式
             var payList = new AdvanceChargeService(_WorkContext).GetPayList();
-            List<PaymentTypeDto> paymentTypes = payList.data.list;
+            List<PaymentTypeDto> paymentTypes = ((dynamic)payList.data).list;
 
             if (returnSources != null && returnSources.Count > 0)
             {

@@ -72,7 +72,7 @@ namespace Luck.Garvetra.Application
             info.SurplusDuration = Convert.ToInt32(sp.TotalSeconds);// 剩余时长
             // If no member config exists for the company, IsEnableSecurityPwd keeps the default of
             // the DTO.
-            var sysMemberConfigModel = dyw.Find(p => p.CompID == _WorkContext.CompID);
+            var sysMemberConfigModel = _SysMemberConfigRepository.Find(p => p.CompID == _WorkContext.CompID);
             if (sysMemberConfigModel != null)
             {
                 info.IsEnableSecurityPwd = sysMemberConfigModel.IsEnableSecurityPwd;

@@ -16,6 +16,15 @@ namespace Luck.Garvetra.DTO
         }
 
         /// <summary>
+        /// The amount paid (PayAmount) under the name the goods commission reads it by.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public decimal Amount
+        {
+            get { return PayAmount; }
+        }
+
+        /// <summary>
         /// 1 cash (001), 2 WeChat (010), 3 Alipay (020), 4 bank card (004), 5 points (003), 6 any
         /// other way (the application's PayTypeEnum).
         /// </summary>

@@ -19,6 +19,11 @@ namespace Luck.Garvetra.DTO
         public decimal CommissionMoney { get; set; }
 
         /// <summary>
+        /// 提成比例 (a manual commission given as a rate)
+        /// </summary>
+        public decimal CommissionRate { get; set; }
+
+        /// <summary>
         /// 备注
         /// </summary>
         public string Remark { get; set; }

@@ -172,5 +172,9 @@ namespace Luck.Garvetra.Domain.Entities
 		/// 兑换券类型，1优惠券码；2串码code兑换
 		/// </summary>
 		public int ExchangeType { get; set; }		
+		/// <summary>
+		/// The kind of bill the coupon may pay (13, 14: the count-card recharge checks them)
+		/// </summary>
+		public int BillType { get; set; }
 	}
 }

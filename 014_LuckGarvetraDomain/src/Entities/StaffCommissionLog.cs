@@ -80,5 +80,9 @@ namespace Luck.Garvetra.Domain.Entities
         /// 按商品数量提成，商品数量扣除		
         /// </summary>
         public int DeductCostsUnit { get; set; }
+        /// <summary>
+        /// 完成交易次数 (trades the record counts for the staff)
+        /// </summary>
+        public int TradeCount { get; set; }
     }
 }
