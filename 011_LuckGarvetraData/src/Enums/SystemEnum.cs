@@ -246,6 +246,10 @@ namespace Luck.Garvetra.Data.Enums
         // under the names the card opening reads them by
         Data = Date,
         DropDown = Select,
+        text = Text,
+        number = Number,
+        date = Date,
+        select = Select,
 
         // the names the controllers use
         文本 = Text,
