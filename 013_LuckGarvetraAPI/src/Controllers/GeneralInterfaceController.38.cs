@@ -41,7 +41,7 @@ namespace Luck.Garvetra.API.Controllers
 
             try
             {
-                return new ReservationOrderService(_WorkContext).FindReservationTimeLimitInfo(projectID, techID);
+                return new ReservationOrderService(_WorkContext).FindReservationTimeLimitInfo(projectID, techID, 0);
             }
             catch (Exception ex)
             {
@@ -488,7 +488,7 @@ namespace Luck.Garvetra.API.Controllers
                 // Update reports through isChange whether the QR-relevant data changed. Only then
                 // is the image regenerated and the V8 record rewritten. The returned URL is not
                 // assigned to param.
-                result = repository.Update(param, ref isChange);
+                result = repository.Update(param, out isChange);
                 if (isChange)
                 {
                     CreateaQrcode(param.Name, param.Number);
@@ -575,7 +575,7 @@ namespace Luck.Garvetra.API.Controllers
             string Number = "";
             // Del returns the deleted code's Number through the ref argument. The V8 record is
             // removed only when a Number came back.
-            var result = repository.Del(Id, ref Number);
+            var result = repository.Del(Id, out Number);
             if (!string.IsNullOrWhiteSpace(Number))
             {
                 repository.DelV8RestaurantCodes(Number);
@@ -657,7 +657,7 @@ namespace Luck.Garvetra.API.Controllers
 
             // The service fills restaurantOrderLog. The print and call steps below use its Id, not
             // the OrderId sent in the request.
-            var result = new RestaurantOrderDetailService(_WorkContext).RestaurantOrderOptStatus(OrderId, OptType, ref restaurantOrderLog);
+            var result = new RestaurantOrderDetailService(_WorkContext).RestaurantOrderOptStatus(OrderId, OptType, out restaurantOrderLog);
 
             if (result.status == 1)
             {
