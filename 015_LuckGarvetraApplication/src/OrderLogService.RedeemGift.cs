@@ -120,20 +120,20 @@ namespace Luck.Garvetra.Application
                 detail.Create(_WorkContext.User);
                 detail.CreateTime = now;
                 details.Add(detail);
-                if (detail.GoodsType == (int)OrderDetailGoodsTypeEnum.Ordinary)
-                {
-                    var stocked = TakeGiftStock(model, detail);
-                    if (stocked != null)
-                    {
-                        return stocked;
-                    }
-                }
-                _OrderDetailRepository.Create(detail);
             }
             decimal points = details.Sum(p => p.TotalMoney);
             if (points > account.Point)
             {
                 return new ToResultJson(0, "300034");
+            }
+            foreach (var detail in details)
+            {
+                var stocked = detail.GoodsType == (int)OrderDetailGoodsTypeEnum.Ordinary ? TakeGiftStock(model, detail) : null;
+                if (stocked != null)
+                {
+                    return stocked;
+                }
+                _OrderDetailRepository.Create(detail);
             }
             model.TotalMoney = points;
             model.DiscountMoney = points;

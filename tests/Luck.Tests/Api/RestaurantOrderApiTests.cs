@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using Dapper;
+using Luck.Garvetra.API.Controllers;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.DTO;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Luck.Tests.Api
+{
+    /// <summary>
+    /// Job 15, restaurant: a table's order taken at the cashier (SaveRestaurantRestingOrder) sends
+    /// its dishes to the kitchen as a round; the round is read with its dishes
+    /// (GetRestaurantOrderDetail); a dish given up (OperateRestaurantOrderRefundGoods) leaves the
+    /// round and the table's bill, more than the dish holds is refused (009904); dishes added later
+    /// come as a second round under the first.
+    /// </summary>
+    public class RestaurantOrderApiTests
+    {
+        private const int CompId = 981315;
+        private const string ShopId = "api-shop-15";
+
+        [Fact]
+        public void A_tables_dishes_go_to_the_kitchen_in_rounds_and_a_dish_given_up_leaves_the_bill()
+        {
+            var context = GiftRedeemApiTests.Company(CompId, ShopId);
+            GiftRedeemApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    GiftRedeemApiTests.Member(conn, CompId, "ro-mem", 0m);
+                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "ro-fish", 1, 38m, 0m, 0m);
+                    conn.Execute("INSERT INTO tbl_room (Id, ShopID, RoomName, RoomStatus, CompID, IsDelete) VALUES ('ro-t1', @ShopId, 'T1', 0, @CompId, 0)", new { ShopId, CompId });
+                }
+                var fish = new OpenDetailInputDto { GoodsID = "ro-fish", GoodsType = 1, Number = 2, DiscountPrice = 38m, TotalMoney = 76m };
+                var ordered = new OrderLogService(context).SaveRestaurantRestingOrder(new RestaurantRestingOrderDto
+                {
+                    Order = new RestingOrderInputDto { RoomID = "ro-t1", TotalMoney = 76m, DiscountMoney = 76m },
+                    Details = new List<OpenDetailInputDto> { fish }
+                });
+                Assert.True(ordered.status == 1, ordered.code + " " + ordered.msg);
+                var orderId = (string)JObject.FromObject(ordered.data)["OrderID"];
+                string roundId, dishId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    roundId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_restaurant_order_log WHERE CompID = @CompId", new { CompId });
+                    dishId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_restaurant_order_detail WHERE CompID = @CompId", new { CompId });
+                }
+
+                var round = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { OrderId = roundId }, context).GetRestaurantOrderDetail(null).data);
+                Assert.Equal(76m, (decimal)round["TotalPrice"]);
+                Assert.Equal("ro-fish", (string)round["Items"][0]["GoodsID"]);
+
+                var givenUp = ApiCall.With(new GeneralInterfaceController(), new { OrderDetailID = dishId, RefundQty = "1" }, context).OperateRestaurantOrderRefundGoods(null);
+                Assert.True(givenUp.status == 1, givenUp.code + " " + givenUp.msg);
+                Assert.Equal("009904", ApiCall.With(new GeneralInterfaceController(), new { OrderDetailID = dishId, RefundQty = "5" }, context).OperateRestaurantOrderRefundGoods(null).code);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(1m, conn.ExecuteScalar<decimal>("SELECT RefundedQty FROM tbl_restaurant_order_detail WHERE Id = @dishId", new { dishId }));
+                    Assert.Equal(1m, conn.ExecuteScalar<decimal>("SELECT Number FROM tbl_order_detail WHERE CompID = @CompId AND OrderID = @orderId", new { CompId, orderId }));
+                }
+
+                var more = new RestaurantRestingOrderDetailDto { OperateType = 1, GoodsID = "ro-fish", GoodsType = 1, Number = 1, DiscountPrice = 38m, TotalMoney = 38m };
+                var added = new OrderLogService(context).SaveRestaurantRestingOrder(new RestaurantRestingOrderDto
+                {
+                    Order = new RestingOrderInputDto { OrderID = orderId, RoomID = "ro-t1", TotalMoney = 76m, DiscountMoney = 76m },
+                    OperateDetails = new List<RestaurantRestingOrderDetailDto> { more }
+                });
+                Assert.True(added.status == 1, added.code + " " + added.msg);
+                var rounds = JArray.FromObject(new OrderLogService(context).GetRoomRestingOrderDetailList(orderId).data);
+                Assert.Equal(2, rounds.Count);
+                Assert.Equal(38m, (decimal)rounds[1]["TotalPrice"]);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(roundId, conn.ExecuteScalar<string>("SELECT UnionOrderId FROM tbl_restaurant_order_log WHERE CompID = @CompId AND Id <> @roundId", new { CompId, roundId }));
+                    Assert.Equal(2m, conn.ExecuteScalar<decimal>("SELECT SUM(Number) FROM tbl_order_detail WHERE CompID = @CompId AND OrderID = @orderId", new { CompId, orderId }));
+                }
+            }
+            finally
+            {
+                GiftRedeemApiTests.Clean(CompId);
+            }
+        }
+    }
+}
