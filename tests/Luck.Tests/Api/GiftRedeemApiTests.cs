@@ -35,7 +35,7 @@ namespace Luck.Tests.Api
             {
                 foreach (var table in new[] { "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_order_log", "tbl_order_detail", "tbl_member_point_log",
                     "tbl_goods", "tbl_goods_stock", "tbl_goods_stock_change_log", "tbl_room", "tbl_order_goodstime_detail", "tbl_order_commission_log",
-                    "tbl_restaurant_order_log", "tbl_restaurant_order_detail", "sys_consume_config", "sys_member_config" })
+                    "tbl_restaurant_order_log", "tbl_restaurant_order_detail", "sys_consume_config", "sys_member_config", "sys_payment_config" })
                 {
                     conn.Execute("DELETE FROM " + table + " WHERE CompID = @compId", new { compId });
                 }
@@ -48,6 +48,7 @@ namespace Luck.Tests.Api
         {
             conn.Execute("INSERT INTO sys_consume_config (Id, CompID, MoneyPrecision) VALUES (@id, @compId, 2)", new { id = memId + "-cc", compId });
             conn.Execute("INSERT INTO sys_member_config (Id, CompID) VALUES (@id, @compId)", new { id = memId + "-mc", compId });
+            conn.Execute("INSERT INTO sys_payment_config (Id, CompID, PaymentConfig) VALUES (@id, @compId, @config)", new { id = memId + "-pc", compId, config = "[{\"code\":\"001\",\"name\":\"现金\"}]" });
             conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, CompID, IsDelete, PointPercent, DiscountPercent) VALUES (@lv, 'L', @compId, 0, 0, 1)", new { lv = memId + "-lv", compId });
             conn.Execute(@"INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, CompID, IsDelete, State, PassDate) VALUES (@memId, '66001', 'M', @lv, @compId, 0, 0, 0),
                 (@guest, '0000', '散客', '', @compId, 0, 0, 0)", new { memId, lv = memId + "-lv", guest = memId + "-guest", compId });
