@@ -35,6 +35,8 @@ http {
   client_max_body_size 20m;
   server {
     listen 127.0.0.1:$PORT;
+    # the token travels in the luck_api_token header: nginx drops names with underscores unless told
+    underscores_in_headers on;
     root $APP;
     location / {
       fastcgi_pass 127.0.0.1:$FCGI;

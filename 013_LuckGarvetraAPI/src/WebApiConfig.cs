@@ -16,6 +16,7 @@ namespace Luck.Garvetra.API
             config.Filters.Add(new WebApiTrackerAttribute());
             config.Filters.Add(new WebApiTokenAttribute());//Token验证
             config.Filters.Add(new CompressAttribute());//压缩类
+            config.MessageHandlers.Add(new FastCgiHeaderHandler());
             //路由注册
             config.MapHttpAttributeRoutes();
             // The default route is registered before the versioned route, so a path matching both

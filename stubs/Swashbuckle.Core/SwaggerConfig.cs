@@ -114,7 +114,7 @@ namespace Swashbuckle.Application
                         name = p.Name,
                         @in = p.Source == ApiParameterSource.FromUri ? "query" : "body",
                         description = p.Documentation,
-                        required = !p.ParameterDescriptor.IsOptional
+                        required = p.ParameterDescriptor != null && !p.ParameterDescriptor.IsOptional
                     }).ToList(),
                     responses = new Dictionary<string, Response> { { "200", new Response { description = "OK" } } }
                 };
