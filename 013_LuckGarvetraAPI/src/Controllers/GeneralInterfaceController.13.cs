@@ -138,7 +138,7 @@ namespace Luck.Garvetra.API.Controllers
             param.GoodsName = TextInput;
             // page and rows are parsed as integers. total is filled by reference with the full
             // match count, and the page rows and that total are returned together.
-            var noGroup = new BossAssistantInfoService(_WorkContext).GetMemberCardInfo(_WorkContext, param, int.Parse(page), int.Parse(rows), ref total);
+            var noGroup = new BossAssistantInfoService(_WorkContext).GetMemberCardInfo(_WorkContext, param, int.Parse(page), int.Parse(rows), out total);
             // The paged payload is itself a ToResultJson with status 1. The client receives it
             // nested inside the outer ToResultJson's data.
             ToResultJson response = new ToResultJson();
@@ -228,7 +228,7 @@ namespace Luck.Garvetra.API.Controllers
             param.GoodsName = TextInput;
             // Paging works as in the member-card list: total comes back by reference and is paired
             // with the page rows.
-            var noGroup = new BossAssistantInfoService(_WorkContext).GetCategoryInventory(_WorkContext, param, int.Parse(page), int.Parse(rows), ref total);
+            var noGroup = new BossAssistantInfoService(_WorkContext).GetCategoryInventory(_WorkContext, param, int.Parse(page), int.Parse(rows), out total);
             ToResultJson response = new ToResultJson();
             response.status = 1;
             response.data = new
@@ -266,7 +266,7 @@ namespace Luck.Garvetra.API.Controllers
             }
             param.ShopID = ShopID;
             param.GoodsName = TextInput;
-            var noGroup = new BossAssistantInfoService(_WorkContext).GetInventoryQuery(_WorkContext, param, Convert.ToInt32(GroupID), int.Parse(page), int.Parse(rows), ref total);
+            var noGroup = new BossAssistantInfoService(_WorkContext).GetInventoryQuery(_WorkContext, param, Convert.ToInt32(GroupID), int.Parse(page), int.Parse(rows), out total);
             ToResultJson response = new ToResultJson();
             response.status = 1;
             response.data = new
@@ -357,7 +357,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(input.Order.MemID))
                 {
                     var memCard = new MemCardService(_WorkContext).GetByID(input.Order.MemID);
-                    if (memCard != null && memCard.State == MemberState.NotActivated)
+                    if (memCard != null && memCard.State == (int)MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
@@ -369,7 +369,7 @@ namespace Luck.Garvetra.API.Controllers
                 // apply. The returned data becomes the response after payments are passed to
                 // RefundOrder.
                 var r = new MemberConsumeLimitService(_WorkContext).MemberConsumeLimit(input.Order.MemID, input, "QuickConsume");
-                var result = r.data;
+                var result = (ToResultJson)r.data;
                 #endregion
 
                 (new BusinessService(_WorkContext)).RefundOrder(result, input.Payments);
@@ -431,7 +431,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(input.Order.MemID))
                 {
                     var memCard = new MemCardService(_WorkContext).GetByID(input.Order.MemID);
-                    if (memCard != null && memCard.State == MemberState.NotActivated)
+                    if (memCard != null && memCard.State == (int)MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
@@ -445,7 +445,7 @@ namespace Luck.Garvetra.API.Controllers
                 // The list is assigned before result is read so the catch block can see it if
                 // anything later throws.
                 memberCardIdList = (List<string>)r.extend;
-                var result = r.data;
+                var result = (ToResultJson)r.data;
                 #endregion
                 // The consume-limit check returns in extend the count-card IDs it touched. Their
                 // cache entries are cleared here on success and again in the catch block, so a
@@ -590,7 +590,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(input.Order.MemID))
                 {
                     var memCard = new MemCardService(_WorkContext).GetByID(input.Order.MemID);
-                    if (memCard != null && memCard.State == MemberState.NotActivated)
+                    if (memCard != null && memCard.State == (int)MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }

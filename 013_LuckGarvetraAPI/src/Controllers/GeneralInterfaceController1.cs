@@ -293,7 +293,7 @@ namespace Luck.Garvetra.API.Controllers
                 var res_Limit = new MemberConsumeLimitService(_WorkContext).MemberConsumeLimit(model.MemID, argument, "OnlinePrePayByBarcodePay");
                 // The limit service wraps the real prepay response in its data field, and that
                 // inner response is what is returned.
-                result = res_Limit.data;
+                result = (ToResultJson)res_Limit.data;
             }
             catch (Exception ex)
             {
@@ -356,7 +356,7 @@ namespace Luck.Garvetra.API.Controllers
             // State 3 means the ticket has been issued.
             if (todo.State == 3)
             {
-                var ticketInfo = new OrderBusinessService(_WorkContext).GetTicketMsg(todo);
+                dynamic ticketInfo = new OrderBusinessService(_WorkContext).GetTicketMsg(todo);
 
                 if (vNum > 0)
                 {
@@ -482,7 +482,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!int.TryParse(rows, out pageSize)) return new ToResultJson(0, "990002");
                 // totalRecords is filled by the service through ref and is returned next to the
                 // page.
-                var models = new RechargeCountOrderService(_WorkContext).GetRechargeCountOrderByPaged(pageIndex, pageSize, ref totalRecords, param_model);
+                var models = new RechargeCountOrderService(_WorkContext).GetRechargeCountOrderByPaged(pageIndex, pageSize, out totalRecords, param_model);
                 return new ToResultJson(1, "000000")
                 {
                     data = new
