@@ -4,7 +4,7 @@ namespace Luck.Garvetra.Domain.Mapping
     {
         public UserShiftTurnoverStatisticsMapping()
         {
-            ToTable("tbl_user_shift_turnover_statistics");
+            ToTable("user_shift_turnover_statistics");
             HasKey(l => l.Id);
         }
     }
