@@ -514,12 +514,12 @@ namespace Luck.Garvetra.API.Controllers
                     // value, including a missing one, means a normal lookup.
                     if (isAllocationStr == "1")
                     {
-                        var result = new GoodsStockService(_WorkContext).GetGoodsPageListForAllocation(iPage, iRows, ref total, Code, "");
+                        var result = new GoodsStockService(_WorkContext).GetGoodsPageListForAllocation(iPage, iRows, out total, Code, "");
                         return new ToResultJson(1, "000000", "操作成功", new { total = total, rows = result });
                     }
                     else
                     {
-                        var result = new GoodsStockService(_WorkContext).GetGoodsPageList(iPage, iRows, ref total, Code, "");
+                        var result = new GoodsStockService(_WorkContext).GetGoodsPageList(iPage, iRows, out total, Code, "");
                         return new ToResultJson(1, "000000", "操作成功", new { total = total, rows = result });
                     }
 
@@ -545,7 +545,7 @@ namespace Luck.Garvetra.API.Controllers
                 int total = 0;
                 if (iRows > 0)
                 {
-                    var result = new GoodsStockService(_WorkContext).GetGoodsPageListByStockIn(iPage, iRows, ref total, Code, "");
+                    var result = new GoodsStockService(_WorkContext).GetGoodsPageListByStockIn(iPage, iRows, out total, Code, "");
                     return new ToResultJson(1, "000000", "操作成功", new { total = total, rows = result });
                 }
                 else

@@ -145,7 +145,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "990002");
             }
             int records = 0;
-            List<BaseGoodsTableDto> list = new GoodsInfoService(_WorkContext).SelectBaseServiceGoodsPage(_pageIndex, _pageSize, ref records, key, classid);
+            List<BaseGoodsTableDto> list = new GoodsInfoService(_WorkContext).SelectBaseServiceGoodsPage(_pageIndex, _pageSize, out records, key, classid);
             return new ToResultJson(1, "000000", "操作成功", new { total = records, rows = list });
 
 
@@ -188,7 +188,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "990002");
             }
             int records = 0;
-            List<ServiceGoodsBaseInfoDto> list = new GoodsInfoService(_WorkContext).GetServiceGoodsPage(_pageIndex, _pageSize, ref records, key);
+            List<ServiceGoodsBaseInfoDto> list = new GoodsInfoService(_WorkContext).GetServiceGoodsPage(_pageIndex, _pageSize, out records, key);
             return new ToResultJson(1, "000000", "操作成功", new { total = records, rows = list });
         }
 
@@ -626,7 +626,7 @@ namespace Luck.Garvetra.API.Controllers
             }
 
             var records = 0;
-            var list = new CargoFlowService(_WorkContext).GetListByPaged(_pageIndex, _pageSize, searchDto, ref records);
+            var list = new CargoFlowService(_WorkContext).GetListByPaged(_pageIndex, _pageSize, searchDto, out records);
             return new ToResultJson(1, "000000", "操作成功", new { total = records, rows = list });
         }
     }

@@ -174,7 +174,7 @@ namespace Luck.Garvetra.API.Controllers
             int totalCount = 0;
             // totalCount is filled through ref and holds the match count across all pages. list
             // holds only the requested page.
-            var list = new CargoFlowService(_WorkContext).GetFormListByPaged(pnum, prow, searchDto, ref totalCount);
+            var list = new CargoFlowService(_WorkContext).GetFormListByPaged(pnum, prow, searchDto, out totalCount);
 
             ToResultJson result = new ToResultJson(1, "000000", "操作成功",
                 new
@@ -283,7 +283,7 @@ namespace Luck.Garvetra.API.Controllers
 
             int totalCount = 0;
             // The page number comes before the row count, and totalCount is filled through ref.
-            var list = new GoodsInfoService(_WorkContext).GetGiveawayListPage(pnum,prow, ref totalCount, searchDto);
+            var list = new GoodsInfoService(_WorkContext).GetGiveawayListPage(pnum,prow, out totalCount, searchDto);
 
             ToResultJson result = new ToResultJson(1, "000000", "操作成功",
                 new

@@ -227,6 +227,19 @@ namespace Luck.Garvetra.API.Controllers
             }
         }
 
+        /// <summary>
+        /// A reservation item's image as the client shows it: a stored relative path is put
+        /// behind the image domain (the ImageDomain setting); a full address stays as it is.
+        /// </summary>
+        private static string ReplaceItemImgHeader(string itemImg)
+        {
+            if (string.IsNullOrWhiteSpace(itemImg) || itemImg.StartsWith("http://") || itemImg.StartsWith("https://"))
+            {
+                return itemImg;
+            }
+            return Configs.AppSettingsValue("ImageDomain", "").TrimEnd('/') + "/" + itemImg.TrimStart('/');
+        }
+
         #endregion 商品库存管理接口
 
         #region 库存调拨

@@ -292,7 +292,7 @@ namespace Luck.Garvetra.API.Controllers
                 }
                 int totalCount = 0;
                 string errmsg = string.Empty;
-                var list = new ConponSendLogService(_WorkContext).GetMemVolumeListPage(npage, nrows, ref totalCount, ref errmsg, condition);
+                var list = new ConponSendLogService(_WorkContext).GetMemVolumeListPage(npage, nrows, out totalCount, out errmsg, condition);
                 // The service reports failure through errmsg rather than by throwing, so any
                 // non-blank message turns the result into a 009905 failure.
                 if (!string.IsNullOrWhiteSpace(errmsg))
@@ -393,7 +393,7 @@ namespace Luck.Garvetra.API.Controllers
             }
             // Only enabled templates (IsAble 1) of type 2 are listed. These match the values that
             // SaveSMSMsgTemplate always writes.
-            var list = new SMSMsgTemplateService(_WorkContext).GetList(npage, nrows, ref totalCount, new SMSMsgTemplateSearchDto() { 
+            var list = new SMSMsgTemplateService(_WorkContext).GetList(npage, nrows, out totalCount, new SMSMsgTemplateSearchDto() { 
                 IsAble=1,TempType=2
             });
             return new ToResultJson(1, "000000", "操作成功", new { totalCount = totalCount, Data = list });

@@ -287,7 +287,7 @@ namespace Luck.Garvetra.API.Controllers
                 // totalSize is filled by the service through ref and returned next to the page
                 // data, so clients can compute the page count.
                 int totalSize = 0;
-                var result2 = new MarketingGiftcardService(_WorkContext).GetGiftCardWriteOffLogPage(iPage, iRows, filterDto, ref totalSize);
+                var result2 = new MarketingGiftcardService(_WorkContext).GetGiftCardWriteOffLogPage(iPage, iRows, filterDto, out totalSize);
                 return new ToResultJson() { status = 1, code = "000000", message = "操作成功", data = new { TotalSize = totalSize, Data = result2 } };
             }
             catch
@@ -637,7 +637,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson() { status = 0, code = "990002" };
             }
 
-            var data2 = new MPDesignService(_WorkContext).GetMPShelfGoodsPage(iPage, iRows, ref totalSize, key);
+            var data2 = new MPDesignService(_WorkContext).GetMPShelfGoodsPage(iPage, iRows, out totalSize, key);
 
             object data = new
             {
@@ -692,7 +692,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson() { status = 0, code = "990002" };
             }
 
-            var data2 = new MPDesignService(_WorkContext).GetMPCouponPage(iPage, iRows, ref totalSize, key);
+            var data2 = new MPDesignService(_WorkContext).GetMPCouponPage(iPage, iRows, out totalSize, key);
 
             object data = new
             {
@@ -747,7 +747,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson() { status = 0, code = "990002" };
             }
 
-            var data2 = new MPDesignService(_WorkContext).GetMPNoticePage(iPage, iRows, ref totalSize, key);
+            var data2 = new MPDesignService(_WorkContext).GetMPNoticePage(iPage, iRows, out totalSize, key);
 
             object data = new
             {
@@ -802,7 +802,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson() { status = 0, code = "990002" };
             }
 
-            var data2 = new MPDesignService(_WorkContext).GetMPGroupbuyingPage(iPage, iRows, ref totalSize, key);
+            var data2 = new MPDesignService(_WorkContext).GetMPGroupbuyingPage(iPage, iRows, out totalSize, key);
 
             object data = new
             {

@@ -67,7 +67,7 @@ namespace Luck.Garvetra.API.Controllers
             int totalCount = 0;
             // The service fills totalCount through the ref argument, so the total reflects all
             // matching rows, not just the returned page.
-            List<MPRechargeSelectDto> list = new MPDesignService(_WorkContext).GetMPRechargePage(pageIndex, pageSize, ref totalCount, key);
+            List<MPRechargeSelectDto> list = new MPDesignService(_WorkContext).GetMPRechargePage(pageIndex, pageSize, out totalCount, key);
             var pagerdata = new
             {
                 TotalCount = totalCount,
@@ -193,7 +193,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(ResultConstant.ERROR, "990002");
             }
             int totalCount = 0;
-            List<MPTemplateDto> list = new MPDesignService(_WorkContext).GetMPTemplatePage(pageIndex, pageSize, ref totalCount, classId);
+            List<MPTemplateDto> list = new MPDesignService(_WorkContext).GetMPTemplatePage(pageIndex, pageSize, out totalCount, classId);
             var pagerdata = new
             {
                 TotalCount = totalCount,

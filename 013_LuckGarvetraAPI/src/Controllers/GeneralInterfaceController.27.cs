@@ -731,7 +731,7 @@ namespace Luck.Garvetra.API.Controllers
                 }
                 // total is filled by reference with the full match count, and rows are sorted by
                 // CreateTime with the false flag passed as given.
-                List<MemCardOrderDto> temp = new MemCardService(_WorkContext).GetMemCardOrderByPaged(i_page, i_rows, ref total, filter, "CreateTime", false);
+                List<MemCardOrderDto> temp = new MemCardService(_WorkContext).GetMemCardOrderByPaged(i_page, i_rows, out total, filter, "CreateTime", false);
 
                 return new ToResultJson(1, "000000")
                 {

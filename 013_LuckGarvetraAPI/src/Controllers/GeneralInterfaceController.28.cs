@@ -387,7 +387,7 @@ namespace Luck.Garvetra.API.Controllers {
             }
             OrderLogService service =new OrderLogService(_WorkContext);
             int totalrows = 0;
-            var list = service.GetMemOrderLogPage(index, rows, memberId, ref totalrows);
+            var list = service.GetMemOrderLogPage(index, rows, memberId, out totalrows);
             return new ToResultJson
             {
                 status = 1,
@@ -438,7 +438,7 @@ namespace Luck.Garvetra.API.Controllers {
             }
             TopUpOrderService service = new TopUpOrderService(_WorkContext);
             int totalrows = 0;
-            var list = service.GetMemTopUpOrderPage(index, rows, memberId, ref totalrows);
+            var list = service.GetMemTopUpOrderPage(index, rows, memberId, out totalrows);
             return new ToResultJson
             {
                 status = 1,
@@ -489,7 +489,7 @@ namespace Luck.Garvetra.API.Controllers {
             }
             RechargeCountOrderService service = new RechargeCountOrderService(_WorkContext);
             int totalrows = 0;
-            var list = service.GetMemRechargeCountOrderPage(index, rows, memberId, ref totalrows);
+            var list = service.GetMemRechargeCountOrderPage(index, rows, memberId, out totalrows);
             return new ToResultJson
             {
                 status = 1,
@@ -611,7 +611,7 @@ namespace Luck.Garvetra.API.Controllers {
             }
             ConponSendLogService service = new ConponSendLogService(_WorkContext);
             int totalrows = 0;
-            var list = service.GetMemConponSendPage(index, rows, memberId, ref totalrows, statusDto);
+            var list = service.GetMemConponSendPage(index, rows, memberId, out totalrows, statusDto);
             return new ToResultJson
             {
                 status = 1,
