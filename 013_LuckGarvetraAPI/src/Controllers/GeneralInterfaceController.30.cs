@@ -603,7 +603,7 @@ namespace Luck.Garvetra.API.Controllers
             if (!dic.TryGetValue("DeviceCode", out DeviceCode)) return new ToResultJson(0, "100013");
 
             result = LuckPrinter.AddPrinter(eCloudPrinter.FE, DeviceCode);
-            if (result.code != "0")
+            if (result.code == "1")
             {
                 return new ToResultJson(1, "000000");
             }

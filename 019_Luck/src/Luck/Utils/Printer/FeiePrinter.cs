@@ -334,9 +334,11 @@ namespace Luck.Utils.Printer
             }
             System.IO.StreamReader mystreamreader = new System.IO.StreamReader(res.GetResponseStream(), Encoding.UTF8);
             var result = mystreamreader.ReadToEnd();
-            // After a 200 reply, code stays "0" and the raw reply body is returned in data,
-            // unparsed.
+            // A 200 reply binds the printer when its data lists it as ok; the raw reply is returned
+            // in data.
             rt.data = result;
+            var reply = Newtonsoft.Json.Linq.JObject.Parse(result);
+            if ((int?)reply["ret"] == 0 && reply["data"]?["ok"] is Newtonsoft.Json.Linq.JArray ok && ok.Count > 0) rt.code = "1";
 
             try
             {
