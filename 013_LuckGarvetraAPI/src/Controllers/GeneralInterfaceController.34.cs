@@ -190,7 +190,7 @@ namespace Luck.Garvetra.API.Controllers
                 }
 
                 int count = 0;
-                var result = new StaffInfoService(_WorkContext).PageLists(dict, ref count);
+                var result = new StaffInfoService(_WorkContext).PageLists(dict, out count);
 
                 return new ToResultJson(ResultCode.Success, "000000", "操作成功", new { count, result });
             }
@@ -340,7 +340,7 @@ namespace Luck.Garvetra.API.Controllers
                 }
 
                 int count = 0;
-                var result = new ReturnVisitService(_WorkContext).GetReturnVisitList(dict, ref count);
+                var result = new ReturnVisitService(_WorkContext).GetReturnVisitList(dict, out count);
 
                 return new ToResultJson(ResultCode.Success, "000000", "操作成功", new { count, result });
             }
@@ -479,7 +479,7 @@ namespace Luck.Garvetra.API.Controllers
                 dict.rows = dict.rows > 40 ? 40 : dict.rows;
 
                 int count = 0;
-                var result = new ReturnVisitService(_WorkContext).GetReturnVisitListById(dict, ref count);
+                var result = new ReturnVisitService(_WorkContext).GetReturnVisitListById(dict, out count);
 
                 return new ToResultJson(ResultCode.Success, "000000", "操作成功", new { count, result });
             }
@@ -515,7 +515,7 @@ namespace Luck.Garvetra.API.Controllers
                 }
 
                 int count = 0;
-                var result = new EnterpriseExternalService(_WorkContext).GetEnterpriseExternalList(dict, ref count);
+                var result = new EnterpriseExternalService(_WorkContext).GetEnterpriseExternalList(dict, out count);
 
                 return new ToResultJson(ResultCode.Success, "000000", "操作成功", new { count, result });
             }
@@ -660,7 +660,7 @@ namespace Luck.Garvetra.API.Controllers
 
             int count = 0;
             // The count is filled by the service through ref and returned next to the rows.
-            var result = new StaffInfoService(_WorkContext).PageList(id, ref count);
+            var result = new StaffInfoService(_WorkContext).PageList(id, out count);
 
             return new ToResultJson(ResultCode.Success, "000000", "操作成功", new { result, count });
         }

@@ -81,7 +81,7 @@ namespace Luck.Garvetra.API.Controllers
             // int.Parse throws on a non-numeric Page, because only presence and emptiness are
             // checked above. total is filled by the service through ref and returned beside the
             // rows.
-            var data = goodsStock.GoodsStockPage(int.Parse(page), rows, ref total, null, ShopId, Key);
+            var data = goodsStock.GoodsStockPage(int.Parse(page), rows, out total, null, ShopId, Key);
             return new ToResultJson { status = 1, message_code = "000000", message = "操作成功", data = new { Detail = data, total = total } };
 
         }
@@ -121,7 +121,7 @@ namespace Luck.Garvetra.API.Controllers
 
             int total = 0;
             var svr = new Luck.Garvetra.Application.ReturnVisitService(_WorkContext);
-            var list = svr.GetQyReturnVisitList(stockFilterDto, ref total);
+            var list = svr.GetQyReturnVisitList(stockFilterDto, out total);
 
             return new ToResultJson { status = 1, message_code = "000000", message = "操作成功", data = new { Detail = list, total = total } };
         }
@@ -184,7 +184,7 @@ namespace Luck.Garvetra.API.Controllers
             // means descending order.
             var Order = "CreateTime";
             var IsDesc = false;
-            var list = svr.GetTopUpOrderByPaged(pageIndex, pageSize, ref docCount, filterDto, Order, IsDesc);
+            var list = svr.GetTopUpOrderByPaged(pageIndex, pageSize, out docCount, filterDto, Order, IsDesc);
 
             return new ToResultJson { status = 1, message_code = "000000", message = "操作成功", data = list };
         }
@@ -456,7 +456,7 @@ namespace Luck.Garvetra.API.Controllers
 
             OilsGunService _OilsGunService = new OilsGunService(_WorkContext);
             int total = 0;
-            List<OilsGunOrderList> OilsGunPageList = _OilsGunService.GetOilsGunOrderList(Page, Rows, OilsClass, ref total);
+            List<OilsGunOrderList> OilsGunPageList = _OilsGunService.GetOilsGunOrderList(Page, Rows, OilsClass, out total);
 
             // In the result, the list is under "data" and the count under "total", which differs
             // from the Detail/total shape used by the stock and visit pages.
@@ -780,7 +780,7 @@ namespace Luck.Garvetra.API.Controllers
                 // it puts in data is returned directly as the response.
                 var limitResult = new MemberConsumeLimitService(_WorkContext).MemberConsumeLimit(OilOrderDto.Order.MemID, OilOrderDto, "OilsConsume");
 
-                return limitResult.data;
+                return (ToResultJson)limitResult.data;
             }
             catch (Exception ex)
             {

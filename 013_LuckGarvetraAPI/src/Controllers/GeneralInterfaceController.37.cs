@@ -104,7 +104,7 @@ namespace Luck.Garvetra.API.Controllers
                 string msg = string.Empty;
                 // Page and Rows are parsed with int.Parse here, so a value that is not numeric
                 // throws and is turned into 009901 by the catch, not into 990001 or 990002.
-                var list = reservationItemService.GetReservationItemPage(int.Parse(pageIndex), int.Parse(pageSize), billMode, ref total,ref msg);
+                var list = reservationItemService.GetReservationItemPage(int.Parse(pageIndex), int.Parse(pageSize), billMode, out total,out msg);
                 // A non-empty msg from the service means the query failed, and the caller gets
                 // 152109 instead of the list.
                 if (!string.IsNullOrWhiteSpace(msg))
@@ -344,7 +344,7 @@ namespace Luck.Garvetra.API.Controllers
                 data.TryGetValue("weekday", out weekday);
                 data.TryGetValue("Key", out key);
 
-                var dtoOut = reservationItemService.GetReservationTechnicianTime(weekday, itemId, starTime, endTime, recdate, reqPi, reqPs, key, ref total);
+                var dtoOut = reservationItemService.GetReservationTechnicianTime(weekday, itemId, starTime, endTime, recdate, reqPi, reqPs, key, out total);
 
                 return new ToResultJson(1, "000000", "操作成功", dtoOut);
             }
@@ -475,7 +475,7 @@ namespace Luck.Garvetra.API.Controllers
                 data.TryGetValue("Key", out key);
                 // A second service instance is created here for the paged query.
                 ReservationItemService service = new ReservationItemService(_WorkContext);
-                var list = service.GetReservatiomItemByPagedByClassId(pi,ps,ref total,shopID,ClassId,int.Parse(billMode),key);
+                var list = service.GetReservatiomItemByPagedByClassId(pi,ps,out total,shopID,ClassId,int.Parse(billMode),key);
                 // Same editability rule as the staff service list: rows belong to the caller's
                 // shop, or the caller's ShopID equals MShopID.
                 foreach (var item in list)
@@ -537,7 +537,7 @@ namespace Luck.Garvetra.API.Controllers
                 
                 ReservationItemService service = new ReservationItemService(_WorkContext);
                 string msg = string.Empty;
-                var list = service.ChooseBaseList(shopID, billMode, ref msg);           
+                var list = service.ChooseBaseList(shopID, billMode, out msg);           
                 if (!string.IsNullOrWhiteSpace(msg))
                 {
                     return new ToResultJson(0, "152109");
@@ -643,7 +643,7 @@ namespace Luck.Garvetra.API.Controllers
             try
             {
                 int total = 0;
-                var data = new ReservationOrderService(_WorkContext).GetReservationOrderPage(reqPi, reqPs, searchParams, ref total);
+                var data = new ReservationOrderService(_WorkContext).GetReservationOrderPage(reqPi, reqPs, searchParams, out total);
                 // The success result sets no message, unlike the other list endpoints, which
                 // return "操作成功".
                 return new ToResultJson() { status = 1, code = "000000", data = new { total = total, list = data } };

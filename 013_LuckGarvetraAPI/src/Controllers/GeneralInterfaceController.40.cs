@@ -447,7 +447,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 // total is filled through ref by the service and returned alongside the page of
                 // items.
-                var list = new GoodsStockService(_WorkContext).GetTagPrintGoodsList(pageIndex, rowsCount, ref total, filter);
+                var list = new GoodsStockService(_WorkContext).GetTagPrintGoodsList(pageIndex, rowsCount, out total, filter);
 
                 return new ToResultJson(1, "000000", "操作成功", new { total, list });
             }
@@ -589,7 +589,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(bill.Order.MemID))
                 {
                     var memCard = new MemCardService(_WorkContext).GetByID(bill.Order.MemID);
-                    if (memCard != null && memCard.State == MemberState.NotActivated)
+                    if (memCard != null && memCard.State == (int)MemberState.NotActivated)
                     { return new ToResultJson(0, "009001", "会员未激活"); }
                 }
                 // RefundOrder is always called with the top-up result and the submitted payments,
@@ -673,7 +673,7 @@ namespace Luck.Garvetra.API.Controllers
                     return new ToResultJson(0, "990002");
                 }
 
-                var list = new TopUpOrderService(_WorkContext).GetTopUpOrderByPaged(pageIndex, rowsCount, ref total, filter);
+                var list = new TopUpOrderService(_WorkContext).GetTopUpOrderByPaged(pageIndex, rowsCount, out total, filter);
 
                 ToResultJson res = new ToResultJson(1, "000000");
 
