@@ -745,7 +745,7 @@ namespace Luck.Garvetra.API.Controllers {
 
                 // Argument order differs from StaffGoodsDetailPageList: the search DTO comes
                 // before ref total here.
-                var list = new UserShiftTurnoverStatisticsService(_WorkContext).GetUserShiftTurnoverStatisticsList(curIndex, curSize, searchParam, ref total);
+                var list = new UserShiftTurnoverStatisticsService(_WorkContext).GetUserShiftTurnoverStatisticsList(curIndex, curSize, searchParam, out total);
 
                 return new ToResultJson() { Status = 1, Code = "000000", Message = "操作成功", Data = new { total, list } };
 

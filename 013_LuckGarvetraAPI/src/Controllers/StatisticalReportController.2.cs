@@ -710,7 +710,7 @@ namespace Luck.Garvetra.API.Controllers
 			try
 			{
 				DoTaskLogService taskLogService = new DoTaskLogService(_WorkContext);
-				bool isExists = taskLogService.HasTask(1, 122);
+				bool isExists = taskLogService.HasTask(1, 132);
 				if (isExists)
 				{
 					return new ToResultJson(0, "009901", "已存在进行中的任务，请等待完成");

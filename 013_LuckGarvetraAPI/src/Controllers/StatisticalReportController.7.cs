@@ -240,7 +240,7 @@ namespace Luck.Garvetra.API.Controllers
                 // client uses to page.
                 int total = 0;
                 OilsOrderService oilsOrderService = new OilsOrderService(_WorkContext);
-                var list = oilsOrderService.GetOilGiveawayLogReportPageList(page, rows, ref total, searchModel);
+                var list = oilsOrderService.GetOilGiveawayLogReportPageList(page, rows, out total, searchModel);
                 var data = new
                 {
                     total = total,
@@ -348,7 +348,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 int total = 0;
                 TopUpOrderService orderLogService = new TopUpOrderService(_WorkContext);
-                var list = orderLogService.GetTopupReportList(page, rows, ref total, searchModel);
+                var list = orderLogService.GetTopupReportList(page, rows, out total, searchModel);
                 SumTopupDto sum = null;
                 // Topup totals follow the same rule as the sub-card page: page 1 with at least one
                 // row, and null otherwise. They come from a separate query over all matches.
@@ -467,7 +467,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 int total = 0;
                 TopUpOrderService orderLogService = new TopUpOrderService(_WorkContext);
-                var list = orderLogService.GetRechargeReportList(page, rows, ref total, searchModel);
+                var list = orderLogService.GetRechargeReportList(page, rows, out total, searchModel);
                 SumOrderGoodsDto sum = null;
                 // Recharge totals are only fetched for a non-empty first page, and sum is null
                 // otherwise.

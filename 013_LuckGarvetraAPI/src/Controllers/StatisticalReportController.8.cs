@@ -252,7 +252,7 @@ namespace Luck.Garvetra.API.Controllers
                 int recordCount = 0;
                 // This report returns no totals, so the response carries only Count and ItemList
                 // on every page.
-                var list_other = new MemberDaughterCardService(_WorkContext).GetMemberDaughterReportList(_pageIndex, _pageSize, ref recordCount, arg_request);
+                var list_other = new MemberDaughterCardService(_WorkContext).GetMemberDaughterReportList(_pageIndex, _pageSize, out recordCount, arg_request);
                 var result_dic = new
                 {
                     Count = recordCount,
@@ -362,7 +362,7 @@ namespace Luck.Garvetra.API.Controllers
                 // page query.
                 TopUpOrderService topUpOrderService = new TopUpOrderService(_WorkContext);
                 // recordCount is the full match count used by the client for paging.
-                var list_other = topUpOrderService.GetMemCountCardByPage(_pageIndex, _pageSize, ref recordCount, arg_request);
+                var list_other = topUpOrderService.GetMemCountCardByPage(_pageIndex, _pageSize, out recordCount, arg_request);
                 SumCountCardDto result_stat = null;
                 // The count-card totals query runs only for a non-empty first page. Otherwise
                 // SumStat stays null in the response.

@@ -113,7 +113,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 int totalRecords = 0;
                 var list = new ShopInfoService(_WorkContext)
-                    .GetByPagedAll(page, rows, shopName, ref totalRecords);
+                    .GetByPagedAll(page, rows, shopName, out totalRecords);
 
                 var shopDtoList = new List<ShopManagerDto>();
                 foreach (var shopInfo in list)
@@ -385,7 +385,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 int totalRecords = 0;
                 var list = new ShopInfoService(_WorkContext)
-                    .GetByPaged(page, rows, shopName, ref totalRecords);
+                    .GetByPaged(page, rows, shopName, out totalRecords);
 
                 var shopDtoList = new List<ShopManagerDto>();
                 foreach (var shopInfo in list)
@@ -511,7 +511,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 int totalRecords = 0;
                 var list = new ShopInfoService(_WorkContext)
-                    .GetAllByPaged(page, rows, shopName, ref totalRecords);
+                    .GetAllByPaged(page, rows, shopName, out totalRecords);
 
                 var shopDtoList = new List<ShopManagerDto>();
                 foreach (var shopInfo in list)
@@ -1268,7 +1268,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 int totalRecords = 0;
                 var list = new GoodsInfoService(_WorkContext)
-                    .GetComGoodsListPage(page, rows, compId, ref totalRecords);
+                    .GetComGoodsListPage(page, rows, compId, out totalRecords);
 
                 var goodsInfoDtoList = new List<CompGoodsInfoDto>();
                 foreach (var goodsInfo in list)
