@@ -50,10 +50,10 @@ GROUP BY x.ShopID,s.ShopName,x.PaymentCode ORDER BY x.ShopID,x.PaymentCode";
         {
             var filter = PayTypeReportFilter(inputDto);
             var list = _GarvetraDapperHelper.Instance.Get<PayTypeReportDto>(string.Format(PayTypeReportSql, filter.Where), filter.Args);
-            var names = new CustomPaymentTypeService(_WorkContext).AllPaymentList(true);
+            var names = ReportPaymentNames();
             foreach (var item in list)
             {
-                item.PayName = names.Where(p => p.PaymentCode == item.PayCode).Select(p => p.PaymentName).FirstOrDefault() ?? item.PayCode;
+                item.PayName = PaymentName(names, item.PayCode);
                 item.SumTopup = item.OnTopup + item.OffTopup;
                 item.SumCount = item.OnCount + item.OffCount;
                 item.SumQuick = item.OnQuick + item.OffQuick;

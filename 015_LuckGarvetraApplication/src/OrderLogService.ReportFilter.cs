@@ -188,14 +188,27 @@ namespace Luck.Garvetra.Application
             {
                 return result;
             }
-            var names = new CustomPaymentTypeService(_WorkContext).AllPaymentList(true);
+            var names = ReportPaymentNames();
             var payments = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && ids.Contains(p.OrderID) && p.PayAmount > 0).OrderBy(p => p.CreateTime).ToList();
             foreach (var group in payments.GroupBy(p => p.OrderID))
             {
-                result[group.Key] = string.Join("；", group.Select(p =>
-                    (names.Where(n => n.PaymentCode == p.PaymentCode).Select(n => n.PaymentName).FirstOrDefault() ?? p.PaymentCode) + "：￥" + p.PayAmount.ToString("#0.00")));
+                result[group.Key] = string.Join("；", group.Select(p => PaymentName(names, p.PaymentCode) + "：￥" + p.PayAmount.ToString("#0.00")));
             }
             return result;
+        }
+
+        /// <summary>The names of the payment types: the built-in ones (Configs/SoftPaymentConfig.config), then the company's own, deleted ones included.</summary>
+        private List<KeyValuePair<string, string>> ReportPaymentNames()
+        {
+            var names = ConfigureManager.PaymentConfig == null ? new List<KeyValuePair<string, string>>()
+                : ConfigureManager.PaymentConfig.Payments.Select(p => new KeyValuePair<string, string>(p.code, p.name)).ToList();
+            names.AddRange(new CustomPaymentTypeService(_WorkContext).GetAll(true).Select(p => new KeyValuePair<string, string>(p.PaymentCode, p.PaymentName)));
+            return names;
+        }
+
+        private static string PaymentName(List<KeyValuePair<string, string>> names, string code)
+        {
+            return names.Where(p => p.Key == code).Select(p => p.Value).FirstOrDefault() ?? code;
         }
     }
 }
