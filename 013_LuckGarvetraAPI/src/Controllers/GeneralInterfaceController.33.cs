@@ -52,7 +52,7 @@ namespace Luck.Garvetra.API.Controllers
                     var memCard = new MemCardService(_WorkContext).GetByID(billDto.Order.MemID);
                     // Only the not-activated state blocks the order here. Other card states are
                     // passed on to the limit service.
-                    if (memCard != null && memCard.State == MemberState.NotActivated)
+                    if (memCard != null && memCard.State == (int)MemberState.NotActivated)
                     {
                         return new ToResultJson(ResultType.otherFail, ConstCodeService.errorCode_009001, "会员未激活");
                     }
@@ -82,7 +82,7 @@ namespace Luck.Garvetra.API.Controllers
                 {
                     LuckCache.CacheInstance.StringDelete(string.Format("RestaurantRoomID:{0}:{1}", _WorkContext.CompCode, billDto.Order.RoomID));
                 }
-                return result;
+                return (ToResultJson)result;
             }
             catch (Exception ex)
             {
@@ -692,7 +692,7 @@ namespace Luck.Garvetra.API.Controllers
             // A Default of 0 returns every category from GetAllList(notUse: false). Any other
             // value removes the categories with that Default; for example, Default 1 drops every
             // item whose Default is 1.
-            var json = new OutlayCateService(_WorkContext).GetAllList(notUse: false).Where(it => inputDto.Default == 0 || it.Default != inputDto.Default);
+            var json = new OutlayCateService(_WorkContext).GetAllList(includeDelete: false).Where(it => inputDto.Default == 0 || it.Default != inputDto.Default);
             return new ToResultJson(ResultType.success, ConstCodeService.errorCode_0, "操作成功", json);
         }
 
@@ -719,7 +719,7 @@ namespace Luck.Garvetra.API.Controllers
             }
             // Find returns null when no category matches, and the response is still a success with
             // null data.
-            var json = new OutlayCateService(_WorkContext).GetAllList(notUse: false).Find(it => it.Id == id);
+            var json = new OutlayCateService(_WorkContext).GetAllList(includeDelete: false).Find(it => it.Id == id);
             return new ToResultJson(ResultType.success, ConstCodeService.errorCode_0, "操作成功", json);
         }
 

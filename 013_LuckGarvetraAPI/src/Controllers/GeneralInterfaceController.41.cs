@@ -102,7 +102,7 @@ namespace Luck.Garvetra.API.Controllers
                 {
                     var memCardService = new MemCardService(_WorkContext);
                     var memCardModel = memCardService.GetByID(parameter.Order.MemID);
-                    if (memCardModel != null && memCardModel.State == MemberState.NotActivated)
+                    if (memCardModel != null && memCardModel.State == (int)MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
@@ -111,7 +111,7 @@ namespace Luck.Garvetra.API.Controllers
                 // The saved result is passed on to RefundOrder together with the submitted
                 // payments, so this call must come before the refund step, which reads the save
                 // outcome.
-                ToResultJson toResultJson = new OrderLogService(_WorkContext).SaveVenueConsumeOrder(parameter);
+                ToResultJson toResultJson = new OrderLogService(_WorkContext).NewSaveVenueConsumeOrder(parameter);
                 new BusinessService(_WorkContext).RefundOrder(toResultJson, parameter.Payments);
 
 
@@ -469,7 +469,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901");
             }
 
-            var result = new OrderLogService(_WorkContext).GetVenueMemberAndGoodsInfoByVenueID(venueID);
+            var result = new OrderVenueDetailService(_WorkContext).GetVenueMemberAndGoodsInfo(venueID);
             return result;
         }
 

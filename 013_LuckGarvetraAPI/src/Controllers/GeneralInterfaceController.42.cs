@@ -88,7 +88,7 @@ namespace Luck.Garvetra.API.Controllers
                 // payments. It therefore runs after the check and before that result is returned
                 // to the caller.
                 new BusinessService(_WorkContext)
-                    .RefundOrder(checkRet.data, dto.Payments);
+                    .RefundOrder((ToResultJson)checkRet.data, dto.Payments);
 
                 // The service result becomes the response as it is, so its status and code reach
                 // the client directly.
@@ -132,7 +132,7 @@ namespace Luck.Garvetra.API.Controllers
                 // reported while a task is pending.
                 var dto = JsonConvert.DeserializeObject<VenueOpenDto>(Request.Properties["ApiActionParameters"].ToString());
 
-                return new OrderLogService(_WorkContext).NewOpenVenue(dto);
+                return new OrderLogService(_WorkContext).OpenVenue(dto);
             }
             catch (System.Exception ex)
             {
@@ -247,7 +247,7 @@ namespace Luck.Garvetra.API.Controllers
 
                 // Merging tables changes billing, so it is gated by the pending-task check like
                 // the other write actions.
-                return new OrderLogService(_WorkContext).NewVenueUnionBill(dto);
+                return new OrderLogService(_WorkContext).VenueUnionBill(dto);
             }
             catch (System.Exception ex)
             {
@@ -285,7 +285,7 @@ namespace Luck.Garvetra.API.Controllers
                 var dto = JsonConvert.DeserializeObject<VenueRestingGoodsDto>(Request.Properties["ApiActionParameters"].ToString());
 
                 // The same pending-task gate applies when goods are added to a table.
-                return new OrderLogService(_WorkContext).NewSaveVenueRestingGoods(dto);
+                return new OrderLogService(_WorkContext).SaveVenueRestingGoods(dto);
             }
             catch (System.Exception ex)
             {
@@ -316,7 +316,7 @@ namespace Luck.Garvetra.API.Controllers
                 //计算消费金额
                 var dto = JsonConvert.DeserializeObject<CalculateConsumeBillDto>(Request.Properties["ApiActionParameters"].ToString());
 
-                return new OrderLogService(_WorkContext).NewCalculateConponAmount(dto);
+                return new OrderLogService(_WorkContext).CalculateConponAmountV2(dto);
             }
             catch (System.Exception ex)
             {
@@ -529,8 +529,8 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901");
             }
 
-            return new OrderLogService(_WorkContext)
-                         .NewGetVenueMemberAndGoodsInfoByVenueID(venueID);
+            return new OrderVenueDetailService(_WorkContext)
+                         .GetVenueMemberAndGoodsInfo(venueID);
         }
         #endregion
 
@@ -558,7 +558,7 @@ namespace Luck.Garvetra.API.Controllers
             }
 
             return new OrderLogService(_WorkContext)
-                         .NewGetVenueMemberAndGoodsInfoByMemID(memID);
+                         .GetVenueMemberAndGoodsInfoByMemID(memID);
         }
         #endregion
         #region 新的小票打印排台
@@ -783,7 +783,7 @@ namespace Luck.Garvetra.API.Controllers
 
             var filter = new WxMallShelvesGoodsFilterDto();
             filter.GoodsName = GoodsName;
-            var goodList = new WxMallShelvesGoodsService(_WorkContext).GetMallGoodsByPage(page, rows, out totalCount, filter);
+            var goodList = new WxMallShelvesGoodsService(_WorkContext).GetMallGoodsByPage(page, rows, out totalCount, filter, null);
 
             return new ToResultJson() { status = 1, data = new { totalCount, retList = goodList } };
         }

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Luck.Common.Extensions;
+using Luck.Common.Utility;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Data.Enums;
+using Luck.Garvetra.Domain.Entities;
+using Luck.Garvetra.DTO;
+using Omu.ValueInjecter;
+
+namespace Luck.Garvetra.Application
+{
+    public partial class OrderLogService
+    {
+        /// <summary>
+        /// 场地退款付款方式: what refunding a venue bill's sessions gives back (what they were paid,
+        /// after their discount and coupon), split over the order's payments in their shares (the
+        /// last takes what rounding leaves).
+        /// </summary>
+        public ToResultJson GetVenueRefundPayments(VenueRefundBillDto inputDto)
+        {
+            OrderLog order;
+            List<OrderVenueDetail> sessions;
+            var refused = FindVenueRefund(inputDto, out order, out sessions);
+            if (refused != null)
+            {
+                return refused;
+            }
+            decimal value = sessions.Sum(p => p.TotalMoney);
+            var orderId = order.Id;
+            var payments = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0 && p.PayAmount > 0).ToList();
+            var names = new CustomPaymentTypeService(_WorkContext).AllPaymentList(true);
+            decimal paid = payments.Sum(p => p.PayAmount);
+            var list = new List<OrderRefundPayInputDto>();
+            decimal given = 0;
+            for (int i = 0; i < payments.Count; i++)
+            {
+                decimal share = i == payments.Count - 1 ? value - given : Math.Round(value * payments[i].PayAmount / paid, 2);
+                given += share;
+                var code = payments[i].PaymentCode;
+                list.Add(new OrderRefundPayInputDto
+                {
+                    PaymentCode = code,
+                    PaymentName = names.Where(p => p.PaymentCode == code).Select(p => p.PaymentName).FirstOrDefault() ?? code,
+                    PayAmount = share,
+                    PayContent = payments[i].PayContent
+                });
+            }
+            return new ToResultJson(1, "000000", "", list) { extend = value };
+        }
+
+        /// <summary>
+        /// 场地服务退款: a refund order (its bill code, the venue bill's as its source) of the
+        /// sessions refunded, each refund back the way it was paid: online ways through the order's
+        /// channel, balance (002) and gift balance (011) to the member, points (003) at the offset
+        /// rate, other ways only booked. The refunds must add up to what the sessions were paid;
+        /// the points they earned are taken back and they can no longer be refunded.
+        /// </summary>
+        public ToResultJson SaveVenueRefund(VenueRefundBillDto inputDto)
+        {
+            if (SysArguments.IsEnableRevokePwd == 1 && inputDto.RevokePwd != SecureHelper.Decrypt(SysArguments.RevokePwd))
+            {
+                return new ToResultJson(0, "300018");
+            }
+            OrderLog order;
+            List<OrderVenueDetail> sessions;
+            var refused = FindVenueRefund(inputDto, out order, out sessions);
+            if (refused != null)
+            {
+                return refused;
+            }
+            decimal value = sessions.Sum(p => p.TotalMoney);
+            var refunds = inputDto.RefundPayments != null && inputDto.RefundPayments.Any()
+                ? inputDto.RefundPayments
+                : new List<OrderRefundPayInputDto> { new OrderRefundPayInputDto { PaymentCode = inputDto.PaymentCode, PayAmount = value } };
+            if (refunds.Sum(p => p.PayAmount) != value)
+            {
+                return new ToResultJson(0, "300005");
+            }
+            var memId = order.MemID;
+            var member = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == memId);
+            var account = member == null ? null : _MemberAccountRepository.Single(p => p.CompID == _WorkContext.CompID && p.MemID == memId);
+            if (account == null)
+            {
+                return new ToResultJson(0, "300002");
+            }
+            if (member.CardID == "0000" && refunds.Any(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011"))
+            {
+                return new ToResultJson(0, "300039");
+            }
+
+            var refundOrder = new OrderLog();
+            refundOrder.Create(_WorkContext.User);
+            refundOrder.Id = IdWorker.Current.nextId();
+            refundOrder.CompID = _WorkContext.CompID;
+            refundOrder.BillCode = SingleNumGenerator.AutoGenerateBillCode(refundOrder.Id, BillTypeEnum.OrderLogReturn);
+            refundOrder.SourceBillCode = order.BillCode;
+            refundOrder.OrderType = (int)OrderTypeEnum.VenueRefund;
+            refundOrder.MemID = order.MemID;
+            refundOrder.ShopID = _WorkContext.ShopID ?? order.ShopID;
+            refundOrder.Source = inputDto.Source;
+            refundOrder.IsResting = OrderLog.IsRestingEnum.无;
+            refundOrder.Status = (int)OrderStatusEnum.Completed;
+            refundOrder.TotalMoney = value;
+            refundOrder.DiscountMoney = value;
+            refundOrder.TotalNum = sessions.Count;
+
+            var orderId = order.Id;
+            var paid = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0).ToList();
+            foreach (var refund in refunds.Where(p => p.PayAmount > 0))
+            {
+                var code = refund.PaymentCode;
+                if (ReturnOnlineCodes.Contains(code) || code == "021")
+                {
+                    var online = paid.FirstOrDefault(p => p.PaymentCode == code && (string.IsNullOrEmpty(refund.PayContent) || p.PayContent == refund.PayContent));
+                    if (online == null)
+                    {
+                        return new ToResultJson(0, "300904");
+                    }
+                    var merchant = new ShopMerchantCodeService(_WorkContext).GetRefundMerchatInfo(online.PayContent);
+                    var channel = Refund(merchant, online.PayContent, Convert.ToInt32(refund.PayAmount * 100).ToString(), online.PaymentCode, online.CreateTime);
+                    if (channel.status != 1)
+                    {
+                        return new ToResultJson(0, "300907", channel.msg);
+                    }
+                    refund.PayContent = online.PayContent;
+                }
+                else if (code == "002" || code == "011")
+                {
+                    UpdateMemberMoney(refundOrder, account, MoneyChangeTypeEnum.Returned, refund.PayAmount, I18n.T("场地退款退还余额"), false, code == "011" ? 4 : 0);
+                }
+                else if (code == "003")
+                {
+                    if (SysArguments.PointOffsetCashPrecent == 0.00M)
+                    {
+                        return new ToResultJson(0, "300057");
+                    }
+                    UpdateMemberPoint(refundOrder, account, PointChangeTypeEnum.Returned, CommonUtil.Precision(refund.PayAmount / SysArguments.PointOffsetCashPrecent, SysArguments.PointPrecision), I18n.T("场地退款退还积分"));
+                }
+                var payment = new OrderPayment
+                {
+                    Id = IdWorker.Current.nextId(),
+                    OrderID = refundOrder.Id,
+                    OrderType = refundOrder.OrderType,
+                    OrderTime = refundOrder.CreateTime,
+                    OrderStatus = 0,
+                    PaymentCode = code,
+                    PayAmount = refund.PayAmount,
+                    PayContent = refund.PayContent,
+                    ShopID = refundOrder.ShopID,
+                    MemID = refundOrder.MemID,
+                    CompID = _WorkContext.CompID
+                };
+                payment.Create(_WorkContext.User);
+                _OrderPaymentRepository.Create(payment);
+            }
+
+            foreach (var session in sessions)
+            {
+                var line = new OrderVenueDetail();
+                line.InjectFrom(session);
+                line.Id = IdWorker.Current.nextId();
+                line.OrderID = refundOrder.Id;
+                line.OrderCode = refundOrder.BillCode;
+                line.RefundableQty = 0;
+                line.CreateTime = refundOrder.CreateTime;
+                _OrderVenueDetailRepository.Create(line);
+                session.RefundableQty = 0;
+                session.IsPay = 0;
+                _OrderVenueDetailRepository.Update(session);
+            }
+            refundOrder.TotalPoint = sessions.Sum(p => p.Point);
+            refundOrder.Profit = sessions.Sum(p => p.Profit);
+            if (member.CardID != "0000" && refundOrder.TotalPoint > 0)
+            {
+                UpdateMemberPoint(refundOrder, account, PointChangeTypeEnum.Returned, refundOrder.TotalPoint * -1, I18n.T("场地退款扣减积分"));
+            }
+            account.TotalBuy = Math.Max(0, account.TotalBuy - refunds.Where(p => p.PaymentCode != "003").Sum(p => p.PayAmount));
+            refundOrder.CurrentMoney = account.Money;
+            refundOrder.CurrentPoint = account.Point;
+            _MemberAccountRepository.Update(account);
+            _OrderLogRepository.Create(refundOrder);
+            int status = _UnitOfWork.Commit() ? 1 : 0;
+            CreateLog(null, refundOrder, ActionsType.Insert, I18n.T("场地服务退款"), "", (byte)status);
+            if (status != 1)
+            {
+                return new ToResultJson(0, "009902");
+            }
+            new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(refundOrder.Id, refundOrder.BillCode, refundOrder.OrderType, refundOrder.Source);
+            return new ToResultJson(1, "000000") { extend = refundOrder.BillCode, data = CreateTicketMsg(refundOrder) };
+        }
+
+        /// <summary>
+        /// The venue bill refunded (Id) and its sessions still refundable: those named in OrderID
+        /// (ids joined by commas; none: all of them), of the venue named when one is.
+        /// </summary>
+        private ToResultJson FindVenueRefund(VenueRefundBillDto inputDto, out OrderLog order, out List<OrderVenueDetail> sessions)
+        {
+            sessions = null;
+            var orderId = inputDto.Id;
+            order = _OrderLogRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == orderId && p.OrderType == (int)OrderTypeEnum.VenueConsume);
+            if (order == null)
+            {
+                return new ToResultJson(0, "300006");
+            }
+            if (order.RevokeState == 1)
+            {
+                return new ToResultJson(0, "300007");
+            }
+            var ids = (inputDto.OrderID ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            var venueId = inputDto.VenueID;
+            sessions = _OrderVenueDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.RefundableQty > 0).ToList()
+                .Where(p => (!ids.Any() || ids.Contains(p.Id)) && (string.IsNullOrEmpty(venueId) || p.VenueID == venueId)).ToList();
+            if (!sessions.Any())
+            {
+                return new ToResultJson(0, "000001", I18n.T("没有可退款的场地"));
+            }
+            return null;
+        }
+    }
+}
