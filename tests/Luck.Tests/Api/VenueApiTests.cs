@@ -1,0 +1,154 @@
+using System;
+using System.Linq;
+using Dapper;
+using Luck.Garvetra.API.Controllers;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.Domain.Entities;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Luck.Tests.Api
+{
+    /// <summary>
+    /// Job 13, venues billed by time (GIC.41, GIC.42, GIC.33 on luck_test): a venue is opened
+    /// (not twice), its session moved to another venue (the time run on the first kept at its
+    /// rule's price), another venue's session with goods joined to its bill (the bill's sum is
+    /// both time charges and the goods), the pre-bill ticket; a settled venue bill is refunded
+    /// once, back the way it was paid.
+    /// </summary>
+    public class VenueApiTests
+    {
+        private const int CompId = 981313;
+        private static readonly string[] Tables = { "tbl_venue", "tbl_venue_time_rule", "tbl_order_venue_detail", "tbl_order_venue_time", "tbl_order_detail", "tbl_order_log", "tbl_order_payment", "tbl_member_card", "tbl_member_account", "tbl_shop_print_template", "sys_payment_config", "sys_consume_config", "sys_member_config" };
+
+        public VenueApiTests()
+        {
+            ConfigureManager.Init();
+        }
+
+        private static void Clear()
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                foreach (var table in Tables)
+                {
+                    conn.Execute("DELETE FROM " + table + " WHERE CompID = @CompId", new { CompId });
+                }
+            }
+        }
+
+        private static void Seed(string sql, object values)
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute(sql, values);
+            }
+        }
+
+        private static T Read<T>(string sql, object values)
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                return conn.QueryFirstOrDefault<T>(sql, values);
+            }
+        }
+
+        private static long MinutesAgo(int minutes)
+        {
+            return long.Parse(DateTime.Now.AddMinutes(-minutes).ToString("yyyyMMddHHmmss"));
+        }
+
+        private static GeneralInterfaceController Api(object body)
+        {
+            return ApiCall.With(new GeneralInterfaceController(), body, ApiCall.Company(CompId, "api-shop-13"));
+        }
+
+        [Fact]
+        public void A_venue_is_opened_moved_joined_to_a_bill_and_ticketed()
+        {
+            Clear();
+            new VenueInfoService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
+            const string rule = "INSERT INTO tbl_venue_time_rule (Id, Title, ShopID, Price, MinCalculateMinutes, CompID) VALUES (@Id, @Id, 'api-shop-13', @Price, 30, @CompId)";
+            Seed(rule, new[] { new { Id = "v13-r60", Price = 60m, CompId }, new { Id = "v13-r0", Price = 0m, CompId } });
+            const string venue = "INSERT INTO tbl_venue (Id, ShopID, VenueName, VenueStatus, RuleID, CompID) VALUES (@Id, 'api-shop-13', @Id, 1, @Rule, @CompId)";
+            Seed(venue, new[] { new { Id = "v13-a", Rule = "v13-r60", CompId }, new { Id = "v13-b", Rule = "v13-r0", CompId }, new { Id = "v13-c", Rule = "v13-r60", CompId } });
+            try
+            {
+                var opened = Api(new { VenueID = "v13-a" }).OpenVenue(null);
+                Assert.True(opened.status == 1, opened.code + " " + opened.msg);
+                string first = ((OrderVenueDetail)opened.data).Id;
+                Assert.Equal("260205", Api(new { VenueID = "v13-a" }).OpenVenue(null).code);
+                Assert.Equal("260202", Api(new { VenueID = "v13-none" }).OpenVenue(null).code);
+
+                Seed("UPDATE tbl_order_venue_detail SET StartTime = @Start WHERE Id = @first", new { Start = MinutesAgo(25), first });
+                var moved = Api(new { CurrentVenueID = first, ChangedVenueID = "v13-b" }).ChangeVenue(null);
+                Assert.True(moved.status == 1, moved.code + " " + moved.msg);
+                Assert.Equal(3, Read<int>("SELECT VenueStatus FROM tbl_venue WHERE Id = 'v13-a' AND CompID = @CompId", new { CompId }));
+                Assert.Equal(2, Read<int>("SELECT VenueStatus FROM tbl_venue WHERE Id = 'v13-b' AND CompID = @CompId", new { CompId }));
+                Assert.Equal(30m, Read<decimal>("SELECT SUM(TotalPrice) FROM tbl_order_venue_time WHERE VenueDetailID = @first", new { first }));
+
+                string second = ((OrderVenueDetail)Api(new { VenueID = "v13-c" }).OpenVenue(null).data).Id;
+                Seed("UPDATE tbl_order_venue_detail SET StartTime = @Start WHERE Id = @second", new { Start = MinutesAgo(50), second });
+                var goods = new { Venue = new { Id = second }, Details = new[] { new { GoodsID = "v13-g", GoodsName = "可乐", Number = 2m, DiscountPrice = 6m, TotalMoney = 12m } } };
+                Assert.Equal(1, Api(goods).SaveVenueRestingGoods(null).status);
+
+                var joined = Api(new { MainVenueID = first, UnionVenueID = second }).VenueUnionBill(null);
+                Assert.True(joined.status == 1, joined.code + " " + joined.msg);
+                var bill = JObject.FromObject(joined.data);
+                Assert.Equal(2, bill["Sessions"].Count());
+                Assert.Equal(90m, (decimal)bill["TimeMoney"]);
+                Assert.Equal(102m, (decimal)bill["TotalMoney"]);
+                Assert.Equal("260208", Api(new { MainVenueID = first, UnionVenueID = "v13-none" }).VenueUnionBill(null).code);
+
+                var ticket = JObject.FromObject(Api(new { VenueID = "v13-c" }).GetVenueCreateTicketMsg(null).data);
+                Assert.Equal(90m, (decimal)ticket["order"]["TotalMoney"]);
+                Assert.Equal(1, Api(new { VenueID = "v13-b" }).GetVenueMemberAndGoodsInfoByVenueID(null).status);
+            }
+            finally
+            {
+                Clear();
+                new VenueInfoService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
+            }
+        }
+
+        [Fact]
+        public void A_settled_venue_bill_is_refunded_once_the_way_it_was_paid()
+        {
+            Clear();
+            new SysArgumentService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
+            Seed("INSERT INTO sys_consume_config (Id, CompID, IsEnableRevokePwd) VALUES ('v13-c', @CompId, 0)", new { CompId });
+            Seed("INSERT INTO sys_member_config (Id, CompID) VALUES ('v13-m', @CompId)", new { CompId });
+            Seed("INSERT INTO sys_payment_config (Id, CompID, PaymentConfig) VALUES ('v13-p', @CompId, '[{\"code\":\"001\",\"name\":\"现金\"}]')", new { CompId });
+            Seed("INSERT INTO tbl_member_card (Id, CardID, CardName, CompID) VALUES ('v13-guest', '0000', '散客', @CompId)", new { CompId });
+            Seed("INSERT INTO tbl_member_account (Id, MemID, TotalBuy, CompID) VALUES ('v13-acc', 'v13-guest', 40, @CompId)", new { CompId });
+            Seed("INSERT INTO tbl_order_log (Id, BillCode, OrderType, MemID, TotalMoney, DiscountMoney, ShopID, CompID) VALUES ('v13-o', 'XF13', 9, 'v13-guest', 40, 40, 'api-shop-13', @CompId)", new { CompId });
+            Seed("INSERT INTO tbl_order_venue_detail (Id, OrderID, OrderCode, VenueID, VenueName, TotalMoney, RefundableQty, IsPay, CompID) VALUES ('v13-s', 'v13-o', 'XF13', 'v13-a', 'A', 40, 1, 1, @CompId)", new { CompId });
+            Seed("INSERT INTO tbl_order_payment (Id, OrderID, OrderType, PaymentCode, PayAmount, OrderStatus, CompID) VALUES ('v13-p', 'v13-o', 9, '001', 40, 0, @CompId)", new { CompId });
+            try
+            {
+                var payments = Api(new { Id = "v13-o" }).GetReturnVenueConsumePayments(null);
+                Assert.True(payments.status == 1, payments.code + " " + payments.msg);
+                Assert.Equal(40m, (decimal)payments.extend);
+                var way = JArray.FromObject(payments.data).Single();
+                Assert.Equal("001", (string)way["PaymentCode"]);
+
+                var wrong = new { Id = "v13-o", RefundPayments = new[] { new { PaymentCode = "001", PayAmount = 30m } } };
+                Assert.Equal("300005", Api(wrong).RefundVenueConsume(null).code);
+                var refund = new { Id = "v13-o", RefundPayments = new[] { new { PaymentCode = "001", PayAmount = 40m } } };
+                var done = Api(refund).RefundVenueConsume(null);
+                Assert.True(done.status == 1, done.code + " " + done.msg);
+                Assert.Equal(0m, Read<decimal>("SELECT RefundableQty FROM tbl_order_venue_detail WHERE Id = 'v13-s'", null));
+                Assert.Equal(40m, Read<decimal>("SELECT TotalMoney FROM tbl_order_log WHERE CompID = @CompId AND OrderType = 13 AND SourceBillCode = 'XF13'", new { CompId }));
+                Assert.Equal(0m, Read<decimal>("SELECT TotalBuy FROM tbl_member_account WHERE Id = 'v13-acc'", null));
+                Assert.Equal("000001", Api(refund).RefundVenueConsume(null).code);
+            }
+            finally
+            {
+                Clear();
+                new SysArgumentService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
+            }
+        }
+    }
+}
