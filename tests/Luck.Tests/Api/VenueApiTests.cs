@@ -21,7 +21,7 @@ namespace Luck.Tests.Api
     public class VenueApiTests
     {
         private const int CompId = 981313;
-        private static readonly string[] Tables = { "tbl_venue", "tbl_venue_time_rule", "tbl_order_venue_detail", "tbl_order_venue_time", "tbl_order_detail", "tbl_order_log", "tbl_order_payment", "tbl_member_card", "tbl_member_account", "tbl_shop_print_template", "sys_payment_config", "sys_consume_config", "sys_member_config" };
+        private static readonly string[] Tables = { "tbl_venue", "tbl_venue_time_rule", "tbl_order_venue_detail", "tbl_order_venue_time", "tbl_order_detail", "tbl_order_log", "tbl_order_payment", "tbl_goods", "tbl_member_card", "tbl_member_account", "tbl_shop_print_template", "sys_payment_config", "sys_consume_config", "sys_member_config" };
 
         public VenueApiTests()
         {
@@ -55,6 +55,17 @@ namespace Luck.Tests.Api
             }
         }
 
+        /// <summary>The settings and walk-in card a registered company has (db/business_seed.sql), cash on.</summary>
+        private static void SeedCompany()
+        {
+            new SysArgumentService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
+            Seed("INSERT INTO sys_consume_config (Id, CompID, IsEnableRevokePwd, PointOffsetCashPrecent) VALUES ('v13-c', @CompId, 0, 1)", new { CompId });
+            Seed("INSERT INTO sys_member_config (Id, CompID) VALUES ('v13-m', @CompId)", new { CompId });
+            Seed("INSERT INTO sys_payment_config (Id, CompID, PaymentConfig) VALUES ('v13-p', @CompId, '[{\"code\":\"001\",\"name\":\"现金\"}]')", new { CompId });
+            Seed("INSERT INTO tbl_member_card (Id, CardID, CardName, CompID) VALUES ('v13-guest', '0000', '散客', @CompId)", new { CompId });
+            Seed("INSERT INTO tbl_member_account (Id, MemID, TotalBuy, CompID) VALUES ('v13-acc', 'v13-guest', 40, @CompId)", new { CompId });
+        }
+
         private static long MinutesAgo(int minutes)
         {
             return long.Parse(DateTime.Now.AddMinutes(-minutes).ToString("yyyyMMddHHmmss"));
@@ -69,7 +80,9 @@ namespace Luck.Tests.Api
         public void A_venue_is_opened_moved_joined_to_a_bill_and_ticketed()
         {
             Clear();
+            SeedCompany();
             new VenueInfoService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
+            Seed("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, GoodsType, Price, CompID) VALUES ('v13-g', 'G13', '可乐', 0, 6, @CompId)", new { CompId });
             const string rule = "INSERT INTO tbl_venue_time_rule (Id, Title, ShopID, Price, MinCalculateMinutes, CompID) VALUES (@Id, @Id, 'api-shop-13', @Price, 30, @CompId)";
             Seed(rule, new[] { new { Id = "v13-r60", Price = 60m, CompId }, new { Id = "v13-r0", Price = 0m, CompId } });
             const string venue = "INSERT INTO tbl_venue (Id, ShopID, VenueName, VenueStatus, RuleID, CompID) VALUES (@Id, 'api-shop-13', @Id, 1, @Rule, @CompId)";
@@ -105,6 +118,23 @@ namespace Luck.Tests.Api
                 var ticket = JObject.FromObject(Api(new { VenueID = "v13-c" }).GetVenueCreateTicketMsg(null).data);
                 Assert.Equal(90m, (decimal)ticket["order"]["TotalMoney"]);
                 Assert.Equal(1, Api(new { VenueID = "v13-b" }).GetVenueMemberAndGoodsInfoByVenueID(null).status);
+
+                var settle = new
+                {
+                    MainID = first,
+                    Order = new { TotalMoney = 102m, DiscountMoney = 102m },
+                    Details = new object[]
+                    {
+                        new { IndustryObjectID = first, GoodsID = "v13-b", GoodsName = "v13-b", Number = 1m, TotalMoney = 30m },
+                        new { IndustryObjectID = second, GoodsID = "v13-c", GoodsName = "v13-c", Number = 1m, TotalMoney = 60m },
+                        new { IndustryObjectID = second, GoodsID = "v13-g", GoodsType = 0, Number = 2m, DiscountPrice = 6m, TotalMoney = 12m }
+                    },
+                    Payments = new[] { new { PaymentCode = "001", PayAmount = 102m } }
+                };
+                var settled = Api(settle).VenueConsume(null);
+                Assert.True(settled.status == 1, settled.code + " " + settled.msg);
+                Assert.Equal(90m, Read<decimal>("SELECT SUM(v.TotalMoney) FROM tbl_order_venue_detail v JOIN tbl_order_log o ON o.Id = v.OrderID WHERE v.CompID = @CompId AND o.TotalMoney = 102", new { CompId }));
+                Assert.Equal(3, Read<int>("SELECT VenueStatus FROM tbl_venue WHERE Id = 'v13-c' AND CompID = @CompId", new { CompId }));
             }
             finally
             {
@@ -117,12 +147,7 @@ namespace Luck.Tests.Api
         public void A_settled_venue_bill_is_refunded_once_the_way_it_was_paid()
         {
             Clear();
-            new SysArgumentService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
-            Seed("INSERT INTO sys_consume_config (Id, CompID, IsEnableRevokePwd) VALUES ('v13-c', @CompId, 0)", new { CompId });
-            Seed("INSERT INTO sys_member_config (Id, CompID) VALUES ('v13-m', @CompId)", new { CompId });
-            Seed("INSERT INTO sys_payment_config (Id, CompID, PaymentConfig) VALUES ('v13-p', @CompId, '[{\"code\":\"001\",\"name\":\"现金\"}]')", new { CompId });
-            Seed("INSERT INTO tbl_member_card (Id, CardID, CardName, CompID) VALUES ('v13-guest', '0000', '散客', @CompId)", new { CompId });
-            Seed("INSERT INTO tbl_member_account (Id, MemID, TotalBuy, CompID) VALUES ('v13-acc', 'v13-guest', 40, @CompId)", new { CompId });
+            SeedCompany();
             Seed("INSERT INTO tbl_order_log (Id, BillCode, OrderType, MemID, TotalMoney, DiscountMoney, ShopID, CompID) VALUES ('v13-o', 'XF13', 9, 'v13-guest', 40, 40, 'api-shop-13', @CompId)", new { CompId });
             Seed("INSERT INTO tbl_order_venue_detail (Id, OrderID, OrderCode, VenueID, VenueName, TotalMoney, RefundableQty, IsPay, CompID) VALUES ('v13-s', 'v13-o', 'XF13', 'v13-a', 'A', 40, 1, 1, @CompId)", new { CompId });
             Seed("INSERT INTO tbl_order_payment (Id, OrderID, OrderType, PaymentCode, PayAmount, OrderStatus, CompID) VALUES ('v13-p', 'v13-o', 9, '001', 40, 0, @CompId)", new { CompId });
