@@ -189,6 +189,14 @@ namespace Luck.Garvetra.Application
                 {
                     model.Id = resting.Id;
                     model.BillCode = resting.BillCode;
+                    model.RoomID = model.RoomID ?? resting.RoomID;
+                    model.OpenStaffID = model.OpenStaffID ?? resting.OpenStaffID;
+                    model.OpenType = model.OpenType == 0 ? resting.OpenType : model.OpenType;
+                    model.HandCode = model.HandCode ?? resting.HandCode;
+                    model.WaterBillCode = model.WaterBillCode ?? resting.WaterBillCode;
+                    model.OpenID = model.OpenID ?? resting.OpenID;
+                    model.Remark = model.Remark ?? resting.Remark;
+                    model.AdvanceChargeAmount = resting.AdvanceChargeAmount;
                     _OrderDetailRepository.Delete(p => p.CompID == _WorkContext.CompID && p.OrderID == resting.Id);
                 }
             }
@@ -798,15 +806,7 @@ namespace Luck.Garvetra.Application
             model.CurrentPoint = account.Point;
             _MemCardRepository.Update(member);
             _MemberAccountRepository.Update(account);
-            if (s.Resting != null)
-            {
-                s.Resting.InjectFrom(model);
-                _OrderLogRepository.Update(s.Resting);
-            }
-            else
-            {
-                _OrderLogRepository.Create(model);
-            }
+            WriteConsumeOrder(s);
 
             string orderTaskAsync = Configs.AppSettingsValue("OrderTaskAsync", "");
             var refererList = new List<MemCard>();
@@ -922,6 +922,30 @@ namespace Luck.Garvetra.Application
         }
 
         /// <summary>
+        /// The order itself: a new one is created; a resting one settled keeps its id and bill code
+        /// and takes the new time, which is part of the order's key, so its row is replaced (or
+        /// updated when the time is the same).
+        /// </summary>
+        private void WriteConsumeOrder(ConsumeSave s)
+        {
+            var model = s.Order;
+            if (s.Resting == null)
+            {
+                _OrderLogRepository.Create(model);
+            }
+            else if (s.Resting.CreateTime == model.CreateTime)
+            {
+                s.Resting.InjectFrom(model);
+                _OrderLogRepository.Update(s.Resting);
+            }
+            else
+            {
+                _OrderLogRepository.Delete(s.Resting);
+                _OrderLogRepository.Create(model);
+            }
+        }
+
+        /// <summary>
         /// An order placed to be paid later (a mall order before its payment): written as resting
         /// (IsResting 0) with its lines and nothing taken from the member; the answer carries its
         /// id and bill code for the payment to name.
@@ -931,15 +955,7 @@ namespace Luck.Garvetra.Application
             var model = s.Order;
             model.IsResting = isResting;
             model.Status = (int)OrderStatusEnum.Unpaid;
-            if (s.Resting != null)
-            {
-                s.Resting.InjectFrom(model);
-                _OrderLogRepository.Update(s.Resting);
-            }
-            else
-            {
-                _OrderLogRepository.Create(model);
-            }
+            WriteConsumeOrder(s);
             if (!_UnitOfWork.Commit())
             {
                 return new ToResultJson(0, "009902");

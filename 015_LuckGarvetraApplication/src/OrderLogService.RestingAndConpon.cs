@@ -46,7 +46,7 @@ namespace Luck.Garvetra.Application
             var result = EndUnpaidConsumeSave(s, inputDto.Order.IsResting == OrderLog.IsRestingEnum.无 ? OrderLog.IsRestingEnum.挂单 : inputDto.Order.IsResting);
             if (result.status == 1)
             {
-                var saved = s.Resting ?? model;
+                var saved = model;
                 result.data = inputDto.APIVersionNumber > 0
                     ? (object)new ConsumeResultDto { OrderID = saved.Id, BillCode = saved.BillCode, OrderType = saved.OrderType, CreateTime = saved.CreateTime, TotalMoney = saved.TotalMoney, Payments = new List<OrderPaymentPrintOutputDto>(), APIVersionNumber = inputDto.APIVersionNumber }
                     : CreateTicketMsg(saved, true);
