@@ -180,7 +180,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(dto.CardID))
                 {
                     var memInfo = new MemCardService(_WorkContext).GetByCardID(dto.CardID);
-                    if (memInfo != null && memInfo.State == MemberState.NotActivated)
+                    if (memInfo != null && memInfo.State == (int)MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
@@ -251,7 +251,7 @@ namespace Luck.Garvetra.API.Controllers
                 if (!string.IsNullOrWhiteSpace(dto.CardID))
                 {
                     var memInfo = new MemCardService(_WorkContext).GetByCardID(dto.CardID);
-                    if (memInfo != null && memInfo.State == MemberState.NotActivated)
+                    if (memInfo != null && memInfo.State == (int)MemberState.NotActivated)
                     {
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
@@ -264,7 +264,7 @@ namespace Luck.Garvetra.API.Controllers
                 // The consumption itself goes through MemberConsumeLimitService, tagged
                 // "FixedConsume". Its data result is returned as this action's response.
                 var data = new MemberConsumeLimitService(_WorkContext).MemberConsumeLimit(memberId, dto, "FixedConsume").data;
-                return data;
+                return (ToResultJson)data;
                 #endregion
             }
             catch (Exception ex)

@@ -100,7 +100,7 @@ namespace Luck.Garvetra.API.Controllers
             try
             {
                 int totalCount = 0;
-                var data = new RestaurantService(_WorkContext).GetRestaurantQRCodePage(intPage, intRows, searchKey, ref totalCount);
+                var data = new RestaurantService(_WorkContext).GetRestaurantQRCodePage(intPage, intRows, searchKey, out totalCount);
                 // The default scan link is built from the WeChatDomain setting; a company with an
                 // agent account whose settings carry a mini program URL gets that URL instead.
                 var qrCodeUrl = Configs.AppSettingsValue("WeChatDomain", "") + "/mp/restaurant?code=";
@@ -492,7 +492,7 @@ namespace Luck.Garvetra.API.Controllers
             try
             {
                 int totalCount = 0;
-                var pageResult = new RestaurantService(_WorkContext).GetRestaurantOrderPage(intPage, intRows, searchData, ref totalCount);
+                var pageResult = new RestaurantService(_WorkContext).GetRestaurantOrderPage(intPage, intRows, searchData, out totalCount);
                 // CallNo defaults to 1 and the kitchen configuration is only read when the page
                 // has rows.
                 var callNo = 1;
