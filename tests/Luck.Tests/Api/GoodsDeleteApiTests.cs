@@ -1,0 +1,48 @@
+using Dapper;
+using Luck.Garvetra.API.Controllers;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Luck.Tests.Api
+{
+    /// <summary>
+    /// Job 8, the goods catalogue: DeleteGoods deletes a goods of the shop (IsDelete 1); a goods
+    /// already deleted is unknown (220205), one of another shop is refused from a shop that is not
+    /// the main one (220301), one on a resting order is kept (220102), and no id gets 990003.
+    /// </summary>
+    public class GoodsDeleteApiTests
+    {
+        private const int CompId = 981308;
+
+        [Fact]
+        public void A_goods_is_deleted_unless_another_shop_or_a_resting_order_holds_it()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-8");
+            context.MShopID = "api-shop-8-main";
+            CountCardDeductApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    conn.Execute(@"INSERT INTO tbl_goods (Id, GoodsName, GoodsCode, ShopID, IsDelete, IsGift, GoodsType, CompID) VALUES
+                        ('gd-free', '毛巾', 'G1', 'api-shop-8', 0, 0, 1, @CompId), ('gd-held', '香皂', 'G2', 'api-shop-8', 0, 0, 1, @CompId),
+                        ('gd-other', '牙刷', 'G3', 'api-shop-8-b', 0, 0, 1, @CompId)", new { CompId });
+                    conn.Execute(@"INSERT INTO tbl_order_log (Id, CreateTime, BillCode, ShopID, IsResting, Status, CompID) VALUES ('gd-rest', 20260101100000, 'GD1', 'api-shop-8', 0, 0, @CompId)", new { CompId });
+                    conn.Execute(@"INSERT INTO tbl_order_detail (Id, CreateTime, OrderID, GoodsID, Number, CompID) VALUES ('gd-rest-1', 20260101100000, 'gd-rest', 'gd-held', 1, @CompId)", new { CompId });
+                }
+                var deleted = ApiCall.With(new GeneralInterfaceController(), new { Id = "gd-free" }, context).DeleteGoods(null);
+                Assert.True(deleted.status == 1, deleted.code + " " + deleted.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT IsDelete FROM tbl_goods WHERE Id = 'gd-free'"));
+                Assert.Equal("220205", ApiCall.With(new GeneralInterfaceController(), new { Id = "gd-free" }, context).DeleteGoods(null).code);
+                Assert.Equal("220301", ApiCall.With(new GeneralInterfaceController(), new { Id = "gd-other" }, context).DeleteGoods(null).code);
+                Assert.Equal("220102", ApiCall.With(new GeneralInterfaceController(), new { Id = "gd-held" }, context).DeleteGoods(null).code);
+                Assert.Equal("990003", ApiCall.With(new GeneralInterfaceController(), new { }, context).DeleteGoods(null).code);
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using Dapper;
+using Luck.Garvetra.API.Controllers;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Luck.Tests.Api
+{
+    /// <summary>
+    /// Job 17, the oil station: a member's latest oil order (FindOilsConsumeOrderInfoByMember) gives
+    /// its oil, class, gun, litres and what it took off; the member's oil orders page
+    /// (GetOilsConsumeOrderInfoPageByMember) leaves revoked ones out; no member id gets 990001.
+    /// </summary>
+    public class OilsOrderApiTests
+    {
+        private const int CompId = 981317;
+
+        [Fact]
+        public void A_members_latest_oil_order_and_its_oil_orders_page()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-17");
+            CountCardDeductApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    conn.Execute(@"INSERT INTO tbl_order_log (Id, CreateTime, BillCode, OrderType, MemID, TotalMoney, DiscountMoney, TotalPoint, ShopID, IsResting, RevokeState, CompID) VALUES
+                        ('oil-old', 20260101080000, 'OIL1', 10, 'oil-mem', 100, 100, 10, 'api-shop-17', 1, 0, @CompId),
+                        ('oil-new', 20260102080000, 'OIL2', 10, 'oil-mem', 200, 190, 19, 'api-shop-17', 1, 0, @CompId),
+                        ('oil-rev', 20260103080000, 'OIL3', 10, 'oil-mem', 50, 50, 5, 'api-shop-17', 1, 1, @CompId)", new { CompId });
+                    conn.Execute(@"INSERT INTO tbl_order_oils_detail (Id, OrderID, OilsClassName, GoodsName, OilGunNum, CompID, CreateTime) VALUES ('oil-new-o', 'oil-new', '汽油', '92#', '3', @CompId, 20260102080000)", new { CompId });
+                    conn.Execute(@"INSERT INTO tbl_order_detail (Id, CreateTime, OrderID, GoodsType, Number, Unit, CompID) VALUES ('oil-new-d', 20260102080000, 'oil-new', 6, 25.5, '升', @CompId)", new { CompId });
+                }
+                var latest = ApiCall.With(new GeneralInterfaceController(), new { MemID = "oil-mem" }, context).FindOilsConsumeOrderInfoByMember(null);
+                Assert.True(latest.status == 1, latest.code + " " + latest.msg);
+                var info = JObject.FromObject(latest.data);
+                Assert.Equal("92#", (string)info["GoodsName"]);
+                Assert.Equal("汽油", (string)info["OilsClassName"]);
+                Assert.Equal("3", (string)info["OilGunNum"]);
+                Assert.Equal("25.5", (string)info["TotalNum"]);
+                Assert.Equal(10m, (decimal)info["DiscountMoney"]);
+
+                var page = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { MemID = "oil-mem", Page = "1", Rows = "10" }, context).GetOilsConsumeOrderInfoPageByMember(null).data);
+                Assert.Equal(2, (int)page["total"]);
+                Assert.Equal("OIL2", (string)page["rows"][0]["BillCode"]);
+                Assert.Equal("990001", ApiCall.With(new GeneralInterfaceController(), new { }, context).FindOilsConsumeOrderInfoByMember(null).code);
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+    }
+}
