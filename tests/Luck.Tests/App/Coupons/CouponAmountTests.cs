@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using Dapper;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.Core;
+using Luck.Garvetra.DTO;
+using Luck.Tests.Api;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Luck.Tests.App.Coupons
+{
+    /// <summary>
+    /// The coupon amounts the checkout asks the server for (OrderLogService.CalculateConponAmountV2,
+    /// as CalculateConponAmount calls it, on luck_test): a discount coupon limited to some goods
+    /// takes off what its rate leaves of those lines only; a voucher takes its quota line by line,
+    /// at most what each line owes.
+    /// </summary>
+    public class CouponAmountTests
+    {
+        private const int CompId = 982101;
+        private const string ShopId = "at-cp-shop";
+
+        public CouponAmountTests()
+        {
+            ConfigureManager.Init();
+            Stubs.WeixinTests.ProjectTexts();
+        }
+
+        private static void Clear(MySqlConnection conn)
+        {
+            foreach (var table in new[] { "tbl_member_card", "tbl_conpon", "tbl_conpon_send_log", "tbl_conpon_use_log", "tbl_user_log" })
+                conn.Execute("DELETE FROM " + table + " WHERE CompID = @CompId", new { CompId });
+        }
+
+        private static CalculateConsumeBillDto Bill(string sendId)
+        {
+            return new CalculateConsumeBillDto
+            {
+                Order = new ConsumeOrderInputDto { MemID = "at-cp-mem", DiscountMoney = 150m, TotalMoney = 150m },
+                Details = new List<ConsumeOrderDetailInputDto>
+                {
+                    new ConsumeOrderDetailInputDto { GoodsID = "at-cp-g1", TotalMoney = 100m },
+                    new ConsumeOrderDetailInputDto { GoodsID = "at-cp-g2", TotalMoney = 50m }
+                },
+                Conpons = new List<OrderUseConponDto> { new OrderUseConponDto { ConponSendId = sendId, ConponCode = sendId } }
+            };
+        }
+
+        [Fact]
+        public void A_discount_coupon_takes_its_rate_off_its_goods_and_a_voucher_its_quota_line_by_line()
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                Clear(conn);
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, State, IsDelete, CompID) VALUES ('at-cp-mem', 'AT001', '券', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_conpon (Id, Title, Category, LimitGoodsWay, LimitGoods, IsDelete, CompID) VALUES (@Id, @Id, @Category, @Way, @Goods, 0, @CompId)", new[]
+                {
+                    new { Id = "at-cp-discount", Category = 2, Way = 2, Goods = "at-cp-g1", CompId },
+                    new { Id = "at-cp-voucher", Category = 1, Way = 1, Goods = "", CompId }
+                });
+                conn.Execute("INSERT INTO tbl_conpon_send_log (Id, ConponCode, ConponID, Category, MemID, State, EndTime, OutDate, Quota, CompID) VALUES (@Id, @Id, @Conpon, @Category, 'at-cp-mem', 0, 99991231, 99991231, @Quota, @CompId)", new[]
+                {
+                    new { Id = "at-cp-s1", Conpon = "at-cp-discount", Category = 2, Quota = 0.8m, CompId },
+                    new { Id = "at-cp-s2", Conpon = "at-cp-voucher", Category = 1, Quota = 120m, CompId }
+                });
+            }
+            try
+            {
+                var context = ApiCall.Company(CompId, ShopId);
+                var discount = new OrderLogService(context).CalculateConponAmountV2(Bill("at-cp-s1"));
+                Assert.Equal(1, discount.status);
+                var bill = (CalculateConsumeBillDto)discount.data;
+                Assert.Equal(20m, bill.Order.CouponAmount);
+                Assert.Equal(20m, bill.Details[0].CouponAmount);
+                Assert.Equal(0m, bill.Details[1].CouponAmount);
+
+                bill = (CalculateConsumeBillDto)new OrderLogService(context).CalculateConponAmountV2(Bill("at-cp-s2")).data;
+                Assert.Equal(120m, bill.Order.CouponAmount);
+                Assert.Equal(100m, bill.Details[0].CouponAmount);
+                Assert.Equal(20m, bill.Details[1].CouponAmount);
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Clear(conn);
+                }
+            }
+        }
+    }
+}
