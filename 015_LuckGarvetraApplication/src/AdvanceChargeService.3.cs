@@ -396,6 +396,7 @@ namespace Luck.Garvetra.Application
                         if(orderLog != null)
                         {
                             orderLog.AdvanceChargeAmount -= item.RefundAmount;
+                            _OrderLogRepository.Update(orderLog);
                         }
                     }
                     if (!string.IsNullOrWhiteSpace(advanceChargeLogInfo.ReservationBillCode))
