@@ -28,7 +28,7 @@ namespace Luck.Tests.App.Coupons
 
         private static void Clear(MySqlConnection conn)
         {
-            foreach (var table in new[] { "tbl_member_card", "tbl_conpon", "tbl_conpon_send_log", "tbl_conpon_use_log", "tbl_user_log" })
+            foreach (var table in new[] { "tbl_member_card", "tbl_conpon", "tbl_conpon_send_log", "tbl_conpon_use_log", "tbl_user_log", "tbl_shop_print_template" })
                 conn.Execute("DELETE FROM " + table + " WHERE CompID = @CompId", new { CompId });
         }
 

@@ -29,7 +29,7 @@ namespace Luck.Tests.App.Deposits
 
         private static void Clear(MySqlConnection conn)
         {
-            foreach (var table in new[] { "tbl_member_card", "tbl_member_account", "tbl_order_log", "tbl_AdvanceChargeLog", "tbl_member_money_log", "tbl_user_log" })
+            foreach (var table in new[] { "tbl_member_card", "tbl_member_account", "tbl_order_log", "tbl_AdvanceChargeLog", "tbl_member_money_log", "tbl_user_log", "tbl_shop_print_template" })
                 conn.Execute("DELETE FROM " + table + " WHERE CompID = @CompId", new { CompId });
         }
 
