@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using Dapper;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.DTO;
+using Luck.Tests.Api;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Luck.Tests.App.CountCards
+{
+    /// <summary>
+    /// A count-card recharge paid partly from the stored value and its revoke
+    /// (RechargeCountOrderService as RechargeCount and RevokeRechargeCountOrder call it, on
+    /// luck_test): the member gets the card's counts and pays from the balance; the revoke deletes
+    /// the card, takes the counts off and gives the balance back.
+    /// </summary>
+    public class CountCardRechargeTests
+    {
+        private const int CompId = 982105;
+        private const string ShopId = "at-rc-shop";
+
+        private static void Clear()
+        {
+            AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_goods", "tbl_recharge_count_log", "tbl_recharge_count_detail",
+                "tbl_member_count_card", "tbl_member_count_log", "tbl_order_payment", "tbl_member_money_log", "tbl_user_log");
+        }
+
+        [Fact]
+        public void A_recharge_gives_the_counts_for_the_balance_and_its_revoke_takes_them_back()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-rc-lv', '普通', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-rc-mem', 'AT005', '充次', 'at-rc-lv', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-rc-acc', 'at-rc-mem', 100, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, Price, IsGift, IsDelete, CompID) VALUES ('at-rc-g1', 'RC1', '洗车', 10, 0, 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                var bill = new RechargeCountBillDto
+                {
+                    Order = new RechargeCountOrderDto { MemID = "at-rc-mem", TotalMoney = 50m, DiscountMoney = 50m },
+                    Details = new List<MemRechargeCountDetailDto>
+                    {
+                        new MemRechargeCountDetailDto { GoodsID = "at-rc-g1", Number = 5, TotalMoney = 50m, DiscountPrice = 10m, Staffs = new List<OrderStaffCommissionDto>() }
+                    },
+                    Payments = new List<OrderPaymentDto>
+                    {
+                        new OrderPaymentDto { PaymentCode = "002", PayAmount = 30m },
+                        new OrderPaymentDto { PaymentCode = "001", PayAmount = 20m }
+                    }
+                };
+                var result = new RechargeCountOrderService(context).RechargeCount(bill);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                string orderId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var account = conn.QuerySingle("SELECT Money, TotalCount, RemainingCount, TotalBuy FROM tbl_member_account WHERE Id = 'at-rc-acc'");
+                    Assert.Equal(new[] { 70m, 5m, 5m, 50m }, new decimal[] { account.Money, account.TotalCount, account.RemainingCount, account.TotalBuy });
+                    Assert.Equal(5m, conn.ExecuteScalar<decimal>("SELECT Number FROM tbl_member_count_card WHERE CompID = @CompId AND MemID = 'at-rc-mem' AND IsDelete = 0", new { CompId }));
+                    orderId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_recharge_count_log WHERE CompID = @CompId", new { CompId });
+                }
+
+                var revoked = new RechargeCountOrderService(context).RevokeRechargeCountOrder(new MemRechargeCountRevokeDto { OrderID = orderId });
+                Assert.True(revoked.status == 1, revoked.code + " " + revoked.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var account = conn.QuerySingle("SELECT Money, TotalCount, RemainingCount, TotalBuy FROM tbl_member_account WHERE Id = 'at-rc-acc'");
+                    Assert.Equal(new[] { 100m, 0m, 0m, 0m }, new decimal[] { account.Money, account.TotalCount, account.RemainingCount, account.TotalBuy });
+                    Assert.Equal(0, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM tbl_member_count_card WHERE CompID = @CompId AND IsDelete = 0", new { CompId }));
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT RevokeState FROM tbl_recharge_count_log WHERE Id = @orderId", new { orderId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+    }
+}
