@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dapper;
 using Luck.Garvetra.API.Controllers;
-using Luck.Garvetra.Application;
 using Luck.Garvetra.DTO;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
@@ -35,11 +34,11 @@ namespace Luck.Tests.Api
                     conn.Execute("INSERT INTO tbl_room (Id, ShopID, RoomName, RoomStatus, CompID, IsDelete) VALUES ('ro-t1', @ShopId, 'T1', 0, @CompId, 0)", new { ShopId, CompId });
                 }
                 var fish = new OpenDetailInputDto { GoodsID = "ro-fish", GoodsType = 1, Number = 2, DiscountPrice = 38m, TotalMoney = 76m };
-                var ordered = new OrderLogService(context).SaveRestaurantRestingOrder(new RestaurantRestingOrderDto
+                var ordered = ApiCall.With(new GeneralInterfaceController(), new RestaurantRestingOrderDto
                 {
                     Order = new RestingOrderInputDto { RoomID = "ro-t1", TotalMoney = 76m, DiscountMoney = 76m },
                     Details = new List<OpenDetailInputDto> { fish }
-                });
+                }, context).SaveRestaurantRestingOrder(null);
                 Assert.True(ordered.status == 1, ordered.code + " " + ordered.msg);
                 var orderId = (string)JObject.FromObject(ordered.data)["OrderID"];
                 string roundId, dishId;
@@ -63,13 +62,13 @@ namespace Luck.Tests.Api
                 }
 
                 var more = new RestaurantRestingOrderDetailDto { OperateType = 1, GoodsID = "ro-fish", GoodsType = 1, Number = 1, DiscountPrice = 38m, TotalMoney = 38m };
-                var added = new OrderLogService(context).SaveRestaurantRestingOrder(new RestaurantRestingOrderDto
+                var added = ApiCall.With(new GeneralInterfaceController(), new RestaurantRestingOrderDto
                 {
                     Order = new RestingOrderInputDto { OrderID = orderId, RoomID = "ro-t1", TotalMoney = 76m, DiscountMoney = 76m },
                     OperateDetails = new List<RestaurantRestingOrderDetailDto> { more }
-                });
+                }, context).SaveRestaurantRestingOrder(null);
                 Assert.True(added.status == 1, added.code + " " + added.msg);
-                var rounds = JArray.FromObject(new OrderLogService(context).GetRoomRestingOrderDetailList(orderId).data);
+                var rounds = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId }, context).GetRoomRestingOrderDetailList(null).data);
                 Assert.Equal(2, rounds.Count);
                 Assert.Equal(38m, (decimal)rounds[1]["TotalPrice"]);
                 using (var conn = new MySqlConnection(ApiCall.Business()))

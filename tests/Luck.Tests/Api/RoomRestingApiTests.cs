@@ -4,7 +4,6 @@ using System.Linq;
 using Dapper;
 using Luck.Common.Extensions;
 using Luck.Garvetra.API.Controllers;
-using Luck.Garvetra.Application;
 using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.DTO;
 using MySql.Data.MySqlClient;
@@ -15,7 +14,7 @@ namespace Luck.Tests.Api
 {
     /// <summary>
     /// Job 14, rooms and tables: a room made at the PC (PCSaveRoomInfo) is opened with a goods line,
-    /// a timed line and its serving staff (SaveOpenRestingOrder): the room is occupied, the order
+    /// a timed line and its serving staff (SaveRestingOrder): the room is occupied, the order
     /// stands on it with its lines and staff, and read back its timed line runs from its start to
     /// the time asked. Saved again the order keeps its bill and has its lines replaced (the timed
     /// line no longer sent goes). A room that is not there is refused (009905).
@@ -44,7 +43,6 @@ namespace Luck.Tests.Api
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                     roomId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_room WHERE CompID = @CompId AND RoomName = 'A1'", new { CompId });
 
-                var service = new OrderLogService(context);
                 long start = DateTime.Now.AddMinutes(-61).ToLongValue();
                 var open = new OpenRestingDto
                 {
@@ -56,16 +54,16 @@ namespace Luck.Tests.Api
                         new OpenDetailInputDto { GoodsID = "rr-pool", GoodsType = 3, Number = 1, StartTime = start }
                     }
                 };
-                var saved = service.SaveOpenRestingOrder(open);
+                var saved = ApiCall.With(new GeneralInterfaceController(), open, context).SaveRestingOrder(null);
                 Assert.True(saved.status == 1, saved.code + " " + saved.msg);
                 var orderId = (string)JObject.FromObject(saved.data)["OrderID"];
 
-                var onRoom = JArray.FromObject(new OrderLogService(context).GetRoomRestingOrderList(roomId, "H7").data);
+                var onRoom = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), new { RoomID = roomId, SearchStr = "H7" }, context).GetRoomRestingOrderList(null).data);
                 Assert.Equal(orderId, (string)onRoom.Single()["Id"]);
                 Assert.Equal(2, ((JArray)onRoom[0]["detailList"]).Count);
                 Assert.Equal("小王", (string)onRoom[0]["comList"][0]["StaffName"]);
 
-                var read = JObject.FromObject(new OrderLogService(context).GetRestingOpenOrder(orderId, 4, DateTime.Now.ToLongValue().ToString()).data);
+                var read = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, Resting = "4", TakeOrderTime = DateTime.Now.ToLongValue().ToString() }, context).GetRestingOpenOrderData(null).data);
                 Assert.Equal("A1", (string)read["RoomName"]);
                 var timed = read["Details"].Single(p => (int)p["GoodsType"] == 3);
                 Assert.Equal(start, (long)timed["StartTime"]);
@@ -76,7 +74,7 @@ namespace Luck.Tests.Api
 
                 open.Order.OrderID = orderId;
                 open.Details = new List<OpenDetailInputDto> { new OpenDetailInputDto { GoodsID = "rr-tea", GoodsType = 1, Number = 3, DiscountPrice = 10m, TotalMoney = 30m } };
-                Assert.Equal(1, new OrderLogService(context).SaveOpenRestingOrder(open).status);
+                Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), open, context).SaveRestingOrder(null).status);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
                     Assert.Equal(3m, conn.ExecuteScalar<decimal>("SELECT SUM(Number) FROM tbl_order_detail WHERE CompID = @CompId AND OrderID = @orderId", new { CompId, orderId }));
@@ -84,7 +82,7 @@ namespace Luck.Tests.Api
                     Assert.Equal(1, conn.ExecuteScalar<int>("SELECT COUNT(1) FROM tbl_order_log WHERE CompID = @CompId", new { CompId }));
                 }
 
-                var nowhere = new OrderLogService(context).SaveOpenRestingOrder(new OpenRestingDto { Order = new RestingOrderInputDto { RoomID = "no-room" } });
+                var nowhere = ApiCall.With(new GeneralInterfaceController(), new { Order = new { RoomID = "no-room" } }, context).SaveRestingOrder(null);
                 Assert.Equal("009905", nowhere.code);
             }
             finally
