@@ -34,8 +34,9 @@ namespace Luck.Garvetra.Application
             ConsumeSave s;
             RoomInfo room;
             var details = inputDto.Details ?? new List<OpenDetailInputDto>();
+            Dictionary<OpenDetailInputDto, OrderGoodsTimeDetail> timedRows;
             var refused = BeginOpenOrder(inputDto.Order, true, out s, out room)
-                ?? AddOpenOrderLines(s, details, true);
+                ?? AddOpenOrderLines(s, details, true, out timedRows);
             if (refused != null)
             {
                 return refused;
@@ -106,10 +107,12 @@ namespace Luck.Garvetra.Application
         /// The lines of an opened order: goods lines as order details (nothing taken yet); a timed
         /// line (GoodsType 3) runs from its start (now when none is sent) in the timed lines, one
         /// already running (IndustryObjectID) keeps its start; the staff of each line's ComList
-        /// serve the order. Replacing, the timed lines and staff not sent any more go.
+        /// serve the order. Replacing, the timed lines and staff not sent any more go. timedRows
+        /// hands back each timed line's row (its id is the database's once saved).
         /// </summary>
-        private ToResultJson AddOpenOrderLines(ConsumeSave s, List<OpenDetailInputDto> details, bool replace)
+        private ToResultJson AddOpenOrderLines(ConsumeSave s, List<OpenDetailInputDto> details, bool replace, out Dictionary<OpenDetailInputDto, OrderGoodsTimeDetail> timedRows)
         {
+            timedRows = new Dictionary<OpenDetailInputDto, OrderGoodsTimeDetail>();
             var model = s.Order;
             var countCardUseIds = new List<string>();
             var refused = AddConsumeDetails(s, details.Where(p => p.GoodsType != (int)OrderDetailGoodsTypeEnum.Timing).Cast<ConsumeOrderDetailInputDto>().ToList(), ref countCardUseIds, false);
@@ -134,7 +137,6 @@ namespace Luck.Garvetra.Application
                     }
                     timed = new OrderGoodsTimeDetail
                     {
-                        Id = long.Parse(IdWorker.Current.nextId()),
                         CompID = model.CompID,
                         OrderID = model.Id,
                         GoodsID = goods.Id,
@@ -154,7 +156,7 @@ namespace Luck.Garvetra.Application
                     _OrderGoodsTimeDetailRepository.Update(timed);
                 }
                 timed.Staff = JsonConvert.SerializeObject(item.Staffs ?? new List<OrderStaffCommissionDto>());
-                item.IndustryObjectID = timed.Id.ToString();
+                timedRows[item] = timed;
                 kept.Add(timed.Id);
             }
             var serving = _OrderCommissionLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id).ToList();

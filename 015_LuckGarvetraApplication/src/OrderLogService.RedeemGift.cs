@@ -80,7 +80,7 @@ namespace Luck.Garvetra.Application
             };
             model.Create(_WorkContext.User);
             model.CreateTime = now;
-            model.BillCode = SingleNumGenerator.AutoGenerateBillCode(model.Id, BillTypeEnum.GiftLog);
+            model.BillCode = SingleNumGenerator.AutoGenerateBillCode(model.Id, BillTypeEnum.Exchange);
 
             var details = new List<OrderDetail>();
             foreach (var item in inputDto.Details)

@@ -39,7 +39,8 @@ namespace Luck.Garvetra.Application
             }
             ConsumeSave s;
             RoomInfo room;
-            var refused = BeginOpenOrder(inputDto.Order, false, out s, out room) ?? AddOpenOrderLines(s, added, false);
+            Dictionary<OpenDetailInputDto, OrderGoodsTimeDetail> timedRows = null;
+            var refused = BeginOpenOrder(inputDto.Order, false, out s, out room) ?? AddOpenOrderLines(s, added, false, out timedRows);
             if (refused != null)
             {
                 return refused;
@@ -91,20 +92,29 @@ namespace Luck.Garvetra.Application
                     }
                 }
             }
-            if (added.Any())
+            var timedDishes = added.Any() ? AddRestaurantRound(s, room, added, timedRows) : new Dictionary<RestaurantOrderDetail, OrderGoodsTimeDetail>();
+            var result = EndOpenOrder(s, room, inputDto.Order.IsResting > 1 ? inputDto.Order.IsResting : (int)OrderRestState.已下单);
+            if (result.status == 1 && timedDishes.Any())
             {
-                AddRestaurantRound(s, room, added);
+                //计时菜品指向保存后的计时明细
+                foreach (var pair in timedDishes)
+                {
+                    pair.Key.OrderDetailID = pair.Value.Id.ToString();
+                    _RestaurantOrderDetailRepository.Update(pair.Key);
+                }
+                _UnitOfWork.Commit();
             }
-            return EndOpenOrder(s, room, inputDto.Order.IsResting > 1 ? inputDto.Order.IsResting : (int)OrderRestState.已下单);
+            return result;
         }
 
         /// <summary>
         /// A round of dishes for the kitchen: a restaurant order (new, to be accepted) under the
-        /// table's main round and call number, one dish per line added (a timed line by its timing
-        /// line).
+        /// table's main round and call number, one dish per line added; a timed dish is handed back
+        /// with its timing line, to point at it once saved.
         /// </summary>
-        private void AddRestaurantRound(ConsumeSave s, RoomInfo room, List<OpenDetailInputDto> added)
+        private Dictionary<RestaurantOrderDetail, OrderGoodsTimeDetail> AddRestaurantRound(ConsumeSave s, RoomInfo room, List<OpenDetailInputDto> added, Dictionary<OpenDetailInputDto, OrderGoodsTimeDetail> timedRows)
         {
+            var timedDishes = new Dictionary<RestaurantOrderDetail, OrderGoodsTimeDetail>();
             var model = s.Order;
             var main = _RestaurantOrderLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderId == model.Id && p.Status != 5 && p.Id == p.UnionOrderId).FirstOrDefault();
             var round = new RestaurantOrderLog
@@ -134,7 +144,7 @@ namespace Luck.Garvetra.Application
                     CompID = model.CompID,
                     OrderID = model.Id,
                     OrderCode = model.BillCode,
-                    OrderDetailID = line == null ? item.IndustryObjectID : line.Id,
+                    OrderDetailID = line == null ? null : line.Id,
                     GoodsID = item.GoodsID,
                     GoodsType = item.GoodsType,
                     GoodsCode = line == null ? item.GoodsCode : line.GoodsCode,
@@ -159,9 +169,14 @@ namespace Luck.Garvetra.Application
                 };
                 round.TotalNum += dish.Quanity;
                 round.TotalMoney += dish.Quanity * dish.Price;
+                if (timedRows.ContainsKey(item))
+                {
+                    timedDishes[dish] = timedRows[item];
+                }
                 _RestaurantOrderDetailRepository.Create(dish);
             }
             _RestaurantOrderLogRepository.Create(round);
+            return timedDishes;
         }
 
         /// <summary>

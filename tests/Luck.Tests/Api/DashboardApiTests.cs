@@ -15,7 +15,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class DashboardApiTests
     {
-        private const int CompId = 981322;
+        private const int CompId = 981722;
         private const string ShopId = "api-shop-22";
 
         [Fact]

@@ -18,7 +18,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class GiftRedeemApiTests
     {
-        private const int CompId = 981312;
+        private const int CompId = 981712;
         private const string ShopId = "api-shop-12";
 
         internal static ChainWorkContext Company(int compId, string shopId)

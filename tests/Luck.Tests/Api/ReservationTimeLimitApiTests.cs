@@ -13,7 +13,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class ReservationTimeLimitApiTests
     {
-        private const int CompId = 981316;
+        private const int CompId = 981716;
         private const string ShopId = "api-shop-16";
 
         private static void Clean()

@@ -17,7 +17,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class RestaurantOrderApiTests
     {
-        private const int CompId = 981315;
+        private const int CompId = 981715;
         private const string ShopId = "api-shop-15";
 
         [Fact]

@@ -21,7 +21,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class RoomRestingApiTests
     {
-        private const int CompId = 981314;
+        private const int CompId = 981714;
         private const string ShopId = "api-shop-14";
 
         [Fact]
