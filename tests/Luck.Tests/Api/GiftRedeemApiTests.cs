@@ -112,5 +112,37 @@ namespace Luck.Tests.Api
                 Clean(CompId);
             }
         }
+        [Fact]
+        public void The_guest_short_stock_and_a_wrong_revoke_password_are_refused_and_take_nothing()
+        {
+            var context = Company(CompId, ShopId);
+            Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Member(conn, CompId, "gr-mem", 100m);
+                    Goods(conn, CompId, ShopId, "gr-cup", 1, 20m, 30m, 1m);
+                    conn.Execute("UPDATE sys_consume_config SET IsEnableRevokePwd = 1, RevokePwd = @pwd WHERE CompID = @CompId", new { pwd = Luck.Common.Utility.SecureHelper.Encrypt("1234"), CompId });
+                }
+                var guest = new { Order = new { MemID = "gr-mem-guest" }, Details = new[] { new { GoodsID = "gr-cup", Number = 1 } } };
+                Assert.Equal("300039", ApiCall.With(new GeneralInterfaceController(), guest, context).RedeemGift(null).code);
+                var two = new { Order = new { MemID = "gr-mem" }, Details = new[] { new { GoodsID = "gr-cup", Number = 2 } }, APIVersionNumber = 1 };
+                Assert.Equal("330007", ApiCall.With(new GeneralInterfaceController(), two, context).RedeemGift(null).code);
+                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+                Assert.Equal(0m, Scalar("SELECT COUNT(1) FROM tbl_order_log WHERE CompID = @CompId"));
+
+                var one = new { Order = new { MemID = "gr-mem" }, Details = new[] { new { GoodsID = "gr-cup", Number = 1 } }, APIVersionNumber = 1 };
+                var orderId = (string)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), one, context).RedeemGift(null).data)["OrderID"];
+                Assert.Equal("300018", ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, RevokePwd = "0000" }, context).RevokeRedeemOrder(null).code);
+                Assert.Equal(70m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+                Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, RevokePwd = "1234" }, context).RevokeRedeemOrder(null).status);
+                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+            }
+            finally
+            {
+                Clean(CompId);
+            }
+        }
     }
 }
