@@ -675,6 +675,10 @@ CREATE TABLE IF NOT EXISTS `tbl_comp_marketingsms_log` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `CompID` int NULL,
   `User` varchar(255) NULL,
+  `IsClick` int NOT NULL DEFAULT 0,
+  `IsSend` int NOT NULL DEFAULT 0,
+  `IsAlert` int NOT NULL DEFAULT 0,
+  `PopUpTime` bigint NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_comp_sys_merchant_create` (
