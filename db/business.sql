@@ -1,6 +1,6 @@
 -- A company's business database: the tables of GarvetraDbContext's mappings and of the SQL in
 -- the code run on a company's connection. Loaded by scripts/db.sh.
--- version 20261214025550 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214031839 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `mp_consignee_address` (
   `Id` varchar(128) NOT NULL DEFAULT '',
   `Name` longtext NULL,
@@ -3726,46 +3726,6 @@ CREATE TABLE IF NOT EXISTS `tbl_user_role` (
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
   `Remark` text NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_user_shift_turnover_statistics` (
-  `Id` varchar(128) NOT NULL DEFAULT '',
-  `CompID` int NOT NULL DEFAULT 0,
-  `ShopID` longtext NULL,
-  `OperatorUid` longtext NULL,
-  `StatisticalTime` bigint NOT NULL DEFAULT 0,
-  `OpenCardNum` int NOT NULL DEFAULT 0,
-  `OpenCardDetail` longtext NULL,
-  `SaleCardAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `MemberDelayTotalCash` decimal(18,2) NOT NULL DEFAULT 0,
-  `MemberDelayTotalMoney` decimal(18,2) NOT NULL DEFAULT 0,
-  `ConsumeCount` int NOT NULL DEFAULT 0,
-  `SankeConsumeNum` int NOT NULL DEFAULT 0,
-  `MemberConsumeNum` int NOT NULL DEFAULT 0,
-  `ConsumeTotalAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `PostageTotalAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `ConsumeDetail` longtext NULL,
-  `PreferentialDetail` longtext NULL,
-  `RedeemTotalPoint` decimal(18,2) NOT NULL DEFAULT 0,
-  `TopUpTotalAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `MemberTopUpCount` int NOT NULL DEFAULT 0,
-  `TopUpDetail` longtext NULL,
-  `TopUpGiveAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `WithdrawalCashTotalAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `RechargeCountTotalAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `MemberRechargeCount` int NOT NULL DEFAULT 0,
-  `RechargeCountDetail` longtext NULL,
-  `RechargeCountPreferentialDetail` longtext NULL,
-  `ReturnGoodsTotalAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `ReturnGoodsDetail` longtext NULL,
-  `TotalInCome` decimal(18,2) NOT NULL DEFAULT 0,
-  `TotalInComeDetail` longtext NULL,
-  `TurnOverStatus` int NOT NULL DEFAULT 0,
-  `TurnOverTime` bigint NOT NULL DEFAULT 0,
-  `Remark` longtext NULL,
-  `SaleCardDetail` longtext NULL,
-  `MemberDelayTotalAmount` decimal(18,2) NOT NULL DEFAULT 0,
-  `MemberDelayDetail` longtext NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_venue` (

@@ -33,7 +33,7 @@ namespace Luck.Tests.Api
             using (var server = new MySqlConnection(Business("luck_server")))
                 server.Execute("DELETE FROM tbl_complist WHERE Id = @CompId", new { CompId });
             using (var conn = new MySqlConnection(Business("luck_business")))
-                conn.Execute("DELETE FROM tbl_user_shift_turnover_statistics WHERE CompID IN (@CompId, @Other)", new { CompId, Other = CompId + 1 });
+                conn.Execute("DELETE FROM user_shift_turnover_statistics WHERE CompID IN (@CompId, @Other)", new { CompId, Other = CompId + 1 });
         }
 
         [Fact]
@@ -45,14 +45,14 @@ namespace Luck.Tests.Api
                 using (var server = new MySqlConnection(Business("luck_server")))
                     server.Execute("INSERT INTO tbl_complist (Id, CompCode, CompName, SystemType, VersionType, DBServerID, CompStatus, State, CreateTime, EndTime) VALUES (@CompId, @CompCode, '维护测试店', 3, 1, 1, 1, 1, 20260101000000, 20991231000000)", new { CompId, CompCode });
                 using (var conn = new MySqlConnection(Business("luck_business")))
-                    conn.Execute("INSERT INTO tbl_user_shift_turnover_statistics (Id, CompID, ShopID) VALUES ('apib29-1', @CompId, 's'), ('apib29-2', @Other, 's')", new { CompId, Other = CompId + 1 });
+                    conn.Execute("INSERT INTO user_shift_turnover_statistics (Id, CompID, ShopID) VALUES ('apib29-1', @CompId, 's'), ('apib29-2', @Other, 's')", new { CompId, Other = CompId + 1 });
 
                 var cleared = Anonymous(new Dictionary<string, string> { { "compCode", CompCode } }).ClearShiftTurn(null);
                 Assert.True(cleared.status == 1, cleared.code + " " + cleared.msg);
                 using (var conn = new MySqlConnection(Business("luck_business")))
                 {
-                    Assert.Equal(0L, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM tbl_user_shift_turnover_statistics WHERE CompID = @CompId", new { CompId }));
-                    Assert.Equal(1L, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM tbl_user_shift_turnover_statistics WHERE CompID = @Other", new { Other = CompId + 1 }));
+                    Assert.Equal(0L, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM user_shift_turnover_statistics WHERE CompID = @CompId", new { CompId }));
+                    Assert.Equal(1L, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM user_shift_turnover_statistics WHERE CompID = @Other", new { Other = CompId + 1 }));
                 }
 
                 Assert.Equal("100001", Anonymous(new Dictionary<string, string> { { "compCode", "APIB29X" } }).ClearShiftTurn(null).code);

@@ -55,6 +55,7 @@ namespace Luck.Tests.Api
                 Assert.Equal(0, ApiCall.With(new GeneralInterfaceController(), new { LevelName = "金卡", DiscountPercent = 0.8m }, context).SaveMemLevel(null).status);
                 Assert.Equal("990012", ApiCall.With(new GeneralInterfaceController(), new { LevelName = "金 卡", DiscountPercent = 0.8m }, context).SaveMemLevel(null).code);
 
+                System.Threading.Thread.Sleep(1100); // a level's CreateTime counts whole seconds
                 var silver = ApiCall.With(new GeneralInterfaceController(), new { LevelName = "银卡", DiscountPercent = 0.95m }, context).SaveMemLevel(null);
                 Assert.True(silver.status == 1, silver.code + " " + silver.msg);
                 Assert.Equal("210106", ApiCall.With(new GeneralInterfaceController(), new { Id = id }, context).DeleteMemLevel(null).code);
