@@ -28,12 +28,12 @@ namespace Luck.Tests.Api
             {
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
-                    GiftRedeemApiTests.Member(conn, CompId, "db-mem", 50m);
-                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "db-pen", 2, 5m, 10m, 0m);
+                    GiftRedeemApiTests.Member(conn, CompId, "rsd-mem", 50m);
+                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "rsd-pen", 2, 5m, 10m, 0m);
                     conn.Execute(@"INSERT INTO tbl_order_log (Id, BillCode, OrderType, MemID, TotalMoney, DiscountMoney, IsResting, ShopID, CreateTime, CompID)
-                        VALUES ('db-sale', 'XF1', 2, 'db-mem', 60, 50, 1, @ShopId, @Now, @CompId)", new { ShopId, Now = DateTime.Now.ToLongValue(), CompId });
+                        VALUES ('rsd-sale', 'XF1', 2, 'rsd-mem', 60, 50, 1, @ShopId, @Now, @CompId)", new { ShopId, Now = DateTime.Now.ToLongValue(), CompId });
                 }
-                var redeemed = ApiCall.With(new GeneralInterfaceController(), new { Order = new { MemID = "db-mem" }, Details = new[] { new { GoodsID = "db-pen", Number = 1 } } }, context).RedeemGift(null);
+                var redeemed = ApiCall.With(new GeneralInterfaceController(), new { Order = new { MemID = "rsd-mem" }, Details = new[] { new { GoodsID = "rsd-pen", Number = 1 } } }, context).RedeemGift(null);
                 Assert.True(redeemed.status == 1, redeemed.code + " " + redeemed.msg);
 
                 var today = DateTime.Now.ToString("yyyy-MM-dd");

@@ -80,14 +80,14 @@ namespace Luck.Tests.Api
             {
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
-                    Member(conn, CompId, "gr-mem", 100m);
-                    Goods(conn, CompId, ShopId, "gr-cup", 1, 20m, 30m, 5m);
+                    Member(conn, CompId, "rsg-mem", 100m);
+                    Goods(conn, CompId, ShopId, "rsg-cup", 1, 20m, 30m, 5m);
                 }
-                var redeem = new { Order = new { MemID = "gr-mem", Remark = "杯子" }, Details = new[] { new { GoodsID = "gr-cup", GoodsType = 1, Number = 2 } }, APIVersionNumber = 1 };
+                var redeem = new { Order = new { MemID = "rsg-mem", Remark = "杯子" }, Details = new[] { new { GoodsID = "rsg-cup", GoodsType = 1, Number = 2 } }, APIVersionNumber = 1 };
                 var saved = ApiCall.With(new GeneralInterfaceController(), redeem, context).RedeemGift(null);
                 Assert.True(saved.status == 1, saved.code + " " + saved.msg);
-                Assert.Equal(40m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
-                Assert.Equal(3m, Scalar("SELECT StockNum FROM tbl_goods_stock WHERE GoodsID = 'gr-cup' AND CompID = @CompId"));
+                Assert.Equal(40m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'rsg-mem' AND CompID = @CompId"));
+                Assert.Equal(3m, Scalar("SELECT StockNum FROM tbl_goods_stock WHERE GoodsID = 'rsg-cup' AND CompID = @CompId"));
 
                 var page = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { CardID = "66001", RevokeState = "1" }, context).GetRedeemOrderByPaged(null).data);
                 Assert.Equal(1, (int)page["totalRecord"]);
@@ -98,12 +98,12 @@ namespace Luck.Tests.Api
 
                 var short_ = ApiCall.With(new GeneralInterfaceController(), redeem, context).RedeemGift(null);
                 Assert.Equal("300034", short_.code);
-                Assert.Equal(40m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+                Assert.Equal(40m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'rsg-mem' AND CompID = @CompId"));
 
                 var revoked = ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, Remark = "退回" }, context).RevokeRedeemOrder(null);
                 Assert.True(revoked.status == 1, revoked.code + " " + revoked.msg);
-                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
-                Assert.Equal(5m, Scalar("SELECT StockNum FROM tbl_goods_stock WHERE GoodsID = 'gr-cup' AND CompID = @CompId"));
+                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'rsg-mem' AND CompID = @CompId"));
+                Assert.Equal(5m, Scalar("SELECT StockNum FROM tbl_goods_stock WHERE GoodsID = 'rsg-cup' AND CompID = @CompId"));
                 Assert.Equal(60m, Scalar("SELECT ChangePoint FROM tbl_member_point_log WHERE PointType = 10 AND CompID = @CompId"));
                 Assert.Equal("300903", ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId }, context).RevokeRedeemOrder(null).code);
             }
@@ -121,23 +121,23 @@ namespace Luck.Tests.Api
             {
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
-                    Member(conn, CompId, "gr-mem", 100m);
-                    Goods(conn, CompId, ShopId, "gr-cup", 1, 20m, 30m, 1m);
+                    Member(conn, CompId, "rsg-mem", 100m);
+                    Goods(conn, CompId, ShopId, "rsg-cup", 1, 20m, 30m, 1m);
                     conn.Execute("UPDATE sys_consume_config SET IsEnableRevokePwd = 1, RevokePwd = @pwd WHERE CompID = @CompId", new { pwd = Luck.Common.Utility.SecureHelper.Encrypt("1234"), CompId });
                 }
-                var guest = new { Order = new { MemID = "gr-mem-guest" }, Details = new[] { new { GoodsID = "gr-cup", Number = 1 } } };
+                var guest = new { Order = new { MemID = "rsg-mem-guest" }, Details = new[] { new { GoodsID = "rsg-cup", Number = 1 } } };
                 Assert.Equal("300039", ApiCall.With(new GeneralInterfaceController(), guest, context).RedeemGift(null).code);
-                var two = new { Order = new { MemID = "gr-mem" }, Details = new[] { new { GoodsID = "gr-cup", Number = 2 } }, APIVersionNumber = 1 };
+                var two = new { Order = new { MemID = "rsg-mem" }, Details = new[] { new { GoodsID = "rsg-cup", Number = 2 } }, APIVersionNumber = 1 };
                 Assert.Equal("330007", ApiCall.With(new GeneralInterfaceController(), two, context).RedeemGift(null).code);
-                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'rsg-mem' AND CompID = @CompId"));
                 Assert.Equal(0m, Scalar("SELECT COUNT(1) FROM tbl_order_log WHERE CompID = @CompId"));
 
-                var one = new { Order = new { MemID = "gr-mem" }, Details = new[] { new { GoodsID = "gr-cup", Number = 1 } }, APIVersionNumber = 1 };
+                var one = new { Order = new { MemID = "rsg-mem" }, Details = new[] { new { GoodsID = "rsg-cup", Number = 1 } }, APIVersionNumber = 1 };
                 var orderId = (string)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), one, context).RedeemGift(null).data)["OrderID"];
                 Assert.Equal("300018", ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, RevokePwd = "0000" }, context).RevokeRedeemOrder(null).code);
-                Assert.Equal(70m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+                Assert.Equal(70m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'rsg-mem' AND CompID = @CompId"));
                 Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, RevokePwd = "1234" }, context).RevokeRedeemOrder(null).status);
-                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'rsg-mem' AND CompID = @CompId"));
             }
             finally
             {

@@ -13,7 +13,8 @@ namespace Luck.Tests.Api
     /// its dishes to the kitchen as a round; the round is read with its dishes
     /// (GetRestaurantOrderDetail); a dish given up (OperateRestaurantOrderRefundGoods) leaves the
     /// round and the table's bill, more than the dish holds is refused (009904); dishes added later
-    /// come as a second round under the first.
+    /// come as a second round under the first. Once the table's bill is settled at the cashier
+    /// (RestaurantGoodsConsume) its rounds are closed and no dish is given up any more (990301).
     /// </summary>
     public class RestaurantOrderApiTests
     {
@@ -29,14 +30,14 @@ namespace Luck.Tests.Api
             {
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
-                    GiftRedeemApiTests.Member(conn, CompId, "ro-mem", 0m);
-                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "ro-fish", 1, 38m, 0m, 0m);
-                    conn.Execute("INSERT INTO tbl_room (Id, ShopID, RoomName, RoomStatus, CompID, IsDelete) VALUES ('ro-t1', @ShopId, 'T1', 0, @CompId, 0)", new { ShopId, CompId });
+                    GiftRedeemApiTests.Member(conn, CompId, "rso-mem", 0m);
+                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "rso-fish", 1, 38m, 0m, 10m);
+                    conn.Execute("INSERT INTO tbl_room (Id, ShopID, RoomName, RoomStatus, CompID, IsDelete) VALUES ('rso-t1', @ShopId, 'T1', 0, @CompId, 0)", new { ShopId, CompId });
                 }
-                var fish = new OpenDetailInputDto { GoodsID = "ro-fish", GoodsType = 1, Number = 2, DiscountPrice = 38m, TotalMoney = 76m };
+                var fish = new OpenDetailInputDto { GoodsID = "rso-fish", GoodsType = 1, Number = 2, DiscountPrice = 38m, TotalMoney = 76m };
                 var ordered = ApiCall.With(new GeneralInterfaceController(), new RestaurantRestingOrderDto
                 {
-                    Order = new RestingOrderInputDto { RoomID = "ro-t1", TotalMoney = 76m, DiscountMoney = 76m },
+                    Order = new RestingOrderInputDto { RoomID = "rso-t1", TotalMoney = 76m, DiscountMoney = 76m },
                     Details = new List<OpenDetailInputDto> { fish }
                 }, context).SaveRestaurantRestingOrder(null);
                 Assert.True(ordered.status == 1, ordered.code + " " + ordered.msg);
@@ -50,7 +51,7 @@ namespace Luck.Tests.Api
 
                 var round = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { OrderId = roundId }, context).GetRestaurantOrderDetail(null).data);
                 Assert.Equal(76m, (decimal)round["TotalPrice"]);
-                Assert.Equal("ro-fish", (string)round["Items"][0]["GoodsID"]);
+                Assert.Equal("rso-fish", (string)round["Items"][0]["GoodsID"]);
 
                 var givenUp = ApiCall.With(new GeneralInterfaceController(), new { OrderDetailID = dishId, RefundQty = "1" }, context).OperateRestaurantOrderRefundGoods(null);
                 Assert.True(givenUp.status == 1, givenUp.code + " " + givenUp.msg);
@@ -61,10 +62,10 @@ namespace Luck.Tests.Api
                     Assert.Equal(1m, conn.ExecuteScalar<decimal>("SELECT Number FROM tbl_order_detail WHERE CompID = @CompId AND OrderID = @orderId", new { CompId, orderId }));
                 }
 
-                var more = new RestaurantRestingOrderDetailDto { OperateType = 1, GoodsID = "ro-fish", GoodsType = 1, Number = 1, DiscountPrice = 38m, TotalMoney = 38m };
+                var more = new RestaurantRestingOrderDetailDto { OperateType = 1, GoodsID = "rso-fish", GoodsType = 1, Number = 1, DiscountPrice = 38m, TotalMoney = 38m };
                 var added = ApiCall.With(new GeneralInterfaceController(), new RestaurantRestingOrderDto
                 {
-                    Order = new RestingOrderInputDto { OrderID = orderId, RoomID = "ro-t1", TotalMoney = 76m, DiscountMoney = 76m },
+                    Order = new RestingOrderInputDto { OrderID = orderId, RoomID = "rso-t1", TotalMoney = 76m, DiscountMoney = 76m },
                     OperateDetails = new List<RestaurantRestingOrderDetailDto> { more }
                 }, context).SaveRestaurantRestingOrder(null);
                 Assert.True(added.status == 1, added.code + " " + added.msg);
@@ -76,6 +77,19 @@ namespace Luck.Tests.Api
                     Assert.Equal(roundId, conn.ExecuteScalar<string>("SELECT UnionOrderId FROM tbl_restaurant_order_log WHERE CompID = @CompId AND Id <> @roundId", new { CompId, roundId }));
                     Assert.Equal(2m, conn.ExecuteScalar<decimal>("SELECT SUM(Number) FROM tbl_order_detail WHERE CompID = @CompId AND OrderID = @orderId", new { CompId, orderId }));
                 }
+
+                var bill = new
+                {
+                    Order = new { OrderID = orderId, RoomID = "rso-t1", TotalMoney = 76m, DiscountMoney = 76m },
+                    Details = new[] { new { GoodsID = "rso-fish", GoodsType = 1, Number = 2, DiscountPrice = 38m, TotalMoney = 76m } },
+                    Payments = new[] { new { PaymentCode = "001", PayAmount = 76m } },
+                    APIVersionNumber = 1
+                };
+                var settled = ApiCall.With(new GeneralInterfaceController(), bill, context).RestaurantGoodsConsume(null);
+                Assert.True(settled.status == 1, settled.code + " " + settled.msg);
+                Assert.Equal("990301", ApiCall.With(new GeneralInterfaceController(), new { OrderDetailID = dishId, RefundQty = "1" }, context).OperateRestaurantOrderRefundGoods(null).code);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Assert.Equal(0, conn.ExecuteScalar<int>("SELECT COUNT(1) FROM tbl_restaurant_order_log WHERE CompID = @CompId AND Status <> 8", new { CompId }));
             }
             finally
             {

@@ -33,9 +33,9 @@ namespace Luck.Tests.Api
             {
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
-                    GiftRedeemApiTests.Member(conn, CompId, "rr-mem", 0m);
-                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "rr-tea", 1, 10m, 0m, 0m);
-                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "rr-pool", 3, 0m, 0m, 0m);
+                    GiftRedeemApiTests.Member(conn, CompId, "rsr-mem", 0m);
+                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "rsr-tea", 1, 10m, 0m, 0m);
+                    GiftRedeemApiTests.Goods(conn, CompId, ShopId, "rsr-pool", 3, 0m, 0m, 0m);
                 }
                 var made = ApiCall.With(new GeneralInterfaceController(), new { RoomName = "A1" }, context).PCSaveRoomInfo(null);
                 Assert.True(made.status == 1, made.code + " " + made.msg);
@@ -49,9 +49,9 @@ namespace Luck.Tests.Api
                     Order = new RestingOrderInputDto { RoomID = roomId, HandCode = "H7", TotalMoney = 20m, DiscountMoney = 20m },
                     Details = new List<OpenDetailInputDto>
                     {
-                        new OpenDetailInputDto { GoodsID = "rr-tea", GoodsType = 1, Number = 2, DiscountPrice = 10m, TotalMoney = 20m,
-                            ComList = new List<OrderCommissionLog> { new OrderCommissionLog { StaffID = "rr-staff", StaffName = "小王", AssignType = 1 } } },
-                        new OpenDetailInputDto { GoodsID = "rr-pool", GoodsType = 3, Number = 1, StartTime = start }
+                        new OpenDetailInputDto { GoodsID = "rsr-tea", GoodsType = 1, Number = 2, DiscountPrice = 10m, TotalMoney = 20m,
+                            ComList = new List<OrderCommissionLog> { new OrderCommissionLog { StaffID = "rsr-staff", StaffName = "小王", AssignType = 1 } } },
+                        new OpenDetailInputDto { GoodsID = "rsr-pool", GoodsType = 3, Number = 1, StartTime = start }
                     }
                 };
                 var saved = ApiCall.With(new GeneralInterfaceController(), open, context).SaveRestingOrder(null);
@@ -73,7 +73,7 @@ namespace Luck.Tests.Api
                     Assert.Equal(1, conn.ExecuteScalar<int>("SELECT RoomStatus FROM tbl_room WHERE Id = @roomId", new { roomId }));
 
                 open.Order.OrderID = orderId;
-                open.Details = new List<OpenDetailInputDto> { new OpenDetailInputDto { GoodsID = "rr-tea", GoodsType = 1, Number = 3, DiscountPrice = 10m, TotalMoney = 30m } };
+                open.Details = new List<OpenDetailInputDto> { new OpenDetailInputDto { GoodsID = "rsr-tea", GoodsType = 1, Number = 3, DiscountPrice = 10m, TotalMoney = 30m } };
                 Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), open, context).SaveRestingOrder(null).status);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
