@@ -35,7 +35,7 @@ namespace Luck.Tests.Api
             {
                 foreach (var table in new[] { "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_order_log", "tbl_order_detail", "tbl_member_point_log",
                     "tbl_goods", "tbl_goods_stock", "tbl_goods_stock_change_log", "tbl_room", "tbl_order_goodstime_detail", "tbl_order_commission_log",
-                    "tbl_restaurant_order_log", "tbl_restaurant_order_detail", "sys_consume_config", "sys_member_config", "sys_payment_config" })
+                    "tbl_restaurant_order_log", "tbl_restaurant_order_detail", "tbl_staff", "sys_consume_config", "sys_member_config", "sys_payment_config" })
                 {
                     conn.Execute("DELETE FROM " + table + " WHERE CompID = @compId", new { compId });
                 }

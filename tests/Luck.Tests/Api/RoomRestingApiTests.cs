@@ -36,6 +36,7 @@ namespace Luck.Tests.Api
                     GiftRedeemApiTests.Member(conn, CompId, "rsr-mem", 0m);
                     GiftRedeemApiTests.Goods(conn, CompId, ShopId, "rsr-tea", 1, 10m, 0m, 0m);
                     GiftRedeemApiTests.Goods(conn, CompId, ShopId, "rsr-pool", 3, 0m, 0m, 0m);
+                    conn.Execute("INSERT INTO tbl_staff (Id, StaffName, ShopID, CompID) VALUES ('rsr-staff', '小王', @ShopId, @CompId)", new { ShopId, CompId });
                 }
                 var made = ApiCall.With(new GeneralInterfaceController(), new { RoomName = "A1" }, context).PCSaveRoomInfo(null);
                 Assert.True(made.status == 1, made.code + " " + made.msg);
@@ -46,7 +47,7 @@ namespace Luck.Tests.Api
                 long start = DateTime.Now.AddMinutes(-61).ToLongValue();
                 var open = new OpenRestingDto
                 {
-                    Order = new RestingOrderInputDto { RoomID = roomId, HandCode = "H7", TotalMoney = 20m, DiscountMoney = 20m },
+                    Order = new RestingOrderInputDto { RoomID = roomId, HandCode = "H7", OpenStaffID = "rsr-staff", TotalMoney = 20m, DiscountMoney = 20m },
                     Details = new List<OpenDetailInputDto>
                     {
                         new OpenDetailInputDto { GoodsID = "rsr-tea", GoodsType = 1, Number = 2, DiscountPrice = 10m, TotalMoney = 20m,
@@ -65,6 +66,7 @@ namespace Luck.Tests.Api
 
                 var read = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, Resting = "4", TakeOrderTime = DateTime.Now.ToLongValue().ToString() }, context).GetRestingOpenOrderData(null).data);
                 Assert.Equal("A1", (string)read["RoomName"]);
+                Assert.Equal("小王", (string)read["OpenStaffName"]);
                 var timed = read["Details"].Single(p => (int)p["GoodsType"] == 3);
                 Assert.Equal(start, (long)timed["StartTime"]);
                 Assert.InRange((decimal)timed["TotalMinutes"], 60m, 62m);
