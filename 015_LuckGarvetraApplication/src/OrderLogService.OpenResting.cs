@@ -46,8 +46,9 @@ namespace Luck.Garvetra.Application
 
         /// <summary>
         /// The head of an opened order: the order named must stand (not settled, not revoked) and
-        /// keeps its id, bill code and opening time; the room named must exist. With replaceLines
-        /// false the order's lines stay and the new ones are added to them.
+        /// keeps its id, bill code, opening time and, where the call leaves them out, its room,
+        /// staff, hand code, remark and deposit; the room named must exist. With replaceLines false
+        /// the order's lines stay and the new ones are added to them.
         /// </summary>
         private ToResultJson BeginOpenOrder(RestingOrderInputDto input, bool replaceLines, out ConsumeSave s, out RoomInfo room)
         {
@@ -64,9 +65,9 @@ namespace Luck.Garvetra.Application
                 }
                 input.CreateTime = standing.CreateTime;
             }
-            if (!string.IsNullOrWhiteSpace(input.RoomID))
+            var roomId = string.IsNullOrWhiteSpace(input.RoomID) && standing != null ? standing.RoomID : input.RoomID;
+            if (!string.IsNullOrWhiteSpace(roomId))
             {
-                var roomId = input.RoomID;
                 room = _RoomInfoRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == roomId && p.IsDelete == 0);
                 if (room == null)
                 {
@@ -87,16 +88,25 @@ namespace Luck.Garvetra.Application
             }
             s.TakeGoods = false;
             var model = s.Order;
-            if (standing != null && !replaceLines)
-            {
-                model.Id = standing.Id;
-                model.BillCode = standing.BillCode;
-                s.Resting = standing;
-            }
             model.HandCode = input.HandCode;
-            model.AdvanceChargeAmount = standing != null && input.AdvanceChargeAmount == 0 ? standing.AdvanceChargeAmount : input.AdvanceChargeAmount;
+            model.AdvanceChargeAmount = input.AdvanceChargeAmount;
+            if (standing != null)
+            {
+                if (!replaceLines)
+                {
+                    model.Id = standing.Id;
+                    model.BillCode = standing.BillCode;
+                    s.Resting = standing;
+                }
+                model.OpenStaffID = model.OpenStaffID ?? standing.OpenStaffID;
+                model.OpenType = model.OpenType == 0 ? standing.OpenType : model.OpenType;
+                model.HandCode = model.HandCode ?? standing.HandCode;
+                model.Remark = model.Remark ?? standing.Remark;
+                model.AdvanceChargeAmount = input.AdvanceChargeAmount == 0 ? standing.AdvanceChargeAmount : input.AdvanceChargeAmount;
+            }
             if (room != null)
             {
+                model.RoomID = room.Id;
                 model.RoomName = room.RoomName;
                 model.OpenType = model.OpenType == 0 ? 2 : model.OpenType;
             }

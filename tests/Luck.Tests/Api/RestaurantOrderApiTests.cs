@@ -13,7 +13,7 @@ namespace Luck.Tests.Api
     /// its dishes to the kitchen as a round; the round is read with its dishes
     /// (GetRestaurantOrderDetail); a dish given up (OperateRestaurantOrderRefundGoods) leaves the
     /// round and the table's bill, more than the dish holds is refused (009904); dishes added later
-    /// come as a second round under the first. Once the table's bill is settled at the cashier
+    /// come as a second round under the first, the table's order keeping its table. Once the table's bill is settled at the cashier
     /// (RestaurantGoodsConsume) its rounds are closed and no dish is given up any more (990301).
     /// </summary>
     public class RestaurantOrderApiTests
@@ -65,7 +65,7 @@ namespace Luck.Tests.Api
                 var more = new RestaurantRestingOrderDetailDto { OperateType = 1, GoodsID = "rso-fish", GoodsType = 1, Number = 1, DiscountPrice = 38m, TotalMoney = 38m };
                 var added = ApiCall.With(new GeneralInterfaceController(), new RestaurantRestingOrderDto
                 {
-                    Order = new RestingOrderInputDto { OrderID = orderId, RoomID = "rso-t1", TotalMoney = 76m, DiscountMoney = 76m },
+                    Order = new RestingOrderInputDto { OrderID = orderId, TotalMoney = 76m, DiscountMoney = 76m },
                     OperateDetails = new List<RestaurantRestingOrderDetailDto> { more }
                 }, context).SaveRestaurantRestingOrder(null);
                 Assert.True(added.status == 1, added.code + " " + added.msg);
@@ -76,6 +76,7 @@ namespace Luck.Tests.Api
                 {
                     Assert.Equal(roundId, conn.ExecuteScalar<string>("SELECT UnionOrderId FROM tbl_restaurant_order_log WHERE CompID = @CompId AND Id <> @roundId", new { CompId, roundId }));
                     Assert.Equal(2m, conn.ExecuteScalar<decimal>("SELECT SUM(Number) FROM tbl_order_detail WHERE CompID = @CompId AND OrderID = @orderId", new { CompId, orderId }));
+                    Assert.Equal("rso-t1", conn.ExecuteScalar<string>("SELECT RoomID FROM tbl_order_log WHERE Id = @orderId", new { orderId }));
                 }
 
                 var bill = new
