@@ -13,8 +13,9 @@ namespace Luck.Tests.Api
     /// its dishes to the kitchen as a round; the round is read with its dishes
     /// (GetRestaurantOrderDetail); a dish given up (OperateRestaurantOrderRefundGoods) leaves the
     /// round and the table's bill, more than the dish holds is refused (009904); dishes added later
-    /// come as a second round under the first, the table's order keeping its table. Once the table's bill is settled at the cashier
-    /// (RestaurantGoodsConsume) its rounds are closed and no dish is given up any more (990301).
+    /// come as a second round under the first, the table's order keeping its table. Once the
+    /// table's bill is settled at the cashier (RestaurantGoodsConsume) its rounds are closed and no
+    /// dish is given up any more (990301).
     /// </summary>
     public class RestaurantOrderApiTests
     {
