@@ -15,13 +15,14 @@ namespace Luck.Tests.Api
     /// Job 13, venues billed by time (GIC.41, GIC.42, GIC.33 on luck_test): a venue is opened
     /// (not twice), its session moved to another venue (the time run on the first kept at its
     /// rule's price), another venue's session with goods joined to its bill (the bill's sum is
-    /// both time charges and the goods), the pre-bill ticket; a settled venue bill is refunded
-    /// once, back the way it was paid.
+    /// both time charges and the goods), the pre-bill ticket, the bill settled; a settled venue
+    /// bill is refunded once, back the way it was paid; a timed line's clock is stopped once and
+    /// recovered.
     /// </summary>
     public class VenueApiTests
     {
         private const int CompId = 981313;
-        private static readonly string[] Tables = { "tbl_venue", "tbl_venue_time_rule", "tbl_order_venue_detail", "tbl_order_venue_time", "tbl_order_detail", "tbl_order_log", "tbl_order_payment", "tbl_goods", "tbl_member_card", "tbl_member_account", "tbl_shop_print_template", "sys_payment_config", "sys_consume_config", "sys_member_config" };
+        private static readonly string[] Tables = { "tbl_venue", "tbl_venue_time_rule", "tbl_order_venue_detail", "tbl_order_venue_time", "tbl_order_detail", "tbl_order_log", "tbl_order_payment", "tbl_goods", "tbl_member_card", "tbl_member_account", "tbl_shop_print_template", "sys_payment_config", "sys_consume_config", "sys_member_config", "tbl_order_goodstime_detail", "tbl_clockstoprecordlog" };
 
         public VenueApiTests()
         {
@@ -173,6 +174,33 @@ namespace Luck.Tests.Api
             {
                 Clear();
                 new SysArgumentService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
+            }
+        }
+
+        [Fact]
+        public void A_timed_line_stops_once_and_is_billed_again_when_recovered()
+        {
+            Clear();
+            SeedCompany();
+            Seed("INSERT INTO tbl_order_goodstime_detail (Id, OrderID, GoodsID, GoodsName, StartTime, CompID) VALUES (981313001, 'v13-o', 'v13-g', '计时', @Start, @CompId)", new { Start = MinutesAgo(30), CompId });
+            try
+            {
+                var line = new { GoodsTimeDetailID = "981313001", StartTime = MinutesAgo(10).ToString(), ClockStopDuration = "20" };
+                var stopped = Api(line).SaveClockStopRecordLog(null);
+                Assert.True(stopped.status == 1, stopped.code + " " + stopped.msg);
+                Assert.Equal("350004", Api(line).SaveClockStopRecordLog(null).code);
+                Assert.Equal("350004", Api(new { GoodsTimeDetailID = "1", StartTime = "20240105100000" }).SaveClockStopRecordLog(null).code);
+                Assert.Equal(2, (int)JObject.FromObject(Api(new { GoodsTimeDetailID = "981313001" }).GetClockStopRecordLog(null).data)["ClockStopState"]);
+
+                var recovered = Api(new { GoodsTimeDetailID = "981313001", EndTime = MinutesAgo(5).ToString() }).RecoveryClockStop(null);
+                Assert.True(recovered.status == 1, recovered.code + " " + recovered.msg);
+                var state = JObject.FromObject(Api(new { GoodsTimeDetailID = "981313001", r = 1 }).GetClockStopRecordLog(null).data);
+                Assert.Equal(1, (int)state["ClockStopState"]);
+                Assert.Equal(5, (int)state["ClockStopDuration"]);
+            }
+            finally
+            {
+                Clear();
             }
         }
     }
