@@ -15,7 +15,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class ConsumeOrderApiTests
     {
-        private const int CompId = 981310;
+        private const int CompId = 983310;
         private static readonly string[] Tables = { "sys_consume_config", "sys_member_config", "sys_payment_config", "tbl_member_card", "tbl_member_account", "tbl_order_log", "tbl_order_detail", "tbl_order_payment", "tbl_shop_print_template" };
 
         private static void Clear()

@@ -16,7 +16,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class MallShelfApiTests
     {
-        private const int CompId = 981318;
+        private const int CompId = 983318;
         private const string Shop = "api-shop-18m";
 
         private static void Clear()

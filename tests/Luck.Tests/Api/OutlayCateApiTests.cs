@@ -16,7 +16,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class OutlayCateApiTests
     {
-        private const int CompId = 981325;
+        private const int CompId = 983325;
 
         private static void Clear()
         {

@@ -21,7 +21,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class VenueApiTests
     {
-        private const int CompId = 981313;
+        private const int CompId = 983313;
         private static readonly string[] Tables = { "tbl_venue", "tbl_venue_time_rule", "tbl_order_venue_detail", "tbl_order_venue_time", "tbl_order_detail", "tbl_order_log", "tbl_order_payment", "tbl_goods", "tbl_member_card", "tbl_member_account", "tbl_shop_print_template", "sys_payment_config", "sys_consume_config", "sys_member_config", "tbl_order_goodstime_detail", "tbl_clockstoprecordlog" };
 
         public VenueApiTests()
@@ -182,19 +182,19 @@ namespace Luck.Tests.Api
         {
             Clear();
             SeedCompany();
-            Seed("INSERT INTO tbl_order_goodstime_detail (Id, OrderID, GoodsID, GoodsName, StartTime, CompID) VALUES (981313001, 'v13-o', 'v13-g', '计时', @Start, @CompId)", new { Start = MinutesAgo(30), CompId });
+            Seed("INSERT INTO tbl_order_goodstime_detail (Id, OrderID, GoodsID, GoodsName, StartTime, CompID) VALUES (983313001, 'v13-o', 'v13-g', '计时', @Start, @CompId)", new { Start = MinutesAgo(30), CompId });
             try
             {
-                var line = new { GoodsTimeDetailID = "981313001", StartTime = MinutesAgo(10).ToString(), ClockStopDuration = "20" };
+                var line = new { GoodsTimeDetailID = "983313001", StartTime = MinutesAgo(10).ToString(), ClockStopDuration = "20" };
                 var stopped = Api(line).SaveClockStopRecordLog(null);
                 Assert.True(stopped.status == 1, stopped.code + " " + stopped.msg);
                 Assert.Equal("350004", Api(line).SaveClockStopRecordLog(null).code);
                 Assert.Equal("350004", Api(new { GoodsTimeDetailID = "1", StartTime = "20240105100000" }).SaveClockStopRecordLog(null).code);
-                Assert.Equal(2, (int)JObject.FromObject(Api(new { GoodsTimeDetailID = "981313001" }).GetClockStopRecordLog(null).data)["ClockStopState"]);
+                Assert.Equal(2, (int)JObject.FromObject(Api(new { GoodsTimeDetailID = "983313001" }).GetClockStopRecordLog(null).data)["ClockStopState"]);
 
-                var recovered = Api(new { GoodsTimeDetailID = "981313001", EndTime = MinutesAgo(5).ToString() }).RecoveryClockStop(null);
+                var recovered = Api(new { GoodsTimeDetailID = "983313001", EndTime = MinutesAgo(5).ToString() }).RecoveryClockStop(null);
                 Assert.True(recovered.status == 1, recovered.code + " " + recovered.msg);
-                var state = JObject.FromObject(Api(new { GoodsTimeDetailID = "981313001", r = 1 }).GetClockStopRecordLog(null).data);
+                var state = JObject.FromObject(Api(new { GoodsTimeDetailID = "983313001", r = 1 }).GetClockStopRecordLog(null).data);
                 Assert.Equal(1, (int)state["ClockStopState"]);
                 Assert.Equal(5, (int)state["ClockStopDuration"]);
             }
