@@ -689,7 +689,7 @@ namespace Luck.Garvetra.API.Controllers
             // the caller unwrapped.
             var arg = Request.Properties["ApiActionParameters"].ToString();
             var inputDto = JsonConvert.DeserializeObject<OutlayCateDto>(arg);
-            // A Default of 0 returns every category from GetAllList(notUse: false). Any other
+            // A Default of 0 returns every category from GetAllList(includeDelete: false). Any other
             // value removes the categories with that Default; for example, Default 1 drops every
             // item whose Default is 1.
             var json = new OutlayCateService(_WorkContext).GetAllList(includeDelete: false).Where(it => inputDto.Default == 0 || it.Default != inputDto.Default);
