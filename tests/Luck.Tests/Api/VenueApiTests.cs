@@ -115,6 +115,8 @@ namespace Luck.Tests.Api
                 Assert.Equal(90m, (decimal)bill["TimeMoney"]);
                 Assert.Equal(102m, (decimal)bill["TotalMoney"]);
                 Assert.Equal("260208", Api(new { MainVenueID = first, UnionVenueID = "v13-none" }).VenueUnionBill(null).code);
+                Assert.Equal("009901", Api(new { MainVenueID = second, UnionVenueID = first }).VenueUnionBill(null).code);
+                Assert.Equal("260205", Api(new { CurrentVenueID = second, ChangedVenueID = "v13-b" }).ChangeVenue(null).code);
 
                 var ticket = JObject.FromObject(Api(new { VenueID = "v13-c" }).GetVenueCreateTicketMsg(null).data);
                 Assert.Equal(90m, (decimal)ticket["order"]["TotalMoney"]);
