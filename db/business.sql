@@ -4981,6 +4981,61 @@ CREATE TABLE IF NOT EXISTS `user_shift_turnover_statistics` (
 -- The distance the code's SQL computes between two points (ShopInfoService: the shops nearest a member
 -- first; CompService.GetNearbyCompShop): from (lng1, lat1) to (lng2, lat2), on the sphere and in the unit
 -- of ShopInfoService.getDistanceNone, its own computation of it (tenths of a metre).
+-- the shops' payment merchant numbers and their shunting, which CompService.FindPayMerchantCodeInfoNew reads
+-- through the company's database server (SqlSugarTools._DbReads)
+CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `CompID` int NULL,
+  `ShopID` varchar(255) NULL,
+  `IsDelete` int NULL,
+  `PayChannelType` varchar(255) NULL,
+  `PayMerchantCode` varchar(255) NULL,
+  `PayTerminalID` varchar(255) NULL,
+  `PaySignKey` text NULL,
+  `IsDefault` int NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` varchar(255) NULL,
+  `DeleteTime` bigint NULL,
+  `DeleteUid` varchar(255) NULL,
+  `CreateUid` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `CompID` int NULL,
+  `ShuntType` int NULL,
+  `ShuntRule` int NULL,
+  `ModifyTime` bigint NULL,
+  `ModifyUid` varchar(255) NULL,
+  `CreateUid` varchar(255) NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt_details` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `ShopMerchantCodeShuntID` varchar(255) NULL,
+  `ShopMerchantCodeID` varchar(255) NULL,
+  `CompID` int NULL,
+  `CreateTime` bigint NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt_num` (
+  `Id` int NOT NULL AUTO_INCREMENT,
+  `ShopID` varchar(255) NULL,
+  `CompID` int NULL,
+  `ShuntType` int NULL,
+  `CreateTime` bigint NULL,
+  `ShopMerchantCodeID` varchar(255) NULL,
+  `PayChannelType` varchar(255) NULL,
+  `PayMerchantCode` varchar(255) NULL,
+  `PayTerminalID` varchar(255) NULL,
+  `PaySignKey` text NULL,
+  `UseNum` int NULL,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 DELIMITER $$
 CREATE OR REPLACE FUNCTION `getDistance`(lng1 double, lat1 double, lng2 double, lat2 double) RETURNS double DETERMINISTIC
 RETURN ROUND(2 * ASIN(SQRT(POW(SIN(RADIANS(lat1 - lat2) / 2), 2)

@@ -864,59 +864,6 @@ CREATE TABLE IF NOT EXISTS `tbl_qyb_database` (
   `UserLogDBInfoOutSide` text NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `CompID` int NULL,
-  `ShopID` varchar(255) NULL,
-  `IsDelete` int NULL,
-  `PayChannelType` varchar(255) NULL,
-  `PayMerchantCode` varchar(255) NULL,
-  `PayTerminalID` varchar(255) NULL,
-  `PaySignKey` text NULL,
-  `IsDefault` int NULL,
-  `ModifyTime` bigint NULL,
-  `ModifyUid` varchar(255) NULL,
-  `DeleteTime` bigint NULL,
-  `DeleteUid` varchar(255) NULL,
-  `CreateUid` varchar(255) NULL,
-  `CreateTime` bigint NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `ShopID` varchar(255) NULL,
-  `CompID` int NULL,
-  `ShuntType` int NULL,
-  `ShuntRule` int NULL,
-  `ModifyTime` bigint NULL,
-  `ModifyUid` varchar(255) NULL,
-  `CreateUid` varchar(255) NULL,
-  `CreateTime` bigint NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt_details` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `ShopID` varchar(255) NULL,
-  `ShopMerchantCodeShuntID` varchar(255) NULL,
-  `ShopMerchantCodeID` varchar(255) NULL,
-  `CompID` int NULL,
-  `CreateTime` bigint NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE TABLE IF NOT EXISTS `tbl_shop_merchantcode_shunt_num` (
-  `Id` int NOT NULL AUTO_INCREMENT,
-  `ShopID` varchar(255) NULL,
-  `CompID` int NULL,
-  `ShuntType` int NULL,
-  `CreateTime` bigint NULL,
-  `ShopMerchantCodeID` varchar(255) NULL,
-  `PayChannelType` varchar(255) NULL,
-  `PayMerchantCode` varchar(255) NULL,
-  `PayTerminalID` varchar(255) NULL,
-  `PaySignKey` text NULL,
-  `UseNum` int NULL,
-  PRIMARY KEY (`Id`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_soft_menu_module` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `Title` varchar(255) NULL,

@@ -35,11 +35,11 @@ namespace Luck.Garvetra.Application
 
         public CashierSettingService(ChainWorkContext _WorkContext) : base(_WorkContext)
         {
-            this._ServerDapperHelper = new ServerDapperHelper(DatabaseType.SqlServer, DBConnectionStrings.WelrelixManageCenterReadConnStr);
+            this._ServerDapperHelper = new ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.WelrelixManageCenterReadConnStr);
 
-            this._GarvetraDapperWriteHelper = new GarvetraDapperHelper(DatabaseType.SqlServer, _WorkContext.ConnectString);
+            this._GarvetraDapperWriteHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ConnectString);
             this._CashierSettingRepository = new CashierSettingRepository<GarvetraDbContext>(this._UnitOfWork.Context, this._UnitOfWork.ReadContext);
-            this._GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.SqlServer, _WorkContext.ReadConnectString);
+            this._GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ReadConnectString);
         }
 
         #region 更新
