@@ -49,7 +49,7 @@ namespace LocalServers
 
         static string J(JToken o, string name) => (o as JObject)?[name]?.ToString();
 
-        public static string OpenId(string appid, string code) => "o" + Store.Id("openid", appid, code).Substring(0, 27);
+        public static string OpenId(string appid, string code) => "o" + (Store.Id("openid", appid, code) + Store.Id("openid", code, appid)).Substring(0, 27);
 
         public static StubResponse Handle(StubRequest req)
         {
