@@ -15,7 +15,7 @@ namespace Luck.Garvetra.DTO
         /// <summary>
         /// 奖励方式：0 按订单积分，1 按支付金额
         /// </summary>
-        public int Recommendedway { get; set; }
+        public byte Recommendedway { get; set; }
 
         /// <summary>
         /// 各级奖励比例（百分比）

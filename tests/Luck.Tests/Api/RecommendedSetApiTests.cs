@@ -38,12 +38,14 @@ namespace Luck.Tests.Api
                 var found = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { }, context).GetRecommendedSet().data);
                 Assert.Equal(2, (int)found["CkLevel"]);
                 Assert.Equal(10m, (decimal)found["Level1"]);
+                Assert.Equal(1, (int)found["Recommendedway"]);
 
                 var changed = ApiCall.With(new GeneralInterfaceController(), new { Id = (string)found["Id"], CkLevel = 3, Recommendedway = 0, Level1 = 8m }, context).SaveRecommendedSet(null);
                 Assert.True(changed.status == 1, changed.code + " " + changed.msg);
                 found = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { }, context).GetRecommendedSet().data);
                 Assert.Equal(3, (int)found["CkLevel"]);
                 Assert.Equal(8m, (decimal)found["Level1"]);
+                Assert.Equal(0, (int)found["Recommendedway"]);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                     Assert.Equal(1L, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM sys_referer_config WHERE CompID = @CompId", new { CompId }));
 
