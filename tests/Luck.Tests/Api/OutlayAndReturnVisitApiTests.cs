@@ -61,7 +61,9 @@ namespace Luck.Tests.Api
                 var qy = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = 1, Rows = 10 }, context).GetQyReturnVisitList(null).data);
                 Assert.Equal(1, (int)qy["total"]);
 
-                Assert.Equal("990120", ApiCall.With(new GeneralInterfaceController(), new { Name = "李四", Classify = 1, TimeDate = "2020-01-01 00:00:00", NextTimeDate = next }, context).AddReturnVisit(null).code);
+                var past = ApiCall.With(new GeneralInterfaceController(), new { Name = "李四", Classify = 1, TimeDate = "2020-01-01 00:00:00", NextTimeDate = next }, context).AddReturnVisit(null);
+                Assert.Equal("990120", past.code);
+                Assert.Equal("回访时间不能早于今天", past.msg);
                 Assert.Equal("990121", ApiCall.With(new GeneralInterfaceController(), new { Name = "李四", Classify = 1, TimeDate = next, NextTimeDate = next }, context).AddReturnVisit(null).code);
 
                 Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { Id = visitId }, context).DeleteReturnVisit(null).status);
