@@ -659,7 +659,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(ResultCode.Fail, "990003");
 
             int count = 0;
-            // The count is filled by the service through ref and returned next to the rows.
+            // The count is filled by the service through out and returned next to the rows.
             var result = new StaffInfoService(_WorkContext).PageList(id, out count);
 
             return new ToResultJson(ResultCode.Success, "000000", "操作成功", new { result, count });

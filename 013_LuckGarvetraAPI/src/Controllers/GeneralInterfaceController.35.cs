@@ -79,7 +79,7 @@ namespace Luck.Garvetra.API.Controllers
             Luck.Garvetra.Application.GoodsStockService goodsStock = new GoodsStockService(_WorkContext);
             int total = 0;
             // int.Parse throws on a non-numeric Page, because only presence and emptiness are
-            // checked above. total is filled by the service through ref and returned beside the
+            // checked above. total is filled by the service through out and returned beside the
             // rows.
             var data = goodsStock.GoodsStockPage(int.Parse(page), rows, out total, null, ShopId, Key);
             return new ToResultJson { status = 1, message_code = "000000", message = "操作成功", data = new { Detail = data, total = total } };
@@ -173,7 +173,7 @@ namespace Luck.Garvetra.API.Controllers
             var filterDto = JsonConvert.DeserializeObject<TopUpOrderFilterDto>(deserializeStr);
 
             // The paging values are fixed and not taken from the request, so this call always asks
-            // for the first 20 orders. docCount is filled by the service through ref but is not
+            // for the first 20 orders. docCount is filled by the service through out but is not
             // returned.
             int pageIndex = 1;
             int pageSize = 20;

@@ -445,7 +445,7 @@ namespace Luck.Garvetra.API.Controllers
                     return new ToResultJson(0, "990002");
                 }
 
-                // total is filled through ref by the service and returned alongside the page of
+                // total is filled through out by the service and returned alongside the page of
                 // items.
                 var list = new GoodsStockService(_WorkContext).GetTagPrintGoodsList(pageIndex, rowsCount, out total, filter);
 
