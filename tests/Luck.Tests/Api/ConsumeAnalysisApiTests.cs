@@ -1,0 +1,57 @@
+using Dapper;
+using Luck.Garvetra.API.Controllers;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Luck.Tests.Api
+{
+    /// <summary>
+    /// Job 22, dashboards (GIC.35): GetCustomerConsumeAnalysisData splits the settled sales of the
+    /// day asked (the whole day, to 23:59:59) between members and walk-ins, with their averages;
+    /// revoked, unsettled and later sales stay out. GetMemberStatisticsByShopByDate
+    /// without a shop gets 990003.
+    /// </summary>
+    public class ConsumeAnalysisApiTests
+    {
+        private const int CompId = 981322;
+
+        [Fact]
+        public void Member_and_walk_in_sales_are_summed_and_averaged_per_day()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-22");
+            CountCardDeductApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    CountCardDeductApiTests.Member(conn, CompId, "api22-mem", "22001");
+                    const string insert = "INSERT INTO tbl_order_log (Id, BillCode, MemID, ShopID, DiscountMoney, Profit, IsResting, RevokeState, Status, OrderType, CreateTime, CompID) VALUES (@Id, @Id, @Mem, 'api-shop-22', @Money, @Profit, @Rest, @Revoked, 1, 1, @Time, @CompId)";
+                    conn.Execute(insert, new[]
+                    {
+                        new { Id = "api22-o1", Mem = "api22-mem", Money = 100m, Profit = 40m, Rest = 1, Revoked = 0, Time = 20240106000000L, CompId },
+                        new { Id = "api22-o2", Mem = "api22-mem", Money = 60m, Profit = 20m, Rest = 1, Revoked = 0, Time = 20240106235000L, CompId },
+                        new { Id = "api22-o3", Mem = "api22-mem-guest", Money = 30m, Profit = 10m, Rest = 1, Revoked = 0, Time = 20240106120000L, CompId },
+                        new { Id = "api22-o4", Mem = "api22-mem-guest", Money = 500m, Profit = 1m, Rest = 1, Revoked = 1, Time = 20240106120000L, CompId },
+                        new { Id = "api22-o5", Mem = "api22-mem", Money = 700m, Profit = 1m, Rest = 0, Revoked = 0, Time = 20240106120000L, CompId },
+                        new { Id = "api22-o6", Mem = "api22-mem", Money = 900m, Profit = 1m, Rest = 1, Revoked = 0, Time = 20240107000001L, CompId }
+                    });
+                }
+                var data = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { sDate = "2024-01-06", eDate = "2024-01-06" }, context).GetCustomerConsumeAnalysisData(null).data);
+                Assert.Equal(160m, (decimal)data["MemConsumeTotalAmount"]);
+                Assert.Equal(2, (int)data["MemConsumeCount"]);
+                Assert.Equal(160m, (decimal)data["MemConsumeAvgAmount"]);
+                Assert.Equal(60m, (decimal)data["MemProfitAvgAmount"]);
+                Assert.Equal(30m, (decimal)data["ConsumeTotalAmount"]);
+                Assert.Equal(1, (int)data["ConsumeCount"]);
+                Assert.Equal(30m, (decimal)data["ConsumeAvgAmount"]);
+
+                Assert.Equal("990003", ApiCall.With(new GeneralInterfaceController(), new { }, context).GetMemberStatisticsByShopByDate(null).code);
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+    }
+}
