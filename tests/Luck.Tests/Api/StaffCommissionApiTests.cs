@@ -1,0 +1,60 @@
+using System.Linq;
+using Dapper;
+using Luck.Garvetra.API.Controllers;
+using Luck.Garvetra.Core;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Luck.Tests.Api
+{
+    /// <summary>
+    /// Job 21, staff commission (GIC.40): GetStaffAutomaticCommissionType lists the operator's
+    /// staff of the shop whose automatic commission types hold the type asked, narrowed by the role
+    /// flags sent, and only for a company with the automatic commission module; an operator left
+    /// out gets 990038, a commission plan sync without shops 990003.
+    /// </summary>
+    public class StaffCommissionApiTests
+    {
+        private const int CompId = 981321;
+
+        private static void Clean()
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                conn.Execute("DELETE FROM tbl_staff WHERE CompID=@CompId", new { CompId });
+        }
+
+        [Fact]
+        public void The_operators_staff_with_an_automatic_commission_type_are_listed()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-21");
+            // the company's modules as the server caches them for its company code
+            LuckCache.CacheInstance.Add("CompModule:" + context.CompCode + ":All", "[\"staff.automaticcommission\"]", 60);
+            Clean();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                conn.Execute(@"INSERT INTO tbl_staff (Id, StaffName, ShopID, AscriptionUserID, AutomaticCommissionType, IsReg, IsPay, CompID) VALUES
+                    ('api21-s1', '开卡员', 'api-shop-21', 'api21-op', '1,2', 1, 0, @CompId),
+                    ('api21-s2', '理疗师', 'api-shop-21', 'api21-op', '2', 0, 1, @CompId),
+                    ('api21-s3', '别人的', 'api-shop-21', 'api21-other', '2', 1, 1, @CompId),
+                    ('api21-s4', '别店的', 'api-shop-21b', 'api21-op', '2', 1, 1, @CompId)", new { CompId });
+            try
+            {
+                var all = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), new { userid = "api21-op", type = "2" }, context).GetStaffAutomaticCommissionType(null).data);
+                Assert.Equal(new[] { "api21-s1", "api21-s2" }, all.Select(p => (string)p["Id"]).OrderBy(p => p).ToArray());
+                var reg = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), new { userid = "api21-op", type = "2", IsReg = "1" }, context).GetStaffAutomaticCommissionType(null).data);
+                Assert.Equal("api21-s1", (string)Assert.Single(reg)["Id"]);
+
+                var without = CountCardDeductApiTests.Company(CompId, "api-shop-21");
+                without.CompCode = "api981321b";
+                LuckCache.CacheInstance.Add("CompModule:" + without.CompCode + ":All", "[\"staff.commission\"]", 60);
+                Assert.Null(ApiCall.With(new GeneralInterfaceController(), new { userid = "api21-op", type = "1" }, without).GetStaffAutomaticCommissionType(null).data);
+                Assert.Equal("990038", ApiCall.With(new GeneralInterfaceController(), new { type = "2" }, context).GetStaffAutomaticCommissionType(null).code);
+                Assert.Equal("990003", ApiCall.With(new GeneralInterfaceController(), new { CommissionPlanIds = "p1", SyncType = "1", Priority = "0" }, context).BatchSyncCommissionPlan(null).code);
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+    }
+}
