@@ -32,8 +32,8 @@ namespace Luck.Garvetra.Application
         {
             _TagPrintRepository = new TagPrintReoisitory<GarvetraDbContext>(_UnitOfWork.Context,_UnitOfWork.ReadContext);
             _TagPrintDetailRepository = new TagPrintDetailRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
-            _GarvetraDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.SqlServer, _WorkContext.ReadConnectString);
-            _GarvetraWriteDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.SqlServer, _WorkContext.ConnectString);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.MySql, _WorkContext.ReadConnectString);
+            _GarvetraWriteDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.MySql, _WorkContext.ConnectString);
         }
         #endregion
 

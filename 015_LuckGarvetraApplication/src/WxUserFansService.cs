@@ -27,7 +27,7 @@ namespace Luck.Garvetra.Application
     public WxUserFansService(ChainWorkContext _WorkContext) : base(_WorkContext)
     {
       this._WxUserFansRepository = new WxUserFansRepository<GarvetraDbContext>(this._UnitOfWork.Context, this._UnitOfWork.ReadContext);
-      this._GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.SqlServer, _WorkContext.ReadConnectString);
+      this._GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ReadConnectString);
     }
 
     /// <summary>
