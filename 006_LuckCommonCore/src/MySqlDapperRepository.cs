@@ -176,7 +176,7 @@ namespace Luck.Common.Core
 
         public List<T> GetPaged<T>(int page, int rows, string table, string where, out int total, params string[] attrs)
         {
-            var fields = attrs == null ? "*" : (attrs.Length == 1 && attrs[0] == "*" ? "*" : string.Join(",", attrs));
+            var fields = attrs == null || attrs.Length == 0 ? "*" : (attrs.Length == 1 && attrs[0] == "*" ? "*" : string.Join(",", attrs));
             var skip = page == 0 ? 0 : (page - 1) * rows;
             var sql = string.Format(SqlDbTool.Query_ITEM_TABLE_WHERE_PAGED_MYSQL, fields, table, !string.IsNullOrEmpty(where) ? where : " 1=1 ", skip, rows);
             total = 0;

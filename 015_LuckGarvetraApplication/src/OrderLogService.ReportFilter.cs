@@ -22,9 +22,10 @@ namespace Luck.Garvetra.Application
 
         /// <summary>
         /// The order types the sales reports list when no type is asked: every sale, but not the
-        /// returns (3) and gift redemptions (6, 8), which have reports of their own.
+        /// returns (3) and gift redemptions (6, 8), which have reports of their own, nor the
+        /// refunds (13, 15): the types the boss assistant's goods figures leave out.
         /// </summary>
-        private const string SalesOrderTypes = " AND o.OrderType NOT IN(3,6,8)";
+        private const string SalesOrderTypes = " AND o.OrderType NOT IN(3,6,8,13,15)";
 
         /// <summary>
         /// The WHERE conditions of a report with their values: run as parameters by the report
