@@ -45,8 +45,8 @@ namespace Luck.Garvetra.Application
             _GoodsInfoRepository = new GoodsInfoRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             _GoodsStockChangeLogRepository = new GoodsStockChangeLogRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             _ConponTransferLogRepository = new ConponTransferLogRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
-            _GarvetraDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.SqlServer, _WorkContext.ConnectString);
-            _GarvetraReadDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.SqlServer, _WorkContext.ReadConnectString);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.MySql, _WorkContext.ConnectString);
+            _GarvetraReadDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.MySql, _WorkContext.ReadConnectString);
         }
         public List<ConponSendOutDto> GetVolumePageList(int pageIndex, int pageSize, out int records, ConponSendInputDto model)
         {
