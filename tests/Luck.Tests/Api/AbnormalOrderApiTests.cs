@@ -12,7 +12,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class AbnormalOrderApiTests
     {
-        private const int CompId = 981310;
+        private const int CompId = 986110;
 
         [Fact]
         public void Only_online_bills_never_written_as_orders_are_abnormal()

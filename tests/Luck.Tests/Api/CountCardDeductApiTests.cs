@@ -17,7 +17,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class CountCardDeductApiTests
     {
-        private const int CompId = 981307;
+        private const int CompId = 986107;
 
         internal static ChainWorkContext Company(int compId, string shopId)
         {

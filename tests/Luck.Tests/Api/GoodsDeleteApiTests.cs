@@ -12,7 +12,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class GoodsDeleteApiTests
     {
-        private const int CompId = 981308;
+        private const int CompId = 986108;
 
         [Fact]
         public void A_goods_is_deleted_unless_another_shop_or_a_resting_order_holds_it()

@@ -13,7 +13,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class OilsOrderApiTests
     {
-        private const int CompId = 981317;
+        private const int CompId = 986117;
 
         [Fact]
         public void A_members_latest_oil_order_and_its_oil_orders_page()

@@ -13,7 +13,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class ReservationOpenOrderApiTests
     {
-        private const int CompId = 981316;
+        private const int CompId = 986116;
 
         [Fact]
         public void A_reservation_opens_once_as_a_resting_order_of_its_bill_code()

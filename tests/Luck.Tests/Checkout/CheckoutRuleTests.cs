@@ -15,7 +15,7 @@ namespace Luck.Tests.Checkout
     /// </summary>
     public class CheckoutRuleTests
     {
-        private const int CompId = 981410;
+        private const int CompId = 986210;
 
         private static List<ConsumeOrderDetailInputDto> Line()
         {
