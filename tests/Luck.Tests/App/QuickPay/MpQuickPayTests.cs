@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using Dapper;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.DTO;
+using Luck.Tests.Api;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Luck.Tests.App.QuickPay
+{
+    /// <summary>
+    /// The mini program's quick pay (MpQuickPayService.SaveMpQuickPay, as the WeChat payment
+    /// callback hands it a paid bill, on luck_test): a repeatable reduction activity takes its
+    /// amount once per full threshold and a bill claiming another amount is refused; the balance
+    /// pays the rest, the member earns points on what was paid at the level's rate, and the bill is
+    /// saved with the amounts.
+    /// </summary>
+    public class MpQuickPayTests
+    {
+        private const int CompId = 982107;
+        private const string ShopId = "at-qp-shop";
+
+        private static void Clear()
+        {
+            AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_activity", "tbl_activity_log",
+                "tbl_order_log", "tbl_order_payment", "tbl_member_money_log", "tbl_member_point_log");
+        }
+
+        private static QuickConsumeBillDto Bill(decimal activityAmount)
+        {
+            return new QuickConsumeBillDto
+            {
+                Order = new ConsumeOrderInputDto { MemID = "at-qp-mem", TotalMoney = 120m, DiscountMoney = 120m, ActivityAmount = activityAmount },
+                Activities = new List<OrderUseActivityDto> { new OrderUseActivityDto { ActId = "at-qp-act" } },
+                Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "002", PayAmount = 120m - activityAmount } }
+            };
+        }
+
+        [Fact]
+        public void A_quick_pay_takes_the_repeated_reduction_and_pays_the_rest_from_the_balance()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, PointPercent, IsDelete, CompID) VALUES ('at-qp-lv', '银卡', 0.1, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-qp-mem', 'AT007', '买单', 'at-qp-lv', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-qp-acc', 'at-qp-mem', 150, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_activity (Id, ActName, ActType, LimitUsedAmount, IsReduceAmount, ReduceAmount, SubIsDouble, ValidType, ValidStartTime, ValidEndTime, LimitShopWay, LimitLevelWay, IsEnable, IsDelete, CompID) VALUES ('at-qp-act', '满50减10', 1, 50, 1, 10, 1, 1, 20200101000000, 29991231235959, 1, 1, 1, 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                Assert.Equal("300211", new MpQuickPayService(context).SaveMpQuickPay(Bill(10m)).code);
+
+                var result = new MpQuickPayService(context).SaveMpQuickPay(Bill(20m));
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var account = conn.QuerySingle("SELECT Money, Point, TotalBuy FROM tbl_member_account WHERE Id = 'at-qp-acc'");
+                    Assert.Equal(new[] { 50m, 10m, 100m }, new decimal[] { account.Money, account.Point, account.TotalBuy });
+                    var order = conn.QuerySingle("SELECT ActivityAmount, TotalPoint, CurrentMoney FROM tbl_order_log WHERE CompID = @CompId", new { CompId });
+                    Assert.Equal(new[] { 20m, 10m, 50m }, new decimal[] { order.ActivityAmount, order.TotalPoint, order.CurrentMoney });
+                    Assert.Equal(-100m, conn.ExecuteScalar<decimal>("SELECT ChangeMoney FROM tbl_member_money_log WHERE CompID = @CompId AND MemID = 'at-qp-mem'", new { CompId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+    }
+}
