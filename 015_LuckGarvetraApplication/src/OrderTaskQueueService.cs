@@ -69,6 +69,7 @@ namespace Luck.Garvetra.Application
                         break;
                     }
             }
+            _UnitOfWork.Commit();
         }
 
         /// <summary>

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Linq;
+using Dapper;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.DTO;
+using Luck.Tests.Api;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Luck.Tests.App.Staff
+{
+    /// <summary>
+    /// The staff commission of a top-up by plan (TopUpOrderService.TopUp with its staff, as the
+    /// top-up action calls it, on luck_test): each staff member is paid the "other" rate of the
+    /// top-up plan that fits their staff class best, else of the company-wide plan, on the amount
+    /// topped up.
+    /// </summary>
+    public class TopUpCommissionTests
+    {
+        private const int CompId = 982108;
+        private const string ShopId = "at-sc-shop";
+
+        private static void Clear()
+        {
+            AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_staff", "tbl_staff_commission_plan", "tbl_staff_commission_log",
+                "tbl_topup_log", "tbl_order_payment", "tbl_member_money_log");
+            var context = ApiCall.Company(CompId, ShopId);
+            new StaffInfoService(context).RemoveCacheList();
+            new StaffCommissionPlanService(context).RemoveCacheList();
+        }
+
+        [Fact]
+        public void Each_staff_member_earns_the_rate_of_the_plan_for_their_class()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-sc-lv', '普通', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-sc-mem', 'AT008', '提成', 'at-sc-lv', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, CompID) VALUES ('at-sc-acc', 'at-sc-mem', @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_staff (Id, StaffName, ClassID, ShopID, IsDelete, CompID) VALUES (@Id, @Id, @Class, @ShopId, 0, @CompId)", new[]
+                {
+                    new { Id = "at-sc-staff1", Class = "at-sc-class1", ShopId, CompId },
+                    new { Id = "at-sc-staff2", Class = "at-sc-class2", ShopId, CompId }
+                });
+                conn.Execute("INSERT INTO tbl_staff_commission_plan (Id, ComissionModel, ShopID, MemLevelID, StaffClassID, GoodsID, Other, OtherUnit, IsDelete, CompID) VALUES (@Id, 2, '', '', @Class, '', @Rate, 0, 0, @CompId)", new[]
+                {
+                    new { Id = "at-sc-plan1", Class = "at-sc-class1", Rate = 5m, CompId },
+                    new { Id = "at-sc-plan0", Class = "", Rate = 2m, CompId }
+                });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                var bill = new TopupBillDto
+                {
+                    Order = new TopUpOrderDto { MemID = "at-sc-mem", TotalMoney = 100m, RealMoney = 100m },
+                    Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "001", PayAmount = 100m } },
+                    Staffs = new List<OrderStaffCommissionDto> { new OrderStaffCommissionDto { StaffId = "at-sc-staff1" }, new OrderStaffCommissionDto { StaffId = "at-sc-staff2" } }
+                };
+                var result = new TopUpOrderService(context).TopUp(bill);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var logs = conn.Query("SELECT StaffID, Other FROM tbl_staff_commission_log WHERE CompID = @CompId ORDER BY StaffID", new { CompId }).ToList();
+                    Assert.Equal(new[] { "at-sc-staff1", "at-sc-staff2" }, logs.Select(p => (string)p.StaffID).ToArray());
+                    Assert.Equal(new[] { 5m, 2m }, logs.Select(p => (decimal)p.Other).ToArray());
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+    }
+}
