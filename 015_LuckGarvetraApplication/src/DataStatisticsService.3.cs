@@ -25,7 +25,7 @@ namespace Luck.Garvetra.Application
 
             DailyMemberDelayStatisticsDto _DailyMemberDelayStatisticsDto = this.GetDailyMemberDelayStatisticsByDate(_ST, _ET, shopId, userId, payments);
 
-            DailyTopUpStatisticsDto _DailyTopUpStatisticsDto = this.GetDailyTopUpStatisticsByDate(_ST, _ET, shopId, _WorkContext.UID, payments);
+            DailyTopUpStatisticsDto _DailyTopUpStatisticsDto = this.GetDailyTopUpStatisticsByDate(_ST, _ET, shopId, userId, payments);
 
             DailyRechargeCountStatisticsDto _DailyRechargeCountStatisticsDto = this.GetDailyRechargeCountStatisticsByDate(_ST, _ET, shopId, userId, payments);
 
