@@ -12,7 +12,8 @@ namespace Luck.Tests.App.Members
     /// A member's cash withdrawal from the balance (WithdrawalOrderService.MemberMoneyWithdrawal as
     /// the MemberMoneyWithdrawal action calls it, on luck_test): the deducted amount leaves the
     /// balance with a money log and a withdrawal order, and is taken off the member's settled
-    /// balance records one after another; more than the balance is refused.
+    /// balance records one after another; more than the balance is refused. A transfer moves money
+    /// from one member's balance to another's, a money log on each side, within the payer's balance.
     /// </summary>
     public class WithdrawalTests
     {
@@ -54,6 +55,36 @@ namespace Luck.Tests.App.Members
                     Assert.Equal(new[] { 60m, 54m }, new decimal[] { order.DeductQuota, order.WithdrawQuota });
                     var cuts = conn.Query("SELECT PayShop, Money FROM tbl_member_balance_changesrecord WHERE CompID = @CompId AND BillCode = @Bill ORDER BY PayShop", new { CompId, Bill = (string)order.BillCode }).ToList();
                     Assert.Equal(new[] { "at-wd-a:-50", "at-wd-b:-10" }, cuts.Select(p => (string)p.PayShop + ":" + ((decimal)p.Money).ToString("0.##")).ToArray());
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void A_transfer_moves_money_between_two_balances_within_the_payers_balance()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, State, IsDelete, CompID) VALUES ('at-wd-mem', 'AT010', '转出', 0, 0, @CompId), ('at-wd-mem2', 'AT011', '转入', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-wd-acc', 'at-wd-mem', 100, @CompId), ('at-wd-acc2', 'at-wd-mem2', 5, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                Assert.Equal("210013", new WithdrawalOrderService(context).MoneyTransfer(new MoneyTransferInputDto { ZCMemID = "at-wd-mem", ZRMemID = "at-wd-mem2", Money = 100.01m, APIVersionNumber = 1 }).code);
+                var result = new WithdrawalOrderService(context).MoneyTransfer(new MoneyTransferInputDto { ZCMemID = "at-wd-mem", ZRMemID = "at-wd-mem2", Money = 30m, APIVersionNumber = 1 });
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(new[] { 70m, 35m }, conn.Query<decimal>("SELECT Money FROM tbl_member_account WHERE CompID = @CompId ORDER BY Id", new { CompId }).ToArray());
+                    var logs = conn.Query("SELECT MemID, StartMoney, ChangeMoney, EndMoney FROM tbl_member_money_log WHERE CompID = @CompId ORDER BY MemID", new { CompId }).ToList();
+                    Assert.Equal(new[] { "at-wd-mem:100:-30:70", "at-wd-mem2:5:30:35" },
+                        logs.Select(p => string.Format("{0}:{1:0.##}:{2:0.##}:{3:0.##}", p.MemID, p.StartMoney, p.ChangeMoney, p.EndMoney)).ToArray());
                 }
             }
             finally
