@@ -4355,7 +4355,7 @@ CREATE TABLE IF NOT EXISTS `tbl_cardbycount` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_cashier_menu` (
-  `Id` int NOT NULL AUTO_INCREMENT,
+  `Id` bigint NOT NULL AUTO_INCREMENT,
   `MenuName` varchar(255) NULL,
   `DefaultIcon` varchar(255) NULL,
   `LightIcon` varchar(255) NULL,

@@ -12,8 +12,9 @@ namespace Luck.Tests.Api
     /// The shop settings of GIC.39. Job 3, operators: MasterManagement adds an operator up to the
     /// number the company may have (120107 past it), the same account twice gets 120108 and one
     /// without an account 120103. Job 4, settings: a shop's gift-account rule is saved, listed and
-    /// deleted (a rule without its shop gets 009904). Job 20, SMS: the operator's marketing-SMS
-    /// prompt record is made on its first read and marks its click.
+    /// deleted (a rule without its shop gets 009904), and the cashier menu saved is read back. Job
+    /// 20, SMS: the operator's marketing-SMS prompt record is made on its first read and marks its
+    /// click.
     /// </summary>
     [Collection("RST702")]
     public class ShopSettingsApiTests
@@ -62,6 +63,20 @@ namespace Luck.Tests.Api
             Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { Id = (string)rule["Id"] }, context).DeleteGiveAccountShopSetting(null).status);
             Assert.Empty(JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), "{}", context).GetGiveAccountShopSetting(null).data));
             Assert.Equal("009904", ApiCall.With(new GeneralInterfaceController(), new { FirstUseAccount = 1 }, context).SaveGiveAccountShopSetting(null).code);
+        }
+
+        [Fact]
+        public void The_cashier_menu_saved_is_read_back()
+        {
+            var context = Context();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                conn.Execute("DELETE FROM tbl_cashier_menu WHERE CompID = @CompId", new { CompId = CompanyToolsApiTests.CompId });
+            var saved = ApiCall.With(new GeneralInterfaceController(), "[{\"MenuName\":\"刷卡积分\",\"MenuSort\":1}]", context).SaveCashierMenu(null);
+            Assert.True(saved.status == 1, saved.code + " " + saved.msg);
+            var menu = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), "{}", context).GetCashierMenuSetting(null).data).Single();
+            Assert.Equal("/app/other/swipecard.html", (string)menu["ActionUrl"]);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                conn.Execute("DELETE FROM tbl_cashier_menu WHERE CompID = @CompId", new { CompId = CompanyToolsApiTests.CompId });
         }
 
         [Fact]
