@@ -16,7 +16,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class SysArgumentApiTests
     {
-        private const int CompId = 980404;
+        private const int CompId = 980440;
         private const string Tables = "sys_payment_config,sys_consume_config,sys_member_config";
 
         private static void Clean()
