@@ -25,7 +25,7 @@ namespace Luck.Garvetra.Application
             : base(_WorkContext)
         {
             // Queries go through the read connection string, not a write one.
-            _GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.SqlServer, _WorkContext.ReadConnectString);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ReadConnectString);
         }
 
         /// <summary>

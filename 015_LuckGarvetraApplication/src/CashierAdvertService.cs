@@ -27,7 +27,7 @@ namespace Luck.Garvetra.Application
         public CashierAdvertService(ChainWorkContext _WorkContext) : base(_WorkContext)
         {
             this._CashierAdvertRepository = new CashierAdvertRepository<GarvetraDbContext>(this._UnitOfWork.Context, this._UnitOfWork.ReadContext);
-            this._GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.SqlServer, _WorkContext.ReadConnectString);
+            this._GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ReadConnectString);
         }
 
         #region 新增

@@ -27,7 +27,7 @@ namespace Luck.Garvetra.Application
             // This helper does not depend on _WorkContext: it always uses the fixed server
             // connection string and SQL Server. Every shop's service instance shares the same
             // server database through it.
-            _SmsDapperHelper = new ServerDapperHelper(DatabaseType.SqlServer, DBConnectionStrings.LuckServerConnStr);//暂时DB数据库
+            _SmsDapperHelper = new ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.LuckServerConnStr);//暂时DB数据库
             // Each repository gets the same write context and read context from one unit of work.
             // Changes staged through different repositories are therefore saved or lost together
             // when that unit of work commits. Building a repository on its own context would take

@@ -20,9 +20,9 @@ namespace Luck.Garvetra.Application
         public MpPrintSettingService(ChainWorkContext _WorkContext) : base(_WorkContext)
         {
             _IMpPrintSettingRepository = new MpPrintSettingRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
-            _GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.SqlServer, _WorkContext.ReadConnectString);
-            _ServerDapperHelper = new Luck.Server.Domain.ServerDapperHelper(DatabaseType.SqlServer, DBConnectionStrings.WelrelixManageCenterReadConnStr);
-            _ServerWriteDapperHelper = new Luck.Server.Domain.ServerDapperHelper(DatabaseType.SqlServer, DBConnectionStrings.WelrelixManageCenterConnStr);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ReadConnectString);
+            _ServerDapperHelper = new Luck.Server.Domain.ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.WelrelixManageCenterReadConnStr);
+            _ServerWriteDapperHelper = new Luck.Server.Domain.ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.WelrelixManageCenterConnStr);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Luck.Garvetra.Application
         /// <summary>
         /// DapperHelper
         /// </summary>
-        ServerDapperHelper _ServerDapperHelper = new ServerDapperHelper(DatabaseType.SqlServer, DBConnectionStrings.WelrelixManageCenterConnStr);
+        ServerDapperHelper _ServerDapperHelper = new ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.WelrelixManageCenterConnStr);
         #endregion
 
         #region 公众号支付--->方法

@@ -27,7 +27,7 @@ namespace Luck.Garvetra.Application
         {
             TagPrintRepository = new TagPrintReoisitory<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
             TagPrintDetailRepository = new TagPrintDetailRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
-            _GarvetraDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.SqlServer,_WorkContext.ReadConnectString);
+            _GarvetraDapperHelper = new GarvetraDapperHelper(Common.Core.DatabaseType.MySql,_WorkContext.ReadConnectString);
         }
         #endregion
 

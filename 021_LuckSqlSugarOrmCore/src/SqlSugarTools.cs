@@ -36,7 +36,7 @@ namespace Luck.SqlSugarOrm.Core
         /// <summary>
         /// 获取Server数据库的写client
         /// </summary>
-        public static ServerSqlSugarHelper _ServerWriteSSDapperHelper = new ServerSqlSugarHelper(DatabaseType.SqlServer, DBConnectionStrings.LuckServerReadConnStr);
+        public static ServerSqlSugarHelper _ServerWriteSSDapperHelper = new ServerSqlSugarHelper(DatabaseType.MySql, DBConnectionStrings.LuckServerReadConnStr);
 
         /// <summary>
         /// 获取Payment数据库的写client

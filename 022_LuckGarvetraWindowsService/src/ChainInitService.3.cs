@@ -23,7 +23,7 @@ namespace Luck.Garvetra.WindowsService
     {
         ServerDapperHelper _MBServerDapperHelper = new ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.WelrelixManageCenterReadConnStr);
         ServerDapperHelper _ServerDapperHelper = new ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.WelrelixManageCenterReadConnStr);
-        ServerDapperHelper _SmsDapperHelper = new ServerDapperHelper(DatabaseType.SqlServer, DBConnectionStrings.LuckServerConnStr);
+        ServerDapperHelper _SmsDapperHelper = new ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.LuckServerConnStr);
         ServerDapperHelper _WelrelixCommonDapperHelper = new ServerDapperHelper(DatabaseType.MySql, DBConnectionStrings.WelrelixCommonWriteConnStr);
 
         #region SQL操作
