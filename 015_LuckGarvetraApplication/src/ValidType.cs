@@ -1,9 +1,9 @@
 namespace Luck.Garvetra.Application
 {
-    /// <summary>ValidType of a card-swipe points rule (tbl_member_swingcard_setting): 0 always, 1 between its start and end.</summary>
+    /// <summary>ValidType of a card-swipe points rule (tbl_member_swingcard_setting): 1 always, 2 between its start and end (the values SaveSwingCardSetting accepts).</summary>
     public enum ValidType
     {
-        LongUse = 0,
-        Date = 1
+        LongUse = 1,
+        Date = 2
     }
 }
