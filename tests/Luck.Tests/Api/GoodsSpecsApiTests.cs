@@ -29,6 +29,8 @@ namespace Luck.Tests.Api
         public void A_specs_key_takes_values_and_is_unique_by_name()
         {
             var context = ApiCall.Company(CompId, "api-shop-8");
+            // the specs keys are cached by company code: a code of this run's own
+            context.CompCode = "apib8" + System.DateTime.Now.Ticks;
             // the operator the token filter finds among the online users
             context.User = new OnlineUser { UID = context.UID, CompID = CompId };
             Clean();

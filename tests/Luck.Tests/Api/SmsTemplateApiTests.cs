@@ -24,6 +24,8 @@ namespace Luck.Tests.Api
         public void A_template_is_saved_listed_renamed_and_deleted()
         {
             var context = ApiCall.Company(CompId, "api-shop-20");
+            // the templates are cached by company code: a code of this run's own
+            context.CompCode = "apib20" + System.DateTime.Now.Ticks;
             Clean();
             try
             {
