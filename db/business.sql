@@ -4871,12 +4871,16 @@ CREATE TABLE IF NOT EXISTS `tbl_stafflog` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_tagprint_detail_user` (
-  `Id` int NOT NULL AUTO_INCREMENT,
+  `id` varchar(128) NOT NULL DEFAULT '',
+  `tagid` varchar(255) NULL,
+  `field_code` varchar(255) NULL,
+  `field_name` varchar(255) NULL,
+  `field_value` longtext NULL,
   `compId` int NULL,
   `shop_id` varchar(255) NULL,
   `create_uid` varchar(255) NULL,
-  `tagid` varchar(255) NULL,
-  PRIMARY KEY (`Id`)
+  `create_time` bigint NOT NULL DEFAULT 0,
+  PRIMARY KEY (`id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_user_flowlog` (
   `Id` varchar(128) NOT NULL DEFAULT '',
