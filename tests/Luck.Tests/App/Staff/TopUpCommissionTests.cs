@@ -55,7 +55,7 @@ namespace Luck.Tests.App.Staff
                 var context = AppCompany.Context(CompId, ShopId);
                 var bill = new TopupBillDto
                 {
-                    Order = new TopUpOrderDto { MemID = "at-sc-mem", TotalMoney = 100m, RealMoney = 100m },
+                    Order = new TopUpOrderDto { MemID = "at-sc-mem", TotalMoney = 100m, RealMoney = 100m, Remark = System.Guid.NewGuid().ToString("N") },
                     Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "001", PayAmount = 100m } },
                     Staffs = new List<OrderStaffCommissionDto> { new OrderStaffCommissionDto { StaffId = "at-sc-staff1" }, new OrderStaffCommissionDto { StaffId = "at-sc-staff2" } }
                 };

@@ -44,7 +44,7 @@ namespace Luck.Tests.App.TopUps
                 var context = AppCompany.Context(CompId, ShopId);
                 var bill = new TopupBillDto
                 {
-                    Order = new TopUpOrderDto { MemID = "at-tu-mem", TotalMoney = 120m, GiveMoney = 20m, RealMoney = 140m },
+                    Order = new TopUpOrderDto { MemID = "at-tu-mem", TotalMoney = 120m, GiveMoney = 20m, RealMoney = 140m, Remark = System.Guid.NewGuid().ToString("N") },
                     Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "001", PayAmount = 120m } },
                     Activitys = new List<OrderActivityLogDto> { new OrderActivityLogDto { ActivityId = "at-tu-act" } }
                 };
