@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Dapper;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.DTO;
@@ -11,7 +12,9 @@ namespace Luck.Tests.App.GiftCards
     /// The write-off of a stored-value gift card's code (MarketingGiftcardService.ExchangeGiftCardWriteOff
     /// as the gift-card write-off action calls it, on luck_test): the card's amount goes on the
     /// member's balance with a money log, the code is marked written off to that member with a
-    /// write-off log, and the same code is refused a second time.
+    /// write-off log, and the same code is refused a second time. A goods card's code gives its gift
+    /// out of the shop's stock a part at a time, never more than the card holds, and is written off
+    /// once all of it is taken.
     /// </summary>
     public class GiftCardWriteOffTests
     {
@@ -21,7 +24,8 @@ namespace Luck.Tests.App.GiftCards
         private static void Clear()
         {
             AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_marketing_giftcard", "tbl_marketing_giftcard_log",
-                "tbl_marketing_giftcard_section", "tbl_marketing_giftcard_writeoff_log", "tbl_member_money_log");
+                "tbl_marketing_giftcard_section", "tbl_marketing_giftcard_writeoff_log", "tbl_member_money_log",
+                "tbl_marketing_giftcard_gift", "tbl_marketing_giftcard_log_detail", "tbl_marketing_giftcard_writeoff_detail", "tbl_goods", "tbl_goods_stock", "tbl_goods_stock_change_log");
         }
 
         [Fact]
@@ -58,6 +62,53 @@ namespace Luck.Tests.App.GiftCards
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
                     Assert.Equal(93m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-gc-acc'"));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void A_goods_code_gives_its_gift_from_stock_in_parts_up_to_what_the_card_holds()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-gc-mem', 'AT006', '礼品卡', '', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, CompID) VALUES ('at-gc-acc', 'at-gc-mem', @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, IsDelete, CompID) VALUES ('at-gc-g1', 'GC1', '茶叶', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_goods_stock (Id, GoodsID, GoodsCode, GoodsName, StockNum, ShopID, CompID) VALUES ('at-gc-s1', 'at-gc-g1', 'GC1', '茶叶', 5, @ShopId, @CompId)", new { ShopId, CompId });
+                conn.Execute("INSERT INTO tbl_marketing_giftcard (Id, GiftCardName, GiftCardType, GiftCardState, StartTime, EndTime, GoodsIds, ExtractType, GetQuanity, IsSankeGet, IsDelete, CompID) VALUES ('at-gc-card', '茶叶卡', 2, 1, 20200101000000, 29991231235959, 'at-gc-g1', 1, 1, 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_marketing_giftcard_gift (Id, GiftCardID, GoodsID, GoodsName, GoodsCode, GoodsType, Quanity, IsDelete, CompID) VALUES (982106001, 'at-gc-card', 'at-gc-g1', '茶叶', 'GC1', 1, 3, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_marketing_giftcard_log (Id, GiftCardID, GiftCardCode, GiftCardState, GiftNo, CompID) VALUES ('at-gc-log', 'at-gc-card', 'GC0002', 0, 2, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                System.Func<decimal, ExchangeGiftCardWriteOffInputDto> take = qty => new ExchangeGiftCardWriteOffInputDto
+                {
+                    GiftCardLogID = "at-gc-log", MemID = "at-gc-mem", ShopID = ShopId, LogisticsType = 2,
+                    GiftList = new List<ExchangeGiftCardWriteOffGiftInputDto> { new ExchangeGiftCardWriteOffGiftInputDto { GoodsID = "at-gc-g1", GoodsName = "茶叶", GoodsCode = "GC1", GoodsType = 1, Quanity = qty } }
+                };
+                var first = new MarketingGiftcardService(context).ExchangeGiftCardWriteOff(take(2m));
+                Assert.True(first.status == 1, first.code + " " + first.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(3m, conn.ExecuteScalar<decimal>("SELECT StockNum FROM tbl_goods_stock WHERE Id = 'at-gc-s1'"));
+                    Assert.Equal(7, conn.ExecuteScalar<int>("SELECT GiftCardState FROM tbl_marketing_giftcard_log WHERE Id = 'at-gc-log'"));
+                }
+
+                Assert.Equal("140417", new MarketingGiftcardService(context).ExchangeGiftCardWriteOff(take(2m)).code);
+                Assert.Equal(1, new MarketingGiftcardService(context).ExchangeGiftCardWriteOff(take(1m)).status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(2m, conn.ExecuteScalar<decimal>("SELECT StockNum FROM tbl_goods_stock WHERE Id = 'at-gc-s1'"));
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT GiftCardState FROM tbl_marketing_giftcard_log WHERE Id = 'at-gc-log'"));
+                    Assert.Equal(3m, conn.ExecuteScalar<decimal>("SELECT WriteOffQty FROM tbl_marketing_giftcard_log_detail WHERE GiftCardLogID = 'at-gc-log'"));
+                    Assert.Equal(new[] { 1m, 2m }, conn.Query<decimal>("SELECT Quanity FROM tbl_marketing_giftcard_writeoff_detail WHERE CompID = @CompId ORDER BY Quanity", new { CompId }).AsList().ToArray());
                 }
             }
             finally
