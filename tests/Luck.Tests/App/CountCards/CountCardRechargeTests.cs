@@ -12,7 +12,9 @@ namespace Luck.Tests.App.CountCards
     /// A count-card recharge paid partly from the stored value and its revoke
     /// (RechargeCountOrderService as RechargeCount and RevokeRechargeCountOrder call it, on
     /// luck_test): the member gets the card's counts and pays from the balance; the revoke deletes
-    /// the card, takes the counts off and gives the balance back.
+    /// the card, takes the counts off and gives the balance back. Paid partly with points, the points
+    /// go at the company's rate and only the share not paid with points earns points at the level's
+    /// rate, nor counts as bought.
     /// </summary>
     public class CountCardRechargeTests
     {
@@ -22,7 +24,7 @@ namespace Luck.Tests.App.CountCards
         private static void Clear()
         {
             AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_goods", "tbl_recharge_count_log", "tbl_recharge_count_detail",
-                "tbl_member_count_card", "tbl_member_count_log", "tbl_order_payment", "tbl_member_money_log", "tbl_user_log");
+                "tbl_member_count_card", "tbl_member_count_log", "tbl_order_payment", "tbl_member_money_log", "tbl_member_point_log");
         }
 
         [Fact]
@@ -72,6 +74,50 @@ namespace Luck.Tests.App.CountCards
                     Assert.Equal(new[] { 100m, 0m, 0m, 0m }, new decimal[] { account.Money, account.TotalCount, account.RemainingCount, account.TotalBuy });
                     Assert.Equal(0, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM tbl_member_count_card WHERE CompID = @CompId AND IsDelete = 0", new { CompId }));
                     Assert.Equal(1, conn.ExecuteScalar<int>("SELECT RevokeState FROM tbl_recharge_count_log WHERE Id = @orderId", new { orderId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void Points_paid_go_at_the_rate_and_only_the_rest_earns_points()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("UPDATE sys_consume_config SET PointOffsetCashPrecent = 0.1 WHERE CompID = @CompId", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, PointPercent, IsDelete, CompID) VALUES ('at-rc-lv', '普通', 0.1, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-rc-mem', 'AT005', '充次', 'at-rc-lv', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Point, CompID) VALUES ('at-rc-acc', 'at-rc-mem', 500, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, Price, IsGift, IsPoint, PointType, IsDelete, CompID) VALUES ('at-rc-g1', 'RC1', '洗车', 10, 0, 1, 0, 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                var bill = new RechargeCountBillDto
+                {
+                    Order = new RechargeCountOrderDto { MemID = "at-rc-mem", TotalMoney = 100m, DiscountMoney = 100m },
+                    Details = new List<MemRechargeCountDetailDto>
+                    {
+                        new MemRechargeCountDetailDto { GoodsID = "at-rc-g1", Number = 10, TotalMoney = 100m, DiscountPrice = 10m, Staffs = new List<OrderStaffCommissionDto>() }
+                    },
+                    Payments = new List<OrderPaymentDto>
+                    {
+                        new OrderPaymentDto { PaymentCode = "003", PayAmount = 20m },
+                        new OrderPaymentDto { PaymentCode = "001", PayAmount = 80m }
+                    }
+                };
+                var result = new RechargeCountOrderService(context).RechargeCount(bill);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var account = conn.QuerySingle("SELECT Point, TotalBuy FROM tbl_member_account WHERE Id = 'at-rc-acc'");
+                    Assert.Equal(new[] { 308m, 80m }, new decimal[] { account.Point, account.TotalBuy });
+                    Assert.Equal(8m, conn.ExecuteScalar<decimal>("SELECT TotalPoint FROM tbl_recharge_count_log WHERE CompID = @CompId", new { CompId }));
                 }
             }
             finally
