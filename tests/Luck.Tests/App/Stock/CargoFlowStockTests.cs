@@ -12,7 +12,9 @@ namespace Luck.Tests.App.Stock
     /// <summary>
     /// A delivery bill between shops (CargoFlowService as SaveCargoFlow and ApplyCargoFlow call it,
     /// on luck_test): creating it takes its goods off the sending shop's stock at once, with a stock
-    /// change log, and refuses more than is there; rejecting it puts the goods back.
+    /// change log, and refuses more than is there; rejecting it puts the goods back. A return bill
+    /// changes no stock until it is confirmed, then adds its goods to the receiving shop, a goods the
+    /// shop had no stock row for getting one.
     /// </summary>
     public class CargoFlowStockTests
     {
@@ -80,6 +82,54 @@ namespace Luck.Tests.App.Stock
                 {
                     Assert.Equal(10m, Stock(conn));
                     Assert.Equal(2, conn.ExecuteScalar<int>("SELECT Status FROM tbl_cargolist_log WHERE Id = @id", new { id }));
+                }
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Clear(conn);
+                }
+            }
+        }
+
+        [Fact]
+        public void A_confirmed_return_adds_its_goods_to_the_receiving_shop()
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                Clear(conn);
+                conn.Execute("INSERT INTO tbl_goods_stock (Id, GoodsID, GoodsCode, GoodsName, StockNum, ShopID, CompID) VALUES ('at-cf-s1', 'at-cf-g1', 'CF1', '可乐', 10, @MainShop, @CompId)", new { MainShop, CompId });
+            }
+            try
+            {
+                var context = ApiCall.Company(CompId, Branch);
+                context.MShopID = MainShop;
+                context.RolePermissions = "";
+                context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+                var bill = new CargoFlowInputDto
+                {
+                    ListType = 4, OutShop = Branch, InShop = MainShop,
+                    Details = new List<CargoFlowDetail>
+                    {
+                        new CargoFlowDetail { GoodsID = "at-cf-g1", GoodsCode = "CF1", GoodsName = "可乐", Num = 3, Price = 2.5m },
+                        new CargoFlowDetail { GoodsID = "at-cf-g2", GoodsCode = "CF2", GoodsName = "雪碧", Num = 2, Price = 3m }
+                    }
+                };
+                Assert.Equal(1, new CargoFlowService(context).Create(bill).status);
+                long id;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(10m, Stock(conn));
+                    id = conn.ExecuteScalar<long>("SELECT Id FROM tbl_cargolist_log WHERE CompID = @CompId", new { CompId });
+                }
+
+                Assert.Equal(1, new CargoFlowService(context).Apply(new ApplyCargo { Id = id, ApplyStatus = 1 }).status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(13m, Stock(conn));
+                    Assert.Equal(2m, conn.ExecuteScalar<decimal>("SELECT StockNum FROM tbl_goods_stock WHERE CompID = @CompId AND GoodsID = 'at-cf-g2' AND ShopID = @MainShop", new { CompId, MainShop }));
+                    Assert.Equal(2, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM tbl_goods_stock_change_log WHERE CompID = @CompId AND ChangeShopID = @MainShop", new { CompId, MainShop }));
                 }
             }
             finally
