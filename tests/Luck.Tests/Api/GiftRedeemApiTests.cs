@@ -18,7 +18,7 @@ namespace Luck.Tests.Api
     /// </summary>
     public class GiftRedeemApiTests
     {
-        private const int CompId = 981312;
+        private const int CompId = 981712;
         private const string ShopId = "api-shop-12";
 
         internal static ChainWorkContext Company(int compId, string shopId)
@@ -35,7 +35,7 @@ namespace Luck.Tests.Api
             {
                 foreach (var table in new[] { "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_order_log", "tbl_order_detail", "tbl_member_point_log",
                     "tbl_goods", "tbl_goods_stock", "tbl_goods_stock_change_log", "tbl_room", "tbl_order_goodstime_detail", "tbl_order_commission_log",
-                    "tbl_restaurant_order_log", "tbl_restaurant_order_detail", "sys_consume_config", "sys_member_config" })
+                    "tbl_restaurant_order_log", "tbl_restaurant_order_detail", "sys_consume_config", "sys_member_config", "sys_payment_config" })
                 {
                     conn.Execute("DELETE FROM " + table + " WHERE CompID = @compId", new { compId });
                 }
@@ -48,6 +48,7 @@ namespace Luck.Tests.Api
         {
             conn.Execute("INSERT INTO sys_consume_config (Id, CompID, MoneyPrecision) VALUES (@id, @compId, 2)", new { id = memId + "-cc", compId });
             conn.Execute("INSERT INTO sys_member_config (Id, CompID) VALUES (@id, @compId)", new { id = memId + "-mc", compId });
+            conn.Execute("INSERT INTO sys_payment_config (Id, CompID, PaymentConfig) VALUES (@id, @compId, @config)", new { id = memId + "-pc", compId, config = "[{\"code\":\"001\",\"name\":\"现金\"}]" });
             conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, CompID, IsDelete, PointPercent, DiscountPercent) VALUES (@lv, 'L', @compId, 0, 0, 1)", new { lv = memId + "-lv", compId });
             conn.Execute(@"INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, CompID, IsDelete, State, PassDate) VALUES (@memId, '66001', 'M', @lv, @compId, 0, 0, 0),
                 (@guest, '0000', '散客', '', @compId, 0, 0, 0)", new { memId, lv = memId + "-lv", guest = memId + "-guest", compId });
@@ -105,6 +106,38 @@ namespace Luck.Tests.Api
                 Assert.Equal(5m, Scalar("SELECT StockNum FROM tbl_goods_stock WHERE GoodsID = 'gr-cup' AND CompID = @CompId"));
                 Assert.Equal(60m, Scalar("SELECT ChangePoint FROM tbl_member_point_log WHERE PointType = 10 AND CompID = @CompId"));
                 Assert.Equal("300903", ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId }, context).RevokeRedeemOrder(null).code);
+            }
+            finally
+            {
+                Clean(CompId);
+            }
+        }
+        [Fact]
+        public void The_guest_short_stock_and_a_wrong_revoke_password_are_refused_and_take_nothing()
+        {
+            var context = Company(CompId, ShopId);
+            Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Member(conn, CompId, "gr-mem", 100m);
+                    Goods(conn, CompId, ShopId, "gr-cup", 1, 20m, 30m, 1m);
+                    conn.Execute("UPDATE sys_consume_config SET IsEnableRevokePwd = 1, RevokePwd = @pwd WHERE CompID = @CompId", new { pwd = Luck.Common.Utility.SecureHelper.Encrypt("1234"), CompId });
+                }
+                var guest = new { Order = new { MemID = "gr-mem-guest" }, Details = new[] { new { GoodsID = "gr-cup", Number = 1 } } };
+                Assert.Equal("300039", ApiCall.With(new GeneralInterfaceController(), guest, context).RedeemGift(null).code);
+                var two = new { Order = new { MemID = "gr-mem" }, Details = new[] { new { GoodsID = "gr-cup", Number = 2 } }, APIVersionNumber = 1 };
+                Assert.Equal("330007", ApiCall.With(new GeneralInterfaceController(), two, context).RedeemGift(null).code);
+                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+                Assert.Equal(0m, Scalar("SELECT COUNT(1) FROM tbl_order_log WHERE CompID = @CompId"));
+
+                var one = new { Order = new { MemID = "gr-mem" }, Details = new[] { new { GoodsID = "gr-cup", Number = 1 } }, APIVersionNumber = 1 };
+                var orderId = (string)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), one, context).RedeemGift(null).data)["OrderID"];
+                Assert.Equal("300018", ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, RevokePwd = "0000" }, context).RevokeRedeemOrder(null).code);
+                Assert.Equal(70m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
+                Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { OrderID = orderId, RevokePwd = "1234" }, context).RevokeRedeemOrder(null).status);
+                Assert.Equal(100m, Scalar("SELECT Point FROM tbl_member_account WHERE MemID = 'gr-mem' AND CompID = @CompId"));
             }
             finally
             {
