@@ -138,6 +138,7 @@ namespace Luck.Garvetra.Application
 
             //计算员工业绩
             GoodsConsumeCalculateStaffCommission(orderInfo, null, orderstaff, orderPayments, memModel);
+            _UnitOfWork.Commit();
 
             #endregion
         }
