@@ -14,7 +14,8 @@ namespace Luck.Tests.App.Deposits
     /// A deposit on a hanging order paid from the member's stored value (AdvanceChargeService as
     /// AddAdvanceChargeLog and RegressionDeposit call it, on luck_test): the balance goes down by
     /// the deposit with a money log of it and the order carries the deposit; returning it to the
-    /// balance puts the money back and takes it off the order.
+    /// balance puts the money back and takes it off the order. Revoking the deposit
+    /// (RevokeAdvanceCharge) does the same once; a revoked deposit is not revoked again.
     /// </summary>
     public class DepositBalanceTests
     {
@@ -76,6 +77,52 @@ namespace Luck.Tests.App.Deposits
                     Assert.Equal(100m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-dp-acc'"));
                     Assert.Equal(0m, conn.ExecuteScalar<decimal>("SELECT AdvanceChargeAmount FROM tbl_order_log WHERE Id = 'at-dp-order'"));
                     Assert.Equal(30m, conn.ExecuteScalar<decimal>("SELECT RefundAmount FROM tbl_AdvanceChargeLog WHERE Id = @logId", new { logId }));
+                }
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Clear(conn);
+                }
+            }
+        }
+
+        [Fact]
+        public void A_revoked_deposit_goes_back_to_the_balance_once()
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                Clear(conn);
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, State, IsDelete, CompID) VALUES ('at-dp-mem', 'AT002', '定金', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-dp-acc', 'at-dp-mem', 100, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, MemID, ShopID, IsResting, TotalMoney, CreateTime, CompID) VALUES ('at-dp-order', 'AT-DP-1', 'at-dp-mem', @ShopId, 1, 200, 20240101100000, @CompId)", new { CompId, ShopId });
+            }
+            try
+            {
+                var context = ApiCall.Company(CompId, ShopId);
+                context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+                var deposit = new AddAdvanceChargeListDto
+                {
+                    AddAdvanceChargeList = new List<AddAdvanceChargeDto>
+                    {
+                        new AddAdvanceChargeDto { HangingOrderID = "at-dp-order", MemberID = "at-dp-mem", PaymentCode = "002", PaymentAmount = 30m, ShopID = ShopId }
+                    }
+                };
+                Assert.Equal(1, new AdvanceChargeService(context).HandleHangingOrderDeposit(deposit).status);
+                string logId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    logId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_AdvanceChargeLog WHERE CompID = @CompId", new { CompId });
+                }
+
+                Assert.Equal(1, new AdvanceChargeService(context).RevokeAdvanceCharge(logId).status);
+                Assert.Equal("360006", new AdvanceChargeService(context).RevokeAdvanceCharge(logId).code);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(100m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-dp-acc'"));
+                    Assert.Equal(0m, conn.ExecuteScalar<decimal>("SELECT AdvanceChargeAmount FROM tbl_order_log WHERE Id = 'at-dp-order'"));
+                    Assert.Equal(2, conn.ExecuteScalar<int>("SELECT Status FROM tbl_AdvanceChargeLog WHERE Id = @logId", new { logId }));
                 }
             }
             finally
