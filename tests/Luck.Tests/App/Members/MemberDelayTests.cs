@@ -1,0 +1,60 @@
+using Dapper;
+using Luck.Garvetra.Application;
+using Luck.Garvetra.DTO;
+using Luck.Tests.Api;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Luck.Tests.App.Members
+{
+    /// <summary>
+    /// Extending a member's card (MemCardService.MemberDelay as the MemberDelay action calls it, on
+    /// luck_test): the card's expiry moves to the date asked with a delay log; a fee paid from the
+    /// balance leaves it and is booked as a renewal order with its payment; a fee above the balance
+    /// is refused and nothing moves, and a card without an expiry is not extended.
+    /// </summary>
+    public class MemberDelayTests
+    {
+        private const int CompId = 982117;
+        private const string ShopId = "at-md-shop";
+
+        private static void Clear()
+        {
+            AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_delay_log", "tbl_member_sellingcard_log", "tbl_order_payment", "tbl_member_money_log");
+        }
+
+        [Fact]
+        public void The_expiry_moves_and_the_fee_leaves_the_balance_within_the_balance()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, PassDate, State, IsDelete, CompID) VALUES ('at-md-mem', 'AT015', '延期', 20240630, 0, 0, @CompId), ('at-md-ever', 'AT016', '永久', 0, 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-md-acc', 'at-md-mem', 100, @CompId), ('at-md-acc2', 'at-md-ever', 100, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                Assert.Equal("210012", new MemCardService(context).MemberDelay(new MemCardDelayInputDto { Id = "at-md-ever", PassDate = "2025-06-30", APIVersionNumber = 1 }).code);
+                Assert.Equal("210013", new MemCardService(context).MemberDelay(new MemCardDelayInputDto { Id = "at-md-mem", PassDate = "2025-06-30", Money = 120m, MoneyType = 1, APIVersionNumber = 1 }).code);
+
+                var result = new MemCardService(context).MemberDelay(new MemCardDelayInputDto { Id = "at-md-mem", PassDate = "2025-06-30", Money = 30m, MoneyType = 1, DelayNum = 1, DelayType = 1, APIVersionNumber = 1 });
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(20250630L, conn.ExecuteScalar<long>("SELECT PassDate FROM tbl_member_card WHERE Id = 'at-md-mem'"));
+                    Assert.Equal(70m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-md-acc'"));
+                    var log = conn.QuerySingle("SELECT PassDate, DelayTime FROM tbl_member_delay_log WHERE CompID = @CompId", new { CompId });
+                    Assert.Equal(new[] { 20240630L, 20250630L }, new long[] { log.PassDate, log.DelayTime });
+                    Assert.Equal(30m, conn.ExecuteScalar<decimal>("SELECT CardMoney FROM tbl_member_sellingcard_log WHERE CompID = @CompId AND MemID = 'at-md-mem'", new { CompId }));
+                    Assert.Equal("002:30", conn.ExecuteScalar<string>("SELECT CONCAT(PaymentCode, ':', FORMAT(PayAmount, 0)) FROM tbl_order_payment WHERE CompID = @CompId", new { CompId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+    }
+}
