@@ -13,7 +13,8 @@ namespace Luck.Tests.App.Coupons
     /// The coupon amounts the checkout asks the server for (OrderLogService.CalculateConponAmountV2,
     /// as CalculateConponAmount calls it, on luck_test): a discount coupon limited to some goods
     /// takes off what its rate leaves of those lines only; a voucher takes its quota line by line,
-    /// at most what each line owes.
+    /// at most what each line owes; a coupon whose threshold the bill does not reach or whose date has
+    /// passed is refused.
     /// </summary>
     public class CouponAmountTests
     {
@@ -53,15 +54,18 @@ namespace Luck.Tests.App.Coupons
             {
                 Clear(conn);
                 conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, State, IsDelete, CompID) VALUES ('at-cp-mem', 'AT001', '券', 0, 0, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_conpon (Id, Title, Category, LimitGoodsWay, LimitGoods, IsDelete, CompID) VALUES (@Id, @Id, @Category, @Way, @Goods, 0, @CompId)", new[]
+                conn.Execute("INSERT INTO tbl_conpon (Id, Title, Category, LimitGoodsWay, LimitGoods, WithUseAmount, IsDelete, CompID) VALUES (@Id, @Id, @Category, @Way, @Goods, @Threshold, 0, @CompId)", new[]
                 {
-                    new { Id = "at-cp-discount", Category = 2, Way = 2, Goods = "at-cp-g1", CompId },
-                    new { Id = "at-cp-voucher", Category = 1, Way = 1, Goods = "", CompId }
+                    new { Id = "at-cp-discount", Category = 2, Way = 2, Goods = "at-cp-g1", Threshold = 0m, CompId },
+                    new { Id = "at-cp-voucher", Category = 1, Way = 1, Goods = "", Threshold = 0m, CompId },
+                    new { Id = "at-cp-over200", Category = 1, Way = 1, Goods = "", Threshold = 200m, CompId }
                 });
-                conn.Execute("INSERT INTO tbl_conpon_send_log (Id, ConponCode, ConponID, Category, MemID, State, EndTime, OutDate, Quota, CompID) VALUES (@Id, @Id, @Conpon, @Category, 'at-cp-mem', 0, 99991231, 99991231, @Quota, @CompId)", new[]
+                conn.Execute("INSERT INTO tbl_conpon_send_log (Id, ConponCode, ConponID, Category, MemID, State, EndTime, OutDate, Quota, CompID) VALUES (@Id, @Id, @Conpon, @Category, 'at-cp-mem', 0, @Out, @Out, @Quota, @CompId)", new[]
                 {
-                    new { Id = "at-cp-s1", Conpon = "at-cp-discount", Category = 2, Quota = 0.8m, CompId },
-                    new { Id = "at-cp-s2", Conpon = "at-cp-voucher", Category = 1, Quota = 120m, CompId }
+                    new { Id = "at-cp-s1", Conpon = "at-cp-discount", Category = 2, Out = 99991231L, Quota = 0.8m, CompId },
+                    new { Id = "at-cp-s2", Conpon = "at-cp-voucher", Category = 1, Out = 99991231L, Quota = 120m, CompId },
+                    new { Id = "at-cp-s3", Conpon = "at-cp-over200", Category = 1, Out = 99991231L, Quota = 10m, CompId },
+                    new { Id = "at-cp-s4", Conpon = "at-cp-voucher", Category = 1, Out = 20200101L, Quota = 10m, CompId }
                 });
             }
             try
@@ -78,6 +82,9 @@ namespace Luck.Tests.App.Coupons
                 Assert.Equal(120m, bill.Order.CouponAmount);
                 Assert.Equal(100m, bill.Details[0].CouponAmount);
                 Assert.Equal(20m, bill.Details[1].CouponAmount);
+
+                Assert.Equal("300143", new OrderLogService(context).CalculateConponAmountV2(Bill("at-cp-s3")).code);
+                Assert.Equal("300141", new OrderLogService(context).CalculateConponAmountV2(Bill("at-cp-s4")).code);
             }
             finally
             {
