@@ -11,7 +11,9 @@ namespace Luck.Tests.App.Members
     /// Extending a member's card (MemCardService.MemberDelay as the MemberDelay action calls it, on
     /// luck_test): the card's expiry moves to the date asked with a delay log; a fee paid from the
     /// balance leaves it and is booked as a renewal order with its payment; a fee above the balance
-    /// is refused and nothing moves, and a card without an expiry is not extended.
+    /// is refused and nothing moves, and a card without an expiry is not extended. Revoking the
+    /// renewal order (RevokeMemCardOrder) gives the fee back to the balance and the old expiry back
+    /// to the card, once.
     /// </summary>
     public class MemberDelayTests
     {
@@ -49,6 +51,42 @@ namespace Luck.Tests.App.Members
                     Assert.Equal(new[] { 20240630L, 20250630L }, new long[] { log.PassDate, log.DelayTime });
                     Assert.Equal(30m, conn.ExecuteScalar<decimal>("SELECT CardMoney FROM tbl_member_sellingcard_log WHERE CompID = @CompId AND MemID = 'at-md-mem'", new { CompId }));
                     Assert.Equal("002:30", conn.ExecuteScalar<string>("SELECT CONCAT(PaymentCode, ':', FORMAT(PayAmount, 0)) FROM tbl_order_payment WHERE CompID = @CompId", new { CompId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void Revoking_the_renewal_gives_the_fee_and_the_old_expiry_back_once()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, PassDate, State, IsDelete, CompID) VALUES ('at-md-mem', 'AT015', '延期', 20240630, 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-md-acc', 'at-md-mem', 100, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                var delayed = new MemCardService(context).MemberDelay(new MemCardDelayInputDto { Id = "at-md-mem", PassDate = "2025-06-30", Money = 30m, MoneyType = 1, APIVersionNumber = 1 });
+                Assert.Equal(1, delayed.status);
+                string orderId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    orderId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_member_sellingcard_log WHERE CompID = @CompId", new { CompId });
+                }
+
+                var revoked = new MemCardService(context).RevokeMemCardOrder(new RevokeMemCardOrderDto { OrderID = orderId });
+                Assert.True(revoked.status == 1, revoked.code + " " + revoked.msg);
+                Assert.Equal("300903", new MemCardService(context).RevokeMemCardOrder(new RevokeMemCardOrderDto { OrderID = orderId, Remark = "again" }).code);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(100m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-md-acc'"));
+                    Assert.Equal(20240630L, conn.ExecuteScalar<long>("SELECT PassDate FROM tbl_member_card WHERE Id = 'at-md-mem'"));
                 }
             }
             finally
