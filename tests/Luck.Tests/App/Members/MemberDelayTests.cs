@@ -22,7 +22,7 @@ namespace Luck.Tests.App.Members
 
         private static void Clear()
         {
-            AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_delay_log", "tbl_member_sellingcard_log", "tbl_order_payment", "tbl_member_money_log");
+            AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_delay_log", "tbl_member_sellingcard_log", "tbl_order_payment", "tbl_member_money_log", "tbl_member_balance_changesrecord");
         }
 
         [Fact]
