@@ -15,7 +15,7 @@ pidfile=$state/LocalServers-$port.pid
 hosts="api.weixin.qq.com file.api.weixin.qq.com qyapi.weixin.qq.com api.mch.weixin.qq.com open.weixin.qq.com
  api.feieyun.cn open.xpyun.net iot-device.trenditiot.com openapi.sunmi.com speaker.17laimai.cn openapi.tuyacn.com
  openapi.alipay.com bjapi.push.jiguang.cn api.jpush.cn oapi.dingtalk.com eco.taobao.com apis.map.qq.com
- oss-cn-hangzhou.aliyuncs.com *.oss-cn-hangzhou.aliyuncs.com *.aliyuncs.com *.weixin.qq.com localhost"
+ oss-cn-hangzhou.aliyuncs.com *.oss-cn-hangzhou.aliyuncs.com *.aliyuncs.com *.weixin.qq.com images.template-store.example localhost"
 
 ping() { { exec 3<>/dev/tcp/127.0.0.1/$port; } 2>/dev/null || return 1
   printf 'GET /_stubs/ping HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n' >&3; grep -q pong <&3 2>/dev/null; local r=$?; exec 3>&-; return $r; }
@@ -28,6 +28,7 @@ certs() {
       -keyout "$state/ca.key" -out "$state/ca.crt" 2>/dev/null || return 1
     rm -f "$state/server.pfx"
   fi
+  [ "$(cat "$state/server.hosts" 2>/dev/null)" != "$hosts" ] && rm -f "$state/server.pfx"
   if [ ! -f "$state/server.pfx" ]; then
     san=$(for h in $hosts; do printf 'DNS:%s,' "$h"; done)IP:127.0.0.1
     openssl req -newkey rsa:2048 -nodes -subj "/CN=api.weixin.qq.com" -keyout "$state/server.key" -out "$state/server.csr" 2>/dev/null || return 1
@@ -37,6 +38,7 @@ certs() {
     # Mono reads PKCS#12 with the classic SHA1/3DES protection, not OpenSSL 3's default.
     openssl pkcs12 -export -passout pass: -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 \
       -inkey "$state/server.key" -in "$state/server.crt" -out "$state/server.pfx" || return 1
+    echo "$hosts" > "$state/server.hosts"
   fi
   if ! cmp -s "$state/ca.crt" /usr/local/share/ca-certificates/luck-stubs-ca.crt; then
     cp "$state/ca.crt" /usr/local/share/ca-certificates/luck-stubs-ca.crt
