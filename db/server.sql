@@ -1138,6 +1138,15 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_platform_config_official` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `StoreManagement` int NULL,
   `AgentTag` varchar(255) NULL,
+  `AppID` varchar(255) NULL,
+  `AppSecret` varchar(255) NULL,
+  `Token` varchar(255) NULL,
+  `EncodingAESKey` varchar(255) NULL,
+  `PCUrl` varchar(255) NULL,
+  `MPUrl` varchar(255) NULL,
+  `APIUrl` varchar(255) NULL,
+  `POSUrl` varchar(255) NULL,
+  `ReportUrl` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_wxserviceplatfrom_order_log` (
