@@ -4870,6 +4870,27 @@ CREATE TABLE IF NOT EXISTS `tbl_stafflog` (
   `Money` decimal(18,2) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `tbl_tagprint_detail` (
+  `Id` varchar(50) NOT NULL DEFAULT '',
+  `TagId` varchar(50) NULL,
+  `IsBarcode` int NOT NULL DEFAULT 0,
+  `FieldCode` varchar(255) NULL,
+  `FieldName` varchar(50) NULL,
+  `FieldValue` varchar(200) NULL,
+  `FieldSort` int NOT NULL DEFAULT 0,
+  `XAxis` decimal(18,4) NOT NULL DEFAULT 0,
+  `YAxis` decimal(18,4) NOT NULL DEFAULT 0,
+  `IsRow` int NOT NULL DEFAULT 1,
+  `IsRepalce` int NOT NULL DEFAULT 1,
+  `IsShowName` int NOT NULL DEFAULT 1,
+  `AlignType` int NOT NULL DEFAULT 0,
+  `FontSize` varchar(50) NULL,
+  `FontColor` varchar(50) NULL,
+  `IsBold` int NOT NULL DEFAULT 0,
+  `CompID` int NOT NULL DEFAULT 0,
+  `TicketType` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_tagprint_detail_user` (
   `id` varchar(128) NOT NULL DEFAULT '',
   `tagid` varchar(255) NULL,
