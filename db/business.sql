@@ -4355,7 +4355,7 @@ CREATE TABLE IF NOT EXISTS `tbl_cardbycount` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_cashier_menu` (
-  `Id` int NOT NULL AUTO_INCREMENT,
+  `Id` bigint NOT NULL AUTO_INCREMENT,
   `MenuName` varchar(255) NULL,
   `DefaultIcon` varchar(255) NULL,
   `LightIcon` varchar(255) NULL,
@@ -4513,12 +4513,47 @@ CREATE TABLE IF NOT EXISTS `tbl_goodsstocklist` (
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_group_buy_vouchers_detail` (
-  `Id` int NOT NULL AUTO_INCREMENT,
+  `id` varchar(128) NOT NULL,
+  `use_order_no` varchar(255) NULL,
   `order_id` varchar(255) NULL,
-  `check_status` int NULL,
-  `compId` int NULL,
-  `create_time` bigint NULL,
-  PRIMARY KEY (`Id`)
+  `order_detail_id` varchar(255) NULL,
+  `auth_plat` int NOT NULL DEFAULT 0,
+  `project_id` varchar(255) NULL,
+  `coupon_id` varchar(255) NULL,
+  `coupon_title` varchar(255) NULL,
+  `coupon_code` varchar(255) NULL,
+  `p_order_id` varchar(255) NULL,
+  `coupon_price` decimal(18,2) NOT NULL DEFAULT 0,
+  `coupon_group_price` decimal(18,2) NOT NULL DEFAULT 0,
+  `coupon_buy_price` decimal(18,2) NOT NULL DEFAULT 0,
+  `coupon_group_sale_price` decimal(18,2) NOT NULL DEFAULT 0,
+  `service_price` decimal(18,2) NOT NULL DEFAULT 0,
+  `coupon_income` decimal(18,2) NOT NULL DEFAULT 0,
+  `is_sync_income` int NOT NULL DEFAULT 0,
+  `coupon_type` int NOT NULL DEFAULT 0,
+  `check_status` int NOT NULL DEFAULT 0,
+  `goods_combo_id` varchar(255) NULL,
+  `dy_verify_token` varchar(255) NULL,
+  `dy_encrypted_code` varchar(255) NULL,
+  `dy_verify_id` varchar(255) NULL,
+  `dy_certificate_id` varchar(255) NULL,
+  `remark` varchar(255) NULL,
+  `order_time` bigint NOT NULL DEFAULT 0,
+  `pay_time` bigint NOT NULL DEFAULT 0,
+  `revoke_by` varchar(255) NULL,
+  `revoke_time` bigint NOT NULL DEFAULT 0,
+  `shop_id` varchar(255) NULL,
+  `compId` varchar(255) NULL,
+  `revision` int NOT NULL DEFAULT 0,
+  `create_uid` varchar(255) NULL,
+  `create_time` bigint NOT NULL DEFAULT 0,
+  `modify_uid` varchar(255) NULL,
+  `modify_time` bigint NOT NULL DEFAULT 0,
+  `is_delete` int NOT NULL DEFAULT 0,
+  `delete_uid` varchar(255) NULL,
+  `delete_time` bigint NOT NULL DEFAULT 0,
+  `verify_qty` int NOT NULL DEFAULT 0,
+  PRIMARY KEY (`id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_master` (
   `Id` int NOT NULL AUTO_INCREMENT,
