@@ -11,7 +11,8 @@ namespace Luck.Tests.Api
     /// Job 17, the oil station (GIC.35): the company's oil class (named from the server's oil
     /// classes) and the shop's gun with its oil's price are listed by GetOilsClass and
     /// GetOilsGunList, and a walk-in's fill is sold by OilsConsume (through the member consume
-    /// limit), its oil detail naming the gun and the class; a fill without lines gets 300049.
+    /// limit), its oil detail naming the gun and the class; a fill without lines gets 300049 and a coupon calculation
+    /// without coupons 300102.
     /// </summary>
     public class OilStationApiTests
     {
@@ -68,6 +69,8 @@ namespace Luck.Tests.Api
 
                 var empty = ApiCall.With(new GeneralInterfaceController(), new { Order = new { TotalMoney = 10 }, Details = new object[0], Payments = new[] { new { PaymentCode = "001", PayAmount = 10 } } }, context).OilsConsume(null);
                 Assert.Equal("300049", empty.code);
+                var noCoupon = ApiCall.With(new GeneralInterfaceController(), new { Order = new { MemID = "api17-mem", TotalMoney = 150 }, Details = fill.Details, Conpons = new object[0] }, context).CalculateOilsConponAmount(null);
+                Assert.Equal("请选择优惠券", noCoupon.msg);
             }
             finally
             {
