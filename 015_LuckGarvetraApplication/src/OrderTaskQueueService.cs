@@ -248,6 +248,7 @@ namespace Luck.Garvetra.Application
                     _remindService.HandleRuleRemindRewardLog(item, refererValueList);
                 }
             }
+            _UnitOfWork.Commit();
         }
         /// <summary>
         /// 快速消费 提成处理
