@@ -13,7 +13,8 @@ namespace Luck.Tests.App.QuickPay
     /// callback hands it a paid bill, on luck_test): a repeatable reduction activity takes its
     /// amount once per full threshold and a bill claiming another amount is refused; the balance
     /// pays the rest, the member earns points on what was paid at the level's rate, and the bill is
-    /// saved with the amounts.
+    /// saved with the amounts. The member who recommended the payer earns the company's first-level
+    /// share of what was paid as points.
     /// </summary>
     public class MpQuickPayTests
     {
@@ -23,7 +24,8 @@ namespace Luck.Tests.App.QuickPay
         private static void Clear()
         {
             AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_activity", "tbl_activity_log",
-                "tbl_order_log", "tbl_order_payment", "tbl_member_money_log", "tbl_member_point_log");
+                "tbl_order_log", "tbl_order_payment", "tbl_member_money_log", "tbl_member_point_log", "sys_referer_config", "tbl_member_balance_changesrecord");
+            new SysRefererConfigService(ApiCall.Company(CompId, ShopId)).RemoveCache();
         }
 
         private static QuickConsumeBillDto Bill(decimal activityAmount)
@@ -62,6 +64,39 @@ namespace Luck.Tests.App.QuickPay
                     var order = conn.QuerySingle("SELECT ActivityAmount, TotalPoint, CurrentMoney FROM tbl_order_log WHERE CompID = @CompId", new { CompId });
                     Assert.Equal(new[] { 20m, 10m, 50m }, new decimal[] { order.ActivityAmount, order.TotalPoint, order.CurrentMoney });
                     Assert.Equal(-100m, conn.ExecuteScalar<decimal>("SELECT ChangeMoney FROM tbl_member_money_log WHERE CompID = @CompId AND MemID = 'at-qp-mem'", new { CompId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void The_recommending_member_earns_the_first_level_share_of_the_payment_as_points()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO sys_referer_config (Id, CkLevel, Level1, Level2, Recommendedway, CompID) VALUES ('at-qp-rc', 1, 10, 5, 1, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, PointPercent, IsDelete, CompID) VALUES ('at-qp-lv', '银卡', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, ExtTree, State, IsDelete, CompID) VALUES ('at-qp-mem', 'AT007', '买单', 'at-qp-lv', 'at-qp-ref', 0, 0, @CompId), ('at-qp-ref', 'AT018', '推荐人', 'at-qp-lv', '', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, Point, CompID) VALUES ('at-qp-acc', 'at-qp-mem', 150, 0, @CompId), ('at-qp-acc2', 'at-qp-ref', 0, 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                var bill = new QuickConsumeBillDto
+                {
+                    Order = new ConsumeOrderInputDto { MemID = "at-qp-mem", TotalMoney = 100m, DiscountMoney = 100m },
+                    Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "002", PayAmount = 100m } }
+                };
+                var result = new MpQuickPayService(AppCompany.Context(CompId, ShopId)).SaveMpQuickPay(bill);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(10m, conn.ExecuteScalar<decimal>("SELECT Point FROM tbl_member_account WHERE Id = 'at-qp-acc2'"));
+                    Assert.Equal(50m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-qp-acc'"));
                 }
             }
             finally
