@@ -251,8 +251,7 @@ namespace Luck.Garvetra.Application
         }
 
         /// <summary>
-        /// Each member's logs are queued first and everything is saved by one commit at the end, so
-        /// a failure saves none of them.
+        /// Each member's logs are saved as that member is handled.
         /// </summary>
         public bool SetHandleRuleRemindRewardLog(Dictionary<MemCard, RuleRemindThresholdDto> dic)
         {
@@ -266,9 +265,7 @@ namespace Luck.Garvetra.Application
 
         public void HandleRuleRemindRewardLog(MemCard memcard, RuleRemindThresholdDto ruledto)
         {
-            // Both the reminder query and the reward-log query below build on the unit of work and
-            // are only written when SetHandleRuleRemindRewardLog commits; calling this method
-            // alone queues log rows without saving them.
+            // The reward logs this queues are saved by the commit at the end.
             List<MarketingRemind> reminds = this._MarketingRemindRepository.Get(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0
             && p.RemindType == 1
             && (p.LimitLevelWay == 1 || (p.LimitLevelWay == 2 && p.LimitLevel.Contains(memcard.LevelID))));
@@ -393,6 +390,7 @@ namespace Luck.Garvetra.Application
                         }
                     }
                 }
+                this._UnitOfWork.Commit();
             }
         }
         public MarketingRemind GetByID(string id)

@@ -13,7 +13,8 @@ namespace Luck.Tests.App.Members
     /// the MemberMoneyWithdrawal action calls it, on luck_test): the deducted amount leaves the
     /// balance with a money log and a withdrawal order, and is taken off the member's settled
     /// balance records one after another; more than the balance is refused. A transfer moves money
-    /// from one member's balance to another's, a money log on each side, within the payer's balance.
+    /// from one member's balance to another's, a money log on each side, within the payer's balance,
+    /// and a balance reminder whose threshold the payee's new balance reaches is logged for the payee.
     /// </summary>
     public class WithdrawalTests
     {
@@ -22,7 +23,8 @@ namespace Luck.Tests.App.Members
 
         private static void Clear()
         {
-            AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_withdrawal_order", "tbl_member_balance_changesrecord", "tbl_member_money_log");
+            AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_withdrawal_order", "tbl_member_balance_changesrecord", "tbl_member_money_log",
+                "tbl_marketing_remind", "tbl_marketing_remind_reward_log");
         }
 
         [Fact]
@@ -72,6 +74,11 @@ namespace Luck.Tests.App.Members
             {
                 conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, State, IsDelete, CompID) VALUES ('at-wd-mem', 'AT010', '转出', 0, 0, @CompId), ('at-wd-mem2', 'AT011', '转入', 0, 0, @CompId)", new { CompId });
                 conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-wd-acc', 'at-wd-mem', 100, @CompId), ('at-wd-acc2', 'at-wd-mem2', 5, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_marketing_remind (Id, Title, CustomFieldsID, RemindInfo, RemindType, RemindTime, LimitLevelWay, IsDelete, CompID) VALUES (@Id, @Id, '-101', @Info, 1, 0, 1, 0, @CompId)", new[]
+                {
+                    new { Id = "at-wd-remind30", Info = "30", CompId },
+                    new { Id = "at-wd-remind50", Info = "50", CompId }
+                });
             }
             try
             {
@@ -85,6 +92,7 @@ namespace Luck.Tests.App.Members
                     var logs = conn.Query("SELECT MemID, StartMoney, ChangeMoney, EndMoney FROM tbl_member_money_log WHERE CompID = @CompId ORDER BY MemID", new { CompId }).ToList();
                     Assert.Equal(new[] { "at-wd-mem:100:-30:70", "at-wd-mem2:5:30:35" },
                         logs.Select(p => string.Format("{0}:{1:0.##}:{2:0.##}:{3:0.##}", p.MemID, p.StartMoney, p.ChangeMoney, p.EndMoney)).ToArray());
+                    Assert.Equal(new[] { "at-wd-mem2:at-wd-remind30" }, conn.Query<string>("SELECT CONCAT(MemID, ':', RemindID) FROM tbl_marketing_remind_reward_log WHERE CompID = @CompId", new { CompId }).ToArray());
                 }
             }
             finally
