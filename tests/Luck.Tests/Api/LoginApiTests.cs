@@ -51,7 +51,7 @@ namespace Luck.Tests.Api
 
         private static JObject GetMasterInfo(HttpClient client, string token)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/GeneralInterface/GetMasterInfo") { Content = new StringContent("{\"t\":\"" + token.Length + token.Substring(token.Length - 6) + "\"}", Encoding.UTF8, "application/json") };
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/GeneralInterface/GetMasterInfo") { Content = new StringContent("{\"t\":\"" + System.Guid.NewGuid().ToString("N") + "\"}", Encoding.UTF8, "application/json") };
             request.Headers.TryAddWithoutValidation("luck_api_token", token);
             return JObject.Parse(client.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
         }

@@ -48,7 +48,7 @@ namespace Luck.Tests.Api
                 Assert.Equal("房租", (string)outlay["CateName"]);
                 Assert.Equal(3000m, (decimal)outlay["Money"]);
                 Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { Id = outlayId }, context).DeleteOutLayLog(null).status);
-                Assert.Null(JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Id = outlayId }, context).GetOutLayLog(null).data)["Id"].ToObject<string>());
+                Assert.Null((string)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Id = outlayId }, context).GetOutLayLog(null).data)["Id"]);
 
                 var time = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss");
                 var next = DateTime.Now.AddDays(2).ToString("yyyy-MM-dd HH:mm:ss");
