@@ -49,9 +49,9 @@ namespace Luck.Tests.Api
             return (string)JObject.FromObject(login.data)["Token"];
         }
 
-        private static JObject GetMasterInfo(HttpClient client, string token)
+        private static JObject GetMasterInfo(HttpClient client, string token, string body = null)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/GeneralInterface/GetMasterInfo") { Content = new StringContent("{\"t\":\"" + System.Guid.NewGuid().ToString("N") + "\"}", Encoding.UTF8, "application/json") };
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/GeneralInterface/GetMasterInfo") { Content = new StringContent(body ?? "{\"t\":\"" + System.Guid.NewGuid().ToString("N") + "\"}", Encoding.UTF8, "application/json") };
             request.Headers.TryAddWithoutValidation("luck_api_token", token);
             return JObject.Parse(client.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
         }
@@ -86,6 +86,8 @@ namespace Luck.Tests.Api
                     var master = GetMasterInfo(client, first);
                     Assert.True((int)master["status"] == 1, (string)master["code"] + " " + (string)master["msg"]);
                     Assert.Equal("admin", (string)master["data"]["MasterAccount"]);
+                    // the filter hands the action the body as it came, and refuses one that is no JSON
+                    Assert.Equal("009901", (string)GetMasterInfo(client, first, "t=1")["code"]);
 
                     var second = LoginTrial();
                     Assert.Equal("100015", (string)GetMasterInfo(client, first)["code"]);
