@@ -123,6 +123,8 @@ namespace Luck.Garvetra.Application
                 rorder.Create(_WorkContext.User);
                 rorder.CreateTime = model.CreateTime;
                 rorder.UnionOrderId = rorder.Id;
+                // the caller prints the ticket of the restaurant order it names: a new one is handed back
+                inputDto.Order.OrderId = rorder.Id;
                 _RestaurantOrderLogRepository.Create(rorder);
                 foreach (var detail in s.Details)
                 {
