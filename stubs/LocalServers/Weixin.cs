@@ -178,7 +178,7 @@ namespace LocalServers
                     {
                         var card = body?["card"];
                         if (card == null) return Err(40053, "invalid card");
-                        var card_id = "p" + Store.Id("card", account, card.ToString()).Substring(0, 27);
+                        var card_id = "p" + (Store.Id("card", account, card.ToString()) + Store.Id("card", card.ToString(), account)).Substring(0, 27);
                         Store.Keep("weixin", "card", req, new { account, card_id, card });
                         return Ok(new { card_id });
                     }
