@@ -16,6 +16,7 @@ namespace LocalServers
         {
             ["api.weixin.qq.com"] = Weixin.Handle,
             ["file.api.weixin.qq.com"] = Weixin.Handle,
+            ["mp.weixin.qq.com"] = Weixin.Handle,
             ["qyapi.weixin.qq.com"] = Weixin.HandleQy,
             ["api.mch.weixin.qq.com"] = Payments.HandleWxPay,
             ["api.feieyun.cn"] = Printers.Feie,

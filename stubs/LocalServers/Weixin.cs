@@ -79,6 +79,13 @@ namespace LocalServers
                 case "/sns/oauth2/component/refresh_token":
                     if (string.IsNullOrEmpty(q["appid"]) || string.IsNullOrEmpty(q["refresh_token"])) return Err(40030, "invalid refresh_token");
                     return StubResponse.Json(new { access_token = Issue("WAT", q["appid"], q["refresh_token"]), expires_in = 7200, refresh_token = q["refresh_token"], openid = OpenId(q["appid"], q["refresh_token"]), scope = "snsapi_userinfo" });
+                case "/cgi-bin/showqrcode":
+                    {
+                        // the image of a parameter QR code's ticket: the code of the url the ticket was issued with
+                        if (string.IsNullOrEmpty(q["ticket"])) return Err(40001, "invalid ticket");
+                        var png = new PngByteQRCode(new QRCodeGenerator().CreateQrCode("http://weixin.qq.com/q/" + q["ticket"], QRCodeGenerator.ECCLevel.M)).GetGraphic(4);
+                        return StubResponse.Bytes(png, "image/png");
+                    }
                 case "/sns/jscode2session":
                     if (string.IsNullOrEmpty(q["appid"]) || string.IsNullOrEmpty(q["js_code"])) return Err(40029, "invalid code");
                     return StubResponse.Json(new { openid = OpenId(q["appid"], q["js_code"]), session_key = Convert.ToBase64String(Encoding.ASCII.GetBytes(Store.Id("session", q["js_code"]).Substring(0, 16))) });
