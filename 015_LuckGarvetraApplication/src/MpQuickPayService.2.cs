@@ -293,6 +293,7 @@ namespace Luck.Garvetra.Application
                 paymentModel.OrderStatus = 0;
                 paymentModel.OrderID = model.Id;
                 paymentModel.ShopID = model.ShopID;
+                paymentModel.MemID = model.MemID;
                 paymentModel.Create(WorkContext.User);
                 //线上支付交易流水
                 if (onlinePaymentType.Contains(paymentModel.PaymentCode))

@@ -14,7 +14,8 @@ namespace Luck.Tests.App.QuickPay
     /// amount once per full threshold and a bill claiming another amount is refused; the balance
     /// pays the rest, the member earns points on what was paid at the level's rate, and the bill is
     /// saved with the amounts. The member who recommended the payer earns the company's first-level
-    /// share of what was paid as points.
+    /// share of what was paid as points. What a member pays from the balance in a day stays within the
+    /// company's daily limit, the day's earlier quick pays included.
     /// </summary>
     public class MpQuickPayTests
     {
@@ -97,6 +98,40 @@ namespace Luck.Tests.App.QuickPay
                 {
                     Assert.Equal(10m, conn.ExecuteScalar<decimal>("SELECT Point FROM tbl_member_account WHERE Id = 'at-qp-acc2'"));
                     Assert.Equal(50m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-qp-acc'"));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void The_balance_paid_in_a_day_stays_within_the_daily_limit()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("UPDATE sys_member_config SET DailyMoneyUseLimit = 100 WHERE CompID = @CompId", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, PointPercent, IsDelete, CompID) VALUES ('at-qp-lv', '银卡', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-qp-mem', 'AT007', '买单', 'at-qp-lv', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-qp-acc', 'at-qp-mem', 500, @CompId)", new { CompId });
+            }
+            try
+            {
+                System.Func<decimal, QuickConsumeBillDto> pay = money => new QuickConsumeBillDto
+                {
+                    Order = new ConsumeOrderInputDto { MemID = "at-qp-mem", TotalMoney = money, DiscountMoney = money },
+                    Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "002", PayAmount = money } }
+                };
+                var context = AppCompany.Context(CompId, ShopId);
+                Assert.Equal(1, new MpQuickPayService(context).SaveMpQuickPay(pay(60m)).status);
+                Assert.Equal("300060", new MpQuickPayService(context).SaveMpQuickPay(pay(50m)).code);
+                Assert.Equal(1, new MpQuickPayService(context).SaveMpQuickPay(pay(40m)).status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(400m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-qp-acc'"));
                 }
             }
             finally
