@@ -1,6 +1,6 @@
 -- The server database (companies, database servers, versions, agents, SMS, WeChat platform...):
 -- the tables of ServerDbContext's mappings and of the server SQL in the code. Loaded by scripts/db.sh.
--- version 20261214022649 (scripts/db.sh loads a file anew into a database holding an older version)
+-- version 20261214034759 (scripts/db.sh loads a file anew into a database holding an older version)
 CREATE TABLE IF NOT EXISTS `smshis` (
   `ID` int NOT NULL AUTO_INCREMENT,
   `SmsNumber` longtext NULL,
@@ -1138,6 +1138,15 @@ CREATE TABLE IF NOT EXISTS `tbl_v8_wx_open_platform_config_official` (
   `Id` int NOT NULL AUTO_INCREMENT,
   `StoreManagement` int NULL,
   `AgentTag` varchar(255) NULL,
+  `AppID` varchar(255) NULL,
+  `AppSecret` varchar(255) NULL,
+  `Token` varchar(255) NULL,
+  `EncodingAESKey` varchar(255) NULL,
+  `PCUrl` varchar(255) NULL,
+  `MPUrl` varchar(255) NULL,
+  `APIUrl` varchar(255) NULL,
+  `POSUrl` varchar(255) NULL,
+  `ReportUrl` varchar(255) NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `tbl_wxserviceplatfrom_order_log` (
