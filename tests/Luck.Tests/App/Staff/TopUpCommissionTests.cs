@@ -13,7 +13,7 @@ namespace Luck.Tests.App.Staff
     /// The staff commission of a top-up by plan (TopUpOrderService.TopUp with its staff, as the
     /// top-up action calls it, on luck_test): each staff member is paid the "other" rate of the
     /// top-up plan that fits their staff class best, else of the company-wide plan, on the amount
-    /// topped up.
+    /// topped up; revoking the top-up books the opposite of each commission.
     /// </summary>
     public class TopUpCommissionTests
     {
@@ -23,7 +23,7 @@ namespace Luck.Tests.App.Staff
         private static void Clear()
         {
             AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_staff", "tbl_staff_commission_plan", "tbl_staff_commission_log",
-                "tbl_topup_log", "tbl_order_payment", "tbl_member_money_log");
+                "tbl_topup_log", "tbl_order_payment", "tbl_member_money_log", "tbl_member_balance_changesrecord");
             var context = ApiCall.Company(CompId, ShopId);
             new StaffInfoService(context).RemoveCacheList();
             new StaffCommissionPlanService(context).RemoveCacheList();
@@ -66,6 +66,19 @@ namespace Luck.Tests.App.Staff
                     var logs = conn.Query("SELECT StaffID, Other FROM tbl_staff_commission_log WHERE CompID = @CompId ORDER BY StaffID", new { CompId }).ToList();
                     Assert.Equal(new[] { "at-sc-staff1", "at-sc-staff2" }, logs.Select(p => (string)p.StaffID).ToArray());
                     Assert.Equal(new[] { 5m, 2m }, logs.Select(p => (decimal)p.Other).ToArray());
+                }
+
+                string orderId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    orderId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_topup_log WHERE CompID = @CompId", new { CompId });
+                }
+                var revoked = new TopUpOrderService(context).RevokeTopUpOrder(new RevokeTopUpOrderDto { OrderID = orderId });
+                Assert.True(revoked.status == 1, revoked.code + " " + revoked.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var sums = conn.Query("SELECT StaffID, SUM(Other) AS Other, COUNT(*) AS Logs FROM tbl_staff_commission_log WHERE CompID = @CompId GROUP BY StaffID ORDER BY StaffID", new { CompId }).ToList();
+                    Assert.Equal(new[] { "at-sc-staff1:0:2", "at-sc-staff2:0:2" }, sums.Select(p => string.Format("{0}:{1:0.##}:{2}", p.StaffID, p.Other, p.Logs)).ToArray());
                 }
             }
             finally
