@@ -23,7 +23,7 @@ namespace Luck.Tests.App.TopUps
         private static void Clear()
         {
             AppCompany.Clear(CompId, "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_member_level_upgrade", "tbl_activity", "tbl_activity_log",
-                "tbl_topup_log", "tbl_order_payment", "tbl_member_money_log");
+                "tbl_topup_log", "tbl_order_payment", "tbl_member_money_log", "tbl_member_balance_changesrecord");
         }
 
         [Fact]
@@ -53,14 +53,26 @@ namespace Luck.Tests.App.TopUps
 
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
-                    var account = conn.QuerySingle("SELECT Money, TotalPay FROM tbl_member_account WHERE Id = 'at-tu-acc'");
-                    Assert.Equal(150m, (decimal)account.Money);
-                    Assert.Equal(170m, (decimal)account.TotalPay);
+                    var account = conn.QuerySingle("SELECT Money, TotalPay, TotalGiveMoney FROM tbl_member_account WHERE Id = 'at-tu-acc'");
+                    Assert.Equal(new[] { 150m, 170m, 20m }, new decimal[] { account.Money, account.TotalPay, account.TotalGiveMoney });
                     var order = conn.QuerySingle("SELECT TotalMoney, GiveMoney, ActivityGiveMoney, RealMoney, CurrentMoney FROM tbl_topup_log WHERE CompID = @CompId", new { CompId });
                     Assert.Equal(new[] { 120m, 20m, 20m, 140m, 150m }, new decimal[] { order.TotalMoney, order.GiveMoney, order.ActivityGiveMoney, order.RealMoney, order.CurrentMoney });
                     var logs = conn.Query<decimal>("SELECT ChangeMoney FROM tbl_member_money_log WHERE CompID = @CompId AND MemID = 'at-tu-mem' ORDER BY EndMoney", new { CompId }).ToArray();
                     Assert.Equal(new[] { 120m, 20m }, logs);
                     Assert.Equal("at-tu-lv2", conn.ExecuteScalar<string>("SELECT LevelID FROM tbl_member_card WHERE Id = 'at-tu-mem'"));
+                }
+
+                string orderId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    orderId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_topup_log WHERE CompID = @CompId", new { CompId });
+                }
+                var revoked = new TopUpOrderService(context).RevokeTopUpOrder(new RevokeTopUpOrderDto { OrderID = orderId });
+                Assert.True(revoked.status == 1, revoked.code + " " + revoked.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var account = conn.QuerySingle("SELECT Money, TotalPay, TotalGiveMoney FROM tbl_member_account WHERE Id = 'at-tu-acc'");
+                    Assert.Equal(new[] { 10m, 50m, 0m }, new decimal[] { account.Money, account.TotalPay, account.TotalGiveMoney });
                 }
             }
             finally
