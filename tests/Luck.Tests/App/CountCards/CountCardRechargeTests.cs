@@ -14,7 +14,7 @@ namespace Luck.Tests.App.CountCards
     /// luck_test): the member gets the card's counts and pays from the balance; the revoke deletes
     /// the card, takes the counts off and gives the balance back. Paid partly with points, the points
     /// go at the company's rate and only the share not paid with points earns points at the level's
-    /// rate, nor counts as bought.
+    /// rate, which add to the lifetime points too; the points share does not count as bought.
     /// </summary>
     public class CountCardRechargeTests
     {
@@ -115,8 +115,8 @@ namespace Luck.Tests.App.CountCards
                 Assert.True(result.status == 1, result.code + " " + result.msg);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
-                    var account = conn.QuerySingle("SELECT Point, TotalBuy FROM tbl_member_account WHERE Id = 'at-rc-acc'");
-                    Assert.Equal(new[] { 308m, 80m }, new decimal[] { account.Point, account.TotalBuy });
+                    var account = conn.QuerySingle("SELECT Point, TotalPoint, TotalBuy FROM tbl_member_account WHERE Id = 'at-rc-acc'");
+                    Assert.Equal(new[] { 308m, 8m, 80m }, new decimal[] { account.Point, account.TotalPoint, account.TotalBuy });
                     Assert.Equal(8m, conn.ExecuteScalar<decimal>("SELECT TotalPoint FROM tbl_recharge_count_log WHERE CompID = @CompId", new { CompId }));
                 }
             }
