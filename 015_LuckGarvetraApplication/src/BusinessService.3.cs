@@ -262,7 +262,6 @@ namespace Luck.Garvetra.Application
                     case PointChangeTypeEnum.推广会员消费赠送积分:
                     case PointChangeTypeEnum.推广会员储值赠送积分:
                     case PointChangeTypeEnum.推荐奖励积分:
-                    case PointChangeTypeEnum.推荐人消费奖励积分:
                     case PointChangeTypeEnum.推荐人储值奖励积分:
                         // For earning types a negative amount returns silently. No log is written
                         // and no balance changes.

@@ -338,7 +338,7 @@ namespace Luck.Garvetra.Data.Enums
 		// The point changes BusinessService.UpdateMemberPoint switches on: the ones above where one
 		// stands there, else their own number.
 		赠送积分 = ActivityGive, 消费抵扣积分 = UsePoint, 扣减积分 = ManualDeductPoint, 推荐人消费奖励积分 = RefererPoint,
-		取消订单返还积分 = Revoke, 储值积分 = Order, 推广会员消费赠送积分 = 102, 推广会员储值赠送积分 = 103, 推荐奖励积分 = 104,
+		取消订单返还积分 = Revoke, 储值积分 = Order, 推广会员消费赠送积分 = RefererPoint, 推广会员储值赠送积分 = 103, 推荐奖励积分 = 104,
 		推荐人储值奖励积分 = 105, 修改明细获得积分 = 106, 修改明细扣除积分 = 107,
 	}
 

@@ -14,7 +14,7 @@ namespace Luck.Tests.App.QuickPay
     /// amount once per full threshold and a bill claiming another amount is refused; the balance
     /// pays the rest, the member earns points on what was paid at the level's rate, and the bill is
     /// saved with the amounts. The member who recommended the payer earns the company's first-level
-    /// share of what was paid as points. What a member pays from the balance in a day stays within the
+    /// share of what was paid as points, and loses them when the quick pay is revoked. What a member pays from the balance in a day stays within the
     /// company's daily limit, the day's earlier quick pays included.
     /// </summary>
     public class MpQuickPayTests
@@ -98,6 +98,19 @@ namespace Luck.Tests.App.QuickPay
                 {
                     Assert.Equal(10m, conn.ExecuteScalar<decimal>("SELECT Point FROM tbl_member_account WHERE Id = 'at-qp-acc2'"));
                     Assert.Equal(50m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-qp-acc'"));
+                }
+
+                string orderId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    orderId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_order_log WHERE CompID = @CompId", new { CompId });
+                }
+                var revoked = new OrderLogService(AppCompany.Context(CompId, ShopId)).RevokeConsumeOrder(new RevokeOrderBillDto { OrderID = orderId });
+                Assert.True(revoked.status == 1, revoked.code + " " + revoked.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(0m, conn.ExecuteScalar<decimal>("SELECT Point FROM tbl_member_account WHERE Id = 'at-qp-acc2'"));
+                    Assert.Equal(150m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-qp-acc'"));
                 }
             }
             finally
