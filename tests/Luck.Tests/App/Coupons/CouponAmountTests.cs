@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Dapper;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
@@ -14,7 +16,9 @@ namespace Luck.Tests.App.Coupons
     /// as CalculateConponAmount calls it, on luck_test): a discount coupon limited to some goods
     /// takes off what its rate leaves of those lines only; a voucher takes its quota line by line,
     /// at most what each line owes; a coupon whose threshold the bill does not reach or whose date has
-    /// passed is refused.
+    /// passed is refused. The coupons a member may choose from (MyAllowConpon) leave out the used,
+    /// the expired and those blocked today, and those limited to goods for a bill without lines;
+    /// one limited to other shops is listed as not allowed here.
     /// </summary>
     public class CouponAmountTests
     {
@@ -85,6 +89,47 @@ namespace Luck.Tests.App.Coupons
 
                 Assert.Equal("300143", new OrderLogService(context).CalculateConponAmountV2(Bill("at-cp-s3")).code);
                 Assert.Equal("300141", new OrderLogService(context).CalculateConponAmountV2(Bill("at-cp-s4")).code);
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Clear(conn);
+                }
+            }
+        }
+
+        [Fact]
+        public void A_member_chooses_from_unused_current_coupons_usable_for_the_bill_and_the_shop()
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                Clear(conn);
+                var today = "[{\"LimitType\":2,\"LimitTime\":\"" + (int)DateTime.Now.DayOfWeek + "\"}]";
+                conn.Execute("INSERT INTO tbl_conpon (Id, Title, Category, LimitGoodsWay, LimitShopWay, LimitShop, LimitDateTimeWay, LimitDateTime, IsDelete, CompID) VALUES (@Id, @Id, 1, @Goods, @ShopWay, @Shops, @DateWay, @Dates, 0, @CompId)", new[]
+                {
+                    new { Id = "at-cp-all", Goods = 1, ShopWay = 1, Shops = "", DateWay = 0, Dates = "", CompId },
+                    new { Id = "at-cp-other", Goods = 1, ShopWay = 2, Shops = "at-cp-elsewhere", DateWay = 0, Dates = "", CompId },
+                    new { Id = "at-cp-goods", Goods = 2, ShopWay = 1, Shops = "", DateWay = 0, Dates = "", CompId },
+                    new { Id = "at-cp-today", Goods = 1, ShopWay = 1, Shops = "", DateWay = 1, Dates = today, CompId }
+                });
+                conn.Execute("INSERT INTO tbl_conpon_send_log (Id, ConponCode, ConponID, Category, MemID, State, StartTime, EndTime, Quota, CompID) VALUES (@Id, @Id, @Conpon, 1, 'at-cp-mem', @State, 20200101, @End, 10, @CompId)", new[]
+                {
+                    new { Id = "at-cp-s1", Conpon = "at-cp-all", State = 0, End = 99991231L, CompId },
+                    new { Id = "at-cp-s2", Conpon = "at-cp-other", State = 0, End = 99991231L, CompId },
+                    new { Id = "at-cp-s3", Conpon = "at-cp-goods", State = 0, End = 99991231L, CompId },
+                    new { Id = "at-cp-s4", Conpon = "at-cp-all", State = 0, End = 20200102L, CompId },
+                    new { Id = "at-cp-s5", Conpon = "at-cp-all", State = 1, End = 99991231L, CompId },
+                    new { Id = "at-cp-s6", Conpon = "at-cp-today", State = 0, End = 99991231L, CompId }
+                });
+            }
+            try
+            {
+                var context = ApiCall.Company(CompId, ShopId);
+                var quick = new ConponService(context).MyAllowConpon("at-cp-mem", ShopId, 1);
+                Assert.Equal(new[] { "at-cp-s1:1", "at-cp-s2:0" }, quick.OrderBy(p => p.Id).Select(p => p.Id + ":" + p.AllowShop).ToArray());
+                var goods = new ConponService(context).MyAllowConpon("at-cp-mem", ShopId, 2);
+                Assert.Equal(new[] { "at-cp-s1", "at-cp-s2", "at-cp-s3" }, goods.Select(p => p.Id).OrderBy(p => p).ToArray());
             }
             finally
             {
