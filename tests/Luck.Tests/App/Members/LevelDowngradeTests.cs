@@ -11,7 +11,8 @@ namespace Luck.Tests.App.Members
     /// <summary>
     /// A member level that drops by itself (BusinessService.MemberUpgrade as a top-up runs it, on
     /// luck_test): when the member fails the next level's rule and the rule lets the level drop,
-    /// the member goes down to the level below unless that level's own rule still holds.
+    /// the member goes down to the level below unless that level's own rule still holds. A rule whose
+    /// conditions are alternatives lifts the member when any one of them holds.
     /// </summary>
     public class LevelDowngradeTests
     {
@@ -58,6 +59,29 @@ namespace Luck.Tests.App.Members
             {
                 Assert.Equal("at-lv-1", TopUp("at-lv-m1", 20m));
                 Assert.Equal("at-lv-2", TopUp("at-lv-m2", 20m));
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void A_rule_of_alternative_conditions_lifts_the_member_when_one_holds()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES (@Id, @Id, 0, @CompId)", new[] { new { Id = "at-lv-1", CompId }, new { Id = "at-lv-2", CompId } });
+                conn.Execute("INSERT INTO tbl_member_level_upgrade (Id, LevelID, UpLevelID, IsPoint, PointValue, IsTotalPay, TotalPayValue, IsConditionAnd, CompID) VALUES ('at-lv-up1', 'at-lv-1', 'at-lv-2', 1, 500, 1, 1000, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-lv-m1', 'AT012', '积分多', 'at-lv-1', 0, 0, @CompId), ('at-lv-m2', 'AT013', '积分少', 'at-lv-1', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Point, TotalPay, CompID) VALUES ('at-lv-a1', 'at-lv-m1', 600, 0, @CompId), ('at-lv-a2', 'at-lv-m2', 100, 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                Assert.Equal("at-lv-2", TopUp("at-lv-m1", 20m));
+                Assert.Equal("at-lv-1", TopUp("at-lv-m2", 20m));
             }
             finally
             {
