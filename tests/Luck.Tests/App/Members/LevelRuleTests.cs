@@ -14,7 +14,7 @@ namespace Luck.Tests.App.Members
     /// the member goes down to the level below unless that level's own rule still holds. A rule whose
     /// conditions are alternatives lifts the member when any one of them holds.
     /// </summary>
-    public class LevelDowngradeTests
+    public class LevelRuleTests
     {
         private const int CompId = 982115;
         private const string ShopId = "at-lv-shop";
