@@ -14,7 +14,8 @@ namespace Luck.Tests.App.GiftCards
     /// member's balance with a money log, the code is marked written off to that member with a
     /// write-off log, and the same code is refused a second time. A goods card's code gives its gift
     /// out of the shop's stock a part at a time, never more than the card holds, and is written off
-    /// once all of it is taken.
+    /// once all of it is taken. Codes in a range the company has voided are refused until the range is
+    /// switched off again.
     /// </summary>
     public class GiftCardWriteOffTests
     {
@@ -109,6 +110,43 @@ namespace Luck.Tests.App.GiftCards
                     Assert.Equal(1, conn.ExecuteScalar<int>("SELECT GiftCardState FROM tbl_marketing_giftcard_log WHERE Id = 'at-gc-log'"));
                     Assert.Equal(3m, conn.ExecuteScalar<decimal>("SELECT WriteOffQty FROM tbl_marketing_giftcard_log_detail WHERE GiftCardLogID = 'at-gc-log'"));
                     Assert.Equal(new[] { 1m, 2m }, conn.Query<decimal>("SELECT Quanity FROM tbl_marketing_giftcard_writeoff_detail WHERE CompID = @CompId ORDER BY Quanity", new { CompId }).AsList().ToArray());
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void A_code_in_a_voided_range_is_refused_until_the_range_is_switched_off()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-gc-mem', 'AT006', '礼品卡', '', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-gc-acc', 'at-gc-mem', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_marketing_giftcard (Id, GiftCardName, GiftCardType, GiftCardAmount, GiftCardState, StartTime, EndTime, IsSankeGet, IsDelete, CompID) VALUES ('at-gc-card', '储值卡', 1, 50, 1, 20200101000000, 29991231235959, 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_marketing_giftcard_log (Id, GiftCardID, GiftCardCode, GiftCardState, GiftNo, CompID) VALUES ('at-gc-log', 'at-gc-card', 'GC0003', 0, 3, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                Assert.Equal(1, new MarketingGiftcardService(context).SaveSectionNo(new Luck.Garvetra.Domain.Entities.MarketingGiftcardSection { GiftCardID = "at-gc-card", StartNum = 1, EndNum = 5, State = 1, CompID = CompId }).status);
+                var input = new ExchangeGiftCardWriteOffInputDto { GiftCardLogID = "at-gc-log", MemID = "at-gc-mem", ShopID = ShopId };
+                Assert.Equal("140409", new MarketingGiftcardService(context).ExchangeGiftCardWriteOff(input).code);
+
+                string sectionId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    sectionId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_marketing_giftcard_section WHERE CompID = @CompId", new { CompId });
+                }
+                Assert.Equal(1, new MarketingGiftcardService(context).UpdateSectionNo(new SectionStateDto { Id = sectionId, State = 0 }).status);
+                Assert.Equal(1, new MarketingGiftcardService(context).ExchangeGiftCardWriteOff(input).status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(50m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-gc-acc'"));
                 }
             }
             finally
