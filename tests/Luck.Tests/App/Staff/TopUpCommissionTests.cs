@@ -13,7 +13,8 @@ namespace Luck.Tests.App.Staff
     /// The staff commission of a top-up by plan (TopUpOrderService.TopUp with its staff, as the
     /// top-up action calls it, on luck_test): each staff member is paid the "other" rate of the
     /// top-up plan that fits their staff class best, else of the company-wide plan, on the amount
-    /// topped up; revoking the top-up books the opposite of each commission.
+    /// topped up; revoking the top-up books the opposite of each commission. Where the company shares
+    /// a sale's commission among its staff, each gets the highest commission divided among them.
     /// </summary>
     public class TopUpCommissionTests
     {
@@ -29,8 +30,7 @@ namespace Luck.Tests.App.Staff
             new StaffCommissionPlanService(context).RemoveCacheList();
         }
 
-        [Fact]
-        public void Each_staff_member_earns_the_rate_of_the_plan_for_their_class()
+        private static void Seed()
         {
             Clear();
             AppCompany.Settings(CompId);
@@ -50,16 +50,26 @@ namespace Luck.Tests.App.Staff
                     new { Id = "at-sc-plan0", Class = "", Rate = 2m, CompId }
                 });
             }
+        }
+
+        private static TopupBillDto Bill()
+        {
+            return new TopupBillDto
+            {
+                Order = new TopUpOrderDto { MemID = "at-sc-mem", TotalMoney = 100m, RealMoney = 100m, Remark = System.Guid.NewGuid().ToString("N") },
+                Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "001", PayAmount = 100m } },
+                Staffs = new List<OrderStaffCommissionDto> { new OrderStaffCommissionDto { StaffId = "at-sc-staff1" }, new OrderStaffCommissionDto { StaffId = "at-sc-staff2" } }
+            };
+        }
+
+        [Fact]
+        public void Each_staff_member_earns_the_rate_of_the_plan_for_their_class()
+        {
+            Seed();
             try
             {
                 var context = AppCompany.Context(CompId, ShopId);
-                var bill = new TopupBillDto
-                {
-                    Order = new TopUpOrderDto { MemID = "at-sc-mem", TotalMoney = 100m, RealMoney = 100m, Remark = System.Guid.NewGuid().ToString("N") },
-                    Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "001", PayAmount = 100m } },
-                    Staffs = new List<OrderStaffCommissionDto> { new OrderStaffCommissionDto { StaffId = "at-sc-staff1" }, new OrderStaffCommissionDto { StaffId = "at-sc-staff2" } }
-                };
-                var result = new TopUpOrderService(context).TopUp(bill);
+                var result = new TopUpOrderService(context).TopUp(Bill());
                 Assert.True(result.status == 1, result.code + " " + result.msg);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
@@ -79,6 +89,29 @@ namespace Luck.Tests.App.Staff
                 {
                     var sums = conn.Query("SELECT StaffID, SUM(Other) AS Other, COUNT(*) AS Logs FROM tbl_staff_commission_log WHERE CompID = @CompId GROUP BY StaffID ORDER BY StaffID", new { CompId }).ToList();
                     Assert.Equal(new[] { "at-sc-staff1:0:2", "at-sc-staff2:0:2" }, sums.Select(p => string.Format("{0}:{1:0.##}:{2}", p.StaffID, p.Other, p.Logs)).ToArray());
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void A_shared_commission_gives_each_staff_member_the_highest_divided_among_them()
+        {
+            Seed();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("UPDATE sys_consume_config SET ManyStaffCommissionWay = 1 WHERE CompID = @CompId", new { CompId });
+            }
+            try
+            {
+                var result = new TopUpOrderService(AppCompany.Context(CompId, ShopId)).TopUp(Bill());
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(new[] { 2.5m, 2.5m }, conn.Query<decimal>("SELECT Other FROM tbl_staff_commission_log WHERE CompID = @CompId ORDER BY StaffID", new { CompId }).ToArray());
                 }
             }
             finally
