@@ -22,7 +22,11 @@ load() {
   $sql -e "DROP DATABASE IF EXISTS \`$db\`; CREATE DATABASE \`$db\` CHARACTER SET utf8mb4 COMMENT '$version'"
   cat "$@" | $sql "$db"
   echo "database $db loaded (schema version $version)"
+  reloaded=1
 }
 load luck_server db/server.sql db/server_seed.sql
 load luck_business db/business.sql db/business_seed.sql
 load luck_test db/business.sql
+# What the program cached of the databases' former rows goes with them.
+[ -n "$reloaded" ] && command -v redis-cli >/dev/null && { redis-cli FLUSHALL >/dev/null || true; }
+exit 0
