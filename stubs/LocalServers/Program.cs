@@ -33,6 +33,8 @@ namespace LocalServers
             ["apis.map.qq.com"] = Others.Map,
             // the public address of the OSS bucket Web.config names (Bucket), where the mini program templates are read
             ["images.template-store.example"] = req => Others.Oss(req, "luck-local.oss-cn-hangzhou.aliyuncs.com"),
+            // the product's download site (the SMS template libraries, v8/activity/*.json), read from the same bucket
+            ["download.example"] = req => Others.Oss(req, "luck-local.oss-cn-hangzhou.aliyuncs.com"),
         };
 
         /// <summary>Direct calls to this machine, by the first segment of the path.</summary>
