@@ -533,7 +533,7 @@ UNION all select OrderCode,OrderID,GoodsID,CompID,GoodsType,GoodsCode,GoodsName,
                 sb.Append(" and (g.NameCode='" + EscapeSql(dto.GoodsName) + "'");
                 sb.Append(" or g.GoodsName  like  '%" + EscapeSql(dto.GoodsName) + "%'");
                 sb.Append(" or g.GoodsCode ='" + EscapeSql(dto.GoodsName) + "'");
-                sb.Append(" or g.SpecsNo ='" + EscapeSql(dto.GoodsName) + "')");
+                sb.Append(" or p.SpecsNo ='" + EscapeSql(dto.GoodsName) + "')");
             }
             if (GroupID > 0)
             {
