@@ -767,7 +767,7 @@ namespace Luck.Garvetra.Data.Enums
         RechargeCountCard = RechargeCount,
         RechargeCountOrder = RechargeCount,
         充次单 = RechargeCount,
-        会员销次 = DeductFixedCount,
+        会员销次 = RechargeCount,
         MPIndependentReservationDeposit = AppointOrder,
         WxMallMpConsumption = MpConsume,
         WxMallGroupBuyConsumption = MpGroup,

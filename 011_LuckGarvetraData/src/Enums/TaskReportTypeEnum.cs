@@ -215,8 +215,8 @@ namespace Luck.Garvetra.Data.Enums
         MoneyLog = Type26,
         [Description("会员延期记录")]
         MemberDelayReport = Type27,
-        [Description("子卡消费明细统计")]
-        补充餐卡购物卡子卡消费 = Type29,
+        [Description("子卡余额变动记录")]
+        补充餐卡购物卡子卡消费 = Type41,
         [Description("礼品卡核销记录")]
         ExportGiftWriteOffLog = Type42,
         [Description("礼品卡核销记录")]
