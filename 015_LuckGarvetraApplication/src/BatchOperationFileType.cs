@@ -1,13 +1,13 @@
 namespace Luck.Garvetra.Application
 {
-    /// <summary>The batch templates DownBatchTemplateExcel writes, under the task numbers of the same batch (8 points, 10 counts, 14 purchase, 15 transfer).</summary>
+    /// <summary>The batch templates DownBatchTemplateExcel writes, by the type its callers send (1 purchase, 2 transfer, 3 points, 4 balance, 5 counts, 6 stocktaking).</summary>
     public enum BatchOperationFileType
     {
-        PointChange = 8,
-        BalanceChange = 9,
-        FrequencyChange = 10,
-        Stocktaking = 12,
-        PurchaseInformationImport = 14,
-        StockAdjust = 15
+        PurchaseInformationImport = 1,
+        StockAdjust = 2,
+        PointChange = 3,
+        BalanceChange = 4,
+        FrequencyChange = 5,
+        Stocktaking = 6
     }
 }
