@@ -253,7 +253,7 @@ namespace Luck.Garvetra.Data.Enums
         Yuangongshangpinshoujijilubiao = Type13,
         UserShiftTurnover = Type10,
         MenPackageConsumer = Type30,
-        MemberCountChange = Type56,
+        MemberCountChange = Type24,
         [Description("油品销售明细")]
         油品销售报表 = Type18,
         // the staff commission statistics and their detail, as the statistics service exports them
