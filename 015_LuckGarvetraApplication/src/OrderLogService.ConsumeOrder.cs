@@ -250,6 +250,8 @@ namespace Luck.Garvetra.Application
                 detail.IsWriteOff = 1;
                 detail.Point = 0;
                 item.OrderDetailID = detail.Id;
+                // the line's own staff are paid on this line (their commission logs point at it)
+                if (item.Staffs != null) item.Staffs.ForEach(p => p.OrderDetailID = detail.Id);
 
                 if (item.GoodsType == (int)OrderDetailGoodsTypeEnum.CountCard)
                 {
