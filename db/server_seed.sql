@@ -17,6 +17,67 @@ INSERT IGNORE INTO sys_comp_default_config (Id, Gallery_Event_10086, Gallery_Eve
 VALUES (1, 'local', 'local', 'local', 'local', 'local', 'local', 1, 1, 1);
 INSERT IGNORE INTO tbl_v8_version (Id, VersionName, State, IsDelete, IsTest, AgentTag, DataID)
 VALUES (1, '试用版', 1, 0, 1, NULL, 0);
+-- The modules (permissions) of the trial version that the code checks an operator's role for
+-- (RolePermissions.Contains), of system type 3, for each kind of client (ClientTypeEnum: PC, Client,
+-- App, Other: the API's own login), granted to version 1.
+INSERT IGNORE INTO tbl_v8_module (Id, Title, Permissions, ParentId, IsModule, SystemType, ClientType, State, ModuleType, Sort)
+VALUES (1, 'goods.cargoflow.allocationlist.editinshop', 'goods.cargoflow.allocationlist.editinshop', 0, 1, 3, 0, 1, 0, 1),
+  (2, 'goods.cargoflow.allocationlist.editoutshop', 'goods.cargoflow.allocationlist.editoutshop', 0, 1, 3, 0, 1, 0, 2),
+  (3, 'goods.cargoflow.deliverylist.editinshop', 'goods.cargoflow.deliverylist.editinshop', 0, 1, 3, 0, 1, 0, 3),
+  (4, 'goods.cargoflow.deliverylist.editoutshop', 'goods.cargoflow.deliverylist.editoutshop', 0, 1, 3, 0, 1, 0, 4),
+  (5, 'goods.cargoflow.wantcargolist.editsendshop', 'goods.cargoflow.wantcargolist.editsendshop', 0, 1, 3, 0, 1, 0, 5),
+  (6, 'goods.cargoflow.wantcargolist.editwantshop', 'goods.cargoflow.wantcargolist.editwantshop', 0, 1, 3, 0, 1, 0, 6),
+  (7, 'inventory.manager.stock.stockin', 'inventory.manager.stock.stockin', 0, 1, 3, 0, 1, 0, 7),
+  (8, 'inventory.manager.stock.xprice', 'inventory.manager.stock.xprice', 0, 1, 3, 0, 1, 0, 8),
+  (9, 'marketing.center.giftcard', 'marketing.center.giftcard', 0, 1, 3, 0, 1, 0, 9),
+  (10, 'marketing.center.multgroup', 'marketing.center.multgroup', 0, 1, 3, 0, 1, 0, 10),
+  (11, 'wechat.mall', 'wechat.mall', 0, 1, 3, 0, 1, 0, 11),
+  (12, 'h5.cashier.order.mall', 'h5.cashier.order.mall', 0, 1, 3, 0, 1, 0, 12),
+  (13, 'h5.cashier.venueconsume', 'h5.cashier.venueconsume', 0, 1, 3, 0, 1, 0, 13),
+  (14, 'goods.cargoflow.allocationlist.editinshop', 'goods.cargoflow.allocationlist.editinshop', 0, 1, 3, 1, 1, 0, 14),
+  (15, 'goods.cargoflow.allocationlist.editoutshop', 'goods.cargoflow.allocationlist.editoutshop', 0, 1, 3, 1, 1, 0, 15),
+  (16, 'goods.cargoflow.deliverylist.editinshop', 'goods.cargoflow.deliverylist.editinshop', 0, 1, 3, 1, 1, 0, 16),
+  (17, 'goods.cargoflow.deliverylist.editoutshop', 'goods.cargoflow.deliverylist.editoutshop', 0, 1, 3, 1, 1, 0, 17),
+  (18, 'goods.cargoflow.wantcargolist.editsendshop', 'goods.cargoflow.wantcargolist.editsendshop', 0, 1, 3, 1, 1, 0, 18),
+  (19, 'goods.cargoflow.wantcargolist.editwantshop', 'goods.cargoflow.wantcargolist.editwantshop', 0, 1, 3, 1, 1, 0, 19),
+  (20, 'inventory.manager.stock.stockin', 'inventory.manager.stock.stockin', 0, 1, 3, 1, 1, 0, 20),
+  (21, 'inventory.manager.stock.xprice', 'inventory.manager.stock.xprice', 0, 1, 3, 1, 1, 0, 21),
+  (22, 'marketing.center.giftcard', 'marketing.center.giftcard', 0, 1, 3, 1, 1, 0, 22),
+  (23, 'marketing.center.multgroup', 'marketing.center.multgroup', 0, 1, 3, 1, 1, 0, 23),
+  (24, 'wechat.mall', 'wechat.mall', 0, 1, 3, 1, 1, 0, 24),
+  (25, 'h5.cashier.order.mall', 'h5.cashier.order.mall', 0, 1, 3, 1, 1, 0, 25),
+  (26, 'h5.cashier.venueconsume', 'h5.cashier.venueconsume', 0, 1, 3, 1, 1, 0, 26),
+  (27, 'goods.cargoflow.allocationlist.editinshop', 'goods.cargoflow.allocationlist.editinshop', 0, 1, 3, 2, 1, 0, 27),
+  (28, 'goods.cargoflow.allocationlist.editoutshop', 'goods.cargoflow.allocationlist.editoutshop', 0, 1, 3, 2, 1, 0, 28),
+  (29, 'goods.cargoflow.deliverylist.editinshop', 'goods.cargoflow.deliverylist.editinshop', 0, 1, 3, 2, 1, 0, 29),
+  (30, 'goods.cargoflow.deliverylist.editoutshop', 'goods.cargoflow.deliverylist.editoutshop', 0, 1, 3, 2, 1, 0, 30),
+  (31, 'goods.cargoflow.wantcargolist.editsendshop', 'goods.cargoflow.wantcargolist.editsendshop', 0, 1, 3, 2, 1, 0, 31),
+  (32, 'goods.cargoflow.wantcargolist.editwantshop', 'goods.cargoflow.wantcargolist.editwantshop', 0, 1, 3, 2, 1, 0, 32),
+  (33, 'inventory.manager.stock.stockin', 'inventory.manager.stock.stockin', 0, 1, 3, 2, 1, 0, 33),
+  (34, 'inventory.manager.stock.xprice', 'inventory.manager.stock.xprice', 0, 1, 3, 2, 1, 0, 34),
+  (35, 'marketing.center.giftcard', 'marketing.center.giftcard', 0, 1, 3, 2, 1, 0, 35),
+  (36, 'marketing.center.multgroup', 'marketing.center.multgroup', 0, 1, 3, 2, 1, 0, 36),
+  (37, 'wechat.mall', 'wechat.mall', 0, 1, 3, 2, 1, 0, 37),
+  (38, 'h5.cashier.order.mall', 'h5.cashier.order.mall', 0, 1, 3, 2, 1, 0, 38),
+  (39, 'h5.cashier.venueconsume', 'h5.cashier.venueconsume', 0, 1, 3, 2, 1, 0, 39),
+  (40, 'goods.cargoflow.allocationlist.editinshop', 'goods.cargoflow.allocationlist.editinshop', 0, 1, 3, 3, 1, 0, 40),
+  (41, 'goods.cargoflow.allocationlist.editoutshop', 'goods.cargoflow.allocationlist.editoutshop', 0, 1, 3, 3, 1, 0, 41),
+  (42, 'goods.cargoflow.deliverylist.editinshop', 'goods.cargoflow.deliverylist.editinshop', 0, 1, 3, 3, 1, 0, 42),
+  (43, 'goods.cargoflow.deliverylist.editoutshop', 'goods.cargoflow.deliverylist.editoutshop', 0, 1, 3, 3, 1, 0, 43),
+  (44, 'goods.cargoflow.wantcargolist.editsendshop', 'goods.cargoflow.wantcargolist.editsendshop', 0, 1, 3, 3, 1, 0, 44),
+  (45, 'goods.cargoflow.wantcargolist.editwantshop', 'goods.cargoflow.wantcargolist.editwantshop', 0, 1, 3, 3, 1, 0, 45),
+  (46, 'inventory.manager.stock.stockin', 'inventory.manager.stock.stockin', 0, 1, 3, 3, 1, 0, 46),
+  (47, 'inventory.manager.stock.xprice', 'inventory.manager.stock.xprice', 0, 1, 3, 3, 1, 0, 47),
+  (48, 'marketing.center.giftcard', 'marketing.center.giftcard', 0, 1, 3, 3, 1, 0, 48),
+  (49, 'marketing.center.multgroup', 'marketing.center.multgroup', 0, 1, 3, 3, 1, 0, 49),
+  (50, 'wechat.mall', 'wechat.mall', 0, 1, 3, 3, 1, 0, 50),
+  (51, 'h5.cashier.order.mall', 'h5.cashier.order.mall', 0, 1, 3, 3, 1, 0, 51),
+  (52, 'h5.cashier.venueconsume', 'h5.cashier.venueconsume', 0, 1, 3, 3, 1, 0, 52);
+INSERT IGNORE INTO tbl_v8_version_module (Id, VersionId, ModuleId)
+VALUES (1, 1, 1), (2, 1, 2), (3, 1, 3), (4, 1, 4), (5, 1, 5), (6, 1, 6), (7, 1, 7), (8, 1, 8), (9, 1, 9), (10, 1, 10), (11, 1, 11), (12, 1, 12), (13, 1, 13),
+  (14, 1, 14), (15, 1, 15), (16, 1, 16), (17, 1, 17), (18, 1, 18), (19, 1, 19), (20, 1, 20), (21, 1, 21), (22, 1, 22), (23, 1, 23), (24, 1, 24), (25, 1, 25), (26, 1, 26),
+  (27, 1, 27), (28, 1, 28), (29, 1, 29), (30, 1, 30), (31, 1, 31), (32, 1, 32), (33, 1, 33), (34, 1, 34), (35, 1, 35), (36, 1, 36), (37, 1, 37), (38, 1, 38), (39, 1, 39),
+  (40, 1, 40), (41, 1, 41), (42, 1, 42), (43, 1, 43), (44, 1, 44), (45, 1, 45), (46, 1, 46), (47, 1, 47), (48, 1, 48), (49, 1, 49), (50, 1, 50), (51, 1, 51), (52, 1, 52);
 -- The template company whose business data ChainInitService.InitChainBasicDataForTrial copies into a
 -- new company (the default template code mrsjty; its rows are in db/business_seed.sql). Initialised
 -- (CompStatus 1), and no service period (EndTime 0): it is read, never logged into.
