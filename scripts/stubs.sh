@@ -15,7 +15,8 @@ pidfile=$state/LocalServers-$port.pid
 hosts="api.weixin.qq.com file.api.weixin.qq.com qyapi.weixin.qq.com api.mch.weixin.qq.com open.weixin.qq.com
  api.feieyun.cn open.xpyun.net iot-device.trenditiot.com openapi.sunmi.com speaker.17laimai.cn openapi.tuyacn.com
  openapi.alipay.com bjapi.push.jiguang.cn api.jpush.cn oapi.dingtalk.com eco.taobao.com apis.map.qq.com
- oss-cn-hangzhou.aliyuncs.com *.oss-cn-hangzhou.aliyuncs.com *.aliyuncs.com *.weixin.qq.com images.template-store.example localhost"
+ oss-cn-hangzhou.aliyuncs.com *.oss-cn-hangzhou.aliyuncs.com *.aliyuncs.com *.weixin.qq.com images.template-store.example
+ wuliu.market.alicloudapi.com barcode14.market.alicloudapi.com localhost"
 
 ping() { { exec 3<>/dev/tcp/127.0.0.1/$port; } 2>/dev/null || return 1
   printf 'GET /_stubs/ping HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n' >&3; grep -q pong <&3 2>/dev/null; local r=$?; exec 3>&-; return $r; }

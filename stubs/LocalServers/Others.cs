@@ -179,6 +179,19 @@ namespace LocalServers
         }
 
         /// <summary>Map geocoder: this machine holds no map data, so addresses find nothing and points get no address.</summary>
+        /// <summary>
+        /// Aliyun's API market (express tracking and carriers at wuliu, goods barcodes at barcode14):
+        /// an AppCode is required; with no tracking or goods data here, every lookup finds nothing.
+        /// </summary>
+        public static StubResponse AliMarket(StubRequest req)
+        {
+            Store.Keep("alimarket", "lookup", req, null);
+            if (string.IsNullOrEmpty(req.Header("Authorization"))) return StubResponse.Text("Invalid AppCode", "text/plain", 401);
+            if (req.Host.StartsWith("barcode14.", StringComparison.OrdinalIgnoreCase))
+                return StubResponse.Json(new { showapi_res_code = 0, showapi_res_error = "", showapi_res_body = new { flag = false, remark = "未查到条码信息" } });
+            return StubResponse.Json(new { status = "205", msg = "没有信息" });
+        }
+
         public static StubResponse Map(StubRequest req)
         {
             var q = req.QueryArgs;

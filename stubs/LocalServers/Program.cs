@@ -30,6 +30,8 @@ namespace LocalServers
             ["oapi.dingtalk.com"] = Others.DingTalk,
             ["eco.taobao.com"] = Others.DingTalk,
             ["apis.map.qq.com"] = Others.Map,
+            ["wuliu.market.alicloudapi.com"] = Others.AliMarket,
+            ["barcode14.market.alicloudapi.com"] = Others.AliMarket,
             // the public address of the OSS bucket Web.config names (Bucket), where the mini program templates are read
             ["images.template-store.example"] = req => Others.Oss(req, "luck-local.oss-cn-hangzhou.aliyuncs.com"),
         };
