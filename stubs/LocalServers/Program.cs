@@ -31,6 +31,8 @@ namespace LocalServers
             ["oapi.dingtalk.com"] = Others.DingTalk,
             ["eco.taobao.com"] = Others.DingTalk,
             ["apis.map.qq.com"] = Others.Map,
+            ["wuliu.market.alicloudapi.com"] = Others.AliMarket,
+            ["barcode14.market.alicloudapi.com"] = Others.AliMarket,
             // the public address of the OSS bucket Web.config names (Bucket), where the mini program templates are read
             ["images.template-store.example"] = req => Others.Oss(req, "luck-local.oss-cn-hangzhou.aliyuncs.com"),
             // the product's download site (the SMS template libraries, v8/activity/*.json), read from the same bucket
