@@ -29,7 +29,9 @@ VALUES (1, 'luck-vcode', 'luck-vcode', 3, 0, 'local', 'local', 'local', 'local',
 -- The WeChat open-platform configuration of the product's own application (agent tag luck, the tag
 -- registration gives by default), without store management: the password retrieval, the login
 -- information and the company's verification codes refuse a company whose application has none (009905).
+-- The client URLs hold the host the code compares with the request's (WebHelper.GetHostPort: host:port,
+-- the README's start command) and puts behind "http(s)://" itself.
 INSERT IGNORE INTO tbl_v8_wx_open_platform_config_official (Id, StoreManagement, AgentTag, AppID, AppSecret, Token,
   EncodingAESKey, PCUrl, MPUrl, APIUrl, POSUrl, ReportUrl)
 VALUES (1, 0, 'luck', 'wxluckopen', 'luck-open-secret', 'luck', 'abcdefghijklmnopqrstuvwxyz0123456789ABCDEFG',
-  'http://127.0.0.1:8080/', 'http://127.0.0.1:8080/', 'http://127.0.0.1:8080/api/', 'http://127.0.0.1:8080/', 'http://127.0.0.1:8080/');
+  '127.0.0.1:8080', '127.0.0.1:8080', '127.0.0.1:8080', '127.0.0.1:8080', '127.0.0.1:8080');
