@@ -2427,6 +2427,8 @@ CREATE TABLE IF NOT EXISTS `tbl_order_commission_log` (
   `ShopID` varchar(50) NOT NULL DEFAULT '',
   `StaffID` longtext NULL,
   `StaffName` longtext NULL,
+  `StaffClass` varchar(128) NULL,
+  `IsResting` int NOT NULL DEFAULT 0,
   `CreateUid` longtext NULL,
   `CreateTime` bigint NOT NULL DEFAULT 0,
   `CompID` int NOT NULL DEFAULT 0,
