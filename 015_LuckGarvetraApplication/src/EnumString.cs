@@ -6,11 +6,12 @@ namespace Luck.Garvetra.Application
     /// </summary>
     public static class EnumString
     {
-        /// <summary>Category of a coupon: 2 discount, 4 stored value.</summary>
+        /// <summary>Category of a coupon: 2 discount, 6 the oils stored-value coupon (ConponCategoryEnum.油品优惠券,
+        /// the category GetMyOilsConpon lists and the oil order's save deducts from like a cash coupon).</summary>
         public enum EnumConponCategory
         {
             电子折扣券 = 2,
-            储值卡 = 4
+            储值卡 = 6
         }
 
         /// <summary>State of a sent coupon: 1 written off, 3 frozen by an order being paid.</summary>
