@@ -657,9 +657,11 @@ namespace Luck.Garvetra.Application
             {
                 return new ToResultJson(0, "300146", string.Format("电子优惠券[{0}]可用状态异常", infos.Where(p => p.IsDelete == 1).Select(p => p.Title).ToList().ListToString("，")));
             }
-            if (infos.Any(p => p.Category != 1 && p.Category != 2))
+            // An oil bill also takes the oil coupon (6), a voucher like 1 (OilsOrderService's own oil checkout).
+            Func<ConponInfo, bool> notUsable = p => p.Category != 1 && p.Category != 2 && !(p.Category == (int)ConponCategoryEnum.油品优惠券 && model.OrderType == (int)OrderTypeEnum.OilsConsume);
+            if (infos.Any(notUsable))
             {
-                return new ToResultJson(0, "300144", string.Format("电子优惠券[{0}]类型不支持消费", infos.Where(p => p.Category != 1 && p.Category != 2).Select(p => p.Title).ToList().ListToString("，")));
+                return new ToResultJson(0, "300144", string.Format("电子优惠券[{0}]类型不支持消费", infos.Where(notUsable).Select(p => p.Title).ToList().ListToString("，")));
             }
             decimal discountMoney = model.DiscountMoney - model.ActivityAmount - model.ZeroAmount - model.SingleAmount;
             foreach (var conpon in infos)

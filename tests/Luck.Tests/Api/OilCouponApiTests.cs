@@ -10,7 +10,7 @@ namespace Luck.Tests.Api
 {
     /// <summary>
     /// Job 17, the oil station: the oil coupon a member holds (category 6, listed by
-    /// GetMemOilsConpon) is taken off the fill by CalculateOilsConponAmount.
+    /// GetMemOilsConpon) is taken off the fill by CalculateOilsConponAmount and used by OilsConsume.
     /// </summary>
     public class OilCouponApiTests
     {
@@ -62,6 +62,18 @@ namespace Luck.Tests.Api
                 var taken = ApiCall.With(new GeneralInterfaceController(), fill, context).CalculateOilsConponAmount(null);
                 Assert.True(taken.status == 1, taken.code + " " + taken.msg);
                 Assert.Equal(5m, (decimal)JObject.FromObject(taken.data)["Order"]["CouponAmount"]);
+
+                var paid = new
+                {
+                    Order = new { MemID = "oc-mem", TotalMoney = 80, DiscountMoney = 80, CouponAmount = 5 },
+                    Details = new[] { new { GoodsID = "987392", GoodsName = "95#", Number = 10, TotalMoney = 80, DiscountPrice = 8, OilGunID = "oc-gun", OilGunNum = "5号枪", CouponAmount = 5 } },
+                    Conpons = new[] { new { ConponSendId = "987317002", ConponCode = "OC9873170", CouponAmount = 5 } },
+                    Payments = new[] { new { PaymentCode = "001", PayAmount = 75 } }
+                };
+                var sold = ApiCall.With(new GeneralInterfaceController(), paid, context).OilsConsume(null);
+                Assert.True(sold.status == 1, sold.code + " " + sold.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Assert.Equal(0m, conn.ExecuteScalar<decimal>("SELECT Quota FROM tbl_conpon_send_log WHERE Id='987317002'"));
             }
             finally
             {
