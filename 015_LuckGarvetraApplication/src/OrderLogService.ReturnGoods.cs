@@ -30,7 +30,15 @@ namespace Luck.Garvetra.Application
                 return refused;
             }
             decimal value = source.Number == 0 ? 0 : Math.Round((source.TotalMoney - source.DiscountAmount - source.CouponAmount) * inputDto.Number / source.Number, 2);
-            var orderId = order.Id;
+            return RefundShares(order.Id, value);
+        }
+
+        /// <summary>
+        /// A refund of value split over the order's payments in their shares (the last takes what
+        /// rounding leaves), each with its payment's name; value in extend.
+        /// </summary>
+        private ToResultJson RefundShares(string orderId, decimal value)
+        {
             var payments = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0 && p.PayAmount > 0).ToList();
             var names = new CustomPaymentTypeService(_WorkContext).AllPaymentList(true);
             decimal paid = payments.Sum(p => p.PayAmount);
@@ -88,16 +96,12 @@ namespace Luck.Garvetra.Application
             {
                 return new ToResultJson(0, "300005");
             }
-            var memId = order.MemID;
-            var member = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == memId);
-            var account = member == null ? null : _MemberAccountRepository.Single(p => p.CompID == _WorkContext.CompID && p.MemID == memId);
-            if (account == null)
+            MemCard member;
+            MemberAccount account;
+            refused = RefundAccount(order, refunds, out member, out account);
+            if (refused != null)
             {
-                return new ToResultJson(0, "300002");
-            }
-            if (member.CardID == "0000" && refunds.Any(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011"))
-            {
-                return new ToResultJson(0, "300039");
+                return refused;
             }
 
             var returnOrder = new OrderLog();
@@ -118,55 +122,10 @@ namespace Luck.Garvetra.Application
             returnOrder.DiscountMoney = inputDto.TotalMoney;
             returnOrder.TotalNum = inputDto.Number;
 
-            var orderId = order.Id;
-            var paid = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0).ToList();
-            foreach (var refund in refunds.Where(p => p.PayAmount > 0))
+            refused = RefundPayments(order.Id, returnOrder, account, refunds, true, I18n.T("会员退货退还余额"), I18n.T("会员退货退还积分"));
+            if (refused != null)
             {
-                var code = refund.PaymentCode;
-                if (ReturnOnlineCodes.Contains(code) || code == "021")
-                {
-                    var online = paid.FirstOrDefault(p => p.PaymentCode == code && (string.IsNullOrEmpty(refund.PayContent) || p.PayContent == refund.PayContent));
-                    if (online == null)
-                    {
-                        return new ToResultJson(0, "300904");
-                    }
-                    var merchant = new ShopMerchantCodeService(_WorkContext).GetRefundMerchatInfo(online.PayContent);
-                    var channel = Refund(merchant, online.PayContent, Convert.ToInt32(refund.PayAmount * 100).ToString(), online.PaymentCode, online.CreateTime);
-                    if (channel.status != 1)
-                    {
-                        return new ToResultJson(0, "300907", channel.msg);
-                    }
-                    refund.PayContent = online.PayContent;
-                }
-                else if (code == "002" || code == "011" || OilsAccountPayCodes.Contains(code))
-                {
-                    int accountType = code == "011" ? 4 : code == "006" ? 1 : code == "007" ? 2 : code == "008" ? 3 : 0;
-                    UpdateMemberMoney(returnOrder, account, MoneyChangeTypeEnum.Returned, refund.PayAmount, I18n.T("会员退货退还余额"), false, accountType);
-                }
-                else if (code == "003")
-                {
-                    if (SysArguments.PointOffsetCashPrecent == 0.00M)
-                    {
-                        return new ToResultJson(0, "300057");
-                    }
-                    UpdateMemberPoint(returnOrder, account, PointChangeTypeEnum.Returned, CommonUtil.Precision(refund.PayAmount / SysArguments.PointOffsetCashPrecent, SysArguments.PointPrecision), I18n.T("会员退货退还积分"));
-                }
-                var payment = new OrderPayment
-                {
-                    Id = IdWorker.Current.nextId(),
-                    OrderID = returnOrder.Id,
-                    OrderType = returnOrder.OrderType,
-                    OrderTime = returnOrder.CreateTime,
-                    OrderStatus = 0,
-                    PaymentCode = code,
-                    PayAmount = refund.PayAmount,
-                    PayContent = refund.PayContent,
-                    ShopID = returnOrder.ShopID,
-                    MemID = returnOrder.MemID,
-                    CompID = _WorkContext.CompID
-                };
-                payment.Create(_WorkContext.User);
-                _OrderPaymentRepository.Create(payment);
+                return refused;
             }
 
             var detail = new OrderDetail();
@@ -281,6 +240,86 @@ namespace Luck.Garvetra.Application
                     ? (object)new ConsumeResultDto { OrderID = returnOrder.Id, BillCode = returnOrder.BillCode, OrderType = returnOrder.OrderType, CreateTime = returnOrder.CreateTime, TotalMoney = returnOrder.TotalMoney, Payments = GetCustomOrderPaymentList(returnOrder.Id), APIVersionNumber = inputDto.APIVersionNumber }
                     : CreateTicketMsg(returnOrder)
             };
+        }
+
+        /// <summary>
+        /// The member and account a refund of the order goes back to; a guest is refused a refund to
+        /// balance or points.
+        /// </summary>
+        private ToResultJson RefundAccount(OrderLog order, List<OrderRefundPayInputDto> refunds, out MemCard member, out MemberAccount account)
+        {
+            var memId = order.MemID;
+            member = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == memId);
+            account = member == null ? null : _MemberAccountRepository.Single(p => p.CompID == _WorkContext.CompID && p.MemID == memId);
+            if (account == null)
+            {
+                return new ToResultJson(0, "300002");
+            }
+            if (member.CardID == "0000" && refunds.Any(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011"))
+            {
+                return new ToResultJson(0, "300039");
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Each refund back the way it was paid: online ways through the order's channel, balance
+        /// (002), gift balance (011) and, when oilsAccounts, the oil accounts (006-008) to the
+        /// member, points (003) at the offset rate, other ways only booked; each written as a
+        /// payment of the refund order.
+        /// </summary>
+        private ToResultJson RefundPayments(string orderId, OrderLog refundOrder, MemberAccount account, List<OrderRefundPayInputDto> refunds, bool oilsAccounts, string moneyText, string pointText)
+        {
+            var paid = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0).ToList();
+            foreach (var refund in refunds.Where(p => p.PayAmount > 0))
+            {
+                var code = refund.PaymentCode;
+                if (ReturnOnlineCodes.Contains(code) || code == "021")
+                {
+                    var online = paid.FirstOrDefault(p => p.PaymentCode == code && (string.IsNullOrEmpty(refund.PayContent) || p.PayContent == refund.PayContent));
+                    if (online == null)
+                    {
+                        return new ToResultJson(0, "300904");
+                    }
+                    var merchant = new ShopMerchantCodeService(_WorkContext).GetRefundMerchatInfo(online.PayContent);
+                    var channel = Refund(merchant, online.PayContent, Convert.ToInt32(refund.PayAmount * 100).ToString(), online.PaymentCode, online.CreateTime);
+                    if (channel.status != 1)
+                    {
+                        return new ToResultJson(0, "300907", channel.msg);
+                    }
+                    refund.PayContent = online.PayContent;
+                }
+                else if (code == "002" || code == "011" || (oilsAccounts && OilsAccountPayCodes.Contains(code)))
+                {
+                    int accountType = code == "011" ? 4 : code == "006" ? 1 : code == "007" ? 2 : code == "008" ? 3 : 0;
+                    UpdateMemberMoney(refundOrder, account, MoneyChangeTypeEnum.Returned, refund.PayAmount, moneyText, false, accountType);
+                }
+                else if (code == "003")
+                {
+                    if (SysArguments.PointOffsetCashPrecent == 0.00M)
+                    {
+                        return new ToResultJson(0, "300057");
+                    }
+                    UpdateMemberPoint(refundOrder, account, PointChangeTypeEnum.Returned, CommonUtil.Precision(refund.PayAmount / SysArguments.PointOffsetCashPrecent, SysArguments.PointPrecision), pointText);
+                }
+                var payment = new OrderPayment
+                {
+                    Id = IdWorker.Current.nextId(),
+                    OrderID = refundOrder.Id,
+                    OrderType = refundOrder.OrderType,
+                    OrderTime = refundOrder.CreateTime,
+                    OrderStatus = 0,
+                    PaymentCode = code,
+                    PayAmount = refund.PayAmount,
+                    PayContent = refund.PayContent,
+                    ShopID = refundOrder.ShopID,
+                    MemID = refundOrder.MemID,
+                    CompID = _WorkContext.CompID
+                };
+                payment.Create(_WorkContext.User);
+                _OrderPaymentRepository.Create(payment);
+            }
+            return null;
         }
 
         /// <summary>

@@ -27,27 +27,7 @@ namespace Luck.Garvetra.Application
             {
                 return refused;
             }
-            decimal value = sessions.Sum(p => p.TotalMoney);
-            var orderId = order.Id;
-            var payments = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0 && p.PayAmount > 0).ToList();
-            var names = new CustomPaymentTypeService(_WorkContext).AllPaymentList(true);
-            decimal paid = payments.Sum(p => p.PayAmount);
-            var list = new List<OrderRefundPayInputDto>();
-            decimal given = 0;
-            for (int i = 0; i < payments.Count; i++)
-            {
-                decimal share = i == payments.Count - 1 ? value - given : Math.Round(value * payments[i].PayAmount / paid, 2);
-                given += share;
-                var code = payments[i].PaymentCode;
-                list.Add(new OrderRefundPayInputDto
-                {
-                    PaymentCode = code,
-                    PaymentName = names.Where(p => p.PaymentCode == code).Select(p => p.PaymentName).FirstOrDefault() ?? code,
-                    PayAmount = share,
-                    PayContent = payments[i].PayContent
-                });
-            }
-            return new ToResultJson(1, "000000", "", list) { extend = value };
+            return RefundShares(order.Id, sessions.Sum(p => p.TotalMoney));
         }
 
         /// <summary>
@@ -78,16 +58,12 @@ namespace Luck.Garvetra.Application
             {
                 return new ToResultJson(0, "300005");
             }
-            var memId = order.MemID;
-            var member = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == memId);
-            var account = member == null ? null : _MemberAccountRepository.Single(p => p.CompID == _WorkContext.CompID && p.MemID == memId);
-            if (account == null)
+            MemCard member;
+            MemberAccount account;
+            refused = RefundAccount(order, refunds, out member, out account);
+            if (refused != null)
             {
-                return new ToResultJson(0, "300002");
-            }
-            if (member.CardID == "0000" && refunds.Any(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011"))
-            {
-                return new ToResultJson(0, "300039");
+                return refused;
             }
 
             var refundOrder = new OrderLog();
@@ -106,54 +82,10 @@ namespace Luck.Garvetra.Application
             refundOrder.DiscountMoney = value;
             refundOrder.TotalNum = sessions.Count;
 
-            var orderId = order.Id;
-            var paid = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == orderId && p.OrderStatus == 0).ToList();
-            foreach (var refund in refunds.Where(p => p.PayAmount > 0))
+            refused = RefundPayments(order.Id, refundOrder, account, refunds, false, I18n.T("场地退款退还余额"), I18n.T("场地退款退还积分"));
+            if (refused != null)
             {
-                var code = refund.PaymentCode;
-                if (ReturnOnlineCodes.Contains(code) || code == "021")
-                {
-                    var online = paid.FirstOrDefault(p => p.PaymentCode == code && (string.IsNullOrEmpty(refund.PayContent) || p.PayContent == refund.PayContent));
-                    if (online == null)
-                    {
-                        return new ToResultJson(0, "300904");
-                    }
-                    var merchant = new ShopMerchantCodeService(_WorkContext).GetRefundMerchatInfo(online.PayContent);
-                    var channel = Refund(merchant, online.PayContent, Convert.ToInt32(refund.PayAmount * 100).ToString(), online.PaymentCode, online.CreateTime);
-                    if (channel.status != 1)
-                    {
-                        return new ToResultJson(0, "300907", channel.msg);
-                    }
-                    refund.PayContent = online.PayContent;
-                }
-                else if (code == "002" || code == "011")
-                {
-                    UpdateMemberMoney(refundOrder, account, MoneyChangeTypeEnum.Returned, refund.PayAmount, I18n.T("场地退款退还余额"), false, code == "011" ? 4 : 0);
-                }
-                else if (code == "003")
-                {
-                    if (SysArguments.PointOffsetCashPrecent == 0.00M)
-                    {
-                        return new ToResultJson(0, "300057");
-                    }
-                    UpdateMemberPoint(refundOrder, account, PointChangeTypeEnum.Returned, CommonUtil.Precision(refund.PayAmount / SysArguments.PointOffsetCashPrecent, SysArguments.PointPrecision), I18n.T("场地退款退还积分"));
-                }
-                var payment = new OrderPayment
-                {
-                    Id = IdWorker.Current.nextId(),
-                    OrderID = refundOrder.Id,
-                    OrderType = refundOrder.OrderType,
-                    OrderTime = refundOrder.CreateTime,
-                    OrderStatus = 0,
-                    PaymentCode = code,
-                    PayAmount = refund.PayAmount,
-                    PayContent = refund.PayContent,
-                    ShopID = refundOrder.ShopID,
-                    MemID = refundOrder.MemID,
-                    CompID = _WorkContext.CompID
-                };
-                payment.Create(_WorkContext.User);
-                _OrderPaymentRepository.Create(payment);
+                return refused;
             }
 
             foreach (var session in sessions)
