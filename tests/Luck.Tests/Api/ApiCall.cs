@@ -2,6 +2,8 @@ using System;
 using System.Configuration;
 using System.Net.Http;
 using System.Web.Http;
+using Dapper;
+using MySql.Data.MySqlClient;
 using Luck.Garvetra.Core;
 using Luck.Server.Application;
 using Newtonsoft.Json;
@@ -32,6 +34,14 @@ namespace Luck.Tests.Api
         public static string Business()
         {
             return ConfigurationManager.ConnectionStrings["GarvetraDbContext"].ConnectionString;
+        }
+
+        /// <summary>Deletes the company's rows of the tables named.</summary>
+        public static void DeleteRows(int compId, string[] tables)
+        {
+            using (var conn = new MySqlConnection(Business()))
+                foreach (var table in tables)
+                    conn.Execute("DELETE FROM " + table + " WHERE CompID = @compId", new { compId });
         }
 
         public static ChainWorkContext Company(int compId, string shopId)

@@ -31,13 +31,7 @@ namespace Luck.Tests.Api
 
         private static void Clear()
         {
-            using (var conn = new MySqlConnection(ApiCall.Business()))
-            {
-                foreach (var table in Tables)
-                {
-                    conn.Execute("DELETE FROM " + table + " WHERE CompID = @CompId", new { CompId });
-                }
-            }
+            ApiCall.DeleteRows(CompId, Tables);
         }
 
         private static void Seed(string sql, object values)
