@@ -4,6 +4,7 @@ using Luck.Common.Core;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
+using Luck.Server.Application;
 using Luck.Tests.Api;
 using MySql.Data.MySqlClient;
 using Xunit;
@@ -34,8 +35,8 @@ namespace Luck.Tests.App.Deposits
                 conn.Execute("DELETE FROM " + table + " WHERE CompID = @CompId", new { CompId });
         }
 
-        [Fact]
-        public void A_deposit_from_the_balance_leaves_the_balance_and_returning_it_puts_it_back()
+        /// <summary>A member with 100 on the balance pays 30 of a resting order's deposit from it.</summary>
+        private static ChainWorkContext PayDeposit()
         {
             using (var conn = new MySqlConnection(ApiCall.Business()))
             {
@@ -44,19 +45,25 @@ namespace Luck.Tests.App.Deposits
                 conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-dp-acc', 'at-dp-mem', 100, @CompId)", new { CompId });
                 conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, MemID, ShopID, IsResting, TotalMoney, CreateTime, CompID) VALUES ('at-dp-order', 'AT-DP-1', 'at-dp-mem', @ShopId, 1, 200, 20240101100000, @CompId)", new { CompId, ShopId });
             }
+            var context = ApiCall.Company(CompId, ShopId);
+            context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+            var deposit = new AddAdvanceChargeListDto
+            {
+                AddAdvanceChargeList = new List<AddAdvanceChargeDto>
+                {
+                    new AddAdvanceChargeDto { HangingOrderID = "at-dp-order", MemberID = "at-dp-mem", PaymentCode = "002", PaymentAmount = 30m, ShopID = ShopId }
+                }
+            };
+            Assert.Equal(1, new AdvanceChargeService(context).HandleHangingOrderDeposit(deposit).status);
+            return context;
+        }
+
+        [Fact]
+        public void A_deposit_from_the_balance_leaves_the_balance_and_returning_it_puts_it_back()
+        {
             try
             {
-                var context = ApiCall.Company(CompId, ShopId);
-                context.User = new OnlineUser { UID = context.UID, CompID = CompId };
-                var deposit = new AddAdvanceChargeListDto
-                {
-                    AddAdvanceChargeList = new List<AddAdvanceChargeDto>
-                    {
-                        new AddAdvanceChargeDto { HangingOrderID = "at-dp-order", MemberID = "at-dp-mem", PaymentCode = "002", PaymentAmount = 30m, ShopID = ShopId }
-                    }
-                };
-                var paid = new AdvanceChargeService(context).HandleHangingOrderDeposit(deposit);
-                Assert.Equal(1, paid.status);
+                var context = PayDeposit();
                 string logId;
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
@@ -91,25 +98,9 @@ namespace Luck.Tests.App.Deposits
         [Fact]
         public void A_revoked_deposit_goes_back_to_the_balance_once()
         {
-            using (var conn = new MySqlConnection(ApiCall.Business()))
-            {
-                Clear(conn);
-                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, State, IsDelete, CompID) VALUES ('at-dp-mem', 'AT002', '定金', 0, 0, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-dp-acc', 'at-dp-mem', 100, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, MemID, ShopID, IsResting, TotalMoney, CreateTime, CompID) VALUES ('at-dp-order', 'AT-DP-1', 'at-dp-mem', @ShopId, 1, 200, 20240101100000, @CompId)", new { CompId, ShopId });
-            }
             try
             {
-                var context = ApiCall.Company(CompId, ShopId);
-                context.User = new OnlineUser { UID = context.UID, CompID = CompId };
-                var deposit = new AddAdvanceChargeListDto
-                {
-                    AddAdvanceChargeList = new List<AddAdvanceChargeDto>
-                    {
-                        new AddAdvanceChargeDto { HangingOrderID = "at-dp-order", MemberID = "at-dp-mem", PaymentCode = "002", PaymentAmount = 30m, ShopID = ShopId }
-                    }
-                };
-                Assert.Equal(1, new AdvanceChargeService(context).HandleHangingOrderDeposit(deposit).status);
+                var context = PayDeposit();
                 string logId;
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
