@@ -104,23 +104,9 @@ namespace Luck.Garvetra.Application
                 return refused;
             }
 
-            var returnOrder = new OrderLog();
-            returnOrder.Create(_WorkContext.User);
-            returnOrder.Id = IdWorker.Current.nextId();
-            returnOrder.CompID = _WorkContext.CompID;
-            returnOrder.BillCode = SingleNumGenerator.AutoGenerateBillCode(returnOrder.Id, BillTypeEnum.OrderLogReturn);
-            returnOrder.SourceBillCode = order.BillCode;
-            returnOrder.OrderType = (int)OrderTypeEnum.ReturnGoods;
-            returnOrder.MemID = order.MemID;
-            returnOrder.ShopID = _WorkContext.ShopID ?? order.ShopID;
+            var returnOrder = NewRefundOrder(order, (int)OrderTypeEnum.ReturnGoods, inputDto.Source, inputDto.TotalMoney, inputDto.Number);
             returnOrder.RoomID = order.RoomID;
             returnOrder.OpenID = order.OpenID;
-            returnOrder.Source = inputDto.Source;
-            returnOrder.IsResting = OrderLog.IsRestingEnum.无;
-            returnOrder.Status = (int)OrderStatusEnum.Completed;
-            returnOrder.TotalMoney = inputDto.TotalMoney;
-            returnOrder.DiscountMoney = inputDto.TotalMoney;
-            returnOrder.TotalNum = inputDto.Number;
 
             refused = RefundPayments(order.Id, returnOrder, account, refunds, true, I18n.T("会员退货退还余额"), I18n.T("会员退货退还积分"));
             if (refused != null)
@@ -217,22 +203,10 @@ namespace Luck.Garvetra.Application
                 }
             }
 
-            account.TotalBuy -= refunds.Where(p => p.PaymentCode != "003").Sum(p => p.PayAmount);
-            if (account.TotalBuy < 0)
-            {
-                account.TotalBuy = 0;
-            }
-            returnOrder.CurrentMoney = account.Money;
-            returnOrder.CurrentPoint = account.Point;
-            _MemberAccountRepository.Update(account);
-            _OrderLogRepository.Create(returnOrder);
-            int status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(null, returnOrder, ActionsType.Insert, I18n.T("会员退货"), "", (byte)status);
-            if (status != 1)
+            if (!SaveRefundOrder(returnOrder, account, refunds, I18n.T("会员退货")))
             {
                 return new ToResultJson(0, "009902");
             }
-            new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(returnOrder.Id, returnOrder.BillCode, returnOrder.OrderType, returnOrder.Source);
             return new ToResultJson(1, "000000")
             {
                 extend = returnOrder.BillCode,
@@ -240,6 +214,52 @@ namespace Luck.Garvetra.Application
                     ? (object)new ConsumeResultDto { OrderID = returnOrder.Id, BillCode = returnOrder.BillCode, OrderType = returnOrder.OrderType, CreateTime = returnOrder.CreateTime, TotalMoney = returnOrder.TotalMoney, Payments = GetCustomOrderPaymentList(returnOrder.Id), APIVersionNumber = inputDto.APIVersionNumber }
                     : CreateTicketMsg(returnOrder)
             };
+        }
+
+        /// <summary>
+        /// A completed refund order of the order (its own return bill code, the order's as its
+        /// source) for the member the order is of.
+        /// </summary>
+        private OrderLog NewRefundOrder(OrderLog order, int orderType, int source, decimal total, decimal number)
+        {
+            var refundOrder = new OrderLog();
+            refundOrder.Create(_WorkContext.User);
+            refundOrder.Id = IdWorker.Current.nextId();
+            refundOrder.CompID = _WorkContext.CompID;
+            refundOrder.BillCode = SingleNumGenerator.AutoGenerateBillCode(refundOrder.Id, BillTypeEnum.OrderLogReturn);
+            refundOrder.SourceBillCode = order.BillCode;
+            refundOrder.OrderType = orderType;
+            refundOrder.MemID = order.MemID;
+            refundOrder.ShopID = _WorkContext.ShopID ?? order.ShopID;
+            refundOrder.Source = source;
+            refundOrder.IsResting = OrderLog.IsRestingEnum.无;
+            refundOrder.Status = (int)OrderStatusEnum.Completed;
+            refundOrder.TotalMoney = total;
+            refundOrder.DiscountMoney = total;
+            refundOrder.TotalNum = number;
+            return refundOrder;
+        }
+
+        /// <summary>
+        /// The refund order written with the account (its total bought less what went back other
+        /// than in points) and committed, logged, and handed to the payment service; false when
+        /// the commit failed.
+        /// </summary>
+        private bool SaveRefundOrder(OrderLog refundOrder, MemberAccount account, List<OrderRefundPayInputDto> refunds, string logText)
+        {
+            account.TotalBuy = Math.Max(0, account.TotalBuy - refunds.Where(p => p.PaymentCode != "003").Sum(p => p.PayAmount));
+            refundOrder.CurrentMoney = account.Money;
+            refundOrder.CurrentPoint = account.Point;
+            _MemberAccountRepository.Update(account);
+            _OrderLogRepository.Create(refundOrder);
+            int status = _UnitOfWork.Commit() ? 1 : 0;
+            CreateLog(null, refundOrder, ActionsType.Insert, logText, "", (byte)status);
+            if (status != 1)
+            {
+                return false;
+            }
+            new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(refundOrder.Id, refundOrder.BillCode, refundOrder.OrderType, refundOrder.Source);
+            return true;
         }
 
         /// <summary>

@@ -66,21 +66,7 @@ namespace Luck.Garvetra.Application
                 return refused;
             }
 
-            var refundOrder = new OrderLog();
-            refundOrder.Create(_WorkContext.User);
-            refundOrder.Id = IdWorker.Current.nextId();
-            refundOrder.CompID = _WorkContext.CompID;
-            refundOrder.BillCode = SingleNumGenerator.AutoGenerateBillCode(refundOrder.Id, BillTypeEnum.OrderLogReturn);
-            refundOrder.SourceBillCode = order.BillCode;
-            refundOrder.OrderType = (int)OrderTypeEnum.VenueRefund;
-            refundOrder.MemID = order.MemID;
-            refundOrder.ShopID = _WorkContext.ShopID ?? order.ShopID;
-            refundOrder.Source = inputDto.Source;
-            refundOrder.IsResting = OrderLog.IsRestingEnum.无;
-            refundOrder.Status = (int)OrderStatusEnum.Completed;
-            refundOrder.TotalMoney = value;
-            refundOrder.DiscountMoney = value;
-            refundOrder.TotalNum = sessions.Count;
+            var refundOrder = NewRefundOrder(order, (int)OrderTypeEnum.VenueRefund, inputDto.Source, value, sessions.Count);
 
             refused = RefundPayments(order.Id, refundOrder, account, refunds, false, I18n.T("场地退款退还余额"), I18n.T("场地退款退还积分"));
             if (refused != null)
@@ -108,18 +94,10 @@ namespace Luck.Garvetra.Application
             {
                 UpdateMemberPoint(refundOrder, account, PointChangeTypeEnum.Returned, refundOrder.TotalPoint * -1, I18n.T("场地退款扣减积分"));
             }
-            account.TotalBuy = Math.Max(0, account.TotalBuy - refunds.Where(p => p.PaymentCode != "003").Sum(p => p.PayAmount));
-            refundOrder.CurrentMoney = account.Money;
-            refundOrder.CurrentPoint = account.Point;
-            _MemberAccountRepository.Update(account);
-            _OrderLogRepository.Create(refundOrder);
-            int status = _UnitOfWork.Commit() ? 1 : 0;
-            CreateLog(null, refundOrder, ActionsType.Insert, I18n.T("场地服务退款"), "", (byte)status);
-            if (status != 1)
+            if (!SaveRefundOrder(refundOrder, account, refunds, I18n.T("场地服务退款")))
             {
                 return new ToResultJson(0, "009902");
             }
-            new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(refundOrder.Id, refundOrder.BillCode, refundOrder.OrderType, refundOrder.Source);
             return new ToResultJson(1, "000000") { extend = refundOrder.BillCode, data = CreateTicketMsg(refundOrder) };
         }
 
