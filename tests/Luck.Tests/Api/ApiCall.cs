@@ -44,6 +44,32 @@ namespace Luck.Tests.Api
                     conn.Execute("DELETE FROM " + table + " WHERE CompID = @compId", new { compId });
         }
 
+        /// <summary>
+        /// A company waiting for its initialisation (CompStatus 0) in the server database, on a
+        /// database-server row of its own that points at luck_test.
+        /// </summary>
+        public static void AddNewCompany(int compId, int dbServerId, string code, string name, string linkName, string linkMobile)
+        {
+            RemoveCompany(compId, dbServerId);
+            using (var server = new MySqlConnection(ConfigurationManager.ConnectionStrings["NakemanageDbContext"].ConnectionString))
+            {
+                server.Execute(@"INSERT INTO tbl_v8_database (Id, ServerName, IsDelete, IsCustomized, DbInfo, ReadDbInfo, LogDbInfo, ReadLogDbInfo)
+                    VALUES (@dbServerId, 'test', 0, 1, '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test')", new { dbServerId });
+                server.Execute(@"INSERT INTO tbl_complist (Id, CompCode, CompName, SystemType, DBServerID, CompStatus, State, VersionType, LinkName, LinkMobile, EndTime)
+                    VALUES (@compId, @code, @name, 3, @dbServerId, 0, 1, 0, @linkName, @linkMobile, 20991231235959)", new { compId, dbServerId, code, name, linkName, linkMobile });
+            }
+        }
+
+        /// <summary>The company's server rows and every row of it in luck_test.</summary>
+        public static void RemoveCompany(int compId, int dbServerId)
+        {
+            using (var server = new MySqlConnection(ConfigurationManager.ConnectionStrings["NakemanageDbContext"].ConnectionString))
+                server.Execute("DELETE FROM tbl_complist WHERE Id=@compId; DELETE FROM tbl_v8_database WHERE Id=@dbServerId", new { compId, dbServerId });
+            using (var business = new MySqlConnection(Business()))
+                foreach (var table in business.Query<string>("SELECT c.TABLE_NAME FROM information_schema.COLUMNS c JOIN information_schema.TABLES t ON t.TABLE_SCHEMA=c.TABLE_SCHEMA AND t.TABLE_NAME=c.TABLE_NAME WHERE c.TABLE_SCHEMA=DATABASE() AND c.COLUMN_NAME='CompID' AND t.TABLE_TYPE='BASE TABLE'"))
+                    business.Execute($"DELETE FROM `{table}` WHERE CompID=@compId", new { compId });
+        }
+
         public static ChainWorkContext Company(int compId, string shopId)
         {
             var db = Business();

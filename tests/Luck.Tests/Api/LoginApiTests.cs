@@ -26,18 +26,9 @@ namespace Luck.Tests.Api
         private const int CompId = 980981;
         private const int DbServerId = 97;
 
-        private static MySqlConnection Connect(string name)
-        {
-            return new MySqlConnection(ConfigurationManager.ConnectionStrings[name].ConnectionString);
-        }
-
         private static void Clean()
         {
-            using (var server = Connect("NakemanageDbContext"))
-                server.Execute("DELETE FROM tbl_complist WHERE Id=@CompId; DELETE FROM tbl_v8_database WHERE Id=@DbServerId", new { CompId, DbServerId });
-            using (var business = Connect("GarvetraDbContext"))
-                foreach (var table in business.Query<string>("SELECT c.TABLE_NAME FROM information_schema.COLUMNS c JOIN information_schema.TABLES t ON t.TABLE_SCHEMA=c.TABLE_SCHEMA AND t.TABLE_NAME=c.TABLE_NAME WHERE c.TABLE_SCHEMA=DATABASE() AND c.COLUMN_NAME='CompID' AND t.TABLE_TYPE='BASE TABLE'"))
-                    business.Execute($"DELETE FROM `{table}` WHERE CompID=@CompId", new { CompId });
+            ApiCall.RemoveCompany(CompId, DbServerId);
         }
 
         private static string LoginTrial()
@@ -60,15 +51,8 @@ namespace Luck.Tests.Api
         public void The_trial_login_gives_a_token_the_filter_accepts_until_the_next_login()
         {
             ApiCall.Business();
-            Clean();
             var code = ConfigurationManager.AppSettings["TrialCompCode"];
-            using (var server = Connect("NakemanageDbContext"))
-            {
-                server.Execute(@"INSERT INTO tbl_v8_database (Id, ServerName, IsDelete, IsCustomized, DbInfo, ReadDbInfo, LogDbInfo, ReadLogDbInfo)
-                    VALUES (@DbServerId, 'test', 0, 1, '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test')", new { DbServerId });
-                server.Execute(@"INSERT INTO tbl_complist (Id, CompCode, CompName, SystemType, DBServerID, CompStatus, State, VersionType, LinkName, LinkMobile, EndTime)
-                    VALUES (@CompId, @code, '试用门店', 3, @DbServerId, 0, 1, 0, '李四', @code, 20991231235959)", new { CompId, DbServerId, code });
-            }
+            ApiCall.AddNewCompany(CompId, DbServerId, code, "试用门店", "李四", code);
             try
             {
                 ConfigureManager.Init();

@@ -26,30 +26,13 @@ namespace Luck.Tests.ServerApp
 
         private static void Clean()
         {
-            using (var server = Connect("NakemanageDbContext"))
-            {
-                server.Execute("DELETE FROM tbl_complist WHERE Id=@CompId; DELETE FROM tbl_v8_database WHERE Id=@DbServerId", new { CompId, DbServerId });
-            }
-            using (var business = Connect("GarvetraDbContext"))
-            {
-                foreach (var table in business.Query<string>("SELECT c.TABLE_NAME FROM information_schema.COLUMNS c JOIN information_schema.TABLES t ON t.TABLE_SCHEMA=c.TABLE_SCHEMA AND t.TABLE_NAME=c.TABLE_NAME WHERE c.TABLE_SCHEMA=DATABASE() AND c.COLUMN_NAME='CompID' AND t.TABLE_TYPE='BASE TABLE'"))
-                {
-                    business.Execute($"DELETE FROM `{table}` WHERE CompID=@CompId", new { CompId });
-                }
-            }
+            Api.ApiCall.RemoveCompany(CompId, DbServerId);
         }
 
         [Fact]
         public void A_new_company_gets_its_shop_admin_walk_in_member_and_settings_once()
         {
-            Clean();
-            using (var server = Connect("NakemanageDbContext"))
-            {
-                server.Execute(@"INSERT INTO tbl_v8_database (Id, ServerName, IsDelete, IsCustomized, DbInfo, ReadDbInfo, LogDbInfo, ReadLogDbInfo)
-                    VALUES (@DbServerId, 'test', 0, 1, '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test', '127.0.0.1※3306※root※※luck_test')", new { DbServerId });
-                server.Execute(@"INSERT INTO tbl_complist (Id, CompCode, CompName, SystemType, DBServerID, CompStatus, State, VersionType, LinkName, LinkMobile, EndTime)
-                    VALUES (@CompId, 'SAINIT01', '初始化测试店', 3, @DbServerId, 0, 1, 0, '张三', '13800000000', 20991231235959)", new { CompId, DbServerId });
-            }
+            Api.ApiCall.AddNewCompany(CompId, DbServerId, "SAINIT01", "初始化测试店", "张三", "13800000000");
             try
             {
                 ConfigureManager.Init();
