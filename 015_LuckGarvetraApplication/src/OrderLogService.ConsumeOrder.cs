@@ -349,7 +349,7 @@ namespace Luck.Garvetra.Application
                 CountID = card.Id,
                 GoodsID = card.GoodsID,
                 StartCount = card.Number,
-                ChangeCount = item.Number * -1,
+                ChangeCount = item.Number,
                 EndCount = card.Number,
                 ChangeType = (int)CountChangeTypeEnum.GoodsConsume,
                 ChangeInfo = I18n.T("会员计次消费扣减次数"),

@@ -179,7 +179,7 @@ namespace Luck.Garvetra.Application
                     CountID = countLog.CountID,
                     GoodsID = countLog.GoodsID,
                     ChangeType = (int)CountChangeTypeEnum.RevokeGoodsConsume,
-                    ChangeCount = 0 - countLog.ChangeCount,
+                    ChangeCount = countLog.ChangeCount,
                     ChangeInfo = I18n.T("消费撤单退还次数"),
                     ShopID = model.ShopID
                 };

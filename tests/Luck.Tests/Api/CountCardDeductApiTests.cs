@@ -1,3 +1,4 @@
+using System.Linq;
 using Dapper;
 using Luck.Common.Core;
 using Luck.Garvetra.API.Controllers;
@@ -13,7 +14,8 @@ namespace Luck.Tests.Api
     /// Job 7, count cards: a time of a goods taken off the member's count card by member id
     /// (SaveDeductFixedCountOrder) and by card number (SaveSpeedCountOrder), each as a "quick
     /// deduction" order listed by GetDeductFixedCountOrderList; the card that runs out first is
-    /// used, and a goods the member has no time left of is refused (300046).
+    /// used, and a goods the member has no time left of is refused (300046). A use is logged with its
+    /// positive count, so its card's recharge is not revoked (300046) and the count goods summary counts it.
     /// </summary>
     public class CountCardDeductApiTests
     {
@@ -33,7 +35,7 @@ namespace Luck.Tests.Api
             {
                 foreach (var table in new[] { "tbl_member_card", "tbl_member_account", "tbl_member_level", "tbl_member_count_card", "tbl_member_count_log",
                     "tbl_order_log", "tbl_order_detail", "tbl_order_payment", "tbl_member_point_log", "tbl_goods", "tbl_order_temp", "tbl_reservation_order",
-                    "tbl_reservation_item", "tbl_order_oils_detail", "sys_consume_config", "sys_member_config", "sys_payment_config" })
+                    "tbl_reservation_item", "tbl_order_oils_detail", "sys_consume_config", "sys_member_config", "sys_payment_config", "tbl_recharge_count_log" })
                 {
                     conn.Execute("DELETE FROM " + table + " WHERE CompID = @compId", new { compId });
                 }
@@ -84,6 +86,55 @@ namespace Luck.Tests.Api
 
                 var none = ApiCall.With(new GeneralInterfaceController(), new { MemID = "cd-mem", GoodsID = "cd-other" }, context).SaveDeductFixedCountOrder(null);
                 Assert.Equal("300046", none.code);
+            }
+            finally
+            {
+                Clean(CompId);
+            }
+        }
+
+        /// <summary>A count goods recharged 5 times (bill cd-rc-bill) and used once by a quick deduction.</summary>
+        private static ChainWorkContext UsedOnce()
+        {
+            var context = Company(CompId, "api-shop-7");
+            Clean(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                Member(conn, CompId, "cd-mem", "88001");
+                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, GoodsType, IsDelete, CompID) VALUES ('cd-g', 'CD1', '洗车', 2, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_recharge_count_log (Id, BillCode, MemID, TotalNum, RevokeState, ShopID, CompID) VALUES ('cd-rc', 'cd-rc-bill', 'cd-mem', 5, 0, 'api-shop-7', @CompId)", new { CompId });
+                conn.Execute(@"INSERT INTO tbl_member_count_card (Id, BillCode, MemID, GoodsID, GoodsName, Number, TotalNum, PassDate, IsLimit, IsDelete, ShopID, CompID) VALUES
+                    ('cd-card', 'cd-rc-bill', 'cd-mem', 'cd-g', '洗车', 5, 5, 0, 1, 0, 'api-shop-7', @CompId)", new { CompId });
+            }
+            var used = ApiCall.With(new GeneralInterfaceController(), new { MemID = "cd-mem", GoodsID = "cd-g", APIVersionNumber = 1 }, context).SaveDeductFixedCountOrder(null);
+            Assert.True(used.status == 1, used.code + " " + used.msg);
+            return context;
+        }
+
+        [Fact]
+        public void A_recharge_whose_card_was_used_is_not_revoked()
+        {
+            try
+            {
+                var context = UsedOnce();
+                var revoked = ApiCall.With(new GeneralInterfaceController(), new { OrderID = "cd-rc", PaymentCode = "" }, context).RevokeRechargeCountOrder(null);
+                Assert.Equal("300046", revoked.code);
+            }
+            finally
+            {
+                Clean(CompId);
+            }
+        }
+
+        [Fact]
+        public void The_count_goods_summary_shows_the_use_as_a_positive_count()
+        {
+            try
+            {
+                var context = UsedOnce();
+                var page = ApiCall.With(new StatisticalReportController(), new { page = "1", rows = "10" }, context).GetMemberCountGoodsSummaryPage(null);
+                Assert.True(page.status == 1, page.code + " " + page.msg);
+                Assert.Equal(1m, (decimal)JObject.FromObject(page.data)["rows"].Single(r => (string)r["Id"] == "cd-g")["TotalUseCount"]);
             }
             finally
             {
