@@ -20,7 +20,7 @@ namespace Luck.Garvetra.Application
         /// Checks a temp order before its online payment is asked for, as cancelling it is undone by
         /// OrderTempService: the order's payments, coupons and member are read from payDetail where
         /// the order type's bill carries them (Payments, Conpons, Order.MemID, or the same under
-        /// PayDetail); the parts paid from the member's accounts (balance 002, points 003 with the
+        /// PayDetail or Data); the parts paid from the member's accounts (balance 002, points 003 with the
         /// points in PayContent, petrol 006, diesel 007, natural gas 008, gift money 011) are taken
         /// off those accounts, refused when one does not cover its part (300002 no account, 300008
         /// balance, 300009 points); the coupons are marked used, refused when one is not there or
@@ -40,7 +40,9 @@ namespace Luck.Garvetra.Application
             {
                 return new ToResultJson(0, "009901");
             }
-            var body = bill["Payments"] == null && bill["PayDetail"] is JObject ? (JObject)bill["PayDetail"] : bill;
+            // a bill kept as its whole request carries them under Data
+            var inner = bill["PayDetail"] as JObject ?? bill["Data"] as JObject;
+            var body = bill["Payments"] == null && inner != null ? inner : bill;
             var payments = ReadBillList<OrderPaymentDto>(body["Payments"]);
             var conpons = ReadBillList<OrderUseConponDto>(body["Conpons"]);
             var memId = (string)body.SelectToken("Order.MemID") ?? (string)body["MemID"] ?? (string)bill["MemID"];

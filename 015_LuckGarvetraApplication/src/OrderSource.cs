@@ -1,12 +1,12 @@
 namespace Luck.Garvetra.Application
 {
     /// <summary>
-    /// OrderType of a temporary order waiting for its online payment, numbered as OrderTypeEnum (905 an SMS package bought by the company); MPro and ST the sources of a reservation (3 the mini program, 4 the cashier).
+    /// OrderType of a temporary order waiting for its online payment, numbered as OrderTypeEnum (905 an SMS package bought by the company; QuickConsumeOrder 27 the 买单 kept as its whole request, as OrderBusinessService keeps a pending order of type 27 and AdvanceChargeService reads it back); MPro and ST the sources of a reservation (3 the mini program, 4 the cashier).
     /// </summary>
     public enum OrderSource
     {
         QuickConsumeBill = 1,
-        QuickConsumeOrder = 1,
+        QuickConsumeOrder = 27,
         GoodsConsumeBill = 2,
         MPro = 3,
         ST = 4,
