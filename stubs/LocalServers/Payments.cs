@@ -15,7 +15,9 @@ namespace LocalServers
         class Order
         {
             public string OutTradeNo, TerminalTrace, TotalFee, PayType, Attach;
-            public bool Paid, Refunded;
+            public bool Paid, Refunded, Closed;
+            /// <summary>The part refunded so far, in the unit of TotalFee.</summary>
+            public decimal RefundedFee;
         }
 
         static readonly ConcurrentDictionary<string, Order> Orders = new ConcurrentDictionary<string, Order>();
@@ -109,7 +111,8 @@ namespace LocalServers
                     {
                         var o = Find(F("out_trade_no"));
                         if (o == null) return Answer("02", "订单不存在");
-                        var fields = new { out_trade_no = o.OutTradeNo, total_fee = o.TotalFee, attach = o.Attach, trade_state = o.Refunded ? "REFUND" : o.Paid ? "SUCCESS" : "NOTPAY", channel_trade_no = "" };
+                        var fields = new { out_trade_no = o.OutTradeNo, total_fee = o.TotalFee, attach = o.Attach, trade_state = o.Closed ? "CLOSED" : o.Refunded ? "REFUND" : o.Paid ? "SUCCESS" : "NOTPAY", channel_trade_no = "" };
+                        if (o.Closed) return Answer("02", "订单已关闭", fields);
                         if (o.Refunded) return Answer("03", "订单已退款", fields);
                         return o.Paid ? Answer("01", "支付成功", fields) : Answer("02", "订单未支付", fields);
                     }
@@ -118,7 +121,11 @@ namespace LocalServers
                         var o = Find(F("out_trade_no"));
                         if (o == null) return Answer("02", "订单不存在");
                         if (!o.Paid) return Answer("02", "订单未支付，不能退款");
-                        if (o.Refunded) return Answer("02", "订单已退款");
+                        // refunded up to the order's amount, in parts or at once
+                        decimal.TryParse(F("refund_fee"), out var fee);
+                        decimal.TryParse(o.TotalFee, out var total);
+                        if (fee <= 0 || o.RefundedFee + fee > total) return Answer("02", "退款金额超过可退金额");
+                        o.RefundedFee += fee;
                         o.Refunded = true;
                         return Answer("01", "退款成功", new { out_trade_no = o.OutTradeNo, refund_fee = F("refund_fee") });
                     }
@@ -128,7 +135,14 @@ namespace LocalServers
                         var o = Find(F("out_trade_no"));
                         if (o == null) return Answer("02", "订单不存在");
                         if (o.Paid && op == "Close") return Answer("02", "订单已支付，不能关闭");
-                        Orders.TryRemove(o.OutTradeNo, out _);
+                        // a cancelled payment is refunded in full when paid, closed when not
+                        if (o.Paid)
+                        {
+                            decimal.TryParse(o.TotalFee, out var total);
+                            o.RefundedFee = total;
+                            o.Refunded = true;
+                        }
+                        else o.Closed = true;
                         return Answer("01", op == "Cancel" ? "撤销成功" : "关闭成功", new { out_trade_no = o.OutTradeNo });
                     }
                 case "PubSigQry":

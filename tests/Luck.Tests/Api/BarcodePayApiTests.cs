@@ -16,7 +16,7 @@ namespace Luck.Tests.Api
     /// stand-in, where nobody pays); QueryPay reads it unpaid until the payer (here the test's own
     /// call) pays, then paid. A shop without a terminal key is refused before any call. A quick
     /// pay's temp order is cancelled by a query that reads it unpaid, and a temp order keeps the
-    /// money its payments pay online.
+    /// money its payments pay online; CancelPay and Refund go to the gateway's cancel and refund.
     /// </summary>
     public class BarcodePayApiTests
     {
@@ -98,6 +98,30 @@ namespace Luck.Tests.Api
                     using (var conn = new MySqlConnection(ApiCall.Business()))
                         Assert.Equal((8.80m, 3), conn.QuerySingle<(decimal, int)>("SELECT Money, State FROM tbl_order_temp WHERE CompID=@CompId AND OutTradeNo=@outTradeNo", new { CompId, outTradeNo }));
                 }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void CancelPay_closes_an_unpaid_payment_and_Refund_refunds_a_paid_one_once()
+        {
+            var context = Shop();
+            try
+            {
+                var unpaid = (string)Call(context, new { AuthNo = "134567890123452731", PayMoney = 5m }, c => c.ComboBarcodePay(null))["out_trade_no"];
+                Assert.Equal("01", (string)Call(context, new { OutTradeNo = unpaid, PayType = "010" }, c => c.CancelPay(null))["result_code"]);
+                Assert.Equal("CLOSED", (string)Call(context, new { OutTradeNo = unpaid, PayType = "010" }, c => c.QueryPay(null))["trade_state"]);
+
+                var paid = (string)Call(context, new { AuthNo = "134567890123452732", PayMoney = 5m }, c => c.ComboBarcodePay(null))["out_trade_no"];
+                Pay(paid);
+                var refund = new { OutTradeNo = paid, PayType = "010", RefundMoney = 5m };
+                var first = Call(context, refund, c => c.Refund(null));
+                Assert.Equal(("01", "500"), ((string)first["result_code"], (string)first["refund_fee"]));
+                Assert.Equal("02", (string)Call(context, refund, c => c.Refund(null))["result_code"]);
+                Assert.Equal("REFUND", (string)Call(context, new { OutTradeNo = paid, PayType = "010" }, c => c.QueryPay(null))["trade_state"]);
             }
             finally
             {

@@ -224,7 +224,16 @@ namespace Luck.Garvetra.API.Controllers
         [HttpPost]
         public ToResultJson CancelPay([FromBody]string param_style)
         {
-            return new ToResultJson(1, "000000", "调用成功");
+            LuckOrderCancel cancel = new LuckOrderCancel();
+            Dictionary<string, string> dic;
+            ToResultJson error = PayParameter(cancel, out dic);
+            if (error != null)
+            {
+                return error;
+            }
+            cancel.out_trade_no = dic["OutTradeNo"];
+            LuckOrderCancelResult resultmodel = LuckPayUtility.Cancel(cancel);
+            return new ToResultJson(1, "000000") { msg = "调用成功", data = resultmodel };
         }
         #endregion
 
@@ -242,11 +251,83 @@ namespace Luck.Garvetra.API.Controllers
             LoggerHelper.Info("支付退款:" + vdata);
 
             #region 验证参数
-
-            return new ToResultJson(1, "000000") { msg = "调用成功" };
+            LuckRefund refund = new LuckRefund();
+            Dictionary<string, string> dic;
+            ToResultJson error = PayParameter(refund, out dic);
+            if (error != null)
+            {
+                return error;
+            }
+            string RefundMoney = string.Empty;
+            decimal refundMoney;
+            if (!dic.TryGetValue("RefundMoney", out RefundMoney) || !decimal.TryParse(RefundMoney, out refundMoney))
+            {
+                return new ToResultJson(0, "009901") { msg = "缺少参数：退款金额" };
+            }
             #endregion
 
+            refund.out_trade_no = dic["OutTradeNo"];
+            refund.refund_fee = (refundMoney * 100).ToString("f0");
+            LuckRefundResult resultmodel = LuckPayUtility.Refund(refund);
+            return new ToResultJson(1, "000000") { msg = "调用成功", data = resultmodel };
         }
         #endregion
+
+        /// <summary>
+        /// 撤销、退款的公共参数：按支付查询的方式取调用方的系统流水号、支付方式及门店的商户号、终端、密钥
+        /// </summary>
+        /// <param name="model"></param>
+        /// <param name="dic">调用方的参数</param>
+        /// <returns>参数不全或门店无商户号时的返回，否则null</returns>
+        private ToResultJson PayParameter(LuckCommonParameter model, out Dictionary<string, string> dic)
+        {
+            dic = null;
+            _WorkContext = (ChainWorkContext)Request.Properties["ApiWorkContext"];
+            if (_WorkContext == null)
+            {
+                return new ToResultJson(0, "009901");
+            }
+
+            dic = JsonConvert.DeserializeObject<Dictionary<string, string>>(Request.Properties["ApiActionParameters"].ToString());
+            string OutTradeNo = string.Empty;
+            string PayType = string.Empty;
+            if (!dic.TryGetValue("OutTradeNo", out OutTradeNo) || string.IsNullOrWhiteSpace(OutTradeNo))
+            {
+                return new ToResultJson(0, "009901") { msg = "缺少参数：系统流水号" };
+            }
+            if (!dic.TryGetValue("PayType", out PayType) || string.IsNullOrWhiteSpace(PayType))
+            {
+                return new ToResultJson(0, "009901") { msg = "缺少参数：支付方式(010微信，020 支付宝，200 数字人民币，300 一卡通)" };
+            }
+
+            int orderType = 1;
+            var temp = new OrderTempService(_WorkContext).GetOrderTempByNo(_WorkContext.CompID.ToString(), OutTradeNo);
+            if (temp != null) orderType = temp.OrderType;
+            var x = new ShopMerchantCodeService(_WorkContext).FindShopPayMerchantCodeInfo(_WorkContext.ShopID, orderType, false);
+            if (x.status != 1)
+            {
+                return new ToResultJson(0, "009901", x.msg);
+            }
+
+            model.channel_type = x.PayChannelType;
+            model.key = x.PaySignKey;
+            model.merchant_no = x.PayMerchantCode;
+            model.terminal_id = x.PayTerminalID;
+            model.terminal_time = DateTime.Now.ToString("yyyyMMddHHmmss");
+            model.terminal_trace = Guid.NewGuid().ToString("N");
+            model.pay_type = PayType;
+            model.orgNo = string.Empty;
+            //代理机构信息
+            if (!string.IsNullOrWhiteSpace(_WorkContext.AgentAccount))
+            {
+                //查询当前代理机构相关支付渠道账号
+                AgentOrgNoInfo orgModel = new CompService().FindAgentOrgNoInfo(_WorkContext.AgentAccount, model.channel_type);
+                if (orgModel != null && !string.IsNullOrWhiteSpace(orgModel.OrgNo))
+                {
+                    model.orgNo = orgModel.OrgNo;
+                }
+            }
+            return null;
+        }
     }
 }
