@@ -155,9 +155,9 @@ namespace Luck.Garvetra.API.Controllers
                     return new ToResultJson(0, "009904", "上传文件路径不能为空");
                 }
 
-                // When both values are present, this returns status 0 with an empty code and
-                // performs no check on the uploaded file.
-                return new ToResultJson(0, "");
+                // When both values are present, the service reads the uploaded sheet and answers
+                // the count of good rows and the errors of the bad ones.
+                return new BatchProcessService(_WorkContext).BatchOperationDataValidationByExcel(int.Parse(taskType), ossPath, System.IO.Path.GetFileName(ossPath));
             }
             catch (Exception ex)
             {
