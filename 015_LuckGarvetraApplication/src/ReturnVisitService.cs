@@ -391,7 +391,7 @@ namespace Luck.Garvetra.Application
 
             if (!string.IsNullOrWhiteSpace(inputDto.Key))
             {
-                strCnd.Append(" AND a.Name LIKE CONCAT('%',@Key,'%')");
+                strCnd.Append(" AND b.Name LIKE CONCAT('%',@Key,'%')");
             }
 
             if (inputDto.Classify > 0)

@@ -1239,9 +1239,9 @@ ORDER BY tb.SaleMoney desc,tb.ShopName asc;", _WorkContext.CompID, where, scopSq
             {
                 where = where + " and i.OilsID = '" + EscapeSql(inputDto.OilsGoodID) + "'";
             }
-            var sql = string.Format("SELECT SQL_CALC_FOUND_ROWS i.GoodsName as OilsName,CAST(sum(d.Number) AS DECIMAL(18, 4)) as Number,CAST(sum(o.TotalMoney) AS DECIMAL(18, 4)) as TotalMoney," +
-                                    "CAST(sum(o.DiscountMoney-o.ActivityAmount-o.CouponAmount-o.ZeroAmount-o.SingleAmount) AS DECIMAL(18, 4)) as" +
-                                    "\r\nPayMoney,CAST(sum(o.DiscountMoney-o.ActivityAmount-o.CouponAmount-o.ZeroAmount-o.SingleAmount)/sum(d.Number) AS DECIMAL(18, 2)) as PriceAvg" +
+            var sql = string.Format("SELECT SQL_CALC_FOUND_ROWS i.GoodsName as OilsName,CAST(sum(d.Number) AS DECIMAL(18, 4)) as Number,CAST(sum(d.TotalMoney) AS DECIMAL(18, 4)) as TotalMoney," +
+                                    "CAST(sum(d.TotalMoney-d.CouponAmount-d.DiscountAmount) AS DECIMAL(18, 4)) as" +
+                                    "\r\nPayMoney,CAST(sum(d.TotalMoney-d.CouponAmount-d.DiscountAmount)/sum(d.Number) AS DECIMAL(18, 2)) as PriceAvg" +
                                     ",s.ShopName FROM tbl_order_detail d LEFT JOIN tbl_order_oils_detail i ON d.IndustryObjectID=i.Id and d.CompID=i.CompID " +
                                     "\r\nLEFT JOIN tbl_order_log o ON d.OrderID=o.id and d.CompID=o.CompID LEFT JOIN tbl_shop s ON s.Id=o.ShopID and s.CompID=o.CompID WHERE 1=1 AND o.IsResting=1 " +
                                     "AND o.Status NOT IN(0,5,7) AND o.RevokeState=0  AND o.OrderType=10  AND o.CompID = {0} \r\n " +
@@ -1274,9 +1274,9 @@ ORDER BY tb.SaleMoney desc,tb.ShopName asc;", _WorkContext.CompID, where, scopSq
                 where = where + " and i.OilsID = '" + EscapeSql(dto.OilsGoodID) + "'";
             }
             var sql = string.Format(
-                "SELECT i.GoodsName as OilsName,CAST(sum(d.Number) AS DECIMAL(18, 4)) as Number,CAST(sum(o.TotalMoney) AS DECIMAL(18, 4)) as TotalMoney," +
-                "CAST(sum(o.DiscountMoney-o.ActivityAmount-o.CouponAmount-o.ZeroAmount-o.SingleAmount) AS DECIMAL(18, 4)) as" +
-                "\r\nPayMoney,CAST(sum(o.DiscountMoney-o.ActivityAmount-o.CouponAmount-o.ZeroAmount-o.SingleAmount)/sum(d.Number) AS DECIMAL(18, 2)) as PriceAvg"
+                "SELECT i.GoodsName as OilsName,CAST(sum(d.Number) AS DECIMAL(18, 4)) as Number,CAST(sum(d.TotalMoney) AS DECIMAL(18, 4)) as TotalMoney," +
+                "CAST(sum(d.TotalMoney-d.CouponAmount-d.DiscountAmount) AS DECIMAL(18, 4)) as" +
+                "\r\nPayMoney,CAST(sum(d.TotalMoney-d.CouponAmount-d.DiscountAmount)/sum(d.Number) AS DECIMAL(18, 2)) as PriceAvg"
                 + ",s.ShopName FROM tbl_order_detail d LEFT JOIN tbl_order_oils_detail i ON d.IndustryObjectID=i.Id and d.CompID=i.CompID " +
                 "\r\nLEFT JOIN tbl_order_log o ON d.OrderID=o.id and d.CompID=o.CompID LEFT JOIN tbl_shop s ON s.Id=o.ShopID and s.CompID=o.CompID WHERE 1=1 AND o.IsResting=1 " +
                 "AND o.Status NOT IN(0,5,7) AND o.RevokeState=0  AND o.OrderType=10  AND o.CompID = {0} \r\n " +

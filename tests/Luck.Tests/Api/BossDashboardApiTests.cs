@@ -14,7 +14,8 @@ namespace Luck.Tests.Api
     /// Job 22, dashboards: the boss assistant's goods page (GetShopIDList) ranks the goods sold in
     /// the last 7 days by quantity, a page at a time, with a total row when asked, beside the
     /// shop's statements of today, the week and the month; an order outside the period, a
-    /// revoked one and a gift stay out.
+    /// revoked one and a gift stay out; the gross profit of the shop asked (GetGrossProfitSummaryDataPage)
+    /// is that shop's row with the takings of those goods.
     /// </summary>
     public class BossDashboardApiTests
     {
@@ -24,7 +25,7 @@ namespace Luck.Tests.Api
         private static void Clear(MySqlConnection conn)
         {
             conn.Execute(@"DELETE FROM tbl_order_log WHERE CompID=@CompId; DELETE FROM tbl_order_detail WHERE CompID=@CompId; DELETE FROM tbl_goods WHERE CompID=@CompId;
-                DELETE FROM sys_payment_config WHERE CompID=@CompId; DELETE FROM sys_consume_config WHERE CompID=@CompId; DELETE FROM sys_member_config WHERE CompID=@CompId; DELETE FROM tbl_member_card WHERE CompID=@CompId", new { CompId });
+                DELETE FROM sys_payment_config WHERE CompID=@CompId; DELETE FROM sys_consume_config WHERE CompID=@CompId; DELETE FROM sys_member_config WHERE CompID=@CompId; DELETE FROM tbl_member_card WHERE CompID=@CompId; DELETE FROM tbl_shop WHERE CompID=@CompId", new { CompId });
             LuckCache.CacheInstance.Remove("api" + CompId + ":SysArguments");
         }
 
@@ -39,7 +40,8 @@ namespace Luck.Tests.Api
                 // the company's settings, payment types and walk-in card, as its initialisation writes them
                 conn.Execute(@"INSERT INTO tbl_member_card (Id, CardID, CardName, CompID) VALUES ('api422-walkin', '0000', '散客', @CompId);
                     INSERT INTO sys_consume_config (Id, CompID, MoneyPrecision) VALUES ('api422', @CompId, 2); INSERT INTO sys_member_config (Id, CompID) VALUES ('api422', @CompId);
-                    INSERT INTO sys_payment_config (Id, CompID, PaymentConfig) VALUES ('api422', @CompId, '[{""code"":""001"",""name"":""现金"",""sort"":1}]')", new { CompId });
+                    INSERT INTO sys_payment_config (Id, CompID, PaymentConfig) VALUES ('api422', @CompId, '[{""code"":""001"",""name"":""现金"",""sort"":1}]');
+                    INSERT INTO tbl_shop (Id, ShopName, CompID) VALUES (@ShopId, 'Shop422', @CompId)", new { CompId, ShopId });
                 conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, NameCode, GoodsType, IsGift, CompID) VALUES ('g422a', 'A1', 'Tea', 'tea', 1, 0, @CompId), ('g422b', 'B1', 'Cake', 'cake', 1, 0, @CompId), ('g422c', 'C1', 'Gift', 'gift', 1, 1, @CompId)", new { CompId });
                 conn.Execute(@"INSERT INTO tbl_order_log (Id, BillCode, OrderType, TotalMoney, DiscountMoney, IsResting, Status, RevokeState, ShopID, CreateTime, CompID) VALUES
                     ('o422-1', 'XF1', 2, 30, 30, 1, 4, 0, @ShopId, @now, @CompId), ('o422-2', 'XF2', 2, 9, 9, 1, 4, 0, @ShopId, @old, @CompId), ('o422-3', 'XF3', 2, 9, 9, 1, 4, 1, @ShopId, @now, @CompId)", new { CompId, ShopId, now, old });
@@ -60,6 +62,9 @@ namespace Luck.Tests.Api
                 Assert.Equal("合计", (string)list[2]["GoodsCode"]);
                 Assert.Equal(3m, (decimal)list[2]["SalesNum"]);
                 Assert.Equal(26m, (decimal)list[2]["ConsumeAmount"]);
+
+                var profit = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { shopId = ShopId }, context).GetGrossProfitSummaryDataPage(null).data);
+                Assert.Equal("26", (string)Assert.Single(profit["data"]["list"])["sumDiscountPrice"]);
             }
             finally
             {

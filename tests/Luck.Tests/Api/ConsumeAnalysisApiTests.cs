@@ -9,7 +9,8 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Job 22, dashboards (GIC.35): GetCustomerConsumeAnalysisData splits the settled sales of the
     /// day asked (the whole day, to 23:59:59) between members and walk-ins, with their averages;
-    /// revoked, unsettled and later sales stay out. GetMemberStatisticsByShopByDate
+    /// revoked, unsettled and later sales stay out; GetMemberAnalysisData of the orders' shop counts
+    /// the members' ones. GetMemberStatisticsByShopByDate
     /// without a shop gets 990003.
     /// </summary>
     public class ConsumeAnalysisApiTests
@@ -45,6 +46,9 @@ namespace Luck.Tests.Api
                 Assert.Equal(30m, (decimal)data["ConsumeTotalAmount"]);
                 Assert.Equal(1, (int)data["ConsumeCount"]);
                 Assert.Equal(30m, (decimal)data["ConsumeAvgAmount"]);
+                var members = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { ShopID = "api-shop-22", sTime = "2024-01-06", eTime = "2024-01-06 23:59:59" }, context).GetMemberAnalysisData(null).data)["data"]["data"];
+                Assert.Equal(2, (int)members["totalCount"]);
+                Assert.Equal(160m, (decimal)members["totalMoney"]);
 
                 Assert.Equal("990003", ApiCall.With(new GeneralInterfaceController(), new { }, context).GetMemberStatisticsByShopByDate(null).code);
             }

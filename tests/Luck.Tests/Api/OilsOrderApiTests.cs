@@ -1,3 +1,4 @@
+using System.Linq;
 using Dapper;
 using Luck.Garvetra.API.Controllers;
 using MySql.Data.MySqlClient;
@@ -10,6 +11,7 @@ namespace Luck.Tests.Api
     /// Job 17, the oil station: a member's latest oil order (FindOilsConsumeOrderInfoByMember) gives
     /// its oil, class, gun, litres and what it took off; the member's oil orders page
     /// (GetOilsConsumeOrderInfoPageByMember) leaves revoked ones out; no member id gets 990001.
+    /// The oil sales report (GetOilsDataAnalysisPage) gives each oil the money of its own lines.
     /// </summary>
     public class OilsOrderApiTests
     {
@@ -44,6 +46,32 @@ namespace Luck.Tests.Api
                 Assert.Equal(2, (int)page["total"]);
                 Assert.Equal("OIL2", (string)page["rows"][0]["BillCode"]);
                 Assert.Equal("990001", ApiCall.With(new GeneralInterfaceController(), new { }, context).FindOilsConsumeOrderInfoByMember(null).code);
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+
+        [Fact]
+        public void A_fill_of_two_oils_counts_each_oils_own_line_in_the_oil_sales_report()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-17");
+            CountCardDeductApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    conn.Execute(@"INSERT INTO tbl_order_log (Id, CreateTime, BillCode, OrderType, TotalMoney, DiscountMoney, ShopID, IsResting, Status, RevokeState, CompID) VALUES
+                        ('oil-two', 20260105080000, 'OIL5', 10, 300, 300, 'api-shop-17', 1, 4, 0, @CompId)", new { CompId });
+                    conn.Execute(@"INSERT INTO tbl_order_oils_detail (Id, OrderID, OilsID, GoodsName, CompID) VALUES ('oil-two-92', 'oil-two', '92', '92#', @CompId), ('oil-two-0', 'oil-two', '0', '0#柴油', @CompId)", new { CompId });
+                    conn.Execute(@"INSERT INTO tbl_order_detail (Id, CreateTime, OrderID, IndustryObjectID, Number, TotalMoney, CompID) VALUES
+                        ('oil-two-d1', 20260105080000, 'oil-two', 'oil-two-92', 10, 100, @CompId), ('oil-two-d2', 20260105080000, 'oil-two', 'oil-two-0', 20, 200, @CompId)", new { CompId });
+                }
+                var page = JObject.FromObject(ApiCall.With(new StatisticalReportController(), new { sTime = "2026-01-05", eTime = "2026-01-05 23:59:59" }, context).GetOilsDataAnalysisPage(null).data);
+                var rows = page["rows"].ToDictionary(p => (string)p["OilsName"]);
+                Assert.Equal(100m, (decimal)rows["92#"]["TotalMoney"]);
+                Assert.Equal(200m, (decimal)rows["0#柴油"]["PayMoney"]);
             }
             finally
             {

@@ -58,7 +58,7 @@ namespace Luck.Tests.Api
                 Assert.Equal(1, (int)page["count"]);
                 Assert.Equal("首次回访", (string)page["result"][0]["Content"]);
                 string visitId = (string)page["result"][0]["ReturnVisitId"];
-                var qy = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = 1, Rows = 10 }, context).GetQyReturnVisitList(null).data);
+                var qy = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = 1, Rows = 10, Key = "李四" }, context).GetQyReturnVisitList(null).data);
                 Assert.Equal(1, (int)qy["total"]);
 
                 var past = ApiCall.With(new GeneralInterfaceController(), new { Name = "李四", Classify = 1, TimeDate = "2020-01-01 00:00:00", NextTimeDate = next }, context).AddReturnVisit(null);

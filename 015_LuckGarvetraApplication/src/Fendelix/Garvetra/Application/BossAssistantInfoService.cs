@@ -173,7 +173,7 @@ UNION all select OrderCode,OrderID,GoodsID,CompID,GoodsType,GoodsCode,GoodsName,
             string stringwhereshop = string.Empty;
             if (!String.IsNullOrEmpty(dto.ShopId))
             {
-                stringwhereshop = " and l.ShopID = '" + EscapeSql(dto.ShopId) + "'";
+                stringwhereshop = " and l.Id = '" + EscapeSql(dto.ShopId) + "'";
             }
             string stringwhere = string.Empty;
             if (dto.StartTime != DateTime.MinValue)
@@ -701,11 +701,11 @@ WHERE
             string stringwhere = "";
             if (!string.IsNullOrEmpty(dto.ShopID))
             {
-                stringwhere = string.Format("and ShopID='{0}' ", EscapeSql(dto.ShopID));
+                stringwhere = string.Format("and l.ShopID='{0}' ", EscapeSql(dto.ShopID));
             }
             // Unlike the other methods, there is no MinValue check here, so both time bounds
             // always apply.
-            string cardsql = string.Format(@"select  IFNULL(SUM(TotalMoney),0) as CardMoney  from tbl_topup_log where CompID={0} and RevokeState=0 and  CreateTime>={1} and CreateTime<={2} {3}", _WorkContext.CompID, dto.StartTime.ToLongValue(), dto.EndTime.ToLongValue(), stringwhere);
+            string cardsql = string.Format(@"select  IFNULL(SUM(TotalMoney),0) as CardMoney  from tbl_topup_log l where CompID={0} and RevokeState=0 and  CreateTime>={1} and CreateTime<={2} {3}", _WorkContext.CompID, dto.StartTime.ToLongValue(), dto.EndTime.ToLongValue(), stringwhere);
             decimal data1 = _GarvetraDapperHelper.Instance.Single<decimal>(cardsql);
             #region 当前门店会员具体信息
             MemCardService _MemCardService = new MemCardService(workContext);
