@@ -1,9 +1,9 @@
 namespace Luck.Garvetra.Application
 {
-    /// <summary>State of a member card (tbl_member_card): 0 normal, 1 locked, 2 reported lost (the twin MemberStateEnum).</summary>
+    /// <summary>State of a member card (tbl_member_card): 0 normal, 1 reported lost, 2 cancelled, 3 disabled (the MemCard entity's).</summary>
     public enum MemberCardStatusEnum
     {
         Normal = 0,
-        Lost = 2
+        Lost = 1
     }
 }

@@ -12,7 +12,8 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Job 5, members: CheckMemberPwd (GIC.7) lets any password through while the company's
     /// security password is off, and once it is on refuses a wrong one (300045) and passes the
-    /// member's own; an unknown member gets 300001.
+    /// member's own; an unknown member gets 300001 and a card locked by MemLockSet (State 1,
+    /// reported lost) 300031.
     /// </summary>
     public class MemberPasswordApiTests
     {
@@ -53,6 +54,8 @@ namespace Luck.Tests.Api
                 Assert.Equal("300045", Check(context, "api5p-mem", "111111"));
                 Assert.Equal("000000", Check(context, "api5p-mem", "888888"));
                 Assert.Equal("300001", Check(context, "api5p-nobody", "888888"));
+                Assert.Equal("000000", ApiCall.With(new GeneralInterfaceController(), new { Id = "api5p-mem", State = "1" }, context).MemLockSet(null).code);
+                Assert.Equal("300031", Check(context, "api5p-mem", "888888"));
             }
             finally
             {
