@@ -405,6 +405,7 @@ namespace Luck.Garvetra.Application
             string msg = string.Format("油品改价规则删除{0}", (result.status == 1 ? "成功" : "失败"));
             CreateLog<OilsPriceChangeRules>(oldmodel, model, ActionsType.DELETE, I18n.T("油品改价管理", "zh_CN"), msg, (byte)result.status);
 
+            RemoveCacheList();
             return result;
         }
         #endregion

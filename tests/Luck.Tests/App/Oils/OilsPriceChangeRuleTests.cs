@@ -12,7 +12,8 @@ namespace Luck.Tests.App.Oils
     /// The oil price-change rules of a shop's oil (OilsPriceChangeRulesService as the oil price
     /// rule save calls it, on luck_test): limited-time prices of one oil may not share a time of
     /// day, a weekday or a scheduled change time; another oil keeps its own rules, and an oil the
-    /// shop does not sell gets none (290005).
+    /// shop does not sell gets none (290005). A deleted rule is gone (a second delete: 009905) and
+    /// its time is free again.
     /// </summary>
     public class OilsPriceChangeRuleTests
     {
@@ -64,6 +65,30 @@ namespace Luck.Tests.App.Oils
                     var rules = conn.Query<string>("SELECT CONCAT(OilGoodID, ':', RulesType, ':', TimeType) FROM tbl_oils_pricechange_rules WHERE CompID = @CompId ORDER BY 1", new { CompId }).ToArray();
                     Assert.Equal(new[] { "oil-92:1:1", "oil-92:1:1", "oil-92:1:2", "oil-92:2:0", "oil-95:1:1" }, rules);
                 }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void A_deleted_rule_is_gone_and_its_time_free_again()
+        {
+            Clear();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                conn.Execute("INSERT INTO tbl_oils_goods (Id, ShopID, OilGoodID, UnitPrice, State, CompID) VALUES ('at-op-g92', @ShopId, 'oil-92', 7, 1, @CompId)", new { ShopId, CompId });
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                Assert.Equal(1, new OilsPriceChangeRulesService(context).CreateOilsPriceChangeRulesInfo(Rule("oil-92", 2, 0, at: 20300101080000)).status);
+                long id;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    id = conn.ExecuteScalar<long>("SELECT Id FROM tbl_oils_pricechange_rules WHERE CompID = @CompId", new { CompId });
+                Assert.Equal(1, new OilsPriceChangeRulesService(context).DeleteOilsPriceChangeRulesInfo(id).status);
+                Assert.Equal("009905", new OilsPriceChangeRulesService(context).DeleteOilsPriceChangeRulesInfo(id).code);
+                Assert.Null(new OilsPriceChangeRulesService(context).FindOilsPriceChangeRulesInfo(id).Id);
+                Assert.Equal(1, new OilsPriceChangeRulesService(context).CreateOilsPriceChangeRulesInfo(Rule("oil-92", 2, 0, at: 20300101080000)).status);
             }
             finally
             {
