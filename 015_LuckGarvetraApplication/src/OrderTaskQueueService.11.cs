@@ -137,6 +137,7 @@ namespace Luck.Garvetra.Application
 
 
             //计算员工业绩
+            DeleteBillCommissions(orderInfo.BillCode);
             GoodsConsumeCalculateStaffCommission(orderInfo, null, orderstaff, orderPayments, memModel);
             _UnitOfWork.Commit();
 

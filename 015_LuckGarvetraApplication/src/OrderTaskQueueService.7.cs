@@ -27,18 +27,10 @@ namespace Luck.Garvetra.Application
         public bool SetGoodsConsumeCalculateStaffCommission(OrderLog model, List<OrderStaffCommissionDto> inputStaffs, List<ConsumeOrderDetailInputDto> inputDetails, List<OrderPaymentDto> payments, MemCard member)
         {
             //当前门店当前会员的所有提成记录清空
-            var currentCommissions = new StaffCommissionLogService(this._WorkContext).GetCommissionReportList(model.BillCode);
             // Old commission records for this bill are only marked for deletion here. They and the
             // new records are saved together by the single commit at the end, so recalculating a
             // bill replaces its records rather than adding to them.
-            if (currentCommissions != null && currentCommissions.Any())
-            {
-                foreach (var item in currentCommissions)
-                {
-                    if (item == null) continue;
-                    _StaffCommissionLogRepository.Delete(item);
-                }
-            }
+            DeleteBillCommissions(model.BillCode);
             //提成计划
             var planList = new StaffCommissionPlanService(_WorkContext).GetGoodsConsumePlanByCompID();
             var _StaffInfoService = new StaffInfoService(_WorkContext);
@@ -515,6 +507,23 @@ namespace Luck.Garvetra.Application
             // Deletions and creations are saved together, and the result of this single commit is
             // what the method returns.
             return _UnitOfWork.Commit();
+        }
+
+        /// <summary>
+        /// 单据的所有提成记录清空（只标记删除，由调用方提交）
+        /// </summary>
+        /// <param name="billCode">单号</param>
+        private void DeleteBillCommissions(string billCode)
+        {
+            var currentCommissions = new StaffCommissionLogService(this._WorkContext).GetCommissionReportList(billCode);
+            if (currentCommissions != null && currentCommissions.Any())
+            {
+                foreach (var item in currentCommissions)
+                {
+                    if (item == null) continue;
+                    _StaffCommissionLogRepository.Delete(item);
+                }
+            }
         }
     }
 }

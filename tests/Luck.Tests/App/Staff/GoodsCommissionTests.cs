@@ -12,7 +12,7 @@ namespace Luck.Tests.App.Staff
     /// (OrderTaskQueueService.GoodsConsumeCalculateStaff as the GoodsConsumeCalculateStaff action
     /// calls it, on luck_test): the staff member named on a line earns by the goods' plan, the
     /// "money" rate on the share paid from the stored value and the "other" rate on the share paid
-    /// otherwise.
+    /// otherwise; working it out a second time replaces the bill's entries.
     /// </summary>
     public class GoodsCommissionTests
     {
@@ -46,6 +46,7 @@ namespace Luck.Tests.App.Staff
             }
             try
             {
+                new OrderTaskQueueService(AppCompany.Context(CompId, ShopId)).GoodsConsumeCalculateStaff("at-gs-o");
                 new OrderTaskQueueService(AppCompany.Context(CompId, ShopId)).GoodsConsumeCalculateStaff("at-gs-o");
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
