@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Dapper;
+using Luck.Garvetra.API.Controllers;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.DTO;
 using Luck.Tests.Api;
@@ -10,8 +11,8 @@ namespace Luck.Tests.Checkout
 {
     /// <summary>
     /// The rules under the checkout's saves (OrderLogService on luck_test): a resting order settled
-    /// later, the Android cashier's supplement of a bill paid online, and the quick count deduction's
-    /// member and password checks.
+    /// later, the Android cashier's supplement of a bill paid online, the quick count deduction's
+    /// member and password checks, and the coupons an activity gives a member at checkout.
     /// </summary>
     public class CheckoutRuleTests
     {
@@ -102,6 +103,45 @@ namespace Luck.Tests.Checkout
             finally
             {
                 CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+
+        [Fact]
+        public void The_coupons_an_activity_gives_at_checkout_are_saved_for_the_member()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "ck-shop");
+            CountCardDeductApiTests.Clean(CompId);
+            Luck.Tests.App.AppCompany.Clear(CompId, "tbl_conpon", "tbl_conpon_send_log", "tbl_activity", "tbl_activity_log");
+            try
+            {
+                var coupon = new { Title = "满50减10", Category = 1, Quota = 100, UseType = 1, WithUseAmount = 50m, DiscountWay = 1, DiscountValue = 10m, ValidType = 1, ReceiveMode = 1, LimitGoodsWay = 1 };
+                Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), coupon, context).SaveConponData(null).status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Seed(conn);
+                    var give = "[{\"Id\":\"" + conn.ExecuteScalar<string>("SELECT Id FROM tbl_conpon WHERE CompID = @CompId", new { CompId }) + "\",\"Qty\":2}]";
+                    conn.Execute("INSERT INTO tbl_activity (Id, ActName, ActType, LimitUsedAmount, IsGiveConpon, GiveConpon, ValidType, LimitShopWay, LimitLevelWay, IsEnable, IsDelete, CompID) VALUES ('ck-act', '满50送券', 1, 50, 1, @give, 1, 1, 1, 1, 0, @CompId)", new { give, CompId });
+                }
+                var holds = new List<string>();
+                var paid = new OrderLogService(context).SaveGoodsConsumeOrder(new GoodsConsumeBillDto
+                {
+                    Order = new ConsumeOrderInputDto { MemID = "ck-mem", TotalMoney = 50, DiscountMoney = 50 },
+                    Details = Line(),
+                    Activities = new List<OrderUseActivityDto> { new OrderUseActivityDto { ActId = "ck-act" } },
+                    Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "001", PayAmount = 50 } },
+                    APIVersionNumber = 1
+                }, ref holds);
+                Assert.True(paid.status == 1, paid.code + " " + paid.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(new[] { 10m, 10m }, conn.Query<decimal>("SELECT Quota FROM tbl_conpon_send_log WHERE CompID = @CompId AND MemID = 'ck-mem' AND State = 0", new { CompId }));
+                    Assert.Equal(2, conn.ExecuteScalar<int>("SELECT SendCount FROM tbl_conpon WHERE CompID = @CompId", new { CompId }));
+                }
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+                Luck.Tests.App.AppCompany.Clear(CompId, "tbl_conpon", "tbl_conpon_send_log", "tbl_activity", "tbl_activity_log");
             }
         }
 

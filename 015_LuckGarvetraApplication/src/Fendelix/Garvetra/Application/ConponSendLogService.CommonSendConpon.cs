@@ -284,6 +284,7 @@ namespace Luck.Garvetra.Application
             // on the success path.
             conponInfo.SendCount += total1;
             _ConponInfoRepository.Update(conponInfo);
+            _UnitOfWork.Commit();
         }
     }
 }
