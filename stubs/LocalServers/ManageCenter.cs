@@ -3,14 +3,12 @@
 // company. It does what the project's own code around registration does, with the project's own
 // classes, under the API's Web.config: CompService.OpenCompInfo writes the company into
 // tbl_complist (trial state 1, the fourteen days that method gives, the default business database
-// server of sys_comp_default_config), then ChainInitService, the chain-store initialisation that
-// otherwise nothing starts, copies the version's template data into the company's business
-// database. Each registration is kept under DIR/managecenter/.
+// server of sys_comp_default_config) and leaves it waiting (CompStatus 0) for the API's
+// ChainInitWorker, which initialises its business data. Each registration is kept under
+// DIR/managecenter/.
 using System;
-using System.Linq;
 using Luck.SqlSugarOrm.Core;
 using Luck.Garvetra.Core;
-using Luck.Garvetra.WindowsService;
 using Luck.Server.Application;
 using Luck.Server.DTO;
 using Newtonsoft.Json.Linq;
@@ -104,25 +102,6 @@ namespace LocalServers
                     return Answer(req, 0, "009902", "企业账户新增失败：" + ex.Message);
                 }
                 if (opened.status != 1) return Answer(req, 0, opened.code, opened.msg);
-
-                // The chain-store initialisation, as its service runs it for a company waiting (CompStatus 0).
-                ConfigureManager.Init();
-                var init = new ChainInitService();
-                var comp = init.GetChainInitList().FirstOrDefault(c => c.CompCode == mobile);
-                if (comp == null) return Answer(req, 0, "009902", "企业账户已新增，但没有找到它的业务数据库");
-                ToResultJson result;
-                try
-                {
-                    result = init.InitChainBasicDataForTrial(comp, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig, ConfigureManager.PaymentConfig,
-                        ConfigureManager.SystemFields, init.ReadGoodsFlavorJson(), init.GetSMSNumber(comp));
-                }
-                catch (Exception ex)
-                {
-                    // The service marks the company's initialisation as failed (99) before it throws.
-                    Console.Error.WriteLine(DateTime.Now.ToString("s") + " chain initialisation of " + mobile + ": " + ex);
-                    return Answer(req, 0, "009902", "企业账户初始化失败：" + ex.Message);
-                }
-                if (result.status != 1) return Answer(req, 0, result.code, "企业账户初始化失败：" + result.msg);
                 return Answer(req, 1, "000000", "企业账户新增成功", opened.data);
             }
         }

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Dapper;
 using Luck.Common.Utility;
 using Luck.Garvetra.Core;
+using Luck.Garvetra.WindowsService;
 using Luck.Server.Application;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
@@ -18,8 +19,8 @@ namespace Luck.Tests.Stubs
     /// <summary>
     /// Registration as the API's RegCompSendCode and RegCompInfo (GIC.4) run it: the code texted
     /// through DbServerService (023's queue, the SMS gateway stand-in), then the management-center
-    /// stand-in, which opens the company (CompService.OpenCompInfo) and initialises its business
-    /// data from the template company (ChainInitService.InitChainBasicDataForTrial).
+    /// stand-in, which opens the company (CompService.OpenCompInfo); the API's ChainInitWorker
+    /// then initialises its business data.
     /// </summary>
     public class RegistrationTests
     {
@@ -50,6 +51,10 @@ namespace Luck.Tests.Stubs
                 Assert.Equal(LuckCache.CacheInstance.Get<ValidationCodeModel>("validationcode:" + mobile).Code, texted);
 
                 Assert.Equal(1, Register(mobile).status);
+                // the stand-in only opens the company; ChainInitWorker's pass initialises it
+                Assert.Equal(0, new CompService().RefreshCompInfoByCode(mobile).CompStatus);
+                ConfigureManager.Init();
+                ChainInitWorker.RunOnce();
                 var comp = new CompService().RefreshCompInfoByCode(mobile);
                 Assert.Equal("注册测试店", comp.CompName);
                 Assert.Equal(1, comp.State);
@@ -59,7 +64,7 @@ namespace Luck.Tests.Stubs
                 {
                     Assert.Equal("注册测试店", business.ExecuteScalar<string>("SELECT ShopName FROM tbl_shop WHERE CompID=@ID AND Id=@Shop AND IsMasterShop=1", new { comp.ID, Shop = comp.ID.ToString() }));
                     Assert.Equal("admin", business.ExecuteScalar<string>("SELECT UserAccount FROM tbl_user WHERE CompID=@ID", new { comp.ID }));
-                    // from the template company: the walk-in member (under the company's own id) and the payment settings
+                    // as the template company has them: the walk-in member (under the company's own id) and the payment settings
                     Assert.Equal(comp.ID.ToString(), business.ExecuteScalar<string>("SELECT LevelID FROM tbl_member_card WHERE CompID=@ID AND CardID='0000'", new { comp.ID }));
                     var template = new CompService().GetCompInfoByCode("mrsjty");
                     Assert.Equal(business.ExecuteScalar<string>("SELECT PaymentConfig FROM sys_payment_config WHERE CompID=@ID", new { template.ID }),
