@@ -78,6 +78,25 @@ VALUES (1, 1, 1), (2, 1, 2), (3, 1, 3), (4, 1, 4), (5, 1, 5), (6, 1, 6), (7, 1, 
   (14, 1, 14), (15, 1, 15), (16, 1, 16), (17, 1, 17), (18, 1, 18), (19, 1, 19), (20, 1, 20), (21, 1, 21), (22, 1, 22), (23, 1, 23), (24, 1, 24), (25, 1, 25), (26, 1, 26),
   (27, 1, 27), (28, 1, 28), (29, 1, 29), (30, 1, 30), (31, 1, 31), (32, 1, 32), (33, 1, 33), (34, 1, 34), (35, 1, 35), (36, 1, 36), (37, 1, 37), (38, 1, 38), (39, 1, 39),
   (40, 1, 40), (41, 1, 41), (42, 1, 42), (43, 1, 43), (44, 1, 44), (45, 1, 45), (46, 1, 46), (47, 1, 47), (48, 1, 48), (49, 1, 49), (50, 1, 50), (51, 1, 51), (52, 1, 52);
+-- The trial version's cashier menu (SoftVersionService, SaveCashierMenu: the names the code gives an action
+-- or keeps, 订单, 交班 and 设置 always listed), each with the permission of its module, of the cashier
+-- client (H5) only: the menus are joined to their modules by permission.
+INSERT IGNORE INTO tbl_v8_module (Id, Title, Permissions, ParentId, IsModule, SystemType, ClientType, State, ModuleType, Sort)
+VALUES (53, 'h5.cashier.opencard', 'h5.cashier.opencard', 0, 1, 3, 1, 1, 0, 53),
+  (54, 'h5.cashier.recharge', 'h5.cashier.recharge', 0, 1, 3, 1, 1, 0, 54),
+  (55, 'h5.cashier.memswingcard', 'h5.cashier.memswingcard', 0, 1, 3, 1, 1, 0, 55),
+  (56, 'h5.cashier.order', 'h5.cashier.order', 0, 1, 3, 1, 1, 0, 56),
+  (57, 'h5.cashier.shift', 'h5.cashier.shift', 0, 1, 3, 1, 1, 0, 57),
+  (58, 'h5.cashier.setting', 'h5.cashier.setting', 0, 1, 3, 1, 1, 0, 58);
+INSERT IGNORE INTO tbl_v8_version_module (Id, VersionId, ModuleId)
+VALUES (53, 1, 53), (54, 1, 54), (55, 1, 55), (56, 1, 56), (57, 1, 57), (58, 1, 58);
+INSERT IGNORE INTO tbl_v8_version_cashier_menu (Id, MenuName, DefaultIcon, LightIcon, Permissions, MenuSort, VersionId, IsEnable)
+VALUES (1, '开卡', 'kaika.png', 'kaika-active.png', 'h5.cashier.opencard', 6, 1, 1),
+  (2, '充值', 'chongzhi.png', 'chongzhi-active.png', 'h5.cashier.recharge', 5, 1, 1),
+  (3, '刷卡积分', 'shuakajifen.png', 'left-active-24.png', 'h5.cashier.memswingcard', 4, 1, 1),
+  (4, '订单', 'dingdan.png', 'dingdan-active.png', 'h5.cashier.order', 3, 1, 1),
+  (5, '交班', 'jiaoban.png', 'jiaoban-active.png', 'h5.cashier.shift', 2, 1, 1),
+  (6, '设置', 'shezhi.png', 'shezhi-active.png', 'h5.cashier.setting', 1, 1, 1);
 -- The template company whose business data ChainInitService.InitChainBasicDataForTrial copies into a
 -- new company (the default template code mrsjty; its rows are in db/business_seed.sql). Initialised
 -- (CompStatus 1), and no service period (EndTime 0): it is read, never logged into.

@@ -12,9 +12,9 @@ namespace Luck.Tests.Api
     /// The shop settings of GIC.39. Job 3, operators: MasterManagement adds an operator up to the
     /// number the company may have (120107 past it), the same account twice gets 120108 and one
     /// without an account 120103. Job 4, settings: a shop's gift-account rule is saved, listed and
-    /// deleted (a rule without its shop gets 009904), and the cashier menu saved is read back. Job
-    /// 20, SMS: the operator's marketing-SMS prompt record is made on its first read and marks its
-    /// click.
+    /// deleted (a rule without its shop gets 009904), and the cashier menu is the trial version's
+    /// until the company saves its own, which is read back. Job 20, SMS: the operator's
+    /// marketing-SMS prompt record is made on its first read and marks its click.
     /// </summary>
     [Collection("RST702")]
     public class ShopSettingsApiTests
@@ -69,12 +69,16 @@ namespace Luck.Tests.Api
         public void The_cashier_menu_saved_is_read_back()
         {
             var context = Context();
+            context.VersionType = 1;
             using (var conn = new MySqlConnection(ApiCall.Business()))
                 conn.Execute("DELETE FROM tbl_cashier_menu WHERE CompID = @CompId", new { CompId = CompanyToolsApiTests.CompId });
-            var saved = ApiCall.With(new GeneralInterfaceController(), "[{\"MenuName\":\"刷卡积分\",\"MenuSort\":1}]", context).SaveCashierMenu(null);
+            new Luck.Server.Application.SoftVersionService().RemoveCacheLeftMenuList("1");
+            var version = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), "{}", context).GetCashierMenuSetting(null).data);
+            Assert.Equal(new[] { "开卡", "充值", "刷卡积分", "订单", "交班", "设置" }, version.Select(m => (string)m["MenuName"]));
+            var saved = ApiCall.With(new GeneralInterfaceController(), "[{\"MenuName\":\"开卡\",\"MenuSort\":2},{\"MenuName\":\"刷卡积分\",\"MenuSort\":1}]", context).SaveCashierMenu(null);
             Assert.True(saved.status == 1, saved.code + " " + saved.msg);
-            var menu = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), "{}", context).GetCashierMenuSetting(null).data).Single();
-            Assert.Equal("/app/other/swipecard.html", (string)menu["ActionUrl"]);
+            var menu = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), "{}", context).GetCashierMenuSetting(null).data);
+            Assert.Equal(new[] { "/app/other/opencard.html", "/app/other/swipecard.html" }, menu.Select(m => (string)m["ActionUrl"]));
             using (var conn = new MySqlConnection(ApiCall.Business()))
                 conn.Execute("DELETE FROM tbl_cashier_menu WHERE CompID = @CompId", new { CompId = CompanyToolsApiTests.CompId });
         }
