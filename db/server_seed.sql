@@ -97,6 +97,15 @@ VALUES (1, '开卡', 'kaika.png', 'kaika-active.png', 'h5.cashier.opencard', 6, 
   (4, '订单', 'dingdan.png', 'dingdan-active.png', 'h5.cashier.order', 3, 1, 1),
   (5, '交班', 'jiaoban.png', 'jiaoban-active.png', 'h5.cashier.shift', 2, 1, 1),
   (6, '设置', 'shezhi.png', 'shezhi-active.png', 'h5.cashier.setting', 1, 1, 1);
+-- The automatic staff commission (GetStaffAutomaticCommissionType, a WeChat top-up's commission), for each kind
+-- of client and granted to version 1 as the first modules.
+INSERT IGNORE INTO tbl_v8_module (Id, Title, Permissions, ParentId, IsModule, SystemType, ClientType, State, ModuleType, Sort)
+VALUES (59, 'staff.automaticcommission', 'staff.automaticcommission', 0, 1, 3, 0, 1, 0, 59),
+  (60, 'staff.automaticcommission', 'staff.automaticcommission', 0, 1, 3, 1, 1, 0, 60),
+  (61, 'staff.automaticcommission', 'staff.automaticcommission', 0, 1, 3, 2, 1, 0, 61),
+  (62, 'staff.automaticcommission', 'staff.automaticcommission', 0, 1, 3, 3, 1, 0, 62);
+INSERT IGNORE INTO tbl_v8_version_module (Id, VersionId, ModuleId)
+VALUES (59, 1, 59), (60, 1, 60), (61, 1, 61), (62, 1, 62);
 -- The template company whose business data ChainInitService.InitChainBasicDataForTrial copies into a
 -- new company (the default template code mrsjty; its rows are in db/business_seed.sql). Initialised
 -- (CompStatus 1), and no service period (EndTime 0): it is read, never logged into.

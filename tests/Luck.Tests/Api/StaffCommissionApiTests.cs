@@ -11,8 +11,8 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Job 21, staff commission (GIC.40): GetStaffAutomaticCommissionType lists the operator's
     /// staff of the shop whose automatic commission types hold the type asked, narrowed by the role
-    /// flags sent, and only for a company with the automatic commission module; an operator left
-    /// out gets 990038, a commission plan sync without shops 990003.
+    /// flags sent, and only for a company with the automatic commission module (the trial version
+    /// has it); an operator left out gets 990038, a commission plan sync without shops 990003.
     /// </summary>
     public class StaffCommissionApiTests
     {
@@ -28,8 +28,11 @@ namespace Luck.Tests.Api
         public void The_operators_staff_with_an_automatic_commission_type_are_listed()
         {
             var context = CountCardDeductApiTests.Company(CompId, "api-shop-21");
-            // the company's modules as the server caches them for its company code
-            LuckCache.CacheInstance.Add("CompModule:" + context.CompCode + ":All", "[\"staff.automaticcommission\"]", 60);
+            // the company's modules: the trial version's, as the server reads them
+            context.SystemType = 3;
+            context.VersionType = 1;
+            new Luck.Server.Application.SoftModuleService().FlushCache("3", "1");
+            LuckCache.CacheInstance.Remove("CompModule:" + context.CompCode + ":All");
             Clean();
             using (var conn = new MySqlConnection(ApiCall.Business()))
                 conn.Execute(@"INSERT INTO tbl_staff (Id, StaffName, ShopID, AscriptionUserID, AutomaticCommissionType, IsReg, IsPay, CompID) VALUES
