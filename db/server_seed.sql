@@ -115,6 +115,11 @@ VALUES (1, 'mrsjty', '通用模板', 3, 1, 1, 1, 1, 0, 0);
 INSERT IGNORE INTO SmsInfo (ID, SmsNumber, SmsPassword, State, Balance, Gallery_Event_10086, Gallery_Event_10010,
   Gallery_Event_10000, Gallery_AD_10086, Gallery_AD_10010, Gallery_AD_10000)
 VALUES (1, 'luck-vcode', 'luck-vcode', 3, 0, 'local', 'local', 'local', 'local', 'local', 'local');
+-- The SMS account, with its balance and sign, that a registration's success SMS is sent from (Web.config:
+-- SMSSendCodeAccount = number|password).
+INSERT IGNORE INTO SmsInfo (ID, SmsNumber, SmsPassword, State, Balance, UserSign, Gallery_Event_10086, Gallery_Event_10010,
+  Gallery_Event_10000, Gallery_AD_10086, Gallery_AD_10010, Gallery_AD_10000)
+VALUES (2, 'luck-notice', 'luck-notice', 3, 10000, '【云帆信息】', 'local', 'local', 'local', 'local', 'local', 'local');
 -- The WeChat open-platform configuration of the product's own application (agent tag luck, the tag
 -- registration gives by default), without store management: the password retrieval, the login
 -- information and the company's verification codes refuse a company whose application has none (009905).
