@@ -51,6 +51,8 @@ certs() {
 }
 
 start() {
+  # What the stand-ins ship to serve (stubs/LocalServers/data: the cashier update feed in the OSS bucket), unless there.
+  mkdir -p "$data" && cp -rn stubs/LocalServers/data/. "$data/"
   # Running already: from this checkout and this build, or from another checkout (its instance is
   # shared); a stale build of this checkout is restarted.
   if [ -f "$pidfile" ] && kill -0 "$(cat "$pidfile")" 2>/dev/null && ping; then
