@@ -18,7 +18,7 @@ namespace Luck.Garvetra.Application
         /// <summary>
         /// 餐厅商品消费: the table's resting order (Order.OrderID) settled as a goods consume; its
         /// restaurant orders are closed (8), its timed dishes end, and the table (RoomID) is free
-        /// once no other open order sits on it.
+        /// once no other open order sits on it (the room cache is dropped once saved).
         /// </summary>
         public ToResultJson SaveRestaurantGoodsConsume(RestaurantGoodsConsumeBillDto inputDto, ref List<string> countCardUseIds, int IsSupplement = 0)
         {
@@ -53,6 +53,7 @@ namespace Luck.Garvetra.Application
             var result = EndConsumeSave(s, inputDto.APIVersionNumber, "HYCPXFTZ");
             if (result.status == 1)
             {
+                new RoomInfoService(_WorkContext).RemoveCacheList();
                 UploadConsumeReceipt(s.Order, inputDto.IotReceiptSend, inputDto.IotAlipayUID, inputDto.IotDeviceID, inputDto.IotFtoken, s.Payments);
             }
             return result;
@@ -212,7 +213,7 @@ namespace Luck.Garvetra.Application
         }
 
         /// <summary>
-        /// The table of a settled order is free again (1) unless another open table order of the
+        /// The table of a settled order is free again (0) unless another open table order of the
         /// shop still sits on it.
         /// </summary>
         private void FreeRestaurantRoom(OrderLog model)
@@ -226,7 +227,7 @@ namespace Luck.Garvetra.Application
             if (room != null && !_OrderLogRepository.GetAll().Any(p => p.CompID == _WorkContext.CompID && p.ShopID == model.ShopID && p.RoomID == roomId
                 && p.Id != model.Id && p.IsResting != 1 && p.RevokeState == 0))
             {
-                room.RoomStatus = 1;
+                room.RoomStatus = (int)RoomStatus.空闲;
                 room.ModifyTime = DateTime.Now.ToLongValue();
                 room.ModifyUid = _WorkContext.UID;
                 _RoomInfoRepository.Update(room);

@@ -13,9 +13,9 @@ namespace Luck.Garvetra.Application
         /// 订单退菜: a quantity of one dish of a table's order is given up before the bill is
         /// settled. The dish keeps the quantity given up in RefundedQty; its restaurant order's
         /// total and count go down by it; the line of the sales order the dish stands on shrinks by
-        /// it (and goes when nothing is left of it). A timed dish is given up whole: its timing
-        /// line goes. A settled order (IsResting 1) and a cancelled or rejected order are refused,
-        /// as is more than the dish still holds.
+        /// it (and goes when nothing is left of it), and so do the sales order's totals. A timed
+        /// dish is given up whole: its timing line goes. A settled order (IsResting 1) and a
+        /// cancelled or rejected order are refused, as is more than the dish still holds.
         /// </summary>
         public ToResultJson OperateRestaurantOrderRefundGoods(string orderDetailId, int refundQty)
         {
@@ -79,6 +79,10 @@ namespace Luck.Garvetra.Application
                         line.TotalMoney = line.Number * line.DiscountPrice;
                         _OrderDetailRepository.Update(line);
                     }
+                    xorder.TotalMoney -= qty * line.DiscountPrice;
+                    xorder.DiscountMoney -= qty * line.DiscountPrice;
+                    xorder.TotalNum -= qty;
+                    _OrderLogRepository.Update(xorder);
                 }
             }
             var result = _UnitOfWork.Commit() ? new ToResultJson(1, "000000", "退菜操作成功") : new ToResultJson(0, "009902", "退菜操作失败");

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using Dapper;
 using Luck.Garvetra.API.Controllers;
 using Luck.Garvetra.DTO;
+using Luck.Server.Application;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -12,15 +14,21 @@ namespace Luck.Tests.Api
     /// Job 15, restaurant: a table's order taken at the cashier (SaveRestaurantRestingOrder) sends
     /// its dishes to the kitchen as a round; the round is read with its dishes
     /// (GetRestaurantOrderDetail); a dish given up (OperateRestaurantOrderRefundGoods) leaves the
-    /// round and the table's bill, more than the dish holds is refused (009904); dishes added later
-    /// come as a second round under the first, the table's order keeping its table. Once the
-    /// table's bill is settled at the cashier (RestaurantGoodsConsume) its rounds are closed and no
-    /// dish is given up any more (990301).
+    /// round and the table's bill (its line and totals), more than the dish holds is refused
+    /// (009904); dishes added later come as a second round under the first, the table's order
+    /// keeping its table. Once the table's bill is settled at the cashier (RestaurantGoodsConsume)
+    /// its rounds are closed, no dish is given up any more (990301) and the table is free (0).
     /// </summary>
     public class RestaurantOrderApiTests
     {
         private const int CompId = 981715;
         private const string ShopId = "api-shop-15";
+
+        /// <summary>The table's status as the room list (PCGetRoomInfoList) reads it.</summary>
+        private static int TableStatus(ChainWorkContext context)
+        {
+            return (int)JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), new { RoomName = "T1" }, context).PCGetRoomInfoList(null).data).Single()["RoomStatus"];
+        }
 
         [Fact]
         public void A_tables_dishes_go_to_the_kitchen_in_rounds_and_a_dish_given_up_leaves_the_bill()
@@ -61,6 +69,8 @@ namespace Luck.Tests.Api
                 {
                     Assert.Equal(1m, conn.ExecuteScalar<decimal>("SELECT RefundedQty FROM tbl_restaurant_order_detail WHERE Id = @dishId", new { dishId }));
                     Assert.Equal(1m, conn.ExecuteScalar<decimal>("SELECT Number FROM tbl_order_detail WHERE CompID = @CompId AND OrderID = @orderId", new { CompId, orderId }));
+                    var totals = conn.QuerySingle("SELECT TotalMoney, DiscountMoney, TotalNum FROM tbl_order_log WHERE Id = @orderId", new { orderId });
+                    Assert.Equal(new[] { 38m, 38m, 1m }, new decimal[] { totals.TotalMoney, totals.DiscountMoney, totals.TotalNum });
                 }
 
                 var more = new RestaurantRestingOrderDetailDto { OperateType = 1, GoodsID = "rso-fish", GoodsType = 1, Number = 1, DiscountPrice = 38m, TotalMoney = 38m };
@@ -87,11 +97,13 @@ namespace Luck.Tests.Api
                     Payments = new[] { new { PaymentCode = "001", PayAmount = 76m } },
                     APIVersionNumber = 1
                 };
+                Assert.Equal(1, TableStatus(context));
                 var settled = ApiCall.With(new GeneralInterfaceController(), bill, context).RestaurantGoodsConsume(null);
                 Assert.True(settled.status == 1, settled.code + " " + settled.msg);
                 Assert.Equal("990301", ApiCall.With(new GeneralInterfaceController(), new { OrderDetailID = dishId, RefundQty = "1" }, context).OperateRestaurantOrderRefundGoods(null).code);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                     Assert.Equal(0, conn.ExecuteScalar<int>("SELECT COUNT(1) FROM tbl_restaurant_order_log WHERE CompID = @CompId AND Status <> 8", new { CompId }));
+                Assert.Equal(0, TableStatus(context));
             }
             finally
             {
