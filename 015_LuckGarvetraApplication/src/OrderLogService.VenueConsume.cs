@@ -239,6 +239,10 @@ namespace Luck.Garvetra.Application
         {
             dynamic ticket = new ExpandoObject();
             var first = sessions.OrderBy(p => p.StartTime).First();
+            var sessionIds = sessions.Select(p => p.Id).ToList();
+            var goods = _OrderDetailRepository.Get(p => p.CompID == _WorkContext.CompID && sessionIds.Contains(p.IndustryObjectID));
+            // an open session is charged its time up to the end asked, as its bill would be; a settled one keeps its own figures
+            var charges = sessions.ToDictionary(p => p.Id, p => string.IsNullOrEmpty(p.OrderID) ? VenueSessionCharge(p, endTime).DiscountMoney : p.TotalMoney);
             ticket.order = new OrderLogPrintOutputDto
             {
                 Id = first.Id,
@@ -247,12 +251,10 @@ namespace Luck.Garvetra.Application
                 CompID = _WorkContext.CompID,
                 OrderType = (int)OrderTypeEnum.VenueConsume,
                 ShopName = _WorkContext.ShopName,
-                TotalMoney = sessions.Sum(p => p.TotalMoney),
-                DiscountMoney = sessions.Sum(p => p.TotalMoney),
+                TotalMoney = charges.Values.Sum() + goods.Sum(p => p.TotalMoney),
+                DiscountMoney = charges.Values.Sum() + goods.Sum(p => p.TotalMoney),
                 Payments = new List<OrderPaymentPrintOutputDto>()
             };
-            var sessionIds = sessions.Select(p => p.Id).ToList();
-            var goods = _OrderDetailRepository.Get(p => p.CompID == _WorkContext.CompID && sessionIds.Contains(p.IndustryObjectID));
             ticket.details = sessions.Select(p => new OrderVenueDetailPrintOutputDto
             {
                 Id = p.Id,
@@ -261,8 +263,8 @@ namespace Luck.Garvetra.Application
                 Price = p.Price,
                 StartTime = p.StartTime,
                 EndTime = p.OrderID == null || p.OrderID == "" ? endTime : p.EndTime,
-                TotalMoney = p.TotalMoney,
-                SumTotalMoney = p.TotalMoney,
+                TotalMoney = charges[p.Id],
+                SumTotalMoney = charges[p.Id],
                 Point = p.Point,
                 IsPay = p.IsPay,
                 NoCharge = p.NoCharge,

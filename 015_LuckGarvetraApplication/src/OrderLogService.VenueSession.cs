@@ -238,15 +238,7 @@ namespace Luck.Garvetra.Application
             {
                 return null;
             }
-            var now = DateTime.Now.ToLongValue();
-            var sessions = OpenVenueBill(string.IsNullOrEmpty(session.MainID) ? session.Id : session.MainID).Select(p =>
-            {
-                var charged = new OrderVenueDetail();
-                charged.InjectFrom(p);
-                charged.TotalMoney = VenueSessionCharge(p, now).DiscountMoney;
-                return charged;
-            }).ToList();
-            return CreateVenueSessionTicket(sessions, session.MemID, now);
+            return CreateVenueSessionTicket(OpenVenueBill(string.IsNullOrEmpty(session.MainID) ? session.Id : session.MainID), session.MemID, DateTime.Now.ToLongValue());
         }
 
         /// <summary>

@@ -15,9 +15,9 @@ namespace Luck.Tests.Api
     /// Job 13, venues billed by time (GIC.41, GIC.42, GIC.33 on luck_test): a venue is opened
     /// (not twice), its session moved to another venue (the time run on the first kept at its
     /// rule's price), another venue's session with goods joined to its bill (the bill's sum is
-    /// both time charges and the goods), the pre-bill ticket, the bill settled; a settled venue
-    /// bill is refunded once, back the way it was paid; a timed line's clock is stopped once and
-    /// recovered.
+    /// both time charges and the goods), the pre-bill tickets (the same sum), the bill settled; a
+    /// settled venue bill is refunded once, back the way it was paid; a timed line's clock is
+    /// stopped once and recovered.
     /// </summary>
     public class VenueApiTests
     {
@@ -113,7 +113,9 @@ namespace Luck.Tests.Api
                 Assert.Equal("260205", Api(new { CurrentVenueID = second, ChangedVenueID = "v13-b" }).ChangeVenue(null).code);
 
                 var ticket = JObject.FromObject(Api(new { VenueID = "v13-c" }).GetVenueCreateTicketMsg(null).data);
-                Assert.Equal(90m, (decimal)ticket["order"]["TotalMoney"]);
+                Assert.Equal(102m, (decimal)ticket["order"]["TotalMoney"]);
+                var preBill = JObject.FromObject(Api(new { Id = first, EndTime = MinutesAgo(0) }).NewGetVenueCreateTicketMsg(null).data);
+                Assert.Equal(102m, (decimal)preBill["order"]["TotalMoney"]);
                 Assert.Equal(1, Api(new { VenueID = "v13-b" }).GetVenueMemberAndGoodsInfoByVenueID(null).status);
 
                 var settle = new
