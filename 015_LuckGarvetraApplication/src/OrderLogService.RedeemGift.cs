@@ -333,36 +333,7 @@ namespace Luck.Garvetra.Application
             model.RevokeTime = DateTime.Now.ToLongValue();
             model.RevokeRemark = inputDto.Remark;
             UpdateMemberPoint(model, account, PointChangeTypeEnum.RedeemGiftRevoke, 0 - taken, I18n.T("礼品兑换撤单增加积分"));
-            foreach (var stockLog in _GoodsStockChangeLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.BillCode == billCode && p.ActionType == (int)StockChangeTypeEnum.GiftExchangeOut))
-            {
-                var goodsId = stockLog.GoodsID;
-                var shopId = stockLog.ShopID;
-                var stock = _GoodsStockRepository.Single(p => p.CompID == _WorkContext.CompID && p.GoodsID == goodsId && p.ShopID == shopId);
-                if (stock == null)
-                {
-                    continue;
-                }
-                var back = new GoodsStockChangeLog
-                {
-                    Id = IdWorker.Current.nextId(),
-                    BillCode = billCode,
-                    BatchCode = "0",
-                    ActionType = (int)StockChangeTypeEnum.CancelOrderInto,
-                    GoodsID = stockLog.GoodsID,
-                    GoodsCode = stockLog.GoodsCode,
-                    GoodsName = stockLog.GoodsName,
-                    OldQty = stock.StockNum,
-                    ChangeQty = stockLog.ChangeQty,
-                    NewQty = stock.StockNum + stockLog.ChangeQty,
-                    ShopID = shopId,
-                    ChangeShopID = shopId,
-                    Remark = I18n.T("礼品兑换撤单入库")
-                };
-                stock.StockNum = back.NewQty;
-                back.Create(_WorkContext.User);
-                _GoodsStockChangeLogRepository.Create(back);
-                _GoodsStockRepository.Update(stock);
-            }
+            ReturnStockOut(billCode, StockChangeTypeEnum.GiftExchangeOut, I18n.T("礼品兑换撤单入库"));
             _MemberAccountRepository.Update(account);
             _OrderLogRepository.Update(model);
             int status = _UnitOfWork.Commit() ? 1 : 0;

@@ -194,38 +194,7 @@ namespace Luck.Garvetra.Application
                 back.Create(_WorkContext.User);
                 _MemberCountChangeLogRepository.Create(back);
             }
-            foreach (var stockLog in _GoodsStockChangeLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.BillCode == billCode && p.ActionType == (int)StockChangeTypeEnum.GoodsConsumeOut))
-            {
-                var goodsId = stockLog.GoodsID;
-                var shopId = stockLog.ShopID;
-                var specsId = stockLog.SpecsId;
-                var stock = _GoodsStockRepository.Single(p => p.CompID == _WorkContext.CompID && p.GoodsID == goodsId && p.ShopID == shopId && (specsId == null || p.SpecsId == specsId));
-                if (stock == null)
-                {
-                    continue;
-                }
-                var back = new GoodsStockChangeLog
-                {
-                    Id = IdWorker.Current.nextId(),
-                    BillCode = billCode,
-                    BatchCode = "0",
-                    ActionType = (int)StockChangeTypeEnum.CancelOrderInto,
-                    GoodsID = stockLog.GoodsID,
-                    GoodsCode = stockLog.GoodsCode,
-                    GoodsName = stockLog.GoodsName,
-                    OldQty = stock.StockNum,
-                    ChangeQty = stockLog.ChangeQty,
-                    NewQty = stock.StockNum + stockLog.ChangeQty,
-                    ShopID = shopId,
-                    ChangeShopID = shopId,
-                    SpecsId = specsId,
-                    Remark = I18n.T("消费撤单入库")
-                };
-                stock.StockNum = back.NewQty;
-                back.Create(_WorkContext.User);
-                _GoodsStockChangeLogRepository.Create(back);
-                _GoodsStockRepository.Update(stock);
-            }
+            ReturnStockOut(billCode, StockChangeTypeEnum.GoodsConsumeOut, I18n.T("消费撤单入库"));
             //亲情卡额度退回
             if (!string.IsNullOrWhiteSpace(model.DaughterID))
             {
@@ -346,6 +315,46 @@ namespace Luck.Garvetra.Application
             new ShopMerchantCodeService(_WorkContext).LuckPayMentQuickPayEditNew(model.Id, model.BillCode, model.OrderType, model.Source);
             UpdateCardPackagePoint(model, member, account);
             return new ToResultJson(1, "000000") { extend = model.BillCode };
+        }
+
+        /// <summary>
+        /// The stock a bill took out (its change logs of outType) goes back to its goods, spec and
+        /// shop, each with a log of its own (CancelOrderInto).
+        /// </summary>
+        private void ReturnStockOut(string billCode, StockChangeTypeEnum outType, string remark)
+        {
+            foreach (var stockLog in _GoodsStockChangeLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.BillCode == billCode && p.ActionType == (int)outType))
+            {
+                var goodsId = stockLog.GoodsID;
+                var shopId = stockLog.ShopID;
+                var specsId = stockLog.SpecsId;
+                var stock = _GoodsStockRepository.Single(p => p.CompID == _WorkContext.CompID && p.GoodsID == goodsId && p.ShopID == shopId && (specsId == null || p.SpecsId == specsId));
+                if (stock == null)
+                {
+                    continue;
+                }
+                var back = new GoodsStockChangeLog
+                {
+                    Id = IdWorker.Current.nextId(),
+                    BillCode = billCode,
+                    BatchCode = "0",
+                    ActionType = (int)StockChangeTypeEnum.CancelOrderInto,
+                    GoodsID = stockLog.GoodsID,
+                    GoodsCode = stockLog.GoodsCode,
+                    GoodsName = stockLog.GoodsName,
+                    OldQty = stock.StockNum,
+                    ChangeQty = stockLog.ChangeQty,
+                    NewQty = stock.StockNum + stockLog.ChangeQty,
+                    ShopID = shopId,
+                    ChangeShopID = shopId,
+                    SpecsId = specsId,
+                    Remark = remark
+                };
+                stock.StockNum = back.NewQty;
+                back.Create(_WorkContext.User);
+                _GoodsStockChangeLogRepository.Create(back);
+                _GoodsStockRepository.Update(stock);
+            }
         }
     }
 }
