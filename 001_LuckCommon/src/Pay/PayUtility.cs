@@ -870,6 +870,7 @@ namespace Luck.Common.Pay
             model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&refund_fee={6}&out_trade_no={7}&access_token={8}", model.pay_type, model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, model.refund_fee, model.out_trade_no, access_token)).ToLower();
             string jsonstring = JsonConvert.SerializeObject(model);
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/RefundOrder", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
@@ -894,6 +895,7 @@ namespace Luck.Common.Pay
             model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&out_trade_no={6}&access_token={7}", model.pay_type, model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, model.out_trade_no, access_token)).ToLower();
             string jsonstring = JsonConvert.SerializeObject(model);
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/Query", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
@@ -1059,6 +1061,7 @@ namespace Luck.Common.Pay
                 model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&out_trade_no={6}&access_token={7}", model.pay_type, model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, model.out_trade_no, access_token)).ToLower();
                 string jsonstring = JsonConvert.SerializeObject(model);
                 HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/Close", payurl), jsonstring, null, null, Encoding.UTF8, null);
+                using (resp)
                 if (resp.StatusCode == HttpStatusCode.OK)
                 {
                     string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
