@@ -25,9 +25,10 @@ namespace Luck.Common.Utility
         /// </summary>
         public static string ContentType = "application/vnd.ms-excel";
         /// <summary>
-        /// One workbook shared by all static methods, so concurrent exports overwrite each other's
-        /// workbook; each public method starts by replacing it.
+        /// One workbook per thread, shared by the static methods on that thread; each public
+        /// method starts by replacing it.
         /// </summary>
+        [ThreadStatic]
         private static IWorkbook _WorkBook;        
 
         #region 操作Excel工作簿
@@ -351,8 +352,11 @@ namespace Luck.Common.Utility
             headerRow.CreateCell(0).SetCellValue(title);
             headerRow.GetCell(0).CellStyle = GetCellStyle(CellStyleType.Header);
             // Merges across every column, e.g. 5 columns merge cells 0 to 4; a single column
-            // merges one cell onto itself.
-            sheet.AddMergedRegion(new CellRangeAddress(0, 0, 0, columnCount - 1));
+            // needs no merge.
+            if (columnCount > 1)
+            {
+                sheet.AddMergedRegion(new CellRangeAddress(0, 0, 0, columnCount - 1));
+            }
             rowIndex++;
         }
 
