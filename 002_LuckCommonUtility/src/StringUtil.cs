@@ -42,9 +42,9 @@ namespace Luck.Common.Utility
                     if (!dic.ContainsKey(result[i]))
                     {
                         dic.Add(result[i], index);
-                        // dic.Count - 1 equals index here, so indices are dense from 0 in order of
-                        // first appearance.
-                        input = input.Replace("[" + result[i] + "]", "{" + (dic.Count - 1).ToString() + "}");
+                        // The slot number is the list position of the first appearance, so each
+                        // {n} matches the value at position n of the returned list.
+                        input = input.Replace("[" + result[i] + "]", "{" + i.ToString() + "}");
                         index++;
                     }
                 }
