@@ -18,15 +18,16 @@ namespace Luck.Common.Utility
 {
     /// <summary>
     /// Static helpers that build NPOI workbooks from readers and tables and write them to a
-    /// MemoryStream or to a timestamped file under a given directory. Every export shares one
-    /// static workbook, so two exports running at the same time overwrite each other's workbook.
+    /// MemoryStream or to a timestamped file under a given directory. Each thread keeps its own
+    /// static workbook, so exports running at the same time on different threads stay apart.
     /// </summary>
     public class XlsUtil
     {
         /// <summary>
-        /// Shared by every method. InitializeWorkbook replaces it at the start of each export, and
-        /// the write helpers read whatever workbook was set last.
+        /// Shared by every method on the same thread. InitializeWorkbook replaces it at the start
+        /// of each export, and the write helpers read whatever workbook that thread set last.
         /// </summary>
+        [ThreadStatic]
         static IWorkbook hssfworkbook = null;
         #region OleDateToString
         /// <summary>
@@ -448,9 +449,9 @@ namespace Luck.Common.Utility
 
             IRow msConsRow10 = sheet1.CreateRow(k + 16);
             msConsRow10.CreateCell(1).SetCellValue("消费积分总额：");
-            // The labelled points total adds index 6 and index 5 of RapidConsumptionMoney.
-            // Elsewhere those two indexes are labelled as Alipay/WeChat payment and profit.
-            msConsRow10.CreateCell(2).SetCellValue((dr.RapidConsumptionMoney[6] + dr.RapidConsumptionMoney[5]).ToString());
+            // The labelled points total adds the points-payment slot [4] of rapid and goods
+            // consumption.
+            msConsRow10.CreateCell(2).SetCellValue((dr.RapidConsumptionMoney[4] + dr.ProductsConsumptionMoney[4]).ToString());
 
             IRow msConsRow11 = sheet1.CreateRow(k + 17);
             msConsRow11.CreateCell(1).SetCellValue("散客消费次数：");
@@ -686,9 +687,9 @@ namespace Luck.Common.Utility
                                 continue;
                             case "Birthday":
                                 // Expects a "y-m-d" string. A value with fewer than two '-'
-                                // separators throws on the index checks below.
+                                // separators is written as it is.
                                 var birthday = dr[j].ToString().Split('-');
-                                if (birthday[0] != "0" && birthday[1] != "0" && birthday[2] != "0")
+                                if (birthday.Length >= 3 && birthday[0] != "0" && birthday[1] != "0" && birthday[2] != "0")
                                 {
                                     // A stored month of 13 is written as 12. Any other month is
                                     // written as it is.
@@ -1151,7 +1152,10 @@ namespace Luck.Common.Utility
 
                 // Merges column B from the 详情 row to the last child row. With 3 child rows that
                 // ends at i-1, so it covers rows i-4 to i-1.
-                sheet1.AddMergedRegion(new CellRangeAddress(i - 1 - childDic[j].Rows.Count, i - 1, 1, 1));
+                if (childDic[j].Rows.Count > 0)
+                {
+                    sheet1.AddMergedRegion(new CellRangeAddress(i - 1 - childDic[j].Rows.Count, i - 1, 1, 1));
+                }
             }
 
             var fileName = DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".xls";
