@@ -3,6 +3,7 @@ using Luck.Common.Core;
 using Luck.Common.Log4Net;
 using Luck.Common.Utility;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -66,9 +67,9 @@ namespace Luck.Garvetra.LogStrategy.MySql
             }
             catch (Exception ex)
             {
-                // The whole argument, with its connection string, is serialized into the error log
+                // The argument, without its connection string, is serialized into the error log
                 // so a lost entry can be rebuilt from it.
-                LoggerHelper.Error("系统日志写入失败：" + JsonConvert.SerializeObject(argument), ex);
+                LoggerHelper.Error("系统日志写入失败：" + SerializeForLog(argument), ex);
             }
         }
 
@@ -187,8 +188,26 @@ namespace Luck.Garvetra.LogStrategy.MySql
             }
             catch (Exception ex)
             {
-                LoggerHelper.Error("用户操作流水日志写入失败：" + JsonConvert.SerializeObject(argument), ex);
+                LoggerHelper.Error("用户操作流水日志写入失败：" + SerializeForLog(argument), ex);
             }
+        }
+
+        /// <summary>
+        /// 序列化日志参数（不含连接字符串）
+        /// </summary>
+        private static string SerializeForLog(object argument)
+        {
+            if (argument == null)
+            {
+                return JsonConvert.SerializeObject(argument);
+            }
+            JToken token = JToken.FromObject(argument);
+            JObject obj = token as JObject;
+            if (obj != null)
+            {
+                obj.Remove(nameof(LuckLogModel.ConnectionString));
+            }
+            return token.ToString(Formatting.None);
         }
     }
 }
