@@ -140,7 +140,13 @@ namespace Luck.Common.Core
                 }
                 return value;
             }
-            value = info.GetValue(model, null).ToString();
+            var raw = info.GetValue(model, null);
+            if (raw == null)
+                value = "''";
+            else if (raw is bool)
+                value = (bool)raw ? "1" : "0";
+            else
+                value = System.Convert.ToString(raw, System.Globalization.CultureInfo.InvariantCulture);
             return value;
         }
 
@@ -174,11 +180,14 @@ namespace Luck.Common.Core
                         // 是Nullable类型
                         if (s.PropertyType.GetGenericArguments()[0] == typeof(System.DateTime))
                         {
-                            return string.Format("{0}='{1}'", s.Name, ((System.DateTime)s.GetValue(model, null)).ToString("s"));
+                            var dt = s.GetValue(model, null);
+                            if (dt == null)
+                                return string.Format("{0}=null", s.Name);
+                            return string.Format("{0}='{1}'", s.Name, ((System.DateTime)dt).ToString("s"));
                         }
                         else
                         {
-                            return string.Format("{0}={1}", s.Name, s.GetValue(model, null));
+                            return string.Format("{0}={1}", s.Name, s.GetValue(model, null) ?? "null");
                         }
                     }
                     return string.Format("{0}={1}", s.Name, s.GetValue(model, null));
