@@ -160,11 +160,15 @@ namespace Luck.TuyaIoT
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // On any failure the exception message is returned instead of JSON, and a non-200
-                // status returns an empty string; callers then deserialize that text.
-                responseText = ex.Message;
+                // On any failure, or a non-200 status, an empty JSON object is returned so callers
+                // can deserialize it and see success as false.
+                responseText = "";
+            }
+            if (string.IsNullOrEmpty(responseText))
+            {
+                responseText = "{}";
             }
 
             return responseText;
@@ -192,11 +196,15 @@ namespace Luck.TuyaIoT
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // Same error handling as HttpGet: exception text or an empty string comes back
+                // Same error handling as HttpGet: an empty JSON object comes back
                 // instead of a response body.
-                responseText = ex.Message;
+                responseText = "";
+            }
+            if (string.IsNullOrEmpty(responseText))
+            {
+                responseText = "{}";
             }
             return responseText;
 
@@ -341,9 +349,9 @@ namespace Luck.TuyaIoT
             // token error.
             if (string.IsNullOrWhiteSpace(TuyaIoTToken) || flag)
             {
-                // A new helper is created here, so the token is signed with that instance's
-                // default AppID and AppSecret, not this instance's.
-                TuyaIoTApiHelper TuyaIoTApi = new TuyaIoTApiHelper();
+                // A new helper is created here with this instance's AppID and AppSecret, so the
+                // token is signed with the configured credentials.
+                TuyaIoTApiHelper TuyaIoTApi = new TuyaIoTApiHelper { AppID = this.AppID, AppSecret = this.AppSecret };
                 var result_getToken = TuyaIoTApi.GetToken();
                 if (result_getToken.success)
                 {
