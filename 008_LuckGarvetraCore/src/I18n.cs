@@ -99,7 +99,7 @@ namespace Luck.Garvetra.Core
         {
             if (element.ChildNodes.Count == 0)
             {
-                if (element.NodeType == XmlNodeType.Comment) { return; }
+                if (element.NodeType == XmlNodeType.Comment || element.Attributes == null) { return; }
                 XmlAttribute xmlAttrKey = element.Attributes["k"];
                 XmlAttribute xmlAttrValue = element.Attributes["v"];
                 if (xmlAttrKey != null && xmlAttrValue != null)
