@@ -91,14 +91,13 @@ namespace Luck.Garvetra.Core
 
             if (insertZero)
             {
-                // Adds key 0 first, so an enum member with value 0 makes the later Add throw
-                // ArgumentException.
+                // Adds key 0 first; an enum member with value 0 replaces this entry below.
                 dic.Add(0, I18n.T("请选择"));
             }
 
             foreach (var i in tItem)
             {
-                dic.Add(i.Value, I18n.T(i.DescKey));
+                dic[i.Value] = I18n.T(i.DescKey);
             }
 
             return Newtonsoft.Json.JsonConvert.SerializeObject(dic);
