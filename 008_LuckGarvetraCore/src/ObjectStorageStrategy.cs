@@ -67,7 +67,7 @@ namespace Luck.Garvetra.Core
     {
 
         /// <summary>
-        /// Sums the sizes of the objects returned by one listing of the prefix "FileSys/{compId}".
+        /// Sums the sizes of all objects listed, page by page, under the prefix "FileSys/{compId}/".
         /// </summary>
         public decimal GetFolderSize(int compId)
         {
@@ -79,13 +79,19 @@ namespace Luck.Garvetra.Core
             string endpoint = string.Empty;
 
             var client = new OssClient("http://oss-cn-hangzhou.aliyuncs.com", accessKeyId, accessKeySecret);
-            ObjectListing o = client.ListObjects(bucket, "FileSys/" + compId);
-            if (o.ObjectSummaries.Any())
+            ObjectListing o = null;
+            string nextMarker = string.Empty;
+            do
             {
+                o = client.ListObjects(new ListObjectsRequest(bucket) { Marker = nextMarker, Prefix = "FileSys/" + compId + "/" });
                 foreach (OssObjectSummary file in o.ObjectSummaries)
                 {
                     size += file.Size;
                 }
+                nextMarker = o.NextMarker;
+            } while (o.IsTruncated);
+            if (size > 0)
+            {
                 // Bytes are divided by 1000 into decimal kilobytes: 2500 and 1500 bytes give 4. An
                 // empty listing returns 0.
                 size = size / 1000;
