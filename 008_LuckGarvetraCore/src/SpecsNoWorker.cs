@@ -17,8 +17,9 @@ namespace Luck.Garvetra.Core
         private static int timestampLeftShift = (sequenceBits + workerIdBits);
         public static long sequenceMask = -1L ^ (-1L << sequenceBits);
         private static long workerId;
-        private long lastTimestamp = -1L;
+        private static long lastTimestamp = -1L;
         private static SpecsNoWorker dal = null;
+        private static readonly object syncRoot = new object();
         /// <summary>
         /// Reads the worker id from the SpecsNo setting. An empty setting leaves it at 0, a
         /// non-number throws, and no range check is made here.
@@ -36,11 +37,14 @@ namespace Luck.Garvetra.Core
         {
             get
             {
-                if (dal == null)
+                lock (syncRoot)
                 {
-                    dal = new SpecsNoWorker();
+                    if (dal == null)
+                    {
+                        dal = new SpecsNoWorker();
+                    }
+                    return dal;
                 }
-                return dal;
             }
         }
 
@@ -58,17 +62,17 @@ namespace Luck.Garvetra.Core
 
         public string nextId()
         {
-            lock (this)
+            lock (syncRoot)
             {
                 long timestamp = this.timeGen();
-                if (this.lastTimestamp == timestamp)
+                if (lastTimestamp == timestamp)
                 {
                     // Within one millisecond the sequence counts 0 to 1023. After 1023 it wraps to
                     // 0 and the call waits for the next millisecond.
                     sequence = (sequence + 1L) & sequenceMask;
                     if (sequence == 0L)
                     {
-                        timestamp = this.tillNextMillis(this.lastTimestamp);
+                        timestamp = this.tillNextMillis(lastTimestamp);
                     }
                 }
                 else
@@ -77,11 +81,11 @@ namespace Luck.Garvetra.Core
                 }
                 // Thrown when the clock has moved back past the last used millisecond, so that no
                 // id is repeated.
-                if (timestamp < this.lastTimestamp)
+                if (timestamp < lastTimestamp)
                 {
-                    throw new Exception(string.Format("Clock moved backwards.  Refusing to generate id for {0} milliseconds", this.lastTimestamp - timestamp));
+                    throw new Exception(string.Format("Clock moved backwards.  Refusing to generate id for {0} milliseconds", lastTimestamp - timestamp));
                 }
-                this.lastTimestamp = timestamp;
+                lastTimestamp = timestamp;
                 // Example: 1000 ms after twepoch, worker 3, sequence 5 gives 16,384,000 + 3,072 +
                 // 5 = 16,387,077.
                 long nextId = (((timestamp - twepoch) << timestampLeftShift) | (workerId << workerIdShift)) | sequence;
