@@ -609,7 +609,7 @@ namespace Luck.Garvetra.NPOI
                     }
                     if (!string.IsNullOrWhiteSpace(softModuleJson) && !softModuleJson.Contains("oils.oilsaccount"))
                     {
-                        oProps = r.GetType().GetProperties().Where(p => p.Name != "PetrolMoney" && p.Name != "DieselOilMoney" && p.Name != "NaturalGasMoney").ToArray();//油品钱包  柴油钱包 天然气钱包 不导出不导出
+                        oProps = (oProps ?? r.GetType().GetProperties()).Where(p => p.Name != "PetrolMoney" && p.Name != "DieselOilMoney" && p.Name != "NaturalGasMoney").ToArray();//油品钱包  柴油钱包 天然气钱包 不导出不导出
                     }
                     else if (!string.IsNullOrWhiteSpace(softModuleJson) && !softModuleJson.Contains("member.account.giveaccount"))
                     {
@@ -619,11 +619,11 @@ namespace Luck.Garvetra.NPOI
                     {
                         oProps = r.GetType().GetProperties();
                     }
-                    // This rebuilds the list from all properties again, so when giveaccount is
-                    // missing, the oil fields come back unless a later filter drops them.
+                    // This narrows the list further when giveaccount is missing, keeping the
+                    // earlier filters.
                     if (!string.IsNullOrWhiteSpace(softModuleJson) && !softModuleJson.Contains("member.account.giveaccount"))
                     {
-                        oProps = r.GetType().GetProperties().Where(p => p.Name != "MemCapitalMoney" && p.Name != "MemGivenMoney" && p.Name != "TopUpCapital" && p.Name != "TopUpGiven").ToArray();
+                        oProps = oProps.Where(p => p.Name != "MemCapitalMoney" && p.Name != "MemGivenMoney" && p.Name != "TopUpCapital" && p.Name != "TopUpGiven").ToArray();
                     }
                     if (!string.IsNullOrWhiteSpace(softModuleJson) && !softModuleJson.Contains("h5.cashier.venueconsume"))
                     {
@@ -1014,7 +1014,7 @@ namespace Luck.Garvetra.NPOI
             IRow rowHj = sheet.CreateRow(rowIndex);
             //内容部分
             int columnIndexHj = 0;
-            foreach (PropertyInfo p in oProps)
+            foreach (PropertyInfo p in oProps ?? new PropertyInfo[0])
             {
                 IgnoreAttribute[] ignoreAttributes = (IgnoreAttribute[])p.GetCustomAttributes(typeof(IgnoreAttribute), false);
                 if (ignoreAttributes == null || ignoreAttributes.Length == 0)
@@ -2075,11 +2075,18 @@ namespace Luck.Garvetra.NPOI
             sheetName = string.IsNullOrEmpty(sheetName) ? "sheet1" : sheetName;
             ISheet sheet = wb.CreateSheet(sheetName);
             int rowIndex = 0;
+            int sheetCount = 1;
             ICellStyle iCellStyle = Getcellstyle(wb, "");//内容样式
             ICellStyle iCellStyle2 = Getcellstyle(wb, "head");//抬头样式
             ICellStyle iCellStyle3 = Getcellstyle(wb, "title");//标题样式
             for (int i = 0; i < model.Count; i++)
             {
+                if (rowIndex > 60000)
+                {
+                    sheetCount++;
+                    rowIndex = 0;
+                    sheet = wb.CreateSheet(sheetName + sheetCount.ToString());
+                }
                 if (rowIndex == 0)
                 {
                     //表头
@@ -2570,7 +2577,7 @@ namespace Luck.Garvetra.NPOI
             using (MemoryStream ms = new MemoryStream())
             {
                 wb.Write(ms);
-                ba = ms.GetBuffer();
+                ba = ms.ToArray();
                 wb.Close();
             }
             return ba;
