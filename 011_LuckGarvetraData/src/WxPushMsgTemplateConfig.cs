@@ -105,10 +105,13 @@ namespace Luck.Garvetra.Data
             // processNodes is null and the loop throws.
             XmlNode processNodes = configXml.SelectSingleNode("//Template");
 
-            // Every child node of Template is taken as a template. Each must hold all eight child
+            // Every child element of Template is taken as a template. Each must hold all eight child
             // elements, or SelectSingleNode returns null and the read throws.
             foreach (XmlNode processNode in processNodes.ChildNodes)
             {
+                if (processNode.NodeType != XmlNodeType.Element)
+                    continue;
+
                 WxPushMsgTemplateConfigData template = new WxPushMsgTemplateConfigData();
 
                 template.TempId = processNode.SelectSingleNode("TempId").InnerText;
