@@ -56,7 +56,7 @@ namespace Luck.Garvetra.API
         {
             // Later types with the same key overwrite earlier ones, so two controllers with the
             // same name in the same version folder leave only the last one found.
-            Dictionary<string, HttpControllerDescriptor> controllers2 = new Dictionary<string, HttpControllerDescriptor>();           
+            Dictionary<string, HttpControllerDescriptor> controllers2 = new Dictionary<string, HttpControllerDescriptor>(StringComparer.OrdinalIgnoreCase);           
             Assembly[] assemblies = _config.Services.GetAssembliesResolver().GetAssemblies().ToArray();
             foreach (Assembly assembly in assemblies)
             {
