@@ -352,7 +352,7 @@ namespace Luck.Garvetra.API.Controllers
             var user = new Common.Core.OnlineUser();
             var loginModel = 0;
             //写在线缓存信息
-            var agentInfo = new CompService().GetAgentByAccount(workContext.AgentAccount);
+            var agentInfo = new CompService().GetAgentByAccount(comp.AgentAccount);
             if (agentInfo != null)
             {
                 loginModel = agentInfo.LoginModel;
@@ -423,7 +423,7 @@ namespace Luck.Garvetra.API.Controllers
             }
             workContext.User = user;
             loginOutputDto.Token = token;
-            loginOutputDto.Ticketid = user.GuidSession;
+            loginOutputDto.Ticketid = user != null ? user.GuidSession : "";
 
             #endregion
             #region   文件程序显示和运行配置
@@ -445,19 +445,19 @@ namespace Luck.Garvetra.API.Controllers
                 if (loginInfo.APIVersionNumber < 100)
                 {
                     //积分支付
-                    if (loginOutputDto.SysArguments.PaymentConfig.Any(p => p.code == "021"))
+                    if (loginOutputDto.SysArguments.PaymentConfig != null && loginOutputDto.SysArguments.PaymentConfig.Any(p => p.code == "021"))
                     {
                         loginOutputDto.SysArguments.PaymentConfig.RemoveAll(p => p.code == "021");
                     }
                     loginOutputDto.SysArguments.OilPaymentConfig = new List<DTO.PaymentConfigDto>();//兑换券支付
                 }
                 //微信支付
-                if (loginOutputDto.SysArguments.PaymentConfig.Any(p => p.code == "200"))
+                if (loginOutputDto.SysArguments.PaymentConfig != null && loginOutputDto.SysArguments.PaymentConfig.Any(p => p.code == "200"))
                 {
                     loginOutputDto.SysArguments.PaymentConfig.RemoveAll(p => p.code == "200");
                 }
                 //线上支付
-                if (loginOutputDto.SysArguments.PaymentConfig.Any(p => p.code == "300"))
+                if (loginOutputDto.SysArguments.PaymentConfig != null && loginOutputDto.SysArguments.PaymentConfig.Any(p => p.code == "300"))
                 {
                     loginOutputDto.SysArguments.PaymentConfig.RemoveAll(p => p.code == "300");
                 }
