@@ -555,6 +555,7 @@ namespace Luck.Garvetra.API.Controllers
             goodsAnalysisInputDto.SortId = SortId;
             int recordCount = 0;
             var data2 = new BossAssistantInfoService(_WorkContext).GetCashierReconciliationDataList(goodsAnalysisInputDto);
+            recordCount = data2.Count();
             //合计行
             var summaryDto = new CashierReconciliation();
             summaryDto.sumDiscountPrice = data2.Sum(p => Math.Round(double.Parse(p.sumDiscountPrice), 2)).ToString("#0.00");
