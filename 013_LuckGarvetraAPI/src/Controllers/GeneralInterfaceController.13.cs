@@ -48,9 +48,9 @@ namespace Luck.Garvetra.API.Controllers
             string ShopID;
             dicParams.TryGetValue("ShopID", out ShopID);
 
-            // The default start is the current instant, not midnight. With no sTime, the window
-            // runs from now to 23:59:59 today.
-            DateTime startTime = DateTime.Now;
+            // The default start is midnight today. With no sTime, the window
+            // runs from 00:00:00 to 23:59:59 today.
+            DateTime startTime = DateTime.Now.Date;
             // The default end is the last second of today. For example, today 10:00 gives an end
             // of today 23:59:59.
             DateTime endTime = Convert.ToDateTime(DateTime.Now.Date.AddDays(1).AddSeconds(-1));
