@@ -172,6 +172,10 @@ namespace Luck.Garvetra.API.Controllers
                 if (Configs.StoreManagement == 1)
                 {
                     shop = new ShopInfoService(workContext).GetByID(master.ShopID);
+                    if (shop == null)
+                    {
+                        return new ToResultJson(0, "100026"); //门店信息不存在，无法登录
+                    }
                     if (shop.State == 2)//系统冻结
                     {
                         return new ToResultJson(0, "100026"); //系统被冻结
@@ -603,7 +607,7 @@ namespace Luck.Garvetra.API.Controllers
                 M1Type = compInfoDTO.M1Type
             };
             #region 查询快速收款相关参数
-            ShopMerchantCodePayOutDto shopMerchantCode = new ShopMerchantCodeService(workContext).FindShopPayMerchantCodeInfo(workContext.ShopID, 1, false);
+            ShopMerchantCodePayOutDto shopMerchantCode = new ShopMerchantCodeService(workContext).FindShopPayMerchantCodeInfo(master.ShopID, 1, false);
             if (shopMerchantCode != null && shopMerchantCode.status == 1)
             {
                 masterDto.IsEnableQuickPayment = 1; //是否启用快速收款，0不启用1启用
