@@ -68,7 +68,7 @@ namespace Luck.Garvetra.API.Controllers
 
             ReservationItem item = new ReservationItemService(_WorkContext).GetByID(resorder.ProjectID);
             var memcard = new MemCardService(_WorkContext).GetByID(resorder.MemID);
-            if (memcard.CardID == "0000")
+            if (memcard == null || memcard.CardID == "0000")
             {
                 resorder.MemID = "0000";
             }
