@@ -25,6 +25,8 @@ namespace Luck.Garvetra.API.Controllers
     /// </summary>
     public partial class GeneralInterfaceController : ApiController
     {
+        private static readonly object _giftCardWriteOffLock = new object();
+
         /// <summary>
         /// 删除段号
         /// </summary>
@@ -202,15 +204,18 @@ namespace Luck.Garvetra.API.Controllers
                 // The per-code cache key acts as a cross-device lock: a value of "1" means another
                 // request is already redeeming this GiftCardLogID for the same CompCode, so this
                 // one is rejected with 400003 and nothing is written.
-                if (LuckCache.CacheInstance.StringExist($"global:{_WorkContext.CompCode}:giftcard_{reqmodel.GiftCardLogID}") && LuckCache.CacheInstance.StringGet($"global:{_WorkContext.CompCode}:giftcard_{reqmodel.GiftCardLogID}") == "1")
+                lock (_giftCardWriteOffLock)
                 {
-                    return new ToResultJson() { status = 0, code = "400003", message = "该核销码正在其他设备核销" };
+                    if (LuckCache.CacheInstance.StringExist($"global:{_WorkContext.CompCode}:giftcard_{reqmodel.GiftCardLogID}") && LuckCache.CacheInstance.StringGet($"global:{_WorkContext.CompCode}:giftcard_{reqmodel.GiftCardLogID}") == "1")
+                    {
+                        return new ToResultJson() { status = 0, code = "400003", message = "该核销码正在其他设备核销" };
+                    }
+                    // The lock is taken before calling the service and expires after five minutes. If
+                    // the process dies before the delete below runs, the code stays blocked until that
+                    // expiry. The check above and this set run together under a process-wide lock, so
+                    // two requests arriving together in this process cannot both pass the check.
+                    LuckCache.CacheInstance.StringSet($"global:{_WorkContext.CompCode}:giftcard_{reqmodel.GiftCardLogID}", "1", DateTime.Now.AddMinutes(5));
                 }
-                // The lock is taken before calling the service and expires after five minutes. If
-                // the process dies before the delete below runs, the code stays blocked until that
-                // expiry. The check above and this set are two separate cache calls, so two
-                // requests arriving together can both pass the check.
-                LuckCache.CacheInstance.StringSet($"global:{_WorkContext.CompCode}:giftcard_{reqmodel.GiftCardLogID}", "1", DateTime.Now.AddMinutes(5));
 
                 // ShopID always comes from the work context, so any ShopID sent in the request
                 // body is overwritten before redemption.
