@@ -58,6 +58,10 @@ namespace Luck.Garvetra.API.Controllers
                 {
                     return new ToResultJson(false, "009901");
                 }
+                if (keyValues == null || memberQuickInputDto == null)
+                {
+                    return new ToResultJson(false, "009901");
+                }
                 string strPage = string.Empty;
                 string strRows = string.Empty;
                 int page = 0, rows = 0, totalPage = 0;
@@ -127,13 +131,13 @@ namespace Luck.Garvetra.API.Controllers
             {
                 return new ToResultJson(false, "009901");
             }
-            var dics = memCardInputDto.ConvertToDic();
 
 
             if (memCardInputDto == null)
             {
                 return new ToResultJson(false, "009901");
             }
+            var dics = memCardInputDto.ConvertToDic();
             var customFieldsService = new CustomFieldsService(_WorkContext);
             List<CustomFieldsOutputDto> customFields = customFieldsService.GetCustomFields(CustomTypeEnum.MemberCustom, false, true);
             //扩展字段必填项数据验证
@@ -173,7 +177,7 @@ namespace Luck.Garvetra.API.Controllers
             Regex regex = new Regex(@"^[0-9a-zA-Z]{1,20}$");
             // The card number is always required and must be 1 to 20 ASCII letters or digits,
             // whatever the custom field settings say.
-            if (!regex.IsMatch(memCardInputDto.CardID))
+            if (memCardInputDto.CardID == null || !regex.IsMatch(memCardInputDto.CardID))
             {
                 return new ToResultJson(false, "009904", "会员卡号必须是字母,数字组成,输入长度1-20位字符");
             }
@@ -345,13 +349,13 @@ namespace Luck.Garvetra.API.Controllers
             {
                 return new ToResultJson(false, "009901");
             }
-            var dics = memCardInputDto.ConvertToDic();
 
 
             if (memCardInputDto == null)
             {
                 return new ToResultJson(false, "009901");
             }
+            var dics = memCardInputDto.ConvertToDic();
             var customFieldsService = new CustomFieldsService(_WorkContext);
             List<CustomFieldsOutputDto> customFields = customFieldsService.GetCustomFields(CustomTypeEnum.MemberCustom, false, true);
             //扩展字段必填项数据验证
@@ -400,7 +404,7 @@ namespace Luck.Garvetra.API.Controllers
             }
             //验证会员卡号只能是字母,数字组成,且输入长度1-20位字符
             Regex regex = new Regex(@"^[0-9a-zA-Z]{1,20}$");
-            if (!regex.IsMatch(memCardInputDto.CardID))
+            if (memCardInputDto.CardID == null || !regex.IsMatch(memCardInputDto.CardID))
             {
                 return new ToResultJson(false, "009904", "会员卡号必须是字母,数字组成,输入长度1-20位字符");
             }
