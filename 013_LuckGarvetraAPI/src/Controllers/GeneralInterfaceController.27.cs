@@ -121,7 +121,7 @@ namespace Luck.Garvetra.API.Controllers
             Regex regx = new Regex(@"^[0-9a-zA-Z]{1,20}$");
             // CardID is always checked, whether or not the card field is configured as required,
             // and must be 1-20 ASCII letters or digits.
-            if (!regx.IsMatch(model.CardID))
+            if (model.CardID == null || !regx.IsMatch(model.CardID))
                 return new ToResultJson(0, "009904", "会员卡号必须是字母,数字组成,输入长度1-20位字符");
 
             //会员名称 
