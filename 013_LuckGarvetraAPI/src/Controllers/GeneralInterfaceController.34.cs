@@ -181,10 +181,10 @@ namespace Luck.Garvetra.API.Controllers
                 // including 0 or negative values, passes through unchanged.
                 dict.rows = dict.rows > 40 ? 40 : dict.rows;
 
-                // If the caller's shop differs from the main shop and no shopId was sent, the
-                // search is limited to the caller's own shop. A caller at the main shop who sends
+                // If the caller's shop differs from the main shop, the search is always
+                // limited to the caller's own shop. A caller at the main shop who sends
                 // no shopId is left unscoped.
-                if (string.IsNullOrWhiteSpace(dict.shopId) && _WorkContext.MShopID != _WorkContext.ShopID)
+                if (_WorkContext.MShopID != _WorkContext.ShopID)
                 {
                     dict.shopId = _WorkContext.ShopID;
                 }
@@ -334,7 +334,7 @@ namespace Luck.Garvetra.API.Controllers
                 // Uses the same 40-row cap and shop scoping as the staff list.
                 dict.rows = dict.rows > 40 ? 40 : dict.rows;
 
-                if (string.IsNullOrWhiteSpace(dict.shopId) && _WorkContext.MShopID != _WorkContext.ShopID)
+                if (_WorkContext.MShopID != _WorkContext.ShopID)
                 {
                     dict.shopId = _WorkContext.ShopID;
                 }
@@ -509,7 +509,7 @@ namespace Luck.Garvetra.API.Controllers
                 // shopid in lower case.
                 dict.rows = dict.rows > 40 ? 40 : dict.rows;
 
-                if (string.IsNullOrWhiteSpace(dict.shopid) && _WorkContext.MShopID != _WorkContext.ShopID)
+                if (_WorkContext.MShopID != _WorkContext.ShopID)
                 {
                     dict.shopid = _WorkContext.ShopID;
                 }
