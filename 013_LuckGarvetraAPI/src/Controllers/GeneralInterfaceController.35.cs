@@ -605,10 +605,10 @@ namespace Luck.Garvetra.API.Controllers
             string OilGoodID = string.Empty;
             dic.TryGetValue("LevelID", out LevelID);
 
-            // With no LevelID given, the Id of the guest record is used.
+            // With no LevelID given, the LevelID of the guest record is used.
             // FindConsumeOilsDiscountInfo uses the guest's LevelID in the same situation.
             if (string.IsNullOrEmpty(LevelID))
-                LevelID = new MemCardService(_WorkContext).GetGuest().Id;
+                LevelID = new MemCardService(_WorkContext).GetGuest().LevelID;
 
             dic.TryGetValue("OilGoodID", out OilGoodID);
 
@@ -648,7 +648,7 @@ namespace Luck.Garvetra.API.Controllers
             string OilGoodID = string.Empty;
             dic.TryGetValue("LevelID", out LevelID);
 
-            // With no LevelID given, the guest's LevelID is used here, not its Id as in
+            // With no LevelID given, the guest's LevelID is used here, as in
             // GetOilsDiscount.
             if (string.IsNullOrEmpty(LevelID))
                 LevelID = new MemCardService(_WorkContext).GetGuest().LevelID;
