@@ -391,10 +391,9 @@ namespace Luck.Garvetra.API.Controllers
                 data.TryGetValue("itemId", out itemId);
                 if (!data.TryGetValue("recdate", out resDate) || string.IsNullOrEmpty(resDate))
                 {
-                    // The default date joins year, month and day without zero padding. A
-                    // single-digit month or day therefore gives a shorter number than a padded
-                    // yyyyMMdd value would.
-                    resDate = DateTime.Now.Year.ToString() + DateTime.Now.Month + DateTime.Now.Day;
+                    // The default date joins year, month and day, with month and day padded to
+                    // two digits, giving a yyyyMMdd value.
+                    resDate = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00");
                 }
                 if (!long.TryParse(resDate, out strResDate))
                 {
