@@ -255,8 +255,9 @@ namespace Luck.Garvetra.API.Controllers
             }
             catch (Exception exp)
             {
-                // The full exception object goes back in the data field along with its message.
-                return new ToResultJson(0, "009901", exp.Message, exp);
+                // The exception is logged on the server and only a general message goes back.
+                LoggerHelper.Error("批量下发套餐提成方案错误！" + exp.ToString());
+                return new ToResultJson(0, "009901", "操作失败");
 
             }
         }
