@@ -67,8 +67,8 @@ namespace Luck.Garvetra.API.Controllers
                 printerDto.voiceCnt = 1;
                 // Absent or empty line spacing defaults to 1, and an absent or empty cut flag
                 // defaults to 0.
-                printerDto.line = string.IsNullOrEmpty(objLine) ? 1 : Convert.ToInt32(objLine);
-                printerDto.cut = string.IsNullOrEmpty(objCut) ? 0 : Convert.ToInt32(objCut);
+                printerDto.line = string.IsNullOrEmpty(Convert.ToString((object)objLine)) ? 1 : Convert.ToInt32(objLine);
+                printerDto.cut = string.IsNullOrEmpty(Convert.ToString((object)objCut)) ? 0 : Convert.ToInt32(objCut);
                 // An absent type converts to 0, which becomes the enum value 0.
                 printerDto.ticketType = (TicketTypeEnum)Convert.ToInt32(objType);
                 // The content is passed on re-serialized as JSON text, whatever shape it arrived
