@@ -89,9 +89,9 @@ namespace Luck.Garvetra.API.Controllers
             catch (Exception ex)
             {
                 // Every failure here, including a failing service call and not only a
-                // deserialization error, becomes a validation error, and only the inner exception
-                // is kept as the cause.
-                throw new CustomValidException("提交的数据格式不正确", ex.InnerException, "009901");
+                // deserialization error, becomes a validation error, with the original exception
+                // kept as the cause.
+                throw new CustomValidException("提交的数据格式不正确", ex, "009901");
             }
         }
     }
