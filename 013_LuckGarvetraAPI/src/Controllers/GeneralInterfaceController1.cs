@@ -104,6 +104,7 @@ namespace Luck.Garvetra.API.Controllers
                         {
                             return new ToResultJson(0, "990135", "请输入一卡通付款码");
                         }
+                        return new ToResultJson(0, "990129", "原临时订单已失效，请重新扫码支付");
                     }
                 }
 
