@@ -297,9 +297,11 @@ namespace Luck.Garvetra.API.Controllers
                 var total = 0;
                 var list = new ShopSettlementService(_WorkContext).GetShopReportDto(page, rows, selWhere, out total);
 
-                // This sums DiscountMoney over the returned page only, not the whole filtered set.
-                // With total 45 and rows 20, page 1 sums 20 rows and page 3 sums the last 5.
-                var countMoney = list.Sum(p => p.DiscountMoney);
+                // This sums DiscountMoney over the whole filtered set; when the set spans more than
+                // the returned page, all matching rows are fetched once as a single page for the sum.
+                var allTotal = 0;
+                var allRows = total > list.Count() ? new ShopSettlementService(_WorkContext).GetShopReportDto(1, total, selWhere, out allTotal) : list;
+                var countMoney = allRows.Sum(p => p.DiscountMoney);
 
                 return new ToResultJson(1, "000000", "操作成功", new
                 {
