@@ -169,11 +169,12 @@ namespace Luck.Garvetra.API.Controllers
                     endTime = DateTime.Parse(eTime);
                 }
 
-                // The export builds its own search object. It sets only the time range and the
-                // shop.
+                // The export builds its own search object. It sets the time range, the oil goods
+                // and the shop.
                 var search = new OilsAnalysisInputDto();
                 search.StartTime = beginTime;
                 search.EndTime = endTime;
+                search.OilsGoodID = oilsGoodID;
                 search.ShopId = shopId;
 
                 // The remark is built from the raw strings that were sent, not from the defaults
