@@ -145,9 +145,13 @@ namespace Luck.Garvetra.API.Controllers
 
                 string queryShopId = string.Empty;
 
-                if (string.IsNullOrWhiteSpace(shopId) && _WorkContext.ShopID != _WorkContext.MShopID)
+                if (_WorkContext.ShopID != _WorkContext.MShopID)
                 {
                     queryShopId = _WorkContext.ShopID;
+                }
+                else if (!string.IsNullOrWhiteSpace(shopId))
+                {
+                    queryShopId = shopId;
                 }
 
                 var mainCloumns = new SmsService().GetSmsExportList_Plan(startTime, endTime, _WorkContext.CompID, queryShopId, queryShopId);
