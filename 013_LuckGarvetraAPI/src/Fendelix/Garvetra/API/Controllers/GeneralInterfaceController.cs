@@ -392,11 +392,11 @@ namespace Luck.Garvetra.API.Controllers
             string _rows = string.Empty;
             int page = 0;
             int rows = 0;
-            if (!dic.TryGetValue("page", out _page) || string.IsNullOrEmpty(_page))
+            if (!dic.TryGetValue("Page", out _page) || string.IsNullOrEmpty(_page))
             {
                 _page = "1";
             }
-            if (!dic.TryGetValue("rows", out _rows) || string.IsNullOrEmpty(_rows))
+            if (!dic.TryGetValue("Rows", out _rows) || string.IsNullOrEmpty(_rows))
             {
                 _rows = "20";
             }
