@@ -38,13 +38,15 @@ namespace Luck.Garvetra.API.Filters
                             {
                                 case "gzip":
                                     // Replacing the content drops the original content headers
-                                    // such as Content-Type, and only Content-Encoding is set on
-                                    // the new content.
+                                    // except Content-Type, which is copied, and Content-Encoding
+                                    // is set on the new content.
                                     actionExecutedContext.Response.Content = new ByteArrayContent(CompressionHelper.GzipCompress(comressedBytes));
+                                    actionExecutedContext.Response.Content.Headers.ContentType = content.Headers.ContentType;
                                     actionExecutedContext.Response.Content.Headers.Add("Content-Encoding", "gzip");
                                     break;
                                 case "deflate":
                                     actionExecutedContext.Response.Content = new ByteArrayContent(CompressionHelper.DeflateCompress(comressedBytes));
+                                    actionExecutedContext.Response.Content.Headers.ContentType = content.Headers.ContentType;
                                         actionExecutedContext.Response.Content.Headers.Add("Content-encoding", "deflate");                                    
                                     break;
                             }
