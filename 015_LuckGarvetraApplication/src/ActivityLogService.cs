@@ -44,7 +44,7 @@ namespace Luck.Garvetra.Application
             total = activityLogList.Count();
             // Pages are 1-based: page 3 with 20 rows skips 40 records and returns at most the next
             // 20, and fewer on the last page.
-            return activityLogList.Skip((page - 1) * rows)
+            return activityLogList.OrderBy(p => p.OrderID).Skip((page - 1) * rows)
                 .Take(rows)
                 .Select(p => new ActivityLogOutputDto
                 {
