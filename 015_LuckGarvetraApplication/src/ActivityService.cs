@@ -58,7 +58,7 @@ namespace Luck.Garvetra.Application
             {
                 inputDto.LimitShopWay = 1;
             }
-            // Only Create defaults LimitOilWay. Update leaves a zero value as it is.
+            // Update applies the same default to LimitOilWay.
             if (inputDto.LimitOilWay == 0)
             {
                 inputDto.LimitOilWay = 1;
@@ -181,6 +181,10 @@ namespace Luck.Garvetra.Application
             if (inputDto.LimitShopWay == 0)
             {
                 inputDto.LimitShopWay = 1;
+            }
+            if (inputDto.LimitOilWay == 0)
+            {
+                inputDto.LimitOilWay = 1;
             }
             // The existing row comes from the tenant cache, so an activity deleted with IsDelete
             // set to 1 is reported as not found.
@@ -444,6 +448,13 @@ namespace Luck.Garvetra.Application
             return _ActivityRepository.Get(p => p.CompID == _WorkContext.CompID, null, false).ToList();
         }
 
+        private static int GetLunarMonth(System.Globalization.ChineseLunisolarCalendar calendar, DateTime date)
+        {
+            int month = calendar.GetMonth(date);
+            int leapMonth = calendar.GetLeapMonth(calendar.GetYear(date));
+            return (leapMonth > 0 && month >= leapMonth) ? month - 1 : month;
+        }
+
         public List<ActivityOutputDto> GetAllActivityListPage(int page, int rows, out int total,ActivityFilterDto inputDto)
         {
             total = 0;
@@ -515,21 +526,19 @@ namespace Luck.Garvetra.Application
                         // activities are removed.
                         if (mem.BirthdayYear > 0 && mem.BirthdayMonth > 0 && mem.BirthdayDay > 0)
                         {
-                            // The stored month and day are placed in the current year. A month or
-                            // day out of range throws here.
-                            DateTime birthday = new DateTime(DateTime.Now.Year, mem.BirthdayMonth, mem.BirthdayDay);
+                            // The stored month and day are placed in the current year. A day past
+                            // the end of the month becomes its last day; a month out of range throws.
+                            DateTime birthday = new DateTime(DateTime.Now.Year, mem.BirthdayMonth, Math.Min(mem.BirthdayDay, DateTime.DaysInMonth(DateTime.Now.Year, mem.BirthdayMonth)));
                             DateTime now = DateTime.Now;
                             // BirthdayType 0 means a lunar birthday. Today is converted to its
-                            // lunar year, month and day, then compared with the stored month and
-                            // day in the current Gregorian year.
+                            // lunar month and day, then compared with the stored month and day.
                             if (mem.BirthdayType == 0)
                             {
                                 //农历处理
                                 var chineseCalendar = new System.Globalization.ChineseLunisolarCalendar();
-                                var year = chineseCalendar.GetYear(DateTime.Now);
                                 var day = chineseCalendar.GetDayOfMonth(DateTime.Now);
-                                var month = chineseCalendar.GetMonth(DateTime.Now);
-                                now = new DateTime(year, month, day);
+                                var month = GetLunarMonth(chineseCalendar, DateTime.Now);
+                                now = (month == mem.BirthdayMonth && day == mem.BirthdayDay) ? birthday : DateTime.MinValue;
                             }
                             if (birthday.Date != now.Date)
                             {
@@ -590,11 +599,11 @@ namespace Luck.Garvetra.Application
         public List<ActivityOutputDto> BindActivityListSelect(ActivityFilterDto inputDto)
         {
             IEnumerable<Activity> entities = Enumerable.Empty<Activity>();
-            // Type 5 starts from all enabled type-5 activities, and consumption activities are
-            // added to them further down.
+            // Type 5 starts from all enabled type-5 and consumption activities, which the oil
+            // filter further down keeps.
             if(inputDto.ActType == 5)
             {
-                entities = GetAll().AsEnumerable().Where(p => p.ActType == inputDto.ActType &&            
+                entities = GetAll().AsEnumerable().Where(p => (p.ActType == inputDto.ActType || p.ActType == (int)ActTypeEnum.消费) &&            
                     p.IsEnable == 1 &&               
                     (p.LimitShopWay == 1 || p.LimitShop.IndexOf(_WorkContext.ShopID) > -1) 
                     );
@@ -620,7 +629,7 @@ namespace Luck.Garvetra.Application
             else
             {
                 // The consumption branch at the oil filter below can only match when this first
-                // query includes consumption rows. For type 5 it selects type 5 only.
+                // query includes consumption rows. For type 5 it includes them.
                 entities = GetAll().AsEnumerable().Where(p => p.ActType == inputDto.ActType &&
                   p.IsEnable == 1 &&
                   (p.LimitShopWay == 1 || p.LimitShop.IndexOf(_WorkContext.ShopID) > -1)
@@ -644,19 +653,23 @@ namespace Luck.Garvetra.Application
                     {
                         int birthMonth = mem.BirthdayMonth;
                         int birthDay = mem.BirthdayDay;
+                        int nowMonth = DateTime.Now.Month;
+                        int nowDay = DateTime.Now.Day;
                         // For a lunar birthday the stored solar date is converted to a lunar month
-                        // and day, then compared with today's Gregorian month and day.
+                        // and day, then compared with today's lunar month and day.
                         if (mem.BirthdayType == 0)
                         {
                             //农历处理
                             DateTime solarDate = DateTime.Parse(string.Format("{0}-{1}-{2}", mem.BirthdayYear, mem.BirthdayMonth, mem.BirthdayDay));
                             var chinaDate = new System.Globalization.ChineseLunisolarCalendar();
                             birthDay = chinaDate.GetDayOfMonth(solarDate);
-                            birthMonth = chinaDate.GetMonth(solarDate);
+                            birthMonth = GetLunarMonth(chinaDate, solarDate);
+                            nowDay = chinaDate.GetDayOfMonth(DateTime.Now);
+                            nowMonth = GetLunarMonth(chinaDate, DateTime.Now);
                         }
-                        if (birthMonth == DateTime.Now.Month)
+                        if (birthMonth == nowMonth)
                         {
-                            if (birthDay == DateTime.Now.Day)
+                            if (birthDay == nowDay)
                             {
                                 IsBirthday = true;
                             }
