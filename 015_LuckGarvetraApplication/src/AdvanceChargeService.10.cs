@@ -49,13 +49,12 @@ namespace Luck.Garvetra.Application
                     }
                 }
 
-                // Two or more merged "005" entries are reduced by removing two. With two this
-                // leaves none, with three it leaves one, with four it leaves two.
+                // Two or more merged "005" entries are reduced to a single one.
                 var saomaCount = list.Where(s => s.PaymentCode == "005").ToList().Count;
                 if (saomaCount > 1)
                 {
-                    list.Remove(list.Where(p => p.PaymentCode == "005").FirstOrDefault());
-                    list.Remove(list.Where(p => p.PaymentCode == "005").FirstOrDefault());
+                    for (int i = 1; i < saomaCount; i++)
+                        list.Remove(list.Where(p => p.PaymentCode == "005").FirstOrDefault());
                 }
 
                 #region 支付老方式
@@ -315,7 +314,7 @@ namespace Luck.Garvetra.Application
                     }
                     // The amount limit applies only to money refunds (ChangeType 0). Visit-count
                     // returns are not bounded here.
-                    if (item.RefundAmount > advanceCharge.PaymentAmount && item.ChangeType == 0)
+                    if (item.RefundAmount > advanceCharge.PaymentAmount - advanceCharge.RefundAmount && item.ChangeType == 0)
                     {
                         return new ToResultJson(0, "360007");
                     }
