@@ -62,10 +62,9 @@ namespace Luck.Garvetra.Application
                     if (item.ChangeType==1 && !String.IsNullOrWhiteSpace(item.SecondaryCardDetail))
                     {
                         List<SecondaryCardDetailDto> secondaryCardDetailModel = JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(item.SecondaryCardDetail);
-                        // countIDList is overwritten on each pass. When more than one card item
-                        // log matches, only the last one's CountIDs are returned, joined by
-                        // commas.
-                        countIDList = string.Join(",", secondaryCardDetailModel.Select(s => s.CountID).ToList());
+                        // countIDList collects the CountIDs of every card item log that matches,
+                        // joined by commas.
+                        countIDList += (countIDList.Length > 0 ? "," : "") + string.Join(",", secondaryCardDetailModel.Select(s => s.CountID).ToList());
                     }
                     this._AdvanceChargeLogRepository.Update(item);
                 }
@@ -107,7 +106,7 @@ namespace Luck.Garvetra.Application
                 foreach (var item in advanceChargeLogModel.Where(s => s.ChangeType == 1 && !String.IsNullOrWhiteSpace(s.SecondaryCardDetail)))
                 {
                     List<SecondaryCardDetailDto> secondaryCardDetailModel = JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(item.SecondaryCardDetail);
-                    countIDList = string.Join(",", secondaryCardDetailModel.Select(s => s.CountID).ToList());
+                    countIDList += (countIDList.Length > 0 ? "," : "") + string.Join(",", secondaryCardDetailModel.Select(s => s.CountID).ToList());
                 }
                 restingOrderDepositDto.CountID = countIDList;
             }
