@@ -157,8 +157,8 @@ namespace Luck.Garvetra.Application
                 timelong = Convert.ToDecimal(diffTimeSpan.TotalMinutes);
             }
             //计算订单金额
-            var goodsInfo = _GoodsInfoRepository.Single(s => s.Id == itemModel.GoodsID,true);
-            var assertInfo = _GoodsClassRepository.Single(s => s.Id == itemModel.ClassID, true);
+            var goodsInfo = itemModel == null ? null : _GoodsInfoRepository.Single(s => s.Id == itemModel.GoodsID,true);
+            var assertInfo = itemModel == null ? null : _GoodsClassRepository.Single(s => s.Id == itemModel.ClassID, true);
             GoodsTimeRule goodsTimeRule = null;
 
             if (goodsInfo != null)
