@@ -172,6 +172,8 @@ namespace Luck.Garvetra.Application
                         {
                             memberCountChangeLogInfo.StartCount = 0;
                             memberCountChangeLogInfo.EndCount = 0;
+                            memberCountChangeLogInfo.ChangeCount = customerNum;
+                            customerNum = 0;
                         }                        
                         memberCountChangeLogInfo.Id = IdWorker.Current.nextId();
                         memberCountChangeLogInfo.BillCode = billCode;
@@ -276,7 +278,7 @@ namespace Luck.Garvetra.Application
                     {
                         return new ToResultJson(0, "360006");
                     }
-                    if (advanceChargeLogInfo.Status == 1 && item.RefundAmount > advanceChargeLogInfo.PaymentAmount && item.ChangeType == 0)
+                    if (item.RefundAmount > advanceChargeLogInfo.PaymentAmount - advanceChargeLogInfo.RefundAmount && item.ChangeType == 0)
                     {
                         return new ToResultJson(0, "360007");
                     }
@@ -317,7 +319,7 @@ namespace Luck.Garvetra.Application
                     if (item.ChangeType == 1)
                     {
                         List<SecondaryCardDetailDto> secondaryCardDetail = new List<SecondaryCardDetailDto>();
-                        secondaryCardDetail = JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(advanceChargeLogInfo.SecondaryCardDetail);
+                        secondaryCardDetail = string.IsNullOrWhiteSpace(advanceChargeLogInfo.SecondaryCardDetail) ? null : JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(advanceChargeLogInfo.SecondaryCardDetail);
                         if (secondaryCardDetail != null && secondaryCardDetail.Count > 0)
                         {
                             foreach (var secondaryCardDetailItem in secondaryCardDetail)
