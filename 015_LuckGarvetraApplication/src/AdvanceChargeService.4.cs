@@ -136,7 +136,7 @@ namespace Luck.Garvetra.Application
                         amount = varModel.PaymentAmount;
                         // The remainder after refunds is used only for partially refunded rows. In
                         // every other case the full PaymentAmount is settled.
-                        if (isSettlement && varModel.Status == 1 && regressionDepositList == null)
+                        if (!isSettlement && varModel.Status == 1 && regressionDepositList == null)
                         {
                             amount = varModel.PaymentAmount - varModel.RefundAmount;
                         }
@@ -228,6 +228,10 @@ namespace Luck.Garvetra.Application
                             foreach (var secondaryCardDetailItem in secondaryCardDetails)
                             {
                                 MemberCountCard memberCountCard = _MemberCountCardRepository.GetAll().Where(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && p.Id == secondaryCardDetailItem.CountID).FirstOrDefault();
+                                if (memberCountCard == null)
+                                {
+                                    continue;
+                                }
                                 //计次数量日志
                                 MemberCountChangeLog newRecordInfo = new MemberCountChangeLog();
                                 newRecordInfo.Id = IdWorker.Current.nextId();
