@@ -237,7 +237,7 @@ namespace Luck.Garvetra.Application
             {
                 if (string.IsNullOrWhiteSpace(data.Order.TecID))
                 {
-                    orderReservation = orderReservation.Where(p => p.ProjectID == itemmodel.Id && string.IsNullOrEmpty(p.TecID)).ToList();
+                    orderReservation = orderReservation.Where(p => p.ProjectID == itemmodel.Id && p.Id != data.Order.Id && string.IsNullOrEmpty(p.TecID)).ToList();
                 }
                 else
                 {
@@ -326,7 +326,7 @@ namespace Luck.Garvetra.Application
                 int maxnum = 0;
                 if (data.Order.Source == 4)
                 {
-                    if (memberinfo.CardID == "0000")
+                    if (memberinfo == null || memberinfo.CardID == "0000")
                     {
                         if (day.Any(p => p.OpenID == openID))
                         {
@@ -343,7 +343,7 @@ namespace Luck.Garvetra.Application
                 }
                 else
                 {
-                    if (memberinfo.CardID != "0000")
+                    if (memberinfo != null && memberinfo.CardID != "0000")
                     {
                         if (string.IsNullOrWhiteSpace(openID))
                         {
