@@ -218,8 +218,8 @@ namespace Luck.Garvetra.Application
                     explain.Add("操作类型", "只能填写0、1、2");
                     explain.Add("变动数量", "只能填写数字，如果操作类型填写0，变动数量默认为0");
                     explain.Add("有效期", "只能填写正整数");
-                    // The count-change template offers only 0–2, but the validator for
-                    // BatchFrequency accepts 1, 2 and 3, so the two sets differ.
+                    // The count-change template offers only 0–2, while the validator for
+                    // BatchFrequency accepts 0, 1, 2 and 3.
                     idNameModelDto = new List<IDNameModelDto>();
                     idNameModelDto.Add(new IDNameModelDto { id = "0", name = "清零" });
                     idNameModelDto.Add(new IDNameModelDto { id = "1", name = "增加" });
@@ -383,9 +383,9 @@ namespace Luck.Garvetra.Application
                         {
                             rowError += "操作类型(必填项);";
                         }
-                        else if (!"1,2,3".Split(',').Contains(operateType))
+                        else if (!"0,1,2,3".Split(',').Contains(operateType))
                         {
-                            rowError += "操作类型数据填写错误(只能填写1、2、3);";
+                            rowError += "操作类型数据填写错误(只能填写0、1、2、3);";
                         }
 
                         // A row's identity for duplicates is card number and goods code joined
