@@ -177,6 +177,10 @@ namespace Luck.Garvetra.Application
             {
                 tri.qrcode = config.qrcode;
             }
+            tri.header = config.header;
+            tri.top = config.top;
+            tri.bottom = config.bottom;
+            tri.footer = config.footer;
             // Font size 8 is raised to 9 in every section. Other sizes are left unchanged.
             if (tri.header != null)
             {
