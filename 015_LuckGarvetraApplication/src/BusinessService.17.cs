@@ -66,6 +66,8 @@ namespace Luck.Garvetra.Application
                 {
                     int birthMonth = member.BirthdayMonth;
                     int birthDay = member.BirthdayDay;
+                    int nowMonth = nowDateTime.Month;
+                    int nowDay = nowDateTime.Day;
 
                     if (member.BirthdayType == 0)
                     {
@@ -81,13 +83,15 @@ namespace Luck.Garvetra.Application
                         // In a leap year, months after the leap one come out one higher than their
                         // ordinal lunar month.
                         birthMonth = calendar.GetMonth(birthday);         //月
+                        nowDay = calendar.GetDayOfMonth(nowDateTime);
+                        nowMonth = calendar.GetMonth(nowDateTime);
                     }
 
                     // For a lunar birthday (type 0), the stored Gregorian date was converted to
-                    // lunar month and day above. The result is still compared against the
-                    // Gregorian month and day of the order time. Any other birthday type compares
-                    // the stored month and day directly.
-                    if (birthMonth != nowDateTime.Month || birthDay != nowDateTime.Day)
+                    // lunar month and day above, and the order time is converted to lunar month
+                    // and day as well. Any other birthday type compares the stored month and day
+                    // directly.
+                    if (birthMonth != nowMonth || birthDay != nowDay)
                     {
                         return new ToResultJson(0, "300025");
                     }
@@ -341,9 +345,9 @@ namespace Luck.Garvetra.Application
                 }
             }
             List<string> onlineCodes = new List<string> { "004", "010", "020", "021", "200", "300" };
-            // If any payment outside the online code list has no reference, the duplicate check is
-            // skipped entirely. Order status 0 is taken as the state to match.
-            if (Payments.Any(p => string.IsNullOrWhiteSpace(p.PayContent) && !onlineCodes.Contains(p.PaymentCode)))
+            // If every payment is outside the online code list and has no reference, the duplicate
+            // check is skipped entirely. Order status 0 is taken as the state to match.
+            if (Payments.All(p => string.IsNullOrWhiteSpace(p.PayContent) && !onlineCodes.Contains(p.PaymentCode)))
             {
                 return new ToResultJson(1, "000000");
             }
