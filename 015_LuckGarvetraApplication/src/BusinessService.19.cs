@@ -259,25 +259,28 @@ namespace Luck.Garvetra.Application
                 {
                     foreach (var item in consumerDetaillist)
                     {
-                        // A detail whose amount equals money is fully reversed and deleted.
-                        if (money - item.DiscountMoney == 0)
+                        if (money <= 0)
+                            break;
+                        // A detail whose amount is within the remaining money is fully reversed and deleted.
+                        if (money - item.DiscountMoney >= 0)
                         {
                             var meb = _MemberBalanceChangesrecordRepository.Find(p => p.Id == item.YId);
                             meb.Money = meb.Money + item.DiscountMoney;
                             _MemberBalanceChangesrecordRepository.Update(meb);
+                            money -= item.DiscountMoney;
                             _ConsumerDetailRepository.Delete(item.Id);
                         }
                         else
                         {
-                            // Otherwise the source record gets back the detail amount minus money,
-                            // and the detail is cut to that same difference. For example, a detail
-                            // of 80 with money 30 returns 50 to the record and leaves the detail
-                            // at 50.
+                            // Otherwise the source record gets back the remaining money, and the
+                            // detail is cut by that amount. For example, a detail of 80 with money
+                            // 30 returns 30 to the record and leaves the detail at 50.
                             var meb = _MemberBalanceChangesrecordRepository.Find(p => p.Id == item.YId);
-                            meb.Money = meb.Money + (item.DiscountMoney - money );
+                            meb.Money = meb.Money + money;
                             _MemberBalanceChangesrecordRepository.Update(meb);
                             item.DiscountMoney = item.DiscountMoney - money;
                             _ConsumerDetailRepository.Update(item);
+                            money = 0;
                         }
                     }
                 }
