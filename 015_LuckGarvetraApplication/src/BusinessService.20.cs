@@ -107,10 +107,10 @@ namespace Luck.Garvetra.Application
                                     decimal DiscountMoney = m2.DiscountMoney;//细项DiscountMoney
                                     // For money 50, a row of -80 falls to the else branch, writes
                                     // +50 and stops. A row of -30 writes +30, and valuefz becomes
-                                    // 30 - 50 = -20.
-                                    if (DiscountMoney + valuefz >= 0)//还要递减
+                                    // 50 - 30 = 20.
+                                    if (DiscountMoney + valuefz > 0)//还要递减
                                     {
-                                        valuefz= Math.Abs(DiscountMoney) - valuefz;
+                                        valuefz -= Math.Abs(DiscountMoney);
                                         HFSModel = new HeadquartersFinancialSettlement
                                         {
                                             Id = IdWorker.Current.nextId(),
