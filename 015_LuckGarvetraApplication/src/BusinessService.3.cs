@@ -715,7 +715,7 @@ namespace Luck.Garvetra.Application
                     ChangeInfo = changeInfo,
                     PointType = (int)pointType,
                     StartPoint = memberAccount.Point,
-                    ChangePoint = Math.Abs(changePoint)
+                    ChangePoint = changePoint
                 };
 
                 pointLog.Create(_WorkContext.User);
