@@ -120,7 +120,7 @@ namespace Luck.Garvetra.Application
                         {
                             // This tests the whole list, not the current item, and both branches
                             // break, so at most one settlement record is written per call, using
-                            // the first payment's amount or the full change amount.
+                            // the listed payments' total or the full change amount.
                             if (list.Any(p => invalidPayType.Contains(p.PaymentCode)))
                             {
                                 // The shop is the merchant when it has merchant-code entries, but
@@ -142,9 +142,8 @@ namespace Luck.Garvetra.Application
                                     //商家自己的独立码
                                     merchantCode = _WorkContext.MShopID;
                                 }
-                                // Only the first payment's amount is recorded here, not the sum of
-                                // all payments.
-                                AddMemberBalanceChangesrecord(i.PayAmount, mLog.MemID, merchantCode, mLog.ChangeType, mLog.AccountType, mLog.BillCode, mLog.CreateTime);
+                                // The total of the payments with a listed code is recorded here.
+                                AddMemberBalanceChangesrecord(list.Where(p => invalidPayType.Contains(p.PaymentCode)).Sum(p => p.PayAmount), mLog.MemID, merchantCode, mLog.ChangeType, mLog.AccountType, mLog.BillCode, mLog.CreateTime);
                                 break;
                             }
                             else
