@@ -491,7 +491,10 @@ namespace Luck.Garvetra.Application
                                             //获取规格详细信息
                                             var old = goodsSpecss.FirstOrDefault(p => p.Id == itm.SpecsId);
                                             //处理规格信息
-                                            detailDto.SpecsName = new GoodsSpecsService(_WorkContext).GetSpecsDetailStr(old.SpecsDetail);
+                                            if (old != null)
+                                            {
+                                                detailDto.SpecsName = new GoodsSpecsService(_WorkContext).GetSpecsDetailStr(old.SpecsDetail);
+                                            }
                                         }
                                         else
                                         {
