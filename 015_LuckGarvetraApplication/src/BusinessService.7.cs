@@ -20,7 +20,7 @@ namespace Luck.Garvetra.Application
         /// Fills the receipt fields for one order from the shop's print template. It returns null
         /// when the order's member card cannot be found, even though the header has already been
         /// filled. The header, top, bottom and footer fields are the template's own objects, not
-        /// copies. Every value and size written here stays on _PrintTemplate.TicketTemplate and is
+        /// copies, except the renamed sub-card balance field. Every value and size written here stays on _PrintTemplate.TicketTemplate and is
         /// seen by the next call.
         /// </summary>
         public TicketTemplateConfig GetTicketTemplateMsg(OrderLog model, bool IsRest = false)
@@ -272,7 +272,17 @@ namespace Luck.Garvetra.Application
                     {
                         // For a sub-card the balance line shows the sub-card's limit instead. See
                         // the Money case below.
-                        moneyField.name = "可用额度";
+                        topField[topField.IndexOf(moneyField)] = new TicketField()
+                        {
+                            name = "可用额度",
+                            key = moneyField.key,
+                            size = moneyField.size,
+                            align = moneyField.align,
+                            value = moneyField.value,
+                            bold = moneyField.bold,
+                            iscustom = moneyField.iscustom,
+                            enable = moneyField.enable
+                        };
                     }
                 }
                 else if (memInfo.CardID != "0000" && model.OrderType == 10 && _WorkContext.SoftModuleJson.Contains("oils.oilsaccount"))
