@@ -279,9 +279,9 @@ namespace Luck.Garvetra.Application
                             // A booking with a linked overtime row hands its goods to that
                             // overtime row and prints none itself, so the goods appear under the
                             // last row of the pair.
-                            if (!string.IsNullOrEmpty(item.OrderVenueId))
+                            var ovd = string.IsNullOrEmpty(item.OrderVenueId) ? null : venues.Find(x => x.Id == item.OrderVenueId);
+                            if (ovd != null)
                             {
-                                var ovd = venues.Find(x => x.Id == item.OrderVenueId);
                                 ovd.Details = indus;
                                 // The overtime row was added to venues right after this booking
                                 // row, so it is the next item the loop reaches. Matching sid then
