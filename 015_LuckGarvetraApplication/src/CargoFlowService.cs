@@ -379,6 +379,11 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
                         iTransaction.Rollback();
                         return new ToResultJson(0, "009903");
                     }
+                    if (model.ListType == 3 || model.ListType == 4)
+                    {
+                        iTransaction.Rollback();
+                        return new ToResultJson(0, "330001");
+                    }
                     model.InShop = inputDto.InShop;
                     model.OutShop = inputDto.OutShop;
                     if (model.InShop == model.OutShop) { return new ToResultJson(0, "330006"); }
@@ -462,6 +467,11 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
                         iTransaction.Rollback();
                         return new ToResultJson(0, "009903");
                     }
+                    if (model.ApplyStatus == 2 || model.ApplyStatus == inputDto.ApplyStatus)
+                    {
+                        iTransaction.Rollback();
+                        return new ToResultJson(0, "330001");
+                    }
                     model.ApplyStatus = inputDto.ApplyStatus;
                     model.ApplyTime = DateTime.Now.ToLongValue();
                     model.ApplyUid = _WorkContext.UID;
@@ -470,7 +480,6 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
                         model.Status = 2;
                         if (model.ListType == 3)
                         {
-                            if (model.FormOrderID != null && model.FormOrderID > 0)
                             {
                                 sql = string.Format("SELECT * FROM tbl_cargolist_log WHERE FormOrderID={0} AND CompID={1} AND ListType=4 AND ApplyStatus!=2 FOR UPDATE;", model.Id, _WorkContext.CompID);
                                 if (connection.Query<CargolistLog>(sql, null, iTransaction, false, SqlDbTool.COMMAND_TIMEOUT).FirstOrDefault() != null)
