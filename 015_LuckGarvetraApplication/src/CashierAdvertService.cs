@@ -106,6 +106,10 @@ namespace Luck.Garvetra.Application
             }
             var result = new ToResultJson();
             var entity = GetByID(inputDto.Id);
+            if (entity == null)
+            {
+                return new ToResultJson(0, "009902");
+            }
             // Snapshot taken before InjectFrom so the log records the values as they were before
             // the edit.
             var oldEntity = entity.DeepCopyByReflect();
@@ -137,6 +141,10 @@ namespace Luck.Garvetra.Application
         {
             var result = new ToResultJson();
             var entity = GetByID(inputDto.Id);
+            if (entity == null)
+            {
+                return new ToResultJson(0, "009902");
+            }
             var oldEntity = entity.DeepCopyByReflect();
             entity.InjectFrom(inputDto);
             entity.Modify(this._WorkContext.User);
@@ -166,6 +174,10 @@ namespace Luck.Garvetra.Application
         {
             var result = new ToResultJson();
             var entity = GetByID(id);
+            if (entity == null)
+            {
+                return new ToResultJson(0, "009902");
+            }
 
             // Delete is a soft delete: the row is updated, not removed, and afterwards GetAll
             // filters it out by IsDelete.
