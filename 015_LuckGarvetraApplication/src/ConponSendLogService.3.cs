@@ -195,8 +195,6 @@ namespace Luck.Garvetra.Application
                 }
                 else
                 {
-                    LuckCache.CacheInstance.ListRightPush(key, qty);
-
                     return new ToResultJson(0, "009902", "系统中存在正在进行中的发送优惠券任务，请等待完成后再进行此操作。");
                 }
             }
@@ -295,10 +293,12 @@ namespace Luck.Garvetra.Application
             {
                 string key = string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, conponInfo.Id);
                 var redisQty = LuckCache.CacheInstance.ListLeftPop(key);
-                // An empty cache is treated as zero remaining, so the count becomes 1 rather than
-                // being rebuilt from the quota.
-                int qty = (redisQty == null ? 0 : int.Parse(redisQty)) + 1;
-                LuckCache.CacheInstance.ListRightPush(key, qty);
+                // An empty cache is left empty, so the next send rebuilds the count from the quota.
+                if (!string.IsNullOrWhiteSpace(redisQty))
+                {
+                    int qty = int.Parse(redisQty) + 1;
+                    LuckCache.CacheInstance.ListRightPush(key, qty);
+                }
 
                 return new ToResultJson(1, "000000");
             }
