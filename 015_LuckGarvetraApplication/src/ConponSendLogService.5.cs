@@ -109,7 +109,7 @@ namespace Luck.Garvetra.Application
             if ((conpon.LimitShopWay == (byte)Enums.EConponLimitShopWay.指定门店可用
                 && !conpon.LimitShop.Contains(_WorkContext.ShopID))
                 || (conpon.LimitShopWay == (byte)Enums.EConponLimitShopWay.指定门店优惠券不可用
-                && conpon.LimitShop.Contains(_WorkContext.ShopID)))
+                && (conpon.LimitShop ?? string.Empty).Contains(_WorkContext.ShopID)))
             {
                 // This is a plain substring test on the comma-separated LimitShop, so a shop ID
                 // contained within a longer ID also matches; the split list below matches whole
