@@ -59,12 +59,15 @@ namespace Luck.Garvetra.Application
 
             if (!string.IsNullOrWhiteSpace(model.CardID))
             {
-                // An unknown card number adds no filter, so the list is not narrowed by the card
-                // field.
+                // An unknown card number matches no row, so the result is empty.
                 var mc = _MemCardService.GetByCardID(model.CardID);
                 if (mc != null)
                 {
                     query = query.Where(m => m.MemID == mc.Id);
+                }
+                else
+                {
+                    query = query.Where(m => false);
                 }
 
             }
