@@ -2018,8 +2018,6 @@ namespace Luck.Garvetra.Application
                 }
                 else
                 {
-                    num_int = num_int - 1;
-
                     LuckCache.CacheInstance.ListRightPush<int>($"SendConponMQ:{_WorkContext.CompCode}:{conponModel.Id}", num_int);
                 }
                 #endregion
@@ -2898,14 +2896,11 @@ namespace Luck.Garvetra.Application
                         foreach (var item in conpons)
                         {
                             //添加队列
-                            LuckCache.CacheInstance.KeyDelete($"{itm.CompCode}:{item.Id}");
+                            LuckCache.CacheInstance.KeyDelete($"SendConponMQ:{itm.CompCode}:{item.Id}");
                             int resultBalance = (item.Quota) - (item.SendCount);
                             if (resultBalance > 0)
                             {
-                                for (int i = 0; i < resultBalance; i++)
-                                {
-                                    LuckCache.CacheInstance.ListRightPush($"SendConponMQ:{itm.CompCode}:{item.Id}", item.Id);
-                                }
+                                LuckCache.CacheInstance.ListRightPush<int>($"SendConponMQ:{itm.CompCode}:{item.Id}", resultBalance);
                             }
                         }
                     }
