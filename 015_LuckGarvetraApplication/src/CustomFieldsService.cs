@@ -441,7 +441,10 @@ namespace Luck.Garvetra.Application
             //获取自定义字段
             var info = this.GetAllList().FirstOrDefault(p => p.Id == id);
             CustomFieldsOutputDto outputDTO = new CustomFieldsOutputDto();
-            outputDTO.InjectFrom(info);
+            if (info != null)
+            {
+                outputDTO.InjectFrom(info);
+            }
             return outputDTO;
         }
 
