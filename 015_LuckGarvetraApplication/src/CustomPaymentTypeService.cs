@@ -171,6 +171,10 @@ namespace Luck.Garvetra.Application
             // GetByID returns only rows that are not deleted; a missing or deleted id gives null
             // here.
             var t = GetByID(model.Id);
+            if (t == null)
+            {
+                return new ToResultJson(0, "110201");
+            }
             var oldModel = t.DeepCopyByReflect();
 
             var newModel = new CustomPaymentType();
@@ -356,9 +360,8 @@ namespace Luck.Garvetra.Application
                     }
                 }
             }
-            // May be null when the company has no payment config; callers such as AllPaymentList
-            // enumerate it without a null check.
-            return sys.PaymentConfig;
+            // An empty list is returned when the company has no payment config.
+            return sys.PaymentConfig ?? result;
         }
         #endregion
     }
