@@ -315,8 +315,8 @@ namespace Luck.Garvetra.Application
             {
 
                 // RemindMode holds the id of a custom field for these reminders, not a mode
-                // number. If that field cannot be found, customFieldsOutputDto is null and reading
-                // its Id throws.
+                // number. If that field cannot be found, customFieldsOutputDto has no Id and no
+                // member matches.
                 var customFieldsOutputDto = new CustomFieldsService(_WorkContext).GetByID(model.RemindMode.ToString());
 
                 // The field value is a date string with its dashes removed and compared as a
@@ -377,6 +377,10 @@ namespace Luck.Garvetra.Application
         {
             var model = new CustomRemind();
             model.InjectFrom(inputDto);
+            if (model.Conditions == null)
+            {
+                model.Conditions = "";
+            }
             model.Id = IdWorker.Current.nextId();
             model.Create(_WorkContext.User);
             model.ShopID = _WorkContext.ShopID;
