@@ -127,12 +127,12 @@ namespace Luck.Garvetra.Application
                 
                 // Each row's JSON object is joined with ',' and wrapped in brackets to form one
                 // array of all shops' rows, both non-member and member entries.
-                var consumeDetailStr = data.Select(p => p.SankePreferentialDetail).Join(",");
-                var memberConsumeDetailStr = data.Select(p => p.MemberPreferentialDetail).Join(",");
+                var consumeDetailStr = data.Select(p => p.SankePreferentialDetail).Where(s => !string.IsNullOrEmpty(s)).Join(",");
+                var memberConsumeDetailStr = data.Select(p => p.MemberPreferentialDetail).Where(s => !string.IsNullOrEmpty(s)).Join(",");
 
-                // A row whose preferential field is empty leaves a gap between commas, which makes
-                // this array invalid.
-                var consumePreferentialDetail = JsonConvert.DeserializeObject<List<PreferentialData>>($"[{consumeDetailStr},{memberConsumeDetailStr}]");
+                // Rows whose preferential field is empty are skipped, so no gap is left between
+                // commas in this array.
+                var consumePreferentialDetail = JsonConvert.DeserializeObject<List<PreferentialData>>($"[{new[] { consumeDetailStr, memberConsumeDetailStr }.Where(s => !string.IsNullOrEmpty(s)).Join(",")}]");
 
                 var preferential = new PreferentialData
                 {
@@ -204,9 +204,9 @@ namespace Luck.Garvetra.Application
                     data.Sum(p => p.ReturnGoodsTotalAmount);
 
 
-                // Same bracket-wrapping as above, so every row needs a non-empty recharge-count
-                // preferential JSON object.
-                var rechargeCountPreferentialDetailStr = data.Select(p => p.RechargeCountPreferentialDetail).ToList().ListToString(",");
+                // Same bracket-wrapping as above; rows with an empty recharge-count preferential
+                // field are skipped.
+                var rechargeCountPreferentialDetailStr = data.Select(p => p.RechargeCountPreferentialDetail).Where(s => !string.IsNullOrEmpty(s)).ToList().ListToString(",");
 
                 var rechargeCountPreferentialDetail = JsonConvert.DeserializeObject<List<PreferentialData>>($"[{rechargeCountPreferentialDetailStr}]");
 
