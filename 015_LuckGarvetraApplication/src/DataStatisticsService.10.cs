@@ -50,11 +50,11 @@ namespace Luck.Garvetra.Application
             if (topUpAll.Any())
             {
                 dto.MemberTopUpCount = topUpAll.Count();
-                // Gift money counts only orders in the normal revoke state, while the total amount
-                // and the order count include revoked orders as well.
+                // Gift money and the total amounts count only orders in the normal revoke state,
+                // while the order count includes revoked orders as well.
                 dto.TopUpGiveAmount = topUpAll.Where(p => p.RevokeState == (int)RevokeEnum.Normal).Sum(p => p.GiveMoney);
-                dto.TopUpTotalAmount = topUpAll.Sum(p => p.TotalMoney);
-                dto.MonthRechargeTotalAmount = topUpAll.Sum(p => p.TotalMoney);
+                dto.TopUpTotalAmount = topUpAll.Where(p => p.RevokeState == (int)RevokeEnum.Normal).Sum(p => p.TotalMoney);
+                dto.MonthRechargeTotalAmount = topUpAll.Where(p => p.RevokeState == (int)RevokeEnum.Normal).Sum(p => p.TotalMoney);
                 if (type == 0)
                 {
                     var ids = topUpAll.Select(p => p.Id).ToList();
