@@ -41,10 +41,10 @@ namespace Luck.Garvetra.Application
             SysArgumentsDto sysArguments = new SysArgumentService(_WorkContext).GetCacheByCompID(false);
             var shopId = model.ShopID;
             var uid = model.OperatorUid;
-            // When the company setting IsAdminWork is 1 and the caller is the admin user, the shop
-            // and operator filters are passed as empty strings. In every other case they come from
-            // the shift record.
-            if (sysArguments.IsAdminWork == 1 && _WorkContext.UserCode == "admin")
+            // When the company setting IsAdminWork is 1 and the caller is the admin user recomputing
+            // their own shift, the shop and operator filters are passed as empty strings. In every
+            // other case they come from the shift record.
+            if (sysArguments.IsAdminWork == 1 && _WorkContext.UserCode == "admin" && model.OperatorUid == _WorkContext.UID)
             {
                 shopId = "";
                 uid = "";
