@@ -138,7 +138,7 @@ namespace Luck.Garvetra.Application
             expressions.Add(p => p.RevokeTime >= _ST && p.RevokeTime <= _ET);
             // Revoke records carry no shop, so the shop filter is applied through the revoking
             // user: only revokes made by that shop's staff are kept. When the shop has no staff,
-            // no filter is added and revokes from every shop are counted.
+            // no revokes are counted.
             if (!string.IsNullOrEmpty(shopId) && string.IsNullOrEmpty(userId))
             {
                 // All staff of the company are loaded, and then narrowed to the shop in memory.
@@ -146,6 +146,10 @@ namespace Luck.Garvetra.Application
                 if (shopMasterIds.Count() > 0)
                 {
                     expressions.Add(p => shopMasterIds.Contains(p.RevokeUid));
+                }
+                else
+                {
+                    expressions.Add(p => false);
                 }
             }
             if (!string.IsNullOrEmpty(userId))
