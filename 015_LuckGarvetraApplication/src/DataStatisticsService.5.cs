@@ -121,12 +121,16 @@ namespace Luck.Garvetra.Application
             if (!string.IsNullOrEmpty(shopId) && string.IsNullOrEmpty(userId))
             {
                 // When only a shop is given, it is mapped to the Ids of masters in that shop, and
-                // orders are matched on RevokeUid. If the shop has no masters, no shop filter is
-                // added and every voided order for the company is included.
+                // orders are matched on RevokeUid. If the shop has no masters, a shop filter is
+                // added that matches no order, so no voided order is included.
                 var shopMasterIds = new MasterService(this._WorkContext).GetAll(false).Where(p => p.ShopID == shopId).Select(p => p.Id).ToArray();
                 if (shopMasterIds.Count() > 0)
                 {
                     preds.Add(p => shopMasterIds.Contains(p.RevokeUid));
+                }
+                else
+                {
+                    preds.Add(p => false);
                 }
             }
             // A userId takes precedence, and the shop is then ignored.
