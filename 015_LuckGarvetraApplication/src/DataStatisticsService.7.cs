@@ -373,7 +373,7 @@ namespace Luck.Garvetra.Application
             }
             string PaySql = string.Format(@"select tbl.`code`,SUM( tbl.amount ) AS amount,
                                                  sum(tbl.ReturnGoodsCount) as ReturnGoodsCount from (SELECT
-	                                              p.PaymentCode as 'code',SUM(p.PayAmount) as amount,Count(IF(OrderType not in (3,13),1,0)) as ReturnGoodsCount		 
+	                                              p.PaymentCode as 'code',SUM(p.PayAmount) as amount,Count(IF(OrderType not in (3,13),1,NULL)) as ReturnGoodsCount		 
                                                   FROM
 	                                              tbl_order_payment p
 	                                              where p.CompID={0}
