@@ -291,8 +291,8 @@ namespace Luck.Garvetra.Application
             // Filtering by shop and user happens in memory after this query, since AsEnumerable
             // ends the database part.
             var paymentList = _OrderPaymentRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderStatus == 1 && p.CreateTime >= _ST && p.CreateTime <= _ET).AsEnumerable();
-            // Refunds are narrowed by shop staff only when the shop has staff; with no staff the
-            // shop filter is not applied at all, and the list keeps every shop's refunds.
+            // Refunds are narrowed by shop staff when the shop has staff; with no staff they
+            // fall back to the ShopID filter.
             if (!string.IsNullOrEmpty(shopId) && string.IsNullOrEmpty(userId))
             {
                 string[] shopMasterIds = (from p in (new MasterService(_WorkContext)).GetAll(true)
@@ -301,6 +301,10 @@ namespace Luck.Garvetra.Application
                 if (shopMasterIds.Count() > 0)
                 {
                     paymentList = paymentList.Where(p => shopMasterIds.Contains(p.CreateUid));
+                }
+                else
+                {
+                    paymentList = paymentList.Where(p => p.ShopID == shopId);
                 }
             }
             if (!string.IsNullOrEmpty(userId))
