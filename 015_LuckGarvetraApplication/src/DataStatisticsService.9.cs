@@ -299,6 +299,7 @@ namespace Luck.Garvetra.Application
             var conditions = new List<Expression<Func<OrderLog, bool>>>();
             conditions.Add(p => p.CompID == _WorkContext.CompID);
             conditions.Add(p => p.IsResting == 1);
+            conditions.Add(p => p.RevokeState == 0);
             // Renew orders are not excluded here, unlike in ConsumptionPay.
             conditions.Add(p => p.OrderType != EnumOrderType.Knock &&
                                 p.OrderType != EnumOrderType.Prepaid &&
@@ -335,10 +336,10 @@ namespace Luck.Garvetra.Application
         public static DateTime getEndMonth()
         {
             var currentDay = Convert.ToInt32(DateTime.Now.Day);
-            // Moving one month ahead and stepping back by today's day number lands on the last day
-            // of the current month. For example, on day 15 of a 30-day month, day 15 of the next
-            // month minus 15 days is day 30.
-            var endDays = DateTime.Now.AddMonths(1).AddDays(-currentDay);
+            // Stepping back to day 1, moving one month ahead and stepping back one day lands on the
+            // last day of the current month. For example, in a 30-day month, day 1 of the next
+            // month minus 1 day is day 30.
+            var endDays = DateTime.Now.AddDays(1 - currentDay).AddMonths(1).AddDays(-1);
             return endDays;
         }
         public static DateTime getStartMonth()
