@@ -141,6 +141,10 @@ namespace Luck.Garvetra.Application
             // The rule is taken from the cached list, so an Id that is missing or already deleted
             // yields null here.
             DeductionRuleSet model = GetByID(inputDto.Id);
+            if (model == null)
+            {
+                return new ToResultJson(0, "009902");
+            }
             // A copy taken before the edits is the "before" image for the audit log.
             DeductionRuleSet old = model.DeepCopyByReflect();
 
@@ -171,6 +175,10 @@ namespace Luck.Garvetra.Application
             // Only rules still in the cached live list are found; an unknown or already deleted Id
             // gives null.
             var model = GetByID(id);
+            if (model == null)
+            {
+                return new ToResultJson(0, "009902");
+            }
             // Soft delete: the row stays, and GetList filters it out by IsDelete once the cache is
             // cleared.
             model.IsDelete = 1;
