@@ -174,7 +174,7 @@ namespace Luck.Garvetra.Application
                                 // skips the rest of this item without setting a value.
                                 continue;
                             }
-                            if (m_ReceivingWay.WriteOffStartTime > 0)
+                            if (m_ReceivingWay?.WriteOffStartTime > 0)
                             {
                                 dt = m_ReceivingWay.WriteOffStartTime;
                                 // The stored value is read as a digit string whose first 12 digits
@@ -183,7 +183,7 @@ namespace Luck.Garvetra.Application
                                 strStart = dt.ToString().Substring(0, 12).Insert(4, "-").Insert(7, "-").Insert(10, " ").Insert(13, ":");
                             }
                             var strEnd = "";
-                            if (m_ReceivingWay.WriteOffEndTime > 0)
+                            if (m_ReceivingWay?.WriteOffEndTime > 0)
                             {
                                 dt = m_ReceivingWay.WriteOffEndTime;
                                 // Only digits 8 to 11 are kept, as the hour and minute of the end,
@@ -200,7 +200,7 @@ namespace Luck.Garvetra.Application
                             //配送时间
                             long dt = 0;
                             var strCityExpressStartTime = "";
-                            if (m_ReceivingWay.CityExpressStartTime > 0)
+                            if (m_ReceivingWay?.CityExpressStartTime > 0)
                             {
                                 dt = m_ReceivingWay.CityExpressStartTime;
                                 // Same 4-2-2-2-2 split of the first 12 digits as the pickup start
@@ -208,7 +208,7 @@ namespace Luck.Garvetra.Application
                                 strCityExpressStartTime = dt.ToString().Substring(0, 12).Insert(4, "-").Insert(7, "-").Insert(10, " ").Insert(13, ":");
                             }
                             var strCityExpressEndTime = "";
-                            if (m_ReceivingWay.CityExpressEndTime > 0)
+                            if (m_ReceivingWay?.CityExpressEndTime > 0)
                             {
                                 dt = m_ReceivingWay.CityExpressEndTime;
                                 // Same hour and minute cut as the pickup end time, digits 8 to 11.
@@ -268,13 +268,13 @@ namespace Luck.Garvetra.Application
 
                     // The relabel for way 1 covers pickup. Ways 0 and 3 both use the consignee
                     // labels, and other ways keep the template's names.
-                    bottom.FirstOrDefault(x => x.key == "Name").name = "提货人";
-                    bottom.FirstOrDefault(x => x.key == "Address").name = "提货门店";
+                    foreach (var f in bottom.Where(x => x.key == "Name").Take(1)) f.name = "提货人";
+                    foreach (var f in bottom.Where(x => x.key == "Address").Take(1)) f.name = "提货门店";
                     break;
                 case 0:
                 case 3:
-                    bottom.FirstOrDefault(x => x.key == "Name").name = "收货人";
-                    bottom.FirstOrDefault(x => x.key == "Address").name = "收货地址";
+                    foreach (var f in bottom.Where(x => x.key == "Name").Take(1)) f.name = "收货人";
+                    foreach (var f in bottom.Where(x => x.key == "Address").Take(1)) f.name = "收货地址";
                     break;
                 default:
                     break;
