@@ -141,16 +141,16 @@ namespace Luck.Garvetra.Application
 
                     
 
-                    // Text notices are prepared only when GetConpunWay is 0. The key is mobile
-                    // plus member id, so Dictionary.Add throws if the same pair comes up twice,
-                    // for example when sendnum is more than 1 and a mobile is present.
+                    // Text notices are prepared only when GetConpunWay is 0. The key is mobile,
+                    // member id and coupon code, as in CommonSendConponBySql, so a member who gets
+                    // several coupons (sendnum more than 1) gets one notice for each code.
                     if (GetConpunWay == 0)
                     {
                         string msgcontent = content;
                         msgcontent = msgcontent.Contains("[券号]") ? msgcontent.Replace("[券号]", ConponCode) : msgcontent;
                         if (!string.IsNullOrWhiteSpace(m.Mobile))
                         {
-                            mc.Add((m.Mobile as string) + "_" + m.Id, msgcontent);
+                            mc.Add((m.Mobile as string) + "_" + m.Id + "_" + ConponCode, msgcontent);
                         }
                        
                     }
