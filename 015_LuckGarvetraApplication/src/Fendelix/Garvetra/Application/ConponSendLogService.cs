@@ -181,6 +181,7 @@ namespace Luck.Garvetra.Application
             conponCodeList = conponCode.Split(',').ToList();
             List<ConponUseLog> listusedlog = new List<ConponUseLog>();//使用日志
             List<ConponSendLog> senderList = new List<ConponSendLog>();
+            List<Action> wxConsumeList = new List<Action>();
             // The filter drops send records in states 1 and 3 and transferred records, so a code
             // already redeemed is simply not found. Using the same code twice in the list does not
             // redeem it twice.
@@ -196,7 +197,7 @@ namespace Luck.Garvetra.Application
                 datasend = datasend.Where(p => sendIDList.Contains(p.Id));
             }
             // Codes that match no send record are skipped without any error. If none match,
-            // nothing is processed and the commit still reports success. The first failing coupon
+            // nothing is processed and the call reports failure. The first failing coupon
             // aborts the whole batch.
             foreach (var log in datasend.ToList())
             {
@@ -347,32 +348,48 @@ namespace Luck.Garvetra.Application
 
                 #region 电子卡券:将此券同步至微信卡券核销
                 // The WeChat card is consumed only when a card is mapped to this coupon and the
-                // code has a use log in state 2. On success that log moves to state 3. If the call
-                // fails, the local redemption still goes ahead.
+                // code has a use log in state 2. The call is made after the local commit succeeds.
+                // On success that log moves to state 3. If the call fails, the local redemption
+                // still goes ahead.
                 WxCardTicket wxcard = _WxCardTicketRepository.Single(p => p.VolumeID == log.ConponID && p.IsDelete == 0 && p.CompID == _WorkContext.CompID);
                 var cardticketlog = _WxCardTicketUseLogRepository.Single(p => p.CardTicketCode == log.ConponCode && p.State == 2 && p.CompID == _WorkContext.CompID);
                 if (wxcard != null && !string.IsNullOrEmpty(wxcard.Id) && cardticketlog != null && !string.IsNullOrEmpty(cardticketlog.Id))
                 {
-                    if (WxApiHelper.CardConsume(cardticketlog.CompID, wxcard.card_id, cardticketlog.CardTicketCode).errcode == 0)
+                    wxConsumeList.Add(() =>
                     {
-                        cardticketlog.State = 3;
-                        cardticketlog.UseTime = nowtime2;
-                        _WxCardTicketUseLogRepository.Update(cardticketlog);
-                    }
+                        if (WxApiHelper.CardConsume(cardticketlog.CompID, wxcard.card_id, cardticketlog.CardTicketCode).errcode == 0)
+                        {
+                            cardticketlog.State = 3;
+                            cardticketlog.UseTime = nowtime2;
+                            _WxCardTicketUseLogRepository.Update(cardticketlog);
+                        }
+                    });
                 }
                 #endregion
             }
 
+            if (!senderList.Any())
+            {
+                return new ToResultJson(0, "990027");
+            }
+
             var result = new ToResultJson();
-            // Stock changes, coupon use counts, coupon states, use logs and WeChat log updates all
-            // reach the database only here, in one commit. Any earlier return discards all of
-            // them. The WeChat consume call has already gone out by this point, so a failed commit
-            // does not undo it.
+            // Stock changes, coupon use counts, coupon states and use logs all reach the database
+            // only here, in one commit. Any earlier return discards all of them. The WeChat
+            // consume calls go out only after this commit succeeds.
             result.status = _UnitOfWork.Commit() ? 1 : 0;
             if (result.status == 1)
             {
                 result.code = "000000";
                 result.msg = "操作成功";
+                if (wxConsumeList.Any())
+                {
+                    foreach (var consume in wxConsumeList)
+                    {
+                        consume();
+                    }
+                    _UnitOfWork.Commit();
+                }
                 foreach (var c in senderList)
                 {
                     // The partner is notified only after a successful commit, and only for codes
