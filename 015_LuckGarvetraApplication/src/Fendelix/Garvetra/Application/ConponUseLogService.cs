@@ -133,8 +133,7 @@ namespace Luck.Garvetra.Application
                 consult = consult.Where(m => m.ShopID == model.UseShopID);
             }
             // Staff whose shop differs from the company's main shop see only their own shop's
-            // records. This applies to the paged listing only; the export below has no such
-            // restriction.
+            // records. The export below applies the same restriction.
             if (_WorkContext.ShopID != _WorkContext.MShopID)
             {
                 consult = consult.Where(m => m.ShopID == _WorkContext.ShopID);
@@ -264,6 +263,10 @@ namespace Luck.Garvetra.Application
             {
                 consult = consult.Where(m => m.ShopID == model.UseShopID);
             }
+            if (_WorkContext.ShopID != _WorkContext.MShopID)
+            {
+                consult = consult.Where(m => m.ShopID == _WorkContext.ShopID);
+            }
             // The export is not paged. It returns every matching record, newest first.
             consult = consult.OrderByDescending(m => m.Id);
             List<ConponUseLog> llist = consult.ToList();
@@ -329,13 +332,12 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public List<ConponUseLogOutputDto> GetByPaged(int page, int rows, out int total)
         {
-            // Paging here is applied without an OrderBy, so the order of rows across pages is left
-            // to the database.
+            // Paging here is applied after ordering by descending Id, so pages are stable.
             var consult = _ConponUseLogRepository.GetAll(true).Where(p => p.CompID == _WorkContext.CompID);
             total = consult.Count();
             // page is 1-based: page 2 with rows 10 returns rows 11 to 20. A page of 0 gives a
             // negative Skip.
-            var temp = consult.Skip((page - 1) * rows).Take(rows).Select(p => new ConponUseLogOutputDto
+            var temp = consult.OrderByDescending(p => p.Id).Skip((page - 1) * rows).Take(rows).Select(p => new ConponUseLogOutputDto
             {
                 ConponSendID = p.ConponSendID,
                 ConponID = p.ConponID,
