@@ -71,9 +71,9 @@ namespace Luck.Garvetra.Application
                                 str += " lay-verify='required' ";
                             }
                             sb.Append(" <select  " + str + " data-field ='field_select' >");
-                            // The first option has no value attribute, so the browser submits its
-                            // text.
-                            sb.Append(" <option>" + I18n.T("请选择") + "</option>");
+                            // The first option has an empty value, so the browser submits an
+                            // empty string for it.
+                            sb.Append(" <option value=''>" + I18n.T("请选择") + "</option>");
                             if (!string.IsNullOrWhiteSpace(item.FieldValue))
                             {
                                 // FieldValue holds the options separated by '|'. Empty pieces,
