@@ -976,13 +976,13 @@ WHERE d.ManType in(2,3,32) {0} {1};  SELECT FOUND_ROWS() as total;", subWhere.To
 
             string _strSql = string.Format(@"SELECT d.BillCode,d.ManType,g.GoodsCode,g.GoodsName,d.GoodsPrice,d.Number,g.Price,s.OldQty,s.NewQty,u.UserName,p.ShopName,d.CreateTime,g.SpecsName,g.SpecsType,sp.SpecsNo,sp.SpecsDetail,g.IsDelete ProDelStatus,o.Remark,case when ManType=2 then '报损'  when ManType=3 then '报溢' when ManType=32 then '正常' end AS 'InventoryType',d.Number*d.GoodsPrice as 'ProfitLossAmount' 
 FROM tbl_inventory_order_detail d
-LEFT JOIN tbl_inventory_order o ON o.BillCode=d.BillCode AND o.BillType in(2,3)
+LEFT JOIN tbl_inventory_order o ON o.BillCode=d.BillCode AND o.BillType in(2,3,32)
 LEFT JOIN tbl_goods g ON g.Id=d.GoodsID
 LEFT JOIN tbl_goods_stock_change_log s ON d.BillCode=s.BillCode AND s.GoodsID=d.GoodsID AND s.SpecsId=d.SpecsId
 LEFT JOIN tbl_user u ON u.Id=o.CreateUid
 LEFT JOIN tbl_goods_specs sp ON sp.Id=d.SpecsId
 LEFT JOIN tbl_shop p ON p.Id=d.ShopID
-WHERE d.ManType in(2,3) {0} {1}; ", subWhere.ToString(), subSortPage);
+WHERE d.ManType in(2,3,32) {0} {1}; ", subWhere.ToString(), subSortPage);
             var datalist = this._GarvetraDapperHelper.Instance.Get<StockInventReportDto>(_strSql);
             if (datalist != null && datalist.Count > 0)
             {
