@@ -69,6 +69,7 @@ namespace Luck.Garvetra.Application
                     d.Staffs.Add(new OrderStaffCommissionDto()
                     {
                         StaffId = item.StaffId,
+                        CommissionMoney = item.CommissionMoney,
                         Remark = item.Remark,
                         OrderDetailID = d.OrderDetailID
                     });
