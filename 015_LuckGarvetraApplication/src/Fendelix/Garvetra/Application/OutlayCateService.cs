@@ -90,9 +90,8 @@ namespace Luck.Garvetra.Application
             model.Name = param.Name;
             model.Icon = param.Icon;
             model.Sort = param.Sort;
-            // Unlike Add, ParentId is stored exactly as given here, so a blank value is not turned
-            // into "0".
-            model.ParentId = param.ParentId;
+            // As in Add, a blank ParentId is turned into "0".
+            model.ParentId = string.IsNullOrWhiteSpace(param.ParentId) ? "0" : param.ParentId;
             model.ModifyUid = _WorkContext.UID;
             model.ModifyTime = DateTime.Now.ToLongValue();
             _IOutlayCateRepository.Update(model);
@@ -113,8 +112,8 @@ namespace Luck.Garvetra.Application
                 return new ToResultJson(0, "220301", "分类不存在");
             }
 
-            // A category with ParentId "0" is treated as a parent. Its own usage is not checked
-            // here; only its live children are.
+            // A category with ParentId "0" is treated as a parent. Its own usage is checked
+            // together with that of its live children.
             if (model.ParentId == "0")
             {
                 //父类 ：删除父类之前先检查下子分类是否被引用，如果有不允许删除
@@ -125,8 +124,9 @@ namespace Luck.Garvetra.Application
                 {
                     ids = subList.Select(it => it.Id).ToList();
                 }
-                // When there are no children, ids is empty and this check finds nothing, so the
-                // parent is deleted.
+                ids.Add(id);
+                // The parent's own id is included, so records that reference it directly also
+                // block the delete.
                 if (_IOutlayLogRepository.Contains(p => p.CompID == _WorkContext.CompID &&(ids.Contains(p.CateId)|| ids.Contains(p.ParentCateId)) && p.IsDelete == 0))
                 {
                     return new ToResultJson(0, "220301", "子分类被引用不能删除");
