@@ -162,6 +162,13 @@ namespace Luck.Garvetra.Application
             else
             {
                 inputDto.MemID = _MemCard.Id;
+                GoodsInfo _GoodsInfo = _GoodsInfoService.GetByID(reservationItemModel.GoodsID, false);
+                inputDto.OldMoney = _GoodsInfo.Price;
+                decimal checkTotalMoney = CommonUtil.Precision(decimal.Round(_GoodsInfo.Price, 2, MidpointRounding.AwayFromZero), _SysArgService.GetMallArgs().MoneyPrecision);
+                if (inputDto.TotalMoney != checkTotalMoney)
+                {
+                    return new ToResultJson(0, "250009", I18n.T("价格有变动，请重新下单"));
+                }
             }
 
             //判断最大单次预约数
