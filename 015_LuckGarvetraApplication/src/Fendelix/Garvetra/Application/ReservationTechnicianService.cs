@@ -205,11 +205,11 @@ namespace Luck.Garvetra.Application
 
         public List<ReservationTechnicianWeDto> GetTecByGoodsId(int page, int rows, out int total,string id,string shopId)
         {
-			// Here total is the size of the page that was already cut, not the full number of
-			// matches.
-			var query = GetAll().Where(m => m.ShopID == shopId && m.Projects.Contains(id) && m.TechnicianState == 1).Skip((page - 1) * rows).Take(rows).ToList();
+			// Here total is the full number of matches, counted before the page is cut.
+			var matches = GetAll().Where(m => m.ShopID == shopId && m.Projects.Contains(id) && m.TechnicianState == 1).ToList();
+			var query = matches.Skip((page - 1) * rows).Take(rows).ToList();
 
-			total = query.Count();
+			total = matches.Count;
 			return query.Select(m => new ReservationTechnicianWeDto()
 			{
 				Id = m.Id,
