@@ -75,8 +75,8 @@ namespace Luck.Garvetra.Application
                 {
                     var AutomaticCommissionTypeId = AutomaticCommissionTypes[i];
                     // errMessage collects which commission authorisation each selected automatic
-                    // type needs, but nothing after the loop reads it. Only the duplicate check
-                    // below can stop the save.
+                    // type needs. If it is not empty after the loop, the save is refused before
+                    // the duplicate check.
                     switch (AutomaticCommissionTypeId)
                     {
                         case "1":
@@ -178,6 +178,8 @@ namespace Luck.Garvetra.Application
                         }
                     }
                 }
+                if (!string.IsNullOrEmpty(errMessage))
+                    return new ToResultJson(0, "000000", errMessage);
                 // Every selected type is checked before returning, so the caller sees all
                 // conflicting bindings at once, not just the first one.
                 if (commissionRepeatStaffInfoList.Count > 0)
@@ -245,8 +247,8 @@ namespace Luck.Garvetra.Application
                 {
                     var AutomaticCommissionTypeId = AutomaticCommissionTypes[i];
                     // errMessage collects which commission authorisation each selected automatic
-                    // type needs, but nothing after the loop reads it. Only the duplicate check
-                    // below can stop the save.
+                    // type needs. If it is not empty after the loop, the save is refused before
+                    // the duplicate check.
                     switch (AutomaticCommissionTypeId)
                     {
                         case "1":
@@ -347,6 +349,8 @@ namespace Luck.Garvetra.Application
                         }
                     }
                 }
+                if (!string.IsNullOrEmpty(errMessage))
+                    return new ToResultJson(0, "000000", errMessage);
                 if (commissionRepeatStaffInfoList.Count > 0)
                     return new ToResultJson(0, "000001", "存在重复绑定的员工", new { Where = commissionRepeatStaffInfoList });
             }
@@ -1039,7 +1043,7 @@ namespace Luck.Garvetra.Application
             whereSql.AppendFormat(" ORDER BY a.CreateTime desc  LIMIT {0},{1}", dto.page < 1 ? 0 : (dto.page - 1) * dto.rows, dto.rows);
             // The left join keeps staff with no master link. In that case Role defaults to 0, and
             // the other master columns come back null.
-            var sql = $@"select a.Id StaffId,a.ShopId,(select ShopName from tbl_shop c where c.Id=a.shopid) ShopName,a.StaffName,ifnull(b.Role,0) Role,
+            var sql = $@"select SQL_CALC_FOUND_ROWS a.Id StaffId,a.ShopId,(select ShopName from tbl_shop c where c.Id=a.shopid) ShopName,a.StaffName,ifnull(b.Role,0) Role,
                                         (select UserAccount from tbl_user c where c.Id=b.MasterId) UserAccount,b.MasterId,b.Id StaffMasterId
                                         from tbl_staff a
                                         LEFT JOIN tbl_staff_master b on a.Id=b.StaffId
