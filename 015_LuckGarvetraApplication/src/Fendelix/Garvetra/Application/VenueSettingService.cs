@@ -158,8 +158,8 @@ namespace Luck.Garvetra.Application
                 model.IsAutoOpen = 0;//设备设置-开启定时开台（NO/YES）
                 model.IsAutoClose = 0;//设备设置-开启定时关台（NO/YES）
                 model.CloseDelayTime = 0;//设备设置-关台设备延时(分钟)
-                Save(model);
-                GetOne();
+                if (Save(model).status == 1)
+                    model = GetAllList().Find(x => x.ShopID == _WorkContext.ShopID) ?? model;
             }
             return model;
         }
