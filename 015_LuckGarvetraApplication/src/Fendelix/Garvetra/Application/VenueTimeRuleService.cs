@@ -215,8 +215,8 @@ namespace Luck.Garvetra.Application
         public ToResultJson DelVenueTimeRuleInfo(string Id)
         {
             ToResultJson json = new ToResultJson();
-            // The lookup searches the whole company's cached rules with no shop filter.
-            var info = GetCacheList().Find(p => p.Id == Id && p.IsDelete == 0);
+            // The lookup only matches a non-deleted rule in the current shop.
+            var info = GetCacheList().Find(p => p.ShopID == _WorkContext.ShopID && p.Id == Id && p.IsDelete == 0);
             if (info == null || string.IsNullOrWhiteSpace(info.Id))
             {
                 return new ToResultJson(0, "260302");
