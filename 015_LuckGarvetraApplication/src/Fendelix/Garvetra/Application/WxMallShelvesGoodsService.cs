@@ -171,10 +171,9 @@ namespace Luck.Garvetra.Application
                 var goodsinfo = new GoodsInfoService(_WorkContext).GetByID(goodsid);
                 if (goodsinfo != null)
                 {
-                    // The match uses inputDto.ShopID, but a new record takes the shop from the
-                    // work context; if the two differ, each save creates another record instead of
-                    // updating.
-                    var wx_mall_shelves_goodsInfo = entitys.FirstOrDefault(p => p.GoodsID == goodsid && p.ShopID == inputDto.ShopID);
+                    // The match uses the work-context shop, the same shop a new record takes, so a
+                    // repeated save updates the existing record.
+                    var wx_mall_shelves_goodsInfo = entitys.FirstOrDefault(p => p.GoodsID == goodsid && p.ShopID == _WorkContext.ShopID);
                     if (wx_mall_shelves_goodsInfo == null)
                     {
                         wx_mall_shelves_goodsInfo = new WxMallShelvesGoods();
