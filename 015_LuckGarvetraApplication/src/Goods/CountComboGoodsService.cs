@@ -252,6 +252,10 @@ namespace Luck.Garvetra.Application.Goods
             }
             var goodsInfos = _GoodsInfoRepository.GetAll(true);
             var entity = _CountComboInfoRepository.Find(p => p.Id == model.Id && p.CompID == _WorkContext.CompID);
+            if (entity == null)
+            {
+                return new ToResultJson(0, "009905", "充次套餐信息不存在");
+            }
             //加判断--店铺验证
             if (entity.ShopID != _WorkContext.ShopID)
             {
@@ -431,6 +435,10 @@ namespace Luck.Garvetra.Application.Goods
         public ToResultJson DeteleCountCombo(string Id)
         {
             var market = _CountComboInfoRepository.Find(p => p.CompID == _WorkContext.CompID && p.Id == Id);
+            if (market == null)
+            {
+                return new ToResultJson(0, "009905", "充次套餐信息不存在");
+            }
             // Only the owning shop may delete. This is a soft delete through IsDelete, so the row
             // stays in the cache and the database.
             if (market.ShopID != _WorkContext.ShopID)
