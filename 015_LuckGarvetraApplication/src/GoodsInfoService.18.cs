@@ -223,11 +223,11 @@ namespace Luck.Garvetra.Application
         /// </summary>
         public GoodsSpecsInfoDto GetSpecListById(GoodsSpecsInfoAPIInputNewDto inputDto)
         {
-            // This join does not filter by shop, so StockNum may come from any shop's stock row of
-            // the company and is left null-backed when none exists; it is not clamped like the
+            // This join filters stock by the current shop, so StockNum comes from this shop's
+            // stock row and is left null-backed when none exists; it is not clamped like the
             // list method.
-            var _GoodsSpecsInfoDto = _GarvetraDapperHelper.Instance.Single<GoodsSpecsInfoDto>(string.Format("SELECT s.Id,s.GoodsID,s.SpecsNo,s.XPrice,s.Price,s.Specials,s.IsEnable,k.StockNum FROM tbl_goods_specs s LEFT JOIN tbl_goods_stock k ON s.Id=k.SpecsId AND k.GoodsID=s.GoodsID AND s.CompID=k.CompID WHERE s.Id='{0}' AND s.IsDelete=0 AND s.CompID={1}",
-                EscapeSql(inputDto.SpecsID), _WorkContext.CompID));
+            var _GoodsSpecsInfoDto = _GarvetraDapperHelper.Instance.Single<GoodsSpecsInfoDto>(string.Format("SELECT s.Id,s.GoodsID,s.SpecsNo,s.XPrice,s.Price,s.Specials,s.IsEnable,k.StockNum FROM tbl_goods_specs s LEFT JOIN tbl_goods_stock k ON s.Id=k.SpecsId AND k.GoodsID=s.GoodsID AND s.CompID=k.CompID AND k.ShopID='{2}' WHERE s.Id='{0}' AND s.IsDelete=0 AND s.CompID={1}",
+                EscapeSql(inputDto.SpecsID), _WorkContext.CompID, _WorkContext.ShopID));
             if (_GoodsSpecsInfoDto != null)
             {
                 // Shop pricing needs the goods' SellingPriceType, so it is skipped when the goods
