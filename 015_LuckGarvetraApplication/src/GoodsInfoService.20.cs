@@ -423,7 +423,7 @@ namespace Luck.Garvetra.Application
             StringBuilder sb = new StringBuilder();
             sb.Append(" select s.ID,s.GoodsName,s.GoodsType,s.SpecsType,s.IsWeighable,c.ClassName");
             // CompID is passed as a parameter, not taken from the work context.
-            sb.Append(" from tbl_goods s left join tbl_goods_class c on c.Id=s.GoodsClass where s.IsGift=0 and s.CompID=@CompID ");
+            sb.Append(" from tbl_goods s left join tbl_goods_class c on c.Id=s.GoodsClass where s.IsDelete=0 and s.IsGift=0 and s.CompID=@CompID ");
             sb.Append(" order by s.CreateTime desc ");
             string links = string.Format(" LIMIT {0},{1}  ",
                                       page == 0 ? 0 : (page - 1) * rows, rows
