@@ -94,6 +94,7 @@ namespace Luck.Garvetra.Application
                 // This only queues the entity; nothing is saved until the commit below, so valid
                 // rows queued before a failing row are never written.
                 _GoodsInfoRepository.Create(model);
+                goodsInfos.Add(model);
 
                 foreach (var dto in item.CustomFields)
                 {
