@@ -76,6 +76,8 @@ namespace Luck.Garvetra.Application
                 }
                 if (comBoHqFind.Any(p => p.ComboCode==item.GoodsCode && p.IsDelete == 0))
                 {
+                    mark = false;
+                    isAdd = false;
                     if (dicErr.Keys.Any(p => p == line.ToString()))
                     {
                         dicErr[line.ToString()] = dicErr[line.ToString()] + "，商品编码和套餐编码(重复)";
@@ -88,6 +90,8 @@ namespace Luck.Garvetra.Application
 
                 if (existSpecss.Any(p => p.SpecsNo == item.GoodsCode && p.IsDelete == 0))
                 {
+                    mark = false;
+                    isAdd = false;
                     if (dicErr.Keys.Any(p => p == line.ToString()))
                     {
                         dicErr[line.ToString()] = dicErr[line.ToString()] + "，商品编码和货号(重复)";
@@ -100,6 +104,8 @@ namespace Luck.Garvetra.Application
                 //副码
                 if (secondaryCodeFind.Any(p => p.SecondaryCode == item.GoodsCode))
                 {
+                    mark = false;
+                    isAdd = false;
                     if (dicErr.Keys.Any(p => p == line.ToString()))
                     {
                         dicErr[line.ToString()] = dicErr[line.ToString()] + "，商品编码和副码(重复)";
@@ -230,7 +236,7 @@ namespace Luck.Garvetra.Application
                         foreach (var gs in item.SpecsList)
                         {
                             GoodsSpecs m = new GoodsSpecs();
-                            m.Id = IdWorker.Current.nextId();
+                            m.Id = string.IsNullOrWhiteSpace(gs.Id) ? IdWorker.Current.nextId() : gs.Id;
                             m.GoodsId = _GoodsInfo.Id;
                             m.SpecsNo = gs.SpecsNo;
                             m.XPrice = gs.XPrice;
