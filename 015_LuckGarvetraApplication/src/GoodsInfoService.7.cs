@@ -219,7 +219,7 @@ namespace Luck.Garvetra.Application
                         GoodsName = item.GoodsName,
                         NameCode = item.NameCode,
                         ClassName = className,
-                        GoodsType = item.GoodsType == 1 ? "普通" : "服务",
+                        GoodsType = item.GoodsType == 1 ? "普通" : item.GoodsType == 3 ? "计时" : item.GoodsType == 4 ? "计次" : item.GoodsType == 5 ? "套餐" : "服务",
                         Price = item.Price.ToString("0.00"),
                         Specials = item.Specials.ToString("0.00"),
                         CreateTime = item.CreateTime.ToString().NumberToDate("yyyy-MM-dd HH:mm:ss"),
