@@ -890,11 +890,16 @@ namespace Luck.Garvetra.Application
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        cstocknum = 0;
+                                        break;
+                                    }
                                 }
                             }
 
                             if (HasNormalGoods == 1)
-                                item.StockNum = Convert.ToInt32(cstocknum);
+                                item.StockNum = Math.Floor(cstocknum);
                             else
                             {
                                 item.StockNum = 999;
@@ -980,8 +985,11 @@ namespace Luck.Garvetra.Application
                             if (!string.IsNullOrWhiteSpace(item.SpecsID))
                             {
                                 var setting = goodssettingList.FirstOrDefault(p => p.GoodsID == item.Id && p.SpecsID == item.SpecsID);
-                                item.Price = setting.Price;
-                                item.Specials = setting.Specials;
+                                if (setting != null)
+                                {
+                                    item.Price = setting.Price;
+                                    item.Specials = setting.Specials;
+                                }
                             }
                             else
                             {
