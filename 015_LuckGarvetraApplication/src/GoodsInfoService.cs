@@ -176,7 +176,7 @@ namespace Luck.Garvetra.Application
                     {
                         var list = t.Item.Select(x => x.Id).ToList();
                         list.Add(goodsClass);
-                        var classIds = string.Join(",", list);
+                        var classIds = string.Join(",", list.Select(x => "'" + EscapeSqlValue(x) + "'"));
                         builder.AppendFormat(" AND g.GoodsClass in ({0}) ", classIds);
                     }
                     else
@@ -283,6 +283,7 @@ namespace Luck.Garvetra.Application
             }
             else if (OrderType == "2")
             {
+                builder.AppendFormat(" ORDER BY TotalNumber desc");
             }
             else if (OrderType == "3")
             {
