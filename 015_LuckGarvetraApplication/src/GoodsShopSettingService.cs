@@ -76,7 +76,7 @@ namespace Luck.Garvetra.Application
             // 0). Putting goods on the shelf is never blocked.
             if (dto[0].ShelvesStatus == 0)
             {
-                bool shopCanShelf = true;
+                bool shopCanShelf = false;
                 var moduleJsons = _WorkContext.SoftModuleJson;
 
                 if (moduleJsons.Contains("goods.manager.goodsshopsetting"))
