@@ -600,6 +600,22 @@ WHERE 1=1  AND g.SpecsType=0  {1}
                     }
                 }
 
+                if (searchModel.IsGift != 0)
+                {
+                    if (searchModel.IsGift == 1)
+                    {
+                        sb.AppendFormat(" and g.isgift=0 "); //普通
+                    }
+                    if (searchModel.IsGift == 2)
+                    {
+                        sb.AppendFormat(" and g.isgift=1 "); //礼品
+                    }
+                    if (searchModel.IsGift == 3)
+                    {
+                        sb.AppendFormat(" and g.isgift=2 "); //赠品
+                    }
+                }
+
                 if (searchModel.GoodsType != 0)
                 {
                     if (searchModel.GoodsType == 1)
