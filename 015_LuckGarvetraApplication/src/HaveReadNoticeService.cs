@@ -51,9 +51,13 @@ namespace Luck.Garvetra.Application
             // Rows are limited to the current company and user. The CreateUid set by Create is
             // what ties a read record back to its reader.
             List<HaveReadNotice> haveReadNotices = _HaveReadNoticeRepository.Get(p => p.CompID == _WorkContext.CompID&&p.CreateUid==_WorkContext.UID, null, true);
-            // The list is filled only through InjectFrom, so the result depends on how that copy
-            // treats a source list.
-            haveReadNoticeOutputDtos.InjectFrom(haveReadNotices);
+            // Each record is copied into its own output object through InjectFrom.
+            foreach (HaveReadNotice haveReadNotice in haveReadNotices)
+            {
+                HaveReadNoticeOutputDto haveReadNoticeOutputDto = new HaveReadNoticeOutputDto();
+                haveReadNoticeOutputDto.InjectFrom(haveReadNotice);
+                haveReadNoticeOutputDtos.Add(haveReadNoticeOutputDto);
+            }
             return haveReadNoticeOutputDtos;
         }
         
