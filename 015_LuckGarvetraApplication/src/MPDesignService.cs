@@ -102,10 +102,9 @@ namespace Luck.Garvetra.Application
             if (!string.IsNullOrWhiteSpace(key))
             {
                 sbSql.Append(" and (g.GoodsCode=@key or g.NameCode=@key or g.GoodsName like CONCAT('%',@key,'%') ");
-                // A secondary code is matched through a scalar subquery with "=", so if one
-                // secondary code maps to more than one goods row, MySQL raises an error for the
-                // whole query.
-                sbSql.Append(" or g.Id=(select GoodsID from tbl_goods_secondarycode where SecondaryCode=@key))");
+                // A secondary code is matched through a subquery with "in", so one secondary code
+                // may map to more than one goods row.
+                sbSql.Append(" or g.Id in (select GoodsID from tbl_goods_secondarycode where SecondaryCode=@key))");
             }
             sbSql.Append(" ORDER BY g.Id DESC");
             // Page 0 is treated like page 1. For example, page 3 with 20 rows gives "LIMIT 40,20",
