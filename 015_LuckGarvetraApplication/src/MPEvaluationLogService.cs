@@ -259,9 +259,9 @@ namespace Luck.Garvetra.Application
             {
                 if (!string.IsNullOrEmpty(item.SpecsId))
                 {
-                    // Single is given an id and the company, so a missing or deleted spec row may
-                    // throw here or return null; this runs one query per listed row.
-                    item.SpecsName = _GoodsSpecsRepository.Single(p => p.Id == item.SpecsId && p.CompID == _WorkContext.CompID && p.IsDelete == (int)YesOrNo.No, true).SpecsDetail;
+                    // Single is given an id and the company; a missing or deleted spec row yields
+                    // null and the row keeps its goods spec name. This runs one query per listed row.
+                    item.SpecsName = _GoodsSpecsRepository.Single(p => p.Id == item.SpecsId && p.CompID == _WorkContext.CompID && p.IsDelete == (int)YesOrNo.No, true)?.SpecsDetail ?? item.SpecsName;
                 }
             }
 
