@@ -53,6 +53,12 @@ namespace Luck.Garvetra.Application
                 return new ToResultJson(0, "500015");
             }
 
+            //已提交厨房，不能操作
+            if (orderInfo.Status > 1)
+            {
+                return new ToResultJson(0, "500016");
+            }
+
             //如果是已经锁定状态，判断是不是同一个人锁定的
             if (orderInfo.Status == 1)
             {
@@ -68,6 +74,10 @@ namespace Luck.Garvetra.Application
             {
                 foreach (var item in orderList)
                 {
+                    if (item.Status > 1)
+                    {
+                        continue;
+                    }
                     item.Status = 1;
                     item.OrderOpenID = openId;
                     _RestaurantOrderLogRepository.Update(item);
@@ -124,6 +134,10 @@ namespace Luck.Garvetra.Application
                 {
                     foreach (var item in orderList)
                     {
+                        if (item.Status > 1)
+                        {
+                            continue;
+                        }
                         item.Status = 0;
                         item.OrderOpenID = "";
                         _RestaurantOrderLogRepository.Update(item);
@@ -537,7 +551,7 @@ namespace Luck.Garvetra.Application
                 return new ToResultJson(0, "990010", "密码错误");
             }
 
-            return new ToResultJson(0, "000000", "密码正确");
+            return new ToResultJson(1, "000000", "密码正确");
         }
     }
 }
