@@ -269,7 +269,7 @@ namespace Luck.Garvetra.Application
                             // 保证这次请求的时候 的参数是最后配置的执行
                             if (string.IsNullOrWhiteSpace(equipIsId))
                             {
-                                b.data = orderJson;
+                                b.data = CloudPrintUrl;
                             }
                         }
                         else if (item.equipmentid == "100000")
