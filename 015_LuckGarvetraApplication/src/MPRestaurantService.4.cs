@@ -74,7 +74,8 @@ namespace Luck.Garvetra.Application
                 return new List<MPRestaurantOrderLogOutDto>();
             }
             var orderIds = dto.Select(p => p.OrderId).ToList();
-            var orderDetail = _RestaurantOrderDetailRepository.Get(p => p.CompID == _WorkContext.CompID && orderIds.Contains(p.RestaurantOrderId));
+            var unionIds = dto.Where(p => p.OrderFlag == (int)OrderFlagEnums.Mixture).Select(p => p.UnionOrderId).ToList();
+            var orderDetail = _RestaurantOrderDetailRepository.Get(p => p.CompID == _WorkContext.CompID && (orderIds.Contains(p.RestaurantOrderId) || unionIds.Contains(p.RestaurantUnionOrderId)));
             var goodsIds = orderDetail.Select(p => p.GoodsID).ToArray();
             var goodsInfo = _GoodsInfoRepository.Get(p => p.CompID == _WorkContext.CompID && goodsIds.Contains(p.Id));
             var xforderIds = dto.Select(p => p.XFOrderID).ToList();
@@ -124,11 +125,11 @@ namespace Luck.Garvetra.Application
                             Quanity = itm.Quanity,
                             Price = itm.Price,
                             TotalMoney = itm.TotalMoney,
-                            SpecsName = goods.SpecsName == null ? "" : goods.SpecsName,
+                            SpecsName = goods == null || goods.SpecsName == null ? "" : goods.SpecsName,
                             ChargingDuration = "",
                         };
                         //计时费用
-                        if (goods.GoodsType == (int)GoodsTypeEnums.Time && timeDetail != null)
+                        if (goods != null && goods.GoodsType == (int)GoodsTypeEnums.Time && timeDetail != null)
                         {
                             // The match compares the time detail Id as a string against
                             // OrderDetailID, the reverse of the parse above.
