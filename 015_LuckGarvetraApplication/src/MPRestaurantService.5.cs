@@ -127,6 +127,8 @@ namespace Luck.Garvetra.Application
                             {
                                 info.Price = tdetail.DiscountMoney;
                                 info.TotalMoney = tdetail.DiscountMoney;
+                                info.ChargingDuration = ((int)DateTime.Parse(tdetail.EndTime.ToString().NumberToDate("yyyy-MM-dd HH:mm:ss"))
+                                    .Subtract(DateTime.Parse(tdetail.StartTime.ToString().NumberToDate("yyyy-MM-dd HH:mm:ss"))).TotalMinutes).ToString();
                             }
                             else
                             {
