@@ -232,10 +232,10 @@ namespace Luck.Garvetra.Application
             // Stock is summed only when IsEnable is 0. Any other IsEnable value reports 0 stock
             // even if stock rows exist.
             sb.Append(@" select gsp.Id SpecsID,gsp.Price,gsp.Specials,CASE gsp.IsEnable WHEN 0 THEN  IFNULL(SUM(gst.StockNum), 0) ELSE 0 END StockNum  ");
-            sb.Append(@" from tbl_goods_specs gsp LEFT JOIN tbl_goods_stock gst ON gsp.Id=gst.SpecsId and gsp.GoodsID=gst.GoodsID and gsp.CompID=gst.CompID ");
-            // The gst.ShopID test sits in WHERE, not in the join. A variant with no stock row in
-            // the current shop is therefore dropped, and the method returns "规格商品信息不存在".
-            sb.AppendFormat(" where gsp.GoodsID='{0}' and gsp.CompID={1} and gsp.IsDelete=0 AND gst.ShopID = '{2}'", EscapeSqlValue(goodsInfo.Id), _WorkContext.CompID, EscapeSqlValue(_WorkContext.MShopID));
+            sb.AppendFormat(@" from tbl_goods_specs gsp LEFT JOIN tbl_goods_stock gst ON gsp.Id=gst.SpecsId and gsp.GoodsID=gst.GoodsID and gsp.CompID=gst.CompID AND gst.ShopID = '{0}' ", EscapeSqlValue(_WorkContext.MShopID));
+            // The gst.ShopID test sits in the join, not in WHERE. A variant with no stock row in
+            // the current shop is therefore kept and reports 0 stock.
+            sb.AppendFormat(" where gsp.GoodsID='{0}' and gsp.CompID={1} and gsp.IsDelete=0 ", EscapeSqlValue(goodsInfo.Id), _WorkContext.CompID);
             // The subquery pivots tbl_goods_specs_detail into one row per GoodsSpecsID, with one
             // column per requested key. A variant is chosen only when every column equals the
             // requested value id.
