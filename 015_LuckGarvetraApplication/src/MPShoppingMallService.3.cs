@@ -129,7 +129,7 @@ namespace Luck.Garvetra.Application
         {
             ToResultJson toResultJson = new ToResultJson();
 
-            var shoppingCart = this._MPShoppingCartRepository.Single(p => p.CompID == this._WorkContext.CompID && p.Id == inputDto.ShoppingCartID, true);
+            var shoppingCart = this._MPShoppingCartRepository.Single(p => p.CompID == this._WorkContext.CompID && p.OpenID == inputDto.OpenID && p.Id == inputDto.ShoppingCartID, true);
             if (shoppingCart == null || string.IsNullOrWhiteSpace(shoppingCart.Id))
             {
                 return new ToResultJson(0, "009905", "购物车商品信息不存在");
@@ -174,7 +174,7 @@ namespace Luck.Garvetra.Application
         {
             ToResultJson toResultJson = new ToResultJson();
             string[] ids = shoppingCartId.Split(';').ToArray();
-            this._MPShoppingCartRepository.Delete(p => p.CompID == this._WorkContext.CompID && ids.Contains(p.Id));
+            this._MPShoppingCartRepository.Delete(p => p.CompID == this._WorkContext.CompID && p.OpenID == openId && ids.Contains(p.Id));
             toResultJson.status = this._UnitOfWork.Commit() ? 1 : 0;
 
             var goodsList = GetShoppingCartList(openId, appId);
