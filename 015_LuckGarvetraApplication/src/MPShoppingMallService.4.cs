@@ -415,7 +415,7 @@ namespace Luck.Garvetra.Application
             if (!memInfo.PassWord.Equals(SecureHelper.MD5(mempwd)))
                 return new ToResultJson(0, "990010", "密码错误");
 
-            return new ToResultJson(0, "000000", "密码正确");
+            return new ToResultJson(1, "000000", "密码正确");
         }
 
         /// <summary>
