@@ -316,6 +316,7 @@ namespace Luck.Garvetra.Application
             {
                 foreach (var item in fts)
                 {
+                    flag = true;
                     // A deleted template anywhere in the order rejects the whole order rather than
                     // skipping that product.
                     if (item.IsDelete == 1)
