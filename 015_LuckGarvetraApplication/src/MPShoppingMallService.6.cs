@@ -255,6 +255,7 @@ namespace Luck.Garvetra.Application
                 return new List<MPPersonOrderLogDto>();
             }
 
+            logs = logs.Where(p => MatchesGroupStatus(p, status)).ToList();
             total = logs.Count();
             // Paging happens in memory after the full filtered list is loaded, and total is the
             // count before paging. Page is 1-based, so page 1 with rows 10 skips 0 and takes 10.
@@ -369,6 +370,29 @@ namespace Luck.Garvetra.Application
             }
 
             return dtos;
+        }
+
+        private bool MatchesGroupStatus(OrderLog log, int status)
+        {
+            if (log.OrderType != (int)E_NetOrderType.GroupBuy || status == 99)
+            {
+                return true;
+            }
+            int groupState = 0;
+            var buylog = _MpGroupBuyingLogRepository.Single(p => p.CompID == _WorkContext.CompID && p.BillCode == log.BillCode && p.OpenID == log.OpenID);
+            if (buylog != null && !string.IsNullOrWhiteSpace(buylog.Id))
+            {
+                var grouplog = _MpGroupBuyingGroupLogRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == buylog.GroupID);
+                if (grouplog != null)
+                {
+                    groupState = (int)grouplog.GroupState;
+                }
+            }
+            if (status == 1)
+            {
+                return groupState == (int)E_GroupState.UnFinished;
+            }
+            return (status == 2 || status == 3 || status == 4 || status == 5) && groupState == (int)E_GroupState.Finished;
         }
 
     }
