@@ -225,6 +225,10 @@ namespace Luck.Garvetra.Application
                     return new ToResultJson(0, "009905", "订单状态异常，不可取消订单");
                 }
             }
+            else
+            {
+                return new ToResultJson(0, "009905", "订单状态异常");
+            }
             info.Status = (int)dto.Status;
             _OrderLogRepository.Update(info);
             resultJson.status = _UnitOfWork.Commit() ? 1 : 0;
