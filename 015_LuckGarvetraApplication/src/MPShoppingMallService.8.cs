@@ -292,9 +292,10 @@ namespace Luck.Garvetra.Application
                 }
                 if (goodsspec != null)
                 {
-                    // This writes the spec price onto the loaded entity so the discount
-                    // calculation below uses the spec price. Nothing here saves the entity.
+                    // This writes the spec price and special price onto the loaded entity so the
+                    // discount calculation below uses the spec's. Nothing here saves the entity.
                     good.Price = goodsspec.Price;
+                    good.Specials = goodsspec.Specials;
 
                     dto.Specials = goodsspec.Specials;
 
@@ -306,8 +307,8 @@ namespace Luck.Garvetra.Application
                 //查询参加折扣规则
                 if (memlevel != null)
                 {
-                    // The member discount applies only when the goods has no special price. Note
-                    // that this checks good.Specials, not the spec's Specials.
+                    // The member discount applies only when there is no special price: the chosen
+                    // spec's, or the goods' when no spec is chosen.
                     if (good.Specials == 0)
                     {
                         dto.Specials = memCardService.GetMemDiscountPrice(classDiscountRules, memlevel, good.GoodsClass, good.Price, good.IsDiscount, good.Specials, good.MinDiscount);
