@@ -189,9 +189,8 @@ namespace Luck.Garvetra.Application
                 // The search key is bound as a parameter; it matches code, name code or secondary
                 // code exactly, or the name as a substring.
                 strSql.Append($@" and (t.GoodsCode=@Key or t.NameCode=@Key or t.GoodsName like @KeyLike ");
-                // If a secondary code maps to more than one goods id, this subquery returns
-                // several rows and MySQL fails the statement.
-                strSql.Append($@" or t.Id=(select GoodsID from tbl_goods_secondarycode where SecondaryCode=@Key))");
+                // A secondary code may map to more than one goods id; any of them matches.
+                strSql.Append($@" or t.Id in (select GoodsID from tbl_goods_secondarycode where SecondaryCode=@Key))");
             }
 
             // Grouping also by the shelf image keeps a single image per row; goods with several
