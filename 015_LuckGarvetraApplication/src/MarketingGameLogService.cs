@@ -224,6 +224,10 @@ namespace Luck.Garvetra.Application
                 {
                     return new ToResultJson(0, "140001");
                 }
+                if (_MarketingGameDetail.WriteOffState == 0)
+                {
+                    return new ToResultJson(0, "140001", _MarketingGameDetail.GiveGiftName + "已核销");
+                }
 
                 // From here on Id holds the parent play record Id, which the later sibling check
                 // and the play record update use.
@@ -310,7 +314,7 @@ namespace Luck.Garvetra.Application
             {
                 // In bulk mode, an off-shelf or missing gift returns at once, while stock
                 // shortages are collected so that every failing item is listed in one message.
-                List<MarketingGameDetail> detailModel = _MarketingGameDetailRepository.Get(m => m.CompID == _WorkContext.CompID && m.GameLogID == Id);
+                List<MarketingGameDetail> detailModel = _MarketingGameDetailRepository.Get(m => m.CompID == _WorkContext.CompID && m.GameLogID == Id && m.WriteOffState != 0);
 
                 if (detailModel != null && detailModel.Count > 0)
                 {
