@@ -889,10 +889,14 @@ namespace Luck.Garvetra.Application
                             foreach (var item in gift)
                             {
                                 var gInfo = goodsInfos.FirstOrDefault(p => p.Id == item.Id);
+                                if (gInfo == null)
+                                {
+                                    continue;
+                                }
                                 var detailModel = new MarketingGameDetail();
                                 detailModel.Id = IdWorker.Current.nextId();
                                 detailModel.GameLogID = model.Id;
-                                // gInfo is not checked for null here. The availability check above
+                                // A gift that is missing is skipped. The availability check above
                                 // returns thank-you if any gift is missing, unless the prize also
                                 // gives money or points.
                                 detailModel.GiveGiftID = gInfo.Id;
@@ -975,8 +979,7 @@ namespace Luck.Garvetra.Application
                     };
                     #region 微信模板消息（新）
                     // Notifications are sent only after a successful commit. A failure in them is
-                    // rethrown to the outer catch, which reports 抽奖失败 even though the draw is
-                    // already saved.
+                    // logged and does not change the result, since the draw is already saved.
                     try
                     {
                         // Template messages need both an authorizer app id and an original app id
@@ -1120,9 +1123,9 @@ namespace Luck.Garvetra.Application
                             new BusinessService(_WorkContext).SendWxCategoryTemplateForConpon(sendMqList, memCard);
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        throw;
+                        LoggerHelper.Error($"营销游戏抽奖消息发送失败：{ex.Message}", ex);
                     }
                     #endregion
 
@@ -1140,13 +1143,16 @@ namespace Luck.Garvetra.Application
                         {
                             // 取出优惠券组剩余数量，加回本次数量后重新放回
                             dynamic itemjsonValue = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, item.ConponID));
-                            // This loop waits one second at a time until some value can be popped.
-                            // It has no exit otherwise, so the method blocks while the list is
-                            // empty.
-                            while (string.IsNullOrWhiteSpace(itemjsonValue))
+                            // This waits one second and tries once more. A list still empty is
+                            // left empty, so the next send rebuilds the count from the database.
+                            if (string.IsNullOrWhiteSpace(itemjsonValue))
                             {
                                 System.Threading.Thread.Sleep(1000);
                                 itemjsonValue = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, item.ConponID));
+                            }
+                            if (string.IsNullOrWhiteSpace(itemjsonValue))
+                            {
+                                continue;
                             }
 
                             int leftQty = 0;
