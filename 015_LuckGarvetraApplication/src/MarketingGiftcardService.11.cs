@@ -72,9 +72,9 @@ namespace Luck.Garvetra.Application
         /// </summary>
         public GiftCardSectionDto GetOutDtoById(string id)
         {
-            // GetByID may return null. InjectFrom and model.CodeNumber below then have no card to
-            // read from.
+            // GetByID may return null. No DTO is then built and null is returned.
             var model = this.GetByID(id);
+            if (model == null) return null;
             var outDto = new GiftCardSectionDto();
             outDto.InjectFrom(model);
 
