@@ -227,7 +227,12 @@ namespace Luck.Garvetra.Application
                         List<GoodsStockChangeLog> logsList = new List<GoodsStockChangeLog>();
                         foreach (string goodsId in goodsIds)
                         {
-                            var singleGoods = goodList.FirstOrDefault(it => it.GoodsId == goodsId);
+                            var singleGoods = goodList?.FirstOrDefault(it => it.GoodsId == goodsId);
+                            if (singleGoods == null)
+                            {
+                                qty = "礼品卡未配置该商品";
+                                break;
+                            }
                             GoodsStock stockInfo = null;
                             if (goodsList != null && goodsList.Any())
                             {
