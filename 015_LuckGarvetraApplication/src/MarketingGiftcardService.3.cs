@@ -196,8 +196,8 @@ namespace Luck.Garvetra.Application
                     foreach (var m in ShopList)
                     {
                         //比较距离
-                        m.idx = getDistanceNone(memLat, memLong, Convert.ToDouble(m.Lng), Convert.ToDouble(m.Lat));
-                        m.Distance = getDistance(memLat, memLong, Convert.ToDouble(m.Lng), Convert.ToDouble(m.Lat));
+                        m.idx = getDistanceNone(memLat, memLong, Convert.ToDouble(m.Lat), Convert.ToDouble(m.Lng));
+                        m.Distance = getDistance(memLat, memLong, Convert.ToDouble(m.Lat), Convert.ToDouble(m.Lng));
                     }
                     ShopList = ShopList.OrderBy(m => m.idx).ToList();
                 }
