@@ -234,6 +234,7 @@ namespace Luck.Garvetra.Application
             {
                 if (model.GiftCardState == 3)
                 {
+                    model.InitialCode = model.InitialCodeStr.ToInt( 0);
                     string initialCodeCheck = CheckCode(model);
                     if (!string.IsNullOrWhiteSpace(initialCodeCheck))
                     {
@@ -438,10 +439,10 @@ namespace Luck.Garvetra.Application
                         }
                         else
                         {
-                            // Sequential codes come from the integer, so leading zeros typed in
-                            // InitialCodeStr are dropped. For example, "0098" with CodeNumber 3
-                            // gives "98", "99" and "100".
-                            log.GiftCardCode = (gift.InitialCode + i).ToString();
+                            // Sequential codes come from the integer, padded with leading zeros to
+                            // the length of InitialCodeStr. For example, "0098" with CodeNumber 3
+                            // gives "0098", "0099" and "0100".
+                            log.GiftCardCode = (gift.InitialCode + i).ToString().PadLeft((gift.InitialCodeStr ?? "").Length, '0');
                         }
                        
                         // Duplicates are checked against the loglist loaded before the loop began.
