@@ -116,7 +116,7 @@ namespace Luck.Garvetra.Application
                     IDictionary<string, string> dicMsg = null;
                     // The recipient gets one text per parcel, each with that parcel's courier and
                     // tracking number.
-                    foreach (var item in dto.Items)
+                    foreach (var item in (dto.Items != null && dto.Items.Any() ? dto.Items.Select(p => new { p.ExpressName, p.ExpressNo }) : new[] { new { info.ExpressName, info.ExpressNo } }))
                     {
                         dicMsg = new Dictionary<string, string>();
                         dicMsg.Add("收货人姓名", info.ConsigneeName);
@@ -174,7 +174,7 @@ namespace Luck.Garvetra.Application
                                 if (canSend)
                                 {
                                     // As with the texts, one template message is sent per parcel.
-                                    foreach (var item in dto.Items)
+                                    foreach (var item in (dto.Items != null && dto.Items.Any() ? dto.Items.Select(p => new { p.ExpressName, p.ExpressNo }) : new[] { new { info.ExpressName, info.ExpressNo } }))
                                     {
                                         dynamic info2 = new ExpandoObject();
                                         info2.GiftCardId = info.Id;
@@ -260,8 +260,8 @@ namespace Luck.Garvetra.Application
                                             GiftCardCode = logObj == null ? "" : logObj.GiftCardCode,
                                             GiftCardName = giftObj == null ? "" : giftObj.GiftCardName,
                                             GiftCardWriteOffCode = info.GiftCardCode,
-                                            LogisticsCode = logObj.ExpressNo,
-                                            LogisticsName = logObj.ExpressName,
+                                            LogisticsCode = info.ExpressNo,
+                                            LogisticsName = info.ExpressName,
                                             CreateTime = DateTime.Now.ToLongValue(),
                                         };
                                         var sendresult = tempService.SendCategoryTemplate(sendParas, openId, _WorkContext.OriginalAppID, "LPKFHTZ", categoryTempObj.temp_code, "");
