@@ -288,8 +288,7 @@ namespace Luck.Garvetra.Application
             if (list != null && list.Count > 0)
             {
                 List<MarketingGiftCardWriteOffLog> listWriteOffInfo = new List<MarketingGiftCardWriteOffLog>();
-                // Error keys are row numbers that start at 2 and advance only on rows that fail. A
-                // row that passes does not advance the number.
+                // Error keys are row numbers that start at 2 and advance on every row.
                 int line = 2;
                 foreach (var item in list)
                 {
@@ -302,9 +301,15 @@ namespace Luck.Garvetra.Application
                         blresult = false;
                         continue;
                     }
-                    // The ID must parse as a long; a non-numeric value throws and aborts the whole
-                    // import.
-                    long wologId = long.Parse(item.WriteOffLogID);
+                    // The ID must parse as a long; a non-numeric value is reported as a row error.
+                    long wologId;
+                    if (!long.TryParse(item.WriteOffLogID, out wologId))
+                    {
+                        dicErr.Add(line.ToString(), string.Format("第 {0} 行 : 核销记录({1})不存在 ", line.ToString(), item.WriteOffLogID));
+                        line++;
+                        blresult = false;
+                        continue;
+                    }
                     MarketingGiftCardWriteOffLog info = _MarketingGiftCardWriteOffLogRepository.Single(p => p.Id == wologId && p.CompID == _WorkContext.CompID, true);
                     if (info == null)
                     {
@@ -335,6 +340,7 @@ namespace Luck.Garvetra.Application
                         _MarketingGiftCardWriteOffLogRepository.Update(info);
                         listWriteOffInfo.Add(info);
                     }
+                    line++;
                 }
                 // Changes are committed only if every row passed, so the import is all or nothing.
                 // Texts and the operation log are written only in that case.
