@@ -342,7 +342,7 @@ namespace Luck.Garvetra.Application
                                     }
                                 }
 
-                                if (goodsstock == null && sysConfig.IsAallowNegativeInventory == (byte)YesOrNo.Yes) //店铺无库存,生成库存记录
+                                if (goodsstock == null) //店铺无库存,生成库存记录
                                 {
                                     if (goodsinfo != null)
                                     {
@@ -353,7 +353,7 @@ namespace Luck.Garvetra.Application
                                         goodsstock.GoodsCode = goodsinfo.GoodsCode;
                                         goodsstock.GoodsID = goodsinfo.Id;
                                         goodsstock.GoodsName = goodsinfo.GoodsName;
-                                        goodsstock.ShopID = _WorkContext.ShopID;
+                                        goodsstock.ShopID = dto.ShopID;
                                         goodsstock.StockNum = 0;
                                         goodsstock.Create(_WorkContext.User);
 
@@ -567,6 +567,8 @@ namespace Luck.Garvetra.Application
 
                     #endregion
                     //更改核销码状态
+                    logInfo.WriteOffMemID = memCard.Id;
+                    logInfo.WriteOffTime = curTime;
                     if (writeOffLog.GiftCardState == (byte)MarketingGiftCardWriteOffLogState.Finish)
                     {
                         logInfo.GiftCardState = (byte)MarketingGiftCardLogState.Finish; //已核销
