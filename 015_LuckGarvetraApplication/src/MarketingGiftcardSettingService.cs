@@ -84,6 +84,7 @@ namespace Luck.Garvetra.Application
                 model.Create(_WorkContext.User);
                 _MarketingGiftcardSettingRepository.Create(model);
                 _UnitOfWork.Commit();
+                this.RemoveCacheList();
             }
             return model;
 
