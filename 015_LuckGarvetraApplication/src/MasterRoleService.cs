@@ -287,8 +287,11 @@ namespace Luck.Garvetra.Application
             if (_WorkContext.RoleID != "admin")
             {
                 var masterRole = GetByID();
-                // When the role is not found, nothing from add-ons is added or removed and no
-                // intersection runs, so the built-in module list is returned as it is.
+                // When the role is not found, the result is empty, as when the context has no role.
+                if (masterRole == null)
+                {
+                    return new List<string>();
+                }
                 if (masterRole != null)
                 {
 
