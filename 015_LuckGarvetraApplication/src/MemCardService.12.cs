@@ -313,7 +313,7 @@ namespace Luck.Garvetra.Application
             endtime = DateTime.Now.AddDays(1).ToLongValue() / 1000000 * 1000000;
             var todayMemCard = membercard.Count(p => p.CreateTime >= starttime && p.CreateTime < endtime);
             //本周新增会员数
-            if (DateTime.Now == DateTime.Now.GetFirstDayOfThisWeek())
+            if (DateTime.Now.Date == DateTime.Now.GetFirstDayOfThisWeek().Date)
             {
                 starttime = DateTime.Now.AddDays(-6).ToLongValue() / 1000000 * 1000000;
                 endtime = (DateTime.Now.ToLongValue() / 1000000 + 1) * 1000000;
