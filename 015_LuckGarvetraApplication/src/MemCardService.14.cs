@@ -28,7 +28,7 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public List<MemberCardDto> GetMemberCardPage(int page, int rows, string sort, string order, out int total, string key, string type, SearchMemCardDto model, List<MemberCustomFieldsFilter> fileds)
         {
-            sort = string.IsNullOrEmpty(sort) ? "CreateTime DESC" : sort + " " + order;
+            sort = BuildSortClause(sort, order);
             var limit = string.Format("ORDER BY {2} LIMIT {0}, {1}  ", page == 0 ? 0 : (page - 1) * rows, rows, sort);
             
             long ArriveDayTimeL = 0;
