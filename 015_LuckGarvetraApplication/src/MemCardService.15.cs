@@ -300,7 +300,7 @@ namespace Luck.Garvetra.Application
                 string tempmi = "SELECT  `ModelID` FROM `tbl_custom_field_value` WHERE CompId = {0} AND CustomType =1 AND CustomID = '{1}' AND ModelValue {2} {3}";
                 foreach (var item in fileds)
                 {
-                    string strmi = string.Format(tempmi, _WorkContext.CompID, MySqlHelper.EscapeString(Convert.ToString(item.Id) ?? string.Empty), item.Value, " AND ModelID IN({0}) ");
+                    string strmi = string.Format(tempmi, _WorkContext.CompID, MySqlHelper.EscapeString(Convert.ToString(item.Id) ?? string.Empty), BuildCustomValueCondition(Convert.ToString(item.Value)), " AND ModelID IN({0}) ");
                     if (index == 1)
                         customWhere = strmi;
                     else customWhere = string.Format(customWhere, strmi);
@@ -312,6 +312,21 @@ namespace Luck.Garvetra.Application
             #endregion
             string mySql = string.Format(strSql, sbWhere.ToString(), customWhere, orderSql);
             return new MySqlDapperRepository(_WorkContext.ReadConnectString).Single<SumMemberDto>(mySql);
+        }
+
+        /// <summary>
+        /// 将自定义字段条件拆分为比较符和值（引号内的 '' 为转义的单引号），值按字面量输出
+        /// </summary>
+        private static string BuildCustomValueCondition(string value)
+        {
+            value = value ?? string.Empty;
+            var m = Regex.Match(value, @"^\s*(=|!=|<>|>=|<=|>|<|(?:NOT\s+)?LIKE)\s*'(.*)'\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (m.Success)
+                return m.Groups[1].Value + " '" + MySqlHelper.EscapeString(m.Groups[2].Value.Replace("''", "'")) + "'";
+            m = Regex.Match(value, @"^\s*(=|!=|<>|>=|<=|>|<)\s*(-?\d+(?:\.\d+)?)\s*$");
+            if (m.Success)
+                return m.Groups[1].Value + " " + m.Groups[2].Value;
+            return "= '" + MySqlHelper.EscapeString(value) + "'";
         }
     }
 }
