@@ -243,7 +243,7 @@ namespace Luck.Garvetra.Application
                 foreach (var entitie in entities)
                 {
                     joinSql.Append(", ");
-                    joinSql.AppendFormat(@"MAX(CASE cf.FieldName WHEN '{0}' THEN cv.ModelValue ELSE '' END) as '{0}'", entitie.FieldName);
+                    joinSql.AppendFormat(@"MAX(CASE cf.FieldName WHEN '{0}' THEN cv.ModelValue ELSE '' END) as '{0}'", EscapeSqlValue(entitie.FieldName));
                 }
                 string innerSql = string.Format(@"left join ({1}  From tbl_member_card  s   Left Join tbl_custom_field_value cv On s.Id = cv.ModelId   Left Join tbl_custom_fields cf On cf.Id= cv.CustomID where s.CompID={0} and cv.CompID={0} and cv.CustomType=1  and cf.CompID={0} and cf.Type=1  Group by s.Id) d on d.ModelID = a.id", _WorkContext.CompID, joinSql.ToString());
                 sql = string.Format(sql, _WorkContext.CompID, innerSql);
