@@ -77,12 +77,12 @@ namespace Luck.Garvetra.Application
 							sbJson.Append(",");
 						}
 						sbJson.Append("{");
-						// Values are inserted into the JSON text as they are, without escaping.
+						// Text values are escaped for JSON before they are inserted.
 						// Sex 0 maps to the female label, 1 to the male label, and anything else
 						// to the undisclosed label. Money is written with 2 decimals and Point
 						// with 3, so 12.5 becomes "12.50" and 3 becomes "3.000".
 						sbJson.AppendFormat("\"id\":\"{0}\",\"pid\":\"{1}\",\"CardID\":\"{2}\",\"CardName\":\"{3}\",\"Level\":\"{4}\",\"Sex\":\"{5} \",\"Mobile\":\"{6}\",\"ShopName\":\"{7}\",\"Money\":\"{8}\",\"Point\":\"{9}\",\"RefererCardID\":\"{10}\"",
-											list[i].Id, memCard.Id, list[i].CardID, list[i].CardName, model.LevelName, list[i].Sex.Equals(0) ? "女".T() : list[i].Sex.Equals(1) ? "男".T() : "保密".T(), list[i].Mobile, shopInfo.ShopName, memberAccount.Money.ToString("f2"), memberAccount.Point.ToString("f3"), list[i].RefererCardID);
+											list[i].Id, memCard.Id, HttpUtility.JavaScriptStringEncode(list[i].CardID), HttpUtility.JavaScriptStringEncode(list[i].CardName), HttpUtility.JavaScriptStringEncode(model.LevelName), list[i].Sex.Equals(0) ? "女".T() : list[i].Sex.Equals(1) ? "男".T() : "保密".T(), HttpUtility.JavaScriptStringEncode(list[i].Mobile), HttpUtility.JavaScriptStringEncode(shopInfo.ShopName), memberAccount.Money.ToString("f2"), memberAccount.Point.ToString("f3"), HttpUtility.JavaScriptStringEncode(list[i].RefererCardID));
 						sbJson.Append("}");
 
 					}
@@ -101,7 +101,7 @@ namespace Luck.Garvetra.Application
 						}
 						sbJson.Append("{");
 						sbJson.AppendFormat("\"id\":\"{0}\",\"pid\":\"{1}\",\"CardID\":\"{2}\",\"CardName\":\"{3}\",\"Level\":\"{4}\",\"Sex\":\"{5} \",\"Mobile\":\"{6}\",\"ShopName\":\"{7}\",\"Money\":\"{8}\",\"Point\":\"{9}\",\"RefererCardID\":\"{10}\"",
-											list[i].Id, memCard.Id, list[i].CardID, list[i].CardName, model.LevelName, list[i].Sex.Equals(0) ? "女".T() : list[i].Sex.Equals(1) ? "男".T() : "保密".T(), list[i].Mobile, shopInfo.ShopName, memberAccount.Money.ToString("f2"), memberAccount.Point.ToString("f3"), list[i].RefererCardID);
+											list[i].Id, memCard.Id, HttpUtility.JavaScriptStringEncode(list[i].CardID), HttpUtility.JavaScriptStringEncode(list[i].CardName), HttpUtility.JavaScriptStringEncode(model.LevelName), list[i].Sex.Equals(0) ? "女".T() : list[i].Sex.Equals(1) ? "男".T() : "保密".T(), HttpUtility.JavaScriptStringEncode(list[i].Mobile), HttpUtility.JavaScriptStringEncode(shopInfo.ShopName), memberAccount.Money.ToString("f2"), memberAccount.Point.ToString("f3"), HttpUtility.JavaScriptStringEncode(list[i].RefererCardID));
 						sbJson.Append("}");
 						//递归
 						sbJson.Append(GetRefererTreeChildJson(list[i], index + 1));
