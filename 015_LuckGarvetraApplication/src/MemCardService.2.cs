@@ -92,6 +92,10 @@ namespace Luck.Garvetra.Application
                     }
                 }
 
+                if (master == null || string.IsNullOrWhiteSpace(master.Id))
+                {
+                    return new ToResultJson(0, "009902", "当前门店暂无操作员,不可操作");
+                }
                 _WorkContext.RoleID = master.RoleId;
                 _WorkContext.UserName = master.UserName;
                 _WorkContext.UID = master.Id;
