@@ -307,10 +307,13 @@ namespace Luck.Garvetra.Application
                         _StaffCommissionLogRepository.Create(addCommisionModel);
                     }
                 }
-                // The card's stored card money is cleared on a sale revoke; this dereferences
-                // member, which must exist for a sale order.
-                member.CardMoney = 0;
-                _MemCardRepository.Update(member);
+                // The card's stored card money is cleared on a sale revoke when the member record
+                // exists.
+                if (member != null)
+                {
+                    member.CardMoney = 0;
+                    _MemCardRepository.Update(member);
+                }
             }
 
             model.RevokeState = ((int)RevokeState.Revoked);
