@@ -197,9 +197,13 @@ namespace Luck.Garvetra.Application
         }
         public object GetTicketMsgByBillCode(string billcode)
         {
-            // The order is looked up only within the current company. Its MemID then picks the
-            // card that the sale receipt is built for.
+            // The order is looked up only within the current company; without one there is no
+            // ticket (null). Its MemID then picks the card that the sale receipt is built for.
             var sellingOrder = _SellingCardOrderRepository.Single(p => p.CompID == _WorkContext.CompID && p.BillCode == billcode, false);
+            if (sellingOrder == null)
+            {
+                return null;
+            }
             var memcard = GetByID(sellingOrder.MemID);
             var msg = CreateSellingCardTicketMsg(memcard, sellingOrder, false);
             return msg;
