@@ -42,8 +42,7 @@ namespace Luck.Garvetra.Application
                 {
                     // Level rules: way 1 means no restriction and way 2 means a list. This keeps
                     // old-level-only, old-and-new-level, and new-level-only campaigns. A campaign
-                    // with old way 1 and new way 2 can match here and again in list2, so it may
-                    // appear twice in the result.
+                    // with old way 1 and new way 2 is matched only here, not in list2.
                     list = activityNewList.Where(p => (p.LimitLevelWay == 2 && p.LimitNewLevelWay == 1 && p.LimitLevel.Contains(memCard.LevelID)) || (p.LimitLevelWay == 2 && p.LimitNewLevelWay == 2 && p.LimitLevel.Contains(memCard.LevelID) && p.LimitNewLevel.Contains(newMemCard.LevelID)) || (p.LimitLevelWay == 1 && p.LimitNewLevelWay == 2 && p.LimitNewLevel.Contains(newMemCard.LevelID))).ToList();
                 }
                 else
@@ -106,8 +105,8 @@ namespace Luck.Garvetra.Application
                                         Day = cl.GetDayOfMonth(DateTime.Now);
                                         Month = cl.GetMonth(DateTime.Now);
                                     }
-                                    // Either the month or the day matching is enough to qualify.
-                                    if (memCard.BirthdayMonth == Month || memCard.BirthdayDay == Day)
+                                    // Both the month and the day must match to qualify.
+                                    if (memCard.BirthdayMonth == Month && memCard.BirthdayDay == Day)
                                     {
                                         IsGift = true;
                                     }
@@ -151,7 +150,7 @@ namespace Luck.Garvetra.Application
                                         Day = cl.GetDayOfMonth(DateTime.Now);
                                         Month = cl.GetMonth(DateTime.Now);
                                     }
-                                    if (memCard.BirthdayMonth == Month || memCard.BirthdayDay == Day)
+                                    if (memCard.BirthdayMonth == Month && memCard.BirthdayDay == Day)
                                     {
                                         IsGift = true;
                                     }
@@ -174,9 +173,9 @@ namespace Luck.Garvetra.Application
                 }
                 else
                 {
-                    // For other types, every campaign with no old-level restriction is kept,
-                    // whatever its new-level rule, without checking the new level.
-                    list2 = activityNewList.Where(p => p.LimitLevelWay == 1).ToList();
+                    // For other types, campaigns with no old-level restriction are kept only if
+                    // they also have no new-level restriction.
+                    list2 = activityNewList.Where(p => p.LimitLevelWay == 1 && p.LimitNewLevelWay == 1).ToList();
                 }
                 if (list2.Any())
                 {
@@ -218,7 +217,7 @@ namespace Luck.Garvetra.Application
                                         Day = cl.GetDayOfMonth(DateTime.Now);
                                         Month = cl.GetMonth(DateTime.Now);
                                     }
-                                    if (memCard.BirthdayMonth == Month || memCard.BirthdayDay == Day)
+                                    if (memCard.BirthdayMonth == Month && memCard.BirthdayDay == Day)
                                     {
                                         IsGift = true;
                                     }
@@ -262,7 +261,7 @@ namespace Luck.Garvetra.Application
                                         Day = cl.GetDayOfMonth(DateTime.Now);
                                         Month = cl.GetMonth(DateTime.Now);
                                     }
-                                    if (memCard.BirthdayMonth == Month || memCard.BirthdayDay == Day)
+                                    if (memCard.BirthdayMonth == Month && memCard.BirthdayDay == Day)
                                     {
                                         IsGift = true;
                                     }
