@@ -566,8 +566,9 @@ namespace Luck.Common.Utility
         }
 
         /// <summary>
-        /// Writes a title cell in column 0 of row i and merges the given region. The caller must
-        /// keep region and i on the same row, and must not merge that row twice.
+        /// Writes a title cell in column 0 of row i and merges the given region when it spans more
+        /// than one cell. The caller must keep region and i on the same row, and must not merge
+        /// that row twice.
         /// </summary>
         private static void SetHeader(ISheet sheet1, string headText, HorizontalAlignment horEnum, CellRangeAddress region, int i = 0, double fontHeight = 400)
         {
@@ -588,7 +589,10 @@ namespace Luck.Common.Utility
 
             c.CellStyle = style;
             //合并居中
-            sheet1.AddMergedRegion(region);
+            if (region.NumberOfCells > 1)
+            {
+                sheet1.AddMergedRegion(region);
+            }
         }
 
         /// <summary>
