@@ -853,7 +853,7 @@ namespace Luck.Garvetra.NPOI
                     }
                     if (!string.IsNullOrWhiteSpace(softModuleJson) && !softModuleJson.Contains("oils.oilsaccount"))
                     {
-                        oProps = r.GetType().GetProperties().Where(p => p.Name != "PetrolMoney" && p.Name != "DieselOilMoney" && p.Name != "NaturalGasMoney").ToArray();//油品钱包  柴油钱包 天然气钱包 不导出不导出
+                        oProps = (oProps ?? r.GetType().GetProperties()).Where(p => p.Name != "PetrolMoney" && p.Name != "DieselOilMoney" && p.Name != "NaturalGasMoney").ToArray();//油品钱包  柴油钱包 天然气钱包 不导出不导出
                     }
                     else if (!string.IsNullOrWhiteSpace(softModuleJson) && !softModuleJson.Contains("member.account.giveaccount"))
                     {
@@ -1106,7 +1106,7 @@ namespace Luck.Garvetra.NPOI
                     }
                     if (!string.IsNullOrWhiteSpace(softModuleJson) && !softModuleJson.Contains("oils.oilsaccount"))
                     {
-                        oProps = r.GetType().GetProperties().Where(p => p.Name != "PetrolMoney" && p.Name != "DieselOilMoney" && p.Name != "NaturalGasMoney").ToArray();//油品钱包  柴油钱包 天然气钱包 不导出不导出
+                        oProps = (oProps ?? r.GetType().GetProperties()).Where(p => p.Name != "PetrolMoney" && p.Name != "DieselOilMoney" && p.Name != "NaturalGasMoney").ToArray();//油品钱包  柴油钱包 天然气钱包 不导出不导出
                     }
                     else if (!string.IsNullOrWhiteSpace(softModuleJson) && !softModuleJson.Contains("member.account.giveaccount"))
                     {
@@ -1289,7 +1289,7 @@ namespace Luck.Garvetra.NPOI
             IRow rowHj = sheet.CreateRow(rowIndex);
             //内容部分
             int columnIndexHj = 0;
-            foreach (PropertyInfo p in oProps)
+            foreach (PropertyInfo p in oProps ?? new PropertyInfo[0])
             {
                 IgnoreAttribute[] ignoreAttributes = (IgnoreAttribute[])p.GetCustomAttributes(typeof(IgnoreAttribute), false);
                 if (ignoreAttributes == null || ignoreAttributes.Length == 0)
