@@ -15,7 +15,7 @@ namespace Luck.Garvetra.Data
         private const long SequenceMask = -1L ^ (-1L << SequenceBits);
         private const long WorkerMask = -1L ^ (-1L << WorkerIdBits);
 
-        private static IdWorkerUU current;
+        private static IdWorkerUU current = new IdWorkerUU();
         private readonly long workerId = 0L;
         private long sequence;
         private long lastTimestamp = -1L;
