@@ -101,6 +101,30 @@ namespace Luck.Tests.Data
         }
 
         [Fact]
+        public void ALaterPageComesWithoutAnOrderGiven()
+        {
+            using (var uow = UnitOfWork())
+            {
+                var repository = new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext);
+                for (int sort = 1; sort <= 3; sort++)
+                    repository.Create(NewClass("分类" + sort, sort));
+                Assert.True(uow.Commit());
+            }
+
+            using (var uow = UnitOfWork())
+            {
+                var repository = new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext);
+                int total;
+                var page = repository.GetPaged(out total, 2, 2, c => c.CompID == _compId).ToList();
+                Assert.Equal(3, total);
+                Assert.Single(page);
+
+                repository.Delete(c => c.CompID == _compId);
+                Assert.True(uow.Commit());
+            }
+        }
+
+        [Fact]
         public void GarvetraDapperHelperRunsSqlOnTheConfiguredDatabase()
         {
             var dapper = new GarvetraDapperHelper().Instance;

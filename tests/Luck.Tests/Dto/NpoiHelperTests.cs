@@ -29,6 +29,18 @@ namespace Luck.Tests.Dto
             public int Times { get; set; }
         }
 
+        private class AccountRow
+        {
+            [Description("会员姓名")]
+            public string Name { get; set; }
+            [Description("账户类型")]
+            public string AccountType { get; set; }
+            [Description("油品钱包")]
+            public decimal PetrolMoney { get; set; }
+            [Description("本金余额")]
+            public decimal MemCapitalMoney { get; set; }
+        }
+
         private static IWorkbook Read(byte[] content)
         {
             return new HSSFWorkbook(new MemoryStream(content));
@@ -100,6 +112,17 @@ namespace Luck.Tests.Dto
             Assert.Equal(new[] { "序号", "会员姓名", "消费金额", "次数" }, new[] { Text(sheet, 1, 0), Text(sheet, 1, 1), Text(sheet, 1, 2), Text(sheet, 1, 3) });
             Assert.Equal("1", Text(sheet, 2, 3));
             Assert.Null(sheet.GetRow(2).GetCell(4));
+        }
+
+        [Fact]
+        public void ExportWithoutTheOilAndGiveAccountModulesDropsTheirColumnsAndTheAccountType()
+        {
+            var rows = new List<AccountRow> { new AccountRow { Name = "赵六", AccountType = "储值", PetrolMoney = 8m, MemCapitalMoney = 5m } };
+
+            var sheet = Read(NpoiHelper.ExportToExcel(rows, "会员报表", "", "", "[\"member\"]")).GetSheetAt(0);
+
+            Assert.Equal(new[] { "序号", "会员姓名" }, new[] { Text(sheet, 1, 0), Text(sheet, 1, 1) });
+            Assert.Null(sheet.GetRow(1).GetCell(2));
         }
     }
 }
