@@ -321,7 +321,7 @@ namespace Luck.Garvetra.API.Controllers
             masterDto.ExpireDays = masterDto.Type == 2 ? 0 : int.Parse(ts.TotalDays.ToString("f0"));
 
             #region 查询快速收款相关参数
-            ShopMerchantCodePayOutDto shopMerchantCode = new ShopMerchantCodeService(workContext).FindShopPayMerchantCodeInfo(workContext.ShopID, 1, false);
+            ShopMerchantCodePayOutDto shopMerchantCode = new ShopMerchantCodeService(workContext).FindShopPayMerchantCodeInfo(master.ShopID, 1, false);
             if (shopMerchantCode != null && shopMerchantCode.status == 1)
             {
                 masterDto.IsEnableQuickPayment = 1; //是否启用快速收款，0不启用1启用
