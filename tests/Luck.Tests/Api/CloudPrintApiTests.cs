@@ -13,7 +13,7 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Job 26, printing: NewCloudPrint finds the shop's printer among its restaurant equipment and
     /// sends the ticket to that printer's cloud service (the Feie stand-in); an unknown equipment
-    /// id gets the action's own refusal.
+    /// id gets the action's own refusal; line spacing and cut may come as JSON numbers.
     /// </summary>
     public class CloudPrintApiTests
     {
@@ -51,6 +51,31 @@ namespace Luck.Tests.Api
                 var unknown = ApiCall.With(new GeneralInterfaceController(), body.Replace("api-eq-1", "api-eq-x"), context).NewCloudPrint(null);
                 Assert.Equal(0, unknown.status);
                 Assert.Equal("009905", unknown.code);
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    conn.Execute("DELETE FROM tbl_restaurant_equipment WHERE CompID=@CompId", new { CompId });
+            }
+        }
+
+        [Fact]
+        public void Line_spacing_and_cut_sent_as_json_numbers_are_printed()
+        {
+            var sn = "FE" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("DELETE FROM tbl_restaurant_equipment WHERE CompID=@CompId", new { CompId });
+                conn.Execute("INSERT INTO tbl_restaurant_equipment (Id, ShopId, Name, Classify, Number, Brand, VoiceType, TicketSize, CompID) VALUES ('api-eq-2', @ShopId, '后厨', 1, @Sn, '飞鹅', 0, 0, @CompId)", new { ShopId, Sn = sn, CompId });
+            }
+            try
+            {
+                var context = ApiCall.Company(CompId, ShopId);
+                new RestaurantEquipmentService(context).RemoveCacheList();
+                var body = "{\"num\":1,\"linenum\":2,\"cut\":1,\"type\":1,\"equipmentId\":\"api-eq-2\",\"ticketMsg\":" + PrintTicket.Json("Api Tea", "Puer") + "}";
+                var printed = ApiCall.With(new GeneralInterfaceController(), body, context).NewCloudPrint(null);
+                Assert.True(printed.status == 1, printed.code + " " + printed.msg);
+                Assert.NotNull(StandIns.Find("feie", sn));
             }
             finally
             {

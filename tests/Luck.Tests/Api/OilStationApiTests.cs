@@ -1,6 +1,7 @@
 using System.Linq;
 using Dapper;
 using Luck.Garvetra.API.Controllers;
+using Luck.Garvetra.Application;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -12,7 +13,7 @@ namespace Luck.Tests.Api
     /// classes) and the shop's gun with its oil's price are listed by GetOilsClass and
     /// GetOilsGunList, and a walk-in's fill is sold by OilsConsume (through the member consume
     /// limit), its oil detail naming the gun and the class; a fill without lines gets 300049 and a coupon calculation
-    /// without coupons 300102.
+    /// without coupons 300102. GetOilsDiscount without a level gives the walk-in (guest card) level's discount.
     /// </summary>
     public class OilStationApiTests
     {
@@ -23,7 +24,7 @@ namespace Luck.Tests.Api
         {
             CountCardDeductApiTests.Clean(CompId);
             using (var conn = new MySqlConnection(ApiCall.Business()))
-                conn.Execute("DELETE FROM tbl_oils_class WHERE CompID=@CompId; DELETE FROM tbl_oils_goods WHERE CompID=@CompId; DELETE FROM tbl_oils_gun WHERE CompID=@CompId", new { CompId });
+                conn.Execute("DELETE FROM tbl_oils_class WHERE CompID=@CompId; DELETE FROM tbl_oils_goods WHERE CompID=@CompId; DELETE FROM tbl_oils_gun WHERE CompID=@CompId; DELETE FROM tbl_oils_discount WHERE CompID=@CompId", new { CompId });
             using (var conn = new MySqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["NakemanageDbContext"].ConnectionString))
                 conn.Execute("DELETE FROM sys_oils_class WHERE Id=981701; DELETE FROM sys_oils_goods WHERE Id=981792");
         }
@@ -71,6 +72,30 @@ namespace Luck.Tests.Api
                 Assert.Equal("300049", empty.code);
                 var noCoupon = ApiCall.With(new GeneralInterfaceController(), new { Order = new { MemID = "api17-mem", TotalMoney = 150 }, Details = fill.Details, Conpons = new object[0] }, context).CalculateOilsConponAmount(null);
                 Assert.Equal("请选择优惠券", noCoupon.msg);
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void A_discount_asked_without_a_level_is_the_walk_in_levels()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, Shop);
+            Clean();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                conn.Execute(@"INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, CompID, IsDelete, State, PassDate) VALUES ('api17-guest', '0000', '散客', 'api17-glv', @CompId, 0, 0, 0);
+                    INSERT INTO tbl_oils_goods (Id, ShopID, OilGoodID, ClassID, UnitPrice, Unit, PurchasePrice, State, CompID) VALUES ('api17-og', @Shop, '981792', '981701', 7.5, '升', 6, 1, @CompId);
+                    INSERT INTO tbl_oils_discount (Id, LevelID, ConsumType, ConsumMoney, CompID) VALUES ('api17-od', 'api17-glv', 2, 0.9, @CompId);", new { CompId, Shop });
+            new OilsGoodsService(context).RemoveCacheList();
+            new OilsDiscountService(context).RemoveCacheList();
+            new OilsDiscountSpecruleSpecruleService(context).RemoveCacheList();
+            try
+            {
+                var discount = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { OilGoodID = "981792" }, context).GetOilsDiscount(null).data);
+                Assert.Equal(7.5m, (decimal)discount["UnitPrice"]);
+                Assert.Equal(0.9m, (decimal)discount["ConsumMoney"]);
             }
             finally
             {

@@ -12,7 +12,8 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Job 24, exports: a report export (ExportRecordOrder_Plan) queues one export task of the
     /// company (tbl_do_task_log) whose SQL, run as the export worker runs it, gives the rows of
-    /// the report's filter; while that task waits, a second export of the report is refused.
+    /// the report's filter; while that task waits, a second export of the report is refused. The
+    /// head office's SMS summary export of one shop (ExportDxjlCommodity_Plan) holds that shop only.
     /// </summary>
     public class ReportExportApiTests
     {
@@ -57,6 +58,37 @@ namespace Luck.Tests.Api
             }
             finally
             {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Clear(conn);
+            }
+        }
+
+        [Fact]
+        public void The_head_offices_sms_summary_export_of_one_shop_holds_that_shop_only()
+        {
+            var server = System.Configuration.ConfigurationManager.ConnectionStrings["ServerDbContext"].ConnectionString;
+            using (var conn = new MySqlConnection(server))
+                conn.Execute(@"DELETE FROM SmsHis WHERE SmsNumber='T981424';
+                    INSERT INTO SmsHis (SmsNumber, Mobile, MobileCount, SmsCount, Content, State, CreateTime, uCompID, uShopID) VALUES
+                    ('T981424', '13100000001', 1, 1, '总店', 1, 20240301100000, @CompId, @ShopId), ('T981424', '13100000002', 1, 2, '分店', 1, 20240301100000, @CompId, 'api-shop-424b')", new { CompId = CompId.ToString(), ShopId });
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                Clear(conn);
+            try
+            {
+                var context = ApiCall.Company(CompId, ShopId);
+                context.User = new OnlineUser { CompID = CompId, UID = context.UID, CreateTime = DateTime.Now };
+                var queued = ApiCall.With(new StatisticalReportController(), new { ShopID = "api-shop-424b" }, context).ExportDxjlCommodity_Plan(null);
+                Assert.Equal(1, queued.status);
+                string sql;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    sql = conn.ExecuteScalar<string>("SELECT MainCloumns FROM tbl_do_task_log WHERE CompID=@CompId", new { CompId });
+                using (var conn = new MySqlConnection(server))
+                    Assert.Equal("api-shop-424b", conn.Query<string>("SELECT uShopID FROM " + sql + " t").Single());
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(server))
+                    conn.Execute("DELETE FROM SmsHis WHERE SmsNumber='T981424'");
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                     Clear(conn);
             }
