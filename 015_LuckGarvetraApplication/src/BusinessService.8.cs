@@ -264,7 +264,10 @@ namespace Luck.Garvetra.Application
                                     if (!string.IsNullOrWhiteSpace(itm.SpecsId))
                                     {
                                         var spec = specs.FirstOrDefault(p => p.Id == itm.SpecsId);
-                                        indu.SpecsName = new GoodsSpecsService(_WorkContext).GetSpecsDetailStr(spec.SpecsDetail);
+                                        if (spec != null)
+                                        {
+                                            indu.SpecsName = new GoodsSpecsService(_WorkContext).GetSpecsDetailStr(spec.SpecsDetail);
+                                        }
                                     }
                                     else
                                     {
