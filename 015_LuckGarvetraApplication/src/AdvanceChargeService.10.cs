@@ -345,7 +345,7 @@ namespace Luck.Garvetra.Application
                         List<SecondaryCardDetailDto> changeDetaisLists = new List<SecondaryCardDetailDto>();
                         // A null or empty detail gives nothing to restore, but the log is still
                         // given the new status.
-                        changeDetaisLists = JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(advanceCharge.SecondaryCardDetail);
+                        changeDetaisLists = string.IsNullOrWhiteSpace(advanceCharge.SecondaryCardDetail) ? null : JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(advanceCharge.SecondaryCardDetail);
                         if (changeDetaisLists != null && changeDetaisLists.Count > 0)
                         {
                             //转换json

@@ -222,7 +222,7 @@ namespace Luck.Garvetra.Application
                         List<SecondaryCardDetailDto> secondaryCardDetails = new List<SecondaryCardDetailDto>();
                         // A null or empty detail string deserializes to null, and the row is then
                         // skipped.
-                        secondaryCardDetails = JsonConvert.DeserializeObject<List<Luck.Garvetra.DTO.SecondaryCardDetailDto>>(varModel.SecondaryCardDetail);
+                        secondaryCardDetails = string.IsNullOrWhiteSpace(varModel.SecondaryCardDetail) ? null : JsonConvert.DeserializeObject<List<Luck.Garvetra.DTO.SecondaryCardDetailDto>>(varModel.SecondaryCardDetail);
                         if (secondaryCardDetails != null && secondaryCardDetails.Count > 0)
                         {
                             foreach (var secondaryCardDetailItem in secondaryCardDetails)
