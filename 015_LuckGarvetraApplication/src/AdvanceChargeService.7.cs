@@ -305,7 +305,7 @@ namespace Luck.Garvetra.Application
                     if (advanceChargeLogItem.ChangeType == 1)
                     {
                         List<SecondaryCardDetailDto> secondaryCardDetailList = new List<SecondaryCardDetailDto>();
-                        secondaryCardDetailList = JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(advanceChargeLogItem.SecondaryCardDetail);
+                        secondaryCardDetailList = string.IsNullOrWhiteSpace(advanceChargeLogItem.SecondaryCardDetail) ? null : JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(advanceChargeLogItem.SecondaryCardDetail);
                         // A log with no detail, or JSON that deserializes to null, restores
                         // nothing but is still marked cancelled below.
                         if (secondaryCardDetailList != null && secondaryCardDetailList.Count > 0)

@@ -82,7 +82,7 @@ namespace Luck.Garvetra.Application
             if (advanceChargeLogInfo.ChangeType == 1)
             {
                 List<SecondaryCardDetailDto> secondaryCardDetail = new List<SecondaryCardDetailDto>();
-                secondaryCardDetail = JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(advanceChargeLogInfo.SecondaryCardDetail);
+                secondaryCardDetail = string.IsNullOrWhiteSpace(advanceChargeLogInfo.SecondaryCardDetail) ? null : JsonConvert.DeserializeObject<List<SecondaryCardDetailDto>>(advanceChargeLogInfo.SecondaryCardDetail);
                 if (secondaryCardDetail != null && secondaryCardDetail.Count > 0)
                 {
                     foreach (var secondaryCardDetailItem in secondaryCardDetail)
