@@ -220,9 +220,11 @@ namespace Luck.Garvetra.DTO
                     }
                     int BirthdayMonths = BirthdayMonth;
                     int BirthdayDays = BirthdayDay;
+                    int NowMonths = DateTime.Now.Month;
+                    int NowDays = DateTime.Now.Day;
                     // Type 0: the stored Gregorian date gives the lunar birthday. For example,
                     // 2000-2-5 is lunar month 1, day 1. That lunar month and day are then compared
-                    // with today.
+                    // with today's lunar month and day.
                     if (BirthdayType == 0)
                     {
                         // DateTime.Parse follows the current culture. The "Y-M-D" text relies on
@@ -233,12 +235,14 @@ namespace Luck.Garvetra.DTO
                         // In a year with a leap month, GetMonth numbers 1 to 13. Months after the
                         // leap month are one higher than their usual number.
                         BirthdayMonths = ChineseData.GetMonth(dt);
+                        NowDays = ChineseData.GetDayOfMonth(DateTime.Now);
+                        NowMonths = ChineseData.GetMonth(DateTime.Now);
                     }
-                    // Today's month and day come from DateTime.Now, which is the local Gregorian
-                    // date.
-                    if (BirthdayMonths == DateTime.Now.Month)
+                    // Today's month and day come from DateTime.Now, the local Gregorian date,
+                    // turned into lunar ones for type 0.
+                    if (BirthdayMonths == NowMonths)
                     {
-                        if (BirthdayDays == DateTime.Now.Day)
+                        if (BirthdayDays == NowDays)
                         {
                             return 1;
                         }
