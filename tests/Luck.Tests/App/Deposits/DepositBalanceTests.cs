@@ -15,8 +15,9 @@ namespace Luck.Tests.App.Deposits
     /// A deposit on a hanging order paid from the member's stored value (AdvanceChargeService as
     /// AddAdvanceChargeLog and RegressionDeposit call it, on luck_test): the balance goes down by
     /// the deposit with a money log of it and the order carries the deposit; returning it to the
-    /// balance puts the money back and takes it off the order. Revoking the deposit
-    /// (RevokeAdvanceCharge) does the same once; a revoked deposit is not revoked again.
+    /// balance puts the money back and takes it off the order, in parts no more than was paid.
+    /// Revoking the deposit (RevokeAdvanceCharge) does the same once; a revoked deposit is not
+    /// revoked again.
     /// </summary>
     public class DepositBalanceTests
     {
@@ -84,6 +85,39 @@ namespace Luck.Tests.App.Deposits
                     Assert.Equal(100m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-dp-acc'"));
                     Assert.Equal(0m, conn.ExecuteScalar<decimal>("SELECT AdvanceChargeAmount FROM tbl_order_log WHERE Id = 'at-dp-order'"));
                     Assert.Equal(30m, conn.ExecuteScalar<decimal>("SELECT RefundAmount FROM tbl_AdvanceChargeLog WHERE Id = @logId", new { logId }));
+                }
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Clear(conn);
+                }
+            }
+        }
+
+        [Fact]
+        public void A_deposit_given_back_in_parts_gives_back_no_more_than_was_paid()
+        {
+            try
+            {
+                var context = PayDeposit();
+                string logId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    logId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_AdvanceChargeLog WHERE CompID = @CompId", new { CompId });
+                }
+                var part = new List<RegressionDepositDto>
+                {
+                    new RegressionDepositDto { Id = logId, BillCode = "AT-DP-1", MemID = "at-dp-mem", RefundAmount = 20m, RefundCode = "002", ShopID = ShopId }
+                };
+
+                Assert.Equal(1, new AdvanceChargeService(context).RegressionDeposit(part, 0, 1, "").status);
+                Assert.Equal("360007", new AdvanceChargeService(context).RegressionDeposit(part, 0, 1, "").code);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(90m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-dp-acc'"));
+                    Assert.Equal(20m, conn.ExecuteScalar<decimal>("SELECT RefundAmount FROM tbl_AdvanceChargeLog WHERE Id = @logId", new { logId }));
                 }
             }
             finally
