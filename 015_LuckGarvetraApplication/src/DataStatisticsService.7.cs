@@ -355,8 +355,8 @@ namespace Luck.Garvetra.Application
             }
 
             // An operator filter takes precedence. The shop filter goes through the shop's masters
-            // and is applied only when there is no operator. If the shop has no masters, no shop
-            // filter is added.
+            // and is applied only when there is no operator. If the shop has no masters, it
+            // falls back to the payment's ShopID.
             if (!string.IsNullOrEmpty(userId))
             {
                 sbWhere.AppendFormat(" and CreateUid='{0}'", EscapeSqlValue(userId));
@@ -369,6 +369,10 @@ namespace Luck.Garvetra.Application
                 {
                     string ids = string.Join(",", shopMasterIds);
                     sbWhere.AppendFormat(" and locate(CreateUid,'{0}')", EscapeSqlValue(ids.Trim()));
+                }
+                else
+                {
+                    sbWhere.Append(" and ShopID=@shopId");
                 }
             }
             string PaySql = string.Format(@"select tbl.`code`,SUM( tbl.amount ) AS amount,
@@ -384,7 +388,7 @@ namespace Luck.Garvetra.Application
 
 
             #endregion
-            List<NewReturnConsumeDetail> consumeDetail = _GarvetraDapperHelper.Instance.Get<NewReturnConsumeDetail>(PaySql);
+            List<NewReturnConsumeDetail> consumeDetail = _GarvetraDapperHelper.Instance.Get<NewReturnConsumeDetail>(PaySql, new { shopId });
             // Without rows the DTO is returned with default totals and no detail.
             if (consumeDetail.Count > 0)
             {
