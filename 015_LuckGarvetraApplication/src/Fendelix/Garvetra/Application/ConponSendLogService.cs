@@ -245,7 +245,7 @@ namespace Luck.Garvetra.Application
                 // LimitShopWay 2 allows only the listed shops and 3 blocks the listed shops. The
                 // match is a substring search on LimitShop, so it can also match a ShopID that
                 // sits inside a longer ID.
-                if ((conpon.LimitShopWay == 2 && conpon.LimitShop.IndexOf(_WorkContext.ShopID) < 0) || (conpon.LimitShopWay == 3 && conpon.LimitShop.IndexOf(_WorkContext.ShopID) > -1))
+                if ((conpon.LimitShopWay == 2 && conpon.LimitShop.IndexOf(_WorkContext.ShopID) < 0) || (conpon.LimitShopWay == 3 && (conpon.LimitShop ?? string.Empty).IndexOf(_WorkContext.ShopID) > -1))
                 {
                     return new ToResultJson(0, "990029");
                 }
