@@ -210,10 +210,10 @@ namespace Luck.Garvetra.Application
                     p.LimitShopWay == (int)EnumString.EnumLimitShopWay.指定门店使用 &&
                     !p.LimitShop.Contains(_WorkContext.ShopID) ||
                     p.LimitShopWay == (int)EnumString.EnumLimitShopWay.指定门店不能使用 &&
-                    p.LimitShop.Contains(_WorkContext.ShopID)))
+                    (p.LimitShop ?? string.Empty).Contains(_WorkContext.ShopID)))
             {
                 return new ToResultJson(ReturnValue.Faild, "300142",
-                    $"电子优惠券[{conpons.Where(p => p.LimitShopWay == (int)EnumString.EnumLimitShopWay.指定门店使用 && !p.LimitShop.Contains(_WorkContext.ShopID) || p.LimitShopWay == (int)EnumString.EnumLimitShopWay.指定门店不能使用 && p.LimitShop.Contains(_WorkContext.ShopID)).Select(p => p.Title).ToList().ListToString("，")}]当前门店不能使用");
+                    $"电子优惠券[{conpons.Where(p => p.LimitShopWay == (int)EnumString.EnumLimitShopWay.指定门店使用 && !p.LimitShop.Contains(_WorkContext.ShopID) || p.LimitShopWay == (int)EnumString.EnumLimitShopWay.指定门店不能使用 && (p.LimitShop ?? string.Empty).Contains(_WorkContext.ShopID)).Select(p => p.Title).ToList().ListToString("，")}]当前门店不能使用");
             }
 
             if (conpons.Any(p => p.LimitDateTimeWay == (int)EnumString.EnumLimitDateTimeWay.指定日期))
