@@ -10,7 +10,8 @@ namespace Luck.Tests.Api
 {
     /// <summary>
     /// Job 11, coupons: a coupon saved by SaveConponData (50 off 10, valid for ever) is paged and
-    /// deleted; a coupon without a title gets 009904, a fixed discount of 0 009904.
+    /// deleted; a coupon without a title gets 009904, a fixed discount of 0 009904. WriteOffCoupon
+    /// uses a sent code once; the used code again gets 990027.
     /// </summary>
     public class CouponApiTests
     {
@@ -56,6 +57,31 @@ namespace Luck.Tests.Api
             finally
             {
                 Clean();
+            }
+        }
+
+        [Fact]
+        public void A_coupon_code_is_written_off_once_and_a_used_code_is_refused()
+        {
+            var context = ApiCall.Company(CompId, "api-shop-11");
+            context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+            var tables = new[] { "tbl_conpon", "tbl_conpon_send_log", "tbl_conpon_use_log" };
+            ApiCall.DeleteRows(CompId, tables);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    conn.Execute(@"INSERT INTO tbl_conpon (Id, Title, Category, LimitShopWay, DiscountWay, DiscountValue, ValidType, Quota, SendCount, CompID) VALUES ('api11-wo', '满50减10', 1, 1, 1, 10, 1, 100, 1, @CompId);
+                        INSERT INTO tbl_conpon_send_log (Id, ConponCode, ConponID, MemID, State, StartTime, EndTime, Quota, CompID) VALUES ('api11-wo-s', 'WO110001', 'api11-wo', 'api11-mem', 0, 10101, 99991231, 10, @CompId)", new { CompId });
+                var first = ApiCall.With(new GeneralInterfaceController(), new { ConponCode = "WO110001" }, context).WriteOffCoupon(null);
+                Assert.True(first.status == 1, first.code + " " + first.msg);
+
+                var again = ApiCall.With(new GeneralInterfaceController(), new { ConponCode = "WO110001" }, context).WriteOffCoupon(null);
+                Assert.Equal(0, again.status);
+                Assert.Equal("990027", again.code);
+            }
+            finally
+            {
+                ApiCall.DeleteRows(CompId, tables);
             }
         }
     }

@@ -15,7 +15,9 @@ namespace Luck.Tests.App.Shifts
     /// shop since the shift opened, at their full amount with the discounts apart, member and
     /// walk-in visits, the payments by type and what of them came in as money, and the top-ups
     /// with their gifts; another operator's sales and top-ups are left out, unless the company lets
-    /// its admin take the shift of the whole company. The open shift keeps the sums.
+    /// its admin take the shift of the whole company. The open shift keeps the sums. An admin who
+    /// recounts another operator's handed-over shift (SaveMGShiftTurnOverDataAgain) gets that
+    /// operator's sums only.
     /// </summary>
     public class ShiftTurnoverTests
     {
@@ -112,6 +114,41 @@ namespace Luck.Tests.App.Shifts
             finally
             {
                 Clear();
+            }
+        }
+
+        [Fact]
+        public void An_admin_recounting_an_operators_handed_over_shift_sums_that_operators_sales_and_top_ups_only()
+        {
+            Clear();
+            AppCompany.Clear(CompId, "tbl_user");
+            AppCompany.Settings(CompId);
+            var context = AppCompany.Context(CompId, ShopId);
+            context.UserCode = "admin";
+            Seed("at-st-op");
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("UPDATE sys_consume_config SET IsAdminWork = 1 WHERE CompID = @CompId", new { CompId });
+                conn.Execute("UPDATE user_shift_turnover_statistics SET TurnOverStatus = 1, TurnOverTime = @end WHERE Id = 'at-st-shift'", new { end = long.Parse(DateTime.Now.ToString("yyyyMMddHHmmss")) });
+                conn.Execute("INSERT INTO tbl_user (Id, UserName, ShopID, CompID) VALUES ('at-st-op', '收银员', @ShopId, @CompId)", new { ShopId, CompId });
+            }
+            new MasterService(context).RemoveCacheList();
+            try
+            {
+                var result = new DataStatisticsService(context).SaveMGShiftTurnOverDataAgain("at-st-shift");
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var shift = conn.QuerySingle("SELECT ConsumeCount, TopUpTotalAmount FROM user_shift_turnover_statistics WHERE Id = 'at-st-shift'");
+                    Assert.Equal(2, (int)shift.ConsumeCount);
+                    Assert.Equal(200m, (decimal)shift.TopUpTotalAmount);
+                }
+            }
+            finally
+            {
+                Clear();
+                AppCompany.Clear(CompId, "tbl_user");
+                new MasterService(context).RemoveCacheList();
             }
         }
     }
