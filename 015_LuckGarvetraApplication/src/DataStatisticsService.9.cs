@@ -41,12 +41,16 @@ namespace Luck.Garvetra.Application
                     var _strUserIds=string.Join(",",userIds);
                     dyWhereSql.AppendFormat(" and locate(CreateUid,'{0}')", _strUserIds.Trim().Replace("\\", "\\\\").Replace("'", "''"));
                 }
+                else
+                {
+                    dyWhereSql.Append(" and ShopID=@shopId");
+                }
             }
 
             string sqlStr = string.Format(@" select * from tbl_order_payment where CompID={0} {1} and OrderStatus=1 
                                                 and CreateTime>={2} and CreateTime<={3}", _WorkContext.CompID,
                 dyWhereSql.ToString(), _ST, _ET);
-            var orderPayMents = _GarvetraDapperHelper.Instance.Get<OrderPayment>(sqlStr);
+            var orderPayMents = _GarvetraDapperHelper.Instance.Get<OrderPayment>(sqlStr, new { shopId });
             return orderPayMents;
         }
 
