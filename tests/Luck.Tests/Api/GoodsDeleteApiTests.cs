@@ -44,5 +44,36 @@ namespace Luck.Tests.Api
                 CountCardDeductApiTests.Clean(CompId);
             }
         }
+
+        /// <summary>
+        /// SetOfflineShelfStatus without per-shop goods settings: a goods in another shop's combo
+        /// stays on the shelf (220106).
+        /// </summary>
+        [Fact]
+        public void A_goods_in_another_shops_combo_is_not_taken_off_the_shelf()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-8");
+            CountCardDeductApiTests.Clean(CompId);
+            const string Combos = "DELETE FROM tbl_combo WHERE CompID = @CompId; DELETE FROM tbl_combo_detail WHERE CompID = @CompId";
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    conn.Execute(Combos, new { CompId });
+                    conn.Execute("INSERT INTO tbl_goods (Id, GoodsName, GoodsCode, ShopID, IsShelf, IsDelete, IsGift, GoodsType, CompID) VALUES ('gd-part', '毛巾', 'G4', 'api-shop-8', 1, 0, 0, 1, @CompId)", new { CompId });
+                    conn.Execute("INSERT INTO tbl_combo (Id, ComboCode, ComboName, Price, ShopID, IsDelete, CompID) VALUES ('gd-combo', 'C1', '洗浴套餐', 30, 'api-shop-8-b', 0, @CompId)", new { CompId });
+                    conn.Execute("INSERT INTO tbl_combo_detail (Id, ComboID, GoodsType, GoodsID, Qty, ShopID, CompID) VALUES ('gd-combo-1', 'gd-combo', 1, 'gd-part', 1, 'api-shop-8-b', @CompId)", new { CompId });
+                }
+                Assert.Equal("220106", ApiCall.With(new GeneralInterfaceController(), new[] { new { GoodsID = "gd-part", ShelvesStatus = 0 } }, context).SetOfflineShelfStatus(null).code);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT IsShelf FROM tbl_goods WHERE Id = 'gd-part'"));
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    conn.Execute(Combos, new { CompId });
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
     }
 }
