@@ -110,5 +110,38 @@ namespace Luck.Tests.Api
                 GiftRedeemApiTests.Clean(CompId);
             }
         }
+
+        /// <summary>
+        /// A scan order's rounds (OrderFlag 2): locking for more dishes (LockRestaurantAddFoodOrder)
+        /// and unlocking leave a round sent to the kitchen (Status 2) as it is, and a group whose
+        /// main round was sent is not locked (500016).
+        /// </summary>
+        [Fact]
+        public void A_lock_for_more_dishes_leaves_rounds_sent_to_the_kitchen_as_they_are()
+        {
+            var context = GiftRedeemApiTests.Company(CompId, ShopId);
+            GiftRedeemApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    conn.Execute("INSERT INTO tbl_restaurant_order_log (Id, BillCode, OrderFlag, ShopID, Status, UnionOrderId, OrderId, CreateTime, CompID) VALUES (@Id, @Id, 2, @ShopId, @Status, 'rso-s1', 'rso-x', 20240101100000, @CompId)", new[]
+                    {
+                        new { Id = "rso-s1", ShopId, Status = 0, CompId },
+                        new { Id = "rso-s2", ShopId, Status = 2, CompId }
+                    });
+                Assert.Equal("000000", ApiCall.With(new GeneralInterfaceController(), new { OrderID = "rso-x" }, context).LockRestaurantAddFoodOrder(null).code);
+                Assert.Equal("000000", ApiCall.With(new GeneralInterfaceController(), new { OrderID = "rso-x" }, context).UnLockRestaurantAddFoodOrder(null).code);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(2, conn.ExecuteScalar<int>("SELECT Status FROM tbl_restaurant_order_log WHERE Id = 'rso-s2'"));
+                    conn.Execute("UPDATE tbl_restaurant_order_log SET Status = 2 WHERE Id = 'rso-s1'");
+                }
+                Assert.Equal("500016", ApiCall.With(new GeneralInterfaceController(), new { OrderID = "rso-x" }, context).LockRestaurantAddFoodOrder(null).code);
+            }
+            finally
+            {
+                GiftRedeemApiTests.Clean(CompId);
+            }
+        }
     }
 }
