@@ -82,8 +82,8 @@ namespace Luck.Garvetra.Application
 
             if (type == "8")
             {
-                string TimeL1 = ((long)DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now).AddDays(1).ToLongValue() / 1000000 * 1000000).ToString();
-                string TimeL2 = (((long)DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now).AddDays(7).ToLongValue() / 1000000 + 1) * 1000000).ToString();
+                string TimeL1 = ((long)DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(1).ToLongValue() / 1000000 * 1000000).ToString();
+                string TimeL2 = (((long)DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(7).ToLongValue() / 1000000 + 1) * 1000000).ToString();
                 paramSql.Append(" AND CreateTime>=" + TimeL1 + " and CreateTime<" + TimeL2);
             }
 

@@ -73,8 +73,8 @@ namespace Luck.Garvetra.Application
 
             if (type == "8")//本周开卡
             {
-                long t_b_time = DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now).AddDays(1).ToLongValue() / 1000000 * 1000000;
-                long t_e_time = (DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now).AddDays(7).ToLongValue() / 1000000 + 1) * 1000000;
+                long t_b_time = DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(1).ToLongValue() / 1000000 * 1000000;
+                long t_e_time = (DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(7).ToLongValue() / 1000000 + 1) * 1000000;
                 sbWhere.Append(" AND CreateTime>=" + t_b_time + " and CreateTime<" + t_e_time);
             }
             else if (type == "1")//本月
