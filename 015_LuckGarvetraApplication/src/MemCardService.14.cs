@@ -318,7 +318,7 @@ namespace Luck.Garvetra.Application
                 foreach (var field in fileds)
                 {
 
-                    var sql = string.Format(memCustomeSql, _WorkContext.CompID, field.Id, field.Value, " AND ModelID IN({0}) ");
+                    var sql = string.Format(memCustomeSql, _WorkContext.CompID, field.Id, BuildCustomValueCondition(field.Value), " AND ModelID IN({0}) ");
                     if (index == 1)
                     {
                         filedSql = sql;

@@ -489,7 +489,7 @@ namespace Luck.Garvetra.Application
                 string cusSql = @"SELECT  `ModelID` FROM `tbl_custom_field_value` WHERE CompId = {0} AND CustomType =1 AND CustomID = '{1}' AND ModelValue {2} {3}";
                 foreach (var item in fileds)
                 {
-                    string cusSqlTemp = string.Format(cusSql, _WorkContext.CompID, EscapeSqlValue(Convert.ToString(item.Id)), item.Value, " AND ModelID IN({0}) ");
+                    string cusSqlTemp = string.Format(cusSql, _WorkContext.CompID, EscapeSqlValue(Convert.ToString(item.Id)), BuildCustomValueCondition(item.Value), " AND ModelID IN({0}) ");
                     if (linecount == 1)
                     {
                         cusQuery = cusSqlTemp;
