@@ -23,7 +23,7 @@ namespace Luck.Garvetra.Application
         /// </summary>
         public ToResultJson GetExelMemberCardList_Plan(string sort, string order, string key, string type, SearchMemCardDto model, List<MemberCustomFieldsFilter> fileds)
         {
-            sort = string.IsNullOrEmpty(sort) ? "CreateTime DESC" : sort + " " + order;
+            sort = BuildSortClause(sort, order);
             string sortSql = string.Format("ORDER BY {0}", sort);
 
             StringBuilder selectSql = new StringBuilder();
@@ -72,8 +72,8 @@ namespace Luck.Garvetra.Application
             #region MyRegion
             if (type == "8")
             {
-                long timeS = DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now).AddDays(1).ToLongValue() / 1000000 * 1000000;
-                long timeE = (DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now).AddDays(7).ToLongValue() / 1000000 + 1) * 1000000;
+                long timeS = DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(1).ToLongValue() / 1000000 * 1000000;
+                long timeE = (DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(7).ToLongValue() / 1000000 + 1) * 1000000;
                 _where.Append(" AND CreateTime>=" + timeS + " and CreateTime<" + timeE);
             }
             else if (type == "1")
@@ -287,7 +287,7 @@ namespace Luck.Garvetra.Application
                 string sql = "SELECT  `ModelID` FROM `tbl_custom_field_value` WHERE CompId = {0} AND CustomType =1 AND CustomID = '{1}' AND ModelValue {2} {3}";
                 foreach (var item in fileds)
                 {
-                    string i_sql = string.Format(sql, _WorkContext.CompID, item.Id, item.Value, " AND ModelID IN({0}) ");
+                    string i_sql = string.Format(sql, _WorkContext.CompID, item.Id, BuildCustomValueCondition(item.Value), " AND ModelID IN({0}) ");
 
                     if (i == 1)
                     {
