@@ -14,7 +14,8 @@ namespace Luck.Tests.App.GiftCards
     /// member's balance with a money log, the code is marked written off to that member with a
     /// write-off log, and the same code is refused a second time. A goods card's code gives its gift
     /// out of the shop's stock a part at a time, never more than the card holds, and is written off
-    /// once all of it is taken. Codes in a range the company has voided are refused until the range is
+    /// once all of it is taken; taken at another shop than the signed-in one, a missing stock row is made
+    /// in that shop. Codes in a range the company has voided are refused until the range is
     /// switched off again.
     /// </summary>
     public class GiftCardWriteOffTests
@@ -110,6 +111,42 @@ namespace Luck.Tests.App.GiftCards
                     Assert.Equal(1, conn.ExecuteScalar<int>("SELECT GiftCardState FROM tbl_marketing_giftcard_log WHERE Id = 'at-gc-log'"));
                     Assert.Equal(3m, conn.ExecuteScalar<decimal>("SELECT WriteOffQty FROM tbl_marketing_giftcard_log_detail WHERE GiftCardLogID = 'at-gc-log'"));
                     Assert.Equal(new[] { 1m, 2m }, conn.Query<decimal>("SELECT Quanity FROM tbl_marketing_giftcard_writeoff_detail WHERE CompID = @CompId ORDER BY Quanity", new { CompId }).AsList().ToArray());
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void A_goods_code_taken_at_another_shop_books_the_new_stock_row_there_and_names_its_member()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("UPDATE sys_consume_config SET IsAallowNegativeInventory = 1 WHERE CompID = @CompId", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-gc-mem', 'AT006', '礼品卡', '', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, CompID) VALUES ('at-gc-acc', 'at-gc-mem', @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, IsDelete, CompID) VALUES ('at-gc-g1', 'GC1', '茶叶', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_marketing_giftcard (Id, GiftCardName, GiftCardType, GiftCardState, StartTime, EndTime, GoodsIds, ExtractType, GetQuanity, IsSankeGet, IsDelete, CompID) VALUES ('at-gc-card', '茶叶卡', 2, 1, 20200101000000, 29991231235959, 'at-gc-g1', 1, 1, 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_marketing_giftcard_gift (Id, GiftCardID, GoodsID, GoodsName, GoodsCode, GoodsType, Quanity, IsDelete, CompID) VALUES (982106001, 'at-gc-card', 'at-gc-g1', '茶叶', 'GC1', 1, 3, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_marketing_giftcard_log (Id, GiftCardID, GiftCardCode, GiftCardState, GiftNo, CompID) VALUES ('at-gc-log', 'at-gc-card', 'GC0004', 0, 4, @CompId)", new { CompId });
+            }
+            try
+            {
+                var input = new ExchangeGiftCardWriteOffInputDto
+                {
+                    GiftCardLogID = "at-gc-log", MemID = "at-gc-mem", ShopID = "at-gc-shop2", LogisticsType = 2,
+                    GiftList = new List<ExchangeGiftCardWriteOffGiftInputDto> { new ExchangeGiftCardWriteOffGiftInputDto { GoodsID = "at-gc-g1", GoodsName = "茶叶", GoodsCode = "GC1", GoodsType = 1, Quanity = 3m } }
+                };
+                var result = new MarketingGiftcardService(AppCompany.Context(CompId, ShopId)).ExchangeGiftCardWriteOff(input);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(new[] { "at-gc-shop2" }, conn.Query<string>("SELECT ShopID FROM tbl_goods_stock WHERE CompID = @CompId AND StockNum = -3", new { CompId }).AsList().ToArray());
+                    Assert.Equal("at-gc-mem", conn.ExecuteScalar<string>("SELECT WriteOffMemID FROM tbl_marketing_giftcard_log WHERE Id = 'at-gc-log'"));
                 }
             }
             finally
