@@ -12,7 +12,7 @@ namespace Luck.Tests.App.Hub
     /// The permission codes the token filter puts in the work context on every request
     /// (MasterRoleService.GetRolePermissionsByClient): the modules of the company's system type and
     /// version for the caller's client type, cut down to the codes stored on the role for that
-    /// client (PC, H5 or app), all of them for the admin role. Modules in luck_server, the role in
+    /// client (PC, H5 or app), all of them for the admin role, none for a role the company lacks. Modules in luck_server, the role in
     /// luck_test.
     /// </summary>
     public class RolePermissionTests
@@ -88,6 +88,25 @@ namespace Luck.Tests.App.Hub
                 Assert.Empty(new MasterRoleService(Context(RoleId, ClientTypeEnum.MobieWeiXin)).GetRolePermissionsByClient());
                 Assert.Equal(new[] { "goods.manager", "member.manager" }, new MasterRoleService(Context("admin", ClientTypeEnum.ShopDesk)).GetRolePermissionsByClient());
                 Assert.Empty(new MasterRoleService(Context(null, ClientTypeEnum.ShopDesk)).GetRolePermissionsByClient());
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void A_role_that_the_company_does_not_have_gets_no_module()
+        {
+            Clean();
+            try
+            {
+                using (var conn = Server())
+                {
+                    var id = conn.ExecuteScalar<int>("INSERT INTO tbl_v8_module (ModuleType, SystemType, State, ParentId, Permissions, ClientType) VALUES (0, @SystemType, 1, 0, 'goods.manager', 0); SELECT LAST_INSERT_ID();", new { SystemType });
+                    conn.Execute("INSERT INTO tbl_v8_version_module (VersionId, ModuleId) VALUES (@Version, @id)", new { Version, id });
+                }
+                Assert.Empty(new MasterRoleService(Context("hub-role-gone", ClientTypeEnum.ShopDesk)).GetRolePermissionsByClient());
             }
             finally
             {
