@@ -48,7 +48,7 @@ namespace Luck.Tests.App.Stock
         }
 
         [Fact]
-        public void A_delivery_takes_its_goods_off_the_sending_shop_and_a_rejection_puts_them_back()
+        public void A_delivery_takes_its_goods_off_the_sending_shop_and_a_rejection_puts_them_back_once()
         {
             using (var conn = new MySqlConnection(ApiCall.Business()))
             {
@@ -78,47 +78,11 @@ namespace Luck.Tests.App.Stock
                 }
 
                 Assert.Equal(1, new CargoFlowService(context).Apply(new ApplyCargo { Id = id, ApplyStatus = 2 }).status);
-                using (var conn = new MySqlConnection(ApiCall.Business()))
-                {
-                    Assert.Equal(10m, Stock(conn));
-                    Assert.Equal(2, conn.ExecuteScalar<int>("SELECT Status FROM tbl_cargolist_log WHERE Id = @id", new { id }));
-                }
-            }
-            finally
-            {
-                using (var conn = new MySqlConnection(ApiCall.Business()))
-                {
-                    Clear(conn);
-                }
-            }
-        }
-
-        [Fact]
-        public void A_rejected_delivery_cannot_be_rejected_again_and_puts_its_goods_back_once()
-        {
-            using (var conn = new MySqlConnection(ApiCall.Business()))
-            {
-                Clear(conn);
-                conn.Execute("INSERT INTO tbl_goods_stock (Id, GoodsID, GoodsCode, GoodsName, StockNum, ShopID, CompID) VALUES ('at-cf-s1', 'at-cf-g1', 'CF1', '可乐', 10, @MainShop, @CompId)", new { MainShop, CompId });
-            }
-            try
-            {
-                var context = ApiCall.Company(CompId, Branch);
-                context.MShopID = MainShop;
-                context.RolePermissions = "";
-                context.User = new OnlineUser { UID = context.UID, CompID = CompId };
-                Assert.Equal(1, new CargoFlowService(context).Create(Delivery(4m)).status);
-                long id;
-                using (var conn = new MySqlConnection(ApiCall.Business()))
-                {
-                    id = conn.ExecuteScalar<long>("SELECT Id FROM tbl_cargolist_log WHERE CompID = @CompId", new { CompId });
-                }
-
-                Assert.Equal(1, new CargoFlowService(context).Apply(new ApplyCargo { Id = id, ApplyStatus = 2 }).status);
                 Assert.Equal("330001", new CargoFlowService(context).Apply(new ApplyCargo { Id = id, ApplyStatus = 2 }).code);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
                     Assert.Equal(10m, Stock(conn));
+                    Assert.Equal(2, conn.ExecuteScalar<int>("SELECT Status FROM tbl_cargolist_log WHERE Id = @id", new { id }));
                 }
             }
             finally
