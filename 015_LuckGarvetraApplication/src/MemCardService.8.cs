@@ -51,7 +51,7 @@ namespace Luck.Garvetra.Application
                 return false;
             }
             var paraCache = new SysArgumentService(this._WorkContext).GetCacheByCompID();
-            var memList = _MemCardRepository.Get(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0);
+            var memList = _MemCardRepository.Get(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0).ToList();
             var daughtermemList = _MemberDaughterCardRepository.Get(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0);
             var defaultLevel = new MemberLevelService(_WorkContext).GetRegDefaultLevel();
             bool bResult = true;
@@ -199,6 +199,7 @@ namespace Luck.Garvetra.Application
                     if (defaultLevel != null)
                     {
                         item.LevelID = defaultLevel.Id;
+                        memberLevelDto = new MemberLevelService(_WorkContext).GetByID(item.LevelID);
                     }
                     else
                     {
@@ -345,6 +346,7 @@ namespace Luck.Garvetra.Application
                     }
                     _MemberAccountRepository.Create(memberAccountInfo);
                     _MemCardRepository.Create(info);
+                    memList.Add(info);
 
                     ///写入售卡订单
                     SellingCardOrder sellingCardOrder = new SellingCardOrder();
