@@ -29,6 +29,10 @@ namespace Luck.Garvetra.Application
         {
             ToResultJson ret = new ToResultJson(1, "000000");
             var memEntity = GetByID(model.Id);
+            if (memEntity == null)
+            {
+                return new ToResultJson(0, "210010", "会员信息不存在".T());
+            }
             if (model.Check == 1)
             {
                 if (memEntity.PassWord != SecureHelper.MD5(model.OldPwd))
