@@ -27,6 +27,7 @@ namespace Luck.Garvetra.Application
             // This is declared outside the try so that the catch block can see the holds added
             // before the failure.
             List<string> cardUserIds = new List<string>();
+            bool keyTaken = false;
             try
             {
                 ToResultJson result = new ToResultJson();
@@ -60,10 +61,12 @@ namespace Luck.Garvetra.Application
                         var b = LuckCache.CacheInstance.StringNX($"MemberConsumeLimit:{_WorkContext.CompCode}:{memId}", memId);
                         if (b)
                         {
+                            keyTaken = true;
                             // The key is removed only after a normal return. If ConsumeMethod
                             // throws, the catch block deletes it instead.
                             result = ConsumeMethod(dto, actionStr, memCard.Id, ref cardUserIds);
                             LuckCache.CacheInstance.DeleteStringNX($"MemberConsumeLimit:{_WorkContext.CompCode}:{memId}");
+                            keyTaken = false;
                         }
                         else
                         {
@@ -73,6 +76,7 @@ namespace Luck.Garvetra.Application
                             if (DateTime.Now.Subtract(start).TotalSeconds >= 10)
                             {
                                 LuckCache.CacheInstance.DeleteStringNX($"MemberConsumeLimit:{_WorkContext.CompCode}:{memId}");
+                                start = DateTime.Now;
                             }
                         }
                         // The loop ends only once this call has held the key and run the consume.
@@ -101,9 +105,11 @@ namespace Luck.Garvetra.Application
                         LuckCache.CacheInstance.StringDeleteNE($"MemberCountCardID:{_WorkContext.CompCode}:{cardUserId}");
                     }
                 }
-                // This also runs when memId is empty or the guest card was used. In that case no
-                // key of this call's own was ever taken.
-                LuckCache.CacheInstance.DeleteStringNX($"MemberConsumeLimit:{_WorkContext.CompCode}:{memId}");
+                // The member key is deleted only when this call took it and still holds it.
+                if (keyTaken)
+                {
+                    LuckCache.CacheInstance.DeleteStringNX($"MemberConsumeLimit:{_WorkContext.CompCode}:{memId}");
+                }
                 throw;
             }
         }
