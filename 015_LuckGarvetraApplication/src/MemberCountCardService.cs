@@ -60,7 +60,7 @@ namespace Luck.Garvetra.Application
             sql.Append($" select mcc.MemID,mc.CardID,mc.CardName,mcc.GoodsCode,mcc.GoodsName,mcc.TotalNum,mcc.Number,CAST(SUBSTR(mcc.PassDate,1,8) AS UNSIGNED) AS PassDate,s.ShopName,mcc.IsLimit ");
             sql.Append(" from tbl_member_count_card mcc LEFT JOIN tbl_member_card mc ON mcc.MemID=mc.Id and mcc.CompID=mc.CompID  ");
             sql.Append(" LEFT JOIN tbl_shop s ON mcc.ShopID=s.Id AND mcc.CompID=s.CompID where mcc.IsDelete=0 ");
-            // A state value other than 0, 1 or 2 adds no company or member filter at all. State 0
+            // A state value other than 0, 1 or 2 adds only the company and member filter. State 0
             // ignores expiry and only drops limited cards whose count is used up.
             if (state == 0)
             {
@@ -78,6 +78,10 @@ namespace Luck.Garvetra.Application
                 sql.Append($" and mcc.CompID={_WorkContext.CompID} and mcc.MemID='{EscapeSql(memId)}' and ((mcc.Number<=0 && mcc.IsLimit=1) || (mcc.PassDate!=0&&CAST(SUBSTR(mcc.PassDate,1,8) AS UNSIGNED)<{DateTime.Now.ToShortValue()})) ");
 
             }
+            else
+            {
+                sql.Append(" and mcc.CompID=@CompID and mcc.MemID=@MemID ");
+            }
             sql.Append(" order by mcc.Id desc ");
             // page 0 and page 1 both start at offset 0. Offset is (page - 1) * rows, so page 3
             // with 20 rows starts at 40.
@@ -87,7 +91,7 @@ namespace Luck.Garvetra.Application
             // result set, which GetPaged reads into total.
             var sqlStr = "SELECT SQL_CALC_FOUND_ROWS *  FROM  (" + sql.ToString() + ") tbl " + limit + " ; SELECT FOUND_ROWS() as total;";
             var dapper = new MySqlDapperRepository(_WorkContext.ReadConnectString);
-            return dapper.GetPaged<MemberCountCardDto>(sqlStr, out total);
+            return dapper.GetPaged<MemberCountCardDto>(sqlStr, out total, new { CompID = _WorkContext.CompID, MemID = memId });
         }
         /// <summary>
         /// 计次延期
@@ -309,10 +313,10 @@ namespace Luck.Garvetra.Application
             sql.Append("left join (select count(BillCode) as TotalRegNum,sum(TotalMoney) as TotalCountMoney,GoodsID from ");
             sql.Append("(select BillCode, sum(TotalMoney) as TotalMoney, GoodsID from ");
             // Unlike the summary page, a combo line here is split by price weight and rounded to
-            // two places. Weight = goods price * qty / sum(qty * price) over every combo detail of
-            // the company, then multiplied by the line's net amount. Example: net 100, item weight
+            // two places. Weight = goods price * qty / sum(qty * price) over the details of the
+            // same combo, then multiplied by the line's net amount. Example: net 100, item weight
             // 20 out of a denominator of 80 gives 25.00.
-            sql.AppendFormat(" (select rd.BillCode,case rd.IsCombo when 1 then format((select Price from tbl_goods where CompID={0} and Id=cd.GoodsID)*cd.Qty/(select sum(d.Qty*o.Price) from tbl_count_combo_detail d left join tbl_goods o on d.GoodsID=o.Id and d.CompID=o.CompID where d.CompID={0})*(rd.TotalMoney-rd.CouponAmount-rd.DiscountAmount),2) else (rd.TotalMoney-rd.CouponAmount-rd.DiscountAmount) end as TotalMoney,case rd.IsCombo when 1 then cd.GoodsID else rd.GoodsID end GoodsID,rd.CompID ", _WorkContext.CompID);
+            sql.AppendFormat(" (select rd.BillCode,case rd.IsCombo when 1 then round((select Price from tbl_goods where CompID={0} and Id=cd.GoodsID)*cd.Qty/(select sum(d.Qty*o.Price) from tbl_count_combo_detail d left join tbl_goods o on d.GoodsID=o.Id and d.CompID=o.CompID where d.CompID={0} and d.ComboId=cd.ComboId)*(rd.TotalMoney-rd.CouponAmount-rd.DiscountAmount),2) else (rd.TotalMoney-rd.CouponAmount-rd.DiscountAmount) end as TotalMoney,case rd.IsCombo when 1 then cd.GoodsID else rd.GoodsID end GoodsID,rd.CompID ", _WorkContext.CompID);
             sql.Append("from tbl_recharge_count_detail rd ");
             sql.Append("inner join tbl_recharge_count_log rl on rd.BillCode=rl.BillCode and rd.CompID=rl.CompID ");
             sql.Append("left join tbl_count_combo_detail cd on rd.goodsId=cd.ComboId and rd.CompID=cd.CompID ");
