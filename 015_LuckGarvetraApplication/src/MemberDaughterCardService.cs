@@ -554,6 +554,8 @@ LEFT JOIN tbl_shop s ON s.Id=d.ShopID and s.CompId=d.CompId  WHERE 1=1 {SqlWhere
             if (!goodsDtos.Any())
             {
                 shopList.ForEach(x => { x.isInventory = 0; });
+                if (!string.IsNullOrWhiteSpace(shopName))
+                    shopList = shopList.Where(s => s.ShopName.Contains(shopName)).ToList();
                 total = shopList.Count;
                 return shopList.Skip((page - 1) * rows).Take(rows).ToList();
             }
@@ -563,10 +565,13 @@ LEFT JOIN tbl_shop s ON s.Id=d.ShopID and s.CompId=d.CompId  WHERE 1=1 {SqlWhere
                 var specsIds = goodsDtos.Where(p => !string.IsNullOrEmpty(p.SpecsID)).Select(p => p.SpecsID).ToList();
                 var goodsMstrSql = $@" SELECT ShopID, GoodsCode, StockNum FROM tbl_goods_stock
                 WHERE  CompID={_WorkContext.CompID}  AND StockNum > 0  ";
+                var stockConds = new List<string>();
                 if (goodsCodeList.Any())
-                    goodsMstrSql += $@"AND GoodsCode IN ('{string.Join("','", goodsCodeList.Select(EscapeSql))}')";
+                    stockConds.Add($@"GoodsCode IN ('{string.Join("','", goodsCodeList.Select(EscapeSql))}')");
                 if (specsIds.Any())
-                    goodsMstrSql += $@"AND SpecsId IN ('{string.Join("','", specsIds.Select(EscapeSql))}')";
+                    stockConds.Add($@"SpecsId IN ('{string.Join("','", specsIds.Select(EscapeSql))}')");
+                if (stockConds.Any())
+                    goodsMstrSql += "AND (" + string.Join(" OR ", stockConds) + ")";
                 var stockLis = _GarvetraDapperHelper.Instance.Get<GoodsStock>(goodsMstrSql);
                 var resultList = new List<WxShopDistanceDto>();
                 foreach (var shopDto in shopList)
