@@ -172,7 +172,7 @@ LEFT JOIN tbl_user u ON u.Id=d.CreateUid
 LEFT JOIN tbl_shop s ON s.Id=d.ShopID WHERE 1=1 {0} {1}; ", where.ToString(), order);
 
             // SUM over no rows yields NULL, and the conversion below turns it into "0.00".
-            SumOrderGoodsDto sum = _GarvetraLogDapperHelper.Instance.Single<SumOrderGoodsDto>(sql);
+            SumOrderGoodsDto sum = _GarvetraDapperHelper.Instance.Single<SumOrderGoodsDto>(sql);
             sum.sumTotalMoney = Convert.ToDecimal(sum.sumTotalMoney).ToString("#0.00");
             return sum;
         }
