@@ -102,7 +102,7 @@ namespace Luck.Garvetra.Application
                     }
                     else
                     {
-                        var onlneDefaultmm = GetAll(false).SingleOrDefault(p => p.IsOnlineDefault == 1);
+                        var onlneDefaultmm = GetAll(false).FirstOrDefault(p => p.IsOnlineDefault == 1);
                         if (onlneDefaultmm != null)
                         {
                             onlneDefaultmm.IsOnlineDefault = 0;
