@@ -294,7 +294,7 @@ namespace Luck.Garvetra.Application
             do
             {
                 // 查找下一级候选人
-                currentIds = list.Where(p => currentIds.Contains(p.UpLevelID)).Select(p => p.LevelID).ToList();
+                currentIds = list.Where(p => currentIds.Contains(p.UpLevelID)).Select(p => p.LevelID).Where(x => !ids.Contains(x)).ToList();
 
                 foreach (var nextId in currentIds)
                 {
@@ -302,7 +302,7 @@ namespace Luck.Garvetra.Application
                         ids.Add(nextId);
                 }
 
-            } while (currentIds != null && currentIds.Count > 0 && list.Any(p => currentIds.Contains(p.UpLevelID)) && list.Count > ids.Count);
+            } while (currentIds != null && currentIds.Count > 0 && list.Any(p => currentIds.Contains(p.UpLevelID)) && list.Count + 1 > ids.Count);
             return ids;
         }
 
