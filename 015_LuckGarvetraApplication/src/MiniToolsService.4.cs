@@ -224,7 +224,8 @@ namespace Luck.Garvetra.Application
                 _SysMemberConfigRepository.Delete(m => m.CompID == item.ID);      //会员相关设置 
                 _SysPaymentConfigRepository.Delete(m => m.CompID == item.ID);      //支付方式设置 
                 _MasterRoleRepository.Delete(m => m.CompID == item.ID);      //员工角色
-                _MasterRepository.Delete(m => m.CompID == item.ID);      //员工表
+                if (isStoreManagement == 0)
+                    _MasterRepository.Delete(m => m.CompID == item.ID);      //员工表
                 _WxArticleRepository.Delete(m => m.CompID == item.ID);      //微信文章推送
                 _WxArticleCategoryRepository.Delete(m => m.CompID == item.ID);      //文章分类表
                 _WxAutoSendTicketRuleRepository.Delete(m => m.CompID == item.ID);      //微信自动发送优惠券规则
@@ -459,7 +460,10 @@ namespace Luck.Garvetra.Application
                 };
                 // The admin is recorded as its own creator, because no other account exists yet.
                 stuaffEntity.CreateUid = stuaffEntity.Id;
-                _MasterRepository.Create(stuaffEntity);
+                if (isStoreManagement == 0)
+                    _MasterRepository.Create(stuaffEntity);
+                else
+                    stuaffEntity = _MasterRepository.Find(p => p.UserAccount == "admin" && p.CompID == item.ID);
 
                 // Custom payment types are cleared here too, because the earlier delete was
                 // skipped when a task log Id was present.
