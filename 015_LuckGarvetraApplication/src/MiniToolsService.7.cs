@@ -160,6 +160,8 @@ namespace Luck.Garvetra.Application
 
                 new WxCustomMenuService(_WorkContext).RemoveCacheList();
 
+                new WxFreightRulesTemplateService(_WorkContext).RemoveCacheList();
+
                 new WxGroupSendMsgService(_WorkContext).RemoveCacheList();
 
                 new WxMallAdvertService(_WorkContext).RemoveCacheList();
@@ -523,8 +525,8 @@ namespace Luck.Garvetra.Application
                 new WxCustomMenuService(_WorkContext).RemoveCacheList();
             }
 
-            // WxFreightRulesTemplateService is called only from this branch, when its table is
-            // selected.
+            // WxFreightRulesTemplateService is called from this branch when its table is
+            // selected, and from the clear-all branch.
             if (tableList.Any(m => m == TableEnum.WxFreightRulesTemplate))
             {
                 new WxFreightRulesTemplateService(_WorkContext).RemoveCacheList();
