@@ -72,6 +72,7 @@ namespace Luck.Garvetra.Application
 
             // The copy is taken before injection so the log can record the old and new values.
             MpNotice modelOld = model.DeepCopyByReflect();
+            model = model.DeepCopyByReflect();
             model.InjectFrom(inputDto);
             model.Modify(_WorkContext.User);
             this._MpNoticeRepository.Update(model);
@@ -121,6 +122,7 @@ namespace Luck.Garvetra.Application
             }
             else
             {
+                RemoveCacheList();
                 return new ToResultJson(0, "009902");
             }
         }
