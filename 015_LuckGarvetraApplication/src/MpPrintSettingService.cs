@@ -68,9 +68,10 @@ namespace Luck.Garvetra.Application
                 }
                 else
                 {
-                    // A caller-supplied Id with no stored row for this merchant is sent as an
-                    // update rather than an insert.
-                    _IMpPrintSettingRepository.Update(inputDto);
+                    // A caller-supplied Id with no stored row for this merchant is replaced by a
+                    // new Id and inserted as this merchant's row.
+                    inputDto.Id = IdWorker.Current.nextId();
+                    _IMpPrintSettingRepository.Create(inputDto);
                 }
             }
             // status is 1 only when the commit reports success; the same value is written to the
