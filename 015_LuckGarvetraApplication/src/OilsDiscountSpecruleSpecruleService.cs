@@ -179,9 +179,9 @@ namespace Luck.Garvetra.Application
                 {
                     Id = m.Id,
                     LevelID = m.LevelID,
-                    LevelName = levelList.Single(x => x.Id == m.LevelID).LevelName,
+                    LevelName = levelList.SingleOrDefault(x => x.Id == m.LevelID)?.LevelName,
                     ShopID = m.ShopID,
-                    ShopName = shopList.Single(x => x.Id == m.ShopID).ShopName,
+                    ShopName = shopList.SingleOrDefault(x => x.Id == m.ShopID)?.ShopName,
                     OilGoodID = m.OilGoodID,
                     OilGoodName = oilGoodList.SingleOrDefault(x => x.Id == m.OilGoodID)?.OilsName,
                     OilID = m.OilID,
