@@ -181,11 +181,11 @@ namespace Luck.Garvetra.Application
             model.InjectFrom(inputDto);
             model.Modify(_WorkContext.User);
             _OilsGoodsRepository.Update(model);
-            // Disabling a grade also switches off every nozzle of the current shop that dispenses
+            // Disabling a grade also switches off every nozzle of the grade's shop that dispenses
             // it. Enabling it again never turns the nozzles back on.
             if (inputDto.State == 0) 
             {
-                var oilsGunList=_OilsGunRepository.Get(p=>p.CompID==_WorkContext.CompID&&p.ShopID==_WorkContext.ShopID&&p.OilGoodID== model.OilGoodID, null, true).ToList();
+                var oilsGunList=_OilsGunRepository.Get(p=>p.CompID==_WorkContext.CompID&&p.ShopID==model.ShopID&&p.OilGoodID== model.OilGoodID, null, true).ToList();
                 foreach (var gun in oilsGunList) 
                 {
                     gun.State = 0;
