@@ -236,9 +236,13 @@ namespace Luck.Garvetra.Application
             foreach (var item in list)
             {
 
-                // This assumes every enabled gun has a fuel row for the shop; if none exists,
-                // OilsGoodInfo is null and the following property reads throw.
+                // A gun whose fuel has no row for the shop is skipped, since it has no price to
+                // list.
                 var OilsGoodInfo = shopOilGoodList.Where(o => o.OilGoodID == item.OilGoodID).FirstOrDefault();
+                if (OilsGoodInfo == null)
+                {
+                    continue;
+                }
                 var OilsGun = new OilsGunOrderList();
                 OilsGun.Id = item.Id;
                 OilsGun.OilsGunNumber = item.OilsGunNumber;
