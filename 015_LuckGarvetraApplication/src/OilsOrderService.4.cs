@@ -456,7 +456,7 @@ namespace Luck.Garvetra.Application
                                     .DivOneHundred();
                                 calculateOrderDetailConponDataDto.ForEach(p =>
                                 {
-                                    if (p.DiscountMoney > 0 && sendLog.Quota > 0)
+                                    if (p.ConponIds.Contains(sendLog.ConponID) && p.DiscountMoney > 0 && sendLog.Quota > 0)
                                     {
                                         // A share larger than the Quota left, or a share of 0, is
                                         // replaced by the whole remaining Quota. This lets the
@@ -551,10 +551,12 @@ namespace Luck.Garvetra.Application
                         if (sendLog.Quota > discountMoney)
                         {
                             dicConponDiscountMoney[item.ConponSendId] += discountMoney;
+                            discountMoney = 0;
                         }
                         else
                         {
                             dicConponDiscountMoney[item.ConponSendId] += sendLog.Quota;
+                            discountMoney -= sendLog.Quota;
                         }
                     }
 
