@@ -167,7 +167,7 @@ namespace Luck.Garvetra.Application
 
                     foreach (var item in act)
                     {
-                        orderInfo.TotalMoney = item.LimitUsedAmount;
+                        orderInfo.TotalMoney = inputDto.PayMoney;
                         if (orderInfo.TotalMoney >= item.LimitUsedAmount)
                         {
                             ActivityLog activityLog = new ActivityLog();
@@ -403,6 +403,11 @@ namespace Luck.Garvetra.Application
                     }
                     else
                     {
+                        if (veryUnionAmount > 0)
+                        {
+                            UpdateMemberMoney(orderLog, memberAccount, MoneyChangeTypeEnum.ConsumeReduce, veryUnionAmount, I18n.T("会员油品账户余额支付扣减余额"), false, unionPaymentType);
+                            paymentList.Add(new OrderPaymentDto { PaymentCode = unionPaymentCode, PayAmount = veryUnionAmount, PayContent = "", CreateTime = orderLog.CreateTime });
+                        }
                         UpdateMemberMoney(orderLog, memberAccount, MoneyChangeTypeEnum.ConsumeReduce, zeroAmount - veryUnionAmount, I18n.T("会员余额支付扣减余额"), false, 0);
                         paymentList.Add(new OrderPaymentDto { PaymentCode = "002", PayAmount = zeroAmount - veryUnionAmount, PayContent = "", CreateTime = orderLog.CreateTime });
                     }
