@@ -355,16 +355,12 @@ LEFT JOIN tbl_shop s ON s.Id=o.ShopID and s.CompID=o.CompID WHERE 1=1 AND o.IsRe
 
             sb.AppendFormat(" AND d.CompID='{0}' ", _WorkContext.CompID);
 
-            // This LEFT JOIN to tbl_order_payment adds one row per matching 010/020 payment. An
-            // order paid by both methods appears twice, and callers that sum these rows count it
-            // twice.
             string strSql = string.Format(@"SELECT o.TotalMoney,o.DiscountMoney,o.ActivityAmount,o.SingleAmount,o.ZeroAmount,o.CouponAmount,d.Number
 FROM tbl_order_detail d
 LEFT JOIN tbl_order_oils_detail i ON d.IndustryObjectID=i.Id and d.CompID=i.CompID 
 LEFT JOIN tbl_order_log o ON d.OrderID=o.id and d.CompID=o.CompID 
 LEFT JOIN tbl_member_card m ON o.MemID=m.Id and o.CompID=m.CompID 
 LEFT JOIN tbl_user u ON u.Id=o.CreateUid and u.CompID=o.CompID 
-left join tbl_order_payment p on o.Id=p.OrderID and o.CompID=p.CompID and (p.PaymentCode='010' or p.PaymentCode='020') 
 LEFT JOIN tbl_shop s ON s.Id=o.ShopID and s.CompID=o.CompID  WHERE 1=1 AND o.IsResting=1 AND o.Status NOT IN(0,5,7) AND o.RevokeState=0  AND o.OrderType=10 {0} ; ", sb.ToString());
 
             // Rows are returned per order detail, not pre-summed; the caller aggregates them.
