@@ -73,6 +73,10 @@ namespace Luck.Garvetra.Application
             {
                 sb.AppendFormat(" AND o.OpenStaffID ='{0}'", EscapeSql(dto.staffID));
             }
+            else if (!string.IsNullOrEmpty(dto.staffClsId))
+            {
+                sb.Append(" AND 1=0");
+            }
             var openOrderDtos = base._GarvetraDapperWriteHelper.Instance.Get<OpenOrderOutputDto>($@"SELECT o.BillCode,o.CreateTime,o.HandCode,o.Id,o.MemID,o.OrderType,o.TotalMoney,m.CardName,s.StaffName FROM tbl_order_log o LEFT JOIN tbl_member_card m ON o.MemID = m.Id LEFT JOIN tbl_staff s ON o.OpenStaffID = s.Id  WHERE 1=1 {sb.ToString()} ORDER BY o.CreateTime DESC");
             var opIds = openOrderDtos.Select(x => x.Id).ToList();
             var orderDetailList = _OrderDetailRepository.Get(x => x.CompID == _WorkContext.CompID && opIds.Contains(x.OrderID), null, false);
@@ -249,6 +253,7 @@ namespace Luck.Garvetra.Application
                     {
                         foreach (var item in temp)
                         {
+                            itemTotalMoney = 0M;
                             item.comList = new List<OrderCommissionOutputDto>();
                             var tempCmsList = orderComList.Where(x => x.OrderID == item.Id).ToList();
                             if (tempCmsList != null && tempCmsList.Count > 0)
