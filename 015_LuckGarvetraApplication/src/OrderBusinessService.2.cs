@@ -1275,9 +1275,13 @@ namespace Luck.Garvetra.Application
                                 };
                             }
 
-                            // The same item object is added once per payment, so every list entry
-                            // points to it and all entries end with the last payment's values; for
-                            // two payments of 30 and 20, both entries read 20.
+                            // Each payment gets its own item object, so every list entry keeps
+                            // its own payment's values; for two payments of 30 and 20, the entries
+                            // read 30 and 20.
+                            addAdvanceChargeItem = new AddAdvanceChargeDto();
+                            addAdvanceChargeItem.HangingOrderID = paymentDepositDto.Order.HangingOrderID;
+                            addAdvanceChargeItem.ShopID = paymentDepositDto.Order.ShopID;
+                            addAdvanceChargeItem.MemberID = paymentDepositDto.Order.MemID;
                             addAdvanceChargeItem.PaymentAmount = item.PayAmount;
                             addAdvanceChargeItem.PaymentCode = item.PaymentCode;
                             addAdvanceChargeItem.PayContent = order.OutTradeNo;
