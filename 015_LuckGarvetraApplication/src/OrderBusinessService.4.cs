@@ -32,6 +32,7 @@ namespace Luck.Garvetra.Application
             var payList = new SysArgumentService(_WorkContext).PayOnList();
             if (!payList.Any(p=> p.code == inputDto.PayType))
             {
+                checkPayResult.status = 0;
                 checkPayResult.code = "300011";
                 string payName = "";
                 switch (inputDto.PayType)
