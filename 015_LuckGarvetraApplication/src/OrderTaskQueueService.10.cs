@@ -290,6 +290,10 @@ namespace Luck.Garvetra.Application
                             // the weight for splitting the manual amount.
                             var totalMoney = staffCommissionLogs.Where(p => p.StaffID == item.StaffId).Sum(p => p.Money + p.Point + p.Other + p.Project);
                             var number = staffCommissionLogs.Where(p => p.StaffID == item.StaffId).Count();
+                            if (number == 0)
+                            {
+                                continue;
+                            }
                             int index = 0;
                             //计算金额为空
                             if (totalMoney == 0)
