@@ -38,8 +38,9 @@ namespace Luck.Garvetra.Application
                 //提成日志
                 List<StaffCommissionLog> staffCommissionLogs = new List<StaffCommissionLog>();
                 // Only cash, Alipay, WeChat Pay and UnionPay payments are kept here, and the
-                // ratios below are all worked out from this list.
+                // money ratio below is worked out from this list.
                 var goodsPayments = payments.Where(p => p.PayType == (int)PayTypeEnum.Cash || p.PayType == (int)PayTypeEnum.Alipay || p.PayType == (int)PayTypeEnum.WeiXinPay || p.PayType == (int)PayTypeEnum.UnionPay).ToList();
+                var orderNetMoney = model.Details.Sum(x => x.TotalMoney - x.DiscountAmount - x.CouponAmount);
                 model.Details.ForEach(d =>
                 {
                     // Plans are loaded again for every detail line and then filtered in memory by
@@ -55,22 +56,22 @@ namespace Luck.Garvetra.Application
                     decimal givePointRatio = 0;
                     decimal otherRatio = 0;
                     //订单金额大于0，则计算比例
-                    if (d.TotalMoney - d.DiscountAmount - d.CouponAmount > 0)
+                    if (d.TotalMoney - d.DiscountAmount - d.CouponAmount > 0 && orderNetMoney > 0)
                     {
                         if (goodsPayments.Any(p => p.PayType == (int)PayTypeEnum.Cash || p.PayType == (int)PayTypeEnum.Alipay || p.PayType == (int)PayTypeEnum.WeiXinPay || p.PayType == (int)PayTypeEnum.UnionPay))
                         {
-                            // This is the share of the line's net amount that was paid in money.
-                            // For example, with TotalMoney 120, DiscountAmount 15 and CouponAmount
-                            // 5, the net is 100. If 60 of that was paid, the ratio is 0.6000
+                            // This is the share of the order's net amount that was paid in money.
+                            // For example, if the detail lines net to 100 in total and 60 of
+                            // that was paid, the ratio is 0.6000
                             // (rounded to 4 places). The result is not capped at 1 when payments
                             // exceed the net.
-                            goodsMoneyRatio = CommonUtil.Precision(goodsPayments.Where(p => p.PayType == (int)PayTypeEnum.Cash || p.PayType == (int)PayTypeEnum.Alipay || p.PayType == (int)PayTypeEnum.WeiXinPay || p.PayType == (int)PayTypeEnum.UnionPay).Sum(p => p.Amount) / (d.TotalMoney - d.DiscountAmount - d.CouponAmount), 4);
+                            goodsMoneyRatio = CommonUtil.Precision(goodsPayments.Where(p => p.PayType == (int)PayTypeEnum.Cash || p.PayType == (int)PayTypeEnum.Alipay || p.PayType == (int)PayTypeEnum.WeiXinPay || p.PayType == (int)PayTypeEnum.UnionPay).Sum(p => p.Amount) / orderNetMoney, 4);
                         }
-                        if (goodsPayments.Any(p => p.PayType == (int)PayTypeEnum.Point))
+                        if (payments.Any(p => p.PayType == (int)PayTypeEnum.Point))
                         {
-                            givePointRatio = CommonUtil.Precision(goodsPayments.Where(p => p.PayType == (int)PayTypeEnum.Point).Sum(p => p.Amount) / (d.TotalMoney - d.DiscountAmount - d.CouponAmount), 4);
+                            givePointRatio = CommonUtil.Precision(payments.Where(p => p.PayType == (int)PayTypeEnum.Point).Sum(p => p.Amount) / orderNetMoney, 4);
                         }
-                        if (goodsPayments.Any(p => p.PayType == (int)PayTypeEnum.OfflineService))
+                        if (payments.Any(p => p.PayType == (int)PayTypeEnum.OfflineService))
                         {
                             // Other takes whatever share the money and point ratios leave over.
                             // For example, 1 - 0.6 - 0.1 gives 0.3.
@@ -162,7 +163,7 @@ namespace Luck.Garvetra.Application
                                                 switch (plan.ComissionType)
                                                 {
                                                     case (int)ComissionTypeEnum.Money:
-                                                        if (payments.Any(p => (PayTypeEnum)p.PayType == PayTypeEnum.Cash || (PayTypeEnum)p.PayType == PayTypeEnum.Alipay || (PayTypeEnum)p.PayType == PayTypeEnum.WeiXinPay))
+                                                        if (payments.Any(p => (PayTypeEnum)p.PayType == PayTypeEnum.Cash || (PayTypeEnum)p.PayType == PayTypeEnum.Alipay || (PayTypeEnum)p.PayType == PayTypeEnum.WeiXinPay || (PayTypeEnum)p.PayType == PayTypeEnum.UnionPay))
                                                         {
                                                             money = _CommissionPlanService.CaculateCommission(itemTotalMoney * goodsMoneyRatio, d.Number, plan.Money, plan.MoneyUnit);
                                                         }
@@ -187,7 +188,7 @@ namespace Luck.Garvetra.Application
                                                 switch (plan.ComissionType)
                                                 {
                                                     case (int)ComissionTypeEnum.Money:
-                                                        if (payments.Any(p => (PayTypeEnum)p.PayType == PayTypeEnum.Cash || (PayTypeEnum)p.PayType == PayTypeEnum.Alipay || (PayTypeEnum)p.PayType == PayTypeEnum.WeiXinPay))
+                                                        if (payments.Any(p => (PayTypeEnum)p.PayType == PayTypeEnum.Cash || (PayTypeEnum)p.PayType == PayTypeEnum.Alipay || (PayTypeEnum)p.PayType == PayTypeEnum.WeiXinPay || (PayTypeEnum)p.PayType == PayTypeEnum.UnionPay))
                                                         {
                                                             money = _CommissionPlanService.CaculateCommission(itemTotalMoney * goodsMoneyRatio, d.Number, plan.Money, plan.MoneyUnit);
                                                         }
