@@ -91,11 +91,16 @@ namespace Luck.Garvetra.Application
                         {
                             // Each payment is cut to the timed share of the order. For example,
                             // totalMoney 100, discountMoney 40, model.DiscountMoney 200 and a 150
-                            // payment give 60 / 200 * 150 = 45. The objects in payments are
-                            // changed in place, so later code that reads payments sees the scaled
-                            // amounts.
-                            item.PayAmount = item.PayAmount > 0 ? (totalMoney - discountMoney) / model.DiscountMoney * item.PayAmount : 0;
-                            inputPayments.Add(item);
+                            // payment give 60 / 200 * 150 = 45. The scaled amounts go into copies,
+                            // so the objects in payments keep their original amounts.
+                            inputPayments.Add(new OrderPaymentDto
+                            {
+                                PaymentCode = item.PaymentCode,
+                                PaymentName = item.PaymentName,
+                                PayAmount = item.PayAmount > 0 ? (totalMoney - discountMoney) / model.DiscountMoney * item.PayAmount : 0,
+                                PayContent = item.PayContent,
+                                CreateTime = item.CreateTime,
+                            });
                         }
                     }
                     // Venue payments settled earlier are added unscaled, so commission covers both
@@ -258,8 +263,8 @@ namespace Luck.Garvetra.Application
                     {
                         // Each payment is scaled by the goods total over what remains of the order
                         // after the earlier venue payments. For example, goods 50, order 200,
-                        // already paid 40 and a 160 payment give 50 / 160 * 160 = 50. When timed
-                        // goods were present, the payment starts from its already scaled value.
+                        // already paid 40 and a 160 payment give 50 / 160 * 160 = 50. The payment
+                        // starts from its original value.
                         pay.PayAmount = goodsList.Sum(p => p.TotalMoney) == 0 ? 0 : goodsList.Sum(p => p.TotalMoney) / (model.DiscountMoney - discountMoney) * pay.PayAmount; //项目商品实际支付金额
                         goodsPayAmounts.Add(pay);
                     }
