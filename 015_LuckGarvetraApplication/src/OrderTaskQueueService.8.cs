@@ -87,14 +87,18 @@ namespace Luck.Garvetra.Application
                         //需求：存在退款时，需要扣除部分佣金。计算广东有效支付方式占比，然后乘以当前存在优惠价格的支付方式；实付金额 =该笔商品费用 / 订单总额（优惠价格） * 实付价格
                         foreach (var item in payments)
                         {
-                            // This overwrites PayAmount on the caller's payment objects rather
-                            // than on copies. The goods section below reads these same objects, so
-                            // it scales the values written here, not the originals. Example: item
+                            // The scaled amount is written to a copy, so the caller's payment
+                            // objects keep their original values. Example: item
                             // money 100, refund 20, DiscountMoney 200 and a payment of 150 gives
                             // (100 - 20) / 200 * 150 = 60. When DiscountMoney is 0 the share is 0,
                             // which avoids a division by zero.
-                            item.PayAmount = model.DiscountMoney == 0m ? 0m : ((_itemMoney - orderPaymentRefund) / model.DiscountMoney * item.PayAmount);
-                            dicountedItemPayments.Add(item);
+                            dicountedItemPayments.Add(new OrderPaymentDto()
+                            {
+                                PaymentCode = item.PaymentCode,
+                                PayAmount = model.DiscountMoney == 0m ? 0m : ((_itemMoney - orderPaymentRefund) / model.DiscountMoney * item.PayAmount),
+                                PayContent = item.PayContent,
+                                CreateTime = item.CreateTime
+                            });
                         }
                     }
 
@@ -278,12 +282,17 @@ namespace Luck.Garvetra.Application
                     foreach (var item in payments)
                     {
                         // The denominator leaves out the refunded amount found for the venue
-                        // lines, and each item still holds the value the venue step already set.
+                        // lines, and each copy is scaled from the original payment amount.
                         // Example: goods total 50, DiscountMoney 200, refunds 20 and an item at 60
                         // gives 50 / 180 * 60 ≈ 16.67. If the denominator comes to 0, every
                         // payment becomes 0.
-                        item.PayAmount = model.DiscountMoney - dicountedAmount == 0m ? 0m : (goodDetails.Sum(p => p.TotalMoney) / (model.DiscountMoney - dicountedAmount) * item.PayAmount);
-                        goodDicountedItemPayments.Add(item);
+                        goodDicountedItemPayments.Add(new OrderPaymentDto()
+                        {
+                            PaymentCode = item.PaymentCode,
+                            PayAmount = model.DiscountMoney - dicountedAmount == 0m ? 0m : (goodDetails.Sum(p => p.TotalMoney) / (model.DiscountMoney - dicountedAmount) * item.PayAmount),
+                            PayContent = item.PayContent,
+                            CreateTime = item.CreateTime
+                        });
                     }
                 }
 
@@ -367,7 +376,7 @@ namespace Luck.Garvetra.Application
                                                    select p)
                         {
                             var index = 0;
-                            if (inputStaff.CommissionMoney > 0 && goodCommissionLogs.Any())
+                            if (inputStaff.CommissionMoney > 0 && goodCommissionLogs.Any(p => p.StaffID == inputStaff.StaffId))
                             {
                                 // Only records whose StaffID equals this input staff are counted.
                                 // The split below divides by this count.
