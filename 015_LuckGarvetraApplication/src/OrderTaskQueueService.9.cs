@@ -118,9 +118,9 @@ namespace Luck.Garvetra.Application
                         remark = I18n.T("油品消费");
 
                         // Looks up the active oil goods of the current company to get its class,
-                        // which is used in plan matching. The chained .ClassID needs a matching
-                        // row.
-                        string GoodClassID = this._OilsGoodsRepository.Single(p => p.OilGoodID == o.GoodsID && p.CompID == this._WorkContext.CompID && p.State == 1, true).ClassID;
+                        // which is used in plan matching. With no matching row the class is
+                        // empty.
+                        string GoodClassID = this._OilsGoodsRepository.Single(p => p.OilGoodID == o.GoodsID && p.CompID == this._WorkContext.CompID && p.State == 1, true)?.ClassID ?? string.Empty;
 
                         // The plan is chosen per staff member, because the staff class is part of
                         // the match condition together with shop, member level, goods and goods
