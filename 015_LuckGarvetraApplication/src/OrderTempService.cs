@@ -135,7 +135,7 @@ namespace Luck.Garvetra.Application
                                 var model = JsonConvert.DeserializeObject<MpGroupConsumeBillDto>(tempOrder.OrderInfoJson);
                                 int modeStatus = model.Order.LogisticsWay != 1 ? 1 : 8;
                                 List<string> sql = new List<string>();
-                                string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{tempOrder.BillCode}' AND CompID={tempOrder.CompID}";
+                                string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{EscapeSqlValue(tempOrder.BillCode)}' AND CompID={tempOrder.CompID}";
                                 sql.Add(str);
                                 this._GarvetraDapperWriteHelper.Instance.Execute(sql);
                             }
@@ -220,7 +220,7 @@ namespace Luck.Garvetra.Application
                             {
                                 int modeStatus = mpGroupConsumeBillDto.Order.LogisticsWay != 1 ? 1 : 8;
                                 List<string> sql1 = new List<string>();
-                                string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{mpGroupConsumeBillDto.Order.BillCode}' AND CompID={model.CompID}";
+                                string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{EscapeSqlValue(mpGroupConsumeBillDto.Order.BillCode)}' AND CompID={model.CompID}";
                                 sql1.Add(str);
                                 this._GarvetraDapperWriteHelper.Instance.Execute(sql1);
                             }
@@ -304,7 +304,7 @@ namespace Luck.Garvetra.Application
                                 var model = JsonConvert.DeserializeObject<MpGroupConsumeBillDto>(tempOrder.OrderInfoJson);
                                 int modeStatus = model.Order.LogisticsWay != 1 ? 1 : 8;
                                 List<string> sql = new List<string>();
-                                string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{tempOrder.BillCode}' AND CompID={tempOrder.CompID}";
+                                string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{EscapeSqlValue(tempOrder.BillCode)}' AND CompID={tempOrder.CompID}";
                                 sql.Add(str);
                                 this._GarvetraDapperWriteHelper.Instance.Execute(sql);
                             }
@@ -359,7 +359,7 @@ namespace Luck.Garvetra.Application
                                     var model = JsonConvert.DeserializeObject<MpGroupConsumeBillDto>(orderTemp.OrderInfoJson);
                                     int modeStatus = model.Order.LogisticsWay != 1 ? 1 : 8;
                                     List<string> sql = new List<string>();
-                                    string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{orderTemp.BillCode}' AND CompID={orderTemp.CompID}";
+                                    string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{EscapeSqlValue(orderTemp.BillCode)}' AND CompID={orderTemp.CompID}";
                                     sql.Add(str);
                                     this._GarvetraDapperWriteHelper.Instance.Execute(sql);
                                 }
@@ -448,7 +448,7 @@ namespace Luck.Garvetra.Application
                                 {
                                     int modeStatus = mpGroupConsumeBillDto.Order.LogisticsWay != 1 ? 1 : 8;
                                     List<string> sql1 = new List<string>();
-                                    string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{mpGroupConsumeBillDto.Order.BillCode}' AND CompID={model.CompID}";
+                                    string str = $"UPDATE tbl_order_log SET Status={modeStatus} WHERE BillCode='{EscapeSqlValue(mpGroupConsumeBillDto.Order.BillCode)}' AND CompID={model.CompID}";
                                     sql1.Add(str);
                                     this._GarvetraDapperWriteHelper.Instance.Execute(sql1);
                                 }
@@ -750,7 +750,7 @@ namespace Luck.Garvetra.Application
             var redisOrder = new List<string>();
             try
             {
-                var olp = this._GarvetraDapperWriteHelper.Instance.Get<OrderPayment>($"SELECT * FROM tbl_order_payment WHERE CompID={orderTemp.CompID} AND PayContent='{orderTemp.OutTradeNo}' AND OrderStatus=0").FirstOrDefault();
+                var olp = this._GarvetraDapperWriteHelper.Instance.Get<OrderPayment>($"SELECT * FROM tbl_order_payment WHERE CompID={orderTemp.CompID} AND PayContent='{EscapeSqlValue(orderTemp.OutTradeNo)}' AND OrderStatus=0").FirstOrDefault();
                 if (olp == null)
                 {
                     //读取租户配置信息
