@@ -69,7 +69,7 @@ namespace Luck.Garvetra.Application
             sql.Append("  v.VenueStatus,ovd.ChargesType,ovd.HaveTime,ovd.IsPay,ovd.OtherMainID,ovd.CostPrice,ovd.CostMemPrice,ovd.BillingTime,ovd.OrderVenueId,ovd.IsOverTime  ");
             sql.Append(@" from tbl_order_venue_detail ovd LEFT JOIN tbl_venue v on ovd.VenueID=v.Id and ovd.CompID=v.CompID ");
             sql.Append(" LEFT JOIN tbl_venue_time_rule vtr on v.RuleID=vtr.Id and v.CompID=vtr.CompID ");
-            sql.AppendFormat("  where ovd.CompID={0}  AND  ovd.MainID='{1}' OR ovd.OtherMainID='{1}' OR ovd.OrderVenueId='{1}'", _WorkContext.CompID, EscapeSql(Id));
+            sql.AppendFormat("  where ovd.CompID={0}  AND  (ovd.MainID='{1}' OR ovd.OtherMainID='{1}' OR ovd.OrderVenueId='{1}')", _WorkContext.CompID, EscapeSql(Id));
 
             return _GarvetraDapperWriteHelper.Instance.Get<OrderVenueDetailPartDto>(sql.ToString()).ToList();
         }
