@@ -200,16 +200,16 @@ namespace Luck.Garvetra.Application
 
         public void RemoveCacheList()
         {
-            // Key must match GetCacheList; it is lower-cased UID, so one user's cache spans every
-            // shop and company under that UID key.
-            LuckCache.CacheInstance.Remove(string.Format("{0}:OutlayLog:All", _WorkContext.UID.ToLower()));
+            // Key must match GetCacheList; it combines company, shop and lower-cased UID, so each
+            // shop and company has its own cache for the user.
+            LuckCache.CacheInstance.Remove(string.Format("{0}:{1}:{2}:OutlayLog:All", _WorkContext.CompID, _WorkContext.ShopID, _WorkContext.UID.ToLower()));
         }
 
         private List<OutlayLog> GetCacheList()
         {
             // On a cache miss the loader returns deleted rows too; GetAllList filters them unless
             // includeDelete is true.
-            return LuckCache.CacheInstance.Get(string.Format("{0}:OutlayLog:All", _WorkContext.UID.ToLower()), () => _IOutlayLogRepository.Get(
+            return LuckCache.CacheInstance.Get(string.Format("{0}:{1}:{2}:OutlayLog:All", _WorkContext.CompID, _WorkContext.ShopID, _WorkContext.UID.ToLower()), () => _IOutlayLogRepository.Get(
                 p => p.CompID == _WorkContext.CompID &&
                 p.ShopID == _WorkContext.ShopID &&
                 p.CreateUid == _WorkContext.UID));
