@@ -217,7 +217,17 @@ namespace Luck.Garvetra.Application
 
                             Action<string> action = get_permanent_code;
                             //开启任务去获取企业微信永久授权码
-                            action.BeginInvoke(AuthCode,null,null);
+                            action.BeginInvoke(AuthCode, ar =>
+                            {
+                                try
+                                {
+                                    action.EndInvoke(ar);
+                                }
+                                catch (Exception ex)
+                                {
+                                    LoggerHelper.Info("get_permanent_code error:" + ex.ToString());
+                                }
+                            }, null);
                         }
 
 
