@@ -64,7 +64,7 @@ namespace Luck.Garvetra.Application
             var _needCheckPayType = new List<string> { "002", "003" };
             if (SysArguments.IsEnableSecurityPwd == 1)
             {
-                if (inputDto.Payments.Any(p => _needCheckPayType.Contains(p.PaymentCode)))
+                if (inputDto.Payments != null && inputDto.Payments.Any(p => _needCheckPayType.Contains(p.PaymentCode)))
                 {
                     if (SecureHelper.MD5(inputDto.MemberPwd) != _memList.PassWord)
                     {
@@ -285,7 +285,7 @@ namespace Luck.Garvetra.Application
                     }
                 }
 
-                foreach (var staff in item.Staffs)
+                foreach (var staff in item.Staffs ?? new List<OrderStaffCommissionDto>())
                 {
                     staff.OrderDetailID = detail.Id;
                 }
@@ -841,7 +841,7 @@ namespace Luck.Garvetra.Application
                         couponsyncResponseList.Add(item1);
                     }
 
-                    if (log.Keys.Contains(sendLog.Id))
+                    if (!log.Keys.Contains(sendLog.Id))
                     {
                         log.Add(sendLog.Id, conpon);
                     }
