@@ -232,7 +232,7 @@ namespace Luck.Garvetra.Application
                     CompID = _WorkContext.CompID
                 };
                 //在线支付退款变动
-                if (!string.IsNullOrEmpty(inputDto.PaymentCode) && onlinePaymentType.Contains(inputDto.PaymentCode))
+                if (!string.IsNullOrEmpty(inputDto.PaymentCode) && onlinePaymentType.Contains(orderPayment.PaymentCode))
                 {
                     reOrderPayment.PaymentCode = inputDto.PaymentCode;//退款方式
                     //退款至余额
