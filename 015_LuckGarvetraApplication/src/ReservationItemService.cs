@@ -735,13 +735,12 @@ namespace Luck.Garvetra.Application
                     if (goodsInfo.GoodsType == 3)
                     {
                         // With per-shop pricing, the rule for the current shop is looked up first,
-                        // but the next lookup overwrites it with the rule for the item's own shop
-                        // whenever any rules are loaded.
+                        // and the rule for the item's own shop is used when none is found.
                         if (this._WorkContext.SoftModuleJson.Contains("goods.manager.goodsshopsetting") && goodsInfo.SellingPriceType == 1)
                         {
                             goodsTimeRule = GoodsTimeRuleList.FirstOrDefault(p => p.GoodsID == item.GoodsID && p.ShopID == this._WorkContext.ShopID);
                         }
-                        if (GoodsTimeRuleList != null && GoodsTimeRuleList.Count > 0)
+                        if (goodsTimeRule == null && GoodsTimeRuleList != null && GoodsTimeRuleList.Count > 0)
                         {
                             goodsTimeRule = GoodsTimeRuleList.FirstOrDefault(p => p.GoodsID == item.GoodsID && p.ShopID == item.ShopID);
                         }
@@ -750,11 +749,11 @@ namespace Luck.Garvetra.Application
                             //计算价格
                             decimal times = item.TimeInterval / 60;
                             dto.Price = goodsTimeRule.Price * times;
-                            // dto.DepositType and dto.DepositAmount are still unset at this point
-                            // and are copied from item further down.
-                            if (dto.DepositType == 1 && this._WorkContext.SoftModuleJson.Contains("consumption.advancepayment"))
+                            // dto.DepositType and dto.DepositAmount are still unset at this point,
+                            // so the item's values are read here.
+                            if (item.DepositType == 1 && this._WorkContext.SoftModuleJson.Contains("consumption.advancepayment"))
                             {
-                                dto.Price = dto.DepositAmount;
+                                dto.Price = item.DepositAmount;
                             }
                         }
                     }
@@ -1506,10 +1505,14 @@ namespace Luck.Garvetra.Application
         public WeChatReservationItemDetail GetWeChatReservationItemDetail(string itemId)
         {
 
-            string sql = string.Format("select t.*,g.Price,g.MeasureUnit,g.GoodsType,g.SellingPriceType from tbl_reservation_item t left join tbl_goods g on t.GoodsID = g.id where t.id='{0}'", EscapeSql(itemId));
+            string sql = string.Format("select t.*,g.Price,g.MeasureUnit,g.GoodsType,g.SellingPriceType from tbl_reservation_item t left join tbl_goods g on t.GoodsID = g.id where t.id='{0}' and t.CompID={1}", EscapeSql(itemId), _WorkContext.CompID);
 
             WeChatReservationItemDetail detail = new MySqlDapperRepository(_WorkContext.ReadConnectString).Single<WeChatReservationItemDetail>(sql);
-            // detail must be non-null. The id is matched on the item table with no company filter.
+            // The id is matched on the item table within the current company.
+            if (detail == null)
+            {
+                return null;
+            }
             if (detail.GoodsType == 3)
             {
                 GoodsTimeRule goodsTimeRule = null;
@@ -1695,10 +1698,9 @@ namespace Luck.Garvetra.Application
             {
                 if (NoReservationTimeDto.Type == 0)
                 {
-                    // Type 0 entries list days of the month. The last two characters of the
-                    // yyyyMMdd date (day with a leading zero) are looked up with string Contains
-                    // against NoBookingDate.
-                    if (NoReservationTimeDto.NoBookingDate.Contains((recdate.ToString()).Substring((recdate.ToString()).Length - 2)))
+                    // Type 0 entries list days of the month, comma-separated without leading
+                    // zeros. The day of the yyyyMMdd date is looked up in that list.
+                    if (NoReservationTimeDto.NoBookingDate.Split(',').Contains((recdate % 100).ToString()))
                     {
                         return false;
                     }
@@ -2093,10 +2095,10 @@ namespace Luck.Garvetra.Application
                 //判断可预约时间段是否在"非预约时间"范围内，这样 每一个可预约的日期所产生的时间段都会进入时间计算的流程.得到新的循环内容
                 DateTime appoinmentDate = dateTime.AddDays(j);
                 string dayOfWeek = appoinmentDate.DayOfWeek.ToString();
-                // A day is skipped when its day of the month is a Type 0 closed day (exact string
-                // match here), or when it falls inside a Type 1 closed range, with both ends
+                // A day is skipped when its day of the month is in a Type 0 comma-separated
+                // closed-day list, or when it falls inside a Type 1 closed range, with both ends
                 // included.
-                if (NoReservationTimeList.Count > 0 && NoReservationTimeList.Where(s => (s.Type == 0 && s.NoBookingDate == appoinmentDate.Day.ToString()) || (s.Type == 1 && !string.IsNullOrWhiteSpace(s.NoBookingSartTime) && Convert.ToDateTime(s.NoBookingSartTime) <= Convert.ToDateTime(appoinmentDate.ToShortDateString()) && !string.IsNullOrWhiteSpace(s.NoBookingEndTime) && Convert.ToDateTime(s.NoBookingEndTime) >= Convert.ToDateTime(appoinmentDate.ToShortDateString()))).ToList().Count > 0)
+                if (NoReservationTimeList.Count > 0 && NoReservationTimeList.Where(s => (s.Type == 0 && s.NoBookingDate != null && s.NoBookingDate.Split(',').Contains(appoinmentDate.Day.ToString())) || (s.Type == 1 && !string.IsNullOrWhiteSpace(s.NoBookingSartTime) && Convert.ToDateTime(s.NoBookingSartTime) <= Convert.ToDateTime(appoinmentDate.ToShortDateString()) && !string.IsNullOrWhiteSpace(s.NoBookingEndTime) && Convert.ToDateTime(s.NoBookingEndTime) >= Convert.ToDateTime(appoinmentDate.ToShortDateString()))).ToList().Count > 0)
                 {
                     continue;
                 }
@@ -2577,7 +2579,7 @@ namespace Luck.Garvetra.Application
                         dto.DefaultSelectDate = now.AddHours(ReservationSettingInfo.WithLeastAdvanceHour).ToString("yyyy-MM-dd");
                     }
                 }
-                List<ReservationTimeDto> ReservationTimeList = JsonConvert.DeserializeObject<List<ReservationTimeDto>>(ReservationSettingInfo.ReservationTime);
+                List<ReservationTimeDto> ReservationTimeList = string.IsNullOrWhiteSpace(ReservationSettingInfo.ReservationTime) ? null : JsonConvert.DeserializeObject<List<ReservationTimeDto>>(ReservationSettingInfo.ReservationTime);
                 if (ReservationTimeList != null && !ReservationTimeList.Any(p => p.IsEnable == 0))
                 {
                     dto.DefaultSelectDate = "";
