@@ -72,9 +72,13 @@ namespace Luck.Garvetra.Application
             if (!string.IsNullOrWhiteSpace(dto.MemID))
             {
                 memberinfo = _MemCardRepository.Single(p => p.Id == dto.MemID && p.IsDelete == 0 && p.CompID == _WorkContext.CompID, true);
+                if (memberinfo == null)
+                {
+                    return new ToResultJson(0, "300001");
+                }
                 // The state and expiry checks apply to real members only. Only State equal to 否
-                // passes, and a PassDate of 0 means no expiry. If the lookup returns null, the
-                // code continues with memberinfo set to null.
+                // passes, and a PassDate of 0 means no expiry. If the lookup returns null, an
+                // error result is returned.
                 if (memberinfo != null && memberinfo.CardID != "0000")
                 {
                     if (memberinfo.State != (int)BoolEnum.否)
