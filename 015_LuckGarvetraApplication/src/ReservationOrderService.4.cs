@@ -219,13 +219,12 @@ namespace Luck.Garvetra.Application
             }
             //是否允许取消预约后支付
             var rsInfo =  new ReservationSettingsService(_WorkContext).FindInfoByShopID(orderInfo.ShopID);
-            // FindInfoByShopID's result is used without a null check here, unlike in
-            // CancelReservationOrder.
-            list.IsAllowCancelAfterPay = rsInfo.IsAllowCancelAfterPay;
+            // Without reservation settings for the shop, cancellation is reported as not allowed.
+            list.IsAllowCancelAfterPay = rsInfo != null ? rsInfo.IsAllowCancelAfterPay : 0;
             // Inside the HowHoursCancelReservation window before the start, cancellation is
             // reported as not allowed, whatever the shop setting says. CancelReservationOrder
             // applies the same rule for source 1.
-            if (rsInfo.HowHoursCancelReservation > 0)
+            if (rsInfo != null && rsInfo.HowHoursCancelReservation > 0)
             {
                 if (StringExtension.ToDateTimeByLong(long.Parse(str)) < DateTime.Now.AddHours(rsInfo.HowHoursCancelReservation))
                 {
