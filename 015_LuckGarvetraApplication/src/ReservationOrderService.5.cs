@@ -94,6 +94,10 @@ namespace Luck.Garvetra.Application
                 //散客
                 memberinfo = _MemCardRepository.Single(p => p.CardID == "0000" && p.IsDelete == 0 && p.CompID == _WorkContext.CompID);
             }
+            if (memberinfo == null)
+            {
+                return new ToResultJson(0, "009902", I18n.T("预约失败"));
+            }
             ReservationTechnician tecModel = null;
             //验证技师信息
             if (!string.IsNullOrWhiteSpace(dto.TecID))
