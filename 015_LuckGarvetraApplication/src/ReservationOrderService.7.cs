@@ -63,6 +63,10 @@ namespace Luck.Garvetra.Application
                     dto.OpenID = wxmemberobj.OpenID;
                 }
                 memberinfo = _MemCardRepository.Single(p => p.Id == dto.MemID && p.IsDelete == 0 && p.CompID == _WorkContext.CompID, true);
+                if (memberinfo == null)
+                {
+                    return new ToResultJson(0, "300031", "会员状态异常");
+                }
                 if (memberinfo != null && memberinfo.CardID != "0000")
                 {
                     if (memberinfo.State != 0)
@@ -375,8 +379,8 @@ namespace Luck.Garvetra.Application
                 }
             }
 
-            // On the guest path memberinfo is guestinfo; on the member path a Single that returns
-            // null would fail here.
+            // On the guest path memberinfo is guestinfo; on the member path a missing card has
+            // already returned an error above.
             orderinfo.MemID = memberinfo.Id;
             orderinfo.Mobile = dto.Mobile;
             orderinfo.CustomerName = dto.CustomerName;
