@@ -395,7 +395,9 @@ namespace Luck.Garvetra.Application
                         //有几个人 后面就添加几个项目
                         for (int i = 0; i < orderinfo.CustomerNum; i++)
                         {
-                            info.Details.Add(add);
+                            var line = i == 0 ? add : JsonConvert.DeserializeObject<ReservationOrderItemInfoOutDto>(JsonConvert.SerializeObject(add));
+                            if (i > 0) line.detailID = IdWorker.Current.nextId();
+                            info.Details.Add(line);
                         }
                     }
                 }
