@@ -241,9 +241,9 @@ namespace Luck.Garvetra.Application
                     }
                 }
 
-                // This is parsed again without a blank check. A blank ReservationTime gives null,
+                // This is parsed again. A null or blank ReservationTime gives null,
                 // and the null is handled below.
-                var reservationTimeList = JsonConvert.DeserializeObject<List<ReservationTimeDto>>(reservationSettings.ReservationTime);
+                var reservationTimeList = string.IsNullOrWhiteSpace(reservationSettings.ReservationTime) ? null : JsonConvert.DeserializeObject<List<ReservationTimeDto>>(reservationSettings.ReservationTime);
                 if (reservationTimeList != null)
                 {
                     // The page shows no default date unless at least one entry in the time list
