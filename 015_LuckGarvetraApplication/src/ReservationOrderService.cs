@@ -307,8 +307,8 @@ LEFT JOIN tbl_shop s ON o.ShopID=s.Id Where 1=1 {0} {1}; SELECT FOUND_ROWS() as 
             if (settings != null && settings.WithMostTimes > 0 && inputDto.OpenID != null)
             {
                 //验证当日
-                var orders = orderService.GetAll(false).Where(m => m.ResDate == inputDto.ResDate && m.OpenID == inputDto.OpenID).ToList();
-                if (orders != null && (orders.Count + 1) >= settings.WithMostTimes)
+                var orders = orderService.GetAll(false).Where(m => m.Id != inputDto.Id && m.ResDate == inputDto.ResDate && m.OpenID == inputDto.OpenID).ToList();
+                if (orders != null && (orders.Count + 1) > settings.WithMostTimes)
                 {
                     return new ToResultJson(0, "250011", I18n.T("您当天的预约次数已达到最大值"));
                 }
