@@ -107,8 +107,8 @@ namespace Luck.Garvetra.Application
             {
                 foreach (var item in ReservationSchedulingGroupList)
                 {
-                    // The else-if chain renames at most one weekday per group. A group that uses
-                    // this shift on several days keeps the old name on the later days.
+                    // Each weekday of the group that uses this shift is renamed independently, so
+                    // a group that uses it on several days gets the new name on all of them.
                     bool flag = false;
                     // Equals is called on the stored name, so a null weekday name here throws.
                     if (item.MondayTSID == model.Id && !item.MondayTSName.Equals(model.ShiftName))
@@ -116,32 +116,32 @@ namespace Luck.Garvetra.Application
                         flag = true;
                         item.MondayTSName = model.ShiftName;
                     }
-                    else if (item.TuesdayTSID == model.Id && !item.TuesdayTSName.Equals(model.ShiftName))
+                    if (item.TuesdayTSID == model.Id && !item.TuesdayTSName.Equals(model.ShiftName))
                     {
                         flag = true;
                         item.TuesdayTSName = model.ShiftName;
                     }
-                    else if (item.WednesdayTSID == model.Id && !item.WednesdayTSName.Equals(model.ShiftName))
+                    if (item.WednesdayTSID == model.Id && !item.WednesdayTSName.Equals(model.ShiftName))
                     {
                         flag = true;
                         item.WednesdayTSName = model.ShiftName;
                     }
-                    else if (item.ThursdayTSID == model.Id && !item.ThursdayTSName.Equals(model.ShiftName))
+                    if (item.ThursdayTSID == model.Id && !item.ThursdayTSName.Equals(model.ShiftName))
                     {
                         flag = true;
                         item.ThursdayTSName = model.ShiftName;
                     }
-                    else if (item.FridayTSID == model.Id && !item.FridayTSName.Equals(model.ShiftName))
+                    if (item.FridayTSID == model.Id && !item.FridayTSName.Equals(model.ShiftName))
                     {
                         flag = true;
                         item.FridayTSName = model.ShiftName;
                     }
-                    else if (item.SaturdayTSID == model.Id && !item.SaturdayTSName.Equals(model.ShiftName))
+                    if (item.SaturdayTSID == model.Id && !item.SaturdayTSName.Equals(model.ShiftName))
                     {
                         flag = true;
                         item.SaturdayTSName = model.ShiftName;
                     }
-                    else if (item.SundayTSID == model.Id && !item.SundayTSName.Equals(model.ShiftName))
+                    if (item.SundayTSID == model.Id && !item.SundayTSName.Equals(model.ShiftName))
                     {
                         flag = true;
                         item.SundayTSName = model.ShiftName;
