@@ -76,8 +76,12 @@ namespace Luck.Garvetra.Application
         {
             ToResultJson result = new ToResultJson();
             // GetByID searches only the current company's rows. An Id from another company returns
-            // null, and the next line then fails.
+            // null, and the call then ends with an error result.
             ReservationSettings reservationsettings = GetByID(inputDto.Id);
+            if (reservationsettings == null)
+            {
+                return new ToResultJson(0, "009902");
+            }
 
             // This copy is taken before any field changes, so it keeps the old values.
             var oldInfo = reservationsettings.DeepCopyByReflect();
