@@ -153,8 +153,11 @@ namespace Luck.Garvetra.Application
                 SingleAmount = orderlog != null ? orderlog.SingleAmount : 0,
                 ZeroAmount = orderlog != null ? orderlog.ZeroAmount : 0,
                 Remark = order.Remark,
-                IsResting = orderlog.IsResting,
             };
+            if (orderlog != null)
+            {
+                orderModel.IsResting = orderlog.IsResting;
+            }
             if (orderModel.OrderMain != (int)AddMenuFlag.订单信息)
             {
                 orderModel.ShopName += "(加菜单)";
@@ -218,7 +221,7 @@ namespace Luck.Garvetra.Application
             var details = new List<OrderDetailPrintOutputDto>();
             if (orderdetails != null && orderdetails.Any())
             {
-                var orderflavors = _GarvetraDapperWriteHelper.Instance.Get<OrderDetailGoodsFlavor>(string.Format("select * from tbl_order_detail_goodsflavor where OrderID='{0}' and CompID={1} ", orderlog.Id, _WorkContext.CompID));
+                var orderflavors = _GarvetraDapperWriteHelper.Instance.Get<OrderDetailGoodsFlavor>(string.Format("select * from tbl_order_detail_goodsflavor where OrderID='{0}' and CompID={1} ", order.OrderId, _WorkContext.CompID));
                 //获取套餐下的商品
                 var comboGoodsDetails = new List<ComboGoodsDetail>();
                 var combogoodsids = orderdetails.Where(p => p.GoodsType == (int)GoodsType.Combo).Select(p => p.GoodsID).Distinct().ToList();
