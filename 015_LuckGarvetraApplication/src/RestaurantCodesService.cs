@@ -124,6 +124,11 @@ namespace Luck.Garvetra.Application
         public ToResultJson Update(RestaurantCodesDto param, out bool isCreate)
         {
             var entity = _IRestaurantCodesRepository.Find(p => p.CompID == _WorkContext.CompID && p.Id == param.Id);
+            if (entity == null)
+            {
+                isCreate = false;
+                return new ToResultJson { status = Status.Failure, errcode = "000001", msg = @"二维码不存在" };
+            }
             isCreate = entity.Name != param.Name;
             entity.Name = param.Name;
             entity.Classify = param.Classify;
