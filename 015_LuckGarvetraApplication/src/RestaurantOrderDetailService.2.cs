@@ -91,6 +91,10 @@ namespace Luck.Garvetra.Application
                     PaymentCode = "010",
                     TotalMoney = modelitem.TotalMoney
                 });
+                if (resultJson.status != (int)ResultTypeEnum.Success)
+                {
+                    return resultJson;
+                }
             }
             else
             {
@@ -123,9 +127,9 @@ namespace Luck.Garvetra.Application
                             ChangeShopID = _WorkContext.ShopID,
                             Remark = I18n.T("点餐撤单入库"),
                             OldQty = stock.StockNum,
-                            ChangeQty = modelitem.Quanity,
+                            ChangeQty = param.Quanity,
                             SpecsId = "",
-                            NewQty = stock.StockNum + modelitem.Quanity
+                            NewQty = stock.StockNum + param.Quanity
                         };
                         // The stock takes the NewQty from the change log, so the log and the stock
                         // row cannot disagree.
@@ -137,8 +141,8 @@ namespace Luck.Garvetra.Application
                 }
               }
                 // A single commit saves the detail, the order and any stock changes together. On
-                // the closed path, the result from RestaurantReturnGoodsOrder is replaced by this
-                // commit outcome.
+                // the closed path, this commit runs only after RestaurantReturnGoodsOrder
+                // succeeds.
                 resultJson = _UnitOfWork.Commit() ? new ToResultJson(1, "000000") : new ToResultJson(0, "009902");
                 ///记录日志
                 this.CreateLog(oldInfo, modelitem, ActionsType.edit, I18n.T("餐饮退菜"), I18n.T("餐饮退菜"), (byte)resultJson.status);
