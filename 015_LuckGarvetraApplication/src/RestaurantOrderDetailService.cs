@@ -140,6 +140,8 @@ namespace Luck.Garvetra.Application
 
             if (model != null)
             {
+                var previousStatus = model.Status;
+
                 #region 接单 扣除库存
                 ///接单 扣除库存
                 if (optType == "1")
@@ -161,11 +163,11 @@ namespace Luck.Garvetra.Application
                         {
                             var goodsStockList = _GoodsStockRepository.Get(p => p.CompID == _WorkContext.CompID && p.ShopID == _WorkContext.ShopID && goodsIds.Contains(p.GoodsID), null, false);
 
-                            foreach (var item in goodsIds)
+                            foreach (var detail in orderDetailList.Where(it => it.GoodsType == 1))
                             {
-                                // When the same GoodsID appears on several lines, each occurrence
-                                // uses the first line's quantity and the same stock row.
-                                var detail = orderDetailList.FirstOrDefault(it => it.GoodsID == item);
+                                // When the same GoodsID appears on several lines, each line
+                                // uses its own quantity and they share the same stock row.
+                                var item = detail.GoodsID;
 
                                 GoodsStock stock = null;
                                 if (goodsStockList != null && goodsStockList.Any())
@@ -319,9 +321,9 @@ namespace Luck.Garvetra.Application
                 #endregion
 
                 #region 撤单与取消 库存扣回
-                // Stock is returned only on steps 3 and 4, and only when the order is already 已取消.
-                // Cancel, step 5, returns no stock here.
-                if (optType == "3" || optType == "4")
+                // Stock is returned on cancel, step 5, when the order had been accepted and was not
+                // already 已取消.
+                if (optType == "5" && previousStatus != (int)OrderStatus.已取消 && (model.RestaurantStatus == (int)RestaurantOrderStatus.制作中 || model.RestaurantStatus == (int)RestaurantOrderStatus.备餐中 || model.RestaurantStatus == (int)RestaurantOrderStatus.派送中 || model.RestaurantStatus == (int)RestaurantOrderStatus.已取餐))
                 {
                     if (model.Status == (int)OrderStatus.已取消)
                     {
@@ -340,9 +342,9 @@ namespace Luck.Garvetra.Application
                             {
                                 var goodsStockList = _GoodsStockRepository.Get(p => p.CompID == _WorkContext.CompID && p.ShopID == _WorkContext.ShopID && goodsIds.Contains(p.GoodsID), null, false);
 
-                                foreach (var item in goodsIds)
+                                foreach (var detail in orderDetailList.Where(it => it.GoodsType == 1))
                                 {
-                                    var detail = orderDetailList.FirstOrDefault(it => it.GoodsID == item);
+                                    var item = detail.GoodsID;
 
                                     GoodsStock stock = null;
                                     if (goodsStockList != null && goodsStockList.Any())
@@ -415,9 +417,9 @@ namespace Luck.Garvetra.Application
                 }
                 #endregion
 
-                // An order that has just become 已完成 calls the refund first, and a failed refund
+                // A paid order that is being cancelled calls the refund first, and a failed refund
                 // returns before anything is committed.
-                if (model.Status == (int)OrderStatus.已完成)
+                if (optType == "5" && previousStatus == (int)OrderStatus.已付款)
                 {
                     result = RestaurantCancelOrderRefund(model.OpenID, model.OrderId);
 
