@@ -716,13 +716,23 @@ namespace Luck.Garvetra.Application
                                     p => p.CompID == _WorkContext.CompID && p.OrderID == xorder.Id &&
                                          orderTimDetailIds.Contains(p.Id));
                             }
-                            if (rorder.RestaurantStatus == 4)
+                            var remainOrders = _RestaurantOrderLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.Id != rorder.Id && p.RestaurantStatus != 3 && p.RestaurantStatus != 4 && p.Status != 5 && p.OrderId == xorder.Id);
+                            var remainOrderIds = remainOrders == null ? new List<string>() : remainOrders.Select(p => p.Id).ToList();
+                            if (rorder.RestaurantStatus == 4 && !_RestaurantOrderDetailRepository.Contains(p => p.CompID == _WorkContext.CompID && remainOrderIds.Contains(p.RestaurantOrderId) && p.Quanity > decimal.Zero))
                             {
                                 xorder.RevokeState = 1;
                                 xorder.RevokeRemark = "点餐订单主单拒单";
                                 xorder.RevokeTime = nowtime.ToLongValue();
                                 xorder.RevokeUid = _WorkContext.UID;
                                 _OrderLogRepository.Update(xorder);
+                            }
+                        }
+                        if (xorder.RevokeState == 1 && roominfo != null)
+                        {
+                            if (!_OrderLogRepository.GetAll().Any(p => p.CompID == _WorkContext.CompID && p.ShopID == xorder.ShopID && (p.IsResting == 3 || p.IsResting == 4) && p.OpenType == 2 && p.RoomID == xorder.RoomID && p.Id != xorder.Id && p.RevokeState == 0))
+                            {
+                                roominfo.RoomStatus = (int)RoomStatus.空闲;
+                                _RoomInfoRepository.Update(roominfo);
                             }
                         }
                     }
