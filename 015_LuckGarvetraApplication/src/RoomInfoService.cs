@@ -454,6 +454,11 @@ namespace Luck.Garvetra.Application
             }
             else if (model.RestaurantCodeType == 2)
             {
+                var code = model.RestaurantCode;
+                if (string.IsNullOrWhiteSpace(code))
+                {
+                    return new ToResultJson(0, "990201");
+                }
                 //变更
                 if (restaurantQRCodeConfigModel != null)
                 {
@@ -508,19 +513,32 @@ namespace Luck.Garvetra.Application
                     }
                 }
 
-                // The checks below return before the commit, but the registry release above has
-                // already been sent by then.
-                var code = model.RestaurantCode;
-                if (string.IsNullOrWhiteSpace(code))
-                {
-                    return new ToResultJson(0, "990201");
-                }
+                // The check below returns before the commit; when it does, the registry binding
+                // released above is restored first.
 
                 // The supplied code must pass the bind-code check, otherwise that check's own
                 // result is returned to the caller.
                 var isexist = new RestaurantService(_WorkContext).CheckV8RestaurantCodes(code, (int)V8RestaurantQRCodesType.Bind);
                 if (isexist.status != 1)
                 {
+                    if (restaurantQRCodeConfigModel != null)
+                    {
+                        try
+                        {
+                            restaurantQRCode = new V8RestaurantCodesDto();
+                            restaurantQRCode.Id = restaurantQRCodeConfigModel.QRCodeNumber;
+                            restaurantQRCode.CompCode = _WorkContext.CompCode;
+                            restaurantQRCode.ShopId = data.ShopID;
+                            restaurantQRCode.DeskNo = data.Id;
+                            restaurantQRCode.Classify = restaurantQRCodeConfigModel.GenerateType == 0 ? 1 : 0;
+                            new RestaurantService(_WorkContext).SaveV8RestaurantQRCode(restaurantQRCode, (int)V8RestaurantQRCodeSaveType.修改);
+                        }
+                        catch (Exception ex)
+                        {
+                            //打个日志就好；
+                            LoggerHelper.Error("恢复授权库绑定二维码信息失败" + ex.Message, ex);
+                        }
+                    }
                     return isexist;
                 }
                 #region 授权库绑定点餐二维码
