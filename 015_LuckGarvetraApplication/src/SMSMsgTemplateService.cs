@@ -288,7 +288,7 @@ namespace Luck.Garvetra.Application
 
             if (!string.IsNullOrEmpty(filterDto.TempName))
                 list = list.Where(p => p.TempName.Contains(filterDto.TempName)).ToList();
-            resultList.InjectFrom(list);
+            resultList = list.Select(p => { var dto = new SMSMsgTemplateOutputDto(); dto.InjectFrom(p); return dto; }).ToList();
 
             return resultList.OrderByDescending(o => o.CreateTime).ToList();
         }
