@@ -47,7 +47,9 @@ namespace Luck.Garvetra.Application
             // GetModel returns null only when committing the default row failed.
             if (selfPaySetting == null) { return new ToResultJson(0, "140001"); }
             var oldModel = selfPaySetting.DeepCopyByReflect();
+            var settingId = selfPaySetting.Id;
             selfPaySetting.InjectFrom(inputDto);
+            selfPaySetting.Id = settingId;
             // CompID is reset after injection so the input cannot move the setting to another
             // company.
             selfPaySetting.CompID = _WorkContext.CompID;
