@@ -557,7 +557,10 @@ namespace Luck.Garvetra.Application
                         content += ",CompImage=@CompImage";
                     }
                     string strSql = string.Format(@"UPDATE tbl_v8_comp_mp_info SET {0} WHERE CompID={1} ", content, _WorkContext.CompID);
-                    _ServerWriteDapperHelper.Instance.Update(strSql, new { CompImage = shopInfo.DoorPhoto });
+                    if (shopInfo.Id == _WorkContext.MShopID)
+                    {
+                        _ServerWriteDapperHelper.Instance.Update(strSql, new { CompImage = shopInfo.DoorPhoto });
+                    }
                 }
                 catch (Exception)
                 {
@@ -849,7 +852,10 @@ namespace Luck.Garvetra.Application
                         content += ",CompImage=@CompImage";
                     }
                     string strSql = string.Format(@"UPDATE tbl_v8_comp_mp_info SET {0} WHERE CompID={1} ", content, _WorkContext.CompID);
-                    _ServerWriteDapperHelper.Instance.Update(strSql, new { CompImage = shopInfo.DoorPhoto });
+                    if (shopInfo.Id == _WorkContext.MShopID)
+                    {
+                        _ServerWriteDapperHelper.Instance.Update(strSql, new { CompImage = shopInfo.DoorPhoto });
+                    }
                 }
                 catch (Exception)
                 {
@@ -943,7 +949,10 @@ namespace Luck.Garvetra.Application
                         content += ",CompImage=@CompImage";
                     }
                     string strSql = string.Format(@"UPDATE tbl_v8_comp_mp_info SET {0} WHERE CompID={1} ", content, _WorkContext.CompID);
-                    _ServerWriteDapperHelper.Instance.Update(strSql, new { CompImage = lstShopInfo[0].DoorPhoto });
+                    if (lstShopInfo[0].Id == _WorkContext.MShopID)
+                    {
+                        _ServerWriteDapperHelper.Instance.Update(strSql, new { CompImage = lstShopInfo[0].DoorPhoto });
+                    }
                 }
                 catch (Exception)
                 {
@@ -1518,7 +1527,7 @@ namespace Luck.Garvetra.Application
                 {
                     foreach (var item in oilsList)
                     {
-                        if (!goodsList.Any(p => p.OilGoodID == item.Id))
+                        if (!goodsList.Any(p => p.ShopID == shop.Id && p.OilGoodID == item.Id))
                         {
                             OilsGoods info = new OilsGoods();
                             info.Id = IdWorker.Current.nextId(false);
@@ -1646,7 +1655,7 @@ namespace Luck.Garvetra.Application
 
         public ShopShortDto GetShortByID(string id)
         {
-            var dtoInfo = this._ShopRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == _WorkContext.ShopID);
+            var dtoInfo = this._ShopRepository.Single(p => p.CompID == _WorkContext.CompID && p.Id == id);
             return new ShopShortDto()
             {
                 Id = dtoInfo.Id,
@@ -1823,7 +1832,7 @@ namespace Luck.Garvetra.Application
                     model.Distance = getDistance(x, y, Convert.ToDouble(model.Lng), Convert.ToDouble(model.Lat));
                 }
             }
-            return retList.Skip((page - 1) * rows).Take(rows).OrderBy(m => m.idx).ToList();
+            return retList.OrderBy(m => m.idx).Skip((page - 1) * rows).Take(rows).ToList();
         }
 
         //获取坐标距离
