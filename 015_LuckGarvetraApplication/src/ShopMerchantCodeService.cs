@@ -61,7 +61,7 @@ namespace Luck.Garvetra.Application
             {
                 info.PayMerchantCode = parts[0];
                 info.IsEnablePayFenQi = Convert.ToInt32(parts[1]);
-                info.FenQiNum = parts[2];
+                info.FenQiNum = parts.Length > 2 ? parts[2] : info.FenQiNum;
             }
         }
 
