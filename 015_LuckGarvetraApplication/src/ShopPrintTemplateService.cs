@@ -319,6 +319,7 @@ namespace Luck.Garvetra.Application
                 }
                 #endregion
                 result.TriplicateTemplate = ConfigureManager.TriplicateConfig;
+                result.TicketCloudTemplate = ConfigureManager.TicketCloudConfig;
                 result.TicketBackKitchenTemplate = ConfigureManager.TicketBackKitchenConfig;
                 result.PrintSetting = new PrintSettingDto();
                 // New rows start with IsPrivite set to 1.
@@ -430,10 +431,10 @@ namespace Luck.Garvetra.Application
                     entity.TicketTemplate = model.TicketTemplate;
                     entity.TicketCloudTemplate = model.TicketCloudTemplate;
                     entity.TriplicateTemplate = model.TriplicateTemplate;
-                    // New rows get the kitchen default and an empty print setting, because the
-                    // input carries neither.
+                    // New rows get the kitchen default, because the input does not carry it, and
+                    // the print setting that was sent.
                     entity.TicketBackKitchenTemplate = JsonConvert.SerializeObject(ConfigureManager.TicketBackKitchenConfig);
-                    entity.PrintSetting = JsonConvert.SerializeObject(new PrintSettingDto());
+                    entity.PrintSetting = model.PrintSetting;
 
                     entity.IsPrivite = model.IsPrivite;
                     entity.Create(_WorkContext.User);
@@ -760,10 +761,10 @@ namespace Luck.Garvetra.Application
                     if (result.TicketTemplate.footer != null)
                     {
                         result.TicketTemplate.footer.size = result.TicketTemplate.footer.size == 8 ? 9 : result.TicketTemplate.footer.size;
+                        // The footer name is assigned under the same null check as the footer
+                        // size.
+                        result.TicketTemplate.footer.name = ConfigureManager.TicketConfig.footer.name;
                     }
-                    // The footer name is assigned without a null check, even though the footer
-                    // size above is checked for null.
-                    result.TicketTemplate.footer.name = ConfigureManager.TicketConfig.footer.name;
                     result.TicketTemplate.logo.name = ConfigureManager.TicketConfig.logo.name;
                     result.TicketTemplate.qrcode.name = ConfigureManager.TicketConfig.qrcode.name;
                     #endregion
