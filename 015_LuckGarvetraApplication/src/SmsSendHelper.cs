@@ -24,6 +24,7 @@ namespace Luck.Garvetra.Application
         private readonly ISMSMsgTemplateRepository _SMSMsgTemplateRepository;
         private string _Content = "";
         private Dictionary<string, string> mc = new Dictionary<string, string>();
+        private readonly object _SendLock = new object();
 
         /// <summary>
         /// 
@@ -183,12 +184,12 @@ namespace Luck.Garvetra.Application
                 }
                 // Fills the {n} placeholders produced by ReplaceTemplate. A literal '{' or '}'
                 // left in the template makes string.Format throw, which the catch below logs.
-                _Content = string.Format(result, values);
-                // These fields are how the values reach the thread. Another send on the same
-                // instance before the thread reads them replaces them.
-                this.mobiles = new string[] { mobile };
+                string content = string.Format(result, values);
+                // Each thread sets these fields from its own values while holding the send lock,
+                // so sends on the same instance do not overwrite each other.
+                string[] toMobiles = new string[] { mobile };
                 // 发送短信
-                new Thread(new ThreadStart(SendSysSMSThread)) { IsBackground = true }.Start();
+                new Thread(() => { lock (_SendLock) { _Content = content; this.mobiles = toMobiles; SendSysSMSThread(); } }) { IsBackground = true }.Start();
             }
             catch (Exception ex)
             {
@@ -364,6 +365,7 @@ namespace Luck.Garvetra.Application
                 List<string> parametersValue = ReplaceTemplate(key, ref result);
 
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
+                Dictionary<string, string> batch = new Dictionary<string, string>();
                 foreach (var mobileval in mcDic.Keys)
                 {
                     if (mobileval.IsMobile())
@@ -380,13 +382,13 @@ namespace Luck.Garvetra.Application
                         }
                         string temp_Content = string.Format(result, values);
 
-                        // mc is an instance field that is never cleared. A mobile already added by
-                        // an earlier call on the same instance makes Add throw ArgumentException.
-                        mc.Add(mobileval, temp_Content);
+                        // Each call collects its own messages; the thread hands them to mc while
+                        // holding the send lock.
+                        batch.Add(mobileval, temp_Content);
                     }
                 }
                 // 发送短信
-                new Thread(new ThreadStart(SendSysSMSByMCThread)) { IsBackground = true }.Start();
+                new Thread(() => { lock (_SendLock) { mc = batch; SendSysSMSByMCThread(); } }) { IsBackground = true }.Start();
             }
         }
         /// <summary>
@@ -958,7 +960,7 @@ namespace Luck.Garvetra.Application
             var smsmsg = GetSmsSign(_WorkContext.ShopID);
             // Needs SmsAd, a nonzero CompID and an MShopID. Otherwise the configuration error
             // result is returned without sending.
-            if (!string.IsNullOrWhiteSpace(_WorkContext.SmsAd) && _WorkContext.CompID != 0 && !string.IsNullOrEmpty(_WorkContext.MShopID))
+            if (smsmsg != null && !string.IsNullOrWhiteSpace(_WorkContext.SmsAd) && _WorkContext.CompID != 0 && !string.IsNullOrEmpty(_WorkContext.MShopID))
             {
                 string smsAd = smsmsg.Gallery_AD;
                 string Code = content.Substring(content.Length - 4, 4);
