@@ -85,9 +85,9 @@ namespace Luck.Garvetra.Application
 
             staffCommissionPlan.InjectFrom(plan);
 
-            // A new ID is generated only when the caller supplies none, so a caller-given ID is
-            // kept.
-            if (string.IsNullOrEmpty(plan.Id))
+            // A new ID is generated when the caller supplies none or "0", so any other
+            // caller-given ID is kept.
+            if (string.IsNullOrEmpty(plan.Id) || plan.Id == "0")
             {
                 staffCommissionPlan.Id = IdWorker.Current.nextId(false);
             }
