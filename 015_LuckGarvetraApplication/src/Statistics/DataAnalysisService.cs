@@ -285,7 +285,7 @@ namespace Luck.Garvetra.Application.Statistics
             sql.Append(" LEFT JOIN tbl_member_level ml on mc.CompID=ml.CompID and mc.LevelID=ml.Id  ");
             sql.Append(" LEFT JOIN tbl_shop s on mc.CompID=s.CompID and mc.ShopID=s.Id  ");
             //消费总额
-            sql.Append(" LEFT JOIN (select MemID,SUM(DiscountMoney) ConsumeMoney from tbl_order_log where OrderType not in(6,3,8,13,15) and IsResting=1 and RevokeState=0  ");
+            sql.Append(" LEFT JOIN (select MemID,SUM(DiscountMoney-(ActivityAmount+CouponAmount+ZeroAmount+SingleAmount)) ConsumeMoney from tbl_order_log where OrderType not in(6,3,8,13,15) and IsResting=1 and RevokeState=0  ");
             sql.AppendFormat(" and CreateTime>={0} and CreateTime<={1} and CompID={2} GROUP BY MemID ) ol ON mc.Id=ol.MemID ", btime, etime, _WorkContext.CompID);
             //充值总额 
             sql.Append(" LEFT JOIN (select MemID,SUM(RealMoney) TopUpMoney from tbl_topup_log where RevokeState=0 ");
@@ -619,21 +619,21 @@ namespace Luck.Garvetra.Application.Statistics
             {
                 reEntity = new CustomerConsumeShowDto();
                 //会员总消费额
-                reEntity.MemConsumeTotalAmount = (res.Where(p => p.MemID != sanke.Id).Sum(p => p.DiscountMoney).ToString("f2")).ToDecimal();
+                reEntity.MemConsumeTotalAmount = (res.Where(p => p.MemID != sanke?.Id).Sum(p => p.DiscountMoney).ToString("f2")).ToDecimal();
                 //会员消费总数
-                reEntity.MemConsumeCount = res.Where(p => p.MemID != sanke.Id).Count();
+                reEntity.MemConsumeCount = res.Where(p => p.MemID != sanke?.Id).Count();
                 //会员客单价
                 reEntity.MemConsumeAvgAmount = (reEntity.MemConsumeTotalAmount / day).ToString("f2").ToDecimal();
                 //会员客均利润
-                reEntity.MemProfitAvgAmount = (res.Where(p => p.MemID != sanke.Id).Sum(p => p.Profit) / day).ToString("f2").ToDecimal();
+                reEntity.MemProfitAvgAmount = (res.Where(p => p.MemID != sanke?.Id).Sum(p => p.Profit) / day).ToString("f2").ToDecimal();
                 //散客总消费额
-                reEntity.ConsumeTotalAmount = (res.Where(p => p.MemID == sanke.Id).Sum(p => p.DiscountMoney).ToString("f2")).ToDecimal();
+                reEntity.ConsumeTotalAmount = (res.Where(p => p.MemID == sanke?.Id).Sum(p => p.DiscountMoney).ToString("f2")).ToDecimal();
                 //散客消费总数
-                reEntity.ConsumeCount = res.Where(p => p.MemID == sanke.Id).Count();
+                reEntity.ConsumeCount = res.Where(p => p.MemID == sanke?.Id).Count();
                 //散客客单价
                 reEntity.ConsumeAvgAmount = (reEntity.ConsumeTotalAmount / day).ToString("f2").ToDecimal();
                 //散客客均利润
-                reEntity.PofitAvgAmount = (res.Where(p => p.MemID == sanke.Id).Sum(p => p.Profit) / day).ToString("f2").ToDecimal();
+                reEntity.PofitAvgAmount = (res.Where(p => p.MemID == sanke?.Id).Sum(p => p.Profit) / day).ToString("f2").ToDecimal();
             }
             return reEntity;
         }
@@ -658,7 +658,7 @@ namespace Luck.Garvetra.Application.Statistics
             reEntity.SankeDataAnalysis = new List<GoodsHotSaleDataAnalysisDto>();
             //会员商品消费-表格--订单详情商品拆单可合并统计
             var sql = string.Format("SELECT GoodsName, SUM(d.RefundableQty) as SalesNum,SUM(CASE WHEN d.RefundableQty=d.Number THEN d.TotalMoney ELSE (d.TotalMoney/d.Number)*d.RefundableQty END) ConsumeAmount,l.MemID from tbl_order_detail d LEFT JOIN tbl_order_log l on d.OrderID=l.id and d.OrderCode=l.BillCode and d.CompID=l.CompID  WHERE l.IsResting=1 and l.RevokeState=0 and l.`Status` not in(0,5,7) AND OrderType not in(3,6,8,13,15) and l.CompID={0} and l.CreateTime>={1} and l.CreateTime<={2} {3} and l.MemID!='{4}' GROUP BY d.GoodsID "
-                    , _WorkContext.CompID, dto.StartTime.ToLongValue(), dto.EndTime.ToLongValue(), where, memPer.Id);
+                    , _WorkContext.CompID, dto.StartTime.ToLongValue(), dto.EndTime.ToLongValue(), where, memPer?.Id);
             var res = _GarvetraDapperHelper.Instance.Get<GoodsHotSaleDataAnalysisDto>(sql);
             if (res != null && res.Any())
             {
@@ -668,7 +668,7 @@ namespace Luck.Garvetra.Application.Statistics
 
             //散客商品消费-表格--订单详情商品拆单可合并统计
             var sql2 = string.Format("SELECT GoodsName, SUM(d.RefundableQty) as SalesNum,SUM(CASE WHEN d.RefundableQty=d.Number THEN d.TotalMoney ELSE (d.TotalMoney/d.Number)*d.RefundableQty END) ConsumeAmount,l.MemID from tbl_order_detail d LEFT JOIN tbl_order_log l on d.OrderID=l.id and d.OrderCode=l.BillCode and d.CompID=l.CompID  WHERE l.IsResting=1 and l.RevokeState=0 and l.`Status` not in(0,5,7) AND OrderType not in(3,6,8,13,15) and l.CompID={0} and l.CreateTime>={1} and l.CreateTime<={2} {3} and l.MemID='{4}' GROUP BY d.GoodsID "
-                   , _WorkContext.CompID, dto.StartTime.ToLongValue(), dto.EndTime.ToLongValue(), where, memPer.Id);
+                   , _WorkContext.CompID, dto.StartTime.ToLongValue(), dto.EndTime.ToLongValue(), where, memPer?.Id);
             var res1 = _GarvetraDapperHelper.Instance.Get<GoodsHotSaleDataAnalysisDto>(sql2);
             if (res1 != null && res1.Any())
             {
@@ -1083,13 +1083,13 @@ COUNT(mem.Id) as MemCount
 (SELECT IFNULL(SUM(DiscountMoney-(ActivityAmount+CouponAmount+ZeroAmount+SingleAmount)),0)as DiscountMoney
 from tbl_order_log where CompID={0} and ShopID=s.Id and IsResting=1 and RevokeState=0 and `Status` NOT IN (0, 5, 7)  AND OrderType not in(3,6,8,13,15) {2} ) as SaleMoney,
 
-(SELECT sum(If(PointType IN (3,8,19,20,21),ChangePoint,0))+sum(If(PointType IN (4,5,6),ChangePoint,0)) as TotalPoint  from tbl_member_point_log where ShopID=s.Id AND PointType IN(3,5,6,8,19,20,21) {2}) as TotalPoint,
+(SELECT sum(If(PointType IN (3,8,19,20,21),ChangePoint,0))+sum(If(PointType IN (4,5,6),ChangePoint,0)) as TotalPoint  from tbl_member_point_log where ShopID=s.Id AND PointType IN(3,4,5,6,8,19,20,21) {2}) as TotalPoint,
 
 (SELECT IFNULL(SUM(DiscountMoney),0)as PointTotalPoint  from tbl_order_log where ShopID=s.Id and IsResting=1 and RevokeState=0 and `Status` NOT IN (0, 5, 7)  AND OrderType in(3,6,8,13,15) {2} ) as PointTotalPoint,
 
 (SELECT IFNULL(SUM(TotalMoney),0)as TopUpMoney  from tbl_topup_log where ShopID=s.Id and RevokeState=0 {2} ) as TopUpMoney,
 (SELECT IFNULL(SUM(DiscountMoney),0)as CountMoney  from tbl_recharge_count_log where ShopID=s.Id and RevokeState=0 {2} ) as CountMoney,
-(SELECT IFNULL(SUM(PayAmount),0) from tbl_order_payment where ShopID=s.Id and PaymentCode not in('002','003','011') {2} ) as IncomeMoney
+(SELECT IFNULL(SUM(PayAmount),0) from tbl_order_payment where CompID={0} and CreateUid in(select Id from tbl_user where CompID={0} and ShopID=s.Id ) and PaymentCode not in('002','003','006','007','008','011') {2} ) as IncomeMoney
 from tbl_shop s LEFT JOIN (SELECT m.Id,m.CardMoney,a.Money,m.ShopID,m.CompID,a.TotalPoint from tbl_member_card m LEFT JOIN tbl_member_account a on m.Id=a.MemID and m.CompID=a.CompID where IsDelete=0 and CardID!='0000' {2} ) as mem on s.Id=mem.ShopID and s.CompID=mem.CompID where s.CompID={0} {1} GROUP BY s.Id)as tb 
 ORDER BY tb.SaleMoney desc,tb.ShopName asc;", _WorkContext.CompID, where, scopSql);
             var exportEntity = new DoTaskLog()
