@@ -70,7 +70,7 @@ namespace Luck.Garvetra.Application.Statistics
                 //遍历员工
                 foreach (string StaffIdItem in StaffIds)
                 {
-                    StaffId += StaffIdItem + ",";
+                    StaffId += "'" + EscapeSqlValue(StaffIdItem) + "',";
                 }
                 StringBuilder detailSql = new StringBuilder();
                 detailSql.Append(@" select tbl.StaffID, tbl.StaffName,tbl.ShopName,tbl.ClassName,tbl.AssignType,Sum(tbl.SumCommission) as SumCommission,");
