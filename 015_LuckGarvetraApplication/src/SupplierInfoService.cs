@@ -68,8 +68,12 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public ToResultJson Update(SupplierDto inputDto)
         {
-            // GetByID returns null for an unknown or deleted id, and the next line then throws.
+            // GetByID returns null for an unknown or deleted id, and that case returns a fail result.
             SupplierInfo entity = GetByID(inputDto.Id);
+            if (entity == null)
+            {
+                return new ToResultJson(NumberConst.Zero, MessageConst.UpdateFail_009902);
+            }
             // The copy is taken before any field changes so the log records the values before and
             // after the edit.
             SupplierInfo oldModel = entity.DeepCopyByReflect();
@@ -102,6 +106,11 @@ namespace Luck.Garvetra.Application
         {
             ToResultJson mToResultJson = new ToResultJson();
             var entity = GetByID(id);
+            if (entity == null)
+            {
+                mToResultJson.status = 0;
+                return mToResultJson;
+            }
             // Remove marks the row as deleted and it is saved with Update, so the row stays in the
             // table and in the cached list.
             entity.Remove(_WorkContext.User);
@@ -135,8 +144,8 @@ namespace Luck.Garvetra.Application
                 // to contain it. When a key is given, supplierName is ignored.
                 query = query.Where(x => x.Link == key
                 || x.Telephone == key
-                || x.Name.Contains(key)
-                || x.Address.Contains(key)).ToList();
+                || (x.Name != null && x.Name.Contains(key))
+                || (x.Address != null && x.Address.Contains(key))).ToList();
 
             }
             else if (!string.IsNullOrWhiteSpace(supplierName))
