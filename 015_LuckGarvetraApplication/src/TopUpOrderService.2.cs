@@ -26,6 +26,8 @@ namespace Luck.Garvetra.Application
 {
     public partial class TopUpOrderService : BusinessService
     {
+        private static readonly object _TopUpRepeatLock = new object();
+
         /// <summary>
         /// 会员充值
         /// </summary>
@@ -34,16 +36,19 @@ namespace Luck.Garvetra.Application
         public ToResultJson TopUp(TopupBillDto inputDto, int IsSupplement = 0)
         {
             string redisKey = SecureHelper.MD532(string.Format("{0}&CompID={1}&UserID={2}", JsonConvert.SerializeObject(inputDto), _WorkContext.CompID, _WorkContext.UID));
-            if (LuckCache.CacheInstance.StringExist(redisKey))
+            lock (_TopUpRepeatLock)
             {
-                if (LuckCache.CacheInstance.StringGet(redisKey) == "1")
+                if (LuckCache.CacheInstance.StringExist(redisKey))
                 {
-                    return new ToResultJson(0, "009906");
+                    if (LuckCache.CacheInstance.StringGet(redisKey) == "1")
+                    {
+                        return new ToResultJson(0, "009906");
+                    }
                 }
-            }
-            else
-            {
-                LuckCache.CacheInstance.StringSet(redisKey, "1", DateTime.Now.AddSeconds(5));
+                else
+                {
+                    LuckCache.CacheInstance.StringSet(redisKey, "1", DateTime.Now.AddSeconds(5));
+                }
             }
             //检查会员卡是否存在
             var memInfo = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && p.Id == inputDto.Order.MemID);
@@ -292,6 +297,7 @@ namespace Luck.Garvetra.Application
                         }
                         else
                         {
+                            RestoreTopUpConponStock(giveConponList);
                             return new ToResultJson(0, "300030");
                         }
                     }
@@ -313,17 +319,20 @@ namespace Luck.Garvetra.Application
             //支付项
             if (inputDto.Payments == null || !inputDto.Payments.Any())
             {
+                RestoreTopUpConponStock(giveConponList);
                 return new ToResultJson(0, "300019");
             }
             //检查支付方式总金额与充值总金额
             if (inputDto.Order.TotalMoney != inputDto.Payments.Sum(p => p.PayAmount))
             {
+                RestoreTopUpConponStock(giveConponList);
                 return new ToResultJson(0, "300005");
             }
             //校验支付方式有效性
             List<string> invalidPayType = new List<string>() { "002", "003", "006", "007", "008" };
             if (inputDto.Payments.Any(p => invalidPayType.Contains(p.PaymentCode)))
             {
+                RestoreTopUpConponStock(giveConponList);
                 return new ToResultJson(0, "300020");
             }
             //有效的线上支付类型
@@ -336,6 +345,7 @@ namespace Luck.Garvetra.Application
             };
             if (inputDto.Payments.Where(p => onlinePayType.Contains(p.PaymentCode)).Count() > 1)
             {
+                RestoreTopUpConponStock(giveConponList);
                 return new ToResultJson(0, "300059");
             }
             //找出允许的支付方式
@@ -379,6 +389,7 @@ namespace Luck.Garvetra.Application
             //判断支付方式是否允许
             if (inputDto.Payments.Any(p => !payOnType.Contains(p.PaymentCode)))
             {
+                RestoreTopUpConponStock(giveConponList);
                 return new ToResultJson(0, "300058");
             }
             //支付方式为线上结算时，检查流水号不能为空
@@ -389,6 +400,7 @@ namespace Luck.Garvetra.Application
                  || p.PaymentCode == "200" || p.PaymentCode == "300")
                 && string.IsNullOrEmpty(p.PayContent)))
                 {
+                    RestoreTopUpConponStock(giveConponList);
                     return new ToResultJson(0, "300058");
                 }
             }
@@ -402,6 +414,7 @@ namespace Luck.Garvetra.Application
                     var strTradeNos = payList.Select(p => p.PayContent);
                     if (_OrderPaymentRepository.Contains(p => strTradeNos.Contains(p.PayContent)))
                     {
+                        RestoreTopUpConponStock(giveConponList);
                         return new ToResultJson(0, "990113");
                     }
                 }
@@ -428,6 +441,7 @@ namespace Luck.Garvetra.Application
                     {
                         if (decimal.Parse(quickPayLogInfo.Ammount) / 100 != payMentInfo.PayAmount)
                         {
+                            RestoreTopUpConponStock(giveConponList);
                             return new ToResultJson(0, "300916");
                         }
                     }
@@ -872,6 +886,38 @@ namespace Luck.Garvetra.Application
                 return new ToResultJson(0, "009902");
             }
 
+        }
+
+        /// <summary>
+        /// 将优惠券组加回优惠券组库存量
+        /// </summary>
+        private void RestoreTopUpConponStock(List<object> giveConponList)
+        {
+            try
+            {
+                if (giveConponList != null && giveConponList.Any())
+                {
+                    foreach (dynamic url in giveConponList)
+                    {
+                        dynamic url2 = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID));
+                        while (string.IsNullOrWhiteSpace(url2))
+                        {
+                            Thread.Sleep(1000);
+                            url2 = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID));
+                        }
+                        int countN = 0;
+                        int.TryParse(url2, out countN);
+                        int countP = 0;
+                        int.TryParse(url.Qty.ToString(), out countP);
+                        int count = countN + countP;
+                        LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID), count);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LoggerHelper.Error("会员充值--校验失败 加回优惠券组:" + ex.Message, ex);
+            }
         }
 
 
