@@ -248,6 +248,7 @@ namespace Luck.Garvetra.Application
 
             #region 还原优惠
             var ConponSendLogs = new List<ConponSendLog>();
+            var conponStocks = new Dictionary<string, int>();
             var actLogs = _ActivityLogRepository.Get(p => p.BillCode == model.BillCode && p.CompID == model.CompID);
             if (actLogs != null && actLogs.Any())
             {
@@ -275,11 +276,10 @@ namespace Luck.Garvetra.Application
                             var sendslogw = conponSendLogswd.Where(s => s.ConponID == item.Id).ToList();
                             // The rebuilt stock is the quota minus every send of the coupon, with
                             // this order's sends added back. For example, quota 100 with 30 sent,
-                            // 2 of them from this order, gives 72. The queue key is cleared first
-                            // so it holds a single value.
+                            // 2 of them from this order, gives 72. The queue key is rebuilt after
+                            // the commit so it holds a single value.
                             int stock = item.Quota - sendslogw.Count() + sendslog.Count();
-                            LuckCache.CacheInstance.KeyDelete(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, item.Id));
-                            LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, item.Id), stock);
+                            conponStocks[string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, item.Id)] = stock;
                         }
                     }
                     // The activity log is removed even when it granted no coupons.
@@ -430,10 +430,11 @@ namespace Luck.Garvetra.Application
                     memberAccount.Money -= changeMoneysum;
                     moneyLog.EndMoney = memberAccount.Money;
                 }
-                // TotalPay drops only by the non-gift part and TotalGiveMoney by the gift part.
-                // Both are clamped at zero below so the lifetime totals never go negative.
-                memberAccount.TotalPay -= changeMoneysum - changeGiveMoneysum;//减去撤单减少的充值账户的余额
-                memberAccount.TotalGiveMoney -= changeGiveMoneysum;//减去撤单减少的赠送账户的余额
+                // TotalPay drops only by the non-gift part and TotalGiveMoney by the gift part
+                // (in the gift account block when the gift was kept separately).
+                // Both are clamped at zero so the lifetime totals never go negative.
+                memberAccount.TotalPay -= changeMoneysum - (IsGiveMoney ? 0M : changeGiveMoneysum);//减去撤单减少的充值账户的余额
+                memberAccount.TotalGiveMoney -= IsGiveMoney ? 0M : changeGiveMoneysum;//减去撤单减少的赠送账户的余额
                 if (memberAccount.TotalPay < 0M)
                 {
                     memberAccount.TotalPay = 0M;
@@ -468,6 +469,11 @@ namespace Luck.Garvetra.Application
 
                 moneyLog.StartMoney = memberAccount.GiveMoney;
                 memberAccount.GiveMoney -= changeGiveMoneysum;
+                memberAccount.TotalGiveMoney -= changeGiveMoneysum;
+                if (memberAccount.TotalGiveMoney < 0M)
+                {
+                    memberAccount.TotalGiveMoney = 0M;
+                }
                 moneyLog.EndMoney = memberAccount.GiveMoney;
 
                 moneyLog.Create(_WorkContext.User);
@@ -547,6 +553,11 @@ namespace Luck.Garvetra.Application
             int result = _UnitOfWork.Commit() ? 1 : 0;
             CreateLog(null, model, ActionsType.充值消费撤单, I18n.T("充值消费撤单"), "", (byte)result);
             if (result != 1) { return new ToResultJson(0, "009902"); }
+            foreach (var stockItem in conponStocks)
+            {
+                LuckCache.CacheInstance.KeyDelete(stockItem.Key);
+                LuckCache.CacheInstance.ListRightPush(stockItem.Key, stockItem.Value);
+            }
 
 
 
