@@ -295,6 +295,10 @@ LEFT JOIN tbl_shop s ON s.Id=t.ShopID WHERE 1=1 and t.RevokeState=0 {0} {1};  SE
             {
                 filter.AppendFormat(" AND t.ShopId='{0}' ", _WorkContext.ShopID);
             }
+            if (!string.IsNullOrWhiteSpace(inputDto.MemShopId))
+            {
+                filter.AppendFormat(" AND m.ShopId='{0}' ", SqlText(inputDto.MemShopId));
+            }
             if (!string.IsNullOrWhiteSpace(inputDto.AccountType))
             {
                 filter.AppendFormat(" AND t.AccountType='{0}' ", SqlText(inputDto.AccountType));
