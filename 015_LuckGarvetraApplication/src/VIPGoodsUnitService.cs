@@ -348,6 +348,7 @@ namespace Luck.Garvetra.Application
            if(result.msg== "操作成功")
             {
                 result.status = 1;
+                RemoveCacheList();
             }
            else
             {
