@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Omu.ValueInjecter;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.DTO;
@@ -730,7 +731,7 @@ namespace Luck.Garvetra.Application
                     else if (item.ValidType == (byte)3)
                     {
                         //每月几号
-                        if (item.ValidDays.IndexOf(DateTime.Now.Day.ToString()) > -1)
+                        if (Regex.Split(item.ValidDays, @"\D+").Any(d => d.TrimStart('0') == DateTime.Now.Day.ToString()))
                         {
                             rs.comboList.Add(item);
                         }
