@@ -106,7 +106,7 @@ namespace Luck.Garvetra.Application.WeChat
                 }
                 str.Append("</Articles>");
             }
-            str.Append("</jalmerix></xml>");
+            str.Append("</xml>");
             return str.ToString();
         }
 
@@ -163,7 +163,7 @@ namespace Luck.Garvetra.Application.WeChat
                             text2.AppendLine("<CreateTime>" + rootElement.SelectSingleNode("CreateTime").InnerText + "</CreateTime>");
                             text2.AppendLine("<MsgType><![CDATA[text]]></MsgType>");
                             text2.AppendLine("<Content><![CDATA[LOCATIONfrom_callback]]></Content>");
-                            text2.AppendLine("</aa></xml>");
+                            text2.AppendLine("</xml>");
                             // This reply is only staged. Processing continues, and the tenant
                             // lookup below returns it when no tenant matches this account.
                             result = text2.ToString();
@@ -179,7 +179,7 @@ namespace Luck.Garvetra.Application.WeChat
                             text2.AppendLine("<CreateTime>" + rootElement.SelectSingleNode("CreateTime").InnerText + "</CreateTime>");
                             text2.AppendLine("<MsgType><![CDATA[text]]></MsgType>");
                             text2.AppendLine("<Content><![CDATA[TESTCOMPONENT_MSG_TYPE_TEXT_callback]]></Content>");
-                            text2.AppendLine("</aa></xml>");
+                            text2.AppendLine("</xml>");
                             result = text2.ToString();
                         }
 
