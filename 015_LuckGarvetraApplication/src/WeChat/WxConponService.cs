@@ -242,8 +242,8 @@ namespace Luck.Garvetra.Application.WeChat
                     // The aliases ConponSendId and SendQuota, plus the selected send-log columns,
                     // map onto the DTO by name. c.* fills the remaining template fields, so
                     // renaming any of these columns breaks the mapping.
-                    whereSql = string.Format(@"SELECT s.`Id` AS ConponSendId , s.State ,s.Quota AS SendQuota ,s.StartTime,s.EndTime,c.*    FROM  tbl_conpon_send_log s Inner JOIN tbl_conpon c ON s.`ConponID` = c.`Id` WHERE s.state = 0 AND c.IsDelete =0 AND c.CompID = '{0}' AND c.ShopID = '{1}' AND s.`MemID` ='{2}' and s.IsTransferred = 0"
-                    , _WorkContext.CompID, _WorkContext.ShopID, safeMemId);
+                    whereSql = string.Format(@"SELECT s.`Id` AS ConponSendId , s.State ,s.Quota AS SendQuota ,s.StartTime,s.EndTime,c.*    FROM  tbl_conpon_send_log s Inner JOIN tbl_conpon c ON s.`ConponID` = c.`Id` WHERE s.state = 0 AND c.IsDelete =0 AND c.CompID = '{0}' AND c.ShopID = '{1}' AND s.`MemID` ='{2}' AND s.EndTime >={3} and s.IsTransferred = 0"
+                    , _WorkContext.CompID, _WorkContext.ShopID, safeMemId, DateTime.Now.ToShortValue());
                     break;
                 case (byte)MemberConponEnum.USED:
                     whereSql = string.Format(@"SELECT s.`Id` AS ConponSendId , s.State ,s.Quota AS SendQuota,s.StartTime,s.EndTime ,c.*   FROM  tbl_conpon_send_log s Inner JOIN tbl_conpon c ON s.`ConponID` = c.`Id` WHERE s.state = 1 AND c.IsDelete =0 AND c.CompID = '{0}' AND c.ShopID = '{1}' AND s.`MemID` ='{2}' and s.IsTransferred = 0"
