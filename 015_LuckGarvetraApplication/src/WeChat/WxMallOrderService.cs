@@ -1229,6 +1229,7 @@ ON m.ConsigneeID=c.ID and m.CompID=c.CompID WHERE o.MemID='{0}' and o.BillCode='
                     shortageGoodsDto.SpecsID = string.IsNullOrWhiteSpace(item.SpecsId) ? "" : item.SpecsId;
                     shortageGoodsDto.StockNum = 0;
                     shortageGoods.Add(shortageGoodsDto);
+                    continue;
                 }
                 else if (stockData.StockNum < item.Number)
                 {
@@ -1286,7 +1287,7 @@ ON m.ConsigneeID=c.ID and m.CompID=c.CompID WHERE o.MemID='{0}' and o.BillCode='
 
             if (shortageGoods != null && shortageGoods.Any())
             {
-                return new List<GoodsStockShortageDto>();
+                return shortageGoods;
             }
             return shortageGoods;
         }
