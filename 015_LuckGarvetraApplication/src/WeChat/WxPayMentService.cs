@@ -243,9 +243,9 @@ namespace Luck.Garvetra.Application.WeChat
             else if (payLog.BillType == 6)
             {
                 // Sign-up fees are deduplicated by mobile number, not by OutTradeNo: an existing
-                // undeleted card with this mobile stops a second registration. This lookup is not
+                // undeleted card with this mobile stops a second registration. This lookup is
                 // limited to the current company.
-                MemCard mem = _MemCardRepository.Single(p => p.Mobile == payLog.MemID && p.IsDelete == 0);
+                MemCard mem = _MemCardRepository.Single(p => p.CompID == _WorkContext.CompID && p.Mobile == payLog.MemID && p.IsDelete == 0);
                 if (mem == null)
                 {
                     //注册收费保存
@@ -491,10 +491,10 @@ namespace Luck.Garvetra.Application.WeChat
                                     {
                                         if (!string.IsNullOrWhiteSpace(staff.AutomaticCommissionType) && staff.AutomaticCommissionType.Split(',').Contains("1"))
                                         {
-                                            // Staffs is assigned a new list on each qualifying
-                                            // staff member, so entries from earlier loop passes do
-                                            // not remain.
-                                            createModel.PayDetail.Staffs = new List<OrderStaffCommissionDto>();
+                                            // Staffs is created only when missing, so entries from
+                                            // earlier loop passes remain.
+                                            if (createModel.PayDetail.Staffs == null)
+                                                createModel.PayDetail.Staffs = new List<OrderStaffCommissionDto>();
                                             createModel.PayDetail.Staffs.Add(new OrderStaffCommissionDto
                                             {
                                                 StaffId = staff.Id,
@@ -584,7 +584,8 @@ namespace Luck.Garvetra.Application.WeChat
                                     {
                                         if (!string.IsNullOrWhiteSpace(staff.AutomaticCommissionType) && staff.AutomaticCommissionType.Split(',').Contains("1"))
                                         {
-                                            createModel.PayDetail.Staffs = new List<OrderStaffCommissionDto>();
+                                            if (createModel.PayDetail.Staffs == null)
+                                                createModel.PayDetail.Staffs = new List<OrderStaffCommissionDto>();
                                             createModel.PayDetail.Staffs.Add(new OrderStaffCommissionDto
                                             {
                                                 StaffId = staff.Id,
