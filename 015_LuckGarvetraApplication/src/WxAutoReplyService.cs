@@ -317,7 +317,7 @@ namespace Luck.Garvetra.Application
             }
 
             //检查是否已存在该关键词的自动回复
-            if (this.GetAll().Where(p => p.KeyWords == inputDto.KeyWords && p.Id!=reply_msg_info.Id).Any())
+            if (this.GetAll().Where(p => p.KeyWords == inputDto.KeyWords && p.KeyWords != "" && p.Id!=reply_msg_info.Id).Any())
             {
                 return new ToResultJson(0, "009901", string.Format("回复关键词【{0}】已存在", inputDto.KeyWords));
             }
