@@ -231,6 +231,7 @@ namespace Luck.Garvetra.Application
                 json.AppendFormat("\"business_service\": [{0}]", service);
             }
             #endregion
+            if (json[json.Length - 1] == ',') json.Length--;
             json.Append("},");
             #region 卡券要求
             if (!string.IsNullOrEmpty(inputDto.custom_cell1_url))
@@ -958,7 +959,8 @@ namespace Luck.Garvetra.Application
                     // The push to the card wallet is done on a background thread so the caller
                     // does not wait on the remote API. Because IsBackground is true, the thread
                     // does not keep the process alive when it shuts down.
-                    System.Threading.Thread m_thread = new System.Threading.Thread(new System.Threading.ThreadStart(UpdateWeChatInfoSync));
+                    WxCardPackageService snapshot = (WxCardPackageService)MemberwiseClone();
+                    System.Threading.Thread m_thread = new System.Threading.Thread(new System.Threading.ThreadStart(snapshot.UpdateWeChatInfoSync));
                     m_thread.IsBackground = true;
                     m_thread.Start();
                 }
