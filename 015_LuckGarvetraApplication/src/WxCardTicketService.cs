@@ -52,10 +52,10 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public string GetCardId(string couponId)
         {
-            // Reads the cache, which also holds deleted rows, so a soft-deleted card can still be
-            // returned here. Returns an empty string, not null, when no card is bound to the
+            // Reads the cache, which also holds deleted rows, so soft-deleted cards are skipped
+            // here. Returns an empty string, not null, when no card is bound to the
             // coupon.
-            var cardEntity = this.GetCacheList().Find(x => x.VolumeID == couponId);
+            var cardEntity = this.GetCacheList().Find(x => x.VolumeID == couponId && x.IsDelete == 0);
             if (cardEntity != null)
                 return cardEntity.card_id;
             return "";
@@ -370,23 +370,23 @@ namespace Luck.Garvetra.Application
                 sb.Append("\"discount\": {");
             }
             sb.Append("\"base_info\":{");
-            sb.AppendFormat("\"logo_url\":\"{0}\",", entity.logo_url);
-            sb.AppendFormat("\"notice\":\"{0}\",", entity.notice);
-            sb.AppendFormat("\"description\":\"{0}\",", entity.description);
+            sb.AppendFormat("\"logo_url\":\"{0}\",", EscapeJson(entity.logo_url));
+            sb.AppendFormat("\"notice\":\"{0}\",", EscapeJson(entity.notice));
+            sb.AppendFormat("\"description\":\"{0}\",", EscapeJson(entity.description));
             // Optional fields are left out entirely when empty, not sent as empty strings.
-            if (!string.IsNullOrEmpty(entity.service_phone)) sb.AppendFormat("\"service_phone\":\"{0}\",", entity.service_phone);
-            sb.AppendFormat("\"color\":\"{0}\",", entity.color);
+            if (!string.IsNullOrEmpty(entity.service_phone)) sb.AppendFormat("\"service_phone\":\"{0}\",", EscapeJson(entity.service_phone));
+            sb.AppendFormat("\"color\":\"{0}\",", EscapeJson(entity.color));
             if (!string.IsNullOrEmpty(entity.custom_url_name))
             {
-                sb.AppendFormat("\"custom_url_name\":\"{0}\",", entity.custom_url_name);
-                sb.AppendFormat("\"custom_url\":\"{0}\",", (text + "/ThirdOAuth2/Authorize?" + entity.custom_url + "&WeChatCompID=" + _WorkContext.CompID));
-                sb.AppendFormat("\"custom_url_sub_title\":\"{0}\",", entity.custom_url_sub_title);
+                sb.AppendFormat("\"custom_url_name\":\"{0}\",", EscapeJson(entity.custom_url_name));
+                sb.AppendFormat("\"custom_url\":\"{0}\",", EscapeJson(text + "/ThirdOAuth2/Authorize?" + entity.custom_url + "&WeChatCompID=" + _WorkContext.CompID));
+                sb.AppendFormat("\"custom_url_sub_title\":\"{0}\",", EscapeJson(entity.custom_url_sub_title));
             }
             if (!string.IsNullOrEmpty(entity.promotion_url_name))
             {
-                sb.AppendFormat("\"promotion_url_name\":\"{0}\",", entity.promotion_url_name);
-                sb.AppendFormat("\"promotion_url\":\"{0}\",", (text + "/ThirdOAuth2/Authorize?" + entity.promotion_url + "&WeChatCompID=" + _WorkContext.CompID));
-                sb.AppendFormat("\"promotion_url_sub_title\":\"{0}\",", entity.promotion_url_sub_title);
+                sb.AppendFormat("\"promotion_url_name\":\"{0}\",", EscapeJson(entity.promotion_url_name));
+                sb.AppendFormat("\"promotion_url\":\"{0}\",", EscapeJson(text + "/ThirdOAuth2/Authorize?" + entity.promotion_url + "&WeChatCompID=" + _WorkContext.CompID));
+                sb.AppendFormat("\"promotion_url_sub_title\":\"{0}\",", EscapeJson(entity.promotion_url_sub_title));
             }
             sb.AppendFormat("\"code_type\":\"{0}\",", entity.code_type);
             // get_limit is resent from the coupon's current Quota, which CreateCardTicketLog
@@ -548,7 +548,7 @@ namespace Luck.Garvetra.Application
             {
                 startBuilder.AppendFormat(" ORDER BY {0} {1}", sort, isAsc ? "ASC" : "DESC");
             }
-            var strsql = $" (SELECT b.Category,b.Title AS VolumeTitle,b.DiscountValue,b.ValidType,b.ValidStartTime,b.ValidEndTime,b.`ValidDays`\tFROM wx_card_ticket a\tLEFT JOIN tbl_conpon b ON a.VolumeID = b.Id where {sbWhere.ToString()}) o";
+            var strsql = $" (SELECT a.*,b.Category,b.Title AS VolumeTitle,b.DiscountValue,b.ValidType,b.ValidStartTime,b.ValidEndTime,b.`ValidDays`\tFROM wx_card_ticket a\tLEFT JOIN tbl_conpon b ON a.VolumeID = b.Id where {sbWhere.ToString()}) o";
             return _GarvetraDapperHelper.Instance.GetPaged<WxCardTicketBindingConponDto>(page, rows, strsql, startBuilder.ToString(), out total, "*".Split(','));
         }
         /// <summary>
@@ -618,7 +618,7 @@ namespace Luck.Garvetra.Application
                                     if (memInfo != null)
                                     {
                                         //会员卡券日志列表
-                                        var listLog = this._wx_card_ticket_use_logRepository.Get(p => p.CardTicketID == cardInfo.Id && p.CompID == _WorkContext.CompID && p.MemID == wxMemInfo.Id).Any();
+                                        var listLog = this._wx_card_ticket_use_logRepository.Get(p => p.CardTicketID == cardInfo.Id && p.CompID == _WorkContext.CompID && p.MemID == memInfo.Id).Any();
                                         // Writes at most one issue log per card and member, so a
                                         // repeat send adds no second row.
                                         if (!listLog)
@@ -629,6 +629,7 @@ namespace Luck.Garvetra.Application
                                     }
                                 }
                             }
+                            this._UnitOfWork.Commit();
                         }
                     }
                     catch (Exception ex)
@@ -676,6 +677,7 @@ namespace Luck.Garvetra.Application
             WxCardTicketUseLog tbl_WxCardTicketUseLogEntity = new WxCardTicketUseLog();
             tbl_WxCardTicketUseLogEntity.Id = IdWorker.Current.nextId();
             tbl_WxCardTicketUseLogEntity.VolumeID = volumeInfo.Id;
+            tbl_WxCardTicketUseLogEntity.CardTicketID = cardTicketInfo.Id;
             tbl_WxCardTicketUseLogEntity.MemID = memInfo.Id;
             tbl_WxCardTicketUseLogEntity.CardID = memInfo.CardID;
             tbl_WxCardTicketUseLogEntity.CardName = memInfo.CardName;
@@ -764,6 +766,11 @@ namespace Luck.Garvetra.Application
             // Doubles backslashes and single quotes so the value can sit inside a single-quoted
             // MySQL literal. For example, O'Neil becomes O''Neil. A null input returns null.
             return value?.Replace("\\", "\\\\").Replace("'", "''");
+        }
+
+        private static string EscapeJson(string value)
+        {
+            return value?.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");
         }
     }
 }
