@@ -80,9 +80,13 @@ namespace Luck.Garvetra.Application
             var data = _wx_card_ticket_use_logRepository.Find(x => x.CardTicketCode ==code&&x.OpenID==openId && x.CompID == _WorkContext.CompID);
             if (data == null)
             {
-                // The card and coupon lookups have no null check; a cardid with no undeleted card
-                // for this company, or a missing coupon, fails on the property reads below.
+                // The coupon lookup has no null check; a missing coupon fails on the property reads below.
                 var card = _wx_card_ticketRepository.Find(p => p.card_id == cardid && p.CompID == _WorkContext.CompID && p.IsDelete == 0);
+                if (card == null)
+                {
+                    CreateLog(null, new { openId = openId, code = code, cardid = cardid }, ActionsType.Edit, I18n.T("优惠卷放入微信卡包"), "微信卡卷未找到", 0);
+                    return false;
+                }
                 var coupon = _ConponInfoRepository.Find(x=>x.Id==coponSendLog.ConponID);
                 var model = new WxCardTicketUseLog
                 {
