@@ -590,7 +590,11 @@ namespace Luck.Garvetra.Application
                 }
             }
             IEnumerable<string> userList = new List<string>();
-            if (wxgroupsendmsgmodel.OpenId.IndexOf(',') > -1)
+            if (wxgroupsendmsgmodel.Type == 0)
+            {
+                (userList as List<string>).AddRange(wxgroupsendmsgmodel.OpenId.Split(','));
+            }
+            else if (wxgroupsendmsgmodel.OpenId.IndexOf(',') > -1)
             {
                 var UserFansIdList = GetWxUserFansOpenIds();//直接查表
 
