@@ -83,6 +83,7 @@ namespace Luck.Garvetra.Application
             }
             if (result.status==1)
             {
+                this.RemoveCacheList();
                 // Only the first cached card package for this shop is used. With none, the save
                 // still succeeds but no form is sent.
                 var member = new WxCardPackageService(this._WorkContext).GetCacheList().FirstOrDefault(x => x.CompID == this._WorkContext.CompID);
