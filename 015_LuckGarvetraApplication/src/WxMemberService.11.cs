@@ -504,8 +504,16 @@ namespace Luck.Garvetra.Application
             {
                 if (!string.IsNullOrEmpty(dto.ServerId))
                 {
-                    var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(dto.ServerId);
+                    Uri avatarUri;
+                    if (!Uri.TryCreate(dto.ServerId, UriKind.Absolute, out avatarUri)
+                        || (avatarUri.Scheme != Uri.UriSchemeHttp && avatarUri.Scheme != Uri.UriSchemeHttps)
+                        || !IsPublicAvatarHost(avatarUri.DnsSafeHost))
+                    {
+                        return new ToResultJson(0, "151813");
+                    }
+                    var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(avatarUri);
                     request.Method = "GET";
+                    request.AllowAutoRedirect = false;
                     using (System.Net.WebResponse response = request.GetResponse())
                     using (System.IO.Stream stream = response.GetResponseStream())
                     {
@@ -534,6 +542,48 @@ namespace Luck.Garvetra.Application
         }
 
 
+
+        private static bool IsPublicAvatarHost(string host)
+        {
+            System.Net.IPAddress[] addresses;
+            try
+            {
+                addresses = System.Net.Dns.GetHostAddresses(host);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            if (addresses.Length == 0)
+            {
+                return false;
+            }
+            foreach (var address in addresses)
+            {
+                var ip = address.IsIPv4MappedToIPv6 ? address.MapToIPv4() : address;
+                if (System.Net.IPAddress.IsLoopback(ip) || ip.IsIPv6LinkLocal || ip.IsIPv6SiteLocal || ip.IsIPv6Multicast)
+                {
+                    return false;
+                }
+                var b = ip.GetAddressBytes();
+                if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                {
+                    if (b[0] == 0 || b[0] == 10 || b[0] == 127 || b[0] >= 224
+                        || (b[0] == 100 && b[1] >= 64 && b[1] <= 127)
+                        || (b[0] == 169 && b[1] == 254)
+                        || (b[0] == 172 && b[1] >= 16 && b[1] <= 31)
+                        || (b[0] == 192 && b[1] == 168))
+                    {
+                        return false;
+                    }
+                }
+                else if ((b[0] & 0xFE) == 0xFC || ip.Equals(System.Net.IPAddress.IPv6Any))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
 
         /// <summary>
         /// 获取微信会员卡code
