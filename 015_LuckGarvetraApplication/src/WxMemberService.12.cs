@@ -88,7 +88,7 @@ namespace Luck.Garvetra.Application
                 newWxInfo.CreateTime = DateTime.Now.ToLongValue();
                 newWxInfo.CompID = _WorkContext.CompID;
                 newWxInfo.AppID = appId;
-                newWxInfo.AppType = Convert.ToInt32(inputDto.AppType);
+                newWxInfo.AppType = type;
                 newWxInfo.MemID = memInfo.Id;
                 newWxInfo.OpenID = inputDto.OpenID;
                 newWxInfo.UnionID = "";
