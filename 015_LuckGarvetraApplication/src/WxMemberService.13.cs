@@ -55,7 +55,7 @@ namespace Luck.Garvetra.Application
             {
                 return new ToResultJson(0, "009901", "会员信息不存在");
             }
-            if (oldMemCard.State == 1)
+            if (oldMemCard.State == 0 || oldMemCard.State == 1)
             {
                 return new ToResultJson(0, "009901", "会员已被激活");
             }
@@ -64,6 +64,10 @@ namespace Luck.Garvetra.Application
             if (decimal.Parse(money) == 0)
             {
                 var checkData = JsonConvert.DeserializeObject<VerificationAccountPayDto>(payDetail);
+                if (checkData != null && Convert.ToString(checkData.MemID) != memId)
+                {
+                    return new ToResultJson(0, "009901", "会员信息不存在");
+                }
                 if (checkData != null)
                 {
                     oldMemCard.State = 0;
@@ -180,7 +184,7 @@ namespace Luck.Garvetra.Application
                     result.status = _UnitOfWork.Commit() ? 1 : 0;
                     this.CreateLog(null, null, ActionsType.UPDATE, "会员自助激活".T(), "会员自助激活", (byte)result.status);
                 }
-                return new ToResultJson(1, "000000", "操作成功");
+                return result.status == 1 ? new ToResultJson(1, "000000", "操作成功") : new ToResultJson(0, "009901", "操作失败");
             }
             //非0元激活
             else
