@@ -402,10 +402,10 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public List<MemCountDto> GetMemCountLog(string memId, bool isSurplus = true)
         {
-            // Although named where, this holds the whole query. When isSurplus is true, no Number
-            // or IsLimit filter is applied; the filter is applied only when it is false.
+            // Although named where, this holds the whole query. When isSurplus is false, no Number
+            // or IsLimit filter is applied; the filter is applied only when it is true.
             string where = "";
-            if (isSurplus)
+            if (!isSurplus)
             {
                 where = $@" SELECT c.Id,c.GoodsName,c.Number,c.PassDate,s.ShopName,c.IsLimit FROM tbl_member_count_card c LEFT JOIN tbl_shop s ON c.CompID=s.CompID and c.ShopID=s.Id
    where c.MemID='{EscapeSqlValue(memId)}' and c.CompID={_WorkContext.CompID} AND c.IsDelete=0";
@@ -530,9 +530,13 @@ namespace Luck.Garvetra.Application
         {
             ToResultJson result = new ToResultJson(status: 0, "");
             _Wx_memberRepository.Delete(p => p.OpenID == openId && p.CompID == _WorkContext.CompID && p.AppID == _WorkContext.AuthorizerAppID);
-            // Find may return null for an unknown or deleted memId. The next line would then throw
+            // Find may return null for an unknown or deleted memId. A failure is then returned
             // after the delete has been queued but before the commit.
             var memCard = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.Id == memId && p.IsDelete == (int)DataFlagEnum.Normal);
+            if (memCard == null)
+            {
+                return new ToResultJson(status: 0, code: ErrorCascade.T009905, message: "会员信息不存在");
+            }
             memCard.IsBindWeChat = 0;
             _MemCardRepository.Update(memCard);
             result.status = _UnitOfWork.Commit() ? JurisdictionResult.Success.GetHashCode() : JurisdictionResult.Failure.GetHashCode();
