@@ -37,6 +37,7 @@ namespace Luck.Garvetra.Application
 {
     public partial class WxMemberService : BusinessService
     {
+        private static readonly object _signFlagLock = new object();
 
         /// <summary>
         /// 会员签到
@@ -47,15 +48,18 @@ namespace Luck.Garvetra.Application
             // a second concurrent request, "0" lets the next one through. It expires after a day
             // so a flag left at "1" cannot block the member for good.
             ToResultJson result = new ToResultJson(0, "");
-            if (LuckCache.CacheInstance.StringExist("sign_" + memId) && LuckCache.CacheInstance.StringGet("sign_" + memId) == "1")
+            lock (_signFlagLock)
             {
-                return new ToResultJson(0, "400003", "该会员正在其他端签到");
-            }
-            else
-            {
-                // The flag is raised before the try block, so the finally block below always
-                // lowers it again, whichever way the method returns.
-                LuckCache.CacheInstance.StringSet("sign_" + memId, "1", DateTime.Now.AddDays(1));
+                if (LuckCache.CacheInstance.StringExist("sign_" + memId) && LuckCache.CacheInstance.StringGet("sign_" + memId) == "1")
+                {
+                    return new ToResultJson(0, "400003", "该会员正在其他端签到");
+                }
+                else
+                {
+                    // The flag is raised before the try block, so the finally block below always
+                    // lowers it again, whichever way the method returns.
+                    LuckCache.CacheInstance.StringSet("sign_" + memId, "1", DateTime.Now.AddDays(1));
+                }
             }
             try
             {
