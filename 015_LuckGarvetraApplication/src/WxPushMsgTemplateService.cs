@@ -186,9 +186,9 @@ namespace Luck.Garvetra.Application
             // The copy is taken before the fields change, so the log records the before and after
             // values.
             var oldWxPushMsgTemplate = ObjectExtension.DeepCopyByReflect(wxPushMsgTemplate);
-            // Trim throws if TempCode is null. Only TempCode is trimmed, and Descript is stored
+            // A null TempCode is stored as null. Only TempCode is trimmed, and Descript is stored
             // exactly as sent.
-            wxPushMsgTemplate.TempCode = inputDto.TempCode.Trim();
+            wxPushMsgTemplate.TempCode = inputDto.TempCode?.Trim();
             wxPushMsgTemplate.Descript = inputDto.Descript;
             wxPushMsgTemplate.State = inputDto.State;
             _wx_push_msg_templateRepository.Update(wxPushMsgTemplate);
