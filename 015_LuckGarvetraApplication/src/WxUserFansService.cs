@@ -103,8 +103,8 @@ namespace Luck.Garvetra.Application
       if (!string.IsNullOrEmpty(filterDto.NickName))
       {
         stringBuilder.Append(" AND ");
-        // The NickName filter is compared against CardID.
-        stringBuilder.AppendFormat("CardID = '{0}'", (object) filterDto.NickName.Replace("\\", "\\\\").Replace("'", "''"));
+        // The NickName filter is compared against NickName.
+        stringBuilder.AppendFormat("NickName = '{0}'", (object) filterDto.NickName.Replace("\\", "\\\\").Replace("'", "''"));
       }
       // A Sex value of 99 means no filter.
       if (filterDto.Sex.HasValue && filterDto.Sex.GetValueOrDefault() != 99)
@@ -116,10 +116,10 @@ namespace Luck.Garvetra.Application
       // order is left to GetPaged.
       if (!string.IsNullOrEmpty(sort) && Regex.IsMatch(sort, "^[A-Za-z_][A-Za-z0-9_]*$"))
         stringBuilder.AppendFormat(" ORDER BY {0} {1}", (object) sort, isAsc ? (object) "ASC" : (object) "DESC");
-      // The subquery joins member cards to platform members with AppType 0 and groups by OpenID.
-      // It also selects columns outside the grouping, so it relies on how the database handles
-      // that. The last follow time per OpenID becomes CreateTime.
-      string Tbname = string.Format("(select m.Id,m.CardID,m.CardName as NickName,m.Sex,Max(w.CreateTime) as CreateTime,w.OpenID,m.Avatar as PhotoUri,w.AppID,m.CompID from tbl_member_card m INNER JOIN wx_member w on m.Id=w.MemID and m.CompID=w.CompID where m.CompID = {0} and m.IsDelete=0 and w.AppType=0 GROUP BY w.OpenID) o", (object) this._WorkContext.CompID);
+      // The subquery joins member cards to platform members with AppType 0 and groups by OpenID
+      // together with the other selected columns. The last follow time per OpenID and card
+      // becomes CreateTime.
+      string Tbname = string.Format("(select m.Id,m.CardID,m.CardName as NickName,m.Sex,Max(w.CreateTime) as CreateTime,w.OpenID,m.Avatar as PhotoUri,w.AppID,m.CompID from tbl_member_card m INNER JOIN wx_member w on m.Id=w.MemID and m.CompID=w.CompID where m.CompID = {0} and m.IsDelete=0 and w.AppType=0 GROUP BY w.OpenID,m.Id,m.CardID,m.CardName,m.Sex,m.Avatar,w.AppID,m.CompID) o", (object) this._WorkContext.CompID);
       return this._GarvetraDapperHelper.Instance.GetPaged<WxUserFansOutputDto>(page, rows, Tbname, stringBuilder.ToString(), out total, "*".Split(','));
     }
 
