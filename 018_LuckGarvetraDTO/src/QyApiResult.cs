@@ -530,7 +530,7 @@ namespace Luck.Garvetra.DTO
         /// <summary>
         /// 添加此用户的企业成员的userid，仅自建应用包含配置了客户联系功能的成员才会返回改字段
         /// </summary>
-        public follow_user_tags follow_user { get; set; }
+        public List<follow_user> follow_user { get; set; }
     }
     /// <summary>
     /// 外部联系人的自定义展示信息
@@ -643,7 +643,7 @@ namespace Luck.Garvetra.DTO
         /// <summary>
         /// 企业成员对此外部联系人打的标签
         /// </summary>
-        public follow_user_tags tags {get;set;}
+        public List<follow_user_tags> tags {get;set;}
 
         /// <summary>
         /// 此用户对外部企业成员的备注企业名称
