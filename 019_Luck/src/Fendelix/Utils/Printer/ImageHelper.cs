@@ -44,7 +44,11 @@ namespace Luck.Utils.Printer
             {
                 byte[] arr = Convert.FromBase64String(inputStr);
                 MemoryStream ms = new MemoryStream(arr);
-                Bitmap _Imaga = new Bitmap(ms);
+                Bitmap _Imaga;
+                using (Bitmap _src = new Bitmap(ms))
+                {
+                    _Imaga = new Bitmap(_src);
+                }
                 ms.Close();
                 return _Imaga;
             }
