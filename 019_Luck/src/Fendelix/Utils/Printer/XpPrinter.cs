@@ -7,6 +7,7 @@ using Luck.Garvetra.Core;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using YKPrintService.Service;
 using YKPrintService.Util;
@@ -305,15 +306,15 @@ namespace Luck.Utils.Printer
             ObjectRestResponse<PrinterResult> response = printService.addPrinters(request);
             LoggerHelper.Info("芯烨云打印授权返回：" + JsonConvert.SerializeObject(response));
             // Success means a non-empty Success list. Otherwise the message shown is the first
-            // entry of the Fail list.
-            if (response.Data.Success != null && response.Data.Success.Count > 0)
+            // entry of the Fail list, if there is one.
+            if (response.Data != null && response.Data.Success != null && response.Data.Success.Count > 0)
             {
                 result.code = "1";
                 result.msg = "绑定成功";
             }
             else
             {
-                result.msg = response.Data.Fail[0];
+                result.msg = response.Data?.Fail?.FirstOrDefault() ?? result.msg;
             }
             return result;
 
