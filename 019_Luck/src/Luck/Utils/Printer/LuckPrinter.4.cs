@@ -324,7 +324,7 @@ namespace Luck.Utils.Printer
                     // whole strings.
                     List<string> yelist = "余额,汽油账户,柴油账户,天然气账户,赠送账户".Split(',').ToList();
                     List<string> zfblist = "支付宝,花呗分期".Split(',').ToList();
-                    List<string> qtlist = "余额,积分,银行卡,支付宝,微信,花呗分期,汽油账户,柴油账户,天然气账户".Split(',').ToList();
+                    List<string> qtlist = "余额,积分,银行卡,支付宝,微信,花呗分期,汽油账户,柴油账户,天然气账户,赠送账户".Split(',').ToList();
                     decimal payamt = 0;
                     if (bdto.Payment.Any(p => p.PaymentName == "微信"))
                     {
@@ -387,8 +387,8 @@ namespace Luck.Utils.Printer
                         }
                     }
                     // Anything not in qtlist goes into one combined total with no channel prefix.
-                    // "赠送账户" counts toward the balance total above but is also not in qtlist, so
-                    // it is announced a second time here.
+                    // "赠送账户" counts toward the balance total above and is also in qtlist, so
+                    // it is not announced a second time here.
                     if (bdto.Payment.Any(p => !qtlist.Contains(p.PaymentName)))
                     {
                         payamt = bdto.Payment.Where(p => !qtlist.Contains(p.PaymentName)).Sum(p => p.PayAmount);
