@@ -351,8 +351,9 @@ namespace Luck.Utils.Printer
         {
           //只打印商品和服务类型内容
           PrintOrderDetailColumnCharNumDto orderDetailColumnSetDto = new PrintOrderDetailColumnCharNumDto();
-          // Gift receipts always use column style 3. The title builder fills the widths passed by
-          // ref, and every row then reuses them.
+          // Title type 3 only labels the price column as points; title and rows both take the
+          // configured StyleType. The title builder fills the widths passed by ref, and every row
+          // then reuses them.
           string titleStr = PrintConsumeOrderDetailTblTitleStr_Tag(ref orderDetailColumnSetDto, pageWidth, 3, centreSet);
           lStr.AddRange(PrintTicketAlignText_Tag(titleStr, false, true, false));
 
@@ -446,7 +447,7 @@ namespace Luck.Utils.Printer
           {
            
             PrintOrderDetailColumnCharNumDto orderDetailColumnSetDto = new PrintOrderDetailColumnCharNumDto();
-            // Goods under a venue use column style 0, which shows only name and total.
+            // Title type 0 keeps the goods labels; title and rows both take the configured StyleType.
             string titleStr = PrintConsumeOrderDetailTblTitleStr_Tag(ref orderDetailColumnSetDto, pageWidth, 0, centreSet);
             lStr.AddRange(PrintTicketAlignText_Tag(titleStr, false, true, false));
             //场地单下的商品只打印商品、服务和套餐
@@ -612,10 +613,10 @@ namespace Luck.Utils.Printer
 
           lStr.AddRange(PrintTicketAlignText_Tag($"{"油枪"}:{det.OilGunNum}", false, true, false));
           lStr.AddRange(PrintTicketAlignText_Tag($"{"油品"}:{det.GoodsName}", false, true, false));
-          string pricingStr = det.MeasureUnit;
+          string pricingStr = det.MeasureUnit ?? "";
           // Cubic metres are printed in words, matching the replacement done in the activity text
           // above.
-          if (det.MeasureUnit.Equals("m³"))
+          if (pricingStr.Equals("m³"))
           {
             pricingStr = "立方米";
           }
