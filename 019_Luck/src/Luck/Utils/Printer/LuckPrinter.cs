@@ -173,7 +173,7 @@ namespace Luck.Utils.Printer
                         SN = cpdto.msn.Split('|')[0],
                         VoiceType = cpdto.VoiceType
                     };
-                    // For this brand and for 大趋, the voice text is filled in only when VoiceType
+                    // For this brand, the voice text is filled in only when VoiceType
                     // is 0. With VoiceType 1, the push goes out with no Voice set.
                     if (cpdto.VoiceType == 0)
                     {
@@ -207,7 +207,7 @@ namespace Luck.Utils.Printer
                             SN = cpdto.msn,
                             VoiceType = cpdto.VoiceType
                         };
-                        if (cpdto.VoiceType == 0)
+                        if (cpdto.VoiceType != 2)
                         {
                             pushData.Voice = GetConsumeCallContent(pushData.printer, bdto);
                         }
