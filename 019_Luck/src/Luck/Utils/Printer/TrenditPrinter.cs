@@ -213,14 +213,15 @@ namespace Luck.Utils.Printer
             header.Add("sign", TRSign.MD532ToLower(uid + model.APPID + stime + model.APPKEY + requestParams));
             HttpWebResponse resultResponse = HttpWebResponseUtility.CreatePostHttpResponseByJson("https://iot-device.trenditiot.com/openapi/print", requestParams, null, null, Encoding.UTF8, null, header);
 
-            // A non-200 reply leaves o empty, so deserialization returns null and reading one.code
-            // throws.
+            // A non-200 reply leaves o empty, so the HTTP status and description stand in for the
+            // service result.
             string o = "";
             if (resultResponse.StatusCode == HttpStatusCode.OK)
             {
                 o = new StreamReader(resultResponse.GetResponseStream(), Encoding.UTF8).ReadToEnd();
             }
-            TrenditResuleJson one = JsonConvert.DeserializeObject<TrenditResuleJson>(o);
+            TrenditResuleJson one = JsonConvert.DeserializeObject<TrenditResuleJson>(o)
+                ?? new TrenditResuleJson() { code = (int)resultResponse.StatusCode, message = resultResponse.StatusDescription };
             ToResultJson result = new ToResultJson();
             if (one.code == 0)
             {
@@ -295,7 +296,8 @@ namespace Luck.Utils.Printer
             {
                 addResponseStr = new StreamReader(addResponse.GetResponseStream(), Encoding.UTF8).ReadToEnd();
             }
-            TrenditResuleJson addResult = JsonConvert.DeserializeObject<TrenditResuleJson>(addResponseStr);
+            TrenditResuleJson addResult = JsonConvert.DeserializeObject<TrenditResuleJson>(addResponseStr)
+                ?? new TrenditResuleJson() { code = (int)addResponse.StatusCode, message = addResponse.StatusDescription };
             if (addResult.code == 0)
             {
                 result.code = "1";
@@ -359,7 +361,8 @@ namespace Luck.Utils.Printer
             {
                 delResponseStr = new StreamReader(delResponse.GetResponseStream(), Encoding.UTF8).ReadToEnd();
             }
-            TrenditResuleJson delResult = JsonConvert.DeserializeObject<TrenditResuleJson>(delResponseStr);
+            TrenditResuleJson delResult = JsonConvert.DeserializeObject<TrenditResuleJson>(delResponseStr)
+                ?? new TrenditResuleJson() { code = (int)delResponse.StatusCode, message = delResponse.StatusDescription };
             if (delResult.code == 0)
             {
                 result.code = "1";
