@@ -24,14 +24,23 @@ namespace Luck.Garvetra.ObjectStorageStrategy.OSS
             var bucketName = Configs.AppSettingsValue("Bucket", "");
             var ossEndPoint = string.Empty;
             var client = new OssClient("http://oss-cn-hangzhou.aliyuncs.com", accessKeyId, accessKeySecret);
-            ObjectListing objectListing = client.ListObjects(bucketName, "FileSys/" + compId.ToString());
-
-            if (objectListing.ObjectSummaries.Any())
+            ObjectListing objectListing = null;
+            string marker = string.Empty;
+            do
             {
+                var listObjectsRequest = new ListObjectsRequest(bucketName);
+                listObjectsRequest.Marker = marker;
+                listObjectsRequest.Prefix = "FileSys/" + compId.ToString() + "/";
+                objectListing = client.ListObjects(listObjectsRequest);
                 foreach (var objectLi in objectListing.ObjectSummaries)
                 {
                     resultValue += objectLi.Size;
                 }
+                marker = objectListing.NextMarker;
+            } while (objectListing.IsTruncated);
+
+            if (resultValue > 0)
+            {
                 resultValue = resultValue / 1000;
             }
             return resultValue;
