@@ -786,6 +786,7 @@ namespace Luck.Garvetra.WindowsService
                                 }
                             }
 
+                            bool isSpecsCopied = false;
                             //商品分类,要先插入分类，否则有关联商品操作的外键约束
                             foreach (var goodsclass in chainDapperHelper.Instance.Get<Luck.Garvetra.Domain.Entities.GoodsClass>("select * from tbl_goods_class where IsDelete=0 and CompID=" + chainComp.ID))
                             {
@@ -850,8 +851,7 @@ namespace Luck.Garvetra.WindowsService
                                 //商品
                                 var goods = chainDapperHelper.Instance.Get<Luck.Garvetra.Domain.Entities.GoodsInfo>("select * from tbl_goods where IsDelete=0 and GoodsClass='" + goodsclass.Id + "' and CompID=" + chainComp.ID);
                                 // This flag is set per class. The spec keys and values are then
-                                // copied once for each class that has a multi-spec goods item.
-                                // With two such classes, the same key rows are inserted twice.
+                                // copied once, for the first class that has a multi-spec goods item.
                                 bool isHasSpecs = false;
                                 foreach (var good in goods)
                                 {
@@ -1035,8 +1035,9 @@ namespace Luck.Garvetra.WindowsService
                                 // This copies the template's whole spec key set, not only the keys
                                 // used by this class. The suffix keeps the ids that the goods spec
                                 // rows point to in step.
-                                if (isHasSpecs)
+                                if (isHasSpecs && !isSpecsCopied)
                                 {
+                                    isSpecsCopied = true;
                                     //规格名
                                     foreach (var specs in chainDapperHelper.Instance.Get<Luck.Garvetra.Domain.Entities.GoodsSpecsKey>("select * from tbl_goods_specs_key where IsDelete=0 and CompID=" + chainComp.ID))
                                     {
@@ -1381,7 +1382,7 @@ namespace Luck.Garvetra.WindowsService
                                 IsAutoClose = venueSetting.IsAutoClose,
                                 CloseDelayTime = venueSetting.CloseDelayTime,
                                 CompID = item.ID,
-                                ShopID = item.ID.ToString()
+                                ShopID = shopInfo.Id
                             };
                             connection.Execute(SqlDbTool.GetInsertSql(newVenueSetting, "tbl_venue_setting", "*"), null, transaction, null, null);
 
