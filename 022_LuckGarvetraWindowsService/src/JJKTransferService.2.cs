@@ -119,7 +119,7 @@ namespace Luck.Garvetra.WindowsService
                         CreateTime = CreateTime.AddMonths(1);
                         endtime = CreateTime.ToString("yyyy-MM-dd HH:mm:ss");
                     }
-                    bool istrst = Todaytime < Convert.ToDateTime(begintime).ToShortValue();
+                    bool istrst = Todaytime < Convert.ToDateTime(endtime).ToShortValue();
                     while (istrst)
                     {
                         int tranferOrdernum = 0;
@@ -155,9 +155,9 @@ namespace Luck.Garvetra.WindowsService
                                                 }
                                                 else
                                                 {
-                                                    if (jjk_PointLoginfos.Any(p => Convert.ToDateTime(p.CreateTime) <= Convert.ToDateTime(item.CreateTime)))
+                                                    if (jjk_PointLoginfos.Any(p => p.MemID == item.MemID && Convert.ToDateTime(p.CreateTime) <= Convert.ToDateTime(item.CreateTime)))
                                                     {
-                                                        jJk_PointLoginfo = jjk_PointLoginfos.Where(p => Convert.ToDateTime(p.CreateTime) <= Convert.ToDateTime(item.CreateTime)).OrderByDescending(p => Convert.ToDateTime(p.CreateTime)).First();
+                                                        jJk_PointLoginfo = jjk_PointLoginfos.Where(p => p.MemID == item.MemID && Convert.ToDateTime(p.CreateTime) <= Convert.ToDateTime(item.CreateTime)).OrderByDescending(p => Convert.ToDateTime(p.CreateTime)).First();
                                                         if (jJk_PointLoginfo != null && !string.IsNullOrWhiteSpace(jJk_PointLoginfo.Id))
                                                         {
                                                             memPoint = jJk_PointLoginfo.EndPoint;
@@ -174,9 +174,9 @@ namespace Luck.Garvetra.WindowsService
                                                 }
                                                 else
                                                 {
-                                                    if (jjk_MoneyLoginfos.Any(p => Convert.ToDateTime(p.CreateTime) <= Convert.ToDateTime(item.CreateTime)))
+                                                    if (jjk_MoneyLoginfos.Any(p => p.MemID == item.MemID && Convert.ToDateTime(p.CreateTime) <= Convert.ToDateTime(item.CreateTime)))
                                                     {
-                                                        jJk_MoneyLoginfo = jjk_MoneyLoginfos.Where(p => Convert.ToDateTime(p.CreateTime) <= Convert.ToDateTime(item.CreateTime)).OrderByDescending(p => Convert.ToDateTime(p.CreateTime)).First();
+                                                        jJk_MoneyLoginfo = jjk_MoneyLoginfos.Where(p => p.MemID == item.MemID && Convert.ToDateTime(p.CreateTime) <= Convert.ToDateTime(item.CreateTime)).OrderByDescending(p => Convert.ToDateTime(p.CreateTime)).First();
                                                         if (jJk_MoneyLoginfo != null && !string.IsNullOrWhiteSpace(jJk_MoneyLoginfo.Id))
                                                         {
                                                             memMoney = jJk_MoneyLoginfo.EndMoney;
