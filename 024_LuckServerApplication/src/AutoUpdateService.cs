@@ -53,10 +53,9 @@ namespace Luck.Server.Application
                         switch (updateNode.Name)
                         {
                             case "Verson":
-                                // Versions are compared after removing the dots, for example
-                                // 3.1.10 becomes 3110 and 3.2.0 becomes 320, so the comparison
-                                // only works while segment lengths stay the same.
-                                if (long.Parse(versionExe.Replace(".", "")) >= long.Parse(updateNode.InnerText.Replace(".", "")))
+                                // Versions are compared segment by segment as numbers, for example
+                                // 3.1.10 is older than 3.2.0, and missing segments count as 0.
+                                if (CompareVersions(versionExe, updateNode.InnerText) >= 0)
                                 {
                                     // Inside a switch, continue skips to the next child node, so a
                                     // version that is not newer is never recorded.
@@ -125,6 +124,22 @@ namespace Luck.Server.Application
                 //不作处理。
             }
             return resultJson;
+        }
+
+        private static int CompareVersions(string left, string right)
+        {
+            string[] leftParts = left.Split('.');
+            string[] rightParts = right.Split('.');
+            for (int i = 0; i < Math.Max(leftParts.Length, rightParts.Length); i++)
+            {
+                long l = i < leftParts.Length ? long.Parse(leftParts[i]) : 0;
+                long r = i < rightParts.Length ? long.Parse(rightParts[i]) : 0;
+                if (l != r)
+                {
+                    return l.CompareTo(r);
+                }
+            }
+            return 0;
         }
     }
 }
