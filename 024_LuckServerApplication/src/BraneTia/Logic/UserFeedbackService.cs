@@ -128,9 +128,9 @@ namespace BraneTia.Logic {
             // rows gives RowId 21 to 30.
             int start = (page - 1) * rows + 1;
             int end = start - 1 + rows;//结束位置
-            // Row numbers are assigned over the whole table before the Code and MasterID filter,
-            // so a page can hold fewer than the requested rows.
-            string sqlPager = "SELECT * FROM (select *, ROW_NUMBER () OVER (ORDER BY ID) AS RowId FROM UserFeedback) AS b WHERE	b.RowId BETWEEN @start AND @end and Code=@Code and MasterID=@MasterID ";
+            // Row numbers are assigned after the Code and MasterID filter, so each page holds
+            // that user's tickets only.
+            string sqlPager = "SELECT * FROM (select *, ROW_NUMBER () OVER (ORDER BY ID) AS RowId FROM UserFeedback WHERE Code=@Code and MasterID=@MasterID) AS b WHERE	b.RowId BETWEEN @start AND @end ";
             parameters.AddOrReplace("start", start);
             parameters.AddOrReplace("end", end);
             parameters.AddOrReplace("Code", inputDto.Code);
@@ -152,8 +152,8 @@ namespace BraneTia.Logic {
             total = 0;
             int start = (page - 1) * rows + 1;
             int end = start - 1 + rows;//结束位置
-            // As in GetWorkOrder, numbering covers every message before the FID filter is applied.
-            string sqlPager = "SELECT * FROM (select *, ROW_NUMBER () OVER (ORDER BY ID) AS RowId FROM FeedbackMessage) AS b WHERE	b.RowId BETWEEN @start AND @end and FID=@fId ";
+            // As in GetWorkOrder, numbering covers only the messages that pass the FID filter.
+            string sqlPager = "SELECT * FROM (select *, ROW_NUMBER () OVER (ORDER BY ID) AS RowId FROM FeedbackMessage WHERE FID=@fId) AS b WHERE	b.RowId BETWEEN @start AND @end ";
             parameters.AddOrReplace("start", start);
             parameters.AddOrReplace("end", end);
             parameters.AddOrReplace("fId", fId);
@@ -192,14 +192,14 @@ namespace BraneTia.Logic {
         {
             // Returns code 009903 when no row matches the ID and 009902 when the update changes no
             // row.
-            var feedbackDto = _ServerDapperHelper.Instance.Single<FeedbackDto>($"select * from FeedbackMessage where ID={fId}");
+            var feedbackDto = _ServerDapperHelper.Instance.Single<FeedbackDto>($"select * from UserFeedback where ID={fId}");
             if (feedbackDto == null)
             {
                 return new ToResultJson(0, "009903");
             }
             // Only the State column is written back, set to 2.
             feedbackDto.State = 2;
-            if (_ServerDapperHelper.Instance.Update<FeedbackDto>(feedbackDto, "FeedbackMessage", $"ID={fId}",new string[] { "State" }) > 0)
+            if (_ServerDapperHelper.Instance.Update<FeedbackDto>(feedbackDto, "UserFeedback", $"ID={fId}",new string[] { "State" }) > 0)
             {
                 return new ToResultJson(1, "000000");
             }
@@ -223,7 +223,7 @@ namespace BraneTia.Logic {
             int start = (page - 1) * rows + 1;
             int end = start - 1 + rows;//结束位置
             // The total is counted separately because this query pages with Get, not GetPaged, and
-            // numbers rows after the Version filter, unlike the other lists.
+            // numbers rows after the Version filter, like the other lists.
             List<int> versiontotal = _ServerDapperHelper.Instance.Get<int>(string.Format("select count (1) FROM CommonProblem WHERE Version='{0}'", version));
             // Returns null when the count query yields no list, so callers must handle null as
             // well as an empty page.
