@@ -310,7 +310,7 @@ namespace Luck.Server.Application
                                     {
                                         recom.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
                                         recom.MerchantCode = strfq[0];
-                                        recom.FenQiNum = strfq[2];
+                                        recom.FenQiNum = strfq.Length > 2 ? strfq[2] : recom.FenQiNum;
                                     }
                                 }
                             }
@@ -337,7 +337,7 @@ namespace Luck.Server.Application
                                 {
                                     recom.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
                                     recom.MerchantCode = strfq[0];
-                                    recom.FenQiNum = strfq[2];
+                                    recom.FenQiNum = strfq.Length > 2 ? strfq[2] : recom.FenQiNum;
                                 }
                             }
                         }
@@ -2022,7 +2022,7 @@ WHERE
                                                 {
                                                     payoutdto.PayMerchantCode = strfq[0];
                                                     payoutdto.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
-                                                    payoutdto.FenQiNum = strfq[2];
+                                                    payoutdto.FenQiNum = strfq.Length > 2 ? strfq[2] : payoutdto.FenQiNum;
                                                 }
                                             }
                                             isGetMerCode = 1;
@@ -2122,7 +2122,7 @@ WHERE
                                                         {
                                                             payoutdto.PayMerchantCode = strfq[0];
                                                             payoutdto.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
-                                                            payoutdto.FenQiNum = strfq[2];
+                                                            payoutdto.FenQiNum = strfq.Length > 2 ? strfq[2] : payoutdto.FenQiNum;
                                                         }
                                                     }
                                                     isGetMerCode = 1;
@@ -2170,7 +2170,7 @@ WHERE
                                             {
                                                 payoutdto.PayMerchantCode = strfq[0];
                                                 payoutdto.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
-                                                payoutdto.FenQiNum = strfq[2];
+                                                payoutdto.FenQiNum = strfq.Length > 2 ? strfq[2] : payoutdto.FenQiNum;
                                             }
                                         }
                                         isGetMerCode = 1;
@@ -2241,7 +2241,7 @@ WHERE
                                                 {
                                                     payoutdto.PayMerchantCode = strfq[0];
                                                     payoutdto.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
-                                                    payoutdto.FenQiNum = strfq[2];
+                                                    payoutdto.FenQiNum = strfq.Length > 2 ? strfq[2] : payoutdto.FenQiNum;
                                                 }
                                             }
                                         }
@@ -2333,7 +2333,7 @@ WHERE
                                                             {
                                                                 payoutdto.PayMerchantCode = strfq[0];
                                                                 payoutdto.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
-                                                                payoutdto.FenQiNum = strfq[2];
+                                                                payoutdto.FenQiNum = strfq.Length > 2 ? strfq[2] : payoutdto.FenQiNum;
                                                             }
                                                         }
                                                     }
@@ -2376,7 +2376,7 @@ WHERE
                                             {
                                                 payoutdto.PayMerchantCode = strfq[0];
                                                 payoutdto.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
-                                                payoutdto.FenQiNum = strfq[2];
+                                                payoutdto.FenQiNum = strfq.Length > 2 ? strfq[2] : payoutdto.FenQiNum;
                                             }
                                         }
                                     }
@@ -2419,7 +2419,7 @@ WHERE
                                     {
                                         payoutdto.PayMerchantCode = strfq[0];
                                         payoutdto.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
-                                        payoutdto.FenQiNum = strfq[2];
+                                        payoutdto.FenQiNum = strfq.Length > 2 ? strfq[2] : payoutdto.FenQiNum;
                                     }
                                 }
                             }
@@ -2447,7 +2447,7 @@ WHERE
                                     {
                                         payoutdto.PayMerchantCode = strfq[0];
                                         payoutdto.IsEnablePayFenQi = Convert.ToInt32(strfq[1]);
-                                        payoutdto.FenQiNum = strfq[2];
+                                        payoutdto.FenQiNum = strfq.Length > 2 ? strfq[2] : payoutdto.FenQiNum;
                                     }
                                 }
                             }
