@@ -80,11 +80,24 @@ namespace Luck.Garvetra.Application
 
         }
         /// <summary>
-        /// Always inserts a new row and never checks for an existing row for the same CompID.
+        /// Replaces the openid of the existing row for the same CompID, and inserts a new row when none exists.
         /// </summary>
         public ToResultJson UpdateBossUser(MasterLoginInputDto inputDto, string openid, ChainWorkContext workContext)
         {
             #region 添加小程序用户表
+            bossUserinfo existing = GetBossUserinfoByCompID(workContext.CompID);
+            if (existing != null)
+            {
+                _ServerWriteDapperHelper.Instance.Update("update tbl_v8_lbzs_user_info set openid=@openid where CompID=@CompID", new { openid = openid, CompID = existing.CompID });
+                existing.openid = openid;
+                return new ToResultJson()
+                {
+                    code = "000000",
+                    data = new { bossUserinfo = existing },
+                    msg = "操作成功",
+                    status = 0
+                };
+            }
             var user = new bossUserinfo();
             user.Id = IdWorker.Current.nextId();
             user.MasterId = inputDto.MasterAccount;
