@@ -176,7 +176,7 @@ namespace Luck.Server.Application
                 stb_where.Append(" AND ");
                 stb_where.AppendFormat("uShopID = '{0}'", EscapeSql(shopId));
             }
-            string sql = "SELECT COUNT(1) FROM SmsHis WHERE " + stb_where.ToString();
+            string sql = "SELECT COALESCE(SUM(SmsCount),0) FROM SmsHis WHERE " + stb_where.ToString();
 
             return _SmsDapperHelper.Instance.Get<int>(sql)[0];
         }
