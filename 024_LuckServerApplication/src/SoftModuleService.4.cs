@@ -24,10 +24,11 @@ namespace Luck.Server.Application
         /// </summary>
         public void Update40220BaseSql()
         {
-            // Only rows whose Code is "rms-tableview" are read. Their Permissions values are
-            // fetched once, before any insert, so rows added later in this method are not in the
+            // Rows whose Code is "rms-tableview" are read, along with every row that has a
+            // Permissions value, so rows inserted by an earlier run are seen. The Permissions values
+            // are fetched once, before any insert, so rows added later in this method are not in the
             // list. Every value must be non-null, because each check below calls Contains on it.
-            var permissions = Db.Queryable<SoftModule>().Where(x => x.Code == "rms-tableview")
+            var permissions = Db.Queryable<SoftModule>().Where(x => x.Code == "rms-tableview" || x.Permissions != null)
                 .Select(x => x.Permissions).ToList();
 
             // Contains matches a substring, so a row holding any string that includes this key
