@@ -1140,7 +1140,8 @@ FROM tbl_complist a INNER JOIN  tbl_v8_database b ON a.DBServerID=b.Id LEFT JOIN
             Stream requestStream = req.GetRequestStream();
             requestStream.Write(postBytes, 0, postBytes.Length);
             requestStream.Close();
-            Stream responseStream = ((HttpWebResponse)req.GetResponse()).GetResponseStream();
+            HttpWebResponse codeResponse = (HttpWebResponse)req.GetResponse();
+            Stream responseStream = codeResponse.GetResponseStream();
             MemoryStream mstream = new MemoryStream();
             //写入内存流
             byte[] buffer = new byte[1024];
@@ -1152,9 +1153,14 @@ FROM tbl_complist a INNER JOIN  tbl_v8_database b ON a.DBServerID=b.Id LEFT JOIN
                 mstream.Write(buffer, 0, bytesRead);
             }
 
-            // The stream is rewound before the buffer is read for base64 encoding.
+            // The stream is rewound before its contents are read for base64 encoding.
             mstream.Position = 0;
-            string base64ImageData = Convert.ToBase64String(mstream.GetBuffer()); //转换成base64码
+            byte[] imageBytes = mstream.ToArray();
+            if (codeResponse.ContentType != null && codeResponse.ContentType.Contains("json"))
+            {
+                return new ToResultJson(0, "990201", Encoding.UTF8.GetString(imageBytes));
+            }
+            string base64ImageData = Convert.ToBase64String(imageBytes); //转换成base64码
 
             return new ToResultJson(1, "000000") { data = base64ImageData };
         }
