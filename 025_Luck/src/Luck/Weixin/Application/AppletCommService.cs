@@ -184,14 +184,14 @@ namespace Luck.Weixin.Application
                             }
                             else
                             {
-                                // Versions are compared by removing the dots and reading the rest
-                                // as one number. For example, "1.0.5" becomes 105 and "1.0.6"
-                                // becomes 106, so 106 > 105 allows an update. A non-numeric
+                                // Versions are compared part by part as numbers, with a missing
+                                // part counting as 0. For example, "1.0.6" is newer than "1.0.5",
+                                // which allows an update. A non-numeric
                                 // version makes long.Parse throw, which ends in the outer catch
                                 // with code 009902.
-                                var newVersion = templateLastInfo.user_version.Replace(".", "");
-                                var oldVersion = agentInfo.user_version.Replace(".", "");
-                                if (long.Parse(newVersion) > long.Parse(oldVersion))
+                                var newVersion = templateLastInfo.user_version.Split('.');
+                                var oldVersion = agentInfo.user_version.Split('.');
+                                if (CompareVersion(newVersion, oldVersion) > 0)
                                 {
                                     isCanUpdate = 1;
                                 }
@@ -838,6 +838,20 @@ namespace Luck.Weixin.Application
                 }
             }
             return result;
+        }
+
+        private static int CompareVersion(string[] newParts, string[] oldParts)
+        {
+            for (int i = 0; i < Math.Max(newParts.Length, oldParts.Length); i++)
+            {
+                long n = i < newParts.Length ? long.Parse(newParts[i]) : 0;
+                long o = i < oldParts.Length ? long.Parse(oldParts[i]) : 0;
+                if (n != o)
+                {
+                    return n.CompareTo(o);
+                }
+            }
+            return 0;
         }
 
         public string GetQRcodeUrl(int compId, WxOpenConfig openConfig)
@@ -1614,13 +1628,13 @@ namespace Luck.Weixin.Application
                         }
                         else
                         {
-                            // Same dotless comparison as in FindAppletBasicsInfo. "2.1.0" → 210
-                            // against "2.0.9" → 209 counts as newer. When the stored version is
+                            // Same part-by-part comparison as in FindAppletBasicsInfo. "2.1.0"
+                            // against "2.0.9" counts as newer. When the stored version is
                             // equal or newer, nothing is committed and result is returned as
                             // constructed.
-                            var newVersion = templateLastInfo.user_version.Replace(".", "");
-                            var oldVersion = agentInfo.user_version.Replace(".", "");
-                            if (long.Parse(newVersion) > long.Parse(oldVersion))
+                            var newVersion = templateLastInfo.user_version.Split('.');
+                            var oldVersion = agentInfo.user_version.Split('.');
+                            if (CompareVersion(newVersion, oldVersion) > 0)
                             {
                                 result = SmallProgramCommit(compId, hostPortUrl);
                                 if (result.status == 0)
