@@ -10,9 +10,11 @@ namespace Luck.Common.Extensions
         public static byte[] ToByteArray(this Stream stream)
         {
             byte[] byteArr = new byte[stream.Length];
-            stream.Read(byteArr, 0, byteArr.Length);
-            // Reading starts at the current position but the stream is rewound to 0 afterwards; a
-            // single Read may return fewer bytes than requested.
+            stream.Seek(0, SeekOrigin.Begin);
+            int offset = 0, read;
+            while (offset < byteArr.Length && (read = stream.Read(byteArr, offset, byteArr.Length - offset)) > 0) offset += read;
+            // Reading starts at position 0 and the stream is rewound to 0 afterwards; Read is
+            // repeated because a single call may return fewer bytes than requested.
             stream.Seek(0, SeekOrigin.Begin);
             return byteArr;
         }
