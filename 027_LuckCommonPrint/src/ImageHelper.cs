@@ -42,7 +42,10 @@ namespace Luck.Common.Print
             try
             {
                 MemoryStream ms = new MemoryStream(Convert.FromBase64String(inputStr));
-                bmp = new Bitmap(ms);
+                using (Bitmap src = new Bitmap(ms))
+                {
+                    bmp = new Bitmap(src);
+                }
                 ms.Close();
             }
             catch (Exception)
