@@ -86,7 +86,7 @@ namespace Luck.Common.Print
         {
             byte[] gb;
             gb = Encoding.Default.GetBytes(s);
-            return Encoding.UTF8.GetString(gb);
+            return Encoding.UTF8.GetString(Encoding.Convert(Encoding.Default, Encoding.UTF8, gb));
         }
 
         /// <summary>
@@ -185,7 +185,10 @@ namespace Luck.Common.Print
             try
             {
                 System.IO.MemoryStream ms = new System.IO.MemoryStream(Convert.FromBase64String(base64Str));
-                bmp = new System.Drawing.Bitmap(ms);
+                using (System.Drawing.Bitmap tmp = new System.Drawing.Bitmap(ms))
+                {
+                    bmp = new System.Drawing.Bitmap(tmp);
+                }
                 ms.Close();
             }
             catch (Exception)
