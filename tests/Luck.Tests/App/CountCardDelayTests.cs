@@ -13,7 +13,8 @@ namespace Luck.Tests.App
     /// <summary>
     /// Extending a member's count card (MemberCountCardService.DelayMemberCountCard on luck_test):
     /// the card's expiry becomes the date asked; a card of another member is unknown, and where
-    /// goods are not shared between shops only the card's own shop may extend it.
+    /// goods are not shared between shops only the card's own shop may extend it. A member's card
+    /// list (GetMemberCountCardPage) with a state other than 0, 1 or 2 holds that member's cards only.
     /// </summary>
     public class CountCardDelayTests
     {
@@ -75,6 +76,27 @@ namespace Luck.Tests.App
                 {
                     Assert.Equal(20241231L, conn.ExecuteScalar<long>("SELECT PassDate FROM tbl_member_count_card WHERE Id = 'hm-cc-1'"));
                 }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void A_state_other_than_0_1_or_2_lists_only_the_members_own_cards()
+        {
+            Clean();
+            using (var conn = new MySqlConnection(Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_count_card (Id, MemID, GoodsID, PassDate, ShopID, IsDelete, CompID) VALUES ('hm-cc-1', 'hm-mem', 'hm-g', 0, 'hm-shop-a', 0, @CompId), ('hm-cc-2', 'hm-other', 'hm-g', 0, 'hm-shop-a', 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                int total;
+                var list = new MemberCountCardService(Context("hm-shop-a")).GetMemberCountCardPage(1, 20, "hm-mem", out total, 3);
+                Assert.Equal(1, total);
+                Assert.Equal("hm-mem", list[0].MemID);
             }
             finally
             {
