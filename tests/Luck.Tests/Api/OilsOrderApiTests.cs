@@ -12,6 +12,7 @@ namespace Luck.Tests.Api
     /// its oil, class, gun, litres and what it took off; the member's oil orders page
     /// (GetOilsConsumeOrderInfoPageByMember) leaves revoked ones out; no member id gets 990001.
     /// The oil sales report (GetOilsDataAnalysisPage) gives each oil the money of its own lines.
+    /// The oil records' totals (GetOilReportPage) count an order paid by WeChat and Alipay once.
     /// </summary>
     public class OilsOrderApiTests
     {
@@ -72,6 +73,32 @@ namespace Luck.Tests.Api
                 var rows = page["rows"].ToDictionary(p => (string)p["OilsName"]);
                 Assert.Equal(100m, (decimal)rows["92#"]["TotalMoney"]);
                 Assert.Equal(200m, (decimal)rows["0#柴油"]["PayMoney"]);
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+
+        [Fact]
+        public void An_oil_order_paid_by_wechat_and_alipay_counts_once_in_the_oil_records_totals()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-17");
+            CountCardDeductApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    conn.Execute(@"INSERT INTO tbl_order_log (Id, CreateTime, BillCode, OrderType, TotalMoney, DiscountMoney, ShopID, IsResting, Status, RevokeState, CompID) VALUES
+                        ('oil-mix', 20260106080000, 'OIL6', 10, 100, 100, 'api-shop-17', 1, 4, 0, @CompId)", new { CompId });
+                    conn.Execute(@"INSERT INTO tbl_order_detail (Id, CreateTime, OrderID, Number, TotalMoney, CompID) VALUES ('oil-mix-d', 20260106080000, 'oil-mix', 10, 100, @CompId)", new { CompId });
+                    conn.Execute(@"INSERT INTO tbl_order_payment (Id, OrderID, PaymentCode, PayAmount, CompID) VALUES ('oil-mix-p1', 'oil-mix', '010', 60, @CompId), ('oil-mix-p2', 'oil-mix', '020', 40, @CompId)", new { CompId });
+                }
+                var result = ApiCall.With(new StatisticalReportController(), new { page = "1", STime = "20260106000000", ETime = "20260106235959" }, context).GetOilReportPage(null);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                var sum = JObject.FromObject(result.data)["SumData"];
+                Assert.Equal(100m, (decimal)sum["totalTotalMoney"]);
+                Assert.Equal(10m, (decimal)sum["totalNumber"]);
             }
             finally
             {
