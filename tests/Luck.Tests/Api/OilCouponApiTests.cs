@@ -11,6 +11,7 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Job 17, the oil station: the oil coupon a member holds (category 6, listed by
     /// GetMemOilsConpon) is taken off the fill by CalculateOilsConponAmount and used by OilsConsume.
+    /// Two such coupons on a fill without lines take off no more than the fill.
     /// </summary>
     public class OilCouponApiTests
     {
@@ -74,6 +75,37 @@ namespace Luck.Tests.Api
                 Assert.True(sold.status == 1, sold.code + " " + sold.msg);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                     Assert.Equal(0m, conn.ExecuteScalar<decimal>("SELECT Quota FROM tbl_conpon_send_log WHERE Id='987317002'"));
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void Two_oil_coupons_on_a_fill_without_lines_take_off_no_more_than_the_fill()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, Shop);
+            Clean();
+            var today = long.Parse(DateTime.Now.ToString("yyyyMMdd"));
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                CountCardDeductApiTests.Member(conn, CompId, "oc-mem", "17301");
+                conn.Execute(@"UPDATE sys_consume_config SET IsAllowUseManyOilConpon=1 WHERE CompID=@CompId;
+                    INSERT INTO tbl_conpon (Id, Title, Category, Quota, UseType, LimitGoodsWay, LimitShopWay, LimitDateTimeWay, IsLimitUse, IsDelete, CompID, ShopID) VALUES ('987317001', '油券', 6, 100, 1, 1, 1, 0, 0, 0, @CompId, @Shop);
+                    INSERT INTO tbl_conpon_send_log (Id, ConponCode, ConponID, Category, MemID, State, StartTime, EndTime, ShopID, Quota, OriginalQuota, IsTransferred, CompID) VALUES
+                        ('987317002', 'OC9873170', '987317001', 6, 'oc-mem', 0, @today, @today, @Shop, 50, 50, 0, @CompId), ('987317003', 'OC9873171', '987317001', 6, 'oc-mem', 0, @today, @today, @Shop, 50, 50, 0, @CompId);", new { CompId, Shop, today });
+            }
+            try
+            {
+                var fill = new
+                {
+                    Order = new { MemID = "oc-mem", TotalMoney = 80, DiscountMoney = 80 },
+                    Conpons = new[] { new { ConponSendId = "987317002", ConponCode = "OC9873170" }, new { ConponSendId = "987317003", ConponCode = "OC9873171" } }
+                };
+                var taken = ApiCall.With(new GeneralInterfaceController(), fill, context).CalculateOilsConponAmount(null);
+                Assert.True(taken.status == 1, taken.code + " " + taken.msg);
+                Assert.Equal(80m, (decimal)JObject.FromObject(taken.data)["Order"]["CouponAmount"]);
             }
             finally
             {
