@@ -12,7 +12,8 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Job 5, members: member levels saved by SaveMemLevel are listed newest first, read by id and
     /// deleted, but not the default level (210106); a second level of the same name is refused, a
-    /// name with a space gets 990012.
+    /// name with a space gets 990012. A new online default level is saved while two levels are
+    /// online default.
     /// </summary>
     public class MemberLevelApiTests
     {
@@ -64,6 +65,26 @@ namespace Luck.Tests.Api
                 var deleted = ApiCall.With(new GeneralInterfaceController(), new { Id = (string)list["list"][0]["Id"] }, context).DeleteMemLevel(null);
                 Assert.True(deleted.status == 1, deleted.code + " " + deleted.msg);
                 Assert.Equal(1, (int)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { }, context).GetMemLevelList(null).data)["total"]);
+            }
+            finally
+            {
+                Clean(context);
+            }
+        }
+
+        [Fact]
+        public void A_new_online_default_level_is_saved_while_two_levels_are_online_default()
+        {
+            var context = ApiCall.Company(CompId, "api-shop-5");
+            context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+            Clean(context);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsOnlineDefault, IsDelete, CompID) VALUES ('apib5-on1', '线上一', 1, 0, @CompId), ('apib5-on2', '线上二', 1, 0, @CompId); INSERT INTO tbl_member_card (Id, CardID, CardName, CompID, IsDelete) VALUES ('apib5-walkin', '0000', '散客', @CompId, 0)", new { CompId });
+                Assert.Equal(2, (int)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = "1", Rows = "10" }, context).GetMemLevelList(null).data)["total"]);
+                var saved = ApiCall.With(new GeneralInterfaceController(), new { LevelName = "线上新", DiscountPercent = 1m, IsOnlineDefault = 1 }, context).SaveMemLevel(null);
+                Assert.True(saved.status == 1, saved.code + " " + saved.msg);
             }
             finally
             {
