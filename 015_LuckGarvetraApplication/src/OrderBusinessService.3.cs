@@ -49,6 +49,7 @@ namespace Luck.Garvetra.Application
 
             if (!payConfigList.Any(p => p.code == inputDto.PayType))
             {
+                resultData.status = 0;
                 resultData.code = "300011";
                 string payName = "";
                 switch (inputDto.PayType)
