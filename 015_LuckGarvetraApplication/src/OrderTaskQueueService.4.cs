@@ -88,7 +88,7 @@ namespace Luck.Garvetra.Application
                         commissionEntity.StaffType = (int)ComissionModel.OillsConsume;
                         remark = I18n.T("油品消费");
                         //获取油品计费类操作
-                        string goodClassID = _OilsGoodsRepository.Single(p => p.OilGoodID == o.GoodsID && p.CompID == _WorkContext.CompID && p.State == (int)StateEnum.Normal).ClassID;
+                        string goodClassID = _OilsGoodsRepository.Single(p => p.OilGoodID == o.GoodsID && p.CompID == _WorkContext.CompID && p.State == (int)StateEnum.Normal)?.ClassID ?? string.Empty;
                         var plan = _CommissionPlanService.GetPlanByCondition(staffPlanList
                             , (ComissionModel)commissionEntity.StaffType, model.ShopID, member.LevelID
                             , staff.ClassId, o.GoodsID, goodClassID);
