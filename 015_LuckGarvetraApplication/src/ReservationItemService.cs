@@ -770,9 +770,9 @@ namespace Luck.Garvetra.Application
                             }
                         }
                         //预付定金类型
-                        if (dto.DepositType == 1 && this._WorkContext.SoftModuleJson.Contains("consumption.advancepayment"))
+                        if (item.DepositType == 1 && this._WorkContext.SoftModuleJson.Contains("consumption.advancepayment"))
                         {
-                            dto.Price = dto.DepositAmount;
+                            dto.Price = item.DepositAmount;
                         }
                     }
                 }
