@@ -125,5 +125,42 @@ namespace Luck.Tests.App.CountCards
                 Clear();
             }
         }
+
+        [Fact]
+        public void A_free_recharge_without_payments_goes_through_with_the_security_password_on()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("UPDATE sys_member_config SET IsEnableSecurityPwd = 1 WHERE CompID = @CompId", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-rc-lv', '普通', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-rc-mem', 'AT005', '充次', 'at-rc-lv', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, CompID) VALUES ('at-rc-acc', 'at-rc-mem', @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, Price, IsGift, IsDelete, CompID) VALUES ('at-rc-g1', 'RC1', '洗车', 10, 0, 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                var bill = new RechargeCountBillDto
+                {
+                    Order = new RechargeCountOrderDto { MemID = "at-rc-mem", TotalMoney = 0m, DiscountMoney = 0m },
+                    Details = new List<MemRechargeCountDetailDto>
+                    {
+                        new MemRechargeCountDetailDto { GoodsID = "at-rc-g1", Number = 2, TotalMoney = 0m, DiscountPrice = 0m, Staffs = new List<OrderStaffCommissionDto>() }
+                    }
+                };
+                var result = new RechargeCountOrderService(AppCompany.Context(CompId, ShopId)).RechargeCount(bill);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(2m, conn.ExecuteScalar<decimal>("SELECT Number FROM tbl_member_count_card WHERE CompID = @CompId AND MemID = 'at-rc-mem' AND IsDelete = 0", new { CompId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
     }
 }
