@@ -162,5 +162,52 @@ namespace Luck.Tests.App.CountCards
             }
         }
 
+        [Fact]
+        public void Revoking_an_online_paid_recharge_to_the_balance_gives_the_money_back_to_the_balance()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-rc-lv', '普通', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-rc-mem', 'AT005', '充次', 'at-rc-lv', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-rc-acc', 'at-rc-mem', 100, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, Price, IsGift, IsDelete, CompID) VALUES ('at-rc-g1', 'RC1', '洗车', 10, 0, 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                var bill = new RechargeCountBillDto
+                {
+                    Order = new RechargeCountOrderDto { MemID = "at-rc-mem", TotalMoney = 50m, DiscountMoney = 50m },
+                    Details = new List<MemRechargeCountDetailDto>
+                    {
+                        new MemRechargeCountDetailDto { GoodsID = "at-rc-g1", Number = 5, TotalMoney = 50m, DiscountPrice = 10m, Staffs = new List<OrderStaffCommissionDto>() }
+                    },
+                    Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "001", PayAmount = 50m } }
+                };
+                var result = new RechargeCountOrderService(context).RechargeCount(bill);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                string orderId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    // The recharge as the online payment leaves it: paid by WeChat.
+                    conn.Execute("UPDATE tbl_order_payment SET PaymentCode = '010' WHERE CompID = @CompId", new { CompId });
+                    orderId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_recharge_count_log WHERE CompID = @CompId", new { CompId });
+                }
+
+                var revoked = new RechargeCountOrderService(context).RevokeRechargeCountOrder(new MemRechargeCountRevokeDto { OrderID = orderId, PaymentCode = "002" });
+                Assert.True(revoked.status == 1, revoked.code + " " + revoked.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(150m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-rc-acc'"));
+                    Assert.Equal("002", conn.ExecuteScalar<string>("SELECT PaymentCode FROM tbl_order_payment WHERE CompID = @CompId AND OrderStatus = 1", new { CompId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
     }
 }
