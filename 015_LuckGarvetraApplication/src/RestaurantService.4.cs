@@ -420,7 +420,7 @@ namespace Luck.Garvetra.Application
                     {
                         if (!_OrderLogRepository.GetAll().Any(p => p.CompID == _WorkContext.CompID && p.ShopID == xorder.ShopID && (p.IsResting == 3 || p.IsResting == 4) && p.OpenType == 2 && p.RoomID == xorder.RoomID && p.Id != xorder.Id && p.RevokeState == 0))
                         {
-                            roominfo.RoomStatus = 1;
+                            roominfo.RoomStatus = (int)RoomStatus.空闲;
                             _RoomInfoRepository.Update(roominfo);
                         }
                     }
@@ -648,11 +648,11 @@ namespace Luck.Garvetra.Application
                         }
                         if (xorder.RevokeState == 1 && roominfo != null)
                         {
-                            // Same table-release rule as on cancel: the room goes back to status 1
+                            // Same table-release rule as on cancel: the room goes back to free (0)
                             // only when no other live order of that kind occupies it.
                             if (!_OrderLogRepository.GetAll().Any(p => p.CompID == _WorkContext.CompID && p.ShopID == xorder.ShopID && (p.IsResting == 3 || p.IsResting == 4) && p.OpenType == 2 && p.RoomID == xorder.RoomID && p.Id != xorder.Id && p.RevokeState == 0))
                             {
-                                roominfo.RoomStatus = 1;
+                                roominfo.RoomStatus = (int)RoomStatus.空闲;
                                 _RoomInfoRepository.Update(roominfo);
                             }
                         }
