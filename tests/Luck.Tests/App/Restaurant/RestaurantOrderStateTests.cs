@@ -20,7 +20,7 @@ namespace Luck.Tests.App.Restaurant
         private static void Clear()
         {
             AppCompany.Clear(CompId, "tbl_order_log", "tbl_order_detail", "tbl_restaurant_order_log", "tbl_restaurant_order_detail", "tbl_restaurant_backkitchen_config",
-                "tbl_restaurant_backkitchen_printlog");
+                "tbl_restaurant_backkitchen_printlog", "tbl_room");
         }
 
         private static int State(MySqlConnection conn, string round)
@@ -76,6 +76,52 @@ namespace Luck.Tests.App.Restaurant
                     Assert.Equal(3, State(conn, "at-ro-r1"));
                     Assert.Equal(0, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM tbl_order_detail WHERE OrderID = 'at-ro-x'"));
                     Assert.Equal(1, conn.ExecuteScalar<int>("SELECT RevokeState FROM tbl_order_log WHERE Id = 'at-ro-x'"));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        /// <summary>
+        /// Rejecting a round (operate type 4) while another round of the table's bill still holds
+        /// dishes leaves the bill and the table taken; rejecting the last round voids the bill and
+        /// frees the table (0).
+        /// </summary>
+        [Fact]
+        public void A_rejected_round_voids_the_bill_and_frees_the_table_only_with_the_last_round()
+        {
+            Clear();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_room (Id, ShopID, RoomName, RoomStatus, CompID, IsDelete) VALUES ('at-ro-t1', @ShopId, 'T1', 1, @CompId, 0)", new { ShopId, CompId });
+                conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, ShopID, RoomID, IsResting, OpenType, TotalMoney, RevokeState, CreateTime, CompID) VALUES ('at-ro-x', 'AT-RO-1', @ShopId, 'at-ro-t1', 3, 2, 35, 0, 20240101100000, @CompId)", new { ShopId, CompId });
+                conn.Execute("INSERT INTO tbl_restaurant_order_log (Id, BillCode, OrderFlag, ShopID, Status, RestaurantStatus, OrderId, CreateTime, CompID) VALUES (@Id, @Id, 1, @ShopId, 0, 0, 'at-ro-x', 20240101100000, @CompId)", new[]
+                {
+                    new { Id = "at-ro-r1", ShopId, CompId },
+                    new { Id = "at-ro-r2", ShopId, CompId }
+                });
+                conn.Execute("INSERT INTO tbl_restaurant_order_detail (Id, RestaurantOrderId, OrderDetailID, GoodsID, GoodsType, Quanity, RefundedQty, CompID) VALUES (@Id, @Round, @Id, @Id, 1, 1, 0, @CompId)", new[]
+                {
+                    new { Id = "at-ro-d1", Round = "at-ro-r1", CompId },
+                    new { Id = "at-ro-d2", Round = "at-ro-r2", CompId }
+                });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                Assert.Equal(1, new RestaurantService(context).OperateRestaurantOrderStatus("at-ro-r2", "4").status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(0, conn.ExecuteScalar<int>("SELECT RevokeState FROM tbl_order_log WHERE Id = 'at-ro-x'"));
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT RoomStatus FROM tbl_room WHERE Id = 'at-ro-t1'"));
+                }
+                Assert.Equal(1, new RestaurantService(context).OperateRestaurantOrderStatus("at-ro-r1", "4").status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT RevokeState FROM tbl_order_log WHERE Id = 'at-ro-x'"));
+                    Assert.Equal(0, conn.ExecuteScalar<int>("SELECT RoomStatus FROM tbl_room WHERE Id = 'at-ro-t1'"));
                 }
             }
             finally
