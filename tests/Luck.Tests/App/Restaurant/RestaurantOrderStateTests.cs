@@ -1,5 +1,6 @@
 using Dapper;
 using Luck.Garvetra.Application;
+using Luck.Garvetra.DTO.Restaurant;
 using Luck.Tests.Api;
 using MySql.Data.MySqlClient;
 using Xunit;
@@ -20,7 +21,7 @@ namespace Luck.Tests.App.Restaurant
         private static void Clear()
         {
             AppCompany.Clear(CompId, "tbl_order_log", "tbl_order_detail", "tbl_restaurant_order_log", "tbl_restaurant_order_detail", "tbl_restaurant_backkitchen_config",
-                "tbl_restaurant_backkitchen_printlog", "tbl_room");
+                "tbl_restaurant_backkitchen_printlog", "tbl_room", "tbl_goods_stock", "tbl_goods_stock_change_log");
         }
 
         private static int State(MySqlConnection conn, string round)
@@ -122,6 +123,36 @@ namespace Luck.Tests.App.Restaurant
                 {
                     Assert.Equal(1, conn.ExecuteScalar<int>("SELECT RevokeState FROM tbl_order_log WHERE Id = 'at-ro-x'"));
                     Assert.Equal(0, conn.ExecuteScalar<int>("SELECT RoomStatus FROM tbl_room WHERE Id = 'at-ro-t1'"));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        /// <summary>
+        /// Giving back 2 of an open round's 5 stocked dishes (RestaurantOrderDetailService's
+        /// RestaurantOrderRefund) puts those 2 back into stock.
+        /// </summary>
+        [Fact]
+        public void Dishes_given_back_from_an_open_round_go_back_into_stock_by_the_number_given_back()
+        {
+            Clear();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_goods_stock (Id, GoodsID, GoodsCode, GoodsName, ShopID, StockNum, CompID) VALUES ('at-ro-st', 'at-ro-g', 'at-ro-g', 'at-ro-g', @ShopId, 10, @CompId)", new { ShopId, CompId });
+                conn.Execute("INSERT INTO tbl_restaurant_order_log (Id, BillCode, OrderFlag, ShopID, Status, RestaurantStatus, TotalNum, TotalMoney, OrderId, CreateTime, CompID) VALUES ('at-ro-r1', 'at-ro-r1', 1, @ShopId, 0, 1, 5, 50, 'at-ro-x', 20240101100000, @CompId)", new { ShopId, CompId });
+                conn.Execute("INSERT INTO tbl_restaurant_order_detail (Id, RestaurantOrderId, GoodsID, GoodsType, Quanity, Price, RefundedQty, ShopID, CompID) VALUES ('at-ro-d1', 'at-ro-r1', 'at-ro-g', 1, 5, 10, 0, @ShopId, @CompId)", new { ShopId, CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                Assert.Equal(1, new RestaurantOrderDetailService(context).RestaurantOrderRefund(new RestaurantOrderRefundDto { OrderItemId = "at-ro-d1", Quanity = 2 }).status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(12m, conn.ExecuteScalar<decimal>("SELECT StockNum FROM tbl_goods_stock WHERE Id = 'at-ro-st'"));
+                    Assert.Equal(3m, conn.ExecuteScalar<decimal>("SELECT Quanity FROM tbl_restaurant_order_detail WHERE Id = 'at-ro-d1'"));
                 }
             }
             finally
