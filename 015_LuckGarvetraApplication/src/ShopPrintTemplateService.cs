@@ -136,8 +136,11 @@ namespace Luck.Garvetra.Application
                         }
                     }
                     //底部替换
-                    result.TicketTemplate.footer.size = result.TicketTemplate.footer.size == 8 ? 9 : result.TicketTemplate.footer.size;
-                    result.TicketTemplate.footer.name = ConfigureManager.TicketConfig.footer.name;
+                    if (result.TicketTemplate.footer != null)
+                    {
+                        result.TicketTemplate.footer.size = result.TicketTemplate.footer.size == 8 ? 9 : result.TicketTemplate.footer.size;
+                        result.TicketTemplate.footer.name = ConfigureManager.TicketConfig.footer.name;
+                    }
                     result.TicketTemplate.logo.name = ConfigureManager.TicketConfig.logo.name;
                     result.TicketTemplate.qrcode.name = ConfigureManager.TicketConfig.qrcode.name;
                     #endregion
