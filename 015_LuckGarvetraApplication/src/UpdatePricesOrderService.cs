@@ -694,10 +694,14 @@ WHERE
                 {
                     if (goodsinfo.SellingPriceType == (int)GoodsSellingPriceTypeEnum.Independent)//独立售价，修改商品的基础信息表里的价格，其他门店从SettingId里面取
                     {
+                        if (_WorkContext.MShopID != _WorkContext.ShopID && item.ShopID != currentShopId)
+                        {
+                            return new ToResultJson(0, "009905", "商品" + item.GoodsName + "不是您门店下的商品，不能改价，请从批量改价单中删除，再进行其他商品的批量改价！");
+                        }
                         if (!string.IsNullOrWhiteSpace(item.ShopSettingID))//修改门店表规格表里的销售价
                         {
                             GoodsShopSetting currentgoods_shopsetting = new GoodsShopSetting();
-                            currentgoods_shopsetting = goodsShopSettings.FirstOrDefault(p => p.GoodsID == item.GoodsID && p.Id == item.ShopSettingID.ToLong(0));
+                            currentgoods_shopsetting = goodsShopSettings.FirstOrDefault(p => p.GoodsID == item.GoodsID && p.Id == item.ShopSettingID.ToLong(0) && (_WorkContext.MShopID == _WorkContext.ShopID || p.ShopID == currentShopId));
                             if (currentgoods_shopsetting != null && currentgoods_shopsetting.Id > 0)
                             {
                                 currentgoods_shopsetting.Price = item.GoodsPrice;
