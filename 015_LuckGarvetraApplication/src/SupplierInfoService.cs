@@ -150,7 +150,7 @@ namespace Luck.Garvetra.Application
             }
             else if (!string.IsNullOrWhiteSpace(supplierName))
             {
-                query = query.Where(x => x.Name.Contains(supplierName)).ToList();
+                query = query.Where(x => x.Name != null && x.Name.Contains(supplierName)).ToList();
             }
             var entity = new SysArgumentService(_WorkContext).GetCacheByCompID();
             // A branch that does not share goods sees only its own suppliers and those of head
