@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dapper;
 using Luck.Garvetra.Application;
+using Luck.Garvetra.Core;
 using Luck.Garvetra.DTO;
 using Luck.Tests.Api;
 using MySql.Data.MySqlClient;
@@ -77,6 +78,53 @@ namespace Luck.Tests.App.TopUps
             }
             finally
             {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void Revoking_a_top_up_whose_gift_went_to_the_gift_account_takes_back_only_the_paid_part_from_the_total_paid()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("UPDATE sys_consume_config SET IsOpenGiveAccount = 1 WHERE CompID = @CompId", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-tu-lv1', 'at-tu-lv1', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-tu-mem', 'AT004', '充值', 'at-tu-lv1', 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, TotalPay, CompID) VALUES ('at-tu-acc', 'at-tu-mem', 10, 50, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_activity (Id, ActName, ActType, AccountType, LimitUsedAmount, IsGiveMoney, GiveMoney, ActIsDouble, LimitShopWay, LimitLevelWay, IsEnable, IsDelete, CompID) VALUES ('at-tu-act', '充100送', 2, 0, 50, 1, 20, 0, 1, 1, 1, 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                var context = AppCompany.Context(CompId, ShopId);
+                LuckCache.CacheInstance.Add("CompModule:" + context.CompCode + ":All", "[\"member.account.giveaccount\"]", 60);
+                var bill = new TopupBillDto
+                {
+                    Order = new TopUpOrderDto { MemID = "at-tu-mem", TotalMoney = 100m, GiveMoney = 20m, RealMoney = 120m, Remark = System.Guid.NewGuid().ToString("N") },
+                    Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "001", PayAmount = 100m } },
+                    Activitys = new List<OrderActivityLogDto> { new OrderActivityLogDto { ActivityId = "at-tu-act" } }
+                };
+                var result = new TopUpOrderService(context).TopUp(bill);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                string orderId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var account = conn.QuerySingle("SELECT Money, GiveMoney, TotalPay FROM tbl_member_account WHERE Id = 'at-tu-acc'");
+                    Assert.Equal(new[] { 110m, 20m, 150m }, new decimal[] { account.Money, account.GiveMoney, account.TotalPay });
+                    orderId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_topup_log WHERE CompID = @CompId", new { CompId });
+                }
+                var revoked = new TopUpOrderService(context).RevokeTopUpOrder(new RevokeTopUpOrderDto { OrderID = orderId });
+                Assert.True(revoked.status == 1, revoked.code + " " + revoked.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    var account = conn.QuerySingle("SELECT Money, GiveMoney, TotalPay FROM tbl_member_account WHERE Id = 'at-tu-acc'");
+                    Assert.Equal(new[] { 10m, 0m, 50m }, new decimal[] { account.Money, account.GiveMoney, account.TotalPay });
+                }
+            }
+            finally
+            {
+                LuckCache.CacheInstance.Remove("CompModule:api" + CompId + ":All");
                 Clear();
             }
         }
