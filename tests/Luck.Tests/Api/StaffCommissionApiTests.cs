@@ -59,5 +59,34 @@ namespace Luck.Tests.Api
                 Clean();
             }
         }
+
+        [Fact]
+        public void The_commission_report_sums_the_commission_of_staff_with_text_ids()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-21");
+            const string clear = "DELETE FROM tbl_staff_commission_log WHERE CompID=@CompId; DELETE FROM tbl_order_log WHERE CompID=@CompId";
+            Clean();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute(clear, new { CompId });
+                conn.Execute("INSERT INTO tbl_staff (Id, StaffName, ShopID, CompID) VALUES ('api21-s1', '技师', 'api-shop-21', @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, ShopID, RevokeState, CompID) VALUES ('api21-o1', 'api21-o1', 'api-shop-21', 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_staff_commission_log (Id, StaffID, StaffType, ShopID, OrderCode, Money, CreateTime, CompID) VALUES ('api21-c1', 'api21-s1', 5, 'api-shop-21', 'api21-o1', 10, 20240106120000, @CompId)", new { CompId });
+            }
+            try
+            {
+                var result = ApiCall.With(new StatisticalReportController(), new { shopId = "api-shop-21", startCreateTime = "20240106000000", endCreateTime = "20240106235959" }, context).StaffCommissionReport(null);
+                Assert.Equal("000000", result.code);
+                var row = (JObject)Assert.Single(JObject.FromObject(result.data)["dic"]);
+                Assert.Equal("技师", (string)row["StaffName"]);
+                Assert.Equal("10.00", (string)row["SumCommission"]);
+            }
+            finally
+            {
+                Clean();
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    conn.Execute(clear, new { CompId });
+            }
+        }
     }
 }
