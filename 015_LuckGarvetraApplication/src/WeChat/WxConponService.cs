@@ -249,12 +249,11 @@ namespace Luck.Garvetra.Application.WeChat
                     whereSql = string.Format(@"SELECT s.`Id` AS ConponSendId , s.State ,s.Quota AS SendQuota,s.StartTime,s.EndTime ,c.*   FROM  tbl_conpon_send_log s Inner JOIN tbl_conpon c ON s.`ConponID` = c.`Id` WHERE s.state = 1 AND c.IsDelete =0 AND c.CompID = '{0}' AND c.ShopID = '{1}' AND s.`MemID` ='{2}' and s.IsTransferred = 0"
                    , _WorkContext.CompID, _WorkContext.ShopID, safeMemId); break;
                 case (byte)MemberConponEnum.EXPIRE:
-                      // Expired means still unused (state 0) with EndTime at or before now. This
-                      // comparison uses the ToLongValue form, while GetUsableCoupon compares
-                      // against ToShortValue. Both sides of each comparison must use the same form
-                      // as the stored EndTime.
-                      whereSql = string.Format(@"SELECT s.`Id` AS ConponSendId , s.State ,s.Quota  AS SendQuota ,s.StartTime,s.EndTime,c.*    FROM  tbl_conpon_send_log s Inner JOIN tbl_conpon c ON s.`ConponID` = c.`Id` WHERE s.state = 0 AND c.IsDelete =0 AND c.CompID = '{0}' AND c.ShopID = '{1}' AND s.`MemID` ='{2}' AND s.EndTime <={3} and s.IsTransferred = 0"
-                    , _WorkContext.CompID, _WorkContext.ShopID, safeMemId, DateTime.Now.ToLongValue());
+                      // Expired means still unused (state 0) with EndTime before today. Like
+                      // GetUsableCoupon, this compares against ToShortValue, the form of the stored
+                      // EndTime, so a coupon stays valid through its last day.
+                      whereSql = string.Format(@"SELECT s.`Id` AS ConponSendId , s.State ,s.Quota  AS SendQuota ,s.StartTime,s.EndTime,c.*    FROM  tbl_conpon_send_log s Inner JOIN tbl_conpon c ON s.`ConponID` = c.`Id` WHERE s.state = 0 AND c.IsDelete =0 AND c.CompID = '{0}' AND c.ShopID = '{1}' AND s.`MemID` ='{2}' AND s.EndTime <{3} and s.IsTransferred = 0"
+                    , _WorkContext.CompID, _WorkContext.ShopID, safeMemId, DateTime.Now.ToShortValue());
                     break;
                 default:
                     break;
