@@ -139,5 +139,34 @@ namespace Luck.Tests.App.Coupons
                 }
             }
         }
+
+        [Fact]
+        public void A_members_coupon_list_holds_the_current_unused_ones_and_the_expired_list_the_others()
+        {
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                Clear(conn);
+                conn.Execute("INSERT INTO tbl_conpon (Id, Title, Category, ShopID, IsDelete, CompID) VALUES ('at-cp-all', 'at-cp-all', 1, @ShopId, 0, @CompId)", new { ShopId, CompId });
+                conn.Execute("INSERT INTO tbl_conpon_send_log (Id, ConponCode, ConponID, Category, MemID, State, StartTime, EndTime, Quota, CompID) VALUES (@Id, @Id, 'at-cp-all', 1, 'at-cp-mem', 0, 20200101, @End, 10, @CompId)", new[]
+                {
+                    new { Id = "at-cp-s1", End = 99991231L, CompId },
+                    new { Id = "at-cp-s2", End = long.Parse(DateTime.Now.ToString("yyyyMMdd")), CompId },
+                    new { Id = "at-cp-s3", End = 20200102L, CompId }
+                });
+            }
+            try
+            {
+                var service = new Luck.Garvetra.Application.WeChat.WxConponService(ApiCall.Company(CompId, ShopId));
+                Assert.Equal(new[] { "at-cp-s1", "at-cp-s2" }, service.GetConponLogByMemId("at-cp-mem", (byte)MemberConponEnum.NOT_USED).Select(p => p.ConponSendId).OrderBy(p => p).ToArray());
+                Assert.Equal(new[] { "at-cp-s3" }, service.GetConponLogByMemId("at-cp-mem", (byte)MemberConponEnum.EXPIRE).Select(p => p.ConponSendId).ToArray());
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Clear(conn);
+                }
+            }
+        }
     }
 }
