@@ -65,5 +65,36 @@ namespace Luck.Tests.Api
                 Clear();
             }
         }
+
+        [Fact]
+        public void A_pickup_shop_change_to_a_shop_short_of_stock_is_refused_with_the_shortage()
+        {
+            ConfigureManager.Init();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("DELETE FROM tbl_order_log WHERE CompID = @CompId; DELETE FROM tbl_goods_stock WHERE CompID = @CompId", new { CompId });
+                conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, ShopID, WriteOffStatus, Source, Status, CompID) VALUES ('m18-o', 'M18O', @Shop, @WriteOff, @Source, @Status, @CompId)",
+                    new { Shop, WriteOff = (int)Luck.Garvetra.Data.CompanyEnum.WriteOffStatus.WaitWriteOff, Source = (int)Luck.Garvetra.Data.CompanyEnum.OrdersSource.WeChatSmartProgram, Status = (int)Luck.Garvetra.Data.CompanyEnum.OnlineOrderStatus.NotReceived, CompId });
+                conn.Execute("INSERT INTO tbl_goods_stock (Id, GoodsID, GoodsName, StockNum, ShopID, CompID) VALUES ('m18-s1', 'm18-a', '洗发水', 5, @Shop, @CompId), ('m18-s2', 'm18-a', '洗发水', 1, 'api-shop-18n', @CompId), ('m18-s3', 'm18-b', '毛巾', 5, @Shop, @CompId)", new { Shop, CompId });
+            }
+            try
+            {
+                var details = new[] { "m18-a", "m18-b" }.Select(id => new Luck.Garvetra.DTO.ConsumeOrderDetailInputDto { GoodsID = id, GoodsType = 1, Number = 2 }).ToList();
+                var result = new Luck.Garvetra.Application.WeChat.WxMallOrderService(ApiCall.Company(CompId, Shop)).UpdateOrderBase(details, "m18-o", "api-shop-18n");
+                Assert.Equal("300209", result.code);
+                Assert.Equal(2, ((System.Collections.IList)result.data).Count);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(1m, conn.ExecuteScalar<decimal>("SELECT StockNum FROM tbl_goods_stock WHERE Id = 'm18-s2'"));
+                }
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    conn.Execute("DELETE FROM tbl_order_log WHERE CompID = @CompId; DELETE FROM tbl_goods_stock WHERE CompID = @CompId", new { CompId });
+                }
+            }
+        }
     }
 }
