@@ -51,15 +51,15 @@ namespace Luck.Common.Print
             var resultJson = service.addPrinters(request);
             // Registration counts as bound only when the Success list is present and holds at
             // least one entry. With a single item sent, that entry can only be this printer.
-            if (resultJson.Data.Success!=null&&resultJson.Data.Success.Count>0)
+            if (resultJson.Data!=null&&resultJson.Data.Success!=null&&resultJson.Data.Success.Count>0)
             {
                 result.code = "1";
                 result.msg = "绑定成功";
             }
             else
             {
-                // On failure, the message shown is the first entry the service put in Fail.
-                result.msg = resultJson.Data.Fail[0];
+                // On failure, the message shown is the first entry the service put in Fail, if any.
+                result.msg = resultJson.Data?.Fail?.FirstOrDefault() ?? result.msg;
             }
             return result;
         }
