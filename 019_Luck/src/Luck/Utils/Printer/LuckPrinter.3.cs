@@ -119,10 +119,9 @@ namespace Luck.Utils.Printer
 
                     sbBinaryData.Append(SetLeftAlignText(model.printer, string.Format("{0}:{1}", "油枪", item.OilGunNum.PadRightChar(columnSpanNum, ' '))));
                     sbBinaryData.Append(SetLeftAlignText(model.printer, string.Format("{0}:{1}", "油品", item.GoodsName.PadRightChar(columnSpanNum, ' '))));
-                    string measureUnit = item.MeasureUnit;
-                    // MeasureUnit must be non-null here, because Equals is called on it directly.
+                    string measureUnit = item.MeasureUnit ?? "";
                     // Cubic metres are spelled out in words, as in the activity text above.
-                    if (item.MeasureUnit.Equals("m³"))
+                    if (measureUnit.Equals("m³"))
                     {
                         measureUnit = "立方米";
                     }
