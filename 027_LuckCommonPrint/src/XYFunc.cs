@@ -775,10 +775,9 @@ namespace Luck.Common.Print
                     }
                     contentStr.Append(SetLeftAlignText($"{"油枪"}:{item.OilGunNum.PadRightChar(nameLenth)}"));
                     contentStr.Append(SetLeftAlignText($"{"油品"}:{item.GoodsName.PadRightChar(nameLenth)}"));
-                    var meaUnit = item.MeasureUnit;
-                    // MeasureUnit must be non-null here because Equals is called on it. The
-                    // cubic-metre symbol is spelled out as 立方米, as in the activity text above.
-                    if (item.MeasureUnit.Equals("m³"))
+                    var meaUnit = item.MeasureUnit ?? "";
+                    // The cubic-metre symbol is spelled out as 立方米, as in the activity text above.
+                    if (meaUnit.Equals("m³"))
                     {//修改单位
                         meaUnit = "立方米";
                     }
