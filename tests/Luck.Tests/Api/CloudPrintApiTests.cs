@@ -6,6 +6,7 @@ using Luck.Tests.Print;
 using Luck.Tests.Stubs;
 using Luck.Utils.Printer;
 using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Luck.Tests.Api
@@ -13,7 +14,8 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Job 26, printing: NewCloudPrint finds the shop's printer among its restaurant equipment and
     /// sends the ticket to that printer's cloud service (the Feie stand-in); an unknown equipment
-    /// id gets the action's own refusal; line spacing and cut may come as JSON numbers.
+    /// id gets the action's own refusal; line spacing and cut may come as JSON numbers; an oil
+    /// ticket whose fuel line has no measure unit is printed.
     /// </summary>
     public class CloudPrintApiTests
     {
@@ -82,6 +84,26 @@ namespace Luck.Tests.Api
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                     conn.Execute("DELETE FROM tbl_restaurant_equipment WHERE CompID=@CompId", new { CompId });
             }
+        }
+
+        [Fact]
+        public void An_oil_ticket_whose_fuel_line_has_no_unit_is_printed()
+        {
+            // a fill whose oil has no measure unit set, as the cashier sends it
+            var ticket = JsonConvert.SerializeObject(new
+            {
+                template = new { header = new object[0], top = new object[0] },
+                order = new { TotalMoney = 300m, DiscountMoney = 300m, Payments = new[] { new { PaymentName = "微信", PayAmount = 300m } } },
+                details = new[] { new { OilGunNum = "3", GoodsName = "92#", Price = 7.5m, DiscountPrice = 7.5m, Number = 40m, TotalMoney = 300m } }
+            });
+            // the shop's own printer gets the ticket's lines back
+            var lines = LuckPrinter.PuchTicketMsg_Tag(new TagPrinterDto { ticketType = TicketTypeEnum.OilsConsume, ticketStr = ticket, pageWidth = eTicketPageWidth.P58MM });
+            Assert.Contains(lines, l => l.Contains("单价:7.5元/"));
+            // a cloud printer is sent it too
+            var sn = "FE" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            var printed = LuckPrinter.PuchTicketMsg(TicketTypeEnum.OilsConsume, ticket, new PrinterPushData { printer = eCloudPrinter.Feie, pageWidth = eTicketPageWidth.P58MM, APPID = FeieUrl.USER, APPKEY = FeieUrl.UKEY, SN = sn, Copies = 1 });
+            Assert.True(printed.status == 1, printed.code + " " + printed.msg);
+            Assert.Contains("单价:7.5元/", Uri.UnescapeDataString((string)StandIns.Find("feie", sn)["form"]["content"]));
         }
     }
 }
