@@ -74,7 +74,7 @@ namespace Luck.Server.Application
                                 updateList.Add(updateNode.Name, updateNode.InnerText);
                                 break;
                             case "VersonUpdate":
-                                if (long.Parse(versionAutoExe.Replace(".", "")) >= long.Parse(updateNode.InnerText.Replace(".", "")))
+                                if (CompareVersions(versionAutoExe, updateNode.InnerText) >= 0)
                                 {
                                     continue;
                                 }
