@@ -882,7 +882,7 @@ namespace Luck.Weixin.Application
                     ms.Write(buff, 0, c);
                 }
                 ms.Position = 0;
-                bs = ms.GetBuffer();
+                bs = ms.ToArray();
                 return LuckObjectStorage.ObjectStorageInstance.GetOtherUrl(compId, compId.ToString() + "mendian.jpg", bs);
             }
             return "";
