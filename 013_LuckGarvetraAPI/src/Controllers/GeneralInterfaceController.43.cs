@@ -207,7 +207,7 @@ namespace Luck.Garvetra.API.Controllers
                 {
                     ms.Write(buffer, 0, num);
                 }
-                imagebyte = ms.GetBuffer();
+                imagebyte = ms.ToArray();
             }
 
 
