@@ -249,9 +249,13 @@ namespace Luck.Common.Extensions
                 //将base64字符串转为字节数组
                 var arr = Convert.FromBase64String(base64Str);
                 MemoryStream ms = new MemoryStream(arr);
-                // GDI+ needs the stream open for the bitmap's lifetime; closing it here can make
-                // later use of the bitmap fail.
-                Bitmap bmp = new Bitmap(ms);
+                // GDI+ needs the stream open for the bitmap's lifetime, so a copy that does not
+                // depend on the stream is returned before it is closed.
+                Bitmap bmp;
+                using (Bitmap src = new Bitmap(ms))
+                {
+                    bmp = new Bitmap(src);
+                }
                 ms.Close();
                 return bmp;
             }
