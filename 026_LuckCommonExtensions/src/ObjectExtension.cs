@@ -182,8 +182,7 @@ namespace Luck.Common.Extensions
         public static string ToUTF8(this string s)
         {
             Byte[] bytes = Encoding.Default.GetBytes(s);
-            // Re-reading ANSI bytes as UTF-8 only keeps the text intact when it is pure ASCII.
-            string sUTF8 = Encoding.UTF8.GetString(bytes);
+            string sUTF8 = Encoding.UTF8.GetString(Encoding.Convert(Encoding.Default, Encoding.UTF8, bytes));
             return sUTF8;
         }
 
