@@ -57,5 +57,31 @@ namespace Luck.Tests.ServerApp
                 }
             }
         }
+
+        [Fact]
+        public void A_channel_01_merchant_code_with_instalments_on_and_no_count_is_read()
+        {
+            const int payCompId = 980936;
+            const string payCode = "R36G7-PAY01";
+            using (var conn = Server())
+            {
+                conn.Execute("DELETE FROM tbl_complist WHERE Id=@Id", new { Id = payCompId });
+                conn.Execute("INSERT INTO tbl_complist (Id, CompCode, CompName, SystemType, DBServerID, CompStatus, EndTime, IsEnableQuickPayment, MerchantCode, SignKey) VALUES (@Id, @Code, '支付店', 3, 1, 1, 20991231235959, 1, 'M3601$1|T3601|01', 'key36')", new { Id = payCompId, Code = payCode });
+            }
+            try
+            {
+                var payment = new CompService().GetCompPaymentInfo(payCode);
+                Assert.Equal("M3601", payment.MerchantCode);
+                Assert.Equal("T3601", payment.TerminalID);
+                Assert.Equal(1, payment.IsEnablePayFenQi);
+            }
+            finally
+            {
+                using (var conn = Server())
+                {
+                    conn.Execute("DELETE FROM tbl_complist WHERE Id=@Id", new { Id = payCompId });
+                }
+            }
+        }
     }
 }
