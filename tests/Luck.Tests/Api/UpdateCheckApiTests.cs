@@ -53,5 +53,17 @@ namespace Luck.Tests.Api
             Assert.Equal("", (string)Check("1.2.0", "1.0.1")["isUpdate"]);
             Assert.Equal("", (string)Check("1.2.0", "1.0.0")["isUpdate"]);
         }
+
+        [Fact]
+        public void A_cashier_with_a_two_digit_version_part_is_offered_a_newer_shorter_version()
+        {
+            StandIns.Use();
+            Publish("updatelist.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><UpdateList><Cashier><Verson>1.2.0</Verson><DownLoad>http://luck-tests.example/cashier-1.2.0.zip</DownLoad>"
+                + "<VersonUpdate>1.1.0</VersonUpdate><DownLoadUpdateExe>http://luck-tests.example/autoupdate-1.1.0.exe</DownLoadUpdateExe></Cashier></UpdateList>");
+
+            var offered = JObject.Parse((string)Check("1.1.10", "1.0.10")["isUpdate"]);
+            Assert.Equal("1.2.0", (string)offered["Verson"]);
+            Assert.Equal("1.1.0", (string)offered["VersonUpdate"]);
+        }
     }
 }
