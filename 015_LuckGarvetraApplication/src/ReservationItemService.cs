@@ -1194,7 +1194,7 @@ namespace Luck.Garvetra.Application
             // GetIntervalTimeList from dividing by zero.
             if (ServiceTimes > 0)
             {
-                List<ReservationTimeDto> ReservationTimeList = JsonConvert.DeserializeObject<List<ReservationTimeDto>>(ReservationSettingsModel.ReservationTime);
+                List<ReservationTimeDto> ReservationTimeList = string.IsNullOrWhiteSpace(ReservationSettingsModel.ReservationTime) ? null : JsonConvert.DeserializeObject<List<ReservationTimeDto>>(ReservationSettingsModel.ReservationTime);
                 if (ReservationTimeList != null && ReservationTimeList.Count > 0)
                 {
                     // IsEnable == 0 marks an enabled day. Cycle holds weekday labels, and the
@@ -2438,7 +2438,7 @@ namespace Luck.Garvetra.Application
             List<ReservationSettingTimeDto> ReservationSettingTimeList = new List<ReservationSettingTimeDto>();
             if (ServiceTimes > 0)
             {
-                List<ReservationTimeDto> ReservationTimeList = JsonConvert.DeserializeObject<List<ReservationTimeDto>>(ReservationSettingsModel.ReservationTime);
+                List<ReservationTimeDto> ReservationTimeList = string.IsNullOrWhiteSpace(ReservationSettingsModel.ReservationTime) ? null : JsonConvert.DeserializeObject<List<ReservationTimeDto>>(ReservationSettingsModel.ReservationTime);
                 if (ReservationTimeList != null && ReservationTimeList.Count > 0)
                 {
                     ReservationTimeDto ReservationTime = ReservationTimeList.Where(s => s.IsEnable == 0 && s.Cycle.Contains(weekday)).FirstOrDefault();
