@@ -499,7 +499,7 @@ LEFT JOIN tbl_shop p ON p.Id=m.ShopID
 LEFT JOIN tbl_user u ON u.Id=r.CreateUid
 LEFT JOIN tbl_shop s ON s.Id=r.ShopID  WHERE 1=1 and r.RevokeState=0 {0}; ", filter.ToString());
 
-            var Dto = _GarvetraLogDapperHelper.Instance.Single<SumOrderGoodsDto>(sql);
+            var Dto = _GarvetraDapperHelper.Instance.Single<SumOrderGoodsDto>(sql);
 
             Dto.sumTotalMoney = Convert.ToDecimal(Dto.sumTotalMoney).ToString("#0.00");
             Dto.sumCouponAmount = Convert.ToDecimal(Dto.sumCouponAmount).ToString("#0.00");
