@@ -898,6 +898,10 @@ namespace Luck.Garvetra.Application
                             // split evenly or in proportion to those parts.
                             var totalMoney = staffCommissionLogs.Where(p => p.StaffID == item.StaffId).Sum(p => { return p.Money + p.Point + p.Other + p.Project; });
                             var number = staffCommissionLogs.Where(p => p.StaffID == item.StaffId).Count();
+                            if (number == 0)
+                            {
+                                continue;
+                            }
                             // When the plans gave this staff member nothing, the manual amount is
                             // split evenly, which also avoids dividing by a zero total. For
                             // example, 100 over 3 lines gives 33.33333 and 33.33333, and the last
