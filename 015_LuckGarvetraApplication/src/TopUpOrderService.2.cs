@@ -857,31 +857,7 @@ namespace Luck.Garvetra.Application
             else
             {
                 //提交失败之后--将优惠券组加回优惠券组库存量
-                try
-                {
-                    if (giveConponList != null && giveConponList.Any())
-                    {
-                        foreach (dynamic url in giveConponList)
-                        {
-                            dynamic url2 = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID));
-                            while (string.IsNullOrWhiteSpace(url2))
-                            {
-                                Thread.Sleep(1000);
-                                url2 = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID));
-                            }
-                            int countN = 0;
-                            int.TryParse(url2, out countN);
-                            int countP = 0;
-                            int.TryParse(url.Qty.ToString(), out countP);
-                            int count = countN + countP;
-                            LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID), count);
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    LoggerHelper.Error("会员充值--提交失败 加回优惠券组:" + ex.Message, ex);
-                }
+                RestoreTopUpConponStock(giveConponList, "提交失败");
                 //返回格式化
                 return new ToResultJson(0, "009902");
             }
@@ -891,7 +867,7 @@ namespace Luck.Garvetra.Application
         /// <summary>
         /// 将优惠券组加回优惠券组库存量
         /// </summary>
-        private void RestoreTopUpConponStock(List<object> giveConponList)
+        private void RestoreTopUpConponStock(List<object> giveConponList, string step = "校验失败")
         {
             try
             {
@@ -916,7 +892,7 @@ namespace Luck.Garvetra.Application
             }
             catch (Exception ex)
             {
-                LoggerHelper.Error("会员充值--校验失败 加回优惠券组:" + ex.Message, ex);
+                LoggerHelper.Error("会员充值--" + step + " 加回优惠券组:" + ex.Message, ex);
             }
         }
 
