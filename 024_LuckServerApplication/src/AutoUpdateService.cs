@@ -126,7 +126,7 @@ namespace Luck.Server.Application
             return resultJson;
         }
 
-        private static int CompareVersions(string left, string right)
+        public static int CompareVersions(string left, string right)
         {
             string[] leftParts = left.Split('.');
             string[] rightParts = right.Split('.');

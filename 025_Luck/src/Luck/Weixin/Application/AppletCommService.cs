@@ -189,9 +189,7 @@ namespace Luck.Weixin.Application
                                 // which allows an update. A non-numeric
                                 // version makes long.Parse throw, which ends in the outer catch
                                 // with code 009902.
-                                var newVersion = templateLastInfo.user_version.Split('.');
-                                var oldVersion = agentInfo.user_version.Split('.');
-                                if (CompareVersion(newVersion, oldVersion) > 0)
+                                if (AutoUpdateService.CompareVersions(templateLastInfo.user_version, agentInfo.user_version) > 0)
                                 {
                                     isCanUpdate = 1;
                                 }
@@ -838,20 +836,6 @@ namespace Luck.Weixin.Application
                 }
             }
             return result;
-        }
-
-        private static int CompareVersion(string[] newParts, string[] oldParts)
-        {
-            for (int i = 0; i < Math.Max(newParts.Length, oldParts.Length); i++)
-            {
-                long n = i < newParts.Length ? long.Parse(newParts[i]) : 0;
-                long o = i < oldParts.Length ? long.Parse(oldParts[i]) : 0;
-                if (n != o)
-                {
-                    return n.CompareTo(o);
-                }
-            }
-            return 0;
         }
 
         public string GetQRcodeUrl(int compId, WxOpenConfig openConfig)
@@ -1632,9 +1616,7 @@ namespace Luck.Weixin.Application
                             // against "2.0.9" counts as newer. When the stored version is
                             // equal or newer, nothing is committed and result is returned as
                             // constructed.
-                            var newVersion = templateLastInfo.user_version.Split('.');
-                            var oldVersion = agentInfo.user_version.Split('.');
-                            if (CompareVersion(newVersion, oldVersion) > 0)
+                            if (AutoUpdateService.CompareVersions(templateLastInfo.user_version, agentInfo.user_version) > 0)
                             {
                                 result = SmallProgramCommit(compId, hostPortUrl);
                                 if (result.status == 0)
