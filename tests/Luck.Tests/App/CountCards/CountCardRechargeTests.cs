@@ -27,6 +27,15 @@ namespace Luck.Tests.App.CountCards
                 "tbl_member_count_card", "tbl_member_count_log", "tbl_order_payment", "tbl_member_money_log", "tbl_member_point_log");
         }
 
+        /// <summary>The member (level, card, an account holding money) and the goods its counts are for.</summary>
+        private static void Seed(MySqlConnection conn, decimal money)
+        {
+            conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-rc-lv', '普通', 0, @CompId)", new { CompId });
+            conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-rc-mem', 'AT005', '充次', 'at-rc-lv', 0, 0, @CompId)", new { CompId });
+            conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-rc-acc', 'at-rc-mem', @money, @CompId)", new { money, CompId });
+            conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, Price, IsGift, IsDelete, CompID) VALUES ('at-rc-g1', 'RC1', '洗车', 10, 0, 0, @CompId)", new { CompId });
+        }
+
         [Fact]
         public void A_recharge_gives_the_counts_for_the_balance_and_its_revoke_takes_them_back()
         {
@@ -34,10 +43,7 @@ namespace Luck.Tests.App.CountCards
             AppCompany.Settings(CompId);
             using (var conn = new MySqlConnection(ApiCall.Business()))
             {
-                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-rc-lv', '普通', 0, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-rc-mem', 'AT005', '充次', 'at-rc-lv', 0, 0, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-rc-acc', 'at-rc-mem', 100, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, Price, IsGift, IsDelete, CompID) VALUES ('at-rc-g1', 'RC1', '洗车', 10, 0, 0, @CompId)", new { CompId });
+                Seed(conn, 100m);
             }
             try
             {
@@ -134,10 +140,7 @@ namespace Luck.Tests.App.CountCards
             using (var conn = new MySqlConnection(ApiCall.Business()))
             {
                 conn.Execute("UPDATE sys_member_config SET IsEnableSecurityPwd = 1 WHERE CompID = @CompId", new { CompId });
-                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-rc-lv', '普通', 0, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-rc-mem', 'AT005', '充次', 'at-rc-lv', 0, 0, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, CompID) VALUES ('at-rc-acc', 'at-rc-mem', @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, Price, IsGift, IsDelete, CompID) VALUES ('at-rc-g1', 'RC1', '洗车', 10, 0, 0, @CompId)", new { CompId });
+                Seed(conn, 0m);
             }
             try
             {
@@ -169,10 +172,7 @@ namespace Luck.Tests.App.CountCards
             AppCompany.Settings(CompId);
             using (var conn = new MySqlConnection(ApiCall.Business()))
             {
-                conn.Execute("INSERT INTO tbl_member_level (Id, LevelName, IsDelete, CompID) VALUES ('at-rc-lv', '普通', 0, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, State, IsDelete, CompID) VALUES ('at-rc-mem', 'AT005', '充次', 'at-rc-lv', 0, 0, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-rc-acc', 'at-rc-mem', 100, @CompId)", new { CompId });
-                conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, Price, IsGift, IsDelete, CompID) VALUES ('at-rc-g1', 'RC1', '洗车', 10, 0, 0, @CompId)", new { CompId });
+                Seed(conn, 100m);
             }
             try
             {
