@@ -38,8 +38,7 @@ namespace Luck.Garvetra.Data
                 var obj = sr.ReadToEnd();
                 // Escape sequences in the raw text are turned into real characters before parsing.
                 // Regex.Unescape throws on a malformed escape.
-                List<ToyaIoTFunctionsInfo> ratio = JsonConvert.DeserializeObject<List<ToyaIoTFunctionsInfo>>(Regex.Unescape(obj));
-                return ratio;
+                return JsonConvert.DeserializeObject<List<ToyaIoTFunctionsInfo>>(Regex.Unescape(obj));
             }
         }
 
