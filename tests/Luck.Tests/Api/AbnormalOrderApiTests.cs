@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 10, checkout: GetAbnormalOrderList lists the temporary orders whose online payment was
+    /// Checkout: GetAbnormalOrderList lists the temporary orders whose online payment was
     /// begun but that no order payment carries, not those written as orders, nor deleted ones.
     /// </summary>
     public class AbnormalOrderApiTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 27, payments: ComboBarcodePay sends the customer's payment code and the amount in fen
+    /// Payments: ComboBarcodePay sends the customer's payment code and the amount in fen
     /// to the payment gateway with the shop's merchant number, terminal and key (the gateway's
     /// stand-in, where nobody pays); QueryPay reads it unpaid until the payer (here the test's own
     /// call) pays, then paid. A shop without a terminal key is refused before any call. A quick

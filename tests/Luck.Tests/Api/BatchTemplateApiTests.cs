@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 24, batch import: DownBatchTemplateExcel writes the template of the type the caller
+    /// Batch import: DownBatchTemplateExcel writes the template of the type the caller
     /// sends (1 purchase ... 6 stocktaking) and answers its address; no type gets 009904.
     /// BatchOperationDataValidationByExcel checks an uploaded sheet row by row and answers the
     /// count of good rows and each bad row's error.

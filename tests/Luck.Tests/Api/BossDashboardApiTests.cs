@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 22, dashboards: the boss assistant's goods page (GetShopIDList) ranks the goods sold in
+    /// Dashboards: the boss assistant's goods page (GetShopIDList) ranks the goods sold in
     /// the last 7 days by quantity, a page at a time, with a total row when asked, beside the
     /// shop's statements of today, the week and the month; an order outside the period, a
     /// revoked one and a gift stay out; the gross profit of the shop asked (GetGrossProfitSummaryDataPage)

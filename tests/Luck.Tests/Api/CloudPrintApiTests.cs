@@ -12,7 +12,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 26, printing: NewCloudPrint finds the shop's printer among its restaurant equipment and
+    /// Printing: NewCloudPrint finds the shop's printer among its restaurant equipment and
     /// sends the ticket to that printer's cloud service (the Feie stand-in); an unknown equipment
     /// id gets the action's own refusal; line spacing and cut may come as JSON numbers; an oil
     /// ticket whose fuel line has no measure unit is printed.

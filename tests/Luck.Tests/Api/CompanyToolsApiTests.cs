@@ -9,11 +9,11 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// The company tools of GIC.32, called with a company code and no token (the company's own
-    /// database: luck_business, where database server 1 puts it). Job 2, passwords: ResetMemPwd
+    /// The company tools of GeneralInterfaceController, called with a company code and no token (the company's own
+    /// database: luck_business, where database server 1 puts it). Passwords: ResetMemPwd
     /// sets every member's password of the company back to 123456 (the guest card and other
-    /// companies keep theirs); an unknown code gets 100001, a call without one 100013. Job 29,
-    /// sync tasks: GetCompShopListForSync lists the company's shops for a sync task.
+    /// companies keep theirs); an unknown code gets 100001, a call without one 100013.
+    /// Sync tasks: GetCompShopListForSync lists the company's shops for a sync task.
     /// </summary>
     [Collection("RST702")]
     public class CompanyToolsApiTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 1, start and connection test, through the API's own configuration (WebApiConfig): the
+    /// Start and connection test, through the API's own configuration (WebApiConfig): the
     /// connection test answers without a token, and a token that comes in under the name Mono's
     /// FastCGI host gives the header (Luck-Api-Token) reaches the token filter, which refuses a
     /// forged one as invalid (100009), not as missing (100008).

@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 22, dashboards (GIC.35): GetCustomerConsumeAnalysisData splits the settled sales of the
+    /// Dashboards (GeneralInterfaceController): GetCustomerConsumeAnalysisData splits the settled sales of the
     /// day asked (the whole day, to 23:59:59) between members and walk-ins, with their averages;
     /// revoked, unsettled and later sales stay out; GetMemberAnalysisData of the orders' shop counts
     /// the members' ones. GetMemberStatisticsByShopByDate

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 10, checkout (GIC.33 on luck_test): a cash goods order is found in the consume order
+    /// Checkout (GeneralInterfaceController.GetConsumeOrderList on luck_test): a cash goods order is found in the consume order
     /// list by its bill code, read back, and revoked once (a second revoke gets 300903); a read
     /// without an order id gets 900102.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 7, count cards: a time of a goods taken off the member's count card by member id
+    /// Count cards: a time of a goods taken off the member's count card by member id
     /// (SaveDeductFixedCountOrder) and by card number (SaveSpeedCountOrder), each as a "quick
     /// deduction" order listed by GetDeductFixedCountOrderList; the card that runs out first is
     /// used, and a goods the member has no time left of is refused (300046). A use is logged with its

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 7, count cards: a count combo of a service saved by SaveGoodsCountCombo is paged, read
+    /// Count cards: a count combo of a service saved by SaveGoodsCountCombo is paged, read
     /// with its lines and switched off; a second combo of the same name gets 220501, a combo without
     /// goods 009905.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 11, coupons: a coupon saved by SaveConponData (50 off 10, valid for ever) is paged and
+    /// Coupons: a coupon saved by SaveConponData (50 off 10, valid for ever) is paged and
     /// deleted; a coupon without a title gets 009904, a fixed discount of 0 009904. WriteOffCoupon
     /// uses a sent code once; the used code again gets 990027.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 22, dashboards: the sales board of a period (GetAppReportIndexDailyStatementStatisticsData)
+    /// Dashboards: the sales board of a period (GetAppReportIndexDailyStatementStatisticsData)
     /// counts the settled sales and their amount; a gift redeemed for points in the same period is
     /// no sale. A call without its period is refused (009901).
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 6, stored value: a deposit taken on a resting bill (AddAdvanceChargeLog, GIC.11) is
+    /// Stored value: a deposit taken on a resting bill (GeneralInterfaceController.AddAdvanceChargeLog) is
     /// listed as the bill's settlement deposit until RegressionDeposit gives it back (refunded);
     /// a second one revoked by RevokeAdvanceCharge cannot be revoked again (360006).
     /// </summary>

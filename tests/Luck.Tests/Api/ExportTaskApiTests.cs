@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 24, exports: ExportSwingCardLog_Plan queues the swing-card log export as a waiting task of
+    /// Exports: ExportSwingCardLog_Plan queues the swing-card log export as a waiting task of
     /// the company, and while that task waits a second export is refused.
     /// </summary>
     public class ExportTaskApiTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 18, the WeChat mall: a freight template saved by SaveFreightTemplate (kind 2, the kind
+    /// The WeChat mall: a freight template saved by SaveFreightTemplate (kind 2, the kind
     /// the list shows) is listed, renamed and deleted for its company; another company cannot delete
     /// it, and a delete without an id gets 990003.
     /// </summary>

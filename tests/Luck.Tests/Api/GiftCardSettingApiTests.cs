@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 12, gift cards: the company's gift-card settings are made on the first GetGiftSetting,
+    /// Gift cards: the company's gift-card settings are made on the first GetGiftSetting,
     /// changed by UpdateGiftSetting (the page sends back the settings it read, changed) and read back
     /// changed, still one row; a section asked for without a card gets 990024.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 12, gifts and points: a member redeems gifts for points (RedeemGift): the points are taken
+    /// Gifts and points: a member redeems gifts for points (RedeemGift): the points are taken
     /// at the gifts' exchange points and the physical gift leaves the stock; the redeem order is
     /// listed and read; revoking it (RevokeRedeemOrder) gives the points and the stock back, and a
     /// second revoke is refused. Points short of a redemption are refused (300034) and nothing is

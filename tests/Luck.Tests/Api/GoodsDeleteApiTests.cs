@@ -6,7 +6,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 8, the goods catalogue: DeleteGoods deletes a goods of the shop (IsDelete 1); a goods
+    /// The goods catalogue: DeleteGoods deletes a goods of the shop (IsDelete 1); a goods
     /// already deleted is unknown (220205), one of another shop is refused from a shop that is not
     /// the main one (220301), one on a resting order is kept (220102), and no id gets 990003.
     /// </summary>

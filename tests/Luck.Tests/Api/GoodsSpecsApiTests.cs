@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 8, the goods catalogue: a specs key saved by SaveGoodsSpecsKeyInfo is paged, takes a
+    /// The goods catalogue: a specs key saved by SaveGoodsSpecsKeyInfo is paged, takes a
     /// value (SaveGoodsSpecsValue, listed by GetGoodsSpecsValueList) and is deleted with it; a second
     /// key of the same name gets 220404, a value list without a key 990003.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 8, the goods catalogue's units (GIC.40): the company's first AddUnit copies the shared
+    /// The goods catalogue's units (GeneralInterfaceController): the company's first AddUnit copies the shared
     /// units before adding its own, a second unit of the same name is refused, EditUnit renames
     /// it, EditUnitList switches it off and DeleteUnit removes it once (the second delete is
     /// refused).

@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 22, dashboards (GIC.13 GetInventoryQuery on luck_test): the boss assistant's stock query
+    /// Dashboards (GeneralInterfaceController.GetInventoryQuery on luck_test): the boss assistant's stock query
     /// finds a goods by its code, a spec goods by the number of its spec, and leaves out what
     /// matches neither.
     /// </summary>

@@ -10,8 +10,8 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 21 and 23, staff commission and its reports: a goods line paid with its own staff
-    /// (GoodsConsume, GIC.33) gives that staff a commission log of the line, so the staff goods
+    /// Staff commission and its reports: a goods line paid with its own staff
+    /// (GeneralInterfaceController.GoodsConsume) gives that staff a commission log of the line, so the staff goods
     /// report (GetStaffGoodsDetailPage) shows the goods and number sold.
     /// </summary>
     public class LineStaffCommissionApiTests

@@ -16,7 +16,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 2, login: a company registered and initialised as a new one is (the trial company of
+    /// Login: a company registered and initialised as a new one is (the trial company of
     /// the setting TrialCompCode, admin/123456) is logged into by LoginTrial, whose token the
     /// API's token filter accepts; a later login starts a new session and the earlier token is
     /// then refused (100015).

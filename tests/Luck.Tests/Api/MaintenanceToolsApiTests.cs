@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 29, maintenance: ClearSmsTemp, called with a company code, replaces that company's SMS
+    /// Maintenance: ClearSmsTemp, called with a company code, replaces that company's SMS
     /// templates (in its own database, luck_business, where database server 1 puts it) with the
     /// configured defaults and leaves other companies' alone; an unknown code gets 100001, a call
     /// without one 100013.

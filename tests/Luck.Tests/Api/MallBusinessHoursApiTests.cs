@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 18, the WeChat mall: the mall's business hours are made on the first
+    /// The WeChat mall: the mall's business hours are made on the first
     /// FindMPMallBusinessHoursInfo (every day, open), then saved by SaveMPMallBusinessHoursInfo and
     /// read back; a save before they exist gets 009905.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 18, the mall (GIC.42 on luck_test): the shop's goods are listed for the mall (found by
+    /// The mall (GeneralInterfaceController.GetMallGoodList and MallGoodShelf on luck_test): the shop's goods are listed for the mall (found by
     /// name), a good is put on the shelf and listed so; a shelf call without ids gets 990003.
     /// </summary>
     public class MallShelfApiTests

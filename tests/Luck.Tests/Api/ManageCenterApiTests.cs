@@ -12,7 +12,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 28, manage center: the anonymous shop actions of WelrelixManageCenterController, called
+    /// Manage center: the anonymous shop actions of WelrelixManageCenterController, called
     /// through the API's own configuration (the token filter hands them the body by company code):
     /// CreateShop adds a shop to the company, GetShopInfoList lists and counts its shops (by
     /// name too); a missing company code gets 100013, an unknown company 100001.

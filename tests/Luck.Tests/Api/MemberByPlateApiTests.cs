@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 5, members (GIC.35/.34): GetMemByPlateNumber finds the member whose car plate is given,
+    /// Members (GeneralInterfaceController): GetMemByPlateNumber finds the member whose car plate is given,
     /// with level and balance (the walk-in card never), and GetMemModelAllById reads a member by id;
     /// a plate search without a plate gets 990038, a read without an id 990003.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 5, members: member levels saved by SaveMemLevel are listed newest first, read by id and
+    /// Members: member levels saved by SaveMemLevel are listed newest first, read by id and
     /// deleted, but not the default level (210106); a second level of the same name is refused, a
     /// name with a space gets 990012. A new online default level is saved while two levels are
     /// online default.

@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 5, members: CheckMemberPwd (GIC.7) lets any password through while the company's
+    /// Members: GeneralInterfaceController.CheckMemberPwd lets any password through while the company's
     /// security password is off, and once it is on refuses a wrong one (300045) and passes the
     /// member's own; an unknown member gets 300001 and a card locked by MemLockSet (State 1,
     /// reported lost) 300031.

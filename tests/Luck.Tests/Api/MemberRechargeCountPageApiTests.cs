@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 23, a member's count-card orders in the report center (GetMemRechargeCountOrderPage):
+    /// A member's count-card orders in the report center (GetMemRechargeCountOrderPage):
     /// each unrevoked order is listed with the payments it was paid by (payment rows of order type
     /// 12, as RechargeCount writes them); a call without a member gets 009904.
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 6, stored value: a member's page of top-ups (ModuleInfoForTopUpById) lists that member's
+    /// Stored value: a member's page of top-ups (ModuleInfoForTopUpById) lists that member's
     /// unrevoked top-ups newest first, with their card and shop; a call without a member gets 990101.
     /// </summary>
     public class MemberTopUpApiTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 17, the oil station: the oil coupon a member holds (category 6, listed by
+    /// The oil station: the oil coupon a member holds (category 6, listed by
     /// GetMemOilsConpon) is taken off the fill by CalculateOilsConponAmount and used by OilsConsume.
     /// Two such coupons on a fill without lines take off no more than the fill.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 17, the oil station (GIC.35): the company's oil class (named from the server's oil
+    /// The oil station (GeneralInterfaceController): the company's oil class (named from the server's oil
     /// classes) and the shop's gun with its oil's price are listed by GetOilsClass and
     /// GetOilsGunList, and a walk-in's fill is sold by OilsConsume (through the member consume
     /// limit), its oil detail naming the gun and the class; a fill without lines gets 300049 and a coupon calculation

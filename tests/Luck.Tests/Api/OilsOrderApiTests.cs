@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 17, the oil station: a member's latest oil order (FindOilsConsumeOrderInfoByMember) gives
+    /// The oil station: a member's latest oil order (FindOilsConsumeOrderInfoByMember) gives
     /// its oil, class, gun, litres and what it took off; the member's oil orders page
     /// (GetOilsConsumeOrderInfoPageByMember) leaves revoked ones out; no member id gets 990001.
     /// The oil sales report (GetOilsDataAnalysisPage) gives each oil the money of its own lines.

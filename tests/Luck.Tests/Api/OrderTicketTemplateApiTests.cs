@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 26, printing (GIC.13 GetTriplicateDto, GIC.21 OrderTickeyTempalte on luck_test): a goods
+    /// Printing (GeneralInterfaceController.GetTriplicateDto and OrderTickeyTempalte on luck_test): a goods
     /// order's triplicate form is built again and again from the shop's saved template (each read
     /// of the template must not add a field), and its cloud ticket fills the consignee line of the
     /// default template's bottom.

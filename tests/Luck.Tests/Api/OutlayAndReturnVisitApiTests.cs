@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 25, expenses and return visits (GIC.34/.35): an expense logged by AddOutLaLog is read
+    /// Expenses and return visits (GeneralInterfaceController): an expense logged by AddOutLaLog is read
     /// back with its category's name by GetOutLayLog and deleted; a return visit added by
     /// AddReturnVisit is found by name in GetReturnVisitList and GetQyReturnVisitList and deleted;
     /// a visit dated before today gets 990120 and a next visit not after it 990121.

@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 25, expenses (GIC.33 on luck_test): an outlay category is added (not twice under one
+    /// Expenses (GeneralInterfaceController on luck_test): an outlay category is added (not twice under one
     /// name), listed beside the system's default ones (Default 1 leaves those out), read by its id
     /// and renamed.
     /// </summary>

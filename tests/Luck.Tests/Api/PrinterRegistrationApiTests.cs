@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 26, printing: a Feie printer given as "sn|key" is bound through AddFEPrinter (the Feie
+    /// Printing: a Feie printer given as "sn|key" is bound through AddFEPrinter (the Feie
     /// stand-in lists it as ok), one without a key is not; a Trendit printer is bound and unbound,
     /// and unbound twice it gets the cloud's refusal; a call without a device code gets 100013.
     /// </summary>

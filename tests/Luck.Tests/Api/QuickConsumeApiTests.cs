@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 10, checkout: a quick consume (GIC.13) by a member paid from a balance the member does
+    /// Checkout: a quick consume (GeneralInterfaceController.QuickConsume) by a member paid from a balance the member does
     /// not have is refused (300033) and writes nothing; paid in cash it is saved as a quick
     /// consume order of that member with its payment.
     /// </summary>

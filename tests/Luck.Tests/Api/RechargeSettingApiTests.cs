@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 4, settings (GIC.43/.40): a company's first GetRechargeSetting stores the default top-up
+    /// Settings (GeneralInterfaceController): a company's first GetRechargeSetting stores the default top-up
     /// amounts (100 to 600, open, self-service), SaveRechargeSetting changes that one row and the
     /// next read shows it; a data initialisation asked without its texted code gets 990018.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 4, system settings: the recommendation rules saved by SaveRecommendedSet are read back by
+    /// System settings: the recommendation rules saved by SaveRecommendedSet are read back by
     /// GetRecommendedSet, and saved again with its id (as the settings page sends it) they change the one row; a way other than 0 or 1 gets
     /// 990016, a negative level count 990015.
     /// </summary>

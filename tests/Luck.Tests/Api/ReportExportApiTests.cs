@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 24, exports: a report export (ExportRecordOrder_Plan) queues one export task of the
+    /// Exports: a report export (ExportRecordOrder_Plan) queues one export task of the
     /// company (tbl_do_task_log) whose SQL, run as the export worker runs it, gives the rows of
     /// the report's filter; while that task waits, a second export of the report is refused. The
     /// head office's SMS summary export of one shop (ExportDxjlCommodity_Plan) holds that shop only.

@@ -12,7 +12,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 16, reservations (GIC.37): a service item saved by ReservationItemSave is paged with its
+    /// Reservations (GeneralInterfaceController): a service item saved by ReservationItemSave is paged with its
     /// goods' price, the shop's booking rules saved by SaveReservationItemSetting (more than 365
     /// days ahead gets 250301) take tomorrow's bookings: a guest's booking by SaveReservationOrderInfo
     /// is paged and found, and CancelReservationOrder cancels it; a cancel without an id gets

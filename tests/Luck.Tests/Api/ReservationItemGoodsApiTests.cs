@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 16, reservations: the goods a reservation item is picked from (GetReservationItemGoodsPage)
+    /// Reservations: the goods a reservation item is picked from (GetReservationItemGoodsPage)
     /// are the company's live, non-gift goods of the asked type, found by name or code, newest id
     /// first, each with its type's name.
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 16, reservations: ReservationOpenOrder opens a reservation as a resting order under its
+    /// Reservations: ReservationOpenOrder opens a reservation as a resting order under its
     /// bill code, with the booked item's goods and room, and marks it consumed; GetReservationOpenOrder
     /// reads that order back, and a second opening is refused (250507).
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 16, reservations: the booking page's data for an item (FindReservationTimeLimitInfo): the
+    /// Reservations: the booking page's data for an item (FindReservationTimeLimitInfo): the
     /// item's name and service time with the shop's booking settings (made, one slot a weekday,
     /// when the shop has none yet); an item that is not there is refused (009905).
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 15, the restaurant (F/GIC.2 RestaurantConsume on luck_test): a bill settled at the cashier
+    /// The restaurant (GeneralInterfaceController.RestaurantConsume on luck_test): a bill settled at the cashier
     /// for no restaurant order yet opens one with its dishes and answers the ticket of that order.
     /// </summary>
     public class RestaurantConsumeApiTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 15, the restaurant (GIC.33 RestaurantGoodsConsume on luck_test): a walk-in's dishes
+    /// The restaurant (GeneralInterfaceController.RestaurantGoodsConsume on luck_test): a walk-in's dishes
     /// paid in cash become a goods consume order with its lines; a bill whose payments do not
     /// cover it is refused (300032), and a card not yet activated cannot order (009001).
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 15, restaurant: a table's order taken at the cashier (SaveRestaurantRestingOrder) sends
+    /// Restaurant: a table's order taken at the cashier (SaveRestaurantRestingOrder) sends
     /// its dishes to the kitchen as a round; the round is read with its dishes
     /// (GetRestaurantOrderDetail); a dish given up (OperateRestaurantOrderRefundGoods) leaves the
     /// round and the table's bill (its line and totals), more than the dish holds is refused

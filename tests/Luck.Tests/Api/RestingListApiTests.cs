@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 14, rooms and tables: the list of held orders (GetAllResting) asked for one staff member
+    /// Rooms and tables: the list of held orders (GetAllResting) asked for one staff member
     /// holds the orders that staff member serves (the order's commission lines), not only those
     /// the staff member opened.
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 14, rooms and tables: a room made at the PC (PCSaveRoomInfo) is opened with a goods line,
+    /// Rooms and tables: a room made at the PC (PCSaveRoomInfo) is opened with a goods line,
     /// a timed line and its serving staff (SaveRestingOrder): the room is occupied, the order
     /// stands on it with its lines and staff, and read back its timed line runs from its start to
     /// the time asked. Saved again the order keeps its bill and has its lines replaced (the timed

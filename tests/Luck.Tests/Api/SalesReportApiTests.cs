@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 23, statistical reports: the sales detail page (GetRecordOrderPage) lists the company's
+    /// Statistical reports: the sales detail page (GetRecordOrderPage) lists the company's
     /// settled sales orders a page at a time, newest first, with their payments, counts them all
     /// and totals them over the whole filter (a revoked order, a return and another company's
     /// order stay out); the order detail (FindRecordOrderDetail) shows one order with its goods.

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 22, shift turnover: the operator's open shift (the row a new company's initialisation
+    /// Shift turnover: the operator's open shift (the row a new company's initialisation
     /// writes, beside its walk-in card) is counted up by GetShiftTurnOverData and handed over by SaveShiftTurnOverData, which
     /// closes it with its remark and opens the next one; an operator with no open shift gets 999999.
     /// </summary>

@@ -9,11 +9,11 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// The shop settings of GIC.39. Job 3, operators: MasterManagement adds an operator up to the
+    /// The shop settings of GeneralInterfaceController. Operators: MasterManagement adds an operator up to the
     /// number the company may have (120107 past it), the same account twice gets 120108 and one
-    /// without an account 120103. Job 4, settings: a shop's gift-account rule is saved, listed and
+    /// without an account 120103. Settings: a shop's gift-account rule is saved, listed and
     /// deleted (a rule without its shop gets 009904), and the cashier menu is the trial version's
-    /// until the company saves its own, which is read back. Job 20, SMS: the operator's
+    /// until the company saves its own, which is read back. SMS: the operator's
     /// marketing-SMS prompt record is made on its first read and marks its click.
     /// </summary>
     [Collection("RST702")]

@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 20, SMS (GIC.40): GetSmsProductJson offers the SMS packages of Configs/SMSProduct.config,
+    /// SMS (GeneralInterfaceController): GetSmsProductJson offers the SMS packages of Configs/SMSProduct.config,
     /// only those priced 300 or more to a company, every one to a company whose agent account
     /// (with an agent tag) names the marker the code looks for.
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 20, SMS: a template saved by SaveSMSMsgTemplate is listed (the enabled templates of type
+    /// SMS: a template saved by SaveSMSMsgTemplate is listed (the enabled templates of type
     /// 2), renamed and deleted; a template without a name or a delete without an id gets 009904.
     /// </summary>
     public class SmsTemplateApiTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 21, staff commission (GIC.40): GetStaffAutomaticCommissionType lists the operator's
+    /// Staff commission (GeneralInterfaceController): GetStaffAutomaticCommissionType lists the operator's
     /// staff of the shop whose automatic commission types hold the type asked, narrowed by the role
     /// flags sent, and only for a company with the automatic commission module (the trial version
     /// has it); an operator left out gets 990038, a commission plan sync without shops 990003.

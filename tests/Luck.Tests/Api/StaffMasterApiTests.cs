@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 3, staff and operators: an operator linked to a staff member by AddStaffMaster (GIC.34)
+    /// Staff and operators: an operator linked to a staff member by GeneralInterfaceController.AddStaffMaster
     /// leaves the unlinked operators' list, is found by GetStaffMaster and listed with the staff's
     /// name by GetStaffMasterList; linking the same operator again gets 990108 and a link without
     /// an operator 009902.

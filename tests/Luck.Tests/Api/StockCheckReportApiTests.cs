@@ -7,7 +7,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 23, statistical reports: the stock-check report page (GetStockCheckReportPage) lists the
+    /// Statistical reports: the stock-check report page (GetStockCheckReportPage) lists the
     /// company's loss and gain rows a page at a time, counts them all, and totals losses and gains
     /// over the whole filter; a page number that is not a number gets 990001.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 9, inventory: goods received from a supplier (GoodsStockIn) stand in the shop's stock
+    /// Inventory: goods received from a supplier (GoodsStockIn) stand in the shop's stock
     /// list (GetStockGoodsList) with their quantity and price, a second receipt adds to them; a
     /// receipt from an unknown supplier gets 230101, one without lines 009901.
     /// </summary>

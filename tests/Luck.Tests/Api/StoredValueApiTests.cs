@@ -10,8 +10,8 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 6, stored value: a member's top-up by TopUp (GIC.40) credits the balance, is listed by
-    /// GetTopUpOrderByPaged and GetTopUpOrderList (GIC.35), read by GetTopUpOrderByDetail and
+    /// Stored value: a member's top-up by GeneralInterfaceController.TopUp credits the balance, is listed by
+    /// GetTopUpOrderByPaged and GetTopUpOrderList, read by GetTopUpOrderByDetail and
     /// revoked by RevokeTopUpOrder, which takes the money back and moves the order to the revoked
     /// list; a revoke without an order id gets 990101.
     /// </summary>

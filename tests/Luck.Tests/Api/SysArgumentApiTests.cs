@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 4, system settings: the company's settings read by GetSysArgument are saved back
+    /// System settings: the company's settings read by GetSysArgument are saved back
     /// changed by SaveSysArgument and read again as saved (the app's own settings only: the
     /// members' default password stays); an empty body is refused (009901).
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Tag printing (GIC.40): an operator's own field values saved by SaveUserTagPrint replace the
+    /// Tag printing (GeneralInterfaceController): an operator's own field values saved by SaveUserTagPrint replace the
     /// ones saved before and show on that operator's GetTagPrint templates only (another operator
     /// sees the template's own), GetTagTemplet reads the template itself; a save without fields is
     /// refused.

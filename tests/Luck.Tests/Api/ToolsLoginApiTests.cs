@@ -8,7 +8,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 2, login: ToolsLogin lets a platform tools account (luck_server's sys_user, password kept
+    /// Login: ToolsLogin lets a platform tools account (luck_server's sys_user, password kept
     /// as its MD5) in and hands back its account; a wrong password gets 100003, a call without an
     /// account 100011.
     /// </summary>

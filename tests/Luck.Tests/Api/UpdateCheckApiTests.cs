@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 1, CheckUpdate: the update list published on the cashier clients' download site (the
+    /// CheckUpdate: the update list published on the cashier clients' download site (the
     /// OSS stand-in's bucket) offers its version and download to an older cashier with the
     /// published notes; a cashier on that version, or one whose updater alone is older, is offered
     /// nothing.

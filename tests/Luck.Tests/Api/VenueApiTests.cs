@@ -12,7 +12,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 13, venues billed by time (GIC.41, GIC.42, GIC.33 on luck_test): a venue is opened
+    /// Venues billed by time (GeneralInterfaceController on luck_test): a venue is opened
     /// (not twice), its session moved to another venue (the time run on the first kept at its
     /// rule's price), another venue's session with goods joined to its bill (the bill's sum is
     /// both time charges and the goods), the pre-bill tickets (the same sum), the bill settled; a

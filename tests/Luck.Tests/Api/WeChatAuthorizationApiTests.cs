@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 19, the WeChat account: DeleteWeChat, called with a company code, takes away the
+    /// The WeChat account: DeleteWeChat, called with a company code, takes away the
     /// company's official-account authorisation (its wx info and authorizer tokens in the server
     /// database, its menu at WeChat); called again the company has none (150407), and an unknown
     /// code gets 100001.

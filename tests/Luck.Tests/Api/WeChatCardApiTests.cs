@@ -11,7 +11,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 19, WeChat cards (GIC.43 WeChatCardCreate): a company with an authorised official account
+    /// WeChat cards (GeneralInterfaceController.WeChatCardCreate): a company with an authorised official account
     /// creates its member card at WeChat and keeps it under the card id WeChat gave.
     /// </summary>
     public class WeChatCardApiTests

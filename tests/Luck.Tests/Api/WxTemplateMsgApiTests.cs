@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Job 19, WeChat account management: a company's template messages listed by
+    /// WeChat account management: a company's template messages listed by
     /// GetWxTemplateMsgList, one of them switched off by EnableWxTempMsg (the others stay on, and
     /// another company's call changes nothing); a call without the template's id is refused.
     /// </summary>

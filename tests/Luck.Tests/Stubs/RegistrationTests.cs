@@ -17,7 +17,7 @@ using Xunit;
 namespace Luck.Tests.Stubs
 {
     /// <summary>
-    /// Registration as the API's RegCompSendCode and RegCompInfo (GIC.4) run it: the code texted
+    /// Registration as the API's RegCompSendCode and RegCompInfo (GeneralInterfaceController) run it: the code texted
     /// through DbServerService (023's queue, the SMS gateway stand-in), then the management-center
     /// stand-in, which opens the company (CompService.OpenCompInfo); the API's ChainInitWorker
     /// then initialises its business data.
