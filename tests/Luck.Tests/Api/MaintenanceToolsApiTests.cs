@@ -63,7 +63,7 @@ namespace Luck.Tests.Api
                 using (var conn = new MySqlConnection(Database("luck_business")))
                 {
                     Assert.Equal(0L, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM tbl_sms_msg_template WHERE CompID = @CompId AND TempType = 2", new { CompId }));
-                    Assert.Equal((long)ConfigureManager.TemplateConfig.Templates.Count, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM tbl_sms_msg_template WHERE CompID = @CompId AND TempType = 1 AND CreateUid = 'apib29-admin'", new { CompId }));
+                    Assert.Equal(ConfigureManager.TemplateConfig.Templates.Count, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM tbl_sms_msg_template WHERE CompID = @CompId AND TempType = 1 AND CreateUid = 'apib29-admin'", new { CompId }));
                     Assert.Equal(1L, conn.ExecuteScalar<long>("SELECT COUNT(*) FROM tbl_sms_msg_template WHERE CompID = @Other", new { Other = CompId + 1 }));
                 }
 
