@@ -10,7 +10,7 @@ using Xunit;
 namespace Luck.Tests.Api
 {
     /// <summary>
-    /// Jobs 4 and 5, the swing-card points rule: a rule for every level kept for ever
+    /// The swing-card points rule: a rule for every level kept for ever
     /// (SaveSwingCardSetting, ValidType 1, LimitLevelWay 1) gives a member its points on the first
     /// swipe of the day (MemberSwingCard, logged for GetSwingCardLogPage) and refuses a second swipe
     /// when the rule allows one a day; an unknown card is no member.
