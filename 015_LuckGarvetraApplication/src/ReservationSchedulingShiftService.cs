@@ -258,18 +258,18 @@ namespace Luck.Garvetra.Application
                     timeall = timeall + item.TimeSlot + ",";
                 }
             }
-            var aaa = new ReservationSettingsService(_WorkContext);
+            var settingsService = new ReservationSettingsService(_WorkContext);
             // Slot indices from all matching shifts are merged and duplicates removed. The result
             // therefore lists each free slot once, in the order the shifts returned them.
             var timearry = timeall.TrimEnd(',').Split(',').Distinct().ToArray();
-            var setting = aaa.Get(); 
+            var setting = settingsService.Get(); 
             foreach (var str in timearry)
             {
                 if (!string.IsNullOrWhiteSpace(str)) {
-                    var aaaa = GetAllTime(str, recdate, setting);
-                    if (!string.IsNullOrWhiteSpace(aaaa))
+                    var slotText = GetAllTime(str, recdate, setting);
+                    if (!string.IsNullOrWhiteSpace(slotText))
                     {
-                        resultlist.Add(aaaa);
+                        resultlist.Add(slotText);
                     }
                 }
             }
@@ -290,17 +290,17 @@ namespace Luck.Garvetra.Application
                           $"LEFT JOIN tbl_reservation_staff_scheduling d ON d.GroupID=g.Id " +
                           $"WHERE d.StaffID='{EscapeSqlValue(staffId)}' AND s.ShopID='{EscapeSqlValue(shopId)}' AND s.CompID={_WorkContext.CompID}";
                 var ReservationSchedulingShiftList = new MySqlDapperRepository(_WorkContext.ReadConnectString).Get<ReservationSchedulingShift>(sql);
-                var tttt = new ReservationItemService(_WorkContext);
-                var ttttt = new ReservationOrderService(_WorkContext);
-                var aaa = new ReservationSettingsService(_WorkContext);
-                itemModel = tttt.GetByID(itemId);
+                var itemService = new ReservationItemService(_WorkContext);
+                var orderService = new ReservationOrderService(_WorkContext);
+                var settingsService = new ReservationSettingsService(_WorkContext);
+                itemModel = itemService.GetByID(itemId);
                 // Only orders for this item, this technician and this day count as taking a slot,
                 // and only in the to-be-used, to-be-confirmed or to-be-assigned states. itemModel
                 // must exist, or this line throws.
-                var OrderList = ttttt.GetAll().Where(m => m.ProjectID == itemModel.Id && m.TecID == tecId && m.ResDate == recdate && (m.Status == (int)ReservationState.ToBeUsed || m.Status == (int)ReservationState.ToBeConfirmed
+                var OrderList = orderService.GetAll().Where(m => m.ProjectID == itemModel.Id && m.TecID == tecId && m.ResDate == recdate && (m.Status == (int)ReservationState.ToBeUsed || m.Status == (int)ReservationState.ToBeConfirmed
                     || m.Status == (int)ReservationState.ToBeAssigned)).ToList();
                 //获查时间间隔  商家设置
-                var setting = aaa.Get();
+                var setting = settingsService.Get();
                 if (type == 0)
                 {
                     foreach (var item in ReservationSchedulingShiftList)
@@ -323,10 +323,10 @@ namespace Luck.Garvetra.Application
                                     // takes 1 from it. The result is clamped at 0, so a
                                     // double-booked slot reads 0, not negative.
                                     timeSlotAndAvailable.Available = 1; 
-                                    string aaaa = GetAllTime(str, recdate, setting);
-                                    if (!string.IsNullOrWhiteSpace(aaaa))
+                                    string slotText = GetAllTime(str, recdate, setting);
+                                    if (!string.IsNullOrWhiteSpace(slotText))
                                     {
-                                        timeSlotAndAvailable.TimeSlot = aaaa;
+                                        timeSlotAndAvailable.TimeSlot = slotText;
                                         reservationSchedulingShiftHaveTimeDto.aviList.Add(timeSlotAndAvailable);
                                     }
                                 }
@@ -339,10 +339,10 @@ namespace Luck.Garvetra.Application
                             {
                                 // Orders are matched by their TimeSlot text, so it must use the
                                 // same "HH:mm-HH:mm" format that GetAllTime produces.
-                                var iii = OrderList.Where(m => m.TimeSlot == l.TimeSlot).ToList();
-                                if (iii != null && iii.Count > 0)
+                                var slotOrders = OrderList.Where(m => m.TimeSlot == l.TimeSlot).ToList();
+                                if (slotOrders != null && slotOrders.Count > 0)
                                 {
-                                    l.Available -= iii.Count;
+                                    l.Available -= slotOrders.Count;
                                     if (l.Available < 0)
                                     {
                                         l.Available = 0;
@@ -383,10 +383,10 @@ namespace Luck.Garvetra.Application
                             // Passing 0 for recdate keeps slots whose start time has already
                             // passed within the notice window. Only booked slots are reduced
                             // below.
-                            string aaaa = GetAllTime(str, 0, setting);
-                            if (!string.IsNullOrWhiteSpace(aaaa))
+                            string slotText = GetAllTime(str, 0, setting);
+                            if (!string.IsNullOrWhiteSpace(slotText))
                             {
-                                timeSlotAndAvailable.TimeSlot = aaaa;
+                                timeSlotAndAvailable.TimeSlot = slotText;
                                 reservationSchedulingShiftHaveTimeDto.aviList.Add(timeSlotAndAvailable);
                             }
                         } 
@@ -396,10 +396,10 @@ namespace Luck.Garvetra.Application
                     {
                         foreach (var l in reservationSchedulingShiftHaveTimeDto.aviList)
                         {
-                            var iii = OrderList.Where(m => m.TimeSlot == l.TimeSlot).ToList();
-                            if (iii != null && iii.Count > 0)
+                            var slotOrders = OrderList.Where(m => m.TimeSlot == l.TimeSlot).ToList();
+                            if (slotOrders != null && slotOrders.Count > 0)
                             {
-                                l.Available -= iii.Count;
+                                l.Available -= slotOrders.Count;
                                 if (l.Available < 0)
                                 {
                                     l.Available = 0;
