@@ -387,8 +387,7 @@ namespace Luck.Garvetra.Application
                     }
                 }
 
-                decimal ccc =   c_amount + g_amount  ;
-                var a = DailyMoneyUseLimit(_memList.Id, ccc );
+                var a = DailyMoneyUseLimit(_memList.Id, c_amount + g_amount);
                 if (a.status == 0)
                 {
                     return a;
