@@ -114,10 +114,10 @@ namespace Luck.Garvetra.Application
                     IsModify = item.IsModify,
                     GID = IdWorker.Current.nextId(),
                     IndustryObjectID = item.IndustryObjectID,
-                    MinDiscount = (decimal)item.MinDiscount,
-                    ClsDiscount = (decimal)item.ClsDiscount,
-                    LevelDiscount = (decimal)item.LevelDiscount,
-                    Specials = (decimal)item.Specials
+                    MinDiscount = item.MinDiscount,
+                    ClsDiscount = item.ClsDiscount,
+                    LevelDiscount = item.LevelDiscount,
+                    Specials = item.Specials
                 });
             }
 

@@ -365,7 +365,7 @@ namespace Luck.Garvetra.Application
                 dbmodel.GoodsName = itemmodel.BillMode == 1 ? itemmodel.RoomName : itemmodel.GoodsName;
             }
             dbmodel.Remark = dto.Remark;
-            dbmodel.Source = (int)dto.Source;
+            dbmodel.Source = dto.Source;
             //生成核销码
             dbmodel.ResCode = GetVolumeCode();
             var resdata = _ReservationOrderRepository.GetAll().Where(p => p.CompID == _WorkContext.CompID);

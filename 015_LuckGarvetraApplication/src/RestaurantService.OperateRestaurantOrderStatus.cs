@@ -151,7 +151,7 @@ namespace Luck.Garvetra.Application
                                                 // Exactly 120 gives "2小时", because a zero minute
                                                 // part is left off. Under 60, for example 45, gives
                                                 // "45分钟".
-                                                var min = (decimal)(int)((TimeSpan)(end - start)).TotalMinutes;
+                                                var min = (decimal)(int)(end - start).TotalMinutes;
                                                 string chargingDuration = "";//计费时长
                                                 if (min < 60)
                                                 {
@@ -265,7 +265,7 @@ namespace Luck.Garvetra.Application
                                                 DateTime.Parse(orderdet.StartTime.ToString().NumberToDate());
                                             var end =
                                                 DateTime.Parse(nowtime.ToLongValue().ToString().NumberToDate());
-                                            var min = (decimal)(int)((TimeSpan)(end - start)).TotalMinutes;
+                                            var min = (decimal)(int)(end - start).TotalMinutes;
                                             string chargingDuration = "";//计费时长
                                             if (min < 60)
                                             {
@@ -365,7 +365,7 @@ namespace Luck.Garvetra.Application
                                             DateTime.Parse(orderdet.StartTime.ToString().NumberToDate());
                                         var end =
                                             DateTime.Parse(nowtime.ToLongValue().ToString().NumberToDate());
-                                        var min = (decimal)(int)((TimeSpan)(end - start)).TotalMinutes;
+                                        var min = (decimal)(int)(end - start).TotalMinutes;
                                         string chargingDuration = "";//计费时长
                                         if (min < 60)
                                         {
@@ -454,7 +454,7 @@ namespace Luck.Garvetra.Application
                                                 DateTime.Parse(orderdet.StartTime.ToString().NumberToDate());
                                             var end =
                                                 DateTime.Parse(nowtime.ToLongValue().ToString().NumberToDate());
-                                            var min = (decimal)(int)((TimeSpan)(end - start)).TotalMinutes;
+                                            var min = (decimal)(int)(end - start).TotalMinutes;
                                             string chargingDuration = "";//计费时长
                                             if (min < 60)
                                             {
@@ -562,7 +562,7 @@ namespace Luck.Garvetra.Application
                                                 DateTime.Parse(orderdet.StartTime.ToString().NumberToDate());
                                             var end =
                                                 DateTime.Parse(nowtime.ToLongValue().ToString().NumberToDate());
-                                            var min = (decimal)(int)((TimeSpan)(end - start)).TotalMinutes;
+                                            var min = (decimal)(int)(end - start).TotalMinutes;
                                             string chargingDuration = "";//计费时长
                                             if (min < 60)
                                             {
@@ -676,7 +676,7 @@ namespace Luck.Garvetra.Application
                                             DateTime.Parse(orderdet.StartTime.ToString().NumberToDate());
                                         var end =
                                             DateTime.Parse(nowtime.ToLongValue().ToString().NumberToDate());
-                                        var min = (decimal)(int)((TimeSpan)(end - start)).TotalMinutes;
+                                        var min = (decimal)(int)(end - start).TotalMinutes;
                                         string chargingDuration = "";//计费时长
                                         if (min < 60)
                                         {

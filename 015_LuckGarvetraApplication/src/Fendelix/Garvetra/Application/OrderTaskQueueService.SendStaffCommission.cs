@@ -51,7 +51,7 @@ namespace Luck.Garvetra.Application
                     // Points take whatever share is left after cash and wallet, so rounding of c
                     // and walletRate flows into o. Example: c = 0.3333 and walletRate = 0.3333
                     // give o = 0.3334.
-                    o = (decimal)(decimal.One - c - walletRate);
+                    o = decimal.One - c - walletRate;
                 }
             }
 
