@@ -438,7 +438,7 @@ namespace Luck.Garvetra.Application
                     };
                     _RestaurantQRCodeConfigRepository.Create(item);
 
-                    // This registry write happens before the local commit at 517. If the commit
+                    // This registry write happens before the local commit further below. If the commit
                     // fails, the registry still holds the new binding.
                     try
                     {
@@ -845,7 +845,7 @@ namespace Luck.Garvetra.Application
             // Only free the room the order is leaving if no other order in this company still uses
             // it. Such an order is one that is ordered or opened (已下单 or 已开台), not revoked, and
             // not this order. The check reads order.RoomID, which still holds the old room here.
-            // Moving the reassignment at 761 above this block would make it test the target room
+            // Moving the order.RoomID assignment after this block above it would make the check test the target room
             // instead.
             if (!_OrderLogRepository.GetAll().Any(p => p.CompID == _WorkContext.CompID && p.Id != order.Id && (p.IsResting == (int)OrderRestState.已下单 || p.IsResting == (int)OrderRestState.已开台) && p.RevokeState == 0 && p.RoomID == order.RoomID))
             {
@@ -859,7 +859,7 @@ namespace Luck.Garvetra.Application
                 }
             }
             // The order's room is changed only after the old room has been checked and released.
-            // The check at 750 depends on this order of steps.
+            // The check for other orders in the old room above depends on this order of steps.
             order.RoomID = roomInfo.Id;
             order.RoomName = roomInfo.RoomName;
             _OrderLogRepository.Update(order);
