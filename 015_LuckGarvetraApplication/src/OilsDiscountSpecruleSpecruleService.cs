@@ -240,8 +240,7 @@ namespace Luck.Garvetra.Application
         {
             // Loads every rule of the company, with no filter on deletion. This whole list is what
             // gets cached under the company key.
-            var list = _OilsDiscountSpecruleRepository.Get(p => p.CompID == _WorkContext.CompID, null, false);
-            return list;
+            return _OilsDiscountSpecruleRepository.Get(p => p.CompID == _WorkContext.CompID, null, false);
         }
         #endregion
     }

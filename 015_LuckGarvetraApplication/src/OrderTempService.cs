@@ -69,19 +69,16 @@ namespace Luck.Garvetra.Application
 
         public OrderTemp GetOrderTemp(string billCode) {
             string comid = this._WorkContext.CompID.ToString();
-            OrderTemp orderTemp = this._OrderTempRepository.Single(it => it.BillCode == billCode && it.CompID == comid, true);
-            return orderTemp;
+            return this._OrderTempRepository.Single(it => it.BillCode == billCode && it.CompID == comid, true);
         }
 
         public OrderTemp GetOrderTempById(string orderTempId)
         {
-            OrderTemp orderTemp = this._OrderTempRepository.Single(it => it.Id == orderTempId && it.State == 1, false);
-            return orderTemp;
+            return this._OrderTempRepository.Single(it => it.Id == orderTempId && it.State == 1, false);
         }
 
         public OrderTemp GetOrderTempByNo(string compId, string outTradeNo) {
-            OrderTemp orderTemp = this._OrderTempRepository.Single(it => it.CompID == compId && it.OutTradeNo==outTradeNo, true);
-            return orderTemp;
+            return this._OrderTempRepository.Single(it => it.CompID == compId && it.OutTradeNo==outTradeNo, true);
         }
         /// <summary>
         /// 查询微信支付结果

@@ -262,8 +262,7 @@ namespace Luck.Garvetra.Application
             var cacheKey = string.Format("{0}:ReservationSchedulingGroup:All", _WorkContext.CompCode.ToLower());
             // The loader runs only when the key is missing, and loads every group of the company,
             // deleted ones included.
-            var result = LuckCache.CacheInstance.Get<List<ReservationSchedulingGroup>>(cacheKey, () => GetList());
-            return result;
+            return LuckCache.CacheInstance.Get<List<ReservationSchedulingGroup>>(cacheKey, () => GetList());
         }
 
         /// <summary>

@@ -50,8 +50,7 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public V8RestaurantCodesDto GetV8RestaurantCodes(string id)
         {
-            var obj = DapperHelper.Instance.Single<V8RestaurantCodesDto>($"select * from tbl_v8_restaurant_code where Id='{SqlQuote(id)}'");
-            return obj;
+            return DapperHelper.Instance.Single<V8RestaurantCodesDto>($"select * from tbl_v8_restaurant_code where Id='{SqlQuote(id)}'");
         }
         /// <summary>
         /// 删除v8二维码
@@ -173,8 +172,7 @@ namespace Luck.Garvetra.Application
         }
         public List<RestaurantCodes> GetAllList(bool includeDelete = false)
         {
-            var list = this.GetCacheList();
-            return list;
+            return this.GetCacheList();
         }
         public void RemoveCacheList()
         {

@@ -112,8 +112,7 @@ namespace Luck.Garvetra.Application
         }
         public List<RestaurantConfig> GetAllList(bool includeDelete = false)
         {
-            var list = this.GetCacheList();
-            return list;
+            return this.GetCacheList();
         }
         public void RemoveCacheList()
         {

@@ -399,8 +399,7 @@ AND StaffID IN(SELECT StaffID FROM tbl_reservation_staff_scheduling WHERE GroupI
 		}
 		private List<ReservationTechnician> GetList()
 		{
-			var query = _ReservationTechnicianRepository.Get(p => p.CompID == _WorkContext.CompID, null, false);
-			return query;
+			return _ReservationTechnicianRepository.Get(p => p.CompID == _WorkContext.CompID, null, false);
 		}
 	}
 }
