@@ -648,8 +648,7 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public GoodsClass GetByID(string id)
         {
-            GoodsClass model = GetAll(false).FirstOrDefault(p => p.Id == id);
-            return model;
+            return GetAll(false).FirstOrDefault(p => p.Id == id);
         }
 
         /// <summary>
@@ -658,8 +657,7 @@ namespace Luck.Garvetra.Application
         /// </summary>
         public List<GoodsClass> GetListByGoodsName(string[] ids)
         {
-            List<GoodsClass> list = GetAll(false).Where(m => ids.Contains(m.Id)).ToList();
-            return list;
+            return GetAll(false).Where(m => ids.Contains(m.Id)).ToList();
         }
 
         /// <summary>
@@ -735,8 +733,7 @@ namespace Luck.Garvetra.Application
                 {
                     // All categories of the company are loaded, deleted ones included. Callers
                     // filter on IsDelete themselves.
-                    List<GoodsClass> list = _GoodsClassRepository.Get(p => p.CompID == _WorkContext.CompID);
-                    return list;
+                    return _GoodsClassRepository.Get(p => p.CompID == _WorkContext.CompID);
                 }
                );
         }
@@ -751,8 +748,7 @@ namespace Luck.Garvetra.Application
             return LuckCache.CacheInstance.Get(String.Format("{0}:GoodsClassShelves:All", _WorkContext.CompCode.ToLower()),
                 () =>
                 {
-                    List<GoodsClassShelves> list = _GoodsClassShelvesRepository.Get(x=>x.CompID== _WorkContext.CompID);
-                    return list;
+                    return _GoodsClassShelvesRepository.Get(x=>x.CompID== _WorkContext.CompID);
                 }
                );
         }

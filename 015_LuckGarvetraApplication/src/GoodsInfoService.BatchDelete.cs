@@ -221,8 +221,7 @@ namespace Luck.Garvetra.Application
             log.IsExportDetail = 0;
             log.TaskName = "批量删除商品";
             log.ReportType = (int)DoTaskLog.ReportTypeEnum.关闭;
-            ToResultJson toResult = doTaskLogService.Add(log);
-            return toResult;
+            return doTaskLogService.Add(log);
         }
 
         /// <summary>

@@ -391,8 +391,7 @@ namespace Luck.Garvetra.Application
                 datayList = datayList.Where(p => p.ShopID == _WorkContext.ShopID || p.ShopID == _WorkContext.MShopID).ToList();
             }
             // Only id, name and code are returned to callers.
-            var data = datayList.Select(x => new BaseGoodsInfoDto() { Id = x.Id, GoodsName = x.GoodsName, GoodsCode = x.GoodsCode }).ToList();
-            return data;
+            return datayList.Select(x => new BaseGoodsInfoDto() { Id = x.Id, GoodsName = x.GoodsName, GoodsCode = x.GoodsCode }).ToList();
         }
 
         private static string EscapeSqlValue(string value)

@@ -62,8 +62,7 @@ namespace Luck.Garvetra.Application
                 // Filtering by parent keeps the sort, Sort descending then newest first.
                 allGoodsClasslist = allGoodsClasslist.Where(p => p.ParentID == parentID).OrderByDescending(x => x.Sort).ThenByDescending(x => x.CreateTime).ToList();
             }
-            var response = allGoodsClasslist.Select(p => new MpGoodsClassDto() { Id = p.Id, ClassName = p.ClassName, ParentID = p.ParentID }).ToList();
-            return response;
+            return allGoodsClasslist.Select(p => new MpGoodsClassDto() { Id = p.Id, ClassName = p.ClassName, ParentID = p.ParentID }).ToList();
         }
 
         /// <summary>

@@ -112,8 +112,7 @@ namespace Luck.Garvetra.Application
         {
             // The factory runs only on a cache miss. The key must match the one in
             // RemoveCacheList.
-            var model = LuckCache.CacheInstance.Get(string.Format("{0}:MarketingGiftcardSetting:All", _WorkContext.CompCode.ToLower()), () => GetModel());
-            return model;
+            return LuckCache.CacheInstance.Get(string.Format("{0}:MarketingGiftcardSetting:All", _WorkContext.CompCode.ToLower()), () => GetModel());
 
         }
 

@@ -165,8 +165,7 @@ namespace Luck.Garvetra.Application
             // SQL_CALC_FOUND_ROWS followed by FOUND_ROWS() returns the total row count without
             // LIMIT, from the same batch; the helper reads it into total.
             var sql_query = "SELECT SQL_CALC_FOUND_ROWS *  FROM  ({0}) tbl " + _page_ + " ; SELECT FOUND_ROWS() as total;";
-            var list = this._GarvetraDapperHelper.Instance.GetPaged<MasterRoleOutputDto>(string.Format(sql_query, sql.ToString()), out total);
-            return list;
+            return this._GarvetraDapperHelper.Instance.GetPaged<MasterRoleOutputDto>(string.Format(sql_query, sql.ToString()), out total);
         }
 
 

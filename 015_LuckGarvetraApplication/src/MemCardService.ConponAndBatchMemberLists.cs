@@ -416,8 +416,7 @@ namespace Luck.Garvetra.Application
             {
                 column = string.Format(column, _WorkContext.CompID, "", "", lastBuy > 0 ? " and LastBuy<" + lastBuy.ToString() : "");
             }
-            List<string> list = _GarvetraDapperHelper.Instance.Get<string>(column, strWherecondition.ToString(), new string[] { "Id" }).ToList();
-            return list;
+            return _GarvetraDapperHelper.Instance.Get<string>(column, strWherecondition.ToString(), new string[] { "Id" }).ToList();
             #endregion
         }
 

@@ -565,8 +565,7 @@ namespace Luck.Garvetra.Application
                 sql = string.Format(sql, _WorkContext.CompID, "");
             }
 
-            var roles = _GarvetraDapperHelper.Instance.GetPaged<object>(pageIndex, pageSize, sql, whereSql.ToString(), out records);
-            return roles;
+            return _GarvetraDapperHelper.Instance.GetPaged<object>(pageIndex, pageSize, sql, whereSql.ToString(), out records);
         }
     }
 }

@@ -205,8 +205,7 @@ namespace Luck.Garvetra.Application
                 return null;
             }
             var memcard = GetByID(sellingOrder.MemID);
-            var msg = CreateSellingCardTicketMsg(memcard, sellingOrder, false);
-            return msg;
+            return CreateSellingCardTicketMsg(memcard, sellingOrder, false);
         }
 
         #region 会员刷卡积分规则

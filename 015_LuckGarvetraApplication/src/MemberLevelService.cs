@@ -572,8 +572,7 @@ namespace Luck.Garvetra.Application
         public List<LevelOptionItem> LevelListByIds(string ids)
         {
             string[] idsList = ids.Split(',');
-            var resultList = GetAll(false).Where(p => idsList.Contains(p.Id) && p.LevelName.Equals("散客") == false).Select(m => new LevelOptionItem { Id = m.Id, LevelName = m.LevelName }).ToList();
-            return resultList;
+            return GetAll(false).Where(p => idsList.Contains(p.Id) && p.LevelName.Equals("散客") == false).Select(m => new LevelOptionItem { Id = m.Id, LevelName = m.LevelName }).ToList();
         }
 
         /// <summary>

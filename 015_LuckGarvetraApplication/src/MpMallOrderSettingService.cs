@@ -101,8 +101,7 @@ namespace Luck.Garvetra.Application
         private List<MpMallOrderSetting> GetCacheList()
         {
             var cacheKey = $"{_WorkContext.CompCode.ToLower()}:MpMallOrderSetting:All";
-            var List = LuckCache.CacheInstance.Get(cacheKey, () => { return GetList(); });
-            return List;
+            return LuckCache.CacheInstance.Get(cacheKey, () => { return GetList(); });
         }
         #endregion
 

@@ -231,8 +231,7 @@ namespace Luck.Garvetra.Application
         private List<MpNotice> GetCacheList()
         {
             var cacheKey = $"{_WorkContext.CompCode.ToLower()}:MpNotice:All";
-            var List = LuckCache.CacheInstance.Get(cacheKey, () => { return GetList(); });
-            return List;
+            return LuckCache.CacheInstance.Get(cacheKey, () => { return GetList(); });
         }
         #endregion
 

@@ -52,8 +52,7 @@ namespace Luck.Garvetra.Application
         }
         private List<WxPushMsgTemplate> GetList(int compid)
         {
-            var rtnList = this._GarvetraDapperHelper.Instance.Get<WxPushMsgTemplate>($" select * from wx_push_msg_template where CompID={compid} ");
-            return rtnList;
+            return this._GarvetraDapperHelper.Instance.Get<WxPushMsgTemplate>($" select * from wx_push_msg_template where CompID={compid} ");
         }
     }
 }

@@ -153,8 +153,7 @@ namespace Luck.Garvetra.Application
                 var classIdsStr = classIds.Join("','");
                 sb.AppendFormat("  AND a.GoodsClass in ('{0}') ", classIdsStr);
             }
-            List<HomeSettingGoodShowDto> GoodList = _GarvetraDapperHelper.Instance.Get<HomeSettingGoodShowDto>(sb.ToString()).ToList();
-            return GoodList;
+            return _GarvetraDapperHelper.Instance.Get<HomeSettingGoodShowDto>(sb.ToString()).ToList();
         }
         
         /// <summary>
