@@ -35,16 +35,16 @@ namespace Luck.Garvetra.Application
             if (model.ArriveDay > 0)
             {
                 var temp = DateTime.Parse(DateTime.Now.ToString("yyyy-MM-dd")).AddDays(-model.ArriveDay);
-                ArriveDayTimeL = (long)temp.ToLongValue() / 1000000 * 1000000;
+                ArriveDayTimeL = temp.ToLongValue() / 1000000 * 1000000;
             }
 
             if (type == "4")
             {
-                ArriveDayTimeL = (long)DateTimeExtension.GetFirstDayOfThisMonth(DateTime.Now).ToLongValue() / 1000000 * 1000000;
+                ArriveDayTimeL = DateTimeExtension.GetFirstDayOfThisMonth(DateTime.Now).ToLongValue() / 1000000 * 1000000;
             }
             else if (type == "5")
             {//近3个月未进店
-                ArriveDayTimeL = (((long)DateTime.Now.AddMonths(-3).ToLongValue()) / 1000000) * 1000000;
+                ArriveDayTimeL = ((DateTime.Now.AddMonths(-3).ToLongValue()) / 1000000) * 1000000;
             }
 
             #region Sql
@@ -82,16 +82,16 @@ namespace Luck.Garvetra.Application
 
             if (type == "8")
             {
-                string TimeL1 = ((long)DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(1).ToLongValue() / 1000000 * 1000000).ToString();
-                string TimeL2 = (((long)DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(7).ToLongValue() / 1000000 + 1) * 1000000).ToString();
+                string TimeL1 = (DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(1).ToLongValue() / 1000000 * 1000000).ToString();
+                string TimeL2 = ((DateTimeExtension.GetFirstDayOfThisWeek(DateTime.Now.AddDays(-1)).AddDays(7).ToLongValue() / 1000000 + 1) * 1000000).ToString();
                 paramSql.Append(" AND CreateTime>=" + TimeL1 + " and CreateTime<" + TimeL2);
             }
 
             //新办会员
             if (type == "1")
             {
-                var ArriveDayTimeL_1 = (((long)DateTime.Now.ToLongValue() / 100000000 * 100 + 1) * 1000000).ToString();
-                var ArriveDayTimeL_2 = (((long)DateTime.Now.AddMonths(1).ToLongValue() / 100000000 * 100 + 1) * 1000000).ToString();
+                var ArriveDayTimeL_1 = ((DateTime.Now.ToLongValue() / 100000000 * 100 + 1) * 1000000).ToString();
+                var ArriveDayTimeL_2 = ((DateTime.Now.AddMonths(1).ToLongValue() / 100000000 * 100 + 1) * 1000000).ToString();
                 paramSql.Append(" AND "
                 + "CreateTime>=" + ArriveDayTimeL_1
                 + " and CreateTime<=" + ArriveDayTimeL_2
@@ -122,14 +122,14 @@ namespace Luck.Garvetra.Application
             if ((type == "6"))
             {
                 paramSql.Append(" AND"
-                    + " PassDate >=" + (long)DateTime.Now.ToLongValue() / 1000000
-                    + " AND PassDate< " + (long)DateTime.Now.AddDays(8).ToLongValue() / 1000000);
+                    + " PassDate >=" + DateTime.Now.ToLongValue() / 1000000
+                    + " AND PassDate< " + DateTime.Now.AddDays(8).ToLongValue() / 1000000);
             }
             if ((type == "7"))//会员失效1个月内
             {
                 paramSql.Append(" AND"
-                    + " PassDate >=" + (long)DateTime.Now.ToLongValue() / 1000000
-                    + " AND PassDate< " + (long)DateTime.Now.AddDays(31).ToLongValue() / 1000000);
+                    + " PassDate >=" + DateTime.Now.ToLongValue() / 1000000
+                    + " AND PassDate< " + DateTime.Now.AddDays(31).ToLongValue() / 1000000);
             }
 
             #region 查询条件判断
