@@ -1407,8 +1407,7 @@ LEFT JOIN tbl_recharge_count_log r ON r.BillCode=c.OrderCode and r.CompId=c.Comp
             sbWhereSql.AppendFormat(" AND CompID='{0}' ", this._WorkContext.CompID);
 
             string strSql = string.Format(@"SELECT * FROM tbl_staff_commission_log WHERE 1=1 {0};", sbWhereSql.ToString());
-            List<StaffCommissionLog> lstRst = _GarvetraDapperLogHelper.Instance.Get<StaffCommissionLog>(strSql.ToString());
-            return lstRst;
+            return _GarvetraDapperLogHelper.Instance.Get<StaffCommissionLog>(strSql.ToString());
         }
 
         public SumOrderGoodsDto GetSumStaffCommInfo(StaffCommissionReportSearchDto inputDto)

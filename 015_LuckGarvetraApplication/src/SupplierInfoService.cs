@@ -188,8 +188,7 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public bool ExistSupplier(string id)
         {
-            var entity = GetAll().Any(x => x.Id == id);
-            return entity;
+            return GetAll().Any(x => x.Id == id);
         }
 
         /// <summary>
@@ -200,8 +199,7 @@ namespace Luck.Garvetra.Application
         {
             // This keeps only the current shop's own suppliers, without the head-office rows that
             // the paged list adds.
-            var list = GetAll().Where(m => m.ShopID == _WorkContext.ShopID).ToList();
-            return list;
+            return GetAll().Where(m => m.ShopID == _WorkContext.ShopID).ToList();
         }
 
         /// <summary>

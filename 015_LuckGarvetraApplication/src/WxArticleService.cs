@@ -338,8 +338,7 @@ namespace Luck.Garvetra.Application
         private List<WxArticle> GetList()
         {
             // Loads every article for the current company; this full list is what the cache holds.
-            var _entities = _Wx_articleRepository.Get(p => p.CompID == _WorkContext.CompID, null, false);
-            return _entities;
+            return _Wx_articleRepository.Get(p => p.CompID == _WorkContext.CompID, null, false);
         }
     }
 }

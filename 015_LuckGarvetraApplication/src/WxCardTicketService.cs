@@ -490,14 +490,12 @@ namespace Luck.Garvetra.Application
 
         public WxCardTicket GetByID(string id)
         {
-            var cardInfo = this.GetAll().FirstOrDefault(p => p.Id == id);
-            return cardInfo;
+            return this.GetAll().FirstOrDefault(p => p.Id == id);
         }
 
         public WxCardTicket GetByConponID(string id)
         {
-            var cardInfo = this.GetAll().FirstOrDefault(p => p.VolumeID == id && p.IsDelete == 0);
-            return cardInfo;
+            return this.GetAll().FirstOrDefault(p => p.VolumeID == id && p.IsDelete == 0);
         }
         /// <summary>
         /// 获取数据【默认从缓存取数据,则需要处理IsDelete】
@@ -721,8 +719,7 @@ namespace Luck.Garvetra.Application
         /// <returns></returns>
         public ToResultJson UpdatebByGetCard(int compId, string openId, string cardId, string code)
         {
-            ToResultJson result = new ToResultJson();
-            return result;
+            return new ToResultJson();
         }
 
         #endregion

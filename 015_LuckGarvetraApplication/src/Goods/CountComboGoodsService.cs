@@ -486,8 +486,7 @@ namespace Luck.Garvetra.Application.Goods
             var ids = list.Select(m => m.Id).ToArray();
             // Items are read from the database, not the cache, and are limited to the given
             // packages within the current company.
-            var details = _CountComboDetailRepository.Get(m => m.CompID == _WorkContext.CompID && ids.Contains(m.ComboID));
-            return details;
+            return _CountComboDetailRepository.Get(m => m.CompID == _WorkContext.CompID && ids.Contains(m.ComboID));
         }
         #region 通用
         /// <summary>

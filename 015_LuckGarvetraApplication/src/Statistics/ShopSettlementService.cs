@@ -152,8 +152,7 @@ namespace Luck.Garvetra.Application.Statistics
 
             string sql = $"(SELECT o.BillCode,o.TotalMoney,o.DiscountMoney,p.PayAmount as PayMoney,o.CreateTime,o.ShopID,s.ShopName,u.UserName from tbl_order_log o INNER JOIN tbl_order_payment p ON o.Id=p.OrderID and o.CompID=p.CompID LEFT JOIN tbl_shop s ON o.ShopID=s.Id AND o.CompID=s.CompID LEFT JOIN tbl_user u ON o.CreateUid=u.Id AND o.CompID=u.CompID where {WhereSql.ToString()})t";
             string Cloumns = "BillCode,TotalMoney,DiscountMoney,PayMoney,CreateTime,ShopName,UserName,ShopID";
-            List<ConsumeMoneyOutDto> list = _GarvetraDapperHelper.Instance.GetPaged<ConsumeMoneyOutDto>(page, rows, sql, "", out total, Cloumns);
-            return list;
+            return _GarvetraDapperHelper.Instance.GetPaged<ConsumeMoneyOutDto>(page, rows, sql, "", out total, Cloumns);
         }
 
         /// <summary>
@@ -183,8 +182,7 @@ namespace Luck.Garvetra.Application.Statistics
             WhereSql.AppendFormat("o.CreateTime <= {0}", filterDto.EndTime);
 
             string sql = $"SELECT o.BillCode,o.TotalMoney,o.DiscountMoney,p.PayAmount as PayMoney,p.PaymentCode,o.ShopID from tbl_order_log o INNER JOIN tbl_order_payment p ON o.Id=p.OrderID and o.CompID=p.CompID where {WhereSql.ToString()}";
-            List<ConsumeMoneyOutDto> list = _GarvetraDapperHelper.Instance.Get<ConsumeMoneyOutDto>(sql);
-            return list;
+            return _GarvetraDapperHelper.Instance.Get<ConsumeMoneyOutDto>(sql);
         }
 
         /// <summary>
@@ -215,8 +213,7 @@ namespace Luck.Garvetra.Application.Statistics
 
             string sql = $"(SELECT  o.BillCode,o.TotalMoney, p.PayAmount as PayMoney,o.CreateTime,o.ShopID,s.ShopName,u.UserName FROM tbl_recharge_count_log o INNER JOIN tbl_order_payment p ON o.Id=p.OrderID and o.CompID=p.CompID LEFT JOIN tbl_shop s ON o.ShopID=s.Id AND o.CompID=s.CompID LEFT JOIN tbl_user u ON o.CreateUid=u.Id AND o.CompID=u.CompID  where {WhereSql.ToString()})t";
             string Cloumns = "BillCode,TotalMoney,PayMoney,CreateTime,ShopName,UserName,ShopID";
-            List<RechargeCountMoneyOutDto> list = _GarvetraDapperHelper.Instance.GetPaged<RechargeCountMoneyOutDto>(page, rows, sql, "", out total, Cloumns);
-            return list;
+            return _GarvetraDapperHelper.Instance.GetPaged<RechargeCountMoneyOutDto>(page, rows, sql, "", out total, Cloumns);
         }
         /// <summary>
         /// 统计充次金额
@@ -245,8 +242,7 @@ namespace Luck.Garvetra.Application.Statistics
             WhereSql.AppendFormat("o.CreateTime <= {0}", filterDto.EndTime);
 
             string sql = $"SELECT  o.BillCode,o.TotalMoney, p.PayAmount as PayMoney,p.PaymentCode,o.ShopID FROM tbl_recharge_count_log o INNER JOIN tbl_order_payment p ON o.Id=p.OrderID and o.CompID=p.CompID  where {WhereSql.ToString()}";
-            List<RechargeCountMoneyOutDto> list = _GarvetraDapperHelper.Instance.Get<RechargeCountMoneyOutDto>(sql);
-            return list;
+            return _GarvetraDapperHelper.Instance.Get<RechargeCountMoneyOutDto>(sql);
         }
         /// <summary>
         /// 分页充值金额
@@ -276,8 +272,7 @@ namespace Luck.Garvetra.Application.Statistics
 
             string sql = $"(SELECT o.BillCode,o.TotalMoney,o.GiveMoney,o.CreateTime,o.ShopID,s.ShopName,u.UserName from tbl_topup_log o LEFT JOIN tbl_shop s ON o.ShopID=s.Id AND o.CompID=s.CompID LEFT JOIN tbl_user u ON o.CreateUid=u.Id AND o.CompID=u.CompID where {WhereSql.ToString()})t";
             string Cloumns = "BillCode,TotalMoney,GiveMoney,CreateTime,ShopName,UserName,ShopID";
-            List<TopUpMoneyOutDto> list = _GarvetraDapperHelper.Instance.GetPaged<TopUpMoneyOutDto>(page, rows, sql, "", out total, Cloumns);
-            return list;
+            return _GarvetraDapperHelper.Instance.GetPaged<TopUpMoneyOutDto>(page, rows, sql, "", out total, Cloumns);
         }
         /// <summary>
         /// 统计充值金额
@@ -306,8 +301,7 @@ namespace Luck.Garvetra.Application.Statistics
             WhereSql.AppendFormat("CreateTime <= {0}", filterDto.EndTime);
 
             string sql = $"SELECT BillCode,TotalMoney,GiveMoney,CreateTime,ShopID from tbl_topup_log where {WhereSql.ToString()}";
-            List<TopUpMoneyOutDto> list = _GarvetraDapperHelper.Instance.Get<TopUpMoneyOutDto>(sql);
-            return list;
+            return _GarvetraDapperHelper.Instance.Get<TopUpMoneyOutDto>(sql);
         }
 
 
@@ -347,8 +341,7 @@ namespace Luck.Garvetra.Application.Statistics
             WhereSql.Append(" AND RevokeState=1 ) ");
 
             string sql = $"SELECT BillCode,ChangeMoney as GiveMoney,CreateTime,ShopID from tbl_member_money_log where {WhereSql.ToString()}";
-            List<GiveAccountMoneyLogOutDto> list = _GarvetraDapperHelper.Instance.Get<GiveAccountMoneyLogOutDto>(sql);
-            return list;
+            return _GarvetraDapperHelper.Instance.Get<GiveAccountMoneyLogOutDto>(sql);
         }
 
         public List<ShopDetailDto> GetShopDetailDto(int page, int rows, SelWhere selWhere, out int total)
@@ -379,8 +372,7 @@ namespace Luck.Garvetra.Application.Statistics
                 str.AppendFormat(" AND (tc.ConsumeShopId='{0}' or tb.VestInShop='{0}' )", _WorkContext.ShopID);
             }
             string sql = $" SELECT SQL_CALC_FOUND_ROWS *  FROM  ({str}) tbl   {OrderBy}  ; SELECT FOUND_ROWS() as total;";
-            var result = new Common.Core.MySqlDapperRepository(this._WorkContext.ConnectString).GetPaged<ShopDetailDto>(sql, out total);
-            return result;
+            return new Common.Core.MySqlDapperRepository(this._WorkContext.ConnectString).GetPaged<ShopDetailDto>(sql, out total);
         }
 
         public ToResultJson ExportShopDetailDto(SelWhere selWhere, string date)

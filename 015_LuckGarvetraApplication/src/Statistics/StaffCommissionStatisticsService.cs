@@ -189,8 +189,7 @@ namespace Luck.Garvetra.Application.Statistics
             _DoTaskLog.TaskState = (int)TaskStateEnum.TaskWaiting;
             _DoTaskLog.TaskName = LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.StaffCommission_StatisticsExport) + "导出";
             _DoTaskLog.ReportType = (int)TaskReportTypeEnum.StaffCommission_StatisticsExport;
-            var _result = _DoTaskLogService.Add(_DoTaskLog);
-            return _result;
+            return _DoTaskLogService.Add(_DoTaskLog);
         }
         /// <summary>
         /// 查询员工提成明细
@@ -337,8 +336,7 @@ namespace Luck.Garvetra.Application.Statistics
             _DoTaskLog.TaskState = (int)TaskStateEnum.TaskWaiting;
             _DoTaskLog.TaskName = LuckEnumUtil.ConvertToDesc(TaskReportTypeEnum.StaffCommissionDetail_StatisticsExport) + "导出";
             _DoTaskLog.ReportType = (int)TaskReportTypeEnum.StaffCommissionDetail_StatisticsExport;
-            var _result = _DoTaskLogService.Add(_DoTaskLog);
-            return _result;
+            return _DoTaskLogService.Add(_DoTaskLog);
         }
 
         /// <summary>
