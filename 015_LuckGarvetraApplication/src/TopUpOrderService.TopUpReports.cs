@@ -386,8 +386,8 @@ LEFT JOIN tbl_shop s ON s.Id=t.ShopID and s.CompID=t.CompID WHERE 1=1 and t.Revo
                 ChildCloumns = date,
                 TaskType = 1,
                 TaskState = 1,
-                TaskName = ((TaskReportTypeEnum)123).ConvertToDesc() + "导出",
-                ReportType = 123,
+                TaskName = TaskReportTypeEnum.Type23.ConvertToDesc() + "导出",
+                ReportType = TaskUserTypeEnum.TopupReport,
             });
         }
 

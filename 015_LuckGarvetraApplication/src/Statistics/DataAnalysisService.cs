@@ -1214,7 +1214,7 @@ ORDER BY tb.SaleMoney desc,tb.ShopName asc;", _WorkContext.CompID, where, scopSq
                 ChildCloumns = date,
                 TaskType = 1,
                 TaskState = (int)DoTaskLogState.Pending,
-                TaskName = ((TaskReportTypeEnum)151).ConvertToDesc() + "导出",
+                TaskName = TaskReportTypeEnum.Type51.ConvertToDesc() + "导出",
                 ReportType = 151
             };
             return new DoTaskLogService(_WorkContext).Add(exportEntity);
