@@ -137,7 +137,7 @@ LEFT JOIN tbl_shop s ON s.Id=r.ShopID and s.CompID=d.CompID  WHERE 1=1 and r.Rev
                 List<string> memids = list.Select(x => x.MemID).ToList();
                 var mems = _MemCardRepository.Get(p => memids.Contains(p.Id) && p.CompID == _WorkContext.CompID, null, true);
                 string[] ids = list.Select(x => x.Id).Distinct().ToArray();
-                var dt = _MemberCountChangeLogRepository.Get(p => ids.Contains(p.CountID) && p.ChangeType == (int)(CardCountChangeTypeEnum.Expend) && p.CompID == _WorkContext.CompID, null, true);
+                var expendLogs = _MemberCountChangeLogRepository.Get(p => ids.Contains(p.CountID) && p.ChangeType == (int)(CardCountChangeTypeEnum.Expend) && p.CompID == _WorkContext.CompID, null, true);
                 foreach (var item in list)
                 {
                     var mm = mems.Find(x => x.Id == item.MemID);
@@ -146,10 +146,10 @@ LEFT JOIN tbl_shop s ON s.Id=r.ShopID and s.CompID=d.CompID  WHERE 1=1 and r.Rev
                     item.Mobile = mm.Mobile;
                     if (item.IsLimit == 0)
                     {
-                        var ttt = dt.Where(p => p.CountID == item.Id);
-                        if (ttt != null && ttt.Any())
+                        var cardExpendLogs = expendLogs.Where(p => p.CountID == item.Id);
+                        if (cardExpendLogs != null && cardExpendLogs.Any())
                         {
-                            item.UsesNum = ttt.Sum(p => p.ChangeCount);
+                            item.UsesNum = cardExpendLogs.Sum(p => p.ChangeCount);
                         }
                     }
                     else
@@ -214,15 +214,15 @@ LEFT JOIN tbl_shop s ON s.Id=r.ShopID and s.CompID=d.CompID  WHERE 1=1 and r.Rev
                 return new SumCountCardDto();
             }
             string[] ids = list.Select(x => x.Id).Distinct().ToArray();
-            var dt = _MemberCountChangeLogRepository.Get(p => ids.Contains(p.CountID) && p.ChangeType == (int)(CardCountChangeTypeEnum.Expend), null, true);
+            var expendLogs = _MemberCountChangeLogRepository.Get(p => ids.Contains(p.CountID) && p.ChangeType == (int)(CardCountChangeTypeEnum.Expend), null, true);
             foreach (var item in list)
             {
                 if (item.IsLimit == 0)
                 {
-                    var ttt = dt.Where(p => p.CountID == item.Id);
-                    if (ttt != null && ttt.Any())
+                    var cardExpendLogs = expendLogs.Where(p => p.CountID == item.Id);
+                    if (cardExpendLogs != null && cardExpendLogs.Any())
                     {
-                        item.UsesNum = ttt.Sum(p => p.ChangeCount);
+                        item.UsesNum = cardExpendLogs.Sum(p => p.ChangeCount);
                     }
                 }
                 else

@@ -873,20 +873,20 @@ namespace Luck.Garvetra.Application
             {
                 if (giveConponList != null && giveConponList.Any())
                 {
-                    foreach (dynamic url in giveConponList)
+                    foreach (dynamic giveConpon in giveConponList)
                     {
-                        dynamic url2 = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID));
-                        while (string.IsNullOrWhiteSpace(url2))
+                        dynamic stock = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, giveConpon.ConponID));
+                        while (string.IsNullOrWhiteSpace(stock))
                         {
                             Thread.Sleep(1000);
-                            url2 = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID));
+                            stock = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, giveConpon.ConponID));
                         }
                         int countN = 0;
-                        int.TryParse(url2, out countN);
+                        int.TryParse(stock, out countN);
                         int countP = 0;
-                        int.TryParse(url.Qty.ToString(), out countP);
+                        int.TryParse(giveConpon.Qty.ToString(), out countP);
                         int count = countN + countP;
-                        LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, url.ConponID), count);
+                        LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, giveConpon.ConponID), count);
                     }
                 }
             }
