@@ -232,20 +232,20 @@ namespace Luck.Garvetra.Application
                 #region 计算下次连续签到所需天数
                 if (signRule.IsContinuitySign == 1)
                 {
-                    var gg = JsonConvert.DeserializeObject<List<ContinuitySignRuleDto>>(signRule.ContinuitySignRule);
-                    if (gg != null && gg.Any())
+                    var continuityRules = JsonConvert.DeserializeObject<List<ContinuitySignRuleDto>>(signRule.ContinuitySignRule);
+                    if (continuityRules != null && continuityRules.Any())
                     {
                         // The next reward is the smallest rule threshold above the current streak;
                         // for thresholds 3 and 7 and a streak of 4, this picks 7 and leaves 3
                         // days. Past the highest threshold nothing is found and the remaining days
                         // stay 0.
-                        var thegord = gg.Where(it => it.ContinuityDayInt > model.ContinuitySignDay).OrderBy(it => it.ContinuityDayInt).FirstOrDefault();
-                        if (thegord != null)
+                        var nextRule = continuityRules.Where(it => it.ContinuityDayInt > model.ContinuitySignDay).OrderBy(it => it.ContinuityDayInt).FirstOrDefault();
+                        if (nextRule != null)
                         {
-                            ContinuitySignDay = thegord.ContinuityDayInt - model.ContinuitySignDay;
+                            ContinuitySignDay = nextRule.ContinuityDayInt - model.ContinuitySignDay;
                         }
                         //重新排序（方便下一步处理，已领取的显示）
-                        signRule.ContinuitySignRule = gg.OrderBy(it => it.ContinuityDayInt).ToList().ToJson();
+                        signRule.ContinuitySignRule = continuityRules.OrderBy(it => it.ContinuityDayInt).ToList().ToJson();
                     }
                 }
                 #endregion

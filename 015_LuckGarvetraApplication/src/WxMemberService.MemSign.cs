@@ -229,20 +229,20 @@ namespace Luck.Garvetra.Application
                     {
                         if (ConponIDS != null && ConponIDS.Any())
                         {
-                            foreach (dynamic qte in ConponIDS)
+                            foreach (dynamic sentConpon in ConponIDS)
                             {
-                                var arr = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", this._WorkContext.CompCode, qte.ConponID));
-                                while (string.IsNullOrWhiteSpace(arr))
+                                var stock = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", this._WorkContext.CompCode, sentConpon.ConponID));
+                                while (string.IsNullOrWhiteSpace(stock))
                                 {
                                     Thread.Sleep(1000);
-                                    arr = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}",this._WorkContext.CompCode, qte.ConponID));
+                                    stock = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}",this._WorkContext.CompCode, sentConpon.ConponID));
                                 }
                                 int Num1 = 0;
                                 int Num11 = 0;
-                                int.TryParse(arr, out Num1);
-                                int.TryParse(qte.Qty.ToString(), out Num11);
+                                int.TryParse(stock, out Num1);
+                                int.TryParse(sentConpon.Qty.ToString(), out Num11);
                                 int Num2 = Num1 + Num11;
-                                LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", this._WorkContext.CompCode, qte.ConponID), Num2);
+                                LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", this._WorkContext.CompCode, sentConpon.ConponID), Num2);
                             }
                         }
                     }

@@ -97,10 +97,10 @@ namespace Luck.Garvetra.Application
                     return result;
                 }
                 Dictionary<string, string> conpondic = new Dictionary<string, string>();
-                List<object> yxb = new List<object>();
+                List<object> wxConpons = new List<object>();
                 List<object> retlist = new List<object>();
-                List<MemCard> ncl = new List<MemCard>();
-                ncl.Add(memCard);
+                List<MemCard> memCards = new List<MemCard>();
+                memCards.Add(memCard);
                 DateTime dt_now = DateTime.Now;
                 ContinuitySignRuleData continuitySignRule = null;//连续签到的赠送的积分
                 decimal signPoint = 0;//签到的积分
@@ -332,10 +332,10 @@ namespace Luck.Garvetra.Application
 
                                                                 string confbillcode = "";//券的单号
 
-                                                                // This call fills conpondic and yxb through ref. yxb
+                                                                // This call fills conpondic and wxConpons through ref. wxConpons
                                                                 // later drives the subscription message. An empty
                                                                 // returnmsg means the send succeeded.
-                                                                new ConponSendLogService(_WorkContext).CommonSendConpon(conptemp, cr.Qty, ncl, "", dt_now, (int)CommonMethodEnum.MpSignGiveCommon, ref confbillcode, ref conpondic, ref yxb, ref returnmsg);
+                                                                new ConponSendLogService(_WorkContext).CommonSendConpon(conptemp, cr.Qty, memCards, "", dt_now, (int)CommonMethodEnum.MpSignGiveCommon, ref confbillcode, ref conpondic, ref wxConpons, ref returnmsg);
 
                                                                 if (string.IsNullOrWhiteSpace(returnmsg))
                                                                 {
@@ -457,7 +457,7 @@ namespace Luck.Garvetra.Application
                                 #endregion
 
                                 //发送订阅消息 如果有券的话
-                                new BusinessService(_WorkContext).SendWxCategoryTemplateForConpon(yxb, memCard);
+                                new BusinessService(_WorkContext).SendWxCategoryTemplateForConpon(wxConpons, memCard);
 
                             }
                             else
@@ -469,31 +469,31 @@ namespace Luck.Garvetra.Application
                                 {
                                     if (retlist != null && retlist.Any())
                                     {
-                                        foreach (dynamic dynamic in retlist)
+                                        foreach (dynamic sentConpon in retlist)
                                         {
                                             // The coupon's remaining stock is kept as a single
                                             // value in a list. Popping it takes it exclusively, so
                                             // others must wait until it is pushed back.
-                                            var camempty = LuckCache.CacheInstance.ListLeftPop($"SendConponMQ:{_WorkContext.CompCode}:{dynamic.ConponID}");
+                                            var stock = LuckCache.CacheInstance.ListLeftPop($"SendConponMQ:{_WorkContext.CompCode}:{sentConpon.ConponID}");
                                             // An empty pop means another caller holds the value
                                             // right now. This polls every 100 ms until the value
                                             // reappears, with no upper limit on the wait.
-                                            while (string.IsNullOrWhiteSpace(camempty))
+                                            while (string.IsNullOrWhiteSpace(stock))
                                             {
                                                 Thread.Sleep(100);
-                                                camempty = LuckCache.CacheInstance.ListLeftPop($"SendConponMQ:{_WorkContext.CompCode}:{dynamic.ConponID}");
+                                                stock = LuckCache.CacheInstance.ListLeftPop($"SendConponMQ:{_WorkContext.CompCode}:{sentConpon.ConponID}");
                                             }
                                             // Any value that does not parse as an integer counts
                                             // as 0 and is replaced by the returned quantity alone.
-                                            int yhqjky = 0;
-                                            int.TryParse(camempty, out yhqjky);
+                                            int stockCount = 0;
+                                            int.TryParse(stock, out stockCount);
                                             int qtyint = 0;
-                                            int.TryParse(dynamic.Qty.ToString(), out qtyint);
+                                            int.TryParse(sentConpon.Qty.ToString(), out qtyint);
                                             // For example, a popped stock of 50 plus a returned
                                             // quantity of 2 pushes back 52.
-                                            int mem = yhqjky + qtyint;
+                                            int newStock = stockCount + qtyint;
 
-                                            LuckCache.CacheInstance.ListRightPush($"SendConponMQ:{_WorkContext.CompCode}:{dynamic.ConponID}", mem);
+                                            LuckCache.CacheInstance.ListRightPush($"SendConponMQ:{_WorkContext.CompCode}:{sentConpon.ConponID}", newStock);
                                         }
 
                                     }

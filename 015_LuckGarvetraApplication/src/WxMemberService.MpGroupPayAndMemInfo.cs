@@ -131,11 +131,11 @@ namespace Luck.Garvetra.Application
                     paymodel.orgNo = orgNoInfo.OrgNo;
                 }
             }
-            bool jyg = true;
+            bool isRecordPayIn = true;
             var resultjs = LuckPayUtility.MiniPay(paymodel);
             if (resultjs.return_code == "01")
             {
-                jyg = true;
+                isRecordPayIn = true;
                 resultJson.status = 1;
                 resultJson.code = "000000";
                 resultJson.data = resultjs;
@@ -152,13 +152,13 @@ namespace Luck.Garvetra.Application
             }
             else
             {
-                jyg = false;
+                isRecordPayIn = false;
                 resultJson.status = 0;
                 resultJson.code = "999999";
                 resultJson.msg = resultjs.return_msg;
             }
 
-            new ShopMerchantCodeService(_WorkContext).RecordMerchantCodeShuntNumNew(shopMerchantCodeDto, 17, jyg);
+            new ShopMerchantCodeService(_WorkContext).RecordMerchantCodeShuntNumNew(shopMerchantCodeDto, 17, isRecordPayIn);
 
             return resultJson;
         }
@@ -282,7 +282,7 @@ namespace Luck.Garvetra.Application
                     paymodel.orgNo = orgNoInfo.OrgNo;
                 }
             }
-            bool jyg = true;
+            bool isRecordPayIn = true;
             var resultjs = LuckPayUtility.MiniPay(paymodel);
             if (resultjs.return_code == "01")
             {
@@ -297,7 +297,7 @@ namespace Luck.Garvetra.Application
                         return new ToResultJson(0, "300916");
                     }
                 }
-                jyg = true;
+                isRecordPayIn = true;
                 resultJson.status = 1;
                 resultJson.code = "000000";
                 resultJson.data = resultjs;
@@ -318,13 +318,13 @@ namespace Luck.Garvetra.Application
             }
             else
             {
-                jyg = false;
+                isRecordPayIn = false;
                 resultJson.status = 0;
                 resultJson.code = "999999";
                 resultJson.msg = resultjs.return_msg;
             }
 
-            new ShopMerchantCodeService(_WorkContext).RecordMerchantCodeShuntNumNew(shopMerchantCodeDto, 17, jyg);
+            new ShopMerchantCodeService(_WorkContext).RecordMerchantCodeShuntNumNew(shopMerchantCodeDto, 17, isRecordPayIn);
 
             return resultJson;
         }

@@ -392,24 +392,24 @@ namespace Luck.Garvetra.Application
                         {
                             WxPushMsgTemplateService pushService = new WxPushMsgTemplateService(this._WorkContext);
                             var wxPushMsgTemplateOutputDto = pushService.GetTemplateMsg(this._WorkContext.CompID, WxMsgTempType.HYMMXGTZ.ToString());
-                            bool bo = false;
+                            bool isExist = false;
                             if (!string.IsNullOrWhiteSpace(wxPushMsgTemplateOutputDto.Id) && wxPushMsgTemplateOutputDto.State == Convert.ToInt32(MsgTempState.Used))
                             {
-                                bo = true;
+                                isExist = true;
                                 if (_WorkContext.AuthType == (int)AuthType.MicroMsgElteVo)//酒酒才可以开启
                                 {
                                     wxPushMsgTemplateOutputDto = new GALVATROWxPushMsgTemplateService(this._WorkContext.CompID).FindWxPushMsgTemplateInfo(WxMsgTempType.HYMMXGTZ.ToString(), this._WorkContext.CompID);
                                     if (!string.IsNullOrWhiteSpace(wxPushMsgTemplateOutputDto.Id) && wxPushMsgTemplateOutputDto.State == Convert.ToInt32(MsgTempState.Used))
                                     {
-                                        bo = true;
+                                        isExist = true;
                                     }
                                     else
                                     {
-                                        bo = false;
+                                        isExist = false;
                                     }
                                 }
                             }
-                            if (bo)
+                            if (isExist)
                             {
                                 ErrorMessage error = pushService.GetWaChartNew(memInfo, WxMsgTempType.HYMMXGTZ.ToString(), memInfo, openId, wxPushMsgTemplateOutputDto.Token, wxPushMsgTemplateOutputDto.TempCode, dto.PassWord);
                                 if (!error.IsSuccess)
