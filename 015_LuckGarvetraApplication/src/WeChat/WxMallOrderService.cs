@@ -1150,7 +1150,7 @@ ON m.ConsigneeID=c.ID and m.CompID=c.CompID WHERE o.MemID='{0}' and o.BillCode='
                 {
                     // 退库原先门店的库存
                     model.ShopID = shopIdOld;
-                    Inventorythod(model, OrdinaryGoodsDetails, 0);
+                    OperateShopStock(model, OrdinaryGoodsDetails, 0);
 
                     shortageData = new List<GoodsStockShortageDto>();
                 }
@@ -1158,7 +1158,7 @@ ON m.ConsigneeID=c.ID and m.CompID=c.CompID WHERE o.MemID='{0}' and o.BillCode='
                 {
                     // 变更门店的库存
                     model.ShopID = shopId;
-                    shortageData = Inventorythod(model, OrdinaryGoodsDetails,1);
+                    shortageData = OperateShopStock(model, OrdinaryGoodsDetails,1);
                 }
 
                 //订单商品库存不足，直接提示出来
@@ -1193,7 +1193,7 @@ ON m.ConsigneeID=c.ID and m.CompID=c.CompID WHERE o.MemID='{0}' and o.BillCode='
         /// <param name="orderLog"></param>
         /// <param name="OrdinaryGoodsDetails"></param>
         /// <param name="type"></param>
-        private List<GoodsStockShortageDto> Inventorythod(OrderLog orderLog, List<OrderDetailGoodsDataDto> OrdinaryGoodsDetails, int type)
+        private List<GoodsStockShortageDto> OperateShopStock(OrderLog orderLog, List<OrderDetailGoodsDataDto> OrdinaryGoodsDetails, int type)
         {
             //合并相同的商品数据
             IEnumerable<OrderDetailGoodsDataDto> orderGoodsDetails = OrdinaryGoodsDetails.GroupBy(p => new { p.GoodsID, p.GoodsCode, p.GoodsName, p.SpecsId }).Select(p => new OrderDetailGoodsDataDto
