@@ -390,7 +390,7 @@ namespace Luck.Server.Application
                     var chargValue = payLog.Remark.Split('/')[0];
                     smsProduct = product[chargValue];
                 }
-                toResultJson = new ToResultJson(1, "000000", "操作成功", new aa<SmsProduct, SmsOnlinePayLog>(smsProduct, payLog));
+                toResultJson = new ToResultJson(1, "000000", "操作成功", new ProductAndPayLog<SmsProduct, SmsOnlinePayLog>(smsProduct, payLog));
                 return toResultJson;
             }
 

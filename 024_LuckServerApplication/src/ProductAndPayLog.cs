@@ -3,9 +3,9 @@ namespace Luck.Server.Application
     /// <summary>
     /// 一对结果：短信产品与它的在线支付记录，一起作为查询结果返回
     /// </summary>
-    public class aa<TProduct, TPayLog>
+    public class ProductAndPayLog<TProduct, TPayLog>
     {
-        public aa(TProduct product, TPayLog payLog)
+        public ProductAndPayLog(TProduct product, TPayLog payLog)
         {
             Product = product;
             PayLog = payLog;
