@@ -50,8 +50,7 @@ namespace Luck.Garvetra.Core
             IJwtValidator validator = new JwtValidator(serializer, provider);
             IBase64UrlEncoder urlEncoder = new JwtBase64UrlEncoder();
             IJwtAlgorithm algorithm = new HMACSHA256Algorithm();
-            IJwtDecoder decoder = new JwtDecoder(serializer, validator, urlEncoder, algorithm);
-            return decoder;
+            return new JwtDecoder(serializer, validator, urlEncoder, algorithm);
         }
 
         public static string Get(string token, string secret = "")

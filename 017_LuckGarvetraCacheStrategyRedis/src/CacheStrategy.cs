@@ -268,8 +268,7 @@ namespace Luck.Garvetra.CacheStrategy.Redis
         public string ListLeftPop(string key)
         {
             key = AddKeyPrefix(key);
-            var redisValue = _RedisCache.ListLeftPop(key);
-            return redisValue;
+            return _RedisCache.ListLeftPop(key);
         }
 
         /// <summary>

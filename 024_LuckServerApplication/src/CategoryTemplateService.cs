@@ -22,8 +22,7 @@ namespace Luck.Server.Application
         public List<BaseCategoryTemplateDto> GetBaseCategoryTemplateList()
         {
             string sqlCmd = $@"select temp_key,temp_name,sort from base_category_template order by sort";
-            List<BaseCategoryTemplateDto> list = _WelrelixCommonDapperWriteHelper.Instance.Get<BaseCategoryTemplateDto>(sqlCmd);
-            return list;
+            return _WelrelixCommonDapperWriteHelper.Instance.Get<BaseCategoryTemplateDto>(sqlCmd);
         }
         public List<CategoryTemplateCustomFiled> GetCategoryTemplateCustomFiled()
         {

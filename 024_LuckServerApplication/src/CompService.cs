@@ -490,9 +490,8 @@ namespace Luck.Server.Application
         /// <returns></returns>
         public MpCompPayCodeOutputDto GetPayCodeInfo(string payCode)
         {
-            MpCompPayCodeOutputDto model = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<MpCompPayCodeOutputDto>("SELECT a.*,b.CompCode FROM tbl_v8_platform_mp_paycode a" +
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<MpCompPayCodeOutputDto>("SELECT a.*,b.CompCode FROM tbl_v8_platform_mp_paycode a" +
                     " LEFT JOIN tbl_complist b ON a.CompID = b.ID where a.Id = @Id", new { Id = payCode });
-            return model;
         }
 
         /// <summary>
@@ -642,23 +641,20 @@ namespace Luck.Server.Application
         {
             string strSQL = "SELECT a.CompID,a.longitude,a.latitude,b.CompName,b.CompAddress,b.CompCode,b.LinkMobile,a.CompImage,a.AppID,a.AppSecret,a.IsIndependent,a.AuditState,a.IsAuthorize,b.AgentTag from tbl_v8_comp_mp_info a" +
                 $"\r\nINNER JOIN tbl_complist b ON a.CompID = b.ID where CompCode = @CompCode";
-            var data = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<CollectMoneyInfoDto>(strSQL, new { CompCode = compCode });
-            return data;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<CollectMoneyInfoDto>(strSQL, new { CompCode = compCode });
         }
 
 
         public CollectInfoDto GetCollectInfo(string compId)
         {
             string strSQL = $"SELECT ID,AppID,AppSecret,IsIndependent from tbl_v8_comp_mp_info where CompID = @CompID";
-            var data = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<CollectInfoDto>(strSQL, new { CompID = compId });
-            return data;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<CollectInfoDto>(strSQL, new { CompID = compId });
         }
 
         public MPCollectMoneyListInfoDto GetCollectMoneyAuthorizationInfo(string appId)
         {
             string sql = "SELECT ID,CompID,AppID,AppSecret,IsIndependent,IsNeedAuthorize,IsAuthorize,AuditState FROM tbl_v8_comp_mp_info WHERE AppID=@AppID";
-            var data = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<MPCollectMoneyListInfoDto>(sql, new { AppID = appId });
-            return data;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<MPCollectMoneyListInfoDto>(sql, new { AppID = appId });
         }
 
         /// <summary>
@@ -682,8 +678,7 @@ namespace Luck.Server.Application
         public CollectMoneyAuthorizationInfoDto GetAppIdAndSecret(string tag)
         {
             string sql = "SELECT AppID,AppSecret FROM tbl_v8_platform_mp_main_config WHERE AgentTag LIKE @TagPrefix or AgentTag LIKE @TagSuffix";
-            var info = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<CollectMoneyAuthorizationInfoDto>(sql, new { TagPrefix = "%" + tag + "|%", TagSuffix = "%|" + tag + "%" });
-            return info;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<CollectMoneyAuthorizationInfoDto>(sql, new { TagPrefix = "%" + tag + "|%", TagSuffix = "%|" + tag + "%" });
         }
 
         /// <summary>
@@ -941,8 +936,7 @@ WHERE
         public List<SuccessStoryDto> GetTopSuccessStorys()
         {
             string strSQL = $"SELECT Id,Title,Covers,Views FROM tbl_v8_successful_case ORDER BY Views DESC LIMIT 2";
-            var data = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuery<SuccessStoryDto>(strSQL);
-            return data;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuery<SuccessStoryDto>(strSQL);
         }
 
         /// <summary>
@@ -952,8 +946,7 @@ WHERE
         public List<Server.Domain.Entities.LuckServer.System.SuccessStoryClass> GetSuccessStoryClass()
         {
             string strSQL = $"SELECT Id,ClassName FROM tbl_v8_successful_case_class ORDER BY Sort DESC";
-            var data = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuery<Server.Domain.Entities.LuckServer.System.SuccessStoryClass>(strSQL);
-            return data;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuery<Server.Domain.Entities.LuckServer.System.SuccessStoryClass>(strSQL);
         }
 
         /// <summary>
@@ -1003,8 +996,7 @@ WHERE
         public SuccessStoryInfoDto GetSuccessStoryInfo(int id)
         {
             string strSQL = $"SELECT Id,Title,Covers,Views,Author,Content,ClassID FROM tbl_v8_successful_case WHERE Id={id}";
-            var data = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<SuccessStoryInfoDto>(strSQL);
-            return data;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<SuccessStoryInfoDto>(strSQL);
         }
 
         /// <summary>
@@ -1787,15 +1779,13 @@ WHERE
         public CollectMoneyAuthorizationInfoDto GetAgentAppIdAndSecret(string agentaccount)
         {
             string sql = " SELECT AppID,AppSecret,SProgramName,SProgramURL FROM tbl_v8_platform_mp_main_config WHERE AgentAccount =@AgentAccount ";
-            var l = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<CollectMoneyAuthorizationInfoDto>(sql, new { AgentAccount = agentaccount });
-            return l;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<CollectMoneyAuthorizationInfoDto>(sql, new { AgentAccount = agentaccount });
         }
 
         public Speech GetSpeech(string package)
         {
             string sql = @"SELECT app_id,app_key,sercert_key  FROM `sys_speech_synthesis` where package_name=@package";
-            Speech ss = SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<Speech>(sql, new { package = package });
-            return ss;
+            return SqlSugarTools._ServerWriteDapperHelper.Instance.Ado.SqlQuerySingle<Speech>(sql, new { package = package });
         }
 
         public class Speech

@@ -57,8 +57,7 @@ namespace Luck.Server.Application
         /// <returns></returns>
         List<int> GetVersionModules(int versionId)
         {
-            var result = _ServerDapperHelper.Instance.Get<int>("select ModuleId from tbl_v8_version_module where VersionId=@VersionId", new { VersionId = versionId });
-            return result;
+            return _ServerDapperHelper.Instance.Get<int>("select ModuleId from tbl_v8_version_module where VersionId=@VersionId", new { VersionId = versionId });
         }
         /// <summary>
         /// 获取系统模块
@@ -86,8 +85,7 @@ namespace Luck.Server.Application
                 // children of a granted module come along with it. Only State=1 rows for the given
                 // system type are returned.
                 string sql = $" select * from tbl_v8_module where SystemType={systemType} and State=1 and (Id in ({modules}) or ParentId in ({modules})) and ModuleType in({compModelType}) ";
-                var result = _ServerDapperHelper.Instance.Get<SoftModule>(sql);
-                return result;
+                return _ServerDapperHelper.Instance.Get<SoftModule>(sql);
             }
             return new List<SoftModule>();
         }
@@ -589,8 +587,7 @@ namespace Luck.Server.Application
             // Each module's Permissions text is collected and joined with commas, then combined
             // with the store's value-added services to build the final JSON.
             var perms = GetSystemVersionModules(systemType, versionId).Select(p => p.Permissions).ToList();
-            string permissions=GetSoftModuleJsonByValueService(perms.ListToString(","), compId, agentTag, shopId);
-            return permissions;
+            return GetSoftModuleJsonByValueService(perms.ListToString(","), compId, agentTag, shopId);
         }
         /// <summary>
         /// 清空当前门店权限

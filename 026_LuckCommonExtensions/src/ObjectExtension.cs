@@ -182,8 +182,7 @@ namespace Luck.Common.Extensions
         public static string ToUTF8(this string s)
         {
             Byte[] bytes = Encoding.Default.GetBytes(s);
-            string sUTF8 = Encoding.UTF8.GetString(Encoding.Convert(Encoding.Default, Encoding.UTF8, bytes));
-            return sUTF8;
+            return Encoding.UTF8.GetString(Encoding.Convert(Encoding.Default, Encoding.UTF8, bytes));
         }
 
         public static string ToHexString(this byte[] valueArr)
@@ -213,8 +212,7 @@ namespace Luck.Common.Extensions
             // The epoch is shifted to local time, so the stamp is relative to local midnight of
             // 1970-01-01; the int cast overflows after 2038.
             DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            int timeStamp = (int)(time - startTime).TotalSeconds;
-            return timeStamp;
+            return (int)(time - startTime).TotalSeconds;
         }
 
 

@@ -102,8 +102,7 @@ namespace Luck.Common.Print
             StringBuilder strB = new StringBuilder();
             foreach (byte itm in result)
                 strB.Append(itm.ToString("x2"));
-            string str = strB.ToString();
-            return str;
+            return strB.ToString();
         }
     }
 }

@@ -25,8 +25,7 @@ namespace Luck.Utils.Printer
                 amstream.Position = 0;
                 amstream.Read(arr, 0, (int)amstream.Length);
                 amstream.Close();
-                string imgStr = Convert.ToBase64String(arr);
-                return imgStr;
+                return Convert.ToBase64String(arr);
             }
             catch
             {

@@ -29,8 +29,7 @@ namespace Luck.Utils.Printer
                 sBuilder.Append(t.ToString("X2"));
             }
             // The lowercase form is what gets sent, so the X2 uppercase digits are lowered here.
-            var serverSignValue = sBuilder.ToString().ToLower();
-            return serverSignValue;
+            return sBuilder.ToString().ToLower();
         }
 
     }
