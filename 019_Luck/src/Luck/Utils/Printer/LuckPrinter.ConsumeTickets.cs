@@ -9,9 +9,9 @@ namespace Luck.Utils.Printer
 {
     public partial class LuckPrinter
     {
-        #region ÏûºÄ
+        #region 消耗
         /// <summary>
-        ///  ÏûºÄ
+        ///  消耗
         /// </summary>
         /// <param name="order"></param>
         /// <param name="details"></param>
@@ -502,9 +502,9 @@ namespace Luck.Utils.Printer
 
             return builder.ToString();
         }
-        #endregion ÏûºÄ
+        #endregion 消耗
 
-        #region ³äÖµ
+        #region 充值
         /// <summary>
         /// Prints the top-up amount, the gift amount (when positive), the credited amount and the
         /// payments. The points line follows only when points are positive.
@@ -531,9 +531,9 @@ namespace Luck.Utils.Printer
         }
         #endregion
 
-        #region Ç©µ¥
+        #region 签单
         /// <summary>
-        /// ºË¶Ò
+        /// 核兑
         /// </summary>
         /// <param name="order"></param>
         /// <param name="details"></param>
@@ -552,7 +552,7 @@ namespace Luck.Utils.Printer
         }
 
         /// <summary>
-        /// ºË¶Ò¶©µ¥ÏêÇé
+        /// 核兑订单详情
         /// </summary>
         /// <param name="details"></param>
         /// <param name="model"></param>
@@ -584,7 +584,7 @@ namespace Luck.Utils.Printer
         }
         #endregion
 
-        #region ³¡µØ
+        #region 场地
         /// <summary>
         /// Prints one block per venue booking, then the order summary. payMoneyTotal collects every
         /// booking marked paid and is passed to the base content, so the summary can account for
@@ -597,7 +597,7 @@ namespace Luck.Utils.Printer
                 var times = details.Count;
 
                 foreach (var o in details) {
-                    var payMoneySum = 0m; //½á¹¨½ÚµãµÄÖ§¸¶
+                    var payMoneySum = 0m; //结龚节点的支付
 
                     builder.Append(SetLeftAlignText(model.printer, $"{"场地"}:{o.VenueName}"));
                     builder.Append(SetLeftAlignText(model.printer,
@@ -631,7 +631,7 @@ namespace Luck.Utils.Printer
                         $"总时长:{o.TotalTimeLength.ToString()}"));
                     builder.Append(SetLeftAlignText(model.printer,
                         $"金额小计:{o.SumTotalMoney.RemoveZero()}"));
-                    //ÉÌÆ·ÏÔÊ¾
+                    //商品显示
                     if (o.Details!=null&&o.Details.Count>0) {
                         builder.Append(PrintSplitLine(model));
                     }else if (order.Type>0) {
