@@ -1,6 +1,0 @@
-namespace Luck.Garvetra.Application
-{
-    public partial class BusinessService : ServiceBase
-    {
-    }
-}
