@@ -345,7 +345,7 @@ namespace Luck.Garvetra.Application
             rson.code = "000000";
             // The image domain from app settings is returned alongside the data so the client can
             // build full image URLs.
-            rson.data = new bo<MpOrderPayGoodsDto, string>(dto, Configs.AppSettingsValue("ImageDomain", ""));
+            rson.data = new DataWithImageDomain<MpOrderPayGoodsDto, string>(dto, Configs.AppSettingsValue("ImageDomain", ""));
             return rson;
         }
 

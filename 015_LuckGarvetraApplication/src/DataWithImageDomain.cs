@@ -4,9 +4,9 @@ namespace Luck.Garvetra.Application
     /// A reply's data with the image domain beside it, so the client puts the domain before the
     /// stored image paths.
     /// </summary>
-    public class bo<T, TDomain>
+    public class DataWithImageDomain<T, TDomain>
     {
-        public bo(T data, TDomain imageDomain)
+        public DataWithImageDomain(T data, TDomain imageDomain)
         {
             Data = data;
             ImageDomain = imageDomain;
