@@ -238,7 +238,7 @@ namespace Luck.Garvetra.Application
                 ret.msg = string.Format("积分变动".T() + "-{0}," + "会员积分变动订单号：".T() + "{1}，" + "备注：".T() + "{2}", TypeName, pointLog.BillCode, model.Remark);
                 if (model.APIVersionNumber > 0)
                 {
-                    ret.data = new di<string, int>(pointLog.Id, (int)PossessTicketSaleTypeEnum.积分调整);
+                    ret.data = new PrintTicketOrder<string, int>(pointLog.Id, (int)PossessTicketSaleTypeEnum.积分调整);
                 }
                 else
                 {

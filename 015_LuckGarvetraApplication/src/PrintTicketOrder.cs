@@ -4,9 +4,9 @@ namespace Luck.Garvetra.Application
     /// The order a client prints a ticket for: the id of the order and its ticket type (the
     /// reply the point adjustment gives clients that print for themselves).
     /// </summary>
-    public class di<TId, TType>
+    public class PrintTicketOrder<TId, TType>
     {
-        public di(TId orderid, TType ordertype)
+        public PrintTicketOrder(TId orderid, TType ordertype)
         {
             this.orderid = orderid;
             this.ordertype = ordertype;
