@@ -555,8 +555,7 @@ namespace Luck.Garvetra.Application
             // "abc:ComboGoods:All". RemoveCacheList must build the same key.
             var key = $"{_WorkContext.CompCode.ToLower()}:ComboGoods:All";
             // On a miss, GetList loads every package of the company, including deleted ones.
-            var result = LuckCache.CacheInstance.Get<List<ComboInfo>>(key, () => GetList());
-            return result;
+            return LuckCache.CacheInstance.Get<List<ComboInfo>>(key, () => GetList());
         }
 
         public void RemoveCacheList()

@@ -275,8 +275,7 @@ namespace Luck.Garvetra.Application
             //获取支付方式
             var paymentList = new CustomPaymentTypeService(_WorkContext).AllPaymentList(true);
             // ToDictionary throws if two payment types share a PaymentCode.
-            var payments = paymentList.ToDictionary(p => p.PaymentCode, p => p.PaymentName);
-            return payments;
+            return paymentList.ToDictionary(p => p.PaymentCode, p => p.PaymentName);
         }
         /// <summary>
         /// 获取退款数据

@@ -50,8 +50,7 @@ namespace Luck.Garvetra.Application
             string sqlStr = string.Format(@" select * from tbl_order_payment where CompID={0} {1} and OrderStatus=1 
                                                 and CreateTime>={2} and CreateTime<={3}", _WorkContext.CompID,
                 dyWhereSql.ToString(), _ST, _ET);
-            var orderPayMents = _GarvetraDapperHelper.Instance.Get<OrderPayment>(sqlStr, new { shopId });
-            return orderPayMents;
+            return _GarvetraDapperHelper.Instance.Get<OrderPayment>(sqlStr, new { shopId });
         }
 
         /// <summary>
@@ -343,8 +342,7 @@ namespace Luck.Garvetra.Application
             // Stepping back to day 1, moving one month ahead and stepping back one day lands on the
             // last day of the current month. For example, in a 30-day month, day 1 of the next
             // month minus 1 day is day 30.
-            var endDays = DateTime.Now.AddDays(1 - currentDay).AddMonths(1).AddDays(-1);
-            return endDays;
+            return DateTime.Now.AddDays(1 - currentDay).AddMonths(1).AddDays(-1);
         }
         public static DateTime getStartMonth()
         {
@@ -353,8 +351,7 @@ namespace Luck.Garvetra.Application
             // 15 minus 14 days is day 1. The time of day is kept, and callers replace it with
             // 000000.
             currentDay--;
-            var startDays = DateTime.Now.AddDays(-currentDay);
-            return startDays;
+            return DateTime.Now.AddDays(-currentDay);
         }
         #endregion
     }

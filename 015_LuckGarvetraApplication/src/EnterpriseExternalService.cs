@@ -96,8 +96,7 @@ namespace Luck.Garvetra.Application
                 masterid = inputDto.masterid
             };
             total = 0;
-            var result = _GarvetraDapperHelper.Instance.GetPaged<EnterpriseExternalDto>(sql, out total, parameters);
-            return result;
+            return _GarvetraDapperHelper.Instance.GetPaged<EnterpriseExternalDto>(sql, out total, parameters);
         }
 
         public void RemoveCacheList()
