@@ -427,10 +427,10 @@ namespace Luck.Garvetra.Application
                         {
                             moneyType = (int)AccountTypeEnums.GivenAccount;
                         }
-                        // The refund amount is converted to decimal. A failure returns straight
+                        // A failure returns straight
                         // away without a commit, so changes made to earlier items in the batch are
                         // not saved.
-                        result = UpdateMemberMoney(IdWorker.Current.nextId(), billCode, item.MemID, item.ShopID, account, Luck.Garvetra.Data.Enums.MoneyChangeTypeEnum.ReturnAdvanceCharge, (decimal)item.RefundAmount, "预付款退还余额变动".T("zh_CN"), 0, false, moneyType, false);
+                        result = UpdateMemberMoney(IdWorker.Current.nextId(), billCode, item.MemID, item.ShopID, account, Luck.Garvetra.Data.Enums.MoneyChangeTypeEnum.ReturnAdvanceCharge, item.RefundAmount, "预付款退还余额变动".T("zh_CN"), 0, false, moneyType, false);
                         if (result.status == 0)
                         {
                             return result;

@@ -314,8 +314,8 @@ namespace Luck.Garvetra.Application
                                 }
                                 else
                                 {
-                                    decimal hour = Math.Floor((decimal)total / 60);
-                                    decimal fen = Math.Floor((decimal)total % 60);
+                                    decimal hour = Math.Floor(total / 60);
+                                    decimal fen = Math.Floor(total % 60);
                                     string str_hour = hour > 9 ? hour.ToString() : ("0" + hour.ToString());
                                     string str_fen = fen > 9 ? fen.ToString() : ("0" + fen.ToString());
                                     s = str_hour + ":" + str_fen;

@@ -305,7 +305,7 @@ namespace Luck.Garvetra.Application
                                             lstOrderDetail.Add(new MemWxOrderDetailDto
                                             {
                                                 GoodsName = info.GoodsName,
-                                                Number = (decimal)info.RefundableQty,
+                                                Number = info.RefundableQty,
                                                 Unit = Hour,
                                                 GoodsType = info.GoodsType
                                             });

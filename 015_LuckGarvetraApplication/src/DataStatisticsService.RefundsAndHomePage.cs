@@ -338,7 +338,7 @@ namespace Luck.Garvetra.Application
         }
         public static DateTime getEndMonth()
         {
-            var currentDay = Convert.ToInt32(DateTime.Now.Day);
+            var currentDay = DateTime.Now.Day;
             // Stepping back to day 1, moving one month ahead and stepping back one day lands on the
             // last day of the current month. For example, in a 30-day month, day 1 of the next
             // month minus 1 day is day 30.
@@ -346,7 +346,7 @@ namespace Luck.Garvetra.Application
         }
         public static DateTime getStartMonth()
         {
-            var currentDay = Convert.ToInt32(DateTime.Now.Day);
+            var currentDay = DateTime.Now.Day;
             // Stepping back by day - 1 days lands on day 1 of the current month. For example, day
             // 15 minus 14 days is day 1. The time of day is kept, and callers replace it with
             // 000000.
