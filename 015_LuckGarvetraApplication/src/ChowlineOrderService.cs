@@ -229,7 +229,7 @@ namespace Luck.Garvetra.Application
         /// <summary>
         /// 排队统计_全
         /// </summary>
-        public List<ChowlineOrderCountDto> ChowlineOrderTotal1(string ClassifyId = "")
+        public List<ChowlineOrderCountDto> ChowlineOrderTotalAll(string ClassifyId = "")
         {
             if (!string.IsNullOrWhiteSpace(ClassifyId))
             {
@@ -283,7 +283,7 @@ namespace Luck.Garvetra.Application
             var classifyCountList = new List<ChowlineOrderCountDto>();
             if (pcList != null && pcList.Any())
             {
-                var countList = ChowlineOrderTotal1("");
+                var countList = ChowlineOrderTotalAll("");
                 foreach (var item in pcList)
                 {
                     var count = 0;
