@@ -29,72 +29,72 @@ namespace Luck.Garvetra.API.Controllers
             try
             {
                 Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(base.Request.Properties["ApiActionParameters"].ToString());
-                string input = string.Empty;
-                string s = string.Empty;
-                dictionary.TryGetValue("FilterKey", out input);
-                dictionary.TryGetValue("OrderType", out s);
-                string str3 = string.Empty;
-                string str4 = string.Empty;
-                string str5 = string.Empty;
-                string str6 = string.Empty;
-                dictionary.TryGetValue("ShopID", out str5);
-                dictionary.TryGetValue("GoodCode", out str6);
-                long num = 0L;
-                long num2 = 0L;
-                string str7 = string.Empty;
-                dictionary.TryGetValue("BTime", out str7);
-                string str8 = string.Empty;
-                dictionary.TryGetValue("ETime", out str8);
-                if (string.IsNullOrWhiteSpace(str7))
+                string filterKey = string.Empty;
+                string orderType = string.Empty;
+                dictionary.TryGetValue("FilterKey", out filterKey);
+                dictionary.TryGetValue("OrderType", out orderType);
+                string pageText = string.Empty;
+                string rowsText = string.Empty;
+                string shopId = string.Empty;
+                string goodCode = string.Empty;
+                dictionary.TryGetValue("ShopID", out shopId);
+                dictionary.TryGetValue("GoodCode", out goodCode);
+                long bTime = 0L;
+                long eTime = 0L;
+                string bTimeText = string.Empty;
+                dictionary.TryGetValue("BTime", out bTimeText);
+                string eTimeText = string.Empty;
+                dictionary.TryGetValue("ETime", out eTimeText);
+                if (string.IsNullOrWhiteSpace(bTimeText))
                 {
-                    num = 0L;
+                    bTime = 0L;
                 }
                 else
                 {
-                    num = long.Parse(str7);
+                    bTime = long.Parse(bTimeText);
                 }
-                if (string.IsNullOrWhiteSpace(str8))
+                if (string.IsNullOrWhiteSpace(eTimeText))
                 {
-                    num2 = 0L;
+                    eTime = 0L;
                 }
                 else
                 {
-                    num2 = long.Parse(str8);
+                    eTime = long.Parse(eTimeText);
                 }
-                string str9 = string.Empty;
-                dictionary.TryGetValue("IsAdmin", out str9);
-                if ((this._WorkContext.MShopID != this._WorkContext.ShopID) && string.IsNullOrWhiteSpace(str5))
+                string isAdmin = string.Empty;
+                dictionary.TryGetValue("IsAdmin", out isAdmin);
+                if ((this._WorkContext.MShopID != this._WorkContext.ShopID) && string.IsNullOrWhiteSpace(shopId))
                 {
-                    str5 = this._WorkContext.ShopID;
+                    shopId = this._WorkContext.ShopID;
                 }
-                if (!dictionary.TryGetValue("Page", out str3) || string.IsNullOrEmpty(str3))
+                if (!dictionary.TryGetValue("Page", out pageText) || string.IsNullOrEmpty(pageText))
                 {
-                    str3 = "1";
+                    pageText = "1";
                 }
-                if (!dictionary.TryGetValue("Rows", out str4) || string.IsNullOrEmpty(str4))
+                if (!dictionary.TryGetValue("Rows", out rowsText) || string.IsNullOrEmpty(rowsText))
                 {
-                    str4 = "20";
+                    rowsText = "20";
                 }
-                int result = 0;
-                int num4 = 20;
-                if (!int.TryParse(str3, out result))
+                int pageIndex = 0;
+                int pageSize = 20;
+                if (!int.TryParse(pageText, out pageIndex))
                 {
                     return new ToResultJson(0, "990001", null, null);
                 }
-                if (!int.TryParse(str4, out num4))
+                if (!int.TryParse(rowsText, out pageSize))
                 {
                     return new ToResultJson(0, "990002", null, null);
                 }
-                if (result <= 0)
+                if (pageIndex <= 0)
                 {
-                    result = 1;
+                    pageIndex = 1;
                 }
-                if (num4 <= 0)
+                if (pageSize <= 0)
                 {
-                    num4 = 20;
+                    pageSize = 20;
                 }
                 int totalRecords = 0;
-                List<RestingOrderOutputBaseDto> data = new OrderLogService(this._WorkContext).GetRestingOrderByPaged(result, num4, input, ref totalRecords, str5, num, num2, str6, s);
+                List<RestingOrderOutputBaseDto> data = new OrderLogService(this._WorkContext).GetRestingOrderByPaged(pageIndex, pageSize, filterKey, ref totalRecords, shopId, bTime, eTime, goodCode, orderType);
                 return new ToResultJson(1, "000000", "操作成功", new { total = totalRecords, rows = data });
             }
             catch (Exception exception)
@@ -114,68 +114,68 @@ namespace Luck.Garvetra.API.Controllers
             try
             {
                 Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(base.Request.Properties["ApiActionParameters"].ToString());
-                string input = string.Empty;
-                dictionary.TryGetValue("FilterKey", out input);
-                string s = string.Empty;
-                string str3 = string.Empty;
-                string str4 = string.Empty;
-                dictionary.TryGetValue("ShopID", out str4);
-                long num = 0L;
-                long num2 = 0L;
-                string str5 = string.Empty;
-                dictionary.TryGetValue("BTime", out str5);
-                string str6 = string.Empty;
-                dictionary.TryGetValue("ETime", out str6);
-                if (string.IsNullOrWhiteSpace(str5))
+                string filterKey = string.Empty;
+                dictionary.TryGetValue("FilterKey", out filterKey);
+                string pageText = string.Empty;
+                string rowsText = string.Empty;
+                string shopId = string.Empty;
+                dictionary.TryGetValue("ShopID", out shopId);
+                long bTime = 0L;
+                long eTime = 0L;
+                string bTimeText = string.Empty;
+                dictionary.TryGetValue("BTime", out bTimeText);
+                string eTimeText = string.Empty;
+                dictionary.TryGetValue("ETime", out eTimeText);
+                if (string.IsNullOrWhiteSpace(bTimeText))
                 {
-                    num = 0L;
+                    bTime = 0L;
                 }
                 else
                 {
-                    num = long.Parse(str5);
+                    bTime = long.Parse(bTimeText);
                 }
-                if (string.IsNullOrWhiteSpace(str6))
+                if (string.IsNullOrWhiteSpace(eTimeText))
                 {
-                    num2 = 0L;
+                    eTime = 0L;
                 }
                 else
                 {
-                    num2 = long.Parse(str6);
+                    eTime = long.Parse(eTimeText);
                 }
-                string str7 = string.Empty;
-                dictionary.TryGetValue("IsAdmin", out str7);
-                if ((str7 != "1") && string.IsNullOrWhiteSpace(str4))
+                string isAdmin = string.Empty;
+                dictionary.TryGetValue("IsAdmin", out isAdmin);
+                if ((isAdmin != "1") && string.IsNullOrWhiteSpace(shopId))
                 {
-                    str4 = this._WorkContext.ShopID;
+                    shopId = this._WorkContext.ShopID;
                 }
-                if (!dictionary.TryGetValue("Page", out s) || string.IsNullOrEmpty(s))
+                if (!dictionary.TryGetValue("Page", out pageText) || string.IsNullOrEmpty(pageText))
                 {
-                    s = "1";
+                    pageText = "1";
                 }
-                if (!dictionary.TryGetValue("Rows", out str3) || string.IsNullOrEmpty(str3))
+                if (!dictionary.TryGetValue("Rows", out rowsText) || string.IsNullOrEmpty(rowsText))
                 {
-                    str3 = "20";
+                    rowsText = "20";
                 }
-                int result = 0;
-                int num4 = 20;
-                if (!int.TryParse(s, out result))
+                int pageIndex = 0;
+                int pageSize = 20;
+                if (!int.TryParse(pageText, out pageIndex))
                 {
                     return new ToResultJson(0, "990001", null, null);
                 }
-                if (!int.TryParse(str3, out num4))
+                if (!int.TryParse(rowsText, out pageSize))
                 {
                     return new ToResultJson(0, "990002", null, null);
                 }
-                if (result <= 0)
+                if (pageIndex <= 0)
                 {
-                    result = 1;
+                    pageIndex = 1;
                 }
-                if (num4 <= 0)
+                if (pageSize <= 0)
                 {
-                    num4 = 20;
+                    pageSize = 20;
                 }
                 int totalRecords = 0;
-                List<TempOrderOutputBaseDto> data = new OrderLogService(this._WorkContext).GetAbnormalOrderList(result, num4, input, ref totalRecords, str4, num, num2);
+                List<TempOrderOutputBaseDto> data = new OrderLogService(this._WorkContext).GetAbnormalOrderList(pageIndex, pageSize, filterKey, ref totalRecords, shopId, bTime, eTime);
                 return new ToResultJson(1, "000000", "操作成功", new { total = totalRecords, rows = data });
             }
             catch (Exception exception)
@@ -193,12 +193,12 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901", null, null);
             }
             Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(base.Request.Properties["ApiActionParameters"].ToString());
-            string input = string.Empty;
-            if (!dictionary.TryGetValue("OrderID", out input) || string.IsNullOrEmpty(input))
+            string orderId = string.Empty;
+            if (!dictionary.TryGetValue("OrderID", out orderId) || string.IsNullOrEmpty(orderId))
             {
                 return new ToResultJson(0, "900102", null, null);
             }
-            return new OrderLogService(this._WorkContext).GetRestingConsumeOrder(input);
+            return new OrderLogService(this._WorkContext).GetRestingConsumeOrder(orderId);
         }
 
         [HttpPost]
@@ -210,18 +210,18 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901", null, null);
             }
             Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(base.Request.Properties["ApiActionParameters"].ToString());
-            string input = string.Empty;
-            if (!dictionary.TryGetValue("MemID", out input) || string.IsNullOrEmpty(input))
+            string memId = string.Empty;
+            if (!dictionary.TryGetValue("MemID", out memId) || string.IsNullOrEmpty(memId))
             {
                 return new ToResultJson(0, "990104", null, null);
             }
-            string s = string.Empty;
-            dictionary.TryGetValue("IsDaughterCard", out s);
-            if (string.IsNullOrEmpty(s))
+            string isDaughterCard = string.Empty;
+            dictionary.TryGetValue("IsDaughterCard", out isDaughterCard);
+            if (string.IsNullOrEmpty(isDaughterCard))
             {
-                s = "0";
+                isDaughterCard = "0";
             }
-            return new OrderLogService(this._WorkContext).GetRestingOrderByMemID(input, Convert.ToInt32(s));
+            return new OrderLogService(this._WorkContext).GetRestingOrderByMemID(memId, Convert.ToInt32(isDaughterCard));
         }
 
         [HttpPost]
@@ -289,23 +289,23 @@ namespace Luck.Garvetra.API.Controllers
             }
             try
             {
-                string str;
-                string s = string.Empty;
+                string orderId;
+                string apiVersionNumber = string.Empty;
                 Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(base.Request.Properties["ApiActionParameters"].ToString());
-                dictionary.TryGetValue("APIVersionNumber", out s);
-                if (string.IsNullOrWhiteSpace(s))
+                dictionary.TryGetValue("APIVersionNumber", out apiVersionNumber);
+                if (string.IsNullOrWhiteSpace(apiVersionNumber))
                 {
-                    s = "0";
+                    apiVersionNumber = "0";
                 }
-                if (!dictionary.TryGetValue("OrderID", out str))
-                {
-                    return new ToResultJson(0, "009901", null, null);
-                }
-                if (string.IsNullOrEmpty(str))
+                if (!dictionary.TryGetValue("OrderID", out orderId))
                 {
                     return new ToResultJson(0, "009901", null, null);
                 }
-                return new OrderLogService(this._WorkContext).SaveReservationOpenOrder(str, int.Parse(s));
+                if (string.IsNullOrEmpty(orderId))
+                {
+                    return new ToResultJson(0, "009901", null, null);
+                }
+                return new OrderLogService(this._WorkContext).SaveReservationOpenOrder(orderId, int.Parse(apiVersionNumber));
             }
             catch (Exception exception)
             {
@@ -323,17 +323,17 @@ namespace Luck.Garvetra.API.Controllers
             }
             try
             {
-                string str;
+                string orderId;
                 Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(base.Request.Properties["ApiActionParameters"].ToString());
-                if (!dictionary.TryGetValue("OrderID", out str))
+                if (!dictionary.TryGetValue("OrderID", out orderId))
                 {
                     return new ToResultJson(0, "009901", null, null);
                 }
-                if (string.IsNullOrEmpty(str))
+                if (string.IsNullOrEmpty(orderId))
                 {
                     return new ToResultJson(0, "009901", null, null);
                 }
-                return new OrderLogService(this._WorkContext).GetReservationOpenOrder(str);
+                return new OrderLogService(this._WorkContext).GetReservationOpenOrder(orderId);
             }
             catch (Exception exception)
             {
@@ -373,13 +373,13 @@ namespace Luck.Garvetra.API.Controllers
         [HttpPost, OrderCheck, Anonymous]
         public ToResultJson OrderSupplement([FromBody] string param_style)
         {
-            string str = string.Empty;
+            string requestJson = string.Empty;
             try
             {
                 Dictionary<string, string> keys = (Dictionary<string, string>)base.Request.Properties["ApiActionParameters"];
                 if (keys != null)
                 {
-                    str = JsonConvert.SerializeObject(keys);
+                    requestJson = JsonConvert.SerializeObject(keys);
                 }
                 ViceOrderTempDto dto = null;
                 try
@@ -546,7 +546,7 @@ namespace Luck.Garvetra.API.Controllers
             {
                 StringBuilder builder = new StringBuilder();
                 builder.Append("补单接口错误:\n");
-                builder.AppendFormat("接口提交内容：\n{0}\n", str);
+                builder.AppendFormat("接口提交内容：\n{0}\n", requestJson);
                 builder.AppendFormat("错误信息：{0}\n", ex.Message + "\n" + ex.StackTrace);
                 Luck.Common.Log4Net.LoggerHelper.Error(builder.ToString(), ex);
 
@@ -563,8 +563,8 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901", null, null);
             }
             Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(base.Request.Properties["ApiActionParameters"].ToString());
-            string input = string.Empty;
-            if (!dictionary.TryGetValue("OutTradeNo", out input))
+            string outTradeNo = string.Empty;
+            if (!dictionary.TryGetValue("OutTradeNo", out outTradeNo))
             {
                 return new ToResultJson(0, "990051", null, null);
             }
