@@ -162,8 +162,7 @@ namespace Luck.Garvetra.API.Controllers
                     return new ToResultJson(0, "009901", "请输入密码");
                 }
                 MasterService masterService = new MasterService(_WorkContext);
-                ToResultJson resultJson = masterService.CheckMasterPwd(pwd);
-                return resultJson;
+                return masterService.CheckMasterPwd(pwd);
             }
             catch (Exception ex)
             {

@@ -112,8 +112,7 @@ namespace Luck.Garvetra.API.Controllers
             param.EndTime = endTime;
             // Number is passed to the service as an int and the service's ToResultJson is returned
             // as is, without being wrapped again.
-            var noGroup = new BossAssistantInfoService(_WorkContext).GetConsumptionData(_WorkContext, param, int.Parse(Number));
-            return noGroup;
+            return new BossAssistantInfoService(_WorkContext).GetConsumptionData(_WorkContext, param, int.Parse(Number));
         }
 
         [HttpPost]

@@ -58,8 +58,7 @@ namespace Luck.Garvetra.API.Controllers
             // null is what the service receives.
             PostData.TryGetValue("type", out type);
             //返回数据
-            var result = new CargoFlowService(_WorkContext).GetModel(Id, type);
-            return result;
+            return new CargoFlowService(_WorkContext).GetModel(Id, type);
         }
         #endregion
 
@@ -83,13 +82,11 @@ namespace Luck.Garvetra.API.Controllers
                 // value is treated as an existing record and goes to Update.
                 if (searchDto.Id == "0" || string.IsNullOrEmpty(searchDto.Id))
                 {
-                    var result = new CargoFlowService(_WorkContext).Create(searchDto);
-                    return result;
+                    return new CargoFlowService(_WorkContext).Create(searchDto);
                 }
                 else
                 {
-                    var result = new CargoFlowService(_WorkContext).Update(searchDto);
-                    return result;
+                    return new CargoFlowService(_WorkContext).Update(searchDto);
                 }
             }
             catch (Exception ex)
@@ -117,8 +114,7 @@ namespace Luck.Garvetra.API.Controllers
                 {
                     return new ToResultJson(0, "009901", "缺少参数");
                 }
-                var result = new CargoFlowService(_WorkContext).Apply(searchDto);
-                return result;
+                return new CargoFlowService(_WorkContext).Apply(searchDto);
             }
             catch (Exception ex)
             {
@@ -205,8 +201,7 @@ namespace Luck.Garvetra.API.Controllers
             // Export receives the filters as they were posted. Paging keys are not read here.
             CargoFlowSearchDto searchDto = PostData.ConvertToEntity<CargoFlowSearchDto>();
             //返回数据
-            var result = new CargoFlowService(_WorkContext).Export(searchDto);
-            return result;
+            return new CargoFlowService(_WorkContext).Export(searchDto);
 
         }
         #endregion
@@ -392,13 +387,11 @@ namespace Luck.Garvetra.API.Controllers
             //新建操作
             if (string.IsNullOrEmpty(model.Id))
             {
-                var addResult = new GoodsInfoService(_WorkContext).CreateGiveawayInfo(model);
-                return addResult;
+                return new GoodsInfoService(_WorkContext).CreateGiveawayInfo(model);
             }
             else //修改操作
             {
-                var editResult = new GoodsInfoService(_WorkContext).UpdateGiveawayInfo(model);
-                return editResult;
+                return new GoodsInfoService(_WorkContext).UpdateGiveawayInfo(model);
             }
 
         }
@@ -508,8 +501,7 @@ namespace Luck.Garvetra.API.Controllers
                 {
                     timeRange = "导出时间:" + DateTime.Now.ToString("yyyy年MM月dd日");
                 }
-                var result = new GoodsInfoService(_WorkContext).ExportGiveawayInfoReport_Plan(searchDto, timeRange);
-                return result;
+                return new GoodsInfoService(_WorkContext).ExportGiveawayInfoReport_Plan(searchDto, timeRange);
             }
             catch (Exception e)
             {
@@ -835,8 +827,7 @@ namespace Luck.Garvetra.API.Controllers
                     // IsGift and IsAdvancedFilter are parsed as integers here. A missing or
                     // non-numeric value throws, which the catch turns into CustomValidException
                     // 009901.
-                    ToResultJson result = new GoodsInfoService(_WorkContext).GetGoodsListByExport_Plan(searchDto, int.Parse(IsGift), PostData, key, int.Parse(IsAdvancedFilter));
-                    return result;
+                    return new GoodsInfoService(_WorkContext).GetGoodsListByExport_Plan(searchDto, int.Parse(IsGift), PostData, key, int.Parse(IsAdvancedFilter));
                 }
 
             }
@@ -896,8 +887,7 @@ namespace Luck.Garvetra.API.Controllers
                     // a real class value.
                     searchDto.GoodsClass = searchDto.GoodsClass == "0" ? "" : searchDto.GoodsClass;   
                     //返回数据
-                    var result = new GoodsStockService(_WorkContext).StockExport_Plan(searchDto, shopID, key);
-                    return result;
+                    return new GoodsStockService(_WorkContext).StockExport_Plan(searchDto, shopID, key);
                 }
 
             }

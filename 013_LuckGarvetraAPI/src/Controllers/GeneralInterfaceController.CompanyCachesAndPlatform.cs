@@ -594,8 +594,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "100002");
             }
             if (_WorkContext == null) BuildWorkContext(compInfo);
-            var result = new WxCardPackageService(_WorkContext).WXCardDelete();
-            return result;
+            return new WxCardPackageService(_WorkContext).WXCardDelete();
         }
 
         /// <summary>
@@ -627,8 +626,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "100002");
             }
             if (_WorkContext == null) BuildWorkContext(compInfo);
-            var result = new ShopInfoService(_WorkContext).SwitchingPlatform();
-            return result;
+            return new ShopInfoService(_WorkContext).SwitchingPlatform();
         }
 
         /// <summary>

@@ -384,8 +384,7 @@ namespace Luck.Garvetra.API.Controllers
                 var inputDto = JsonConvert.DeserializeObject<RevokeOrderBillDto>(Request.Properties["ApiActionParameters"].ToString());
 
                 // Validation and the response for a revoke come entirely from the service.
-                var transactionList = new OrderLogService(_WorkContext).RevokeConsumeOrder(inputDto);
-                return transactionList;
+                return new OrderLogService(_WorkContext).RevokeConsumeOrder(inputDto);
 
             }
             catch (Exception ex)
@@ -411,8 +410,7 @@ namespace Luck.Garvetra.API.Controllers
                 // by the background task check.
                 var inputDto = JsonConvert.DeserializeObject<ReturnGoodsPayMentDto>(Request.Properties["ApiActionParameters"].ToString());
 
-                var transactionList = new OrderLogService(_WorkContext).GetRefundPayments(inputDto);
-                return transactionList;
+                return new OrderLogService(_WorkContext).GetRefundPayments(inputDto);
 
             }
             catch (Exception ex)
@@ -442,8 +440,7 @@ namespace Luck.Garvetra.API.Controllers
                 }
                 var inputDto = JsonConvert.DeserializeObject<ReturnGoodsBillDto>(Request.Properties["ApiActionParameters"].ToString());
 
-                var transactionList = new OrderLogService(_WorkContext).SaveReturnGoodsOrder(inputDto);
-                return transactionList;
+                return new OrderLogService(_WorkContext).SaveReturnGoodsOrder(inputDto);
             }
             catch (Exception ex)
             {
@@ -467,8 +464,7 @@ namespace Luck.Garvetra.API.Controllers
                 // The venue refund lookup and the refund itself take the same VenueRefundBillDto
                 // shape.
                 var inputDto = JsonConvert.DeserializeObject<VenueRefundBillDto>(Request.Properties["ApiActionParameters"].ToString());
-                var orderRefundMode = new OrderLogService(_WorkContext).GetVenueRefundPayments(inputDto);
-                return orderRefundMode;
+                return new OrderLogService(_WorkContext).GetVenueRefundPayments(inputDto);
 
             }
             catch (Exception ex)
@@ -498,8 +494,7 @@ namespace Luck.Garvetra.API.Controllers
                 }
                 var inputDto = JsonConvert.DeserializeObject<VenueRefundBillDto>(Request.Properties["ApiActionParameters"].ToString());
 
-                var transactionList = new OrderLogService(_WorkContext).SaveVenueRefund(inputDto);
-                return transactionList;
+                return new OrderLogService(_WorkContext).SaveVenueRefund(inputDto);
             }
             catch (Exception ex)
             {
@@ -531,8 +526,7 @@ namespace Luck.Garvetra.API.Controllers
                  {
                      return new ToResultJson(ResultType.otherFail, ConstCodeService.errorCode_009901);
                  }
-                 var result = new OrderLogService(_WorkContext).ConsumeOrderRePrint(orderId);
-                 return result;
+                 return new OrderLogService(_WorkContext).ConsumeOrderRePrint(orderId);
              }
              catch (Exception ex)
              {
@@ -742,8 +736,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(ResultType.otherFail, ConstCodeService.errorCode_009901);
             }
             // All other validation of the new category is done by the service.
-            var json = new OutlayCateService(_WorkContext).Add(dto);
-            return json;
+            return new OutlayCateService(_WorkContext).Add(dto);
         }
 
         /// <summary>
@@ -765,8 +758,7 @@ namespace Luck.Garvetra.API.Controllers
             {
                 return new ToResultJson(ResultType.otherFail, ConstCodeService.errorCode_009901);
             }
-            var json = new OutlayCateService(_WorkContext).Update(dto);
-            return json;
+            return new OutlayCateService(_WorkContext).Update(dto);
         }
     }
     

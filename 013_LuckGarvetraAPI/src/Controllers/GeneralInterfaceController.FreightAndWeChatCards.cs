@@ -142,8 +142,7 @@ namespace Luck.Garvetra.API.Controllers
 
 
 
-            var result = new ToResultJson() { status = 1, code = "000000", data = new WxFreightRulesTemplateService(_WorkContext).DelWxFreightRulesTemplateInfo(id) };
-            return result;
+            return new ToResultJson() { status = 1, code = "000000", data = new WxFreightRulesTemplateService(_WorkContext).DelWxFreightRulesTemplateInfo(id) };
         }
 
         /// <summary>
@@ -157,8 +156,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901");
             var setting = new WxRechargeSettingService(_WorkContext).GetModel();
 
-            var result = new ToResultJson() { status = 1, code = "000000", data = setting };
-            return result;
+            return new ToResultJson() { status = 1, code = "000000", data = setting };
         }
 
         /// <summary>
@@ -214,8 +212,7 @@ namespace Luck.Garvetra.API.Controllers
             var showqrcode = LuckObjectStorage.ObjectStorageInstance.GetFolderUrl(3, _WorkContext.CompID, "showqrcode.jpg", Convert.ToBase64String(imagebyte));
                       
 
-            var result = new ToResultJson() { status = 1, data = new { showqrcode = showqrcode, weChatDomain = _WorkContext.ImageDomain } };
-            return result;
+            return new ToResultJson() { status = 1, data = new { showqrcode = showqrcode, weChatDomain = _WorkContext.ImageDomain } };
         }
 
         /// <summary>
@@ -302,8 +299,7 @@ namespace Luck.Garvetra.API.Controllers
             var svc = new CustomFieldsService(_WorkContext);
 
             var resultList = svc.GetCustomFields(CustomTypeEnum.Member, true, true);
-            var result = new ToResultJson() { status = 1, code = "000000", data = resultList };
-            return result;
+            return new ToResultJson() { status = 1, code = "000000", data = resultList };
         }
 
         /// <summary>

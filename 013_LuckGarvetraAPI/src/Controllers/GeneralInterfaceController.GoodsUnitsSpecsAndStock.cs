@@ -310,8 +310,7 @@ namespace Luck.Garvetra.API.Controllers
             string id = string.Empty;
             if (!parameters.TryGetValue("SpecsID", out id) || string.IsNullOrEmpty(id))
                 return new ToResultJson(0, "990003", "商品规格键ID不能为空");
-            var ginfo = new GoodsSpecsKeyService(_WorkContext).Delete(id);
-            return ginfo;
+            return new GoodsSpecsKeyService(_WorkContext).Delete(id);
         }
 
         #region 商品规格值集合
@@ -399,8 +398,7 @@ namespace Luck.Garvetra.API.Controllers
             string id = string.Empty;
             if (!parameters.TryGetValue("ID", out id) || string.IsNullOrEmpty(id))
                 return new ToResultJson(0, "990003", "商品规格值ID不能为空");
-            var ginfo = new GoodsSpecsValueService(_WorkContext).Delete(id);
-            return ginfo;
+            return new GoodsSpecsValueService(_WorkContext).Delete(id);
         }
 
         #endregion

@@ -271,7 +271,7 @@ namespace Luck.Garvetra.API.Controllers
                     var mem = new MemCardService(_WorkContext).GetByID(entity.MemID);
                     if (null != mem && mem.State == (short)MemberState.NotActivated) return new ToResultJson(0, "009001", "会员未激活", null);
                 }
-                OrderLogService service2 = new OrderLogService(this._WorkContext); return service2.SaveDeductFixedCountOrder(entity);
+                return new OrderLogService(this._WorkContext).SaveDeductFixedCountOrder(entity);
             }
             catch (Exception exception)
             {
@@ -715,8 +715,7 @@ namespace Luck.Garvetra.API.Controllers
                 CalcTimeGoodsDto orderDto = JsonConvert.DeserializeObject<CalcTimeGoodsDto>(base.Request.Properties["ApiActionParameters"].ToString());
                 ToResultJson obj = new ToResultJson(1, "000000");
                 OrderLogService serviceCarWash = new OrderLogService(this._WorkContext);
-                var ret = serviceCarWash.CalcTimeGoods(orderDto);
-                obj.data = ret;
+                obj.data = serviceCarWash.CalcTimeGoods(orderDto);
                 return obj;
             }
             catch (Exception ex)

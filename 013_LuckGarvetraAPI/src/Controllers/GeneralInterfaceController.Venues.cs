@@ -469,8 +469,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901");
             }
 
-            var result = new OrderVenueDetailService(_WorkContext).GetVenueMemberAndGoodsInfo(venueID);
-            return result;
+            return new OrderVenueDetailService(_WorkContext).GetVenueMemberAndGoodsInfo(venueID);
         }
 
         [System.Web.Http.HttpPost]
@@ -492,8 +491,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901");
             }
 
-            var result = new OrderLogService(_WorkContext).GetVenueMemberAndGoodsInfoByMemID(memID);
-            return result;
+            return new OrderLogService(_WorkContext).GetVenueMemberAndGoodsInfoByMemID(memID);
         }
         [System.Web.Http.HttpPost]
         public ToResultJson GetVenueCreateTicketMsg([FromBody]string param_style)

@@ -85,8 +85,7 @@ namespace Luck.Garvetra.API.Controllers
             WxMemRegConfigService wxMemRegConfigService = new WxMemRegConfigService(this._WorkContext);
             // The response is whatever the form-field save returns, so its status reflects only
             // that last step.
-            var result = wxMemRegConfigService.AddWxMemItemSet(vipConfig.WxMemRegConfigDto);
-            return result;
+            return wxMemRegConfigService.AddWxMemItemSet(vipConfig.WxMemRegConfigDto);
         }
 
         /// <summary>

@@ -183,8 +183,7 @@ namespace Luck.Garvetra.API.Controllers
                 OrderLogService orderLogService = new OrderLogService(_WorkContext);
                 // The service receives the caption and returns the final result, which goes to the
                 // caller unchanged.
-                ToResultJson result = orderLogService.ExportDaughterCardDetailReport_Plan(searchModel, searchTime);
-                return result;
+                return orderLogService.ExportDaughterCardDetailReport_Plan(searchModel, searchTime);
             }
             catch (Exception e)
             {
@@ -297,8 +296,7 @@ namespace Luck.Garvetra.API.Controllers
                     searchTime = "导出时间:" + DateTime.Now.ToString("yyyy年MM月dd日");
                 }
                 OilsOrderService oilsOrderService = new OilsOrderService(_WorkContext);
-                ToResultJson result = oilsOrderService.ExportOilGiveawayLogReportList_Plan(searchModel, searchTime);
-                return result;
+                return oilsOrderService.ExportOilGiveawayLogReportList_Plan(searchModel, searchTime);
             }
             catch (Exception e)
             {
@@ -413,8 +411,7 @@ namespace Luck.Garvetra.API.Controllers
                     searchTime = "导出时间:" + DateTime.Now.ToString("yyyy年MM月dd日");
                 }
                 TopUpOrderService topUpOrderService = new TopUpOrderService(_WorkContext);
-                ToResultJson result = topUpOrderService.ExportTopupReportList_Plan(searchModel, searchTime);
-                return result;
+                return topUpOrderService.ExportTopupReportList_Plan(searchModel, searchTime);
             }
             catch (Exception e)
             {
@@ -534,8 +531,7 @@ namespace Luck.Garvetra.API.Controllers
                     searchTime = "导出时间:" + DateTime.Now.ToString("yyyy年MM月dd日");
                 }
                 TopUpOrderService topUpOrderService = new TopUpOrderService(_WorkContext);
-                ToResultJson result = topUpOrderService.ExportRechargeReportList_Plan(searchModel, searchTime);
-                return result;
+                return topUpOrderService.ExportRechargeReportList_Plan(searchModel, searchTime);
             }
             catch (Exception e)
             {
@@ -644,8 +640,7 @@ namespace Luck.Garvetra.API.Controllers
                     searchTime = "导出时间:" + DateTime.Now.ToString("yyyy年MM月dd日");
                 }
                 PointLogService pointLogService = new PointLogService(_WorkContext);
-                ToResultJson result = pointLogService.ExportPointChangeReportList_Plan(searchModel, searchTime);
-                return result;
+                return pointLogService.ExportPointChangeReportList_Plan(searchModel, searchTime);
             }
             catch (Exception e)
             {
