@@ -714,8 +714,8 @@ namespace Luck.Garvetra.API.Controllers
 
                 CalcTimeGoodsDto orderDto = JsonConvert.DeserializeObject<CalcTimeGoodsDto>(base.Request.Properties["ApiActionParameters"].ToString());
                 ToResultJson obj = new ToResultJson(1, "000000");
-                OrderLogService serviceCarWash = new OrderLogService(this._WorkContext);
-                obj.data = serviceCarWash.CalcTimeGoods(orderDto);
+                OrderLogService orderLogService = new OrderLogService(this._WorkContext);
+                obj.data = orderLogService.CalcTimeGoods(orderDto);
                 return obj;
             }
             catch (Exception ex)
