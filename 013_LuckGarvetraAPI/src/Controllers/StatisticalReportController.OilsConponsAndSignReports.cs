@@ -228,7 +228,7 @@ namespace Luck.Garvetra.API.Controllers
             {
                 // The dictionary is used twice: it is mapped onto the DTO, and it is read for the
                 // page and rows keys, which are not fields of the filter.
-                var dic = (Dictionary<string, string>)JsonConvert.DeserializeObject<Dictionary<string, string>>(Request.Properties["ApiActionParameters"].ToString());
+                var dic = JsonConvert.DeserializeObject<Dictionary<string, string>>(Request.Properties["ApiActionParameters"].ToString());
 
                 ConponSendInputDto conponSendInput = dic.ConvertToEntity<ConponSendInputDto>();
                 if (conponSendInput == null)
@@ -393,7 +393,7 @@ namespace Luck.Garvetra.API.Controllers
 
             try
             {
-                var dic = (Dictionary<string, string>)JsonConvert.DeserializeObject<Dictionary<string, string>>(Request.Properties["ApiActionParameters"].ToString());
+                var dic = JsonConvert.DeserializeObject<Dictionary<string, string>>(Request.Properties["ApiActionParameters"].ToString());
 
                 // The write-off filter is not limited to the branch shop, unlike the coupon send
                 // query.
@@ -520,7 +520,7 @@ namespace Luck.Garvetra.API.Controllers
 
             try
             {
-                var dic = (Dictionary<string, string>)JsonConvert.DeserializeObject<Dictionary<string, string>>(Request.Properties["ApiActionParameters"].ToString());
+                var dic = JsonConvert.DeserializeObject<Dictionary<string, string>>(Request.Properties["ApiActionParameters"].ToString());
 
                 // The transfer filter is built from the same dictionary and is passed on without
                 // any shop restriction.
