@@ -376,7 +376,7 @@ LEFT JOIN tbl_shop s ON o.ShopID=s.Id Where 1=1 {0} {1}; SELECT FOUND_ROWS() as 
                 {
                     PushRoundRobin = true;
                     toResult.status = 1;
-                    toResult.data = new Mix<LuckJsPayResult, string>(result, inputDto.Id);
+                    toResult.data = new Tuple<LuckJsPayResult, string>(result, inputDto.Id);
                     //先生成支付记录（业务记录在支付成功时完成）
                     Luck.Server.Domain.Entities.PrePaymentLog prePaymentLog = new Server.Domain.Entities.PrePaymentLog();
                     prePaymentLog.CompID = _WorkContext.CompID;
