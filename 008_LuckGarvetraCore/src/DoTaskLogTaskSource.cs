@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>tbl_do_task_log.ReportType the settlement exports check with.</summary>
-    public static class DoTaskLogTaskSource
+    public enum DoTaskLogTaskSource
     {
-        public const int Web = 0;
+        Web = 0
     }
 }

@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>tbl_do_task_log.TaskType of an export.</summary>
-    public static class DoTaskLogTaskType
+    public enum DoTaskLogTaskType
     {
-        public const int Export_OrderExcel = 1;
+        Export_OrderExcel = 1
     }
 }

@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>tbl_do_task_log.TaskType of an export.</summary>
-    public static class DoTaskLogType
+    public enum DoTaskLogType
     {
-        public const int Export = 1;
+        Export = 1
     }
 }

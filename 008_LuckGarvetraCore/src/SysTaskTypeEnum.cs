@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>tbl_do_task_log.TaskType of the batch count-combo sync (23, what CountComboGoodsService writes).</summary>
-    public static class SysTaskTypeEnum
+    public enum SysTaskTypeEnum
     {
-        public const int BatchSyncCountCombo = 23;
+        BatchSyncCountCombo = 23
     }
 }

@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>tbl_do_task_log.ReportType (TaskReportTypeEnum) of the swing-card log export.</summary>
-    public static class TaskExportFormModels
+    public enum TaskExportFormModels
     {
-        public const int MemberSwingCardLogList = 155;
+        MemberSwingCardLogList = 155
     }
 }

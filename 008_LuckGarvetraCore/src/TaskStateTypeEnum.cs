@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>tbl_do_task_log.TaskState of a new task.</summary>
-    public static class TaskStateTypeEnum
+    public enum TaskStateTypeEnum
     {
-        public const int Wait = 1;
+        Wait = 1
     }
 }
