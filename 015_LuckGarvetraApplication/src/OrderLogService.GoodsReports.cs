@@ -227,7 +227,7 @@ IFNULL(m.IsDelete,0) MemDelStatus,IFNULL(g.IsDelete,0) ProDelStatus,IFNULL(g.IsW
         public ToResultJson ExportReturnReportList_Plan(ReturnReportSearchDto inputDto, string date)
         {
             var filter = ReturnReportFilter(inputDto);
-            return AddReportTask(filter, "SELECT " + ReturnReportColumns + GoodsLineFrom + filter.Where + " ORDER BY o.CreateTime DESC,d.Id", date, DoTaskSource.退货记录导出);
+            return AddReportTask(filter, "SELECT " + ReturnReportColumns + GoodsLineFrom + filter.Where + " ORDER BY o.CreateTime DESC,d.Id", date, (int)DoTaskSource.退货记录导出);
         }
 
         #endregion
@@ -279,7 +279,7 @@ MAX(g.SpecsName) SpecsName,MAX(gs.SpecsDetail) SpecsDetail,SUM(d.Number) Number,
         public ToResultJson ExportSumGoodsReportList_Plan(SumGoodsReportSearchDto inputDto, string date)
         {
             var filter = SumGoodsReportFilter(inputDto);
-            return AddReportTask(filter, string.Format(SumGoodsReportSql, "") + GoodsLineFrom + filter.Where + " GROUP BY d.GoodsID,d.SpecsId ORDER BY SUM(d.Number) DESC,d.GoodsID", date, DoTaskSource.分类销售表导出);
+            return AddReportTask(filter, string.Format(SumGoodsReportSql, "") + GoodsLineFrom + filter.Where + " GROUP BY d.GoodsID,d.SpecsId ORDER BY SUM(d.Number) DESC,d.GoodsID", date, (int)DoTaskSource.分类销售表导出);
         }
 
         #endregion
@@ -333,7 +333,7 @@ u.UserName,s.ShopName,o.CreateTime,IFNULL(m.IsDelete,0) MemDelStatus,IFNULL(g.Is
         public ToResultJson ExportGiftReportList_Plan(GiftReportSearchDto inputDto, string date)
         {
             var filter = GiftReportFilter(inputDto);
-            return AddReportTask(filter, "SELECT " + GiftReportColumns + GoodsLineFrom + filter.Where + " ORDER BY o.CreateTime DESC,d.Id", date, DoTaskSource.赠送记录导出);
+            return AddReportTask(filter, "SELECT " + GiftReportColumns + GoodsLineFrom + filter.Where + " ORDER BY o.CreateTime DESC,d.Id", date, (int)DoTaskSource.赠送记录导出);
         }
 
         #endregion

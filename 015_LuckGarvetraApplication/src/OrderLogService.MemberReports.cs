@@ -76,7 +76,7 @@ GROUP BY x.ShopID,s.ShopName,x.PaymentCode ORDER BY x.ShopID,x.PaymentCode";
         public ToResultJson ExportPayTypeList_Plan(PayTypeSearchDto inputDto, string date)
         {
             var filter = PayTypeReportFilter(inputDto);
-            return AddReportTask(filter, string.Format(PayTypeReportSql, filter.Where), date, DoTaskSource.支付通道导出);
+            return AddReportTask(filter, string.Format(PayTypeReportSql, filter.Where), date, (int)DoTaskSource.支付通道导出);
         }
 
         #endregion
