@@ -112,7 +112,7 @@ o.CreateTime,IFNULL(m.IsDelete,0) MemDelStatus,IFNULL(g.IsDelete,0) ProDelStatus
         public ToResultJson ExportGoodsReportList_Plan(OrderGoodsReportSearchDto inputDto, string date)
         {
             var filter = GoodsReportFilter(inputDto);
-            return AddReportTask(filter, "SELECT " + GoodsReportColumns + GoodsLineFrom + filter.Where + " ORDER BY o.CreateTime DESC,d.Id", date, ExportType.ExportOrderGoods);
+            return AddReportTask(filter, "SELECT " + GoodsReportColumns + GoodsLineFrom + filter.Where + " ORDER BY o.CreateTime DESC,d.Id", date, (int)ExportType.ExportOrderGoods);
         }
 
         #endregion
@@ -177,7 +177,7 @@ LEFT JOIN tbl_goods g ON g.Id=t.GoodsID AND g.CompID=t.CompID WHERE 1=1";
         public ToResultJson ExportTimeGoodsReportList_Plan(OrderTimeGoodsReportSearchDto inputDto, string date)
         {
             var filter = TimeGoodsReportFilter(inputDto);
-            return AddReportTask(filter, string.Format(TimeGoodsReportSql, "") + filter.Where + " ORDER BY o.CreateTime DESC,t.Id", date, ExportType.ExportOrderTimeGoods);
+            return AddReportTask(filter, string.Format(TimeGoodsReportSql, "") + filter.Where + " ORDER BY o.CreateTime DESC,t.Id", date, (int)ExportType.ExportOrderTimeGoods);
         }
 
         #endregion

@@ -94,7 +94,7 @@ o.DiscountMoney-o.ActivityAmount-o.CouponAmount-o.ZeroAmount-o.SingleAmount PayM
         {
             var filter = OrderReportFilter(inputDto);
             string sql = "SELECT " + OrderReportColumns + OrderReportFrom + filter.Where + " ORDER BY o.CreateTime DESC";
-            return AddReportTask(filter, sql, date, ExportType.ExportOrderLog, "true".Equals(Detail) ? 1 : 0);
+            return AddReportTask(filter, sql, date, (int)ExportType.ExportOrderLog, "true".Equals(Detail) ? 1 : 0);
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace Luck.Tests.Api
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
                     var task = conn.Query("SELECT MainCloumns, ChildCloumns, ReportType, TaskState FROM tbl_do_task_log WHERE CompID=@CompId", new { CompId }).Single();
-                    Assert.Equal(ExportType.ExportOrderLog, (int)task.ReportType);
+                    Assert.Equal((int)ExportType.ExportOrderLog, (int)task.ReportType);
                     Assert.StartsWith("消费时间：2024年03月02日", (string)task.ChildCloumns);
                     var rows = conn.Query((string)task.MainCloumns).ToList();
                     Assert.Equal("r424-2", (string)rows.Single().Id);
