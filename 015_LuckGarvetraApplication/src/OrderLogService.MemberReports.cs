@@ -214,7 +214,7 @@ o.DiscountMoney-o.ActivityAmount-o.CouponAmount-o.ZeroAmount-o.SingleAmount PayM
         {
             var filter = DaughterCardReportFilter(inputDto);
             return AddReportTask(filter, "SELECT " + DaughterCardReportColumns + DaughterCardReportFrom + filter.Where + " ORDER BY o.CreateTime DESC",
-                date, TaskUserTypeEnum.DaughterCardDetailReport, "true".Equals(inputDto.IsExportDetail) ? 1 : 0);
+                date, (int)TaskUserTypeEnum.DaughterCardDetailReport, "true".Equals(inputDto.IsExportDetail) ? 1 : 0);
         }
 
         #endregion

@@ -387,7 +387,7 @@ LEFT JOIN tbl_shop s ON s.Id=t.ShopID and s.CompID=t.CompID WHERE 1=1 and t.Revo
                 TaskType = 1,
                 TaskState = 1,
                 TaskName = TaskReportTypeEnum.Type23.ConvertToDesc() + "导出",
-                ReportType = TaskUserTypeEnum.TopupReport,
+                ReportType = (int)TaskUserTypeEnum.TopupReport,
             });
         }
 
