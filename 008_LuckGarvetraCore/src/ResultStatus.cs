@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>ToResultJson.status of a refused request.</summary>
-    public static class ResultStatus
+    public enum ResultStatus
     {
-        public const int fail = 0;
+        fail = 0
     }
 }

@@ -3,9 +3,9 @@ using Luck.Garvetra.Core;
 namespace Luck.Garvetra.Application
 {
     /// <summary>The ToClientJson status numbers (1 success, 0 failed) under the name the SMS helper uses.</summary>
-    public static class ToClientJsonStatus
+    public enum ToClientJsonStatus
     {
-        public const int Success = StatusCode.Success;
-        public const int Error = StatusCode.Error;
+        Success = StatusCode.Success,
+        Error = StatusCode.Error
     }
 }
