@@ -1,10 +1,10 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>State of a login QR code in the cache: 0 not scanned, 1 scanned, 2 confirmed.</summary>
-    public static class QrCodeState
+    public enum QrCodeState
     {
-        public const int NotScan = 0;
-        public const int Scan = 1;
-        public const int Confrim = 2;
+        NotScan = 0,
+        Scan = 1,
+        Confrim = 2
     }
 }
