@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>ShopInfo.IsMasterShop: 1 the head shop.</summary>
-    public static class IsMasterShopEnum
+    public enum IsMasterShopEnum
     {
-        public const int Yes = 1;
+        Yes = 1
     }
 }
