@@ -1,9 +1,9 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>Order type of the fixed deductions (OrderTypeEnum): 4 fixed money, 5 fixed count.</summary>
-    public static class DeductTypeEnum
+    public enum DeductTypeEnum
     {
-        public const int FixedMoney = 4;
-        public const int FixedСountTiming = 5;
+        FixedMoney = 4,
+        FixedСountTiming = 5
     }
 }
