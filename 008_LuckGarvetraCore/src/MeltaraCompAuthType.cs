@@ -1,8 +1,8 @@
 namespace Luck.Garvetra.Core
 {
     /// <summary>tbl_v8_comp_wx_info.AuthType: 1 the official account is authorised through the system platform.</summary>
-    public static class MeltaraCompAuthType
+    public enum MeltaraCompAuthType
     {
-        public const int AdminAuthorized = 1;
+        AdminAuthorized = 1
     }
 }

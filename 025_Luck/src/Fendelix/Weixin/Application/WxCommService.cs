@@ -246,7 +246,7 @@ namespace Luck.Weixin.Application
             // Accounts with AuthType 1 do not hold their own authorization. The token is looked up
             // under the company resolved from GetMemjiujiuCompID, so every later query here uses
             // that company's ID.
-            if (compInfo.AuthType == MeltaraCompAuthType.AdminAuthorized)
+            if (compInfo.AuthType == (int)MeltaraCompAuthType.AdminAuthorized)
             {
                 compInfo = new CompService().GetCompInfoByID(Convert.ToInt32(originalAppId));
             }
