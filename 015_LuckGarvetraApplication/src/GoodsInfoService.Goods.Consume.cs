@@ -141,9 +141,9 @@ namespace Luck.Garvetra.Application
                     }
                     if (cls == 1)
                     {
-                        var clss = lsts2.Join("','");
-                        clss = "'" + clss + "'";
-                        whereSql += string.Format(" AND t.GoodsClass not in ({0})", clss);
+                        var offShelfClassIds = lsts2.Join("','");
+                        offShelfClassIds = "'" + offShelfClassIds + "'";
+                        whereSql += string.Format(" AND t.GoodsClass not in ({0})", offShelfClassIds);
 
                         if (sbr.Length > 1)
                         {
@@ -161,14 +161,14 @@ namespace Luck.Garvetra.Application
                     }
                     else if (cls == 2)
                     {
-                        var sqll = lsts.Join("','");
-                        sqll = "'" + sqll + "'";
-                        var ssss = new MySqlDapperRepository(_WorkContext.ConnectString)
+                        var onShelfClassIds = lsts.Join("','");
+                        onShelfClassIds = "'" + onShelfClassIds + "'";
+                        var matchedClassIds = new MySqlDapperRepository(_WorkContext.ConnectString)
                             .Get<string>(string.Format(
                                 "SELECT Id FROM tbl_goods_class WHERE CompID ={0} and IsDelete=0 and Id in ({1}){2}",
-                                _WorkContext.CompID, sqll, sbr)).Join("','");
-                        ssss = "'" + ssss + "'";
-                        whereSql += string.Format(" AND t.GoodsClass in ({0})", ssss);
+                                _WorkContext.CompID, onShelfClassIds, sbr)).Join("','");
+                        matchedClassIds = "'" + matchedClassIds + "'";
+                        whereSql += string.Format(" AND t.GoodsClass in ({0})", matchedClassIds);
                     }
                     else
                     {
@@ -213,12 +213,12 @@ namespace Luck.Garvetra.Application
                     break;
                 case "2"://商品 服务 套餐
                     joinSql = "";
-                    var sbrrr = new StringBuilder();
+                    var comboGoodsWhere = new StringBuilder();
                     if (cls == 1)
                     {
-                        var clss = lsts2.Join("','");
-                        clss = "'" + clss + "'";
-                        sbrrr.AppendFormat(" AND g.GoodsClass not in ({0})", clss);
+                        var offShelfClassIds = lsts2.Join("','");
+                        offShelfClassIds = "'" + offShelfClassIds + "'";
+                        comboGoodsWhere.AppendFormat(" AND g.GoodsClass not in ({0})", offShelfClassIds);
 
                         if (sbr.Length > 1)
                         {
@@ -230,20 +230,20 @@ namespace Luck.Garvetra.Application
                             {
                                 var itemclc = strclsitem.Join("','");
                                 itemclc = "'" + itemclc + "'";
-                                sbrrr.AppendFormat(" AND g.GoodsClass in ({0})", itemclc);
+                                comboGoodsWhere.AppendFormat(" AND g.GoodsClass in ({0})", itemclc);
                             }
                         }
                     }
                     else if (cls == 2)
                     {
-                        var sqll = lsts.Join("','");
-                        sqll = "'" + sqll + "'";
-                        var ssss = new MySqlDapperRepository(_WorkContext.ConnectString)
+                        var onShelfClassIds = lsts.Join("','");
+                        onShelfClassIds = "'" + onShelfClassIds + "'";
+                        var matchedClassIds = new MySqlDapperRepository(_WorkContext.ConnectString)
                             .Get<string>(string.Format(
                                 "SELECT Id FROM tbl_goods_class WHERE CompID ={0} and IsDelete=0 and Id in ({1}){2}",
-                                _WorkContext.CompID, sqll, sbr)).Join("','");
-                        ssss = "'" + ssss + "'";
-                        sbrrr.AppendFormat(" AND g.GoodsClass in ({0})", ssss);
+                                _WorkContext.CompID, onShelfClassIds, sbr)).Join("','");
+                        matchedClassIds = "'" + matchedClassIds + "'";
+                        comboGoodsWhere.AppendFormat(" AND g.GoodsClass in ({0})", matchedClassIds);
                     }
                     else
                     {
@@ -251,10 +251,10 @@ namespace Luck.Garvetra.Application
                             .Get<string>(string.Format("SELECT Id FROM tbl_goods_class WHERE CompID ={0} and IsDelete=0{1}",
                                 _WorkContext.CompID, sbr)).Join("','");
                         ss = "'" + ss + "'";
-                        sbrrr.AppendFormat(" AND g.GoodsClass in ({0})", ss);
+                        comboGoodsWhere.AppendFormat(" AND g.GoodsClass in ({0})", ss);
                     }
                     whereSql += String.Format(" IsDelete=0 AND CompID={0} AND ShopID='{1}' and Id not in (select d.ComboId from tbl_combo_detail d inner join tbl_goods g on g.Id=d.GoodsId and g.CompID=d.CompID {2} where d.CompID={0} and g.IsShelf=0 {3} group by d.ComboId) ",
-                        _WorkContext.CompID, _WorkContext.ShopID, joinSql, sbrrr.ToString());
+                        _WorkContext.CompID, _WorkContext.ShopID, joinSql, comboGoodsWhere.ToString());
                     if (!string.IsNullOrEmpty(inputDto.Key))
                     {
                         whereSql += string.Format(" AND (ComboCode='{0}' OR ComboName like '%{0}%' )", key);
@@ -379,9 +379,9 @@ namespace Luck.Garvetra.Application
                     }
                     if (cls == 1)
                     {
-                        var clss = lsts2.Join("','");
-                        clss = "'" + clss + "'";
-                        whereSql += string.Format(" AND t.GoodsClass not in ({0})", clss);
+                        var offShelfClassIds = lsts2.Join("','");
+                        offShelfClassIds = "'" + offShelfClassIds + "'";
+                        whereSql += string.Format(" AND t.GoodsClass not in ({0})", offShelfClassIds);
 
                         if (sbr.Length > 1)
                         {
@@ -399,14 +399,14 @@ namespace Luck.Garvetra.Application
                     }
                     else if (cls == 2)
                     {
-                        var sqll = lsts.Join("','");
-                        sqll = "'" + sqll + "'";
-                        var ssss = new MySqlDapperRepository(_WorkContext.ConnectString)
+                        var onShelfClassIds = lsts.Join("','");
+                        onShelfClassIds = "'" + onShelfClassIds + "'";
+                        var matchedClassIds = new MySqlDapperRepository(_WorkContext.ConnectString)
                             .Get<string>(string.Format(
                                 "SELECT Id FROM tbl_goods_class WHERE CompID ={0} and IsDelete=0 and Id in ({1}){2}",
-                                _WorkContext.CompID, sqll, sbr)).Join("','");
-                        ssss = "'" + ssss + "'";
-                        whereSql += string.Format(" AND t.GoodsClass in ({0})", ssss);
+                                _WorkContext.CompID, onShelfClassIds, sbr)).Join("','");
+                        matchedClassIds = "'" + matchedClassIds + "'";
+                        whereSql += string.Format(" AND t.GoodsClass in ({0})", matchedClassIds);
                     }
                     else
                     {
@@ -466,9 +466,9 @@ namespace Luck.Garvetra.Application
                         }
                         if (cls == 1)
                         {
-                            var clss = lsts2.Join("','");
-                            clss = "'" + clss + "'";
-                            whereSql += string.Format(" AND t.GoodsClass not in ({0})", clss);
+                            var offShelfClassIds = lsts2.Join("','");
+                            offShelfClassIds = "'" + offShelfClassIds + "'";
+                            whereSql += string.Format(" AND t.GoodsClass not in ({0})", offShelfClassIds);
 
                             if (sbr.Length > 1)
                             {
@@ -486,14 +486,14 @@ namespace Luck.Garvetra.Application
                         }
                         else if (cls == 2)
                         {
-                            var sqll = lsts.Join("','");
-                            sqll = "'" + sqll + "'";
-                            var ssss = new MySqlDapperRepository(_WorkContext.ConnectString)
+                            var onShelfClassIds = lsts.Join("','");
+                            onShelfClassIds = "'" + onShelfClassIds + "'";
+                            var matchedClassIds = new MySqlDapperRepository(_WorkContext.ConnectString)
                                 .Get<string>(string.Format(
                                     "SELECT Id FROM tbl_goods_class WHERE CompID ={0} and IsDelete=0 and Id in ({1}){2}",
-                                    _WorkContext.CompID, sqll, sbr)).Join("','");
-                            ssss = "'" + ssss + "'";
-                            whereSql += string.Format(" AND t.GoodsClass in ({0})", ssss);
+                                    _WorkContext.CompID, onShelfClassIds, sbr)).Join("','");
+                            matchedClassIds = "'" + matchedClassIds + "'";
+                            whereSql += string.Format(" AND t.GoodsClass in ({0})", matchedClassIds);
                         }
                         else
                         {
@@ -570,9 +570,9 @@ namespace Luck.Garvetra.Application
                         }
                         if (cls == 1)
                         {
-                            var clss = lsts2.Join("','");
-                            clss = "'" + clss + "'";
-                            whereSql += string.Format(" AND t.GoodsClass not in ({0})", clss);
+                            var offShelfClassIds = lsts2.Join("','");
+                            offShelfClassIds = "'" + offShelfClassIds + "'";
+                            whereSql += string.Format(" AND t.GoodsClass not in ({0})", offShelfClassIds);
 
                             if (sbr.Length > 1)
                             {
@@ -590,14 +590,14 @@ namespace Luck.Garvetra.Application
                         }
                         else if (cls == 2)
                         {
-                            var sqll = lsts.Join("','");
-                            sqll = "'" + sqll + "'";
-                            var ssss = new MySqlDapperRepository(_WorkContext.ConnectString)
+                            var onShelfClassIds = lsts.Join("','");
+                            onShelfClassIds = "'" + onShelfClassIds + "'";
+                            var matchedClassIds = new MySqlDapperRepository(_WorkContext.ConnectString)
                                 .Get<string>(string.Format(
                                     "SELECT Id FROM tbl_goods_class WHERE CompID ={0} and IsDelete=0 and Id in ({1}){2}",
-                                    _WorkContext.CompID, sqll, sbr)).Join("','");
-                            ssss = "'" + ssss + "'";
-                            whereSql += string.Format(" AND t.GoodsClass in ({0})", ssss);
+                                    _WorkContext.CompID, onShelfClassIds, sbr)).Join("','");
+                            matchedClassIds = "'" + matchedClassIds + "'";
+                            whereSql += string.Format(" AND t.GoodsClass in ({0})", matchedClassIds);
                         }
                         else
                         {
@@ -640,9 +640,9 @@ namespace Luck.Garvetra.Application
                     }
                     if (cls == 1)
                     {
-                        var clss = lsts2.Join("','");
-                        clss = "'" + clss + "'";
-                        whereSql += string.Format(" AND t.GoodsClass not in ({0})", clss);
+                        var offShelfClassIds = lsts2.Join("','");
+                        offShelfClassIds = "'" + offShelfClassIds + "'";
+                        whereSql += string.Format(" AND t.GoodsClass not in ({0})", offShelfClassIds);
 
                         if (sbr.Length > 1)
                         {
@@ -660,14 +660,14 @@ namespace Luck.Garvetra.Application
                     }
                     else if (cls == 2)
                     {
-                        var sqll = lsts.Join("','");
-                        sqll = "'" + sqll + "'";
-                        var ssss = new MySqlDapperRepository(_WorkContext.ConnectString)
+                        var onShelfClassIds = lsts.Join("','");
+                        onShelfClassIds = "'" + onShelfClassIds + "'";
+                        var matchedClassIds = new MySqlDapperRepository(_WorkContext.ConnectString)
                             .Get<string>(string.Format(
                                 "SELECT Id FROM tbl_goods_class WHERE CompID ={0} and IsDelete=0 and Id in ({1}){2}",
-                                _WorkContext.CompID, sqll, sbr)).Join("','");
-                        ssss = "'" + ssss + "'";
-                        whereSql += string.Format(" AND t.GoodsClass in ({0})", ssss);
+                                _WorkContext.CompID, onShelfClassIds, sbr)).Join("','");
+                        matchedClassIds = "'" + matchedClassIds + "'";
+                        whereSql += string.Format(" AND t.GoodsClass in ({0})", matchedClassIds);
                     }
                     else
                     {
