@@ -306,9 +306,9 @@ namespace Luck.Garvetra.Application
                         PackageName = item.PackageName,
                     };
 
-                    var sqll = SqlDbTool.GetInsertSql(model, "tbl_oils_order_push_log", "", true);
+                    var pushLogSql = SqlDbTool.GetInsertSql(model, "tbl_oils_order_push_log", "", true);
 
-                    sqls.Add(sqll);
+                    sqls.Add(pushLogSql);
 
                     LoggerHelper.Info("第三方推送结束：\n" + JsonConvert.SerializeObject(new { CompId = compId, UserId = userId, PrintContent = printContent, Money = money, Oilpush = new { item.PushType, item.Name, item.AppKey, item.PackageName }, Sqls = sqls }));
 

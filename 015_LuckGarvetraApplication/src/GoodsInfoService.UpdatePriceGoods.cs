@@ -402,7 +402,7 @@ WHERE
 
       // Grouping collapses the spec join back to one row per goods. The count then counts goods,
       // not specs.
-      string sqll = @"select g.Id,g.ShopID,g.GoodsType,g.SellingPriceType from tbl_goods g left join tbl_goods_specs s on s.GoodsID=g.Id where 1=1{0} group by g.Id,g.ShopID,g.GoodsType,g.SellingPriceType";
+      string checkSqlFormat = @"select g.Id,g.ShopID,g.GoodsType,g.SellingPriceType from tbl_goods g left join tbl_goods_specs s on s.GoodsID=g.Id where 1=1{0} group by g.Id,g.ShopID,g.GoodsType,g.SellingPriceType";
       string sqlCon2 = "";
       if (IsAdvancedFilter == 0)
       {
@@ -419,8 +419,8 @@ WHERE
       }
       else
         sqlCon2 = GetAdvancedFilterConditionsForUpPrice(filterDto, IsGift, parameters, fields);
-      string sqlloook = string.Format(sqll, sqlCon2.ToString());
-      var locks = new MySqlDapperRepository(_WorkContext.ReadConnectString).Get<UpdatePricesGoodsDto>(sqlloook);
+      string checkSql = string.Format(checkSqlFormat, sqlCon2.ToString());
+      var locks = new MySqlDapperRepository(_WorkContext.ReadConnectString).Get<UpdatePricesGoodsDto>(checkSql);
       // Only an empty result or a single goods is rejected. With two or more goods the checks
       // below are skipped and the selection passes, even if it contains timed goods.
       if (locks.Count == 0)
