@@ -151,8 +151,8 @@ namespace Luck.Garvetra.Application
                 }
                 besinessmember.PassWord = inputDto.PassWord;
                 Dictionary<string, string> logidmap = new Dictionary<string, string>();
-                List<object> nmjss = new List<object>();
-                List<object> nmjss1 = new List<object>();
+                List<object> conponMsgList = new List<object>();
+                List<object> sentConponList = new List<object>();
                 //非会员有推荐人 允许操作
                 if (besinessmember.Referer != "0" && !string.IsNullOrEmpty(inputDto.Referer))
                 {
@@ -563,7 +563,7 @@ namespace Luck.Garvetra.Application
                     {
                         foreach (var activity in activitiesLists)
                         {
-                            UseActivity(activity, besinessmember, memAmount, createdate1, ref logidmap, ref nmjss, ref nmjss1);
+                            UseActivity(activity, besinessmember, memAmount, createdate1, ref logidmap, ref conponMsgList, ref sentConponList);
                         }
                         _MemberAccountRepository.Update(memAmount);
                     }
@@ -644,7 +644,7 @@ namespace Luck.Garvetra.Application
                             inputDto.AppType != 2)
                         {
                             var templ = new WxPushMsgTemplateService(_WorkContext);
-                            if (nmjss != null && nmjss.Count > 0)
+                            if (conponMsgList != null && conponMsgList.Count > 0)
                             {
                                 var activityTemplate = templ.GetTemplateMsg(_WorkContext.CompID, "HYYHQZS");
                                 bool SubTemp = false;
@@ -715,7 +715,7 @@ namespace Luck.Garvetra.Application
                                 if (SubTemp || CatSubTemp)
                                 {
                                     //发送优惠券
-                                    foreach (dynamic item in nmjss)
+                                    foreach (dynamic item in conponMsgList)
                                     {
                                         if (SubTemp)
                                         {
@@ -889,9 +889,9 @@ namespace Luck.Garvetra.Application
                     result.msg = I18n.T("添加失败");
                     try //提交失败 优惠券数量加回队列
                     {
-                        if (nmjss1 != null && nmjss1.Any())
+                        if (sentConponList != null && sentConponList.Any())
                         {
-                            foreach (dynamic item in nmjss1)
+                            foreach (dynamic item in sentConponList)
                             {
                                 var mqliststr = LuckCache.CacheInstance.ListLeftPop(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, item.ConponID));
                                 while (string.IsNullOrWhiteSpace(mqliststr))
@@ -901,9 +901,9 @@ namespace Luck.Garvetra.Application
                                 }
                                 int rqty = 0;
                                 int.TryParse(mqliststr, out rqty);
-                                int mqyuuqty = 0;
-                                int.TryParse(item.Qty.ToString(), out mqyuuqty);
-                                int mqty = rqty + mqyuuqty;
+                                int sentQty = 0;
+                                int.TryParse(item.Qty.ToString(), out sentQty);
+                                int mqty = rqty + sentQty;
 
                                 LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, item.ConponID), mqty);
                             }
