@@ -1063,13 +1063,13 @@ namespace Luck.Garvetra.Application
             _GoodsInfoRepository.Update(model);
             // All queued work is committed together. The log is written whether the commit
             // succeeded or failed.
-            byte rstn = (byte)(_UnitOfWork.Commit() ? 1 : 0);
-            var gilo = new { olmodel, old1, olds, inputDto.BillingRules };
-            var gilno = new { model, inputDto.CustomFields, inputDto.GoodsFlavorList };
+            byte commitStatus = (byte)(_UnitOfWork.Commit() ? 1 : 0);
+            var oldLogData = new { olmodel, old1, olds, inputDto.BillingRules };
+            var newLogData = new { model, inputDto.CustomFields, inputDto.GoodsFlavorList };
 
-            CreateLog(gilo, gilno, ActionsType.Update, I18n.T("商品管理"), $"商品修改:{model.GoodsName} : (编码) {model.GoodsCode}", rstn);
+            CreateLog(oldLogData, newLogData, ActionsType.Update, I18n.T("商品管理"), $"商品修改:{model.GoodsName} : (编码) {model.GoodsCode}", commitStatus);
 
-            if (rstn > 0)
+            if (commitStatus > 0)
             {
                 // Combo detail names are updated in a second commit only after the main save
                 // succeeded, and then the combo cache is cleared.
@@ -1095,7 +1095,7 @@ namespace Luck.Garvetra.Application
                 }
             }
 
-            if (rstn <= 0)
+            if (commitStatus <= 0)
             {
                 return new ToResultJson(0, "009902");
             }
