@@ -348,16 +348,16 @@ namespace Luck.Garvetra.Application
                 case OrderTypeEnum.Venue:
 
                     var details3 = new List<OrderVenueDetailPrintOutputDto>();
-                    var qweqweqwe = _OrderVenueDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id);
-                    if (qweqweqwe != null && qweqweqwe.Count > 0)
+                    var venueDetails = _OrderVenueDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == model.Id);
+                    if (venueDetails != null && venueDetails.Count > 0)
                     {
                         // A venue row with ChargesType 0 is an overtime segment that links to its
                         // main booking through OrderVenueId. The other rows are the main bookings.
-                        var qwe = qweqweqwe.Where(x => x.ChargesType != 0).ToList();
-                        var qwe2 = qweqweqwe.Where(x => x.ChargesType == 0).ToList();
-                        if (qwe != null && qwe.Count > 0)
+                        var bookingDetails = venueDetails.Where(x => x.ChargesType != 0).ToList();
+                        var overtimeDetails = venueDetails.Where(x => x.ChargesType == 0).ToList();
+                        if (bookingDetails != null && bookingDetails.Count > 0)
                         {
-                            foreach (var p in qwe)
+                            foreach (var p in bookingDetails)
                             {
                                 var detailDto = new OrderVenueDetailPrintOutputDto();
                                 detailDto.Id = p.Id;
@@ -377,9 +377,9 @@ namespace Luck.Garvetra.Application
                                 if (!string.IsNullOrEmpty(detailDto.OrderVenueId))
                                 {
                                     // The overtime segment is matched by its Id against the main
-                                    // row's OrderVenueId. Once found, it is removed from qwe2 so
+                                    // row's OrderVenueId. Once found, it is removed from overtimeDetails so
                                     // it is not printed again as a standalone row below.
-                                    var item1 = qwe2.Find(x => x.Id == p.OrderVenueId);
+                                    var item1 = overtimeDetails.Find(x => x.Id == p.OrderVenueId);
                                     if (item1 != null)
                                     {
                                         if (item1.NoCharge == (int)NoChargeStatus.YesService)
@@ -401,14 +401,14 @@ namespace Luck.Garvetra.Application
                                         // free-of-charge overtime adds 0 to SumTotalMoney, and a
                                         // charged one adds its money. For example, a booking of
                                         // 100 with an overtime of 30 gives 130.
-                                        decimal dqw = Convert.ToDecimal(detailDto.OutTotalMoney);
+                                        decimal overtimeMoney = Convert.ToDecimal(detailDto.OutTotalMoney);
                                         if (item1.NoCharge == (int)NoChargeStatus.YesService)
                                         {
                                             detailDto.OutTotalMoney = "0 (不计费)";
                                         }
 
-                                        detailDto.SumTotalMoney = detailDto.SumTotalMoney + dqw;
-                                        qwe2.Remove(item1);
+                                        detailDto.SumTotalMoney = detailDto.SumTotalMoney + overtimeMoney;
+                                        overtimeDetails.Remove(item1);
 
                                     }
                                 }
@@ -420,9 +420,9 @@ namespace Luck.Garvetra.Application
                         // These are overtime rows whose main booking was not among the charged
                         // rows. They are printed on their own, with a zero sum when marked free of
                         // charge.
-                        if (qwe2 != null && qwe2.Count > 0)
+                        if (overtimeDetails != null && overtimeDetails.Count > 0)
                         {
-                            foreach (var p in qwe2)
+                            foreach (var p in overtimeDetails)
                             {
                                 var detailDto = new OrderVenueDetailPrintOutputDto();
                                 detailDto.Id = p.Id;
