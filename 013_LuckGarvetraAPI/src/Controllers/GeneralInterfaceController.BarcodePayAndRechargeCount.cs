@@ -75,8 +75,8 @@ namespace Luck.Garvetra.API.Controllers
                     // GetPayType classifies the scanned authorization code; "-1" means it matched
                     // no channel, and the temporary order is dropped so it cannot be charged
                     // later.
-                    var erewrw = GetPayType(model.AuthNo);
-                    if (erewrw == "-1")
+                    var authNoPayType = GetPayType(model.AuthNo);
+                    if (authNoPayType == "-1")
                     {
                         new OrderTempService(_WorkContext).DeleteOrderTemp(model.OrderTempId);
                         return new ToResultJson(0, "990119", "付款码无效");
@@ -84,7 +84,7 @@ namespace Luck.Garvetra.API.Controllers
                     // The channel the cashier picked must match the channel of the code. On a
                     // mismatch the temporary order is deleted first, then a channel-specific
                     // prompt is returned.
-                    if (erewrw != model.PayType)
+                    if (authNoPayType != model.PayType)
                     {
                         //删除临时订单
                         new OrderTempService(_WorkContext).DeleteOrderTemp(model.OrderTempId);
