@@ -352,14 +352,14 @@ namespace Luck.Garvetra.Application
             var customMemService = new CustomFieldsService(_WorkContext);
             if (result.Count > 0)
             {
-                var yyy = string.Join(",", result.Select(x => x.Id).ToList());
+                var memCardIds = string.Join(",", result.Select(x => x.Id).ToList());
                 var customMemCount = customMemService.GetCustomFields(CustomTypeEnum.CustomMem, true, true).Count();
 
                 var memCustomValue = new List<CustomFieldValueDto>();
 
                 if (customMemCount > 0)
                 {
-                    var memCustomSql = String.Format("select * from `tbl_custom_field_value` WHERE CompID= {0} and CustomType =1 and ModelID IN ({1})", _WorkContext.CompID, yyy);
+                    var memCustomSql = String.Format("select * from `tbl_custom_field_value` WHERE CompID= {0} and CustomType =1 and ModelID IN ({1})", _WorkContext.CompID, memCardIds);
                     memCustomValue = _GarvetraDapperHelper.Instance.Get<CustomFieldValueDto>(memCustomSql);
                 }
 

@@ -311,31 +311,31 @@ namespace Luck.Garvetra.Application
             // match, an empty page is returned with total 0, and no paged query runs.
             if (!string.IsNullOrEmpty(dto.CardID))
             {
-                var strss = new List<string>();
+                var cardConditions = new List<string>();
                 if (_MemCardRepository.Contains(p => p.CompID == _WorkContext.CompID && p.CardID == dto.CardID))
                 {
-                    strss.Add(string.Format("CardID='{0}'", SqlEscape(dto.CardID)));
+                    cardConditions.Add(string.Format("CardID='{0}'", SqlEscape(dto.CardID)));
                 }
                 if (_MemCardRepository.Contains(p => p.CompID == _WorkContext.CompID && p.Mobile == dto.CardID))
                 {
-                    strss.Add(string.Format("Mobile='{0}'", SqlEscape(dto.CardID)));
+                    cardConditions.Add(string.Format("Mobile='{0}'", SqlEscape(dto.CardID)));
                 }
                 if (_MemCardRepository.Contains(p => p.CompID == _WorkContext.CompID && p.CardName.Contains(dto.CardID)))
                 {
-                    strss.Add(string.Format("CardName like '%{0}%'", SqlEscape(dto.CardID)));
+                    cardConditions.Add(string.Format("CardName like '%{0}%'", SqlEscape(dto.CardID)));
                 }
-                if (strss.Count > 0)
+                if (cardConditions.Count > 0)
                 {
                     sbWhere.AppendFormat(" AND MemID in (SELECT Id FROM tbl_member_card WHERE CompID = {0} AND ", _WorkContext.CompID);
                     // A single condition is added as it is. Several conditions are joined with OR
                     // inside brackets, so they do not mix with the AND clauses around them.
-                    if (strss.Count == 1)
+                    if (cardConditions.Count == 1)
                     {
-                        sbWhere.Append(strss[0] + ")");
+                        sbWhere.Append(cardConditions[0] + ")");
                     }
                     else
                     {
-                        sbWhere.AppendFormat("({0}))", strss.ListToString(" OR "));
+                        sbWhere.AppendFormat("({0}))", cardConditions.ListToString(" OR "));
                     }
                 }
                 else

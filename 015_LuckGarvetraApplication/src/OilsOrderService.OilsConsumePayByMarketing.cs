@@ -484,11 +484,11 @@ namespace Luck.Garvetra.Application
                 {
                     models.Unit = oilsInfo.Unit;
                     models.Price = oilsInfo.IsTimeLimitPriceChange == 0 ? oilsInfo.UnitPrice : oilsInfo.OilsSpecial;
-                    var clsss = new Luck.Server.Application.OilsService().GetOilClassAll(false).Where(p => p.Id == oilsInfo.ClassID).FirstOrDefault();
-                    if (clsss != null)
+                    var oilClass = new Luck.Server.Application.OilsService().GetOilClassAll(false).Where(p => p.Id == oilsInfo.ClassID).FirstOrDefault();
+                    if (oilClass != null)
                     {
-                        classname = clsss.ClassName;
-                        classid = clsss.Id;
+                        classname = oilClass.ClassName;
+                        classid = oilClass.Id;
                     }
                     else
                     {
