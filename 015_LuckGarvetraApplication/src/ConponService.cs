@@ -1709,15 +1709,15 @@ namespace Luck.Garvetra.Application
                 Random rd = new Random();
                 var m1 = (int)(conponModel.DiscountStartValue * 100);
                 var m2 = (int)(conponModel.DiscountEndValue * 100);
-                var sd = rd.Next(m1, m2);
-                var sdm = Convert.ToDecimal(sd) / 100;
+                var discardedCents = rd.Next(m1, m2);
+                var discardedQuota = Convert.ToDecimal(discardedCents) / 100;
 
                 var mk1 = (int)(conponModel.DiscountStartValue * 100);
                 var mk2 = (int)(conponModel.DiscountEndValue * 100);
-                var sdk = rd.Next(mk1, mk2);
-                var sdkm = Convert.ToDecimal(sdk) / 100;
+                var randomQuotaCents = rd.Next(mk1, mk2);
+                var randomQuota = Convert.ToDecimal(randomQuotaCents) / 100;
 
-                conponSendInfo.Quota = sdkm;
+                conponSendInfo.Quota = randomQuota;
             }
             else
             {
@@ -2401,15 +2401,15 @@ namespace Luck.Garvetra.Application
                 Random rd = new Random();
                 var m1 = (int)(conponModel.DiscountStartValue * 100);
                 var m2 = (int)(conponModel.DiscountEndValue * 100);
-                var sd = rd.Next(m1, m2);
-                var sdm = Convert.ToDecimal(sd) / 100;
+                var discardedCents = rd.Next(m1, m2);
+                var discardedQuota = Convert.ToDecimal(discardedCents) / 100;
 
                 var mk1 = (int)(conponModel.DiscountStartValue * 100);
                 var mk2 = (int)(conponModel.DiscountEndValue * 100);
-                var sdk = rd.Next(mk1, mk2);
-                var sdkm = Convert.ToDecimal(sdk) / 100;
+                var randomQuotaCents = rd.Next(mk1, mk2);
+                var randomQuota = Convert.ToDecimal(randomQuotaCents) / 100;
 
-                conponSendInfo.Quota = sdkm;
+                conponSendInfo.Quota = randomQuota;
             }
             else
             {
