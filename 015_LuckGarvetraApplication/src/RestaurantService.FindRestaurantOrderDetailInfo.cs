@@ -136,10 +136,10 @@ namespace Luck.Garvetra.Application
             List<RestaurantOrderDetail> allylorderdetails = _RestaurantOrderDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == xorder.Id && alldcorderIds.Contains(p.RestaurantOrderId));
 
             //获取当前点单菜单
-            var ywc = allylorderdetails.Where(p => p.RestaurantOrderId == rorder.Id);
+            var currentOrderDetails = allylorderdetails.Where(p => p.RestaurantOrderId == rorder.Id);
             //当前订单点菜信息
-            if (ywc != null) {
-                foreach (var item in ywc)
+            if (currentOrderDetails != null) {
+                foreach (var item in currentOrderDetails)
                 {
                     var detail = new RestaurantOrderDetailInfoDto();
                     detail.RDetailID = item.Id;
