@@ -42,19 +42,19 @@ namespace Luck.Garvetra.Application
             LoggerHelper.Info($@"1通用发送优惠券方法：获取优惠券数量{remQuotaToString}");
             
 
-            // aa counts attempts, so the rebuild below first runs on the 10th try, after nine
+            // attempt counts the tries, so the rebuild below first runs on the 10th try, after nine
             // one-second waits.
-            int aa = 1;
+            int attempt = 1;
             while (string.IsNullOrWhiteSpace(remQuotaToString))
             {
-                aa += 1;
+                attempt += 1;
                 System.Threading.Thread.Sleep(1000);
                 remQuotaToString = LuckCache.CacheInstance.ListLeftPop($@"SendConponMQ:{_WorkContext.CompCode}:{conponInfo.Id}");
-                LoggerHelper.Info($@"2通用发送优惠券方法：循环获取优惠券数量{aa}：{remQuotaToString}");
+                LoggerHelper.Info($@"2通用发送优惠券方法：循环获取优惠券数量{attempt}：{remQuotaToString}");
                 // If the value is still missing after repeated waits, it is rebuilt from the
                 // database. The quota minus untransferred send logs is pushed, with a floor of 0,
                 // and the next pass of the loop pops it.
-                if (aa >= 10 && string.IsNullOrWhiteSpace(remQuotaToString))
+                if (attempt >= 10 && string.IsNullOrWhiteSpace(remQuotaToString))
                 {
 
                     var count = 0;
