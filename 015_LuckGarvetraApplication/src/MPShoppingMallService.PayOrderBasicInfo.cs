@@ -292,9 +292,9 @@ namespace Luck.Garvetra.Application
 
             var arrAreaCode = consigneeAddressDto.AreaCode.Split(',').ToArray();
 
-            var gooodIds = inputDto.GoodsList.Select(p => p.GoodsID).ToArray();
+            var orderGoodsIds = inputDto.GoodsList.Select(p => p.GoodsID).ToArray();
 
-            List<MPMallShelvesGoods> shelvesGoodsList = _MPMallShelvesGoodsRepository.Get(p => p.CompID == _WorkContext.CompID && gooodIds.Contains(p.GoodsID));
+            List<MPMallShelvesGoods> shelvesGoodsList = _MPMallShelvesGoodsRepository.Get(p => p.CompID == _WorkContext.CompID && orderGoodsIds.Contains(p.GoodsID));
             // None of the requested goods are on the mall shelf for this company.
             if (shelvesGoodsList == null || !shelvesGoodsList.Any())
             {

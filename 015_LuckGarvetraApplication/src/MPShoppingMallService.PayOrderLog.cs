@@ -44,8 +44,8 @@ namespace Luck.Garvetra.Application
                 return new ToResultJson(0, "009905", "收货地址区域编码信息不存在");
 
             var arrAreaCode = consigneeModel.AreaCode.Split(',').ToArray();
-            var gooodIds = orderDetailList.Select(p => p.GoodsID).ToArray();
-            var shelvesGoodsList = _MPMallShelvesGoodsRepository.Get(p => p.CompID == _WorkContext.CompID && gooodIds.Contains(p.GoodsID));
+            var orderGoodsIds = orderDetailList.Select(p => p.GoodsID).ToArray();
+            var shelvesGoodsList = _MPMallShelvesGoodsRepository.Get(p => p.CompID == _WorkContext.CompID && orderGoodsIds.Contains(p.GoodsID));
             if (shelvesGoodsList == null || !shelvesGoodsList.Any())
                 return new ToResultJson(0, "009905", "商品已下架");
 

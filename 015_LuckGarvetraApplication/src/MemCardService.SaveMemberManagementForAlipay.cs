@@ -222,11 +222,11 @@ namespace Luck.Garvetra.Application
                 //获得员工ID
                 if (!string.IsNullOrWhiteSpace(inputDto.CreateUid))
                 {
-                    Master stafff = _MasterRepository.Find(p => p.CompID == _WorkContext.CompID && p.Id == inputDto.CreateUid);
-                    if (stafff != null && !string.IsNullOrWhiteSpace(stafff.Id))
+                    Master creator = _MasterRepository.Find(p => p.CompID == _WorkContext.CompID && p.Id == inputDto.CreateUid);
+                    if (creator != null && !string.IsNullOrWhiteSpace(creator.Id))
                     {
-                        memCard.CreateUid = stafff.Id;
-                        memCard.ShopID = stafff.ShopID;
+                        memCard.CreateUid = creator.Id;
+                        memCard.ShopID = creator.ShopID;
                     }
                 }
 

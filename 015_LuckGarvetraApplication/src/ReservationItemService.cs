@@ -688,17 +688,17 @@ namespace Luck.Garvetra.Application
             //预约项目的区域
             List<RoomRegion> roomRegionList = new List<RoomRegion>();
             //房间集合
-            List<RoomInfo> rooomList = new List<RoomInfo>();
+            List<RoomInfo> roomList = new List<RoomInfo>();
             //获取房间Id集合
             List<string> roomIdList = PageList.Select(s => s.RoomID).ToList();
             if (roomIdList != null && roomIdList.Count > 0)
             {
                 //房间
-                rooomList = _RoomInfoRepository.Get(s => roomIdList.Contains(s.Id), isUsedRW: true).ToList();
-                if (rooomList != null && rooomList.Count > 0)
+                roomList = _RoomInfoRepository.Get(s => roomIdList.Contains(s.Id), isUsedRW: true).ToList();
+                if (roomList != null && roomList.Count > 0)
                 {
                     //获取房间类型Id集合
-                    List<string> roomRegionIdList = rooomList.Select(s => s.RegionID).ToList();
+                    List<string> roomRegionIdList = roomList.Select(s => s.RegionID).ToList();
                     if (roomRegionIdList != null && roomRegionIdList.Count > 0)
                     {
                         //房间类型
@@ -719,7 +719,7 @@ namespace Luck.Garvetra.Application
                 // the product class, set further down.
                 if (item.BillMode == 1)
                 {
-                    var roomInfo = rooomList.Count > 0 ? rooomList.FirstOrDefault(s => s.Id == item.RoomID) : null;
+                    var roomInfo = roomList.Count > 0 ? roomList.FirstOrDefault(s => s.Id == item.RoomID) : null;
                     if (roomInfo != null)
                     {
                         var reoomRegion = roomRegionList.Count > 0 ? roomRegionList.FirstOrDefault(s => s.Id == roomInfo.RegionID) : null;

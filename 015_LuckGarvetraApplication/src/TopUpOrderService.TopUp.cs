@@ -357,8 +357,8 @@ namespace Luck.Garvetra.Application
             }
             else
             {
-                var llList = new SysArgumentService(_WorkContext).PayOnList().Select(p => p.code).ToList();
-                payOnType = llList;
+                var payOnCodes = new SysArgumentService(_WorkContext).PayOnList().Select(p => p.code).ToList();
+                payOnType = payOnCodes;
                 if (payOnType != null && payOnType.Any())
                 {
                     if (payOnType.Any(x => x == "010" || x == "020" || x == "021" || x == "200" || x == "300"))
