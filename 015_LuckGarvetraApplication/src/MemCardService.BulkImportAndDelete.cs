@@ -397,9 +397,9 @@ namespace Luck.Garvetra.Application
             }
             if (bResult)
             {
-                var reslut = _UnitOfWork.Commit();
-                CreateLog(null, memlist, ActionsType.Insert, I18n.T("会员管理"), "批量导入", (byte)(reslut ? 1 : 0));
-                bResult = reslut ? true : false;
+                var committed = _UnitOfWork.Commit();
+                CreateLog(null, memlist, ActionsType.Insert, I18n.T("会员管理"), "批量导入", (byte)(committed ? 1 : 0));
+                bResult = committed ? true : false;
             }
             return bResult;
         }

@@ -226,20 +226,20 @@ LEFT JOIN tbl_shop s ON s.Id=ml.ShopID and s.CompID=ml.CompID WHERE 1=1 {0} {1};
         public List<WxMoneyLogReportDto> GetBalanceChangeLogByMemID(int page, int rows, out int total, string memId, long startDate, long endDate)
         {
             // The member's logs are always limited to the current company.
-            var searcch = _MoneyLogRepository.GetAll(true).Where(p => p.CompID == _WorkContext.CompID && p.MemID == memId);
+            var query = _MoneyLogRepository.GetAll(true).Where(p => p.CompID == _WorkContext.CompID && p.MemID == memId);
             if (startDate > 0)
             {
-                searcch = searcch.Where(x => x.CreateTime >= startDate);
+                query = query.Where(x => x.CreateTime >= startDate);
             }
             if (endDate > 0)
             {
-                searcch = searcch.Where(x => x.CreateTime <= endDate);
+                query = query.Where(x => x.CreateTime <= endDate);
             }
 
             // The count is taken before paging, so total reflects every matching record.
-            total = searcch.Count();
+            total = query.Count();
             // Unlike the report lists, page 0 here gives a negative skip.
-            var childList = searcch.OrderByDescending(p => p.CreateTime).Skip((page - 1) * rows).Take(rows).ToList();
+            var childList = query.OrderByDescending(p => p.CreateTime).Skip((page - 1) * rows).Take(rows).ToList();
             List<WxMoneyLogReportDto> dist = new List<WxMoneyLogReportDto>();
 
             // With no matches, an empty list is returned rather than null.
