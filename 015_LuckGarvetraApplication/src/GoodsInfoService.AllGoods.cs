@@ -286,10 +286,10 @@ namespace Luck.Garvetra.Application
 		public List<GoodsInfo> GetShopGoods()
 		{
 			//判断是否共享
-			var conifg = new SysArgumentService(_WorkContext).GetCacheByCompID();
+			var config = new SysArgumentService(_WorkContext).GetCacheByCompID();
 			// When ShopID equals MShopID, or the config is null, the filter by shop is skipped and
 			// all of the company's non-gift goods are returned.
-			if (conifg != null && conifg.GoodsIsSharedBetweenShop == 0 && _WorkContext.ShopID != _WorkContext.MShopID)
+			if (config != null && config.GoodsIsSharedBetweenShop == 0 && _WorkContext.ShopID != _WorkContext.MShopID)
 			{
 				return _GoodsInfoRepository.Get(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && p.IsGift == 0  
 				&& (p.ShopID == _WorkContext.MShopID || p.ShopID == _WorkContext.ShopID)).ToList();

@@ -42,7 +42,7 @@ namespace Luck.Garvetra.Application
             var goods = _GoodsInfoRepository.Get(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (goodsIds.Contains(p.Id) || tgoodsIds.Contains(p.Id)));
 
             var specsIds = ordedetail.Where(p => !string.IsNullOrEmpty(p.SpecsId)).Select(p => p.SpecsId).ToArray();
-            var ssepcs = _GoodsSpecsRepository.Get(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && specsIds.Contains(p.Id));
+            var specsList = _GoodsSpecsRepository.Get(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && specsIds.Contains(p.Id));
             var goodsFlavors = _OrderDetailGoodsFlavorRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == ims.OrderId);
 
             var details = new List<MPRestaurantPayGoodsOutDto>();
@@ -73,7 +73,7 @@ namespace Luck.Garvetra.Application
                 // line's SpecsId matches a live spec row.
                 if (!string.IsNullOrWhiteSpace(item.SpecsId))
                 {
-                    gims = ssepcs.FirstOrDefault(s => s.Id == item.SpecsId);
+                    gims = specsList.FirstOrDefault(s => s.Id == item.SpecsId);
                     if (gims != null)
                     {
                         gmodel.SpecsName = new GoodsSpecsService(_WorkContext).GetSpecsDetailStr(gims.SpecsDetail);

@@ -861,14 +861,14 @@ ORDER BY {5} desc LIMIT {6},{7}; SELECT FOUND_ROWS() as total;"
             {
                 // Proportion is a percentage of this page's total, not of all pages. A zero total
                 // becomes 1 so the division stays defined. Example: 30 of 120 gives 25.
-                var fmonery = data.Sum(p => p.TotalMoney);
-                if(fmonery==0)
+                var pageTotalMoney = data.Sum(p => p.TotalMoney);
+                if(pageTotalMoney==0)
                 {
-                    fmonery = 1;
+                    pageTotalMoney = 1;
                 }
                 foreach (var item in data)
                 {
-                    item.Proportion = (item.TotalMoney / fmonery) * 100;
+                    item.Proportion = (item.TotalMoney / pageTotalMoney) * 100;
                 }
             }
             return data;
