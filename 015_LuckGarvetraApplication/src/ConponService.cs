@@ -516,8 +516,8 @@ namespace Luck.Garvetra.Application
             {
                 if (!string.IsNullOrWhiteSpace(inputDto.DiscountGoodsCode))
                 {
-                    var shuan = goodsInfoService.GetByID(inputDto.DiscountGoodsCode);
-                    if (shuan == null)
+                    var discountGoods = goodsInfoService.GetByID(inputDto.DiscountGoodsCode);
+                    if (discountGoods == null)
                     {
                         return new ToResultJson(0, "140107");//选择礼品不存在
                     }
@@ -593,8 +593,8 @@ namespace Luck.Garvetra.Application
                 string[] shopCodeArray = inputDto.LimitShop.Split(',');
                 if (shopCodeArray.Length == 1)
                 {
-                    var shoup = shopInfoService.GetByID(shopCodeArray[0]);
-                    if (shoup == null || shoup.IsDelete == (int)IsDeleteEnum.Deleted)//?可能无数据
+                    var shop = shopInfoService.GetByID(shopCodeArray[0]);
+                    if (shop == null || shop.IsDelete == (int)IsDeleteEnum.Deleted)//?可能无数据
                     {
                         return new ToResultJson(0, "140102");//暂无可生效门店
                     }
@@ -606,9 +606,9 @@ namespace Luck.Garvetra.Application
 
                     foreach (var item in shopCodeArray)
                     {
-                        var shoup = shopInfoService.GetByID(item);
+                        var shop = shopInfoService.GetByID(item);
 
-                        if (shoup != null && shoup.IsDelete == (int)IsDeleteEnum.NotDeleted)
+                        if (shop != null && shop.IsDelete == (int)IsDeleteEnum.NotDeleted)
                         {
                             newShopCodeArray.Add(item);
                         }
@@ -702,8 +702,8 @@ namespace Luck.Garvetra.Application
                 {
                     if (!string.IsNullOrWhiteSpace(inputDto.DiscountGoodsCode))
                     {
-                        var shuan = goodsInfoService.GetByID(inputDto.DiscountGoodsCode);
-                        if (shuan == null || shuan.IsDelete == (int)IsDeleteEnum.Deleted)//?可能无数据
+                        var discountGoods = goodsInfoService.GetByID(inputDto.DiscountGoodsCode);
+                        if (discountGoods == null || discountGoods.IsDelete == (int)IsDeleteEnum.Deleted)//?可能无数据
                         {
                             return new ToResultJson(0, "140106");//选择礼品不存在
                         }
@@ -779,8 +779,8 @@ namespace Luck.Garvetra.Application
                 string[] shopCodeArray = inputDto.LimitShop.Split(',');
                 if (shopCodeArray.Length == 1)
                 {
-                    var shoup = shopInfoService.GetByID(shopCodeArray[0]);
-                    if (shoup == null || shoup.IsDelete == (int)Data.Enums.IsDeleteEnum.Deleted)//?可能无数据
+                    var shop = shopInfoService.GetByID(shopCodeArray[0]);
+                    if (shop == null || shop.IsDelete == (int)Data.Enums.IsDeleteEnum.Deleted)//?可能无数据
                     {
                         return new ToResultJson(0, "140102");//暂无可生效门店
                     }
@@ -791,8 +791,8 @@ namespace Luck.Garvetra.Application
                     var shopAllList = shopInfoService.GetAll();
                     foreach (var item in shopCodeArray)
                     {
-                        var shoup = shopAllList.Find(p => p.Id == item);
-                        if (shoup != null && shoup.IsDelete == (int)Data.Enums.IsDeleteEnum.NotDeleted)
+                        var shop = shopAllList.Find(p => p.Id == item);
+                        if (shop != null && shop.IsDelete == (int)Data.Enums.IsDeleteEnum.NotDeleted)
                         {
                             newShopCodeArray.Add(item);
                         }
