@@ -335,10 +335,10 @@ namespace Luck.Garvetra.Application
 
                 }
 
-                var recodeway = receiveList.FirstOrDefault(p => p.OrderID == log.Id);
-                if (recodeway != null)
+                var receiveWay = receiveList.FirstOrDefault(p => p.OrderID == log.Id);
+                if (receiveWay != null)
                 {
-                    addDto.LogisticsWay = recodeway.LogisticsWay;
+                    addDto.LogisticsWay = receiveWay.LogisticsWay;
                 }
                 else
                 {

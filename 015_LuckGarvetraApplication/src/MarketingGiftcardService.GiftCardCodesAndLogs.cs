@@ -24,9 +24,9 @@ namespace Luck.Garvetra.Application
         public List<MarketingGiftCardCodeDto> GetMarketingGiftCardCodeList(string Id)
         {
             //按卡项ID显示其卡券码
-            var dlit = _MarketingGiftcardLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.GiftCardID == Id);
+            var codeLogs = _MarketingGiftcardLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.GiftCardID == Id);
 
-            if (dlit == null || !dlit.Any())
+            if (codeLogs == null || !codeLogs.Any())
             {
                 return new List<MarketingGiftCardCodeDto>();
             }
@@ -34,9 +34,9 @@ namespace Luck.Garvetra.Application
             List<MarketingGiftCardCodeDto> list = new List<MarketingGiftCardCodeDto>();
 
             // Newest codes come first here; the New variant orders by GiftNoNew instead.
-            dlit = dlit.OrderByDescending(p => p.CreateTime).ToList();
+            codeLogs = codeLogs.OrderByDescending(p => p.CreateTime).ToList();
 
-            foreach (var Model in dlit)
+            foreach (var Model in codeLogs)
             {
                 MarketingGiftCardCodeDto dto = new MarketingGiftCardCodeDto();
 
@@ -87,9 +87,9 @@ namespace Luck.Garvetra.Application
         public List<MarketingGiftCardCodeDto> GetMarketingGiftCardCodeListNew(string Id)
         {
             //按卡项ID显示其卡券码
-            var dlit = _MarketingGiftcardLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.GiftCardID == Id);
+            var codeLogs = _MarketingGiftcardLogRepository.Get(p => p.CompID == _WorkContext.CompID && p.GiftCardID == Id);
 
-            if (dlit == null || !dlit.Any())
+            if (codeLogs == null || !codeLogs.Any())
             {
                 return new List<MarketingGiftCardCodeDto>();
             }
@@ -97,9 +97,9 @@ namespace Luck.Garvetra.Application
             List<MarketingGiftCardCodeDto> list = new List<MarketingGiftCardCodeDto>();
 
             // GiftNoNew is ordered as stored, so if it is text "10" sorts before "9".
-            dlit = dlit.OrderBy(p => p.GiftNoNew).ToList();
+            codeLogs = codeLogs.OrderBy(p => p.GiftNoNew).ToList();
 
-            foreach (var Model in dlit)
+            foreach (var Model in codeLogs)
             {
                 MarketingGiftCardCodeDto dto = new MarketingGiftCardCodeDto();
 

@@ -113,7 +113,7 @@ namespace Luck.Garvetra.Application
             }
 
             //是否有小时消费的计时状态，有找出所有的计时项目
-            List<OrderGoodsTimeDetail> olstsime = _OrderGoodsTimeDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == xorder.Id);
+            List<OrderGoodsTimeDetail> timeDetails = _OrderGoodsTimeDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == xorder.Id);
             //获取点菜订单
             List<RestaurantOrderDetail> olst = _RestaurantOrderDetailRepository.Get(p => p.CompID == _WorkContext.CompID && p.OrderID == xorder.Id);
 
@@ -155,7 +155,7 @@ namespace Luck.Garvetra.Application
                     {
                         // Timing records are matched by comparing their Id as text with the
                         // detail's OrderDetailID, so both must use the same text form for a match.
-                        var otimedetail = olstsime.Find(p => p.Id.ToString() == item.OrderDetailID);
+                        var otimedetail = timeDetails.Find(p => p.Id.ToString() == item.OrderDetailID);
                         if (otimedetail != null)
                         {
                             // Number is the original quantity (what is still held plus what was
@@ -273,7 +273,7 @@ namespace Luck.Garvetra.Application
                         detail.SpecsName = "";
                         if (detail.GoodsType == (int)DBEnums.GoodsMode.Time)
                         {
-                            var otimedetail = olstsime.Find(p => p.Id.ToString() == item.OrderDetailID);
+                            var otimedetail = timeDetails.Find(p => p.Id.ToString() == item.OrderDetailID);
                             if (otimedetail != null)
                             {
                                 detail.Number = item.Quanity + item.RefundedQty;
