@@ -391,8 +391,8 @@ namespace Luck.Garvetra.Application
             }
             if (rpi != null && rpi.Any())
             {
-                var ekps = new RestaurantEquipmentService(_WorkContext).GetAllList().Where(it => it.Classify == 2).ToList();
-                if (ekps != null && ekps.Any())
+                var equipments = new RestaurantEquipmentService(_WorkContext).GetAllList().Where(it => it.Classify == 2).ToList();
+                if (equipments != null && equipments.Any())
                 {
                     var voiceContent = Configs.AppSettingsValue("ChowlineForCallModule", "");
                     voiceContent = string.Format(voiceContent, info.ChowlineNo);
@@ -403,7 +403,7 @@ namespace Luck.Garvetra.Application
                     };
                     foreach (var item in rpi)
                     {
-                        var prob = ekps.FirstOrDefault(it => it.Id == item.equipmentid);
+                        var prob = equipments.FirstOrDefault(it => it.Id == item.equipmentid);
                         if (prob != null)
                         {
                             pj = LuckPrinter.PushVoice(new CloudPrinterDto
@@ -445,13 +445,13 @@ namespace Luck.Garvetra.Application
             }
             if (rpi != null && rpi.Any())
             {
-                var ekps = new RestaurantEquipmentService(_WorkContext).GetAllList().Where(it => it.Classify == 1).ToList();
-                if (ekps != null && ekps.Any())
+                var equipments = new RestaurantEquipmentService(_WorkContext).GetAllList().Where(it => it.Classify == 1).ToList();
+                if (equipments != null && equipments.Any())
                 {
                     var requestData = ticketObj.ToJson();
                     foreach (var item in rpi)
                     {
-                        var prob = ekps.FirstOrDefault(it => it.Id == item.equipmentid);
+                        var prob = equipments.FirstOrDefault(it => it.Id == item.equipmentid);
                         if (prob != null)
                         {
                             rj = LuckPrinter.CloudPrinter(new CloudPrinterDto

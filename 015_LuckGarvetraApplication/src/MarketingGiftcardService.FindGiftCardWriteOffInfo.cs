@@ -183,11 +183,11 @@ namespace Luck.Garvetra.Application
                     DateTime nextime = Convert.ToDateTime(logList.OrderByDescending(p => p.CreateTime).FirstOrDefault().CreateTime.ToDateTimeStrByLong());
                     nextime = nextime.AddDays(gcinfo.BatchExtractIntervalDays);
                     DateTime nextdate = nextime.Date;
-                    long natlong = nextdate.ToLongValue();
+                    long nextDateLong = nextdate.ToLongValue();
                     // The next allowed day is last redemption day + interval days. For example,
                     // last on the 3rd with 2 days means it is refused until the 5th and allowed on
                     // the 5th.
-                    if (natlong > DateTime.Now.Date.ToLongValue())
+                    if (nextDateLong > DateTime.Now.Date.ToLongValue())
                     {
                         return new ToResultJson(0, "140413", string.Format("请{0}后再次进行兑换核销", nextdate.ToString("yyyy-MM-dd")));
                     }

@@ -557,7 +557,7 @@ UNION all select OrderCode,OrderID,GoodsID,CompID,GoodsType,GoodsCode,GoodsName,
                 }
             }
             // Same offset rule as above: page 0 is treated as the first page.
-            string lintuse = string.Format(@" LIMIT {0}, {1}  ; SELECT FOUND_ROWS() as total;", page == 0 ? 0 : (page - 1) * rows, rows);
+            string limitSql = string.Format(@" LIMIT {0}, {1}  ; SELECT FOUND_ROWS() as total;", page == 0 ? 0 : (page - 1) * rows, rows);
             string sql = $@"SELECT SQL_CALC_FOUND_ROWS
 	g.ID,
 	g.GoodsCode,
@@ -586,7 +586,7 @@ WHERE
 			) 
 	OR ( g.SpecsType = 0 AND 1 = 1 )) 
 	AND g.CompId = {_WorkContext.CompID} 
-	AND g.GoodsType = 1 {sb.ToString()} {lintuse}";
+	AND g.GoodsType = 1 {sb.ToString()} {limitSql}";
             var data = _GarvetraDapperHelper.Instance.GetPaged<GoodsStockclassDto>(sql, out total);
             if (data == null)
             {
