@@ -538,16 +538,16 @@ namespace Luck.Garvetra.Application
             {
                 // Single-spec saves take only the first price entry, and any later entries are
                 // ignored.
-                var itemesc = dto.GoodsShopPrice.FirstOrDefault();
+                var shopPrice = dto.GoodsShopPrice.FirstOrDefault();
 
                 if (goodsShopSettingList != null && goodsShopSettingList.Any())
                 {
                     // Only the first existing per-shop row for this goods and shop is updated.
                     var orignalInfo = goodsShopSettingList.FirstOrDefault();
 
-                    orignalInfo.Price = itemesc.Price;
+                    orignalInfo.Price = shopPrice.Price;
 
-                    orignalInfo.Specials = itemesc.Specials;
+                    orignalInfo.Specials = shopPrice.Specials;
 
                     orignalInfo.ModifyTime = Utime.ToLongValue();
                     orignalInfo.ModifyUid = _WorkContext.UID;
@@ -559,8 +559,8 @@ namespace Luck.Garvetra.Application
                     //总部修改
                     if (dto.ShopID == goodsinfo.ShopID)
                     {
-                        goodsinfo.Price = itemesc.Price;
-                        goodsinfo.Specials = itemesc.Specials;
+                        goodsinfo.Price = shopPrice.Price;
+                        goodsinfo.Specials = shopPrice.Specials;
                         goodsinfo.ModifyTime = Utime.ToLongValue();
                         goodsinfo.ModifyUid = _WorkContext.UID;
                         _GoodsInfoRepository.Update(goodsinfo);
@@ -570,9 +570,9 @@ namespace Luck.Garvetra.Application
                     {
                         GoodsShopSetting goodsShopSetting = new GoodsShopSetting();
                         goodsShopSetting.Id = IdWorker.Current.nextId().ToLong();
-                        goodsShopSetting.GoodsID = itemesc.GoodsID;
-                        goodsShopSetting.Price = itemesc.Price;
-                        goodsShopSetting.Specials = itemesc.Specials;
+                        goodsShopSetting.GoodsID = shopPrice.GoodsID;
+                        goodsShopSetting.Price = shopPrice.Price;
+                        goodsShopSetting.Specials = shopPrice.Specials;
                         goodsShopSetting.IsOfflineShelf = goodsinfo.IsShelf;
                         goodsShopSetting.IsOnLineShelf = 0;
                         if (goodsMallInfo != null)
@@ -666,9 +666,9 @@ namespace Luck.Garvetra.Application
             }
             else if (dto.GoodsFlag == 2)
             {
-                var itemesc = dto.GoodsShopPrice.FirstOrDefault();
+                var shopPrice = dto.GoodsShopPrice.FirstOrDefault();
 
-                if (itemesc.BillingRules == null)
+                if (shopPrice.BillingRules == null)
                 {
                     return new ToResultJson(0, "009901", "计时商品规则异常");
                 }
@@ -681,19 +681,19 @@ namespace Luck.Garvetra.Application
                     // The form sends StartMinutes in units 60 times larger than the stored value,
                     // so the rule stores it multiplied by 60. For example, an input of 2 is stored
                     // as 120. The read path divides by 60, and these two steps must stay paired.
-                    goodsTimeRule.StartMinutes = itemesc.BillingRules.StartMinutes * 60;
-                    goodsTimeRule.StartPrice = itemesc.BillingRules.StartPrice;
-                    goodsTimeRule.StartMinMinutes = itemesc.BillingRules.StartMinMinutes;
-                    goodsTimeRule.ExceedMinutes = itemesc.BillingRules.ExceedMinutes;
-                    goodsTimeRule.ExceedPrice = itemesc.BillingRules.ExceedPrice;
-                    goodsTimeRule.ExceedMinMinutes = itemesc.BillingRules.ExceedMinMinutes;
-                    goodsTimeRule.Price = itemesc.BillingRules.Price;
+                    goodsTimeRule.StartMinutes = shopPrice.BillingRules.StartMinutes * 60;
+                    goodsTimeRule.StartPrice = shopPrice.BillingRules.StartPrice;
+                    goodsTimeRule.StartMinMinutes = shopPrice.BillingRules.StartMinMinutes;
+                    goodsTimeRule.ExceedMinutes = shopPrice.BillingRules.ExceedMinutes;
+                    goodsTimeRule.ExceedPrice = shopPrice.BillingRules.ExceedPrice;
+                    goodsTimeRule.ExceedMinMinutes = shopPrice.BillingRules.ExceedMinMinutes;
+                    goodsTimeRule.Price = shopPrice.BillingRules.Price;
                     // The slot JSON is cleared first, so an empty or null list removes earlier
                     // special slots.
                     goodsTimeRule.SpecialTimeSlot = "";
-                    if (itemesc.BillingRules.SpecialTimeSlot != null && itemesc.BillingRules.SpecialTimeSlot.Any())
+                    if (shopPrice.BillingRules.SpecialTimeSlot != null && shopPrice.BillingRules.SpecialTimeSlot.Any())
                     {
-                        goodsTimeRule.SpecialTimeSlot = JsonConvert.SerializeObject(itemesc.BillingRules.SpecialTimeSlot);
+                        goodsTimeRule.SpecialTimeSlot = JsonConvert.SerializeObject(shopPrice.BillingRules.SpecialTimeSlot);
                     }
 
                     goodsTimeRule.ModifyTime = Utime.ToLongValue();
@@ -706,20 +706,20 @@ namespace Luck.Garvetra.Application
 
                     goodsTimeRule = new GoodsTimeRule();
                     goodsTimeRule.Id = IdWorker.Current.nextId().ToLong();
-                    goodsTimeRule.GoodsID = itemesc.GoodsID;
+                    goodsTimeRule.GoodsID = shopPrice.GoodsID;
                     // This applies the same 60-fold conversion as the update branch, so new and
                     // existing rules are stored in one unit.
-                    goodsTimeRule.StartMinutes = itemesc.BillingRules.StartMinutes * 60;
-                    goodsTimeRule.StartPrice = itemesc.BillingRules.StartPrice;
-                    goodsTimeRule.StartMinMinutes = itemesc.BillingRules.StartMinMinutes;
-                    goodsTimeRule.ExceedMinutes = itemesc.BillingRules.ExceedMinutes;
-                    goodsTimeRule.ExceedPrice = itemesc.BillingRules.ExceedPrice;
-                    goodsTimeRule.ExceedMinMinutes = itemesc.BillingRules.ExceedMinMinutes;
-                    goodsTimeRule.Price = itemesc.BillingRules.Price;
+                    goodsTimeRule.StartMinutes = shopPrice.BillingRules.StartMinutes * 60;
+                    goodsTimeRule.StartPrice = shopPrice.BillingRules.StartPrice;
+                    goodsTimeRule.StartMinMinutes = shopPrice.BillingRules.StartMinMinutes;
+                    goodsTimeRule.ExceedMinutes = shopPrice.BillingRules.ExceedMinutes;
+                    goodsTimeRule.ExceedPrice = shopPrice.BillingRules.ExceedPrice;
+                    goodsTimeRule.ExceedMinMinutes = shopPrice.BillingRules.ExceedMinMinutes;
+                    goodsTimeRule.Price = shopPrice.BillingRules.Price;
                     goodsTimeRule.SpecialTimeSlot = "";
-                    if (itemesc.BillingRules.SpecialTimeSlot != null && itemesc.BillingRules.SpecialTimeSlot.Any())
+                    if (shopPrice.BillingRules.SpecialTimeSlot != null && shopPrice.BillingRules.SpecialTimeSlot.Any())
                     {
-                        goodsTimeRule.SpecialTimeSlot = JsonConvert.SerializeObject(itemesc.BillingRules.SpecialTimeSlot);
+                        goodsTimeRule.SpecialTimeSlot = JsonConvert.SerializeObject(shopPrice.BillingRules.SpecialTimeSlot);
                     }
 
                     goodsTimeRule.CreateUid = _WorkContext.UID;
@@ -737,7 +737,7 @@ namespace Luck.Garvetra.Application
                 {
                     settingInfo = new GoodsShopSetting();
                     settingInfo.Id = IdWorker.Current.nextId().ToLong();
-                    settingInfo.GoodsID = itemesc.GoodsID;
+                    settingInfo.GoodsID = shopPrice.GoodsID;
                     settingInfo.Price = goodsTimeRule.Price;  //时长商品取首时长的费用
                     settingInfo.Specials = 0;
                     settingInfo.IsOfflineShelf = goodsinfo.IsShelf;
