@@ -606,15 +606,15 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901");
             }
             //1.StartTime:开始时间，2EndTime:结束时间，3Mobile：包含手机号，4Status：预约状态（-1预约失败，0预约中，1未开始,2已开始,3已完成,10已取消）,空全部 5:页：开始从1开始
-            string utdata = Request.Properties["ApiActionParameters"].ToString();
-            ReservationOrderSearchDto searchParams = JsonConvert.DeserializeObject<ReservationOrderSearchDto>(utdata);
+            string actionParam = Request.Properties["ApiActionParameters"].ToString();
+            ReservationOrderSearchDto searchParams = JsonConvert.DeserializeObject<ReservationOrderSearchDto>(actionParam);
             if (searchParams == null)
             {
                 return new ToResultJson(0, "009901");
             }
             // The same body is read twice: once into the typed search DTO and once as a string
             // dictionary to pick out paging.
-            Dictionary<string, string> parameters = JsonConvert.DeserializeObject<Dictionary<string, string>>(utdata);
+            Dictionary<string, string> parameters = JsonConvert.DeserializeObject<Dictionary<string, string>>(actionParam);
             string reqPiS = string.Empty;
             string reqPsS = string.Empty;
             int reqPi = 0;
