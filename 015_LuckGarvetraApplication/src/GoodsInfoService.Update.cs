@@ -873,10 +873,10 @@ namespace Luck.Garvetra.Application
                             // nothing.
                             foreach (var shopId in tmpLists.Select(p => p.ShopID).Distinct().ToList())
                             {
-                                var th = tmpLists.Where(p => p.ShopID == shopId).ToList();
+                                var shopSettings = tmpLists.Where(p => p.ShopID == shopId).ToList();
                                 foreach (var isku in insGoodsSpecsList)
                                 {
-                                    if (!th.Any(p => p.SpecsID == isku.Id))
+                                    if (!shopSettings.Any(p => p.SpecsID == isku.Id))
                                     {
                                         GoodsShopSetting tmp1 = new GoodsShopSetting
                                         {
@@ -904,15 +904,15 @@ namespace Luck.Garvetra.Application
                                     // prices. Other shops keep their own prices.
                                     if (shopId == _WorkContext.ShopID)
                                     {
-                                        var kutmp1 = th.FirstOrDefault(p => p.SpecsID == isku.Id);
-                                        if (kutmp1 != null)
+                                        var skuSetting = shopSettings.FirstOrDefault(p => p.SpecsID == isku.Id);
+                                        if (skuSetting != null)
                                         {
-                                            kutmp1.Price = isku.Price;
-                                            kutmp1.Specials = isku.Specials;
-                                            kutmp1.IsEnableSpecs = isku.IsEnable;
-                                            kutmp1.ModifyTime = rad.ToLongValue();
-                                            kutmp1.ModifyUid = _WorkContext.UID;
-                                            _GoodsShopSettingRepository.Update(kutmp1);
+                                            skuSetting.Price = isku.Price;
+                                            skuSetting.Specials = isku.Specials;
+                                            skuSetting.IsEnableSpecs = isku.IsEnable;
+                                            skuSetting.ModifyTime = rad.ToLongValue();
+                                            skuSetting.ModifyUid = _WorkContext.UID;
+                                            _GoodsShopSettingRepository.Update(skuSetting);
                                         }
                                     }
                                 }
@@ -972,10 +972,10 @@ namespace Luck.Garvetra.Application
                         }
 
 
-                        var th1 = _GoodsShopSettingRepository.Find(p => p.CompID == this._WorkContext.CompID && p.GoodsID == model.Id && p.ShopID == _WorkContext.ShopID);
-                        if (th1 == null || th1.Id == 0)
+                        var shopSetting = _GoodsShopSettingRepository.Find(p => p.CompID == this._WorkContext.CompID && p.GoodsID == model.Id && p.ShopID == _WorkContext.ShopID);
+                        if (shopSetting == null || shopSetting.Id == 0)
                         {
-                            th1 = new GoodsShopSetting
+                            shopSetting = new GoodsShopSetting
                             {
                                 Id = IdWorker.Current.nextId().ToLong(),
                                 GoodsID = model.Id,
@@ -991,24 +991,24 @@ namespace Luck.Garvetra.Application
                             };
                             if (mp != null)
                             {
-                                th1.IsOnLineShelf = mp.ShelvesStatus;
+                                shopSetting.IsOnLineShelf = mp.ShelvesStatus;
                             }
-                            _GoodsShopSettingRepository.Create(th1);
+                            _GoodsShopSettingRepository.Create(shopSetting);
                         }
                         else
                         {
-                            th1.Price = rule.Price;
-                            th1.ModifyTime = rad.ToLongValue();
-                            th1.ModifyUid = _WorkContext.UID;
-                            _GoodsShopSettingRepository.Update(th1);
+                            shopSetting.Price = rule.Price;
+                            shopSetting.ModifyTime = rad.ToLongValue();
+                            shopSetting.ModifyUid = _WorkContext.UID;
+                            _GoodsShopSettingRepository.Update(shopSetting);
                         }
                     }
                     else
                     {
-                        var th3 = _GoodsShopSettingRepository.Find(p => p.CompID == this._WorkContext.CompID && p.GoodsID == model.Id && p.ShopID == _WorkContext.ShopID);
-                        if (th3 == null || th3.Id == 0)
+                        var shopSetting = _GoodsShopSettingRepository.Find(p => p.CompID == this._WorkContext.CompID && p.GoodsID == model.Id && p.ShopID == _WorkContext.ShopID);
+                        if (shopSetting == null || shopSetting.Id == 0)
                         {
-                            th3 = new GoodsShopSetting
+                            shopSetting = new GoodsShopSetting
                             {
                                 Id = IdWorker.Current.nextId().ToLong(),
                                 GoodsID = model.Id,
@@ -1024,17 +1024,17 @@ namespace Luck.Garvetra.Application
                             };
                             if (mp != null)
                             {
-                                th3.IsOnLineShelf = mp.ShelvesStatus;
+                                shopSetting.IsOnLineShelf = mp.ShelvesStatus;
                             }
-                            _GoodsShopSettingRepository.Create(th3);
+                            _GoodsShopSettingRepository.Create(shopSetting);
                         }
                         else
                         {
-                            th3.Price = model.Price;
-                            th3.Specials = model.Specials;
-                            th3.ModifyTime = rad.ToLongValue();
-                            th3.ModifyUid = _WorkContext.UID;
-                            _GoodsShopSettingRepository.Update(th3);
+                            shopSetting.Price = model.Price;
+                            shopSetting.Specials = model.Specials;
+                            shopSetting.ModifyTime = rad.ToLongValue();
+                            shopSetting.ModifyUid = _WorkContext.UID;
+                            _GoodsShopSettingRepository.Update(shopSetting);
 
                         }
 
