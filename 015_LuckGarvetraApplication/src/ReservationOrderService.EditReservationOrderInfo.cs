@@ -110,7 +110,7 @@ namespace Luck.Garvetra.Application
             }
 
             var now = DateTime.Now;
-            var karr = _ReservationOrderRepository.Get(p => p.CompID == _WorkContext.CompID && p.ShopID == orderinfo.ShopID && p.Status != (int)EReservationOrderStatus.弃单 && p.Status != (int)EReservationOrderStatus.已完成 && p.Id != orderinfo.Id);
+            var shopOrders = _ReservationOrderRepository.Get(p => p.CompID == _WorkContext.CompID && p.ShopID == orderinfo.ShopID && p.Status != (int)EReservationOrderStatus.弃单 && p.Status != (int)EReservationOrderStatus.已完成 && p.Id != orderinfo.Id);
             // TimeSlot must look like "HH:mm-HH:mm"; "09:30-10:30" gives sdate "0930" and edate
             // "1030", and a value without "-" throws instead of returning an error.
             string sdate = dto.TimeSlot.Split('-')[0].Replace(":", "");
@@ -206,7 +206,7 @@ namespace Luck.Garvetra.Application
                 }
             }
             //can't submit for same time if it's already otherwise reserved
-            var okarr = karr.Where(p => p.BillMode == dto.BillMode && p.ResDate == dto.ResDate && p.Status != (int)EReservationOrderStatus.已到店 && p.Id != orderinfo.Id);
+            var sameDayOrders = shopOrders.Where(p => p.BillMode == dto.BillMode && p.ResDate == dto.ResDate && p.Status != (int)EReservationOrderStatus.已到店 && p.Id != orderinfo.Id);
             if (itemmodel != null)
             {
                 if (dto.BillMode == (int)EShopMode.Person)
@@ -214,12 +214,12 @@ namespace Luck.Garvetra.Application
                     if (string.IsNullOrWhiteSpace(dto.TecID))
                     {
                         //按项目预约
-                        okarr = okarr.Where(p => p.ProjectID == itemmodel.Id && string.IsNullOrEmpty(p.TecID)).ToList();
+                        sameDayOrders = sameDayOrders.Where(p => p.ProjectID == itemmodel.Id && string.IsNullOrEmpty(p.TecID)).ToList();
 
                         // When there are no other orders, the only remaining check is whether the
                         // item's limit can hold this order's head count; a limit of 0 means no
                         // limit.
-                        if ((okarr == null || okarr.Count() <= 0) && itemmodel.AvailableTimes > 0 && itemmodel.AvailableTimes < dto.CustomerNum)
+                        if ((sameDayOrders == null || sameDayOrders.Count() <= 0) && itemmodel.AvailableTimes > 0 && itemmodel.AvailableTimes < dto.CustomerNum)
                         {
 
                             //预约次数不足
@@ -231,12 +231,12 @@ namespace Luck.Garvetra.Application
                         string[] rIds = tecModel.Projects.Split(',').ToArray();
                         // Orders with staff are counted when their project is one that this staff
                         // member serves, and not only when they are for the selected item.
-                        okarr = okarr.Where(p => rIds.Contains(p.ProjectID) && !string.IsNullOrEmpty(p.TecID)).ToList();
+                        sameDayOrders = sameDayOrders.Where(p => rIds.Contains(p.ProjectID) && !string.IsNullOrEmpty(p.TecID)).ToList();
 
                         //按服务员工预约
                         if (itemmodel.AvailableTimes > 0)
                         {
-                            if (okarr.Where(p => p.TecID == tecModel.Id && p.ResDate == dto.ResDate && p.TimeSlot == dto.TimeSlot).Sum(m => m.CustomerNum) + dto.CustomerNum > itemmodel.AvailableTimes)
+                            if (sameDayOrders.Where(p => p.TecID == tecModel.Id && p.ResDate == dto.ResDate && p.TimeSlot == dto.TimeSlot).Sum(m => m.CustomerNum) + dto.CustomerNum > itemmodel.AvailableTimes)
                             {
                                 //可用服务员工不足
                                 return new ToResultJson(0, "250013", I18n.T("当前时段不可预约(可用服务员工不足)"));
@@ -249,20 +249,20 @@ namespace Luck.Garvetra.Application
                     // A room can hold only one order, so an existing order for the same room with
                     // exactly the same TimeSlot is refused here; slots that only partly overlap
                     // are caught below.
-                    okarr = okarr.Where(p => p.ProjectID == itemmodel.Id).ToList();
-                    if (okarr.Any(p => p.ResDate == dto.ResDate && p.TimeSlot == dto.TimeSlot))
+                    sameDayOrders = sameDayOrders.Where(p => p.ProjectID == itemmodel.Id).ToList();
+                    if (sameDayOrders.Any(p => p.ResDate == dto.ResDate && p.TimeSlot == dto.TimeSlot))
                     {
                         return new ToResultJson(0, "250013", I18n.T("当前时段不可预约(房台已被预约)"));
                     }
                 }
             }
 
-            // After this point okarr also holds orders from other time slots on that day, so the
+            // After this point sameDayOrders also holds orders from other time slots on that day, so the
             // overlap test filters out the ones that do not collide.
-            if (okarr != null && okarr.Any())
+            if (sameDayOrders != null && sameDayOrders.Any())
             {
                 int ocount = 0;
-                foreach (var opitem in okarr)
+                foreach (var opitem in sameDayOrders)
                 {
                     int ostart = int.Parse(opitem.TimeSlot.Split('-')[0].Replace(":", ""));
                     int oend = int.Parse(opitem.TimeSlot.Split('-')[1].Replace(":", ""));
@@ -336,7 +336,7 @@ namespace Luck.Garvetra.Application
                     // current date, and not orders on the booking date.
                     long sordernumtime = long.Parse(now.ToShortValue().ToString() + "000000");
                     long eordernumtime = long.Parse(now.ToShortValue().ToString() + "235959");
-                    var ordernumarr = karr.Where(p => p.CreateTime >= sordernumtime && p.CreateTime <= eordernumtime);
+                    var ordernumarr = shopOrders.Where(p => p.CreateTime >= sordernumtime && p.CreateTime <= eordernumtime);
                     int ordernum = 0;
                     if (dto.Source == (int)EReservationSource.微信小程序)
                     {
