@@ -171,9 +171,9 @@ namespace Luck.Garvetra.API.Controllers
             if (res.StatusCode == HttpStatusCode.OK)
             {
                 StreamReader outStream = new StreamReader(res.GetResponseStream(), Encoding.UTF8);
-                var parament = outStream.ReadToEnd();
+                var responseText = outStream.ReadToEnd();
                 outStream.Close();
-                return new ToResultJson(1, "000000", "成功", parament);
+                return new ToResultJson(1, "000000", "成功", responseText);
             }
             else
             {

@@ -585,10 +585,10 @@ namespace Luck.Garvetra.API.Controllers
              
             // The parameters are read outside the try, so a missing ApiActionParameters entry
             // throws here and is not turned into 009901.
-            var paramete = Request.Properties["ApiActionParameters"].ToString();
+            var actionParam = Request.Properties["ApiActionParameters"].ToString();
             try
             {
-                var parameter = JsonConvert.DeserializeObject<GiveAccountShopSettingDto>(paramete);
+                var parameter = JsonConvert.DeserializeObject<GiveAccountShopSettingDto>(actionParam);
                 if (parameter == null)
                 {
                     return new ToResultJson(0, "009901");
@@ -682,10 +682,10 @@ namespace Luck.Garvetra.API.Controllers
             {
                 return new ToResultJson(0, "009901");
             }
-            var paramete = Request.Properties["ApiActionParameters"].ToString();
+            var actionParam = Request.Properties["ApiActionParameters"].ToString();
             try
             {
-                var parameter = JsonConvert.DeserializeObject<List<CashierMenu>>(paramete);
+                var parameter = JsonConvert.DeserializeObject<List<CashierMenu>>(actionParam);
                 if (parameter == null)
                 {
                     return new ToResultJson(0, "009901");
@@ -795,8 +795,8 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901");
             }
             // The list from Readjson is returned as the data field with the usual success code.
-            List<ToyaIoTFunctionsInfo> tojon = new ShopSmsChangeLogService(_WorkContext).Readjson();
-            return new ToResultJson(1, "000000", "操作成功", tojon);
+            List<ToyaIoTFunctionsInfo> functionList = new ShopSmsChangeLogService(_WorkContext).Readjson();
+            return new ToResultJson(1, "000000", "操作成功", functionList);
         }
 
 
