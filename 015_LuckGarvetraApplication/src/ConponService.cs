@@ -78,9 +78,9 @@ namespace Luck.Garvetra.Application
             List<MyConponDto> conponlist = new List<MyConponDto>();
             var tempDatetime = DateTimeExtension.ToShortValue(DateTime.Now);
 
-            var coponls = _ConponSendLogRepository.Get(x => x.MemID == memId && (x.State == 0 || x.State == 2) && x.StartTime <= tempDatetime
+            var sendLogs = _ConponSendLogRepository.Get(x => x.MemID == memId && (x.State == 0 || x.State == 2) && x.StartTime <= tempDatetime
                             && x.EndTime >= tempDatetime && x.CompID == _WorkContext.CompID && (x.Category == 1 || x.Category == 2) && x.IsTransferred == 0);
-            var ids_con = coponls.Select(p => p.ConponID).Distinct().ToList();
+            var ids_con = sendLogs.Select(p => p.ConponID).Distinct().ToList();
             var conponList = GetAll(false).Where(p => ids_con.Contains(p.Id)).ToList();
 
             if (ordertype == 1 || ordertype == 21)
@@ -88,7 +88,7 @@ namespace Luck.Garvetra.Application
                 conponList = conponList.Where(p => p.LimitGoodsWay == 1).ToList();
             }
 
-            foreach (var item in coponls)
+            foreach (var item in sendLogs)
             {
                 var conpon = conponList.FirstOrDefault(x => x.Id == item.ConponID);
                 if (conpon != null && CheckLimitDateTime(conpon.LimitDateTimeWay, conpon.LimitDateTime))
@@ -183,9 +183,9 @@ namespace Luck.Garvetra.Application
             List<MyConponDto> conponlist = new List<MyConponDto>();
             var tempDatetime = DateTimeExtension.ToShortValue(DateTime.Now);
 
-            var coponls = _ConponSendLogRepository.Get(x => x.MemID == memId && (x.State == 0 || x.State == 2) && x.StartTime <= tempDatetime
+            var sendLogs = _ConponSendLogRepository.Get(x => x.MemID == memId && (x.State == 0 || x.State == 2) && x.StartTime <= tempDatetime
                             && x.EndTime >= tempDatetime && x.CompID == _WorkContext.CompID && (x.Category == 1 || x.Category == 2) && x.IsTransferred == 0);
-            var ids_con = coponls.Select(p => p.ConponID).Distinct().ToList();
+            var ids_con = sendLogs.Select(p => p.ConponID).Distinct().ToList();
             var conponList = GetAll(false).Where(p => ids_con.Contains(p.Id)).ToList();
 
             if (ordertype == 1 || ordertype == 21)
@@ -193,7 +193,7 @@ namespace Luck.Garvetra.Application
                 conponList = conponList.Where(p => p.LimitGoodsWay == 1).ToList();
             }
 
-            foreach (var item in coponls)
+            foreach (var item in sendLogs)
             {
                 var conpon = conponList.FirstOrDefault(x => x.Id == item.ConponID);
                 if (conpon != null && CheckLimitDateTime(conpon.LimitDateTimeWay, conpon.LimitDateTime))
@@ -308,12 +308,12 @@ namespace Luck.Garvetra.Application
             List<MyConponDto> conponlist = new List<MyConponDto>();
             var tempDatetime = DateTimeExtension.ToShortValue(DateTime.Now);
 
-            var coponls = _ConponSendLogRepository.Get(x => x.MemID == memId && (x.State == 0 || x.State == 2) && x.StartTime <= tempDatetime
+            var sendLogs = _ConponSendLogRepository.Get(x => x.MemID == memId && (x.State == 0 || x.State == 2) && x.StartTime <= tempDatetime
                              && x.EndTime >= tempDatetime && x.CompID == _WorkContext.CompID && x.Category == (int)ConponCategoryEnum.油品优惠券 && x.IsTransferred == 0);
-            var ids_con = coponls.Select(p => p.ConponID).Distinct().ToList();
+            var ids_con = sendLogs.Select(p => p.ConponID).Distinct().ToList();
             var conponList = GetAll(false).Where(p => ids_con.Contains(p.Id)).ToList();
 
-            foreach (var item in coponls)
+            foreach (var item in sendLogs)
             {
                 var conpon = conponList.FirstOrDefault(x => x.Id == item.ConponID);
                 if (conpon != null && CheckLimitDateTime(conpon.LimitDateTimeWay, conpon.LimitDateTime))

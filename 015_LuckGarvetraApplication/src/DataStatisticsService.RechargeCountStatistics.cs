@@ -83,12 +83,12 @@ namespace Luck.Garvetra.Application
                 // rows match.
                 if (_OrderPaymentRepository.Contains(p => p.CompID == this._WorkContext.CompID && p.OrderType == 12 && p.OrderStatus == 0 && orderIds.Contains(p.OrderID)))
                 {
-                    var ditailes_ = _OrderPaymentRepository.Get(p => p.CompID == this._WorkContext.CompID && p.OrderType == 12 && p.OrderStatus == 0 && orderIds.Contains(p.OrderID));
+                    var orderPayments = _OrderPaymentRepository.Get(p => p.CompID == this._WorkContext.CompID && p.OrderType == 12 && p.OrderStatus == 0 && orderIds.Contains(p.OrderID));
                     // Codes that are missing from the payments dictionary still get a row, with an
                     // empty name, so no amount is dropped.
-                    statistics.RechargeCountDetail = ditailes_.GroupBy(p => p.PaymentCode).Select(p => new ConsumeDetail { code = p.Key, name = payments.Keys.Contains(p.Key) ? payments[p.Key] : "", amount = p.Sum(o => o.PayAmount) }).ToList();
+                    statistics.RechargeCountDetail = orderPayments.GroupBy(p => p.PaymentCode).Select(p => new ConsumeDetail { code = p.Key, name = payments.Keys.Contains(p.Key) ? payments[p.Key] : "", amount = p.Sum(o => o.PayAmount) }).ToList();
                     //余额和积分统计
-                    details = ditailes_.Where(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011").ToList();
+                    details = orderPayments.Where(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011").ToList();
                     if (details != null && details.Any())
                     {
                         statistics.RechargeCountYeandJfDetail = details.GroupBy(p => p.PaymentCode)
@@ -150,10 +150,10 @@ namespace Luck.Garvetra.Application
                 // overlap with the payments counted in the daily report.
                 if (_OrderPaymentRepository.Contains(p => p.CompID == this._WorkContext.CompID && p.OrderType == 12 && p.OrderStatus == 1 && orderIds.Contains(p.OrderID)))
                 {
-                    var ditailes_ = _OrderPaymentRepository.Get(p => p.CompID == this._WorkContext.CompID && p.OrderType == 12 && p.OrderStatus == 1 && orderIds.Contains(p.OrderID));
-                    statistics.RechargeCountDetail = ditailes_.GroupBy(p => p.PaymentCode).Select(p => new ConsumeDetail { code = p.Key, name = payments.Keys.Contains(p.Key) ? payments[p.Key] : "", amount = p.Sum(o => o.PayAmount) }).ToList();
+                    var orderPayments = _OrderPaymentRepository.Get(p => p.CompID == this._WorkContext.CompID && p.OrderType == 12 && p.OrderStatus == 1 && orderIds.Contains(p.OrderID));
+                    statistics.RechargeCountDetail = orderPayments.GroupBy(p => p.PaymentCode).Select(p => new ConsumeDetail { code = p.Key, name = payments.Keys.Contains(p.Key) ? payments[p.Key] : "", amount = p.Sum(o => o.PayAmount) }).ToList();
                     //余额和积分统计
-                    details = ditailes_.Where(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011").ToList();
+                    details = orderPayments.Where(p => p.PaymentCode == "002" || p.PaymentCode == "003" || p.PaymentCode == "011").ToList();
                     // Unlike the daily report, no total is computed here for the balance and
                     // points payments.
                     if (details != null && details.Any())

@@ -28,7 +28,7 @@ namespace Luck.Garvetra.Application
         {
             string sql = string.Empty, sqlPage = string.Empty;
             StringBuilder sbSqlWhereGoods = new StringBuilder();
-            var agrs = new SysArgumentService(_WorkContext).GetCacheByCompID();
+            var sysArgs = new SysArgumentService(_WorkContext).GetCacheByCompID();
             if (inputDto.IsCombo != "1")
             {
                 #region 商品类
@@ -95,14 +95,14 @@ namespace Luck.Garvetra.Application
                     page == 0 ? 0 : (page - 1) * rows, rows);
                 sbSqlWhereGoods.AppendFormat(" t.CompID={0} AND t.IsDelete=0 and t.GoodsType=2 and t.IsGift=0 and t.IsShelf=1", _WorkContext.CompID);
                 //跨店共享
-                if (agrs != null && agrs.GoodsIsSharedBetweenShop == 0 && _WorkContext.ShopID != _WorkContext.MShopID)//跨店共享 并且不是总店
+                if (sysArgs != null && sysArgs.GoodsIsSharedBetweenShop == 0 && _WorkContext.ShopID != _WorkContext.MShopID)//跨店共享 并且不是总店
                 {
                     sbSqlWhereGoods.AppendFormat($" and (t.ShopID='{_WorkContext.ShopID}' or t.ShopID='{_WorkContext.MShopID}')");
                 }
                 if (_WorkContext.SoftModuleJson.Contains("goods.manager.goodsshopsetting"))
                 {
                     //获取在架的商品ids
-                    List<string> GoodsIds = GetOnShelfGoodsIds(agrs, 0);
+                    List<string> GoodsIds = GetOnShelfGoodsIds(sysArgs, 0);
                     if(GoodsIds != null && GoodsIds.Any())
                     {
                         sbSqlWhereGoods.Append($@" and t.Id in('{string.Join("','", GoodsIds)}') ");
@@ -272,7 +272,7 @@ namespace Luck.Garvetra.Application
         public GoodsInfoAPIShowDto GetGoodsListPage(int page, int rows, out int total, string key, string SortFiled, int isShowShelf = 1, int isShowTimeGoods = 0)
         {
             GoodsInfoAPIShowDto dataShow = new GoodsInfoAPIShowDto();
-            var agrs = new SysArgumentService(_WorkContext).GetCacheByCompID();
+            var sysArgs = new SysArgumentService(_WorkContext).GetCacheByCompID();
             StringBuilder sbSqlTotal = new StringBuilder();
             sbSqlTotal.Append(" SELECT ROUND(IFNULL(SUM(s.StockNum * s.AveragePrice),0),2) AS TotalPrice,ROUND(IFNULL(SUM(s.StockNum),0),2) AS TotalNum FROM tbl_goods g ");
             sbSqlTotal.Append(" LEFT JOIN tbl_goods_stock s ON g.Id = s.GoodsID AND g.CompID = s.CompID LEFT JOIN tbl_goods_specs p ON p.Id=s.SpecsId  and p.CompId=s.CompId WHERE g.IsDelete=0 AND ((g.SpecsType=1 AND p.IsDelete=0 ) or (g.SpecsType=0 AND 1=1)) and g.IsGift=0 ");
@@ -296,7 +296,7 @@ namespace Luck.Garvetra.Application
             sbSqlFrom.Append(" (select Id,GoodsCode,GoodsName,GoodsClass,GoodsType,Price,Images,MeasureUnit,IsShelf,ShopID,IsWeighable,SpecsType,Sort,CreateTime from tbl_goods  ");
             sbSqlFrom.AppendFormat(" where CompID={0} AND IsDelete=0  and IsGift=0 ", _WorkContext.CompID);
             //跨店共享
-            if (agrs != null && agrs.GoodsIsSharedBetweenShop == 0 && _WorkContext.ShopID != _WorkContext.MShopID)//跨店共享 并且不是总店
+            if (sysArgs != null && sysArgs.GoodsIsSharedBetweenShop == 0 && _WorkContext.ShopID != _WorkContext.MShopID)//跨店共享 并且不是总店
             {
                 sbSqlFrom.AppendFormat($" and (ShopID='{_WorkContext.ShopID}' or ShopID='{_WorkContext.MShopID}')");
             }
@@ -386,14 +386,14 @@ namespace Luck.Garvetra.Application
         public List<GoodsInfoAPIDto> GetComboGoodsListPage(int page, int rows, out int total, string key, int isShowShelf = 1)
         {
             List<GoodsInfoAPIDto> data = new List<GoodsInfoAPIDto>();
-            var agrs = new SysArgumentService(_WorkContext).GetCacheByCompID();
+            var sysArgs = new SysArgumentService(_WorkContext).GetCacheByCompID();
             //临时的表tbl
             StringBuilder sbSqlFrom = new StringBuilder();
             sbSqlFrom.Append(" select g.*,IFNULL(s.StockNum,0) as StockNum from ");
             sbSqlFrom.Append(" (select Id,GoodsCode,GoodsName,GoodsClass,GoodsType,Price,Images,MeasureUnit,IsShelf,ShopID from tbl_goods  ");
             sbSqlFrom.AppendFormat(" where CompID={0} AND IsDelete=0  and IsGift=0 and IsWeighable=0 and SpecsType=0 and GoodsType!=3 ", _WorkContext.CompID);
             //跨店共享
-            if (agrs != null && agrs.GoodsIsSharedBetweenShop == 0 && _WorkContext.ShopID != _WorkContext.MShopID)//跨店共享 并且不是总店
+            if (sysArgs != null && sysArgs.GoodsIsSharedBetweenShop == 0 && _WorkContext.ShopID != _WorkContext.MShopID)//跨店共享 并且不是总店
             {
                 sbSqlFrom.AppendFormat($" and (ShopID='{_WorkContext.ShopID}' or ShopID='{_WorkContext.MShopID}')");
             }

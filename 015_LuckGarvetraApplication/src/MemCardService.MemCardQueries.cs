@@ -163,12 +163,12 @@ namespace Luck.Garvetra.Application
 			// One input value is matched against card number, mobile and the card-face number.
 			// When more than one member matches, a single one is returned. The result is null when
 			// none matches.
-			var vlaue = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (p.CardID == cardId || p.Mobile == cardId || p.OutCardID == cardId));
+			var matchedCard = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (p.CardID == cardId || p.Mobile == cardId || p.OutCardID == cardId));
 			MemRefererDto memberInfo = null;
-			if (vlaue != null)
+			if (matchedCard != null)
 			{
 				memberInfo = new MemRefererDto();
-				memberInfo.InjectFrom(vlaue);
+				memberInfo.InjectFrom(matchedCard);
 			}
 			return memberInfo;
 		}
@@ -179,28 +179,28 @@ namespace Luck.Garvetra.Application
 		/// <returns></returns>
 		public MemCardInfoDto FindMemCardInfoByShop(string Id)
 		{
-			var vlaue = new MemCard();
+			var matchedCard = new MemCard();
             SysArgumentService sysArgumentService = new SysArgumentService(_WorkContext);
             SysArgumentsDto model = sysArgumentService.GetCacheByCompID();
             // The lookup is limited to the member's own shop only when the current shop is not the
             // main shop and the setting does not allow members to be shared between shops.
             if (_WorkContext.ShopID != _WorkContext.MShopID && model.MemberIsSharedBetweenShop != 1)
             {
-                vlaue = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (p.Id == Id || p.CardID == Id || p.Mobile == Id) && p.ShopID == _WorkContext.ShopID);
+                matchedCard = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (p.Id == Id || p.CardID == Id || p.Mobile == Id) && p.ShopID == _WorkContext.ShopID);
 
             }
             else
 			{
-                vlaue = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (p.Id == Id || p.CardID == Id || p.Mobile == Id));
+                matchedCard = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (p.Id == Id || p.CardID == Id || p.Mobile == Id));
             }
 
             MemCardInfoDto memberInfo = null;
 			// A found entity with a blank Id is treated the same as not found, so the method
 			// returns null.
-			if (vlaue != null && !string.IsNullOrWhiteSpace(vlaue.Id))
+			if (matchedCard != null && !string.IsNullOrWhiteSpace(matchedCard.Id))
 			{
 				memberInfo = new MemCardInfoDto();
-				memberInfo.InjectFrom(vlaue);
+				memberInfo.InjectFrom(matchedCard);
 			}
 			return memberInfo;
 		}
@@ -210,12 +210,12 @@ namespace Luck.Garvetra.Application
 		/// <returns></returns>
 		public MemCardInfoDto FindMemCardInfo(string Id)
 		{
-			var vlaue = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (p.Id == Id || p.CardID == Id || p.Mobile == Id));
+			var matchedCard = _MemCardRepository.Find(p => p.CompID == _WorkContext.CompID && p.IsDelete == 0 && (p.Id == Id || p.CardID == Id || p.Mobile == Id));
 			MemCardInfoDto memberInfo = null;
-			if (vlaue != null)
+			if (matchedCard != null)
 			{
 				memberInfo = new MemCardInfoDto();
-				memberInfo.InjectFrom(vlaue);
+				memberInfo.InjectFrom(matchedCard);
 			}
 			return memberInfo;
 		}

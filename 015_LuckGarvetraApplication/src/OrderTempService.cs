@@ -1348,20 +1348,20 @@ namespace Luck.Garvetra.Application
             if (string.IsNullOrEmpty(auth_no) || auth_no.Length < 2) {
                 return outPayType;
             }
-            string perfix = auth_no.Substring(0, 2);
-            if (v8.Contains(perfix) && auth_no.Length == 18)
+            string prefix = auth_no.Substring(0, 2);
+            if (v8.Contains(prefix) && auth_no.Length == 18)
             {
                 return "010";
             }
-            else if (v9.Contains(perfix) && auth_no.Length >= 16 && auth_no.Length <= 24)
+            else if (v9.Contains(prefix) && auth_no.Length >= 16 && auth_no.Length <= 24)
             {
                 return "020";
             }
-            else if (v1.Contains(perfix) && auth_no.Length == 19)//数字人民币
+            else if (v1.Contains(prefix) && auth_no.Length == 19)//数字人民币
             {
                 return "200";
             }
-            else if (v1_2.Contains(perfix) && auth_no.Length >= 8 && auth_no.Length <= 12)//一卡通
+            else if (v1_2.Contains(prefix) && auth_no.Length >= 8 && auth_no.Length <= 12)//一卡通
             {
                 return "300";
             }

@@ -335,10 +335,10 @@ namespace Luck.Garvetra.Application
             //获取小票模版
             var resttemplate = template.TicketBackKitchenTemplate;
             //获取已开启的
-            var remplate = resttemplate.header.Where(p => p.enable == 1);
-            if (remplate != null && remplate.Any())
+            var enabledHeaders = resttemplate.header.Where(p => p.enable == 1);
+            if (enabledHeaders != null && enabledHeaders.Any())
             {
-                foreach (var item in remplate)
+                foreach (var item in enabledHeaders)
                 {
                     if (item.key == "ShopName")
                     {
@@ -351,7 +351,7 @@ namespace Luck.Garvetra.Application
                         }
                     }
                 }
-                result.header = remplate.ToList();
+                result.header = enabledHeaders.ToList();
             }
             else
             {
