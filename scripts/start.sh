@@ -3,7 +3,7 @@
 # Redis and the local stand-ins. Prints the API's URL. `scripts/start.sh stop` stops the API.
 cd "$(dirname "$0")/.."
 ROOT=$(pwd)
-APP=$ROOT/013_LuckGarvetraAPI
+APP=$ROOT/Luck.Garvetra.API
 PORT=${LUCK_PORT:-8080}
 FCGI=${LUCK_FCGI_PORT:-9000}
 RUN=$ROOT/run

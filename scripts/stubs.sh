@@ -63,7 +63,7 @@ start() {
   [ -f "$exe" ] || { echo "stubs.sh: $exe is missing: build Luck.sln first" >&2; return 1; }
   certs || { echo "stubs.sh: could not make the certificates" >&2; return 1; }
   mkdir -p "$data"
-  MONO_IOMAP=all nohup mono "$exe" "$port" "$state/server.pfx" 013_LuckGarvetraAPI/Web.config >> "$data/LocalServers.log" 2>&1 9>&- &
+  MONO_IOMAP=all nohup mono "$exe" "$port" "$state/server.pfx" Luck.Garvetra.API/Web.config >> "$data/LocalServers.log" 2>&1 9>&- &
   echo $! > "$pidfile"
   pwd > "$state/LocalServers-$port.from"
   for i in $(seq 1 60); do ping && return 0; sleep 0.5; done
