@@ -1155,7 +1155,7 @@ CREATE TABLE IF NOT EXISTS `tbl_wxserviceplatfrom_order_log` (
   `EventId` int NULL,
   PRIMARY KEY (`Id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
--- The queue write of AppSMSService.SendSmsSame2016/2023 (023), which the verification-code texts go
+-- The queue write of AppSMSService.SendSmsSame2016/2023 (Luck.Garvetra.SMS), which the verification-code texts go
 -- through: one SmsTimed row, the numbers comma-joined, waiting (State as given: 2) for the gateway.
 DELIMITER $$
 CREATE OR REPLACE PROCEDURE `P_InsertSmsTimed_2016`(IN SmsNumber varchar(255), IN Gallery_10086 varchar(255),
@@ -1169,7 +1169,7 @@ BEGIN
     Content, State, CompID, ShopID, SendTime, CreateTime, 0, 0, '', ucompID, ushopID, uStoreID);
 END$$
 DELIMITER ;
--- The paged reads of the SMS queue and history (SmsService, 024): Fields of Table (a table or a derived
+-- The paged reads of the SMS queue and history (Luck.Server.Application's SmsService): Fields of Table (a table or a derived
 -- one), WhereString applied, one page (PageIndex from 1) in the order of SortField, descending unless
 -- OrderType is 0, and the rows in all in doCount. CP_Page2 is the same under its parameter names.
 DELIMITER $$

@@ -1,5 +1,5 @@
 // Stand-in for the SMS gateway (stand-in code, not the project's). The project's AppSMSService
-// (023) does not talk to a carrier: it queues each text in the server database's SmsTimed table,
+// (Luck.Garvetra.SMS) does not talk to a carrier: it queues each text in the server database's SmsTimed table,
 // and the gateway sends what is due. This stand-in does the gateway's part on the local server
 // database: every two seconds it takes each due row (State 2, SendTime 0 or past), delivers one
 // SMS per number by writing DIR/sms/<time>-<seq>-sms.json (mobile, content, account, company),

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Luck.Tests.Libs
 {
-    /// <summary>The write-off notice to the coupon-sync service (016), against its local stand-in, which checks the signature.</summary>
+    /// <summary>The write-off notice to the coupon-sync service (Luck.Common.Couponsync), against its local stand-in, which checks the signature.</summary>
     public class CouponsyncTests
     {
         public CouponsyncTests() => StandIns.Use();

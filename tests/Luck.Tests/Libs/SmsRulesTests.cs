@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Luck.Tests.Libs
 {
-    /// <summary>The SMS sending rules of 023 that need no server: how parts are counted and how marketing texts are signed.</summary>
+    /// <summary>The SMS sending rules of Luck.Garvetra.SMS that need no server: how parts are counted and how marketing texts are signed.</summary>
     public class SmsRulesTests
     {
         [Fact]

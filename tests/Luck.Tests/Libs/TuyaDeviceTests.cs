@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Luck.Tests.Libs
 {
-    /// <summary>Venue device commands through the Tuya cloud API (007), against its local stand-in.</summary>
+    /// <summary>Venue device commands through the Tuya cloud API (Luck.TuyaIoT), against its local stand-in.</summary>
     public class TuyaDeviceTests
     {
         private const string TokenKey = "global:TuyaIoTToken:tuya";

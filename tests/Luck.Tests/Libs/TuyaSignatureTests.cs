@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Luck.Tests.Libs
 {
-    /// <summary>The request signature of the Tuya cloud API (007), which the venue devices rest on.</summary>
+    /// <summary>The request signature of the Tuya cloud API (Luck.TuyaIoT), which the venue devices rest on.</summary>
     public class TuyaSignatureTests
     {
         private static string Hmac(string message, string secret)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Luck.Tests.Libs
 {
-    /// <summary>The sign of the merchant-coupon plug-in (029): HMAC-SHA256 of the sorted filled fields and the V2 key.</summary>
+    /// <summary>The sign of the merchant-coupon plug-in (Luck.WeixinPay.Application): HMAC-SHA256 of the sorted filled fields and the V2 key.</summary>
     public class WeixinPaySignTests
     {
         [Fact]

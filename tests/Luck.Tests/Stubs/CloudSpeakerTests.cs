@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Luck.Tests.Stubs
 {
-    /// <summary>The cloud speaker of the printing part (027), against the HK504 stand-in.</summary>
+    /// <summary>The cloud speaker of the printing part (Luck.Common.Print), against the HK504 stand-in.</summary>
     public class CloudSpeakerTests
     {
         public CloudSpeakerTests() => StandIns.Use();

@@ -5,7 +5,7 @@ using Xunit;
 namespace Luck.Tests.Stubs
 {
     /// <summary>
-    /// A ticket the Feie cloud printer service refuses (019's FeiePrinter), against the Feie stand-in;
+    /// A ticket the Feie cloud printer service refuses (Luck.Utils.Printer's FeiePrinter), against the Feie stand-in;
     /// a delivered ticket is read back by Print/TicketWidthTests.
     /// </summary>
     public class PrintRefusalTests

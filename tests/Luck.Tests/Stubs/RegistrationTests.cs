@@ -18,7 +18,7 @@ namespace Luck.Tests.Stubs
 {
     /// <summary>
     /// Registration as the API's RegCompSendCode and RegCompInfo (GeneralInterfaceController) run it: the code texted
-    /// through DbServerService (023's queue, the SMS gateway stand-in), then the management-center
+    /// through DbServerService (Luck.Garvetra.SMS's queue, the SMS gateway stand-in), then the management-center
     /// stand-in, which opens the company (CompService.OpenCompInfo); the API's ChainInitWorker
     /// then initialises its business data.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Luck.Tests.Stubs
 {
     /// <summary>
-    /// Texts sent through 023's AppSMSService, which queues them in the server database's SmsTimed,
+    /// Texts sent through Luck.Garvetra.SMS's AppSMSService, which queues them in the server database's SmsTimed,
     /// and delivered by the SMS gateway stand-in, which keeps each SMS with its number and text.
     /// </summary>
     public class SmsTests : IDisposable

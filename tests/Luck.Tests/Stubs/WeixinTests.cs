@@ -14,7 +14,7 @@ using Xunit;
 namespace Luck.Tests.Stubs
 {
     /// <summary>
-    /// The mini-program code of a company (025's WxCommService.GetWxaCodeUnlimit), against the
+    /// The mini-program code of a company (Luck.Weixin.Application's WxCommService.GetWxaCodeUnlimit), against the
     /// WeChat stand-in: the token for the company's own mini program, then the code for a page and
     /// scene, which the stand-in draws as a QR code of what it was sent.
     /// </summary>
