@@ -4,6 +4,6 @@ namespace Luck.Garvetra.Core
     public enum DeductTypeEnum
     {
         FixedMoney = 4,
-        FixedСountTiming = 5
+        FixedCountTiming = 5
     }
 }

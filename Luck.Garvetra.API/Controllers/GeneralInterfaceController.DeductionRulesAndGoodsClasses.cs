@@ -216,7 +216,7 @@ namespace Luck.Garvetra.API.Controllers
             }
             // Lists the counted/timed deduction records; GetFixedMoneyOrderList uses the same call
             // with the stored-value type.
-            var deductFixedList = new OrderLogService(_WorkContext).GetDeductFixedList((int)DeductTypeEnum.FixedСountTiming);
+            var deductFixedList = new OrderLogService(_WorkContext).GetDeductFixedList((int)DeductTypeEnum.FixedCountTiming);
             return new ToResultJson(1, "000000", "操作成功", new
             {
                 list = deductFixedList
