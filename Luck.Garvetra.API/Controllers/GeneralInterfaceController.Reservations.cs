@@ -391,9 +391,8 @@ namespace Luck.Garvetra.API.Controllers
                 data.TryGetValue("itemId", out itemId);
                 if (!data.TryGetValue("recdate", out resDate) || string.IsNullOrEmpty(resDate))
                 {
-                    // The default date joins year, month and day, with month and day padded to
-                    // two digits, giving a yyyyMMdd value.
-                    resDate = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00");
+                    // The default date is today as a yyyyMMdd value.
+                    resDate = DateTime.Now.ToString("yyyyMMdd");
                 }
                 if (!long.TryParse(resDate, out strResDate))
                 {

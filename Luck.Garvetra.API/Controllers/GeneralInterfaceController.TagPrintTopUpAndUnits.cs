@@ -256,7 +256,7 @@ namespace Luck.Garvetra.API.Controllers
             catch (Exception exp)
             {
                 // The exception is logged on the server and only a general message goes back.
-                LoggerHelper.Error("批量下发套餐提成方案错误！" + exp.ToString());
+                LoggerHelper.Error("批量下发套餐提成方案错误！", exp);
                 return new ToResultJson(0, "009901", "操作失败");
 
             }
