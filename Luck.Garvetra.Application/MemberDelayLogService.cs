@@ -21,13 +21,11 @@ namespace Luck.Garvetra.Application
     {
         private readonly IMemberDelayLogRepository _MemberDelayLogRepository;
         private GarvetraDapperHelper _GarvetraDapperHelper;
-        private GarvetraDapperHelper _GarvetraLogDapperHelper;
 
         public MemberDelayLogService(ChainWorkContext _WorkContext)
             : base(_WorkContext)
         {
             _GarvetraDapperHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ReadConnectString);
-            _GarvetraLogDapperHelper = new GarvetraDapperHelper(DatabaseType.MySql, _WorkContext.ReadLogConnectString);
             _MemberDelayLogRepository = new MemberDelayLogRepository<GarvetraDbContext>(_UnitOfWork.Context, _UnitOfWork.ReadContext);
         }
         
