@@ -338,11 +338,8 @@ namespace Luck.Garvetra.Application
         }
         public static DateTime getEndMonth()
         {
-            var currentDay = DateTime.Now.Day;
-            // Stepping back to day 1, moving one month ahead and stepping back one day lands on the
-            // last day of the current month. For example, in a 30-day month, day 1 of the next
-            // month minus 1 day is day 30.
-            return DateTime.Now.AddDays(1 - currentDay).AddMonths(1).AddDays(-1);
+            // The last day of the current month. Callers read only its date and append 235959.
+            return DateTime.Now.GetLastDayOfThisMonth();
         }
         public static DateTime getStartMonth()
         {
