@@ -102,6 +102,9 @@ namespace Luck.Garvetra.Application
             if (result.status == 1)
             {
                 result.code = "000000";
+                // Each parcel gets its own notice; without parcels, the single courier and tracking
+                // number given above stand as the one parcel.
+                var parcels = dto.Items != null && dto.Items.Any() ? dto.Items.Select(p => new { p.ExpressName, p.ExpressNo }) : new[] { new { info.ExpressName, info.ExpressNo } };
 
                 var tempObj = new SMSMsgTemplateService(_WorkContext).GetTemplateMsg("FHTX");//发货通知《==我的礼品卡 - 礼品卡发货提醒
                 //消费设置-系统短信配置开关是否开启
@@ -116,7 +119,7 @@ namespace Luck.Garvetra.Application
                     IDictionary<string, string> dicMsg = null;
                     // The recipient gets one text per parcel, each with that parcel's courier and
                     // tracking number.
-                    foreach (var item in (dto.Items != null && dto.Items.Any() ? dto.Items.Select(p => new { p.ExpressName, p.ExpressNo }) : new[] { new { info.ExpressName, info.ExpressNo } }))
+                    foreach (var item in parcels)
                     {
                         dicMsg = new Dictionary<string, string>();
                         dicMsg.Add("收货人姓名", info.ConsigneeName);
@@ -174,7 +177,7 @@ namespace Luck.Garvetra.Application
                                 if (canSend)
                                 {
                                     // As with the texts, one template message is sent per parcel.
-                                    foreach (var item in (dto.Items != null && dto.Items.Any() ? dto.Items.Select(p => new { p.ExpressName, p.ExpressNo }) : new[] { new { info.ExpressName, info.ExpressNo } }))
+                                    foreach (var item in parcels)
                                     {
                                         dynamic info2 = new ExpandoObject();
                                         info2.GiftCardId = info.Id;
