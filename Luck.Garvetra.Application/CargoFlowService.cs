@@ -480,13 +480,11 @@ FROM tbl_cargolist_log WHERE 1=1 {0}  ORDER BY CreateTime DESC {1};  SELECT FOUN
                         model.Status = 2;
                         if (model.ListType == 3)
                         {
+                            sql = string.Format("SELECT * FROM tbl_cargolist_log WHERE FormOrderID={0} AND CompID={1} AND ListType=4 AND ApplyStatus!=2 FOR UPDATE;", model.Id, _WorkContext.CompID);
+                            if (connection.Query<CargolistLog>(sql, null, iTransaction, false, SqlDbTool.COMMAND_TIMEOUT).FirstOrDefault() != null)
                             {
-                                sql = string.Format("SELECT * FROM tbl_cargolist_log WHERE FormOrderID={0} AND CompID={1} AND ListType=4 AND ApplyStatus!=2 FOR UPDATE;", model.Id, _WorkContext.CompID);
-                                if (connection.Query<CargolistLog>(sql, null, iTransaction, false, SqlDbTool.COMMAND_TIMEOUT).FirstOrDefault() != null)
-                                {
-                                    iTransaction.Rollback();
-                                    return new ToResultJson(0, "330003");
-                                }
+                                iTransaction.Rollback();
+                                return new ToResultJson(0, "330003");
                             }
 
                             sql = $"SELECT * FROM tbl_cargolist_detail WHERE CompID={this._WorkContext.CompID} AND OrderID='{model.Id}'";
