@@ -136,7 +136,7 @@ namespace Luck.Common.Core.EntityFramework
             // matching row; with 45 matches, start 40 and length 20, total is 45 and 5 rows come
             // back.
             total = linq.Count();
-            linq = start == 0 ? linq.Take(length) : (orderBy != null ? linq : OrderByKey(linq)).Skip(start).Take(length);
+            linq = start == 0 ? linq.Take(length) : (orderBy != null ? linq : OrderByKey(Context, linq)).Skip(start).Take(length);
             // The page is still an unexecuted query, so it runs each time it is enumerated.
             return linq.AsQueryable();
         }
@@ -155,13 +155,13 @@ namespace Luck.Common.Core.EntityFramework
             
             var linq = orderBy != null ? orderBy(query).AsQueryable() : query.AsQueryable();
             total = linq.Count();
-            linq = start == 0 ? linq.Take(length) : (orderBy != null ? linq : OrderByKey(linq)).Skip(start).Take(length);
+            linq = start == 0 ? linq.Take(length) : (orderBy != null ? linq : OrderByKey(Context, linq)).Skip(start).Take(length);
             return linq.AsQueryable();
         }
 
-        private IQueryable<TEntity> OrderByKey(IQueryable<TEntity> query)
+        internal static IQueryable<TEntity> OrderByKey(DbContext context, IQueryable<TEntity> query)
         {
-            var keys = ((IObjectContextAdapter)Context).ObjectContext.CreateObjectSet<TEntity>().EntitySet.ElementType.KeyMembers;
+            var keys = ((IObjectContextAdapter)context).ObjectContext.CreateObjectSet<TEntity>().EntitySet.ElementType.KeyMembers;
             var param = Expression.Parameter(typeof(TEntity), "e");
             var method = "OrderBy";
             foreach (var key in keys)

@@ -164,7 +164,7 @@ namespace Luck.Common.Core.EntityFramework
             // The total is counted over the filtered and ordered rows before the page is cut;
             // start 0 skips the Skip call.
             total = linq.Count();
-            linq = start == 0 ? linq.Take(length) : (orderBy != null ? linq : OrderByKey(linq)).Skip(start).Take(length);
+            linq = start == 0 ? linq.Take(length) : (orderBy != null ? linq : GenericRepository<TContext, TEntity>.OrderByKey(Context, linq)).Skip(start).Take(length);
             return linq.AsQueryable();
         }
 
@@ -181,7 +181,7 @@ namespace Luck.Common.Core.EntityFramework
             }
             var linq = orderBy != null ? orderBy(query).AsQueryable() : query.AsQueryable();
             total = linq.Count();
-            linq = start == 0 ? linq.Take(length) : (orderBy != null ? linq : OrderByKey(linq)).Skip(start).Take(length);
+            linq = start == 0 ? linq.Take(length) : (orderBy != null ? linq : GenericRepository<TContext, TEntity>.OrderByKey(Context, linq)).Skip(start).Take(length);
             return linq.AsQueryable();
         }
 
@@ -267,22 +267,6 @@ namespace Luck.Common.Core.EntityFramework
             // The SQL runs at once on the write context, and the rows are mapped to T, which need
             // not be an entity type.
             return _context.Database.SqlQuery<T>(query)?.ToList();
-        }
-
-        private IQueryable<TEntity> OrderByKey(IQueryable<TEntity> query)
-        {
-            var objContext = ((IObjectContextAdapter)Context).ObjectContext;
-            var keyMembers = objContext.CreateObjectSet<TEntity>().EntitySet.ElementType.KeyMembers;
-            var param = Expression.Parameter(typeof(TEntity), "e");
-            var expression = query.Expression;
-            var method = "OrderBy";
-            foreach (var member in keyMembers)
-            {
-                var body = Expression.Property(param, member.Name);
-                expression = Expression.Call(typeof(Queryable), method, new[] { typeof(TEntity), body.Type }, expression, Expression.Quote(Expression.Lambda(body, param)));
-                method = "ThenBy";
-            }
-            return query.Provider.CreateQuery<TEntity>(expression);
         }
 
         #endregion
