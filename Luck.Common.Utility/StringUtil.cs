@@ -33,7 +33,6 @@ namespace Luck.Common.Utility
             }
             if (isreplace)
             {
-                int index = 0;
                 //替换，相同字符串用同一个
                 for (int i = 0; i < result.Count; i++)
                 {
@@ -41,11 +40,10 @@ namespace Luck.Common.Utility
                     // every copy at once, so all copies share one index.
                     if (!dic.ContainsKey(result[i]))
                     {
-                        dic.Add(result[i], index);
+                        dic.Add(result[i], i);
                         // The slot number is the list position of the first appearance, so each
                         // {n} matches the value at position n of the returned list.
                         input = input.Replace("[" + result[i] + "]", "{" + i.ToString() + "}");
-                        index++;
                     }
                 }
             }
