@@ -24,7 +24,7 @@ namespace Luck.Garvetra.Data
         {
             get
             {
-                return current ?? (current = new IdWorkerUU());
+                return current;
             }
         }
 
