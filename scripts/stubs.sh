@@ -62,7 +62,6 @@ start() {
   stop
   [ -f "$exe" ] || { echo "stubs.sh: $exe is missing: build Luck.sln first" >&2; return 1; }
   certs || { echo "stubs.sh: could not make the certificates" >&2; return 1; }
-  mkdir -p "$data"
   MONO_IOMAP=all nohup mono "$exe" "$port" "$state/server.pfx" Luck.Garvetra.API/Web.config >> "$data/LocalServers.log" 2>&1 9>&- &
   echo $! > "$pidfile"
   pwd > "$state/LocalServers-$port.from"
