@@ -54,12 +54,12 @@ namespace Luck.Tests.Api
         {
             var context = CountCardDeductApiTests.Company(CompId, "api-shop-8");
             CountCardDeductApiTests.Clean(CompId);
-            const string Combos = "DELETE FROM tbl_combo WHERE CompID = @CompId; DELETE FROM tbl_combo_detail WHERE CompID = @CompId";
+            var combos = new[] { "tbl_combo", "tbl_combo_detail" };
+            ApiCall.DeleteRows(CompId, combos);
             try
             {
                 using (var conn = new MySqlConnection(ApiCall.Business()))
                 {
-                    conn.Execute(Combos, new { CompId });
                     conn.Execute("INSERT INTO tbl_goods (Id, GoodsName, GoodsCode, ShopID, IsShelf, IsDelete, IsGift, GoodsType, CompID) VALUES ('gd-part', '毛巾', 'G4', 'api-shop-8', 1, 0, 0, 1, @CompId)", new { CompId });
                     conn.Execute("INSERT INTO tbl_combo (Id, ComboCode, ComboName, Price, ShopID, IsDelete, CompID) VALUES ('gd-combo', 'C1', '洗浴套餐', 30, 'api-shop-8-b', 0, @CompId)", new { CompId });
                     conn.Execute("INSERT INTO tbl_combo_detail (Id, ComboID, GoodsType, GoodsID, Qty, ShopID, CompID) VALUES ('gd-combo-1', 'gd-combo', 1, 'gd-part', 1, 'api-shop-8-b', @CompId)", new { CompId });
@@ -70,8 +70,7 @@ namespace Luck.Tests.Api
             }
             finally
             {
-                using (var conn = new MySqlConnection(ApiCall.Business()))
-                    conn.Execute(Combos, new { CompId });
+                ApiCall.DeleteRows(CompId, combos);
                 CountCardDeductApiTests.Clean(CompId);
             }
         }

@@ -70,9 +70,10 @@ namespace Luck.Tests.Api
         public void A_pickup_shop_change_to_a_shop_short_of_stock_is_refused_with_the_shortage()
         {
             ConfigureManager.Init();
+            var tables = new[] { "tbl_order_log", "tbl_goods_stock" };
+            ApiCall.DeleteRows(CompId, tables);
             using (var conn = new MySqlConnection(ApiCall.Business()))
             {
-                conn.Execute("DELETE FROM tbl_order_log WHERE CompID = @CompId; DELETE FROM tbl_goods_stock WHERE CompID = @CompId", new { CompId });
                 conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, ShopID, WriteOffStatus, Source, Status, CompID) VALUES ('m18-o', 'M18O', @Shop, @WriteOff, @Source, @Status, @CompId)",
                     new { Shop, WriteOff = (int)Luck.Garvetra.Data.CompanyEnum.WriteOffStatus.WaitWriteOff, Source = (int)Luck.Garvetra.Data.CompanyEnum.OrdersSource.WeChatSmartProgram, Status = (int)Luck.Garvetra.Data.CompanyEnum.OnlineOrderStatus.NotReceived, CompId });
                 conn.Execute("INSERT INTO tbl_goods_stock (Id, GoodsID, GoodsName, StockNum, ShopID, CompID) VALUES ('m18-s1', 'm18-a', '洗发水', 5, @Shop, @CompId), ('m18-s2', 'm18-a', '洗发水', 1, 'api-shop-18n', @CompId), ('m18-s3', 'm18-b', '毛巾', 5, @Shop, @CompId)", new { Shop, CompId });
@@ -90,10 +91,7 @@ namespace Luck.Tests.Api
             }
             finally
             {
-                using (var conn = new MySqlConnection(ApiCall.Business()))
-                {
-                    conn.Execute("DELETE FROM tbl_order_log WHERE CompID = @CompId; DELETE FROM tbl_goods_stock WHERE CompID = @CompId", new { CompId });
-                }
+                ApiCall.DeleteRows(CompId, tables);
             }
         }
     }

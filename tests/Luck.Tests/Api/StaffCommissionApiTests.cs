@@ -64,11 +64,11 @@ namespace Luck.Tests.Api
         public void The_commission_report_sums_the_commission_of_staff_with_text_ids()
         {
             var context = CountCardDeductApiTests.Company(CompId, "api-shop-21");
-            const string clear = "DELETE FROM tbl_staff_commission_log WHERE CompID=@CompId; DELETE FROM tbl_order_log WHERE CompID=@CompId";
+            var tables = new[] { "tbl_staff_commission_log", "tbl_order_log" };
             Clean();
+            ApiCall.DeleteRows(CompId, tables);
             using (var conn = new MySqlConnection(ApiCall.Business()))
             {
-                conn.Execute(clear, new { CompId });
                 conn.Execute("INSERT INTO tbl_staff (Id, StaffName, ShopID, CompID) VALUES ('api21-s1', '技师', 'api-shop-21', @CompId)", new { CompId });
                 conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, ShopID, RevokeState, CompID) VALUES ('api21-o1', 'api21-o1', 'api-shop-21', 0, @CompId)", new { CompId });
                 conn.Execute("INSERT INTO tbl_staff_commission_log (Id, StaffID, StaffType, ShopID, OrderCode, Money, CreateTime, CompID) VALUES ('api21-c1', 'api21-s1', 5, 'api-shop-21', 'api21-o1', 10, 20240106120000, @CompId)", new { CompId });
@@ -84,8 +84,7 @@ namespace Luck.Tests.Api
             finally
             {
                 Clean();
-                using (var conn = new MySqlConnection(ApiCall.Business()))
-                    conn.Execute(clear, new { CompId });
+                ApiCall.DeleteRows(CompId, tables);
             }
         }
     }
