@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Luck.Tests.Libs
 {
-    /// <summary>The pay gateway calls of 001 (LuckPayUtility), against the local payment stand-in, where nobody pays.</summary>
+    /// <summary>The pay gateway calls of Luck.Common (LuckPayUtility), against the local payment stand-in, where nobody pays.</summary>
     public class LuckPayTests
     {
         public LuckPayTests() => StandIns.Use();
