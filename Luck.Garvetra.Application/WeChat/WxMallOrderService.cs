@@ -1285,10 +1285,6 @@ ON m.ConsigneeID=c.ID and m.CompID=c.CompID WHERE o.MemID='{0}' and o.BillCode='
                 _GoodsStockRepository.Update(stockData);
             }
 
-            if (shortageGoods != null && shortageGoods.Any())
-            {
-                return shortageGoods;
-            }
             return shortageGoods;
         }
 
