@@ -10,7 +10,6 @@ using Luck.Garvetra.DTO;
 using Luck.Garvetra.DTO.Venue;
 using Luck.Common.Log4Net;
 using Newtonsoft.Json;
-using Omu.ValueInjecter;
 
 namespace Luck.Garvetra.Application
 {
