@@ -370,23 +370,23 @@ namespace Luck.Garvetra.Application
                 sb.Append("\"discount\": {");
             }
             sb.Append("\"base_info\":{");
-            sb.AppendFormat("\"logo_url\":\"{0}\",", EscapeJson(entity.logo_url));
-            sb.AppendFormat("\"notice\":\"{0}\",", EscapeJson(entity.notice));
-            sb.AppendFormat("\"description\":\"{0}\",", EscapeJson(entity.description));
+            sb.AppendFormat("\"logo_url\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.logo_url));
+            sb.AppendFormat("\"notice\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.notice));
+            sb.AppendFormat("\"description\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.description));
             // Optional fields are left out entirely when empty, not sent as empty strings.
-            if (!string.IsNullOrEmpty(entity.service_phone)) sb.AppendFormat("\"service_phone\":\"{0}\",", EscapeJson(entity.service_phone));
-            sb.AppendFormat("\"color\":\"{0}\",", EscapeJson(entity.color));
+            if (!string.IsNullOrEmpty(entity.service_phone)) sb.AppendFormat("\"service_phone\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.service_phone));
+            sb.AppendFormat("\"color\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.color));
             if (!string.IsNullOrEmpty(entity.custom_url_name))
             {
-                sb.AppendFormat("\"custom_url_name\":\"{0}\",", EscapeJson(entity.custom_url_name));
-                sb.AppendFormat("\"custom_url\":\"{0}\",", EscapeJson(text + "/ThirdOAuth2/Authorize?" + entity.custom_url + "&WeChatCompID=" + _WorkContext.CompID));
-                sb.AppendFormat("\"custom_url_sub_title\":\"{0}\",", EscapeJson(entity.custom_url_sub_title));
+                sb.AppendFormat("\"custom_url_name\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.custom_url_name));
+                sb.AppendFormat("\"custom_url\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(text + "/ThirdOAuth2/Authorize?" + entity.custom_url + "&WeChatCompID=" + _WorkContext.CompID));
+                sb.AppendFormat("\"custom_url_sub_title\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.custom_url_sub_title));
             }
             if (!string.IsNullOrEmpty(entity.promotion_url_name))
             {
-                sb.AppendFormat("\"promotion_url_name\":\"{0}\",", EscapeJson(entity.promotion_url_name));
-                sb.AppendFormat("\"promotion_url\":\"{0}\",", EscapeJson(text + "/ThirdOAuth2/Authorize?" + entity.promotion_url + "&WeChatCompID=" + _WorkContext.CompID));
-                sb.AppendFormat("\"promotion_url_sub_title\":\"{0}\",", EscapeJson(entity.promotion_url_sub_title));
+                sb.AppendFormat("\"promotion_url_name\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.promotion_url_name));
+                sb.AppendFormat("\"promotion_url\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(text + "/ThirdOAuth2/Authorize?" + entity.promotion_url + "&WeChatCompID=" + _WorkContext.CompID));
+                sb.AppendFormat("\"promotion_url_sub_title\":\"{0}\",", System.Web.HttpUtility.JavaScriptStringEncode(entity.promotion_url_sub_title));
             }
             sb.AppendFormat("\"code_type\":\"{0}\",", entity.code_type);
             // get_limit is resent from the coupon's current Quota, which CreateCardTicketLog
@@ -763,11 +763,6 @@ namespace Luck.Garvetra.Application
             // Doubles backslashes and single quotes so the value can sit inside a single-quoted
             // MySQL literal. For example, O'Neil becomes O''Neil. A null input returns null.
             return value?.Replace("\\", "\\\\").Replace("'", "''");
-        }
-
-        private static string EscapeJson(string value)
-        {
-            return value?.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");
         }
     }
 }
