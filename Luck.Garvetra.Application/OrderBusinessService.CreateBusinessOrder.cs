@@ -1255,11 +1255,6 @@ namespace Luck.Garvetra.Application
                     case (int)OrderTypeEnum.PaymentDeposit:
                         PaymentDepositDto paymentDepositDto = JsonConvert.DeserializeObject<PaymentDepositDto>(order.OrderInfoJson);
 
-                        AddAdvanceChargeDto addAdvanceChargeItem = new AddAdvanceChargeDto();
-                        addAdvanceChargeItem.HangingOrderID = paymentDepositDto.Order.HangingOrderID;
-                        addAdvanceChargeItem.ShopID = paymentDepositDto.Order.ShopID;
-                        addAdvanceChargeItem.MemberID = paymentDepositDto.Order.MemID;
-
                         AddAdvanceChargeListDto addAdvanceChargeList = new AddAdvanceChargeListDto();
                         List<AddAdvanceChargeDto> addAdvanceChargeListTemp = new List<AddAdvanceChargeDto>();
 
@@ -1278,7 +1273,7 @@ namespace Luck.Garvetra.Application
                             // Each payment gets its own item object, so every list entry keeps
                             // its own payment's values; for two payments of 30 and 20, the entries
                             // read 30 and 20.
-                            addAdvanceChargeItem = new AddAdvanceChargeDto();
+                            AddAdvanceChargeDto addAdvanceChargeItem = new AddAdvanceChargeDto();
                             addAdvanceChargeItem.HangingOrderID = paymentDepositDto.Order.HangingOrderID;
                             addAdvanceChargeItem.ShopID = paymentDepositDto.Order.ShopID;
                             addAdvanceChargeItem.MemberID = paymentDepositDto.Order.MemID;
