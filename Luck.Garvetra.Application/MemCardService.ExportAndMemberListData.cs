@@ -541,7 +541,7 @@ namespace Luck.Garvetra.Application
 
             if (!string.IsNullOrEmpty(sortField))
             {
-                whereSql.Append(" order by " + sortField + " " + order);
+                whereSql.Append(" order by " + BuildSortClause(sortField, order));
             }
             string sql = @"(Select * from (select m.*,a.Money,a.Point,a.TotalPay,a.TotalPoint,a.TotalBuy,a.TotalCount from tbl_member_card m INNER JOIN tbl_member_account a ON m.CompID=a.CompID AND m.Id=a.MemID where a.CompID={0} ) a {1}) o ";
 
