@@ -188,7 +188,7 @@ namespace Luck.Garvetra.API.Controllers
 
             string url = string.Empty;
 
-            if (!param.TryGetValue("url", out url) || string.IsNullOrEmpty(url))
+            if (!param.TryGetValue("url", out url) || string.IsNullOrEmpty(url) || !Uri.TryCreate(url, UriKind.Absolute, out Uri qrCodeUri) || qrCodeUri.Host != "mp.weixin.qq.com")
             {
                 return new ToResultJson(0, "990001");
             }

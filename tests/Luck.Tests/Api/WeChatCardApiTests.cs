@@ -12,7 +12,8 @@ namespace Luck.Tests.Api
 {
     /// <summary>
     /// WeChat cards (GeneralInterfaceController.WeChatCardCreate): a company with an authorised official account
-    /// creates its member card at WeChat and keeps it under the card id WeChat gave.
+    /// creates its member card at WeChat and keeps it under the card id WeChat gave; GetShowQrCode keeps a card
+    /// QR code fetched from WeChat and fetches from no other address.
     /// </summary>
     public class WeChatCardApiTests
     {
@@ -63,6 +64,18 @@ namespace Luck.Tests.Api
             {
                 Clean();
             }
+        }
+
+        [Fact]
+        public void The_card_QR_code_is_fetched_from_WeChat_and_from_no_other_address()
+        {
+            ConfigureManager.Init();
+            StandIns.Use();
+            var context = ApiCall.Company(CompId, "swd-shop-03");
+            var fetched = ApiCall.With(new GeneralInterfaceController(), new { url = "https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket=swd03" }, context).GetShowQrCode();
+            Assert.True(fetched.status == 1, fetched.code + " " + fetched.msg);
+            var refused = ApiCall.With(new GeneralInterfaceController(), new { url = "https://example.com/qrcode.jpg" }, context).GetShowQrCode();
+            Assert.Equal("990001", refused.code);
         }
     }
 }
