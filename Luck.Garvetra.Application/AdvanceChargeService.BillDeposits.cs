@@ -193,12 +193,13 @@ namespace Luck.Garvetra.Application
                 RegressionDepositDto model = regressionDepositList.Where(s => s.Id == item.Id).FirstOrDefault();
                 if(model!=null)
                 {
-                    // When a refund request is given for a row, the row is kept only if something
-                    // remains after it. For example, 500 with a 500 refund is dropped, while 500
-                    // with a 200 refund is kept as 300.
-                    if(item.PaymentAmount-model.RefundAmount>0)
+                    // When a refund request is given for a row, RegressionDeposit has already added
+                    // it to the row's RefundAmount, beside any earlier refund, and the row is kept
+                    // only if something remains. For example, 500 with a 500 refund is dropped, while
+                    // 500 with 100 refunded earlier and a 200 refund now is kept as 200.
+                    if(item.PaymentAmount-item.RefundAmount>0)
                     {
-                        item.PaymentAmount = item.PaymentAmount - model.RefundAmount;
+                        item.PaymentAmount = item.PaymentAmount - item.RefundAmount;
                         list.Add(item);
                     }
                 }
