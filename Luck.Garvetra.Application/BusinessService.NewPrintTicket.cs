@@ -260,12 +260,15 @@ namespace Luck.Garvetra.Application
             case TicketTypeEnum.UserShiftStatistics:
                var userShiftTurnoverStatisticsService = new UserShiftTurnoverStatisticsService(_WorkContext);
                var userShiftInfo = userShiftTurnoverStatisticsService.UserShiftRePrint(dto.OrderID);
-               // If the shift reprint does not return status 1, data keeps its initial empty
-               // ExpandoObject, so the null check below does not stop it and an empty ticket is
-               // printed.
+               // If the shift reprint does not return status 1, its result (e.g. 300901 for an
+               // unknown shift) is returned as is, and no ticket is printed.
                if (userShiftInfo.status == 1)
                {
                   data = userShiftInfo.data;
+               }
+               else
+               {
+                  return userShiftInfo;
                }
                break;
             #endregion

@@ -12,6 +12,7 @@ namespace Luck.Tests.Api
     /// Shift turnover: the operator's open shift (the row a new company's initialisation
     /// writes, beside its walk-in card) is counted up by GetShiftTurnOverData and handed over by SaveShiftTurnOverData, which
     /// closes it with its remark and opens the next one; an operator with no open shift gets 999999.
+    /// Reprinting a shift that is not there (NewPrintTicket) answers the shift's 300901, not an empty ticket.
     /// </summary>
     public class ShiftTurnoverApiTests
     {
@@ -52,6 +53,10 @@ namespace Luck.Tests.Api
                     Assert.Equal("晚班交接", conn.ExecuteScalar<string>("SELECT Remark FROM user_shift_turnover_statistics WHERE Id='api22-shift' AND TurnOverStatus=1"));
                     Assert.Equal(1, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM user_shift_turnover_statistics WHERE CompID=@CompId AND OperatorUid=@Uid AND TurnOverStatus=0", new { CompId, Uid = context.UID }));
                 }
+
+                var reprint = new BusinessService(context).NewPrintTicket(new Luck.Garvetra.DTO.PrintTicketParamDto { OrderType = 913, OrderID = "api22-none" });
+                Assert.Equal(0, reprint.status);
+                Assert.Equal("300901", reprint.code);
 
                 context.User = new OnlineUser { UID = "api22-other", CompID = CompId };
                 Assert.Equal("999999", ApiCall.With(new GeneralInterfaceController(), "{}", context).GetShiftTurnOverData().code);
