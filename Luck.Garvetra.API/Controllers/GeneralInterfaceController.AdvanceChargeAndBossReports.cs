@@ -335,9 +335,9 @@ namespace Luck.Garvetra.API.Controllers
             {
                 RecordCount = recordCount,//记录行数
                 list = data2,//记录集合
-                CurrentDayIncome = "0",//本日收入
-                SevenDayIncome = "0",//7日收入
-                CurrentMonthIncome = "0",//本月收入
+                CurrentDayIncome = toDayShop.TotalInCome.ToString(),//本日收入
+                SevenDayIncome = sevenDayShop.TotalInCome.ToString(),//7日收入
+                CurrentMonthIncome = monthShop.TotalInCome.ToString(),//本月收入
 
             };
 

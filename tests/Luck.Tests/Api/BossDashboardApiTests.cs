@@ -13,7 +13,7 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Dashboards: the boss assistant's goods page (GetShopIDList) ranks the goods sold in
     /// the last 7 days by quantity, a page at a time, with a total row when asked, beside the
-    /// shop's statements of today, the week and the month; an order outside the period, a
+    /// shop's income of today, the week and the month; an order outside the period, a
     /// revoked one and a gift stay out; the gross profit of the shop asked (GetGrossProfitSummaryDataPage)
     /// is that shop's row with the takings of those goods.
     /// </summary>
@@ -24,7 +24,7 @@ namespace Luck.Tests.Api
 
         private static void Clear(MySqlConnection conn)
         {
-            conn.Execute(@"DELETE FROM tbl_order_log WHERE CompID=@CompId; DELETE FROM tbl_order_detail WHERE CompID=@CompId; DELETE FROM tbl_goods WHERE CompID=@CompId;
+            conn.Execute(@"DELETE FROM tbl_order_log WHERE CompID=@CompId; DELETE FROM tbl_order_detail WHERE CompID=@CompId; DELETE FROM tbl_order_payment WHERE CompID=@CompId; DELETE FROM tbl_goods WHERE CompID=@CompId;
                 DELETE FROM sys_payment_config WHERE CompID=@CompId; DELETE FROM sys_consume_config WHERE CompID=@CompId; DELETE FROM sys_member_config WHERE CompID=@CompId; DELETE FROM tbl_member_card WHERE CompID=@CompId; DELETE FROM tbl_shop WHERE CompID=@CompId", new { CompId });
             LuckCache.CacheInstance.Remove("api" + CompId + ":SysArguments");
         }
@@ -49,6 +49,7 @@ namespace Luck.Tests.Api
                     ('d422-1', 'o422-1', 'g422a', 'A1', 'Tea', 1, 1, 1, 10, @CompId, @now), ('d422-2', 'o422-1', 'g422b', 'B1', 'Cake', 1, 2, 2, 16, @CompId, @now),
                     ('d422-3', 'o422-1', 'g422c', 'C1', 'Gift', 1, 5, 5, 0, @CompId, @now), ('d422-4', 'o422-2', 'g422a', 'A1', 'Tea', 1, 9, 9, 90, @CompId, @old),
                     ('d422-5', 'o422-3', 'g422a', 'A1', 'Tea', 1, 9, 9, 90, @CompId, @now)", new { CompId, now, old });
+                conn.Execute("INSERT INTO tbl_order_payment (Id, OrderID, PaymentCode, PayAmount, ShopID, CreateTime, CompID) VALUES ('p422-1', 'o422-1', '001', 30, @ShopId, @now, @CompId)", new { CompId, ShopId, now });
             }
             try
             {
@@ -62,6 +63,7 @@ namespace Luck.Tests.Api
                 Assert.Equal("合计", (string)list[2]["GoodsCode"]);
                 Assert.Equal(3m, (decimal)list[2]["SalesNum"]);
                 Assert.Equal(26m, (decimal)list[2]["ConsumeAmount"]);
+                Assert.Equal(new[] { 30m, 30m, 30m }, new[] { (decimal)data["CurrentDayIncome"], (decimal)data["SevenDayIncome"], (decimal)data["CurrentMonthIncome"] });
 
                 var profit = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { shopId = ShopId }, context).GetGrossProfitSummaryDataPage(null).data);
                 Assert.Equal("26", (string)Assert.Single(profit["data"]["list"])["sumDiscountPrice"]);
