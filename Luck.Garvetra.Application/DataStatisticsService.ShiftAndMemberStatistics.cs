@@ -207,7 +207,7 @@ namespace Luck.Garvetra.Application
                 // 近5日增长数量
                 _QyMemberCountStatisticsDto.MemCountFive = cards.Where(it => it.CreateTime >= sdate && it.CreateTime <= edate).Count();
 
-                var sdate1 = DateTime.Parse(DateTime.Now.AddSeconds(-29).ToString("yyyy-MM-dd")).ToLongValue();
+                var sdate1 = DateTime.Parse(DateTime.Now.AddDays(-29).ToString("yyyy-MM-dd")).ToLongValue();
                 var edate1 = DateTime.Now.ToLongValue();
                 // 近一个月增长数量
                 _QyMemberCountStatisticsDto.MemCountMonth = cards.Where(it => it.CreateTime >= sdate1 && it.CreateTime <= edate1).Count();

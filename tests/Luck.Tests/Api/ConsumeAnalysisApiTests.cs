@@ -1,4 +1,5 @@
 using Dapper;
+using Luck.Common.Extensions;
 using Luck.Garvetra.API.Controllers;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
@@ -11,7 +12,7 @@ namespace Luck.Tests.Api
     /// day asked (the whole day, to 23:59:59) between members and walk-ins, with their averages;
     /// revoked, unsettled and later sales stay out; GetMemberAnalysisData of the orders' shop counts
     /// the members' ones. GetMemberStatisticsByShopByDate
-    /// without a shop gets 990003.
+    /// without a shop gets 990003; of a shop it counts a card opened there ten days ago among the month's new ones.
     /// </summary>
     public class ConsumeAnalysisApiTests
     {
@@ -51,6 +52,11 @@ namespace Luck.Tests.Api
                 Assert.Equal(160m, (decimal)members["totalMoney"]);
 
                 Assert.Equal("990003", ApiCall.With(new GeneralInterfaceController(), new { }, context).GetMemberStatisticsByShopByDate(null).code);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    conn.Execute("UPDATE tbl_member_card SET ShopID='api-shop-22', CreateTime=@Time WHERE Id='api22-mem'", new { Time = System.DateTime.Now.AddDays(-10).ToLongValue() });
+                var cards = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { ShopId = "api-shop-22" }, context).GetMemberStatisticsByShopByDate(null).data);
+                Assert.Equal(1, (int)cards["MemCount"]);
+                Assert.Equal(1, (int)cards["MemCountMonth"]);
             }
             finally
             {
