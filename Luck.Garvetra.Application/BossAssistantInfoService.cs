@@ -197,7 +197,7 @@ UNION all select OrderCode,OrderID,GoodsID,CompID,GoodsType,GoodsCode,GoodsName,
 		 and l.IsResting = 1 
         AND l.RevokeState = 0 
         AND l.`Status` NOT IN ( 0, 5, 7 ) 
-        AND l.OrderType NOT IN ( 3, 6, 8, 13, 15 )  GROUP BY d.GoodsID", _WorkContext.CompID, stringwhereshop, stringwhere);
+        AND l.OrderType NOT IN ( 3, 6, 8, 13, 15 )  GROUP BY l.ShopID,d.GoodsID", _WorkContext.CompID, stringwhereshop, stringwhere);
             var gianfo_list = _GarvetraDapperHelper.Instance.Get<GoodsHotSaleDataAnalysisDto>(sql);
             // Every shop starts with zeros, so a shop with no sales in the range stays at "0".
             var result_info = _GarvetraDapperHelper.Instance.Get<bossShopinfoDTO>($@"SELECT id as ShopID,ShopName,0 as sumDiscountPrice,0 as sumTotalMoney,0 as MaoliMoney,0 as Maolilv FROM tbl_shop l  WHERE   CompID={_WorkContext.CompID} {stringwhereshop} order by CreateTime ");
