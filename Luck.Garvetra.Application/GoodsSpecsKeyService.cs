@@ -7,6 +7,7 @@ using Luck.Garvetra.Domain.Entities;
 using Luck.Garvetra.Domain.Repository;
 using Luck.Garvetra.DTO;
 using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
 using Omu.ValueInjecter;
 using System.Collections.Generic;
 using System.Linq;
@@ -129,9 +130,9 @@ namespace Luck.Garvetra.Application
             {
                 foreach(var item in itemList)
                 {
-                    // Plain substring replacement: renaming "Size" to "Dimension" also changes
-                    // "Size2" to "Dimension2" and any other text containing "Size".
-                    item.SpecsDetail = item.SpecsDetail.Replace(org.SpecsName, inputDto.SpecsName);
+                    // Only the whole JSON key-name field is replaced: renaming "Size" to
+                    // "Dimension" leaves a key "Size2" and a value "Size" as they are.
+                    item.SpecsDetail = item.SpecsDetail.Replace("\"SpecsKeyName\":" + JsonConvert.ToString(org.SpecsName), "\"SpecsKeyName\":" + JsonConvert.ToString(inputDto.SpecsName));
 
                     _GoodsSpecsRepository.Update(item);
                 }
@@ -141,7 +142,7 @@ namespace Luck.Garvetra.Application
             {
                 foreach (var item in goodslist)
                 {
-                    item.SpecsList = item.SpecsList.Replace(org.SpecsName, inputDto.SpecsName);
+                    item.SpecsList = item.SpecsList.Replace("\"SpecsKeyName\":" + JsonConvert.ToString(org.SpecsName), "\"SpecsKeyName\":" + JsonConvert.ToString(inputDto.SpecsName));
 
                     _GoodsInfoRepository.Update(item);
                 }
