@@ -166,6 +166,15 @@ namespace Luck.Garvetra.Application
             }
             else
             {
+                // Goods with specifications still show the cheapest variant's shop price, as above.
+                var specsEntity = model.SpecsType == 0 ? null : _GoodsSpecsRepository.Get(p => p.GoodsId == model.Id && p.CompID == _WorkContext.CompID && p.IsDelete == 0).OrderBy(p => p.Price).FirstOrDefault();
+                if (specsEntity != null)
+                {
+                    price = specsEntity.Price;
+                    specials = specsEntity.Specials;
+                    _GoodsShopSettingService.GetGoodsShopSettingInfoByShopID(model.Id, specsEntity.Id, goodsInfo.SellingPriceType, ref price, ref specials, ref goodstatus);
+                    model.Price = price;
+                }
                 // Without an openId and an appId, no member price is shown and Specials is 0.
                 // Callers read 0 as "no special price".
                 model.Specials = 0;
