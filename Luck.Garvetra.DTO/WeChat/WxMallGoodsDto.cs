@@ -214,17 +214,17 @@ namespace Luck.Garvetra.DTO.WeChat
         public decimal? UniformTemplateFee { get; set; }
 
         /// <summary>
-        /// Shelving status; null when not set.
-        /// </summary>
-        [DataMember, PageExcelColHidden]
-        public int? ShelvesStatus { get; set; }
-
-        /// <summary>
-        /// Sort value exported under the shelving column header.
+        /// Shelving status, exported under the shelving column header; null when not set.
         /// </summary>
         [DataMember]
         [PageExcelColSort(8)]
         [ExcelExport(ColumnName = "上架", Sort = 9, Width = 10, CellType = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter)]
+        public int? ShelvesStatus { get; set; }
+
+        /// <summary>
+        /// Sort value; hidden.
+        /// </summary>
+        [DataMember, PageExcelColHidden]
         public int Sort { get; set; }
 
         /// <summary>
