@@ -277,10 +277,10 @@ namespace Luck.Garvetra.Application
             model.InjectFrom(inputDto);
             model.Modify(_WorkContext.User);
             _ReservationOrderRepository.Update(model);
-            // Only prepaid bookings (PaymentType 2) return money to the member's balance. The
-            // status has already been overwritten from inputDto at this point, so the refund runs
-            // on any status change that reaches here, not only a cancellation.
-            if (model.PaymentType == 2)
+            // Only prepaid bookings (PaymentType 2) return money to the member's balance, and only
+            // when the booking turns cancelled (5 by the member, 6 by the shop): another status, or
+            // a booking already cancelled, gets no second refund.
+            if (model.PaymentType == 2 && model.Status != oldModel.Status && (model.Status == 5 || model.Status == 6))
             {
                 var memberAccountServices = new MemberAccountService(_WorkContext);
                 var memberAccount = memberAccountServices.GetByMemID(model.MemID);

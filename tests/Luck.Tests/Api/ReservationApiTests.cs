@@ -16,12 +16,13 @@ namespace Luck.Tests.Api
     /// goods' price, the shop's booking rules saved by SaveReservationItemSetting (more than 365
     /// days ahead gets 250301) take tomorrow's bookings: a guest's booking by SaveReservationOrderInfo
     /// is paged and found, and CancelReservationOrder cancels it; a cancel without an id gets
-    /// 009904.
+    /// 009904. A booking prepaid from the balance is paid back once when CancelOrder cancels it,
+    /// and not at all when its status changes otherwise.
     /// </summary>
     public class ReservationApiTests
     {
         private const int CompId = 981316;
-        private const string Tables = "tbl_shop,tbl_goods,tbl_member_card,tbl_reservation_item,tbl_reservation_settings,tbl_reservation_order,tbl_order_payment,sys_payment_config,sys_consume_config,sys_member_config";
+        private const string Tables = "tbl_member_account,tbl_member_money_log,tbl_shop,tbl_goods,tbl_member_card,tbl_reservation_item,tbl_reservation_settings,tbl_reservation_order,tbl_order_payment,sys_payment_config,sys_consume_config,sys_member_config";
 
         private static void Clean()
         {
@@ -82,6 +83,39 @@ namespace Luck.Tests.Api
             finally
             {
                 Clean();
+            }
+        }
+
+        [Fact]
+        public void A_prepaid_booking_is_paid_back_once_on_its_cancel_only()
+        {
+            ConfigureManager.Init();
+            var context = ApiCall.Company(CompId, "api-shop-16");
+            context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+            Clean();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                conn.Execute(@"INSERT INTO tbl_member_card (Id, CardID, CardName, ShopID, CompID) VALUES ('api16-mem', 'M16', '会员', 'api-shop-16', @CompId);
+                    INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('api16-acc', 'api16-mem', 100, @CompId);
+                    INSERT INTO tbl_reservation_settings (Id, ShopID, IsAllowCancelAfterPay, CompID) VALUES ('api16-rs', 'api-shop-16', 1, @CompId);
+                    INSERT INTO tbl_reservation_order (Id, BillCode, MemID, TotalMoney, PaymentType, Status, ShopID, TimeSlot, ResDate, CompID) VALUES
+                        ('api16-paid', 'YY16-1', 'api16-mem', 30, 2, 4, 'api-shop-16', '10:00-11:00', 20991231, @CompId),
+                        ('api16-kept', 'YY16-2', 'api16-mem', 30, 2, 4, 'api-shop-16', '10:00-11:00', 20991231, @CompId);", new { CompId });
+            new ReservationOrderService(context).RemoveCacheList();
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var cancelled = ApiCall.With(new GeneralInterfaceController(), new { id = "api16-paid" }, context).CancelOrder(null);
+                    Assert.True(cancelled.status == 1, cancelled.code + " " + cancelled.msg);
+                }
+                Assert.Equal(1, new ReservationOrderService(context).UpdateStatus(new Luck.Garvetra.DTO.ReservationOrderStatus { Id = "api16-kept", Status = 1 }).status);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Assert.Equal(130m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id='api16-acc'"));
+            }
+            finally
+            {
+                Clean();
+                new ReservationOrderService(context).RemoveCacheList();
             }
         }
     }
