@@ -239,12 +239,14 @@ namespace Luck.Garvetra.Application
                             p.Point = point;
                             p.Other = other;
                             p.Project = project;
+                            _StaffCommissionLogRepository.Create(p);
                         });
                     }
                     else
                     {
                         staffCommissionLogs.ForEach(p =>
                         {
+                            _StaffCommissionLogRepository.Create(p);
                         });
                     }
                 }
