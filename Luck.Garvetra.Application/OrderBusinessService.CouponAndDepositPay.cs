@@ -166,7 +166,9 @@ namespace Luck.Garvetra.Application
 					LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, conponModel.Id), curCount);
 					return new ToResultJson(0, "000000", "优惠券发送数量不足");
 				}
-				int otherCount = curCount - 1;
+				// The stock is only checked here and put back whole: the paid order takes the coupon
+				// from it when ConponService.WxReceiveCompVolumePay sends it.
+				int otherCount = curCount;
 				LuckCache.CacheInstance.ListRightPush(string.Format("SendConponMQ:{0}:{1}", _WorkContext.CompCode, conponModel.Id), otherCount);
 			}
 
