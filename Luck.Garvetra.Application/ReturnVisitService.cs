@@ -150,8 +150,12 @@ namespace Luck.Garvetra.Application
         public ToResultJson Delete(string id)
         {
             var entity = _IReturnVisitRepository.Find(p => p.CompID == _WorkContext.CompID && p.Id == id);
-            // The visit is looked up by company and id. A record from another shop in the same
-            // company is refused with code 220301 and is not changed.
+            // The visit is looked up by company and id. An unknown id gets 009903; a record from
+            // another shop in the same company is refused with code 220301 and is not changed.
+            if (entity == null)
+            {
+                return new ToResultJson(0, "009903");
+            }
             if (entity.ShopID != _WorkContext.ShopID)
             {
                 return new ToResultJson(0, "220301");

@@ -13,8 +13,9 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Expenses and return visits (GeneralInterfaceController): an expense logged by AddOutLaLog is read
     /// back with its category's name by GetOutLayLog and deleted; a return visit added by
-    /// AddReturnVisit is found by name in GetReturnVisitList and GetQyReturnVisitList and deleted;
-    /// a visit dated before today gets 990120 and a next visit not after it 990121.
+    /// AddReturnVisit is found by name in GetReturnVisitList and GetQyReturnVisitList and deleted
+    /// (an unknown id gets 009903); a visit dated before today gets 990120 and a next visit not
+    /// after it 990121.
     /// </summary>
     public class OutlayAndReturnVisitApiTests
     {
@@ -66,6 +67,7 @@ namespace Luck.Tests.Api
                 Assert.Equal("回访时间不能早于今天", past.msg);
                 Assert.Equal("990121", ApiCall.With(new GeneralInterfaceController(), new { Name = "李四", Classify = 1, TimeDate = next, NextTimeDate = next }, context).AddReturnVisit(null).code);
 
+                Assert.Equal("009903", ApiCall.With(new GeneralInterfaceController(), new { Id = "no-such-visit" }, context).DeleteReturnVisit(null).code);
                 Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { Id = visitId }, context).DeleteReturnVisit(null).status);
                 Assert.Equal(0, (int)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = 1, Rows = 10 }, context).GetReturnVisitList(null).data)["count"]);
             }
