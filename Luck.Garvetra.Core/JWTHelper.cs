@@ -80,15 +80,10 @@ namespace Luck.Garvetra.Core
         public string Serialize(object obj)
         {
             JsonSerializerSettings setting = new JsonSerializerSettings();
-            // Replaces the process-wide Json.NET defaults on every call, which affects all later
-            // JsonConvert calls that pass no settings.
-            JsonConvert.DefaultSettings = new Func<JsonSerializerSettings>(() =>
-            {
-                setting.DateFormatHandling = Newtonsoft.Json.DateFormatHandling.MicrosoftDateFormat;
-                setting.DateFormatString = "yyyy-MM-dd HH:mm:ss";
-                setting.NullValueHandling = NullValueHandling.Ignore;
-                return setting;
-            });
+            // The token's own settings: the process-wide Json.NET defaults are left as they are.
+            setting.DateFormatHandling = Newtonsoft.Json.DateFormatHandling.MicrosoftDateFormat;
+            setting.DateFormatString = "yyyy-MM-dd HH:mm:ss";
+            setting.NullValueHandling = NullValueHandling.Ignore;
             // Nulls are left out and dates use the yyyy-MM-dd HH:mm:ss format.
             return JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, setting);
         }

@@ -62,6 +62,8 @@ namespace Luck.Tests.Api
                     ConfigureManager.PaymentConfig, ConfigureManager.SystemFields, init.ReadGoodsFlavorJson()).status);
 
                 var first = LoginTrial();
+                // making the token leaves other code's Json defaults as they were
+                Assert.Equal("{\"a\":null}", Newtonsoft.Json.JsonConvert.SerializeObject(new { a = (string)null }));
                 var config = new HttpConfiguration();
                 WebApiConfig.Register(config);
                 using (var server = new HttpServer(config))
