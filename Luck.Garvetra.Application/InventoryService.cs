@@ -49,16 +49,9 @@ namespace Luck.Garvetra.Application
         public ToResultJson StockIn(StockInDto model, List<StockInGoodListDto> goodsList)
         {
             var cachekey = SecureHelper.MD532(string.Format("{0}&CompID={1}&UserID={2}", JsonConvert.SerializeObject(model), _WorkContext.CompID, _WorkContext.UID));
-            if (LuckCache.CacheInstance.StringExist(cachekey))
+            if (!LuckCache.CacheInstance.StringNX(cachekey, "1", 10))
             {//如果存在，说明上一波请求没处理完成
-                var val = LuckCache.CacheInstance.StringGet(cachekey);
-                if (val == "1") {
-                    return new ToResultJson(0, "009906");
-                }
-            }
-            else
-            {//如果不存在，则增加该令牌
-                LuckCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
+                return new ToResultJson(0, "009906");
             }
 
             SupplierInfoService sis = new SupplierInfoService(_WorkContext);
@@ -275,16 +268,9 @@ namespace Luck.Garvetra.Application
         public ToResultJson StockTransfer(AppropriationDto model, List<StockInGoodListDto> goodsList)
         {
             var cachekey = SecureHelper.MD532(string.Format("{0}&CompID={1}&UserID={2}", JsonConvert.SerializeObject(model), _WorkContext.CompID, _WorkContext.UID));
-            if (LuckCache.CacheInstance.StringExist(cachekey))
+            if (!LuckCache.CacheInstance.StringNX(cachekey, "1", 10))
             {//如果存在，说明上一波请求没处理完成
-                var val = LuckCache.CacheInstance.StringGet(cachekey);
-                if (val == "1") {
-                    return new ToResultJson(0, "009906");
-                }
-            }
-            else
-            {//如果不存在，则增加该令牌
-                LuckCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
+                return new ToResultJson(0, "009906");
             }
 
             var outShop = _WorkContext.ShopID;
@@ -473,17 +459,9 @@ namespace Luck.Garvetra.Application
         public ToResultJson ProfitLoss(ProfitDto model, List<StockInGoodListDto> goodsList)
         {
             var cachekey = SecureHelper.MD532(string.Format("{0}&CompID={1}&UserID={2}", JsonConvert.SerializeObject(model), _WorkContext.CompID, _WorkContext.UID));
-            if (LuckCache.CacheInstance.StringExist(cachekey))
+            if (!LuckCache.CacheInstance.StringNX(cachekey, "1", 10))
             {//如果存在，说明上一波请求没处理完成
-                var val = LuckCache.CacheInstance.StringGet(cachekey);
-                if (val == "1")
-                {
-                    return new ToResultJson(0, "009906");
-                }
-            }
-            else
-            {//如果不存在，则增加该令牌
-                LuckCache.CacheInstance.StringSet(cachekey, "1", DateTime.Now.AddSeconds(10));
+                return new ToResultJson(0, "009906");
             }
 
             var lossOrder = new InventoryOrder

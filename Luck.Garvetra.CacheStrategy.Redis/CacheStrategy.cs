@@ -376,14 +376,14 @@ namespace Luck.Garvetra.CacheStrategy.Redis
 
         #region  防止用户重复提交
 
-        public bool StringNX(string key, string value)
+        public bool StringNX(string key, string value, int expiresSecond = 60)
         {
             // The "global:" prefix keeps this key outside the application prefix, so every
             // application shares the same duplicate-submit key space.
             key = "global:" + "repeatsubmitkey:" + key;
-            // The value is written only when the key is absent and expires after 60 seconds, so a
-            // second submit within that window gets false.
-            return _RedisCache.StringSet(key, value, TimeSpan.FromSeconds(60), When.NotExists);
+            // The value is written only when the key is absent and expires after expiresSecond
+            // seconds (60 unless given), so a second submit within that window gets false.
+            return _RedisCache.StringSet(key, value, TimeSpan.FromSeconds(expiresSecond), When.NotExists);
         }
 
         public string GetStringNX(string key)

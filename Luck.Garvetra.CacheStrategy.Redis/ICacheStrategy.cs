@@ -52,7 +52,7 @@ namespace Luck.Garvetra.CacheStrategy.Redis
         /// This returns false while the same key is still held, which is how a repeated submit is
         /// detected.
         /// </summary>
-        bool StringNX(string key, string value);
+        bool StringNX(string key, string value, int expiresSecond = 60);
         string GetStringNX(string key);
         bool DeleteStringNX(string key);
         #endregion

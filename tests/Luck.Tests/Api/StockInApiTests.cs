@@ -1,3 +1,4 @@
+using System.Linq;
 using Dapper;
 using Luck.Common.Core;
 using Luck.Garvetra.API.Controllers;
@@ -11,7 +12,8 @@ namespace Luck.Tests.Api
     /// <summary>
     /// Inventory: goods received from a supplier (GoodsStockIn) stand in the shop's stock
     /// list (GetStockGoodsList) with their quantity and price, a second receipt adds to them; a
-    /// receipt from an unknown supplier gets 230101, one without lines 009901.
+    /// receipt from an unknown supplier gets 230101, one without lines 009901; the same receipt sent
+    /// several times at once is booked once, the others get 009906.
     /// </summary>
     public class StockInApiTests
     {
@@ -56,6 +58,39 @@ namespace Luck.Tests.Api
 
                 Assert.Equal("230101", ApiCall.With(new GeneralInterfaceController(), new { Order = new { SupplierNo = "apib9-none" }, Details = new[] { line } }, context).GoodsStockIn(null).code);
                 Assert.Equal("009901", ApiCall.With(new GeneralInterfaceController(), new { Order = new { SupplierNo = "apib9-sup" }, Details = new object[0] }, context).GoodsStockIn(null).code);
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void The_same_receipt_sent_several_times_at_once_is_booked_once()
+        {
+            Clean();
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    conn.Execute("INSERT INTO tbl_goods (Id, GoodsCode, GoodsName, GoodsType, SpecsType, Price, XPrice, IsShelf, IsGift, IsDelete, CompID, ShopID) VALUES ('apib9-tissue', 'G9001', '纸巾', 1, 0, 3, 1, 1, 0, 0, @CompId, @ShopId)", new { CompId, ShopId });
+                    conn.Execute("INSERT INTO tbl_supplier (Id, Name, ShopID, IsDelete, CompID) VALUES ('apib9-sup', '纸品厂', @ShopId, 0, @CompId)", new { CompId, ShopId });
+                }
+                var receipt = new { Order = new { SupplierNo = "apib9-sup", Remark = System.Guid.NewGuid().ToString("N") }, Details = new[] { new { Id = "apib9-tissue", GoodsCode = "G9001", GoodsName = "纸巾", Qty = 20m, Price = 1m, Money = 20m } } };
+                const int sends = 8;
+                var start = new System.Threading.Barrier(sends);
+                var results = System.Linq.Enumerable.Range(0, sends).Select(i => System.Threading.Tasks.Task.Run(() =>
+                {
+                    var context = ApiCall.Company(CompId, ShopId);
+                    context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+                    var api = ApiCall.With(new GeneralInterfaceController(), receipt, context);
+                    start.SignalAndWait();
+                    return api.GoodsStockIn(null);
+                })).ToList().Select(t => t.Result).ToList();
+                Assert.Equal(1, results.Count(r => r.status == 1));
+                Assert.All(results.Where(r => r.status == 0), r => Assert.Equal("009906", r.code));
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM tbl_inventory_order WHERE CompID = @CompId", new { CompId }));
             }
             finally
             {
