@@ -108,9 +108,8 @@ namespace Luck.Garvetra.Application
                 // through to the delete near the end of the method.
                 if (!LuckCache.CacheInstance.StringSetNE($"MemberSwingCard:{_WorkContext.CompCode}:{memInfo.Id}", memInfo.Id))
                 {
-                    // When the set fails, this deletes the key that the other in-flight swipe is
-                    // holding. The refusal is still returned.
-                    LuckCache.CacheInstance.StringDeleteNE($"MemberSwingCard:{_WorkContext.CompCode}:{memInfo.Id}");
+                    // When the set fails, the key belongs to the other in-flight swipe, which
+                    // deletes it when it ends; this refusal leaves it in place.
                     return new ToResultJson(0, "300215", $"会员[{memInfo.CardID}]正在刷卡中......");
                 }
 

@@ -13,7 +13,8 @@ namespace Luck.Tests.Api
     /// The swing-card points rule: a rule for every level kept for ever
     /// (SaveSwingCardSetting, ValidType 1, LimitLevelWay 1) gives a member its points on the first
     /// swipe of the day (MemberSwingCard, logged for GetSwingCardLogPage) and refuses a second swipe
-    /// when the rule allows one a day; an unknown card is no member.
+    /// when the rule allows one a day; an unknown card is no member; a swipe of a member whose other
+    /// swipe is still running is refused and leaves that swipe's lock in place.
     /// </summary>
     public class SwingCardApiTests
     {
@@ -52,6 +53,13 @@ namespace Luck.Tests.Api
             {
                 var rule = ApiCall.With(new GeneralInterfaceController(), new { Title = "每日签到", ValidType = 1, LimitLevelWay = 1, SwingCardPoint = 5, SwingTimes = 1, IntervalTime = 0 }, context).SaveSwingCardSetting(null);
                 Assert.True(rule.status == 1, rule.code + " " + rule.msg);
+
+                // Another swipe of the same member holds the lock: this one is refused and leaves that lock alone.
+                var swiping = $"MemberSwingCard:{context.CompCode}:apib5s-mem";
+                LuckCache.CacheInstance.StringSetNE(swiping, "apib5s-mem");
+                Assert.Equal("300215", ApiCall.With(new GeneralInterfaceController(), new { CardID = "S5001", SwingCardTimes = "2" }, context).MemberSwingCard(null).code);
+                Assert.Equal("apib5s-mem", LuckCache.CacheInstance.StringGetNE(swiping));
+                LuckCache.CacheInstance.StringDeleteNE(swiping);
 
                 var first = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { CardID = "S5001", SwingCardTimes = "2" }, context).MemberSwingCard(null).data);
                 Assert.Equal(1, (int)first["status"]);
