@@ -263,16 +263,15 @@ namespace Luck.Garvetra.Application
             {
                 return new ToResultJson(0, "000002", "未在营业时间范围内");
             }
-            if (LuckCache.CacheInstance.StringExist("chowline" + _WorkContext.CompID.ToString()) && LuckCache.CacheInstance.StringGet("chowline" + _WorkContext.CompID.ToString()) == "1")
+            if (!LuckCache.CacheInstance.StringNX("chowline" + _WorkContext.CompID.ToString(), "1"))
             {
                 return new ToResultJson(0, "000002", "取号拥挤，请稍后重试");
             }
-            LuckCache.CacheInstance.StringSet("chowline" + _WorkContext.CompID.ToString(), "1", DateTime.Now.AddDays(1));
             if (!string.IsNullOrWhiteSpace(param.OpenID))
             {
                 if (_IChowlineOrderRepository.Contains(it => it.OpenID == param.OpenID && nows <= it.CreateTime && it.CreateTime < nowe && it.EatTime == 0 && it.OutTime == 0 && it.Status == 0 && it.CompID == _WorkContext.CompID && it.ShopID == _WorkContext.ShopID))
                 {
-                    LuckCache.CacheInstance.StringDelete("chowline" + _WorkContext.CompID.ToString());
+                    LuckCache.CacheInstance.DeleteStringNX("chowline" + _WorkContext.CompID.ToString());
                     rj.status = 0;
                     rj.code = "000001";
                     rj.msg = "已排过号了";
@@ -303,7 +302,7 @@ namespace Luck.Garvetra.Application
             }
             else
             {
-                LuckCache.CacheInstance.StringDelete("chowline" + _WorkContext.CompID.ToString());
+                LuckCache.CacheInstance.DeleteStringNX("chowline" + _WorkContext.CompID.ToString());
                 rj.status = 0;
                 rj.code = "000001";
                 rj.msg = "没有可匹配规则";
@@ -368,7 +367,7 @@ namespace Luck.Garvetra.Application
                 rj.data = ticket;
             }
 
-            LuckCache.CacheInstance.StringDelete("chowline" + _WorkContext.CompID.ToString());
+            LuckCache.CacheInstance.DeleteStringNX("chowline" + _WorkContext.CompID.ToString());
             return rj;
         }
 
