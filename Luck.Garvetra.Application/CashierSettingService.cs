@@ -159,10 +159,11 @@ namespace Luck.Garvetra.Application
             try
             {
                 // Saving replaces the whole menu: all rows for the company are deleted, then the
-                // given list is inserted. The two calls are separate, so a failed insert leaves
-                // the company with no menu rows.
-                _GarvetraDapperWriteHelper.Instance.Delete<CashierMenu>("tbl_cashier_menu", $"CompID={_WorkContext.CompID}");
-                b = _GarvetraDapperWriteHelper.Instance.Add<CashierMenu>(list, "tbl_cashier_menu", "");
+                // given list is inserted, both in one transaction, so a failed insert keeps the
+                // old rows. b is the number of rows inserted once it commits.
+                var sqlArray = SqlDbTool.GetInsertSqlArray(list, "tbl_cashier_menu");
+                sqlArray.Insert(0, string.Format(SqlDbTool.DELETE_TABLE_WHERE, "tbl_cashier_menu", $"CompID={_WorkContext.CompID}"));
+                b = _GarvetraDapperWriteHelper.Instance.Execute(sqlArray) > 0 ? list.Count : 0;
             }
             catch (Exception ex)
             {

@@ -13,7 +13,8 @@ namespace Luck.Tests.Api
     /// number the company may have (120107 past it), the same account twice gets 120108 and one
     /// without an account 120103. Settings: a shop's gift-account rule is saved, listed and
     /// deleted (a rule without its shop gets 009904), and the cashier menu is the trial version's
-    /// until the company saves its own, which is read back. SMS: the operator's
+    /// until the company saves its own, which is read back (and kept when a later list cannot be
+    /// stored). SMS: the operator's
     /// marketing-SMS prompt record is made on its first read and marks its click.
     /// </summary>
     [Collection("RST702")]
@@ -79,6 +80,10 @@ namespace Luck.Tests.Api
             Assert.True(saved.status == 1, saved.code + " " + saved.msg);
             var menu = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), "{}", context).GetCashierMenuSetting(null).data);
             Assert.Equal(new[] { "/app/other/opencard.html", "/app/other/swipecard.html" }, menu.Select(m => (string)m["ActionUrl"]));
+            // A list that cannot be stored (two own menus with one Id) is refused and the saved menu stays.
+            Assert.Equal("009902", ApiCall.With(new GeneralInterfaceController(), "[{\"MenuName\":\"充值\",\"MenuSort\":3},{\"Id\":7301,\"MenuName\":\"自定义甲\"},{\"Id\":7301,\"MenuName\":\"自定义乙\"}]", context).SaveCashierMenu(null).code);
+            menu = JArray.FromObject(ApiCall.With(new GeneralInterfaceController(), "{}", context).GetCashierMenuSetting(null).data);
+            Assert.Equal(new[] { "开卡", "刷卡积分" }, menu.Select(m => (string)m["MenuName"]));
             using (var conn = new MySqlConnection(ApiCall.Business()))
                 conn.Execute("DELETE FROM tbl_cashier_menu WHERE CompID = @CompId", new { CompId = CompanyToolsApiTests.CompId });
         }
