@@ -88,8 +88,9 @@ namespace Luck.Garvetra.API.Controllers
 
                 // Only one checkout per MainID may run at a time: StringNX succeeds only when the
                 // key is not already set, so a second submit of the same bill gets 300409 while
-                // the first is still in progress. The key is removed only further down, after the
-                // save and refund steps return; if either of them throws, the catch block rethrows
+                // the first is still in progress. The key is removed when a card not yet activated
+                // is refused, and further down, after the save and refund steps return; if either
+                // of them throws, the catch block rethrows
                 // without deleting it, and the same MainID stays rejected until the cache entry
                 // goes away by other means.
                 if (!LuckCache.CacheInstance.StringNX("VenueConsume:" + parameter.MainID, parameter.MainID))
@@ -104,6 +105,7 @@ namespace Luck.Garvetra.API.Controllers
                     var memCardModel = memCardService.GetByID(parameter.Order.MemID);
                     if (memCardModel != null && memCardModel.State == (int)MemberState.NotActivated)
                     {
+                        LuckCache.CacheInstance.DeleteStringNX("VenueConsume:" + parameter.MainID);
                         return new ToResultJson(0, "009001", "会员未激活");
                     }
                 }

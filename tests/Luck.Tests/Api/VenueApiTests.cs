@@ -16,7 +16,8 @@ namespace Luck.Tests.Api
     /// (not twice), its session moved to another venue (the time run on the first kept at its
     /// rule's price), another venue's session with goods joined to its bill (the bill's sum is
     /// both time charges and the goods), the pre-bill tickets (the same sum), the bill settled; a
-    /// settled venue bill is refunded once, back the way it was paid; a timed line's clock is
+    /// settled venue bill is refunded once, back the way it was paid; a bill of a card not yet
+    /// activated is refused each time it is submitted, not held as in progress; a timed line's clock is
     /// stopped once and recovered.
     /// </summary>
     public class VenueApiTests
@@ -139,6 +140,24 @@ namespace Luck.Tests.Api
             {
                 Clear();
                 new VenueInfoService(ApiCall.Company(CompId, "api-shop-13")).RemoveCacheList();
+            }
+        }
+
+        [Fact]
+        public void A_bill_refused_for_a_card_not_yet_activated_is_refused_the_same_again()
+        {
+            Clear();
+            Seed("INSERT INTO tbl_member_card (Id, CardID, CardName, State, CompID) VALUES ('v13-new', 'V1309', '未激活', 9, @CompId)", new { CompId });
+            try
+            {
+                var bill = new { MainID = "v13-new-bill", Order = new { MemID = "v13-new" } };
+                Assert.Equal("009001", Api(bill).VenueConsume(null).code);
+                Assert.Equal("009001", Api(bill).VenueConsume(null).code);
+            }
+            finally
+            {
+                Clear();
+                LuckCache.CacheInstance.DeleteStringNX("VenueConsume:v13-new-bill");
             }
         }
 
