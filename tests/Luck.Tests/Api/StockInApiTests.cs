@@ -79,7 +79,7 @@ namespace Luck.Tests.Api
                 var receipt = new { Order = new { SupplierNo = "apib9-sup", Remark = System.Guid.NewGuid().ToString("N") }, Details = new[] { new { Id = "apib9-tissue", GoodsCode = "G9001", GoodsName = "纸巾", Qty = 20m, Price = 1m, Money = 20m } } };
                 const int sends = 8;
                 var start = new System.Threading.Barrier(sends);
-                var results = System.Linq.Enumerable.Range(0, sends).Select(i => System.Threading.Tasks.Task.Run(() =>
+                var results = Enumerable.Range(0, sends).Select(i => System.Threading.Tasks.Task.Run(() =>
                 {
                     var context = ApiCall.Company(CompId, ShopId);
                     context.User = new OnlineUser { UID = context.UID, CompID = CompId };
