@@ -508,11 +508,11 @@ namespace Luck.Garvetra.Application
             }
             if (memberDto.PassDate_BTime.HasValue)
             {
-                whereSql.AppendFormat(" and PassDate >= {0}", Convert.ToDateTime(memberDto.PassDate_BTime).ToLongValue());
+                whereSql.AppendFormat(" and PassDate >= {0}", Convert.ToDateTime(memberDto.PassDate_BTime).ToShortValue());
             }
             if (memberDto.PassDate_ETime.HasValue)
             {
-                whereSql.AppendFormat(" and PassDate < {0}", Convert.ToDateTime(memberDto.PassDate_ETime).AddDays(1).ToLongValue());
+                whereSql.AppendFormat(" and PassDate < {0}", Convert.ToDateTime(memberDto.PassDate_ETime).AddDays(1).ToShortValue());
             }
 
             //将前台传输过来的字符串转换成正确的一维数组

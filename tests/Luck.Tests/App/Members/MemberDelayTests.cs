@@ -13,7 +13,8 @@ namespace Luck.Tests.App.Members
     /// balance leaves it and is booked as a renewal order with its payment; a fee above the balance
     /// is refused and nothing moves, and a card without an expiry is not extended. Revoking the
     /// renewal order (RevokeMemCardOrder) gives the fee back to the balance and the old expiry back
-    /// to the card, once.
+    /// to the card, once. The member list (GetMemberListData) filtered by an expiry range finds the
+    /// card that expires in it.
     /// </summary>
     public class MemberDelayTests
     {
@@ -52,6 +53,29 @@ namespace Luck.Tests.App.Members
                     Assert.Equal(30m, conn.ExecuteScalar<decimal>("SELECT CardMoney FROM tbl_member_sellingcard_log WHERE CompID = @CompId AND MemID = 'at-md-mem'", new { CompId }));
                     Assert.Equal("002:30", conn.ExecuteScalar<string>("SELECT CONCAT(PaymentCode, ':', FORMAT(PayAmount, 0)) FROM tbl_order_payment WHERE CompID = @CompId", new { CompId }));
                 }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void The_member_list_filtered_by_expiry_finds_the_card_expiring_in_the_range()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_member_card (Id, CardID, CardName, Mobile, PassDate, State, IsDelete, CompID) VALUES ('at-md-mem', 'AT015', '六月', '13900000015', 20240630, 0, 0, @CompId), ('at-md-late', 'AT017', '明年', '13900000017', 20250630, 0, 0, @CompId), ('at-md-tourist', '0000', '散客', '', 0, 0, 0, @CompId)", new { CompId });
+                conn.Execute("INSERT INTO tbl_member_account (Id, MemID, Money, CompID) VALUES ('at-md-acc', 'at-md-mem', 0, @CompId), ('at-md-acc3', 'at-md-late', 0, @CompId)", new { CompId });
+            }
+            try
+            {
+                int records;
+                var filter = new MemberFilterDto { PassDate_BTime = new System.DateTime(2024, 6, 1), PassDate_ETime = new System.DateTime(2024, 6, 30) };
+                new MemCardService(AppCompany.Context(CompId, ShopId)).GetMemberListData(1, 10, "", "", filter, "", out records);
+                Assert.Equal(1, records);
             }
             finally
             {
