@@ -192,11 +192,10 @@ namespace Luck.Garvetra.Application
                         }
 
                         var jtmemberswingcardlogs = memberswingcardlogs.Where(p => p.MemID == memInfo.Id && p.CreateTime >= jtstartTime && p.CreateTime <= jtendTime).OrderByDescending(p => p.CreateTime).ToList();
-                        // A day's swipe count at or above SwingTimes refuses the swipe. When no
-                        // rule was found and only the card's own SwingCardPoint applies, setting1
-                        // is a fresh object, so SwingTimes is its default value. If that default
-                        // is zero, every swipe on such a card is refused here.
-                        if (jtmemberswingcardlogs.Count >= setting1.SwingTimes)
+                        // A day's swipe count at or above the rule's SwingTimes refuses the swipe.
+                        // When no rule was found and only the card's own SwingCardPoint applies,
+                        // setting1 is a fresh object with no SwingTimes, so no daily count applies.
+                        if (!string.IsNullOrEmpty(setting1.Id) && jtmemberswingcardlogs.Count >= setting1.SwingTimes)
                         {
                             status = 2;
                             msg = "已刷卡，请勿连续刷卡";

@@ -14,7 +14,8 @@ namespace Luck.Tests.Api
     /// (SaveSwingCardSetting, ValidType 1, LimitLevelWay 1) gives a member its points on the first
     /// swipe of the day (MemberSwingCard, logged for GetSwingCardLogPage) and refuses a second swipe
     /// when the rule allows one a day; an unknown card is no member; a swipe of a member whose other
-    /// swipe is still running is refused and leaves that swipe's lock in place.
+    /// swipe is still running is refused and leaves that swipe's lock in place; a card with its own
+    /// swipe points and no rule earns them.
     /// </summary>
     public class SwingCardApiTests
     {
@@ -72,6 +73,34 @@ namespace Luck.Tests.Api
                 var second = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { CardID = "S5001", SwingCardTimes = "2" }, context).MemberSwingCard(null).data);
                 Assert.Equal(2, (int)second["status"]);
                 Assert.Equal("无效会员", (string)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { CardID = "S5999" }, context).MemberSwingCard(null).data)["msg"]);
+            }
+            finally
+            {
+                Clean();
+                new SysArgumentService(context).RemoveCacheList();
+            }
+        }
+
+        [Fact]
+        public void A_card_with_its_own_swipe_points_and_no_rule_earns_them()
+        {
+            var context = ApiCall.Company(CompId, ShopId);
+            context.CompCode = "apib5s" + System.DateTime.Now.Ticks;
+            context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+            Clean();
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+                conn.Execute(@"INSERT INTO tbl_member_level (Id, LevelName, DiscountPercent, PointPercent, CompID, StartCount, Remark, TopUpRules, PointInfo, ClassDiscountRules) VALUES ('apib5s-level', '金卡', 1, 1, @CompId, '', '', '', '1|1', '');
+                    INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, ShopID, CompID, IsDelete, State, PassDate, SwingCardPoint) VALUES ('apib5s-mem', 'S5001', '刷卡会员', 'apib5s-level', @ShopId, @CompId, 0, 0, 0, 4);
+                    INSERT INTO tbl_member_account (Id, MemID, Point, CompID) VALUES ('apib5s-mem', 'apib5s-mem', 0, @CompId);
+                    INSERT INTO sys_consume_config (Id, CompID) VALUES ('apib5s-consume', @CompId);
+                    INSERT INTO sys_member_config (Id, CompID, MemberDefaultPwd) VALUES ('apib5s-member', @CompId, '123456');", new { CompId, ShopId });
+            new SysArgumentService(context).RemoveCacheList();
+            try
+            {
+                var swipe = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { CardID = "S5001", SwingCardTimes = "2" }, context).MemberSwingCard(null).data);
+                Assert.Equal(1, (int)swipe["status"]);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Assert.Equal(4m, conn.ExecuteScalar<decimal>("SELECT Point FROM tbl_member_account WHERE Id = 'apib5s-mem'"));
             }
             finally
             {
