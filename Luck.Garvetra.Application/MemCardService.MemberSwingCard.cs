@@ -203,11 +203,9 @@ namespace Luck.Garvetra.Application
                         }
                         else
                         {
-                            bool swungToday = false;
                             bool tooSoon = false;
                             if (jtmemberswingcardlogs != null && jtmemberswingcardlogs.Any())
                             {
-                                swungToday = true;
                                 var time = jtmemberswingcardlogs[0].CreateTime.ToDateTimeByLong();
                                 double minute = ((TimeSpan)(now - time)).TotalMinutes;
                                 // The most recent swipe today is the first entry, because the list
@@ -252,27 +250,15 @@ namespace Luck.Garvetra.Application
                                 // StartPoint is captured before this addition and EndPoint after
                                 // it. Moving this line would make the point log inconsistent.
                                 memberaccount.Point += Convert.ToDecimal(swingcardpoint);
-                                // TotalPoint and the upgrade check only run when there was already
-                                // a swipe earlier today. The first swipe of the day adds to Point
-                                // only.
-                                if (swungToday)
-                                {
-                                    memberaccount.TotalPoint += Convert.ToDecimal(swingcardpoint);
-                                }
+                                memberaccount.TotalPoint += Convert.ToDecimal(swingcardpoint);
                                 pointLog.EndPoint = memberaccount.Point;
                                 pointLog.CompID = _WorkContext.CompID;
                                 pointLog.CreateTime = nowtime;
                                 pointLog.CreateUid = _WorkContext.UID;
                                 _PointLogRepository.Create(pointLog);
-                                if (swungToday)
-                                {
-                                    new BusinessService(_WorkContext).MemberUpgrade(memInfo, memberaccount, "", "", true);
-                                }
+                                new BusinessService(_WorkContext).MemberUpgrade(memInfo, memberaccount, "", "", true);
                                 _MemberAccountRepository.Update(memberaccount);
-                                if (swungToday)
-                                {
-                                    _MemCardRepository.Update(memInfo);
-                                }
+                                _MemCardRepository.Update(memInfo);
                                 // The swipe log, the point log and the account update are saved
                                 // together in this single commit. The status reflects whether the
                                 // commit succeeded.

@@ -14,8 +14,9 @@ namespace Luck.Tests.Api
     /// (SaveSwingCardSetting, ValidType 1, LimitLevelWay 1) gives a member its points on the first
     /// swipe of the day (MemberSwingCard, logged for GetSwingCardLogPage) and refuses a second swipe
     /// when the rule allows one a day; an unknown card is no member; a swipe of a member whose other
-    /// swipe is still running is refused and leaves that swipe's lock in place; a card with its own
-    /// swipe points and no rule earns them.
+    /// swipe is still running is refused and leaves that swipe's lock in place. The first swipe
+    /// also adds the points to the member's total; a card with its own swipe points and no rule
+    /// earns them.
     /// </summary>
     public class SwingCardApiTests
     {
@@ -66,7 +67,7 @@ namespace Luck.Tests.Api
                 Assert.Equal(1, (int)first["status"]);
                 Assert.Equal(5, (int)first["addintegral"]);
                 using (var conn = new MySqlConnection(ApiCall.Business()))
-                    Assert.Equal(5m, conn.ExecuteScalar<decimal>("SELECT Point FROM tbl_member_account WHERE Id = 'apib5s-mem'"));
+                    Assert.Equal("5.00 5.00", conn.ExecuteScalar<string>("SELECT CONCAT(Point, ' ', TotalPoint) FROM tbl_member_account WHERE Id = 'apib5s-mem'"));
                 var log = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = "1", Rows = "10" }, context).GetSwingCardLogPage(null).data);
                 Assert.Equal("S5001", (string)log["content"][0]["CardID"]);
 
