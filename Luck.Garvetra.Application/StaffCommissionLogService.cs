@@ -230,7 +230,7 @@ namespace Luck.Garvetra.Application
                 strSql.Append(string.Format(" and b.CreateTime< {0}", (Convert.ToDateTime(endDate).AddDays(1).ToShortValue() * 1000000)));
             }
             // Only the top three, by summed commission.
-            strSql.Append(" group by a.staffname,b.Id order by sum(b.Money+b.Point+b.Other+b.Project) desc  LIMIT 3 ");
+            strSql.Append(" group by a.staffname,a.Id order by sum(b.Money+b.Point+b.Other+b.Project) desc  LIMIT 3 ");
             return _GarvetraDapperLogHelper.Instance.Get<StaffCommissionLogStaffTop3Dto>(strSql.ToString());
         }
 

@@ -87,5 +87,32 @@ namespace Luck.Tests.Api
                 ApiCall.DeleteRows(CompId, tables);
             }
         }
+
+        [Fact]
+        public void The_top_three_staff_sum_each_staffs_commission()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-21");
+            var tables = new[] { "tbl_staff_commission_log" };
+            Clean();
+            ApiCall.DeleteRows(CompId, tables);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_staff (Id, StaffName, ShopID, CompID) VALUES ('api21-s1', '技师', 'api-shop-21', @CompId), ('api21-s2', '店长', 'api-shop-21', @CompId)", new { CompId });
+                conn.Execute(@"INSERT INTO tbl_staff_commission_log (Id, StaffID, StaffType, ShopID, OrderCode, Money, CreateTime, CompID) VALUES
+                    ('api21-c1', 'api21-s1', 5, 'api-shop-21', 'api21-o1', 10, 20240106120000, @CompId),
+                    ('api21-c2', 'api21-s1', 5, 'api-shop-21', 'api21-o2', 10, 20240106130000, @CompId),
+                    ('api21-c3', 'api21-s2', 5, 'api-shop-21', 'api21-o3', 15, 20240106140000, @CompId)", new { CompId });
+            }
+            try
+            {
+                var top = new Luck.Garvetra.Application.StaffCommissionLogService(context).GetByStaffName("api-shop-21", null, null, 0, null, null);
+                Assert.Equal(new[] { "技师:20.00", "店长:15.00" }, top.Select(p => p.StaffName + ":" + p.Commission.ToString("0.00")).ToArray());
+            }
+            finally
+            {
+                Clean();
+                ApiCall.DeleteRows(CompId, tables);
+            }
+        }
     }
 }
