@@ -114,5 +114,37 @@ namespace Luck.Tests.Api
                 ApiCall.DeleteRows(CompId, tables);
             }
         }
+
+        [Fact]
+        public void The_app_commission_summary_counts_the_sales_of_oil_orders()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-21");
+            var tables = new[] { "tbl_staff_commission_log", "tbl_order_log" };
+            Clean();
+            ApiCall.DeleteRows(CompId, tables);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_staff (Id, StaffName, ShopID, CompID) VALUES ('api21-s1', '加油员', 'api-shop-21', @CompId), ('api21-s2', '收银员', 'api-shop-21', @CompId)", new { CompId });
+                conn.Execute(@"INSERT INTO tbl_order_log (Id, BillCode, ShopID, IsResting, OrderType, Status, RevokeState, DiscountMoney, CreateTime, CompID) VALUES
+                    ('api21-o1', 'api21-o1', 'api-shop-21', 1, 10, 1, 0, 200, 20240106120000, @CompId), ('api21-o2', 'api21-o2', 'api-shop-21', 1, 1, 1, 0, 50, 20240106130000, @CompId)", new { CompId });
+                conn.Execute(@"INSERT INTO tbl_staff_commission_log (Id, StaffID, StaffType, ShopID, OrderCode, Money, CreateTime, CompID) VALUES
+                    ('api21-c1', 'api21-s1', 8, 'api-shop-21', 'api21-o1', 4, 20240106120000, @CompId), ('api21-c2', 'api21-s2', 5, 'api-shop-21', 'api21-o2', 5, 20240106130000, @CompId)", new { CompId });
+            }
+            try
+            {
+                foreach (var type in new[] { 8, 0 })
+                {
+                    var result = ApiCall.With(new StatisticalReportController(), new { ComissionType = type, ShopId = "api-shop-21", StartTime = 20240106000000, EndTime = 20240106235959 }, context).GetTotalStaffCommissionData(null);
+                    var top = JObject.FromObject(result.data)["TopOneSalesStaff"];
+                    Assert.Equal("加油员", (string)top["Name"]);
+                    Assert.Equal(200m, (decimal)top["SalesMoney"]);
+                }
+            }
+            finally
+            {
+                Clean();
+                ApiCall.DeleteRows(CompId, tables);
+            }
+        }
     }
 }
