@@ -303,6 +303,23 @@ namespace Luck.Garvetra.Application
                         }
                     }
                 });
+                // Each held-back staff member's manual amount is spread over their records as
+                // Project, by each record's share of their calculated total (evenly when that is
+                // 0); the last record takes the remainder. The records are then saved.
+                foreach (var item in this.inputStaffs.Where(p => p.CommissionMoney > 0))
+                {
+                    var logs = staffCommissionLogs.Where(p => p.StaffID == item.StaffId).ToList();
+                    var totalMoney = logs.Sum(p => p.Money + p.Point + p.Other + p.Project);
+                    decimal given = 0;
+                    for (int i = 0; i < logs.Count; i++)
+                    {
+                        var share = i == logs.Count - 1 ? item.CommissionMoney - given : CommonUtil.Precision(totalMoney == 0 ? item.CommissionMoney / logs.Count : item.CommissionMoney * (logs[i].Money + logs[i].Point + logs[i].Other + logs[i].Project) / totalMoney, 5);
+                        given += share;
+                        logs[i].Money = logs[i].Point = logs[i].Other = 0;
+                        logs[i].Project = share;
+                    }
+                }
+                staffCommissionLogs.ForEach(p => base._StaffCommissionLogRepository.Create(p));
             }
         }
         #endregion
