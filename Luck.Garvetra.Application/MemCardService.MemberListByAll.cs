@@ -202,12 +202,12 @@ namespace Luck.Garvetra.Application
                 if (memberDto.PassDate_BTime != null)
                 {
                     sWhere.AppendFormat(" and PassDate >= {0}",
-                        Convert.ToDateTime(memberDto.PassDate_BTime).ToLongValue());
+                        Convert.ToDateTime(memberDto.PassDate_BTime).ToShortValue());
                 }
                 if (memberDto.PassDate_ETime != null)
                 {
                     sWhere.AppendFormat(" and PassDate < {0}",
-                        Convert.ToDateTime(memberDto.PassDate_ETime).AddDays(1).ToLongValue());
+                        Convert.ToDateTime(memberDto.PassDate_ETime).AddDays(1).ToShortValue());
                 }
                 if (!String.IsNullOrEmpty(memberDto.delID))
                 {
