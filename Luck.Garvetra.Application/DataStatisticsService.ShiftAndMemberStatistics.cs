@@ -202,7 +202,7 @@ namespace Luck.Garvetra.Application
             {
                 _QyMemberCountStatisticsDto.MemCount = cards.Count();
 
-                var sdate = DateTime.Parse(DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd")).ToLongValue();
+                var sdate = DateTime.Parse(DateTime.Now.AddDays(-5).ToString("yyyy-MM-dd")).ToLongValue();
                 var edate = DateTime.Parse(DateTime.Now.AddSeconds(-1).ToString("yyyy-MM-dd")).ToLongValue();
                 // 近5日增长数量
                 _QyMemberCountStatisticsDto.MemCountFive = cards.Where(it => it.CreateTime >= sdate && it.CreateTime <= edate).Count();

@@ -12,7 +12,8 @@ namespace Luck.Tests.Api
     /// day asked (the whole day, to 23:59:59) between members and walk-ins, with their averages;
     /// revoked, unsettled and later sales stay out; GetMemberAnalysisData of the orders' shop counts
     /// the members' ones. GetMemberStatisticsByShopByDate
-    /// without a shop gets 990003; of a shop it counts a card opened there ten days ago among the month's new ones.
+    /// without a shop gets 990003; of a shop it counts a card opened there ten days ago among the month's new ones,
+    /// and one opened three days ago among the five days' new ones.
     /// </summary>
     public class ConsumeAnalysisApiTests
     {
@@ -57,6 +58,27 @@ namespace Luck.Tests.Api
                 var cards = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { ShopId = "api-shop-22" }, context).GetMemberStatisticsByShopByDate(null).data);
                 Assert.Equal(1, (int)cards["MemCount"]);
                 Assert.Equal(1, (int)cards["MemCountMonth"]);
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+
+        [Fact]
+        public void A_card_opened_three_days_ago_counts_among_the_five_days_new_ones()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-22");
+            CountCardDeductApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    CountCardDeductApiTests.Member(conn, CompId, "api22-mem", "22001");
+                    conn.Execute("UPDATE tbl_member_card SET ShopID='api-shop-22', CreateTime=@Time WHERE Id='api22-mem'", new { Time = System.DateTime.Now.AddDays(-3).ToLongValue() });
+                }
+                var cards = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { ShopId = "api-shop-22" }, context).GetMemberStatisticsByShopByDate(null).data);
+                Assert.Equal(1, (int)cards["MemCountFive"]);
             }
             finally
             {
