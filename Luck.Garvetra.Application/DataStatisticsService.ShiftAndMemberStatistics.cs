@@ -59,7 +59,7 @@ namespace Luck.Garvetra.Application
 
 
 
-            var sqlnew = string.Format(@"SELECT p.* FROM tbl_order_payment p LEFT JOIN tbl_order_venue_detail d ON p.IndustryObjectID = d.Id AND d.CompID = {0} WHERE p.CompID = {0} AND(d.OrderID = '' OR d.OrderID = NULL) AND d.StartTime >= {1}  AND d.EndTime <={2} {3} ", _WorkContext.CompID, _ST, _ET, string.IsNullOrWhiteSpace(userId) ? "" : ("AND p.CreateUid ='" + userId.Replace("\\", "\\\\").Replace("'", "''") + "'"));
+            var sqlnew = string.Format(@"SELECT p.* FROM tbl_order_payment p LEFT JOIN tbl_order_venue_detail d ON p.IndustryObjectID = d.Id AND d.CompID = {0} WHERE p.CompID = {0} AND(d.OrderID = '' OR d.OrderID IS NULL) AND d.StartTime >= {1}  AND d.EndTime <={2} {3} ", _WorkContext.CompID, _ST, _ET, string.IsNullOrWhiteSpace(userId) ? "" : ("AND p.CreateUid ='" + userId.Replace("\\", "\\\\").Replace("'", "''") + "'"));
    
             var venueDetailList = _GarvetraDapperHelper.Instance.Get<OrderPayment>(sqlnew);
 

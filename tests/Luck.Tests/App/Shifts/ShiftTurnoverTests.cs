@@ -17,7 +17,8 @@ namespace Luck.Tests.App.Shifts
     /// with their gifts; another operator's sales and top-ups are left out, unless the company lets
     /// its admin take the shift of the whole company. The open shift keeps the sums. An admin who
     /// recounts another operator's handed-over shift (SaveMGShiftTurnOverDataAgain) gets that
-    /// operator's sums only.
+    /// operator's sums only. The payments of a venue session that has no order (OrderID NULL) are
+    /// counted in.
     /// </summary>
     public class ShiftTurnoverTests
     {
@@ -26,7 +27,7 @@ namespace Luck.Tests.App.Shifts
 
         private static void Clear()
         {
-            AppCompany.Clear(CompId, "tbl_member_card", "user_shift_turnover_statistics", "tbl_order_log", "tbl_order_payment", "tbl_topup_log");
+            AppCompany.Clear(CompId, "tbl_member_card", "user_shift_turnover_statistics", "tbl_order_log", "tbl_order_payment", "tbl_topup_log", "tbl_order_venue_detail");
         }
 
         private static void Seed(string uid)
@@ -82,6 +83,32 @@ namespace Luck.Tests.App.Shifts
                     Assert.Equal(new[] { 140m, 200m, 20m }, new decimal[] { shift.ConsumeTotalAmount, shift.TopUpTotalAmount, shift.TopUpGiveAmount });
                     Assert.Equal(1, (int)shift.MemberTopUpCount);
                 }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void A_shift_counts_the_payments_of_a_venue_session_with_no_order()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            var context = AppCompany.Context(CompId, ShopId);
+            Seed(context.UID);
+            var now = long.Parse(DateTime.Now.AddMinutes(-1).ToString("yyyyMMddHHmmss"));
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                conn.Execute("INSERT INTO tbl_order_venue_detail (Id, OrderID, StartTime, EndTime, CompID) VALUES ('at-st-v1', NULL, @now, @now, @CompId)", new { now, CompId });
+                conn.Execute("INSERT INTO tbl_order_payment (Id, OrderID, IndustryObjectID, OrderType, OrderStatus, PaymentCode, PayAmount, ShopID, CreateUid, CreateTime, CompID) VALUES ('at-st-p7', '', 'at-st-v1', 2, 0, '001', 25, @ShopId, @uid, @now, @CompId)", new { ShopId, uid = context.UID, now, CompId });
+            }
+            try
+            {
+                var result = new DataStatisticsService(context).GetUserShiftTurnoverStatistics();
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                var data = (UserShiftTurnoverStatisticsDto)result.data;
+                Assert.Equal(new[] { "001:115", "002:30" }, data.ConsumeDetail.OrderBy(p => p.code).Select(p => p.code + ":" + p.amount.ToString("0.##")).ToArray());
             }
             finally
             {
