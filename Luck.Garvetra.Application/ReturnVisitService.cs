@@ -289,7 +289,7 @@ namespace Luck.Garvetra.Application
             // statements must stay together and in this order.
             string strSql = string.Format(@"select SQL_CALC_FOUND_ROWS b.`Name`,b.Phone,b.Avatar,a.ReturnVisitId,a.Classify,a.Time,a.NextTime,a.MasterAccount,b.CreateTime,a.Content from tbl_returnvisit_item a 
                                         join tbl_return_visit b on a.ReturnVisitId=b.Id
-                                        where NextTime in (select min(t.NextTime) NextTime from tbl_returnvisit_item t where t.Isdelete=0 {0} group by ReturnVisitId) {1} AND b.CompID={2} AND b.Isdelete=0  
+                                        where (a.ReturnVisitId,NextTime) in (select ReturnVisitId,min(t.NextTime) NextTime from tbl_returnvisit_item t where t.Isdelete=0 {0} group by ReturnVisitId) {1} AND b.CompID={2} AND b.Isdelete=0  
                                         order by a.NextTime asc {3}; SELECT FOUND_ROWS() as total;", strWhere.ToString(), strCnd.ToString(), _WorkContext.CompID, limit);
 
             return _GarvetraDapperHelper.Instance.GetPaged<ReturnVisitDto>(strSql, out total, new { Key = inputDto.Key, ShopId = inputDto.shopId, CurrentShopId = _WorkContext.ShopID });
@@ -408,7 +408,7 @@ namespace Luck.Garvetra.Application
 
             string strSql = string.Format(@"select SQL_CALC_FOUND_ROWS b.`Name`,b.Phone,b.Avatar,a.ReturnVisitId,a.Classify,a.Time,a.NextTime,a.MasterAccount,b.CreateTime,a.Content from tbl_returnvisit_item a 
                                         join tbl_return_visit b on a.ReturnVisitId=b.Id
-                                        where NextTime in (select min(t.NextTime) NextTime from tbl_returnvisit_item t where 1=1 AND t.Isdelete=0 and t.NextTime>now() {0} group by ReturnVisitId) {1} AND b.CompID={2} AND b.Isdelete=0  
+                                        where (a.ReturnVisitId,NextTime) in (select ReturnVisitId,min(t.NextTime) NextTime from tbl_returnvisit_item t where 1=1 AND t.Isdelete=0 and t.NextTime>now() {0} group by ReturnVisitId) {1} AND b.CompID={2} AND b.Isdelete=0  
                                         order by a.NextTime asc {3}; SELECT FOUND_ROWS() as total;", strWhere.ToString(), strCnd.ToString(), _WorkContext.CompID, limit);
 
             return _GarvetraDapperHelper.Instance.GetPaged<ReturnVisitDto>(strSql, out total, new { Key = inputDto.Key });

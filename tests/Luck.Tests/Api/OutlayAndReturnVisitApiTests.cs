@@ -15,7 +15,8 @@ namespace Luck.Tests.Api
     /// back with its category's name by GetOutLayLog and deleted; a return visit added by
     /// AddReturnVisit is found by name in GetReturnVisitList and GetQyReturnVisitList and deleted
     /// (an unknown id gets 009903); a visit dated before today gets 990120 and a next visit not
-    /// after it 990121.
+    /// after it 990121. Each visit is listed once, at its own earliest next visit, even when
+    /// another visit's earliest next visit is the time of one of its later items.
     /// </summary>
     public class OutlayAndReturnVisitApiTests
     {
@@ -70,6 +71,34 @@ namespace Luck.Tests.Api
                 Assert.Equal("009903", ApiCall.With(new GeneralInterfaceController(), new { Id = "no-such-visit" }, context).DeleteReturnVisit(null).code);
                 Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { Id = visitId }, context).DeleteReturnVisit(null).status);
                 Assert.Equal(0, (int)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = 1, Rows = 10 }, context).GetReturnVisitList(null).data)["count"]);
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void Each_visit_is_listed_once_at_its_earliest_next_visit()
+        {
+            ConfigureManager.Init();
+            var context = ApiCall.Company(CompId, "api-shop-25");
+            context.User = new OnlineUser { UID = context.UID, CompID = CompId };
+            Clean();
+            try
+            {
+                var time = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss");
+                var second = DateTime.Now.AddDays(2).ToString("yyyy-MM-dd 10:00:00");
+                var third = DateTime.Now.AddDays(3).ToString("yyyy-MM-dd 10:00:00");
+                Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { Name = "王五", Classify = 1, TimeDate = time, NextTimeDate = second }, context).AddReturnVisit(null).status);
+                Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { Name = "赵六", Classify = 1, TimeDate = time, NextTimeDate = third }, context).AddReturnVisit(null).status);
+                string visitId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    visitId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_return_visit WHERE CompID=@CompId AND Name='王五'", new { CompId });
+                Assert.Equal(1, ApiCall.With(new GeneralInterfaceController(), new { ReturnVisitId = visitId, Classify = 1, TimeDate = time, NextTimeDate = third }, context).AppendInfo(null).status);
+
+                Assert.Equal(2, (int)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = 1, Rows = 10 }, context).GetReturnVisitList(null).data)["count"]);
+                Assert.Equal(2, (int)JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { Page = 1, Rows = 10 }, context).GetQyReturnVisitList(null).data)["total"]);
             }
             finally
             {
