@@ -62,11 +62,11 @@ namespace Luck.Garvetra.Application
             //修改开台提醒设置，则将开台明细里面提醒时间进行更新操作
             if (model.IsOpenNotice == 1)
             {
-                // Open sessions are the ones whose EndTime is still 0, across the whole company
-                // and not only this shop. The read is tracked (true) so the updates below take
+                // Open sessions are the ones whose EndTime is still 0, of this shop only, whose
+                // settings these are. The read is tracked (true) so the updates below take
                 // effect.
                 List<OrderVenueDetail> OrderVenueDetailList = _OrderVenueDetailRepository.Get(x =>
-                        x.CompID == _WorkContext.CompID && x.EndTime == 0, null, true);
+                        x.CompID == _WorkContext.CompID && x.ShopID == _WorkContext.ShopID && x.EndTime == 0, null, true);
                 if (OrderVenueDetailList != null && OrderVenueDetailList.Count > 0)
                 {
                     foreach (var item in OrderVenueDetailList)

@@ -18,7 +18,8 @@ namespace Luck.Tests.Api
     /// both time charges and the goods), the pre-bill tickets (the same sum), the bill settled; a
     /// settled venue bill is refunded once, back the way it was paid; a bill of a card not yet
     /// activated is refused each time it is submitted, not held as in progress; a timed line's clock is
-    /// stopped once and recovered.
+    /// stopped once and recovered; a shop saving its open notice (VenueSettingService.Save) sets the
+    /// reminder of its own open sessions, not of another shop's.
     /// </summary>
     public class VenueApiTests
     {
@@ -218,6 +219,28 @@ namespace Luck.Tests.Api
             finally
             {
                 Clear();
+            }
+        }
+
+        [Fact]
+        public void A_shops_open_notice_sets_the_reminders_of_its_own_open_sessions_only()
+        {
+            Clear();
+            ApiCall.DeleteRows(CompId, new[] { "tbl_venue_setting" });
+            var context = ApiCall.Company(CompId, "api-shop-13");
+            new VenueSettingService(context).RemoveCacheList();
+            Seed("INSERT INTO tbl_order_venue_detail (Id, StartTime, EndTime, NoticeTime, ShopID, CompID) VALUES ('v13-own', 20260101100000, 0, 0, 'api-shop-13', @CompId), ('v13-other', 20260101100000, 0, 0, 'api-shop-13-b', @CompId)", new { CompId });
+            try
+            {
+                Assert.Equal(1, new VenueSettingService(context).Save(new VenueSetting { IsOpenNotice = 1, RrueMin = 30, CompID = CompId, ShopID = "api-shop-13" }).status);
+                Assert.Equal(20260101103000L, Read<long>("SELECT NoticeTime FROM tbl_order_venue_detail WHERE Id='v13-own'", null));
+                Assert.Equal(0L, Read<long>("SELECT NoticeTime FROM tbl_order_venue_detail WHERE Id='v13-other'", null));
+            }
+            finally
+            {
+                Clear();
+                ApiCall.DeleteRows(CompId, new[] { "tbl_venue_setting" });
+                new VenueSettingService(context).RemoveCacheList();
             }
         }
     }
