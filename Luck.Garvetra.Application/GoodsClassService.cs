@@ -371,16 +371,13 @@ namespace Luck.Garvetra.Application
             good.ClassName = model.ClassName;
             good.Modify(_WorkContext.User);
             good.Sort = model.Sort;
-            // For the main shop, the status values are put back from the cached entity, because
+            // For every shop, the status values are put back from the cached entity, because
             // GetByID returned them overlaid with the shop's shelves row. Without this, the
             // overlay would be saved into the shared row. goodstmp is not null here, since GetByID
             // just found the same Id in the same cache.
-            if (_WorkContext.MShopID == _WorkContext.ShopID)
-            {
-                var goodstmp = GetCacheList().Find(x => x.CompID == _WorkContext.CompID && x.IsDelete == 0 && x.Id == good.Id);
-                good.IsShelf = goodstmp.IsShelf;
-                good.ShelvesStatus = goodstmp.ShelvesStatus;
-            }
+            var goodstmp = GetCacheList().Find(x => x.CompID == _WorkContext.CompID && x.IsDelete == 0 && x.Id == good.Id);
+            good.IsShelf = goodstmp.IsShelf;
+            good.ShelvesStatus = goodstmp.ShelvesStatus;
             _GoodsClassRepository.Update(good);
             // The shelves row is looked up per company, shop and category. If this shop has none
             // yet, one is created from the submitted sort order with default status values.

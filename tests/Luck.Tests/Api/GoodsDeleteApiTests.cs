@@ -1,5 +1,6 @@
 using Dapper;
 using Luck.Garvetra.API.Controllers;
+using Luck.Garvetra.Application;
 using MySql.Data.MySqlClient;
 using Xunit;
 
@@ -72,6 +73,37 @@ namespace Luck.Tests.Api
             {
                 ApiCall.DeleteRows(CompId, combos);
                 CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+
+        /// <summary>
+        /// A shop that is not the main one renames a goods class (SaveGoodsClassData): the shared
+        /// class row takes the name and keeps its own shelf status; the shop's status stays in its
+        /// shelves row.
+        /// </summary>
+        [Fact]
+        public void A_class_renamed_by_another_shop_keeps_its_shared_shelf_status()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-8");
+            context.MShopID = "api-shop-8-main";
+            ApiCall.AddNewCompany(CompId, 986, context.CompCode, "分类测试店", "张三", "13800000008");
+            new GoodsClassService(context).RemoveCacheList();
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    conn.Execute("INSERT INTO tbl_goods_class (Id, ClassName, ParentID, ParentList, ShopID, Sort, IsShelf, ShelvesStatus, CompID) VALUES ('gd-cls', '饮品', '0', '0|gd-cls', 'api-shop-8-main', 1, 1, 1, @CompId)", new { CompId });
+                    conn.Execute("INSERT INTO tbl_goods_class_shelves (Id, ClsId, ShopID, SortNum, IsShelf, ShelvesStatus, IsOwnSetup, CompID) VALUES ('gd-cls-8', 'gd-cls', 'api-shop-8', 1, 0, 0, 1, @CompId)", new { CompId });
+                }
+                var saved = ApiCall.With(new GeneralInterfaceController(), new { Id = "gd-cls", ClassName = "饮料", Sort = 1, IsShelf = 0, ShelvesStatus = 0 }, context).SaveGoodsClassData(null);
+                Assert.True(saved.status == 1, saved.code + " " + saved.msg);
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    Assert.Equal("饮料:1:1", conn.QuerySingle<string>("SELECT CONCAT(ClassName, ':', IsShelf, ':', ShelvesStatus) FROM tbl_goods_class WHERE Id = 'gd-cls'"));
+            }
+            finally
+            {
+                ApiCall.RemoveCompany(CompId, 986);
+                new GoodsClassService(context).RemoveCacheList();
             }
         }
     }
