@@ -188,7 +188,7 @@ namespace Luck.Garvetra.Application
             var sanke = _MemCardRepository.Single(p => p.CardID == "0000" && p.IsDelete == (int)IsDelete.No && p.CompID == _WorkContext.CompID, true);
 
             List<Expression<Func<MemCard, bool>>> conditions = new List<Expression<Func<MemCard, bool>>>();
-            conditions.Add(p => p.CompID == _WorkContext.CompID);
+            conditions.Add(p => p.CompID == _WorkContext.CompID && p.IsDelete == (int)IsDelete.No);
             conditions.Add(p => p.Id != sanke.Id);
 
             if (!string.IsNullOrEmpty(shopId))

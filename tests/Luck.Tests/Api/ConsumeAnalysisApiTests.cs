@@ -13,7 +13,7 @@ namespace Luck.Tests.Api
     /// revoked, unsettled and later sales stay out; GetMemberAnalysisData of the orders' shop counts
     /// the members' ones. GetMemberStatisticsByShopByDate
     /// without a shop gets 990003; of a shop it counts a card opened there ten days ago among the month's new ones,
-    /// and one opened three days ago among the five days' new ones.
+    /// and one opened three days ago among the five days' new ones; a deleted card is not counted.
     /// </summary>
     public class ConsumeAnalysisApiTests
     {
@@ -79,6 +79,28 @@ namespace Luck.Tests.Api
                 }
                 var cards = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { ShopId = "api-shop-22" }, context).GetMemberStatisticsByShopByDate(null).data);
                 Assert.Equal(1, (int)cards["MemCountFive"]);
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+
+        [Fact]
+        public void A_deleted_card_is_not_counted_among_the_shops_members()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-22");
+            CountCardDeductApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    CountCardDeductApiTests.Member(conn, CompId, "api22-mem", "22001");
+                    conn.Execute("UPDATE tbl_member_card SET ShopID='api-shop-22', CreateTime=@Time WHERE Id='api22-mem'; INSERT INTO tbl_member_card (Id, CardID, CardName, ShopID, IsDelete, CreateTime, CompID) VALUES ('api22-gone', '22002', 'G', 'api-shop-22', 1, @Time, @CompId)", new { Time = System.DateTime.Now.AddDays(-10).ToLongValue(), CompId });
+                }
+                var cards = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { ShopId = "api-shop-22" }, context).GetMemberStatisticsByShopByDate(null).data);
+                Assert.Equal(1, (int)cards["MemCount"]);
+                Assert.Equal(1, (int)cards["MemCountMonth"]);
             }
             finally
             {
