@@ -59,7 +59,7 @@ namespace Luck.Garvetra.Application
 
 
 
-            var sqlnew = string.Format(@"SELECT p.* FROM tbl_order_payment p LEFT JOIN tbl_order_venue_detail d ON p.IndustryObjectID = d.Id AND d.CompID = {0} WHERE p.CompID = {0} AND(d.OrderID = '' OR d.OrderID = NULL) AND d.StartTime >= {1}  AND d.EndTime <={2} {3} ", _WorkContext.CompID, _ST, _ET, string.IsNullOrWhiteSpace(userId) ? "" : ("AND p.CreateUid ='" + userId.Replace("\\", "\\\\").Replace("'", "''") + "'"));
+            var sqlnew = string.Format(@"SELECT p.* FROM tbl_order_payment p LEFT JOIN tbl_order_venue_detail d ON p.IndustryObjectID = d.Id AND d.CompID = {0} WHERE p.CompID = {0} AND(d.OrderID = '' OR d.OrderID IS NULL) AND d.StartTime >= {1}  AND d.EndTime <={2} {3} ", _WorkContext.CompID, _ST, _ET, string.IsNullOrWhiteSpace(userId) ? "" : ("AND p.CreateUid ='" + userId.Replace("\\", "\\\\").Replace("'", "''") + "'"));
    
             var venueDetailList = _GarvetraDapperHelper.Instance.Get<OrderPayment>(sqlnew);
 
@@ -188,7 +188,7 @@ namespace Luck.Garvetra.Application
             var sanke = _MemCardRepository.Single(p => p.CardID == "0000" && p.IsDelete == (int)IsDelete.No && p.CompID == _WorkContext.CompID, true);
 
             List<Expression<Func<MemCard, bool>>> conditions = new List<Expression<Func<MemCard, bool>>>();
-            conditions.Add(p => p.CompID == _WorkContext.CompID);
+            conditions.Add(p => p.CompID == _WorkContext.CompID && p.IsDelete == (int)IsDelete.No);
             conditions.Add(p => p.Id != sanke.Id);
 
             if (!string.IsNullOrEmpty(shopId))
@@ -202,7 +202,7 @@ namespace Luck.Garvetra.Application
             {
                 _QyMemberCountStatisticsDto.MemCount = cards.Count();
 
-                var sdate = DateTime.Parse(DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd")).ToLongValue();
+                var sdate = DateTime.Parse(DateTime.Now.AddDays(-5).ToString("yyyy-MM-dd")).ToLongValue();
                 var edate = DateTime.Parse(DateTime.Now.AddSeconds(-1).ToString("yyyy-MM-dd")).ToLongValue();
                 // 近5日增长数量
                 _QyMemberCountStatisticsDto.MemCountFive = cards.Where(it => it.CreateTime >= sdate && it.CreateTime <= edate).Count();
