@@ -1357,9 +1357,10 @@ namespace Luck.Garvetra.WindowsService
                                 newtechnician.CreateUid = Admin.Id;
                                 newtechnician.IsDelete = technician.IsDelete;
                                 newtechnician.NickName = technician.NickName;
-                                // The suffix is appended once to the whole Projects string. When
-                                // it holds several ids, only the last one gets it.
-                                newtechnician.Projects = technician.Projects + item.ID;
+                                // Each comma-separated project id gets the suffix, so it points
+                                // to the copied item. For example, "5,6" with ID 57 becomes
+                                // "557,657".
+                                newtechnician.Projects = technician.Projects?.Replace(",", item.ID + ",") + item.ID;
                                 newtechnician.ShopID = shopInfo.Id;
                                 newtechnician.StaffID = technician.StaffID + item.ID;
                                 newtechnician.Summary = technician.Summary;

@@ -1,8 +1,11 @@
 using System.Configuration;
 using System.Linq;
 using Dapper;
+using Luck.Common.Utility;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.WindowsService;
+using Luck.Server.Application;
+using Luck.Server.DTO;
 using MySql.Data.MySqlClient;
 using Xunit;
 
@@ -68,6 +71,37 @@ namespace Luck.Tests.ServerApp
             }
             finally
             {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void A_trial_company_gets_each_project_of_a_template_technician_under_its_own_id()
+        {
+            Api.ApiCall.AddNewCompany(CompId, DbServerId, "SAINIT01", "试用初始化店", "张三", "13900980902");
+            // out of the waiting list at once, so that no running API's worker takes it up as well
+            using (var server = Connect("NakemanageDbContext"))
+                server.Execute("UPDATE tbl_complist SET CompStatus=99, State=2 WHERE Id=@CompId", new { CompId });
+            var template = new CompService().GetCompInfoByCode("mrsjty");
+            var templateDb = DBConnectionStrings.GetConnectionStringByMySQL(template.DBServerID, SecureHelper.DecryptConnectionString(template.DbInfo));
+            using (var conn = new MySqlConnection(templateDb))
+                conn.Execute("INSERT INTO tbl_reservation_technician (Id, StaffID, Projects, ShopID, CompID) VALUES ('at-ci-tech', 'at-ci-staff', 'at-ci-p1,at-ci-p2', '1', @ID)", new { template.ID });
+            try
+            {
+                ConfigureManager.Init();
+                var company = new CompInfo { ID = CompId, CompCode = "SAINIT01", CompName = "试用初始化店", LinkName = "张三", LinkMobile = "13900980902", DBServerID = DbServerId, DbInfo = "127.0.0.1※3306※root※※luck_test", State = 2 };
+                var service = new ChainInitService();
+                Assert.Equal(1, service.InitChainBasicDataForTrial(company, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig,
+                    ConfigureManager.PaymentConfig, ConfigureManager.SystemFields, service.ReadGoodsFlavorJson()).status);
+                using (var business = Connect("GarvetraDbContext"))
+                {
+                    Assert.Equal("at-ci-p1980902,at-ci-p2980902", business.ExecuteScalar<string>("SELECT Projects FROM tbl_reservation_technician WHERE CompID=@CompId", new { CompId }));
+                }
+            }
+            finally
+            {
+                using (var conn = new MySqlConnection(templateDb))
+                    conn.Execute("DELETE FROM tbl_reservation_technician WHERE Id='at-ci-tech'");
                 Clean();
             }
         }
