@@ -50,11 +50,11 @@ namespace Luck.Common.Print
                 return bits1;
             }
 
-            // In 24-dot modes each column takes 3 bytes, so a band is width * 3 + 5 bytes. Rows
-            // past the last full multiple of 24 are not printed, and no line feed separates bands.
+            // In 24-dot modes each column takes 3 bytes, so a band is width * 3 + 5 bytes and a
+            // line feed. Rows past the last full multiple of 24 are not printed.
             if (mode == 32 || mode == 33) //24点双密度
             {
-                int RL = 5;
+                int RL = 6;
                 byte[] bits1 = new byte[(width * height / 8) + RL * height / 24];
                 for (int j = 0; j < height / 24; j++)
                 {
@@ -76,6 +76,7 @@ namespace Luck.Common.Print
                             bits1[5 + i * 3 + j * (width * 3 + RL) + k] = data;
                         }
                     }
+                    bits1[5 + width * 3 + j * (width * 3 + RL)] = 0x0A;
                 }
 
                 return bits1;
@@ -86,8 +87,7 @@ namespace Luck.Common.Print
         }
 
         /// <summary>
-        /// Same band layout as GetBytesFromBitMap, but 24-dot bands end with a line feed and the
-        /// last band is padded.
+        /// Same band layout as GetBytesFromBitMap, but the last 24-dot band is padded.
         /// </summary>
         public static byte[] GetBytesByBitMap(Bitmap bitmap, int mode)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Text;
 using Luck.Utils.Printer;
@@ -37,6 +38,18 @@ namespace Luck.Tests.Print
             Assert.True(IndexOf(data, Bytes(new byte[] { 0x1B, 0x61, 0x00 }, new string('-', 32), new byte[] { 0x0A })) > 0);
             Assert.Equal(-1, IndexOf(data, Bytes(new string('-', 33))));
             Assert.Equal("1", form["orderCnt"]);
+        }
+
+        [Fact]
+        public void A_24_dot_image_of_two_bands_prints_each_band_on_its_own_line()
+        {
+            using (var image = new Bitmap(2, 48))
+            {
+                using (var g = Graphics.FromImage(image)) g.Clear(Color.White);
+                // ESC * 33 with width 2, two columns of three blank bytes, then LF, once per 24 rows
+                var band = Bytes(new byte[] { 0x1B, 0x2A, 33, 2, 0 }, new byte[6], new byte[] { 0x0A });
+                Assert.Equal(Bytes(band, band), Luck.Common.Print.BytesHelper.GetBytesFromBitMap(image, 33));
+            }
         }
     }
 }
