@@ -156,7 +156,7 @@ namespace Luck.Common.Pay
                 request = WebRequest.Create(url) as HttpWebRequest;
             }
             request.Method = "POST";
-            request.ContentType = "application/json; charset=GBK";
+            request.ContentType = "application/json; charset=" + requestEncoding.WebName;
 
             if (!string.IsNullOrEmpty(userAgent))
             {

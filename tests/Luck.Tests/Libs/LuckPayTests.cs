@@ -1,6 +1,11 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Mime;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using Luck.Common.Pay;
 using Luck.Tests.Stubs;
 using Xunit;
@@ -34,6 +39,39 @@ namespace Luck.Tests.Libs
             Assert.Equal("03", result.result_code);
             Assert.Equal(trace, result.terminal_trace);
             Assert.Contains(expected, (string)StandIns.Find("luckpay", trace)["body"]);
+        }
+
+        [Fact]
+        public void A_json_body_with_chinese_text_reads_back_in_the_charset_it_is_labelled_with()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var gateway = new HttpListener();
+            gateway.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            gateway.Start();
+            var json = "{\"order_body\":\"在线支付\",\"ShopName\":\"支付门店\"}";
+            try
+            {
+                // the gateway reads the body in the charset of its Content-Type
+                var received = Task.Run(() =>
+                {
+                    var c = gateway.GetContext();
+                    using (var reader = new StreamReader(c.Request.InputStream, Encoding.GetEncoding(new ContentType(c.Request.ContentType).CharSet)))
+                    {
+                        var text = reader.ReadToEnd();
+                        c.Response.Close();
+                        return text;
+                    }
+                });
+                HttpWebResponseUtility.CreatePostHttpResponseByJson("http://127.0.0.1:" + port + "/api/Pay/BarcodePay", json, null, null, Encoding.UTF8, null).Close();
+                Assert.Equal(json, received.Result);
+            }
+            finally
+            {
+                gateway.Close();
+            }
         }
     }
 }
