@@ -804,6 +804,7 @@ namespace Luck.Common.Pay
             // GetResponse throws WebException for error statuses such as 4xx and 5xx, so this
             // branch only sees success-range codes. Any of those other than 200 makes the method
             // return null, so callers must handle both null and exceptions.
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 // The body is always decoded as UTF-8, whatever charset the response declares.
@@ -828,6 +829,7 @@ namespace Luck.Common.Pay
             model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&auth_no={6}&total_fee={7}&access_token={8}", "", model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, model.auth_no, model.total_fee, access_token)).ToLower();
             string jsonstring = JsonConvert.SerializeObject(model);
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/ComboBarcodePay", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
@@ -849,6 +851,7 @@ namespace Luck.Common.Pay
             model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&total_fee={6}&access_token={7}", model.pay_type, model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, model.total_fee, access_token)).ToLower();
             string jsonstring = JsonConvert.SerializeObject(model);
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/PrePay", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
@@ -917,6 +920,7 @@ namespace Luck.Common.Pay
             model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&out_trade_no={6}&access_token={7}", model.pay_type, model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, model.out_trade_no, access_token)).ToLower();
             string jsonstring = JsonConvert.SerializeObject(model);
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/Cancel", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
@@ -939,6 +943,7 @@ namespace Luck.Common.Pay
             model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&access_token={6}", model.pay_type, model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, access_token)).ToLower();
             string jsonstring = JsonConvert.SerializeObject(model);
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/PubSigQry", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
@@ -976,6 +981,7 @@ namespace Luck.Common.Pay
             model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&code={6}&open_id={7}&total_fee={8}&access_token={9}", model.pay_type, model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, model.code, model.open_id, model.total_fee, access_token)).ToLower();
             string jsonstring = JsonConvert.SerializeObject(model);
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/JsPay", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
@@ -1012,6 +1018,7 @@ namespace Luck.Common.Pay
             model.key_sign = HttpWebResponseUtility.MD532(string.Format("pay_type={0}&channel_type={1}&merchant_no={2}&terminal_id={3}&terminal_trace={4}&terminal_time={5}&total_fee={6}&access_token={7}", model.pay_type, model.channel_type, model.merchant_no, model.terminal_id, model.terminal_trace, model.terminal_time, model.total_fee, access_token)).ToLower();
             string jsonstring = JsonConvert.SerializeObject(model);
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/MiniPay", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
@@ -1037,6 +1044,7 @@ namespace Luck.Common.Pay
             string jsonstring = JsonConvert.SerializeObject(orderfoodInfo, Formatting.None, jsonSetting);
             // This request carries no key_sign, and the body is the order data alone.
             HttpWebResponse resp = HttpWebResponseUtility.CreatePostHttpResponseByJson(string.Format("{0}/api/Pay/RestaurantOrderDataUpload", payurl), jsonstring, null, null, Encoding.UTF8, null);
+            using (resp)
             if (resp.StatusCode == HttpStatusCode.OK)
             {
                 string json = new StreamReader(resp.GetResponseStream(), Encoding.UTF8).ReadToEnd();
