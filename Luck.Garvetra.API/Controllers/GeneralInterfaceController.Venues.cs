@@ -63,6 +63,7 @@ namespace Luck.Garvetra.API.Controllers
                 return new ToResultJson(0, "009901");
             }
 
+            string lockKey = null;
             try
             {
                 var doTaskLogService = new DoTaskLogService(_WorkContext);
@@ -89,14 +90,14 @@ namespace Luck.Garvetra.API.Controllers
                 // Only one checkout per MainID may run at a time: StringNX succeeds only when the
                 // key is not already set, so a second submit of the same bill gets 300409 while
                 // the first is still in progress. The key is removed when a card not yet activated
-                // is refused, and further down, after the save and refund steps return; if either
-                // of them throws, the catch block rethrows
-                // without deleting it, and the same MainID stays rejected until the cache entry
-                // goes away by other means.
+                // is refused, further down, after the save and refund steps return, and in the
+                // catch block when a step after taking it throws, so the bill can be submitted
+                // again at once.
                 if (!LuckCache.CacheInstance.StringNX("VenueConsume:" + parameter.MainID, parameter.MainID))
                 {
                     return new ToResultJson(0, "300409");
                 }
+                lockKey = "VenueConsume:" + parameter.MainID;
 
                 //未激活的会员卡不允许扣费
                 if (!string.IsNullOrWhiteSpace(parameter.Order.MemID))
@@ -132,6 +133,10 @@ namespace Luck.Garvetra.API.Controllers
                 // Any failure, including a service error rather than bad input, is reported as a
                 // format error with code 009901, and only the inner exception is kept, so the
                 // outer exception's message is lost.
+                if (lockKey != null)
+                {
+                    LuckCache.CacheInstance.DeleteStringNX(lockKey);
+                }
                 throw new CustomValidException("提交的数据格式不正确", ex.InnerException, "009901");
             }
         }

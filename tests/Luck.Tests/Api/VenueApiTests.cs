@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Dapper;
 using Luck.Garvetra.API.Controllers;
+using Luck.Garvetra.API.Filters;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
 using Luck.Garvetra.Domain.Entities;
@@ -17,8 +18,8 @@ namespace Luck.Tests.Api
     /// rule's price), another venue's session with goods joined to its bill (the bill's sum is
     /// both time charges and the goods), the pre-bill tickets (the same sum), the bill settled; a
     /// settled venue bill is refunded once, back the way it was paid; a bill of a card not yet
-    /// activated is refused each time it is submitted, not held as in progress; a timed line's clock is
-    /// stopped once and recovered.
+    /// activated is refused each time it is submitted, not held as in progress, and so is a bill
+    /// whose submit fails; a timed line's clock is stopped once and recovered.
     /// </summary>
     public class VenueApiTests
     {
@@ -158,6 +159,21 @@ namespace Luck.Tests.Api
             {
                 Clear();
                 LuckCache.CacheInstance.DeleteStringNX("VenueConsume:v13-new-bill");
+            }
+        }
+
+        [Fact]
+        public void A_bill_whose_submit_fails_fails_the_same_again()
+        {
+            var bill = new { MainID = "v13-failed-bill" };
+            try
+            {
+                Assert.Throws<CustomValidException>(() => Api(bill).VenueConsume(null));
+                Assert.Throws<CustomValidException>(() => Api(bill).VenueConsume(null));
+            }
+            finally
+            {
+                LuckCache.CacheInstance.DeleteStringNX("VenueConsume:v13-failed-bill");
             }
         }
 
