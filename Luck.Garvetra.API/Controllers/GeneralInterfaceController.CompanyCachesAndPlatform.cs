@@ -49,6 +49,7 @@ namespace Luck.Garvetra.API.Controllers
             _WorkContext.VerifyType = compInfo.VerifyType;
             _WorkContext.IsTest = compInfo.IsTest;
             _WorkContext.CompType = compInfo.CompType;
+            _WorkContext.AgentAccount = compInfo.AgentAccount;
             if (compInfo.AuthType == 1)
             {
                 var compId = new CompService().GetMemjiujiuCompID(_WorkContext.CompID);
