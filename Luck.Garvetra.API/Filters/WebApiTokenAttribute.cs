@@ -626,12 +626,49 @@ namespace Luck.Garvetra.API.Filters
                         requestData = SecureHelper.Decrypt(requestData, interfaceKey);
                     }
                     //解密结果"{\r\n          \"ProviderID\": 31\r\n          ,\"IssueID\": \"10619\"\r\n          ,\"HistroyID\": \"1339523\"\r\n      }",
-                    requestData = requestData.Replace(@"\", "").Replace("\"{", "{").Replace("\"[", "[").Replace("}\"", "}").Replace("]\"", "]");
+                    // A body or a value sent as the text of a JSON object or array is read as that
+                    // JSON, and every other string keeps its escapes (a quote, a line break); only a
+                    // body that is no JSON has its backslashes and the quotes around braces dropped.
+                    JToken json = ReadJsonText(requestData);
+                    requestData = json != null ? json.ToString(Formatting.None) : requestData.Replace(@"\", "").Replace("\"{", "{").Replace("\"[", "[").Replace("}\"", "}").Replace("]\"", "]");
 
                 }
             }
 
             return requestData;
+        }
+
+        /// <summary>
+        /// The JSON a request's text holds, null when it holds none. A string in it, or the whole
+        /// text, that holds the text of a JSON object or array (as a body or a value may be sent)
+        /// is read as that JSON, at any depth; every other string keeps its value.
+        /// </summary>
+        private static JToken ReadJsonText(string text)
+        {
+            JToken json;
+            try
+            {
+                json = JsonConvert.DeserializeObject<JToken>(text, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Decimal });
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+            var values = json is JContainer container ? container.Descendants().ToList() : new List<JToken> { json };
+            foreach (var value in values.OfType<JValue>().Where(v => v.Type == JTokenType.String))
+            {
+                var inner = ((string)value).StartsWith("{") || ((string)value).StartsWith("[") ? ReadJsonText((string)value) : null;
+                if (inner == null)
+                {
+                    continue;
+                }
+                if (value.Parent == null)
+                {
+                    return inner;
+                }
+                value.Replace(inner);
+            }
+            return json;
         }
 
         private Dictionary<string, string> GetRequestParams(HttpActionContext actionContext)

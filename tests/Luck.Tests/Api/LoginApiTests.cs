@@ -19,7 +19,8 @@ namespace Luck.Tests.Api
     /// Login: a company registered and initialised as a new one is (the trial company of
     /// the setting TrialCompCode, admin/123456) is logged into by LoginTrial, whose token the
     /// API's token filter accepts; a later login starts a new session and the earlier token is
-    /// then refused (100015).
+    /// then refused (100015). The filter hands on a string's escaped quote and line break as sent,
+    /// and a body sent as the text of its JSON as that JSON.
     /// </summary>
     public class LoginApiTests
     {
@@ -78,6 +79,36 @@ namespace Luck.Tests.Api
                     var second = LoginTrial();
                     Assert.Equal("100015", (string)GetMasterInfo(client, first)["code"]);
                     Assert.Equal(1, (int)GetMasterInfo(client, second)["status"]);
+                }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void The_filter_hands_on_a_strings_escaped_quote_and_line_break()
+        {
+            ApiCall.Business();
+            var code = ConfigurationManager.AppSettings["TrialCompCode"];
+            ApiCall.AddNewCompany(CompId, DbServerId, code, "试用门店", "李四", code);
+            try
+            {
+                ConfigureManager.Init();
+                var init = new ChainInitService();
+                var company = init.GetChainInitList().Single(c => c.ID == CompId);
+                Assert.Equal(1, init.InitChainBasicData(company, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig,
+                    ConfigureManager.PaymentConfig, ConfigureManager.SystemFields, init.ReadGoodsFlavorJson()).status);
+                var config = new HttpConfiguration();
+                WebApiConfig.Register(config);
+                using (var server = new HttpServer(config))
+                using (var client = new HttpClient(server))
+                {
+                    var token = LoginTrial();
+                    var master = GetMasterInfo(client, token, "{\"t\":\"a \\\"quoted\\\" word\\nand a line\"}");
+                    Assert.True((int)master["status"] == 1, (string)master["code"] + " " + (string)master["msg"]);
+                    Assert.Equal(1, (int)GetMasterInfo(client, token, "\"{\\\"t\\\":\\\"as text\\\"}\"")["status"]);
                 }
             }
             finally
