@@ -55,7 +55,7 @@ namespace Luck.Utils.Printer
             }
             else if (mode == 0x20 || mode == 0x21)
             {
-                Int32 n = 5;
+                Int32 n = 6;
                 Byte[] buffer = new Byte[(width * height / 8) + (n * height / 24)];
                 for (int i = 0; i < (height / 24); i++)
                 {
@@ -78,6 +78,7 @@ namespace Luck.Utils.Printer
                             buffer[5 + j * 3 + i * (width * 3 + n) + k] = temp;
                         }
                     }
+                    buffer[5 + width * 3 + i * (width * 3 + n)] = 0x0A;
                 }
                 return buffer;
             }

@@ -49,6 +49,7 @@ namespace Luck.Tests.Print
                 // ESC * 33 with width 2, two columns of three blank bytes, then LF, once per 24 rows
                 var band = Bytes(new byte[] { 0x1B, 0x2A, 33, 2, 0 }, new byte[6], new byte[] { 0x0A });
                 Assert.Equal(Bytes(band, band), Luck.Common.Print.BytesHelper.GetBytesFromBitMap(image, 33));
+                Assert.Equal(Bytes(band, band), Luck.Utils.Printer.ByteHelper.GetBytesFromBitMap(image, 33));
             }
         }
     }
