@@ -26,15 +26,12 @@ namespace Luck.Garvetra.Application
         public ToResultJson RevokeRechargeCountOrder(MemRechargeCountRevokeDto inputDto)
         {
             // The key combines the serialized request with the company and user, so only an
-            // identical resubmission by the same user is caught. It stays set for 10 seconds and
+            // identical resubmission by the same user is caught. It is set only if absent, so of
+            // identical requests arriving together one passes. It stays set for 10 seconds and
             // is not removed on any return path, so even a rejected attempt blocks an identical
             // retry until it expires.
             string key = SecureHelper.MD532(string.Format("{0}&CompID={1}&UserID={2}", JsonConvert.SerializeObject(inputDto), _WorkContext.CompID, _WorkContext.UID));
-            if (LuckCache.CacheInstance.StringExist(key))
-            {
-                if (LuckCache.CacheInstance.StringGet(key) == "1") { return new ToResultJson(0, "009906"); }
-            }
-            else { LuckCache.CacheInstance.StringSet(key, "1", DateTime.Now.AddSeconds(10)); }
+            if (!LuckCache.CacheInstance.StringNX(key, "1", 10)) { return new ToResultJson(0, "009906"); }
             string revokePwd;
             // The password check only applies when the revoke password is enabled. The stored
             // value is decrypted before comparing it to the input.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Dapper;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.DTO;
@@ -14,7 +15,8 @@ namespace Luck.Tests.App.CountCards
     /// luck_test): the member gets the card's counts and pays from the balance; the revoke deletes
     /// the card, takes the counts off and gives the balance back. Paid partly with points, the points
     /// go at the company's rate and only the share not paid with points earns points at the level's
-    /// rate, which add to the lifetime points too; the points share does not count as bought.
+    /// rate, which add to the lifetime points too; the points share does not count as bought. The
+    /// same revoke sent several times at once is booked once, the others told 009906.
     /// </summary>
     public class CountCardRechargeTests
     {
@@ -202,6 +204,54 @@ namespace Luck.Tests.App.CountCards
                 {
                     Assert.Equal(150m, conn.ExecuteScalar<decimal>("SELECT Money FROM tbl_member_account WHERE Id = 'at-rc-acc'"));
                     Assert.Equal("002", conn.ExecuteScalar<string>("SELECT PaymentCode FROM tbl_order_payment WHERE CompID = @CompId AND OrderStatus = 1", new { CompId }));
+                }
+            }
+            finally
+            {
+                Clear();
+            }
+        }
+
+        [Fact]
+        public void The_same_revoke_sent_several_times_at_once_is_booked_once()
+        {
+            Clear();
+            AppCompany.Settings(CompId);
+            using (var conn = new MySqlConnection(ApiCall.Business()))
+            {
+                Seed(conn, 100m);
+            }
+            try
+            {
+                var bill = new RechargeCountBillDto
+                {
+                    Order = new RechargeCountOrderDto { MemID = "at-rc-mem", TotalMoney = 50m, DiscountMoney = 50m },
+                    Details = new List<MemRechargeCountDetailDto>
+                    {
+                        new MemRechargeCountDetailDto { GoodsID = "at-rc-g1", Number = 5, TotalMoney = 50m, DiscountPrice = 10m, Staffs = new List<OrderStaffCommissionDto>() }
+                    },
+                    Payments = new List<OrderPaymentDto> { new OrderPaymentDto { PaymentCode = "002", PayAmount = 50m } }
+                };
+                var result = new RechargeCountOrderService(AppCompany.Context(CompId, ShopId)).RechargeCount(bill);
+                Assert.True(result.status == 1, result.code + " " + result.msg);
+                string orderId;
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                    orderId = conn.ExecuteScalar<string>("SELECT Id FROM tbl_recharge_count_log WHERE CompID = @CompId", new { CompId });
+
+                const int sends = 8;
+                var services = Enumerable.Range(0, sends).Select(i => new RechargeCountOrderService(AppCompany.Context(CompId, ShopId))).ToList();
+                var start = new System.Threading.Barrier(sends);
+                var results = services.Select(service => System.Threading.Tasks.Task.Run(() =>
+                {
+                    start.SignalAndWait();
+                    return service.RevokeRechargeCountOrder(new MemRechargeCountRevokeDto { OrderID = orderId });
+                })).ToList().Select(t => t.Result).ToList();
+                Assert.Equal(1, results.Count(r => r.status == 1));
+                Assert.All(results.Where(r => r.status == 0), r => Assert.Equal("009906", r.code));
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM tbl_order_payment WHERE CompID = @CompId AND OrderStatus = 1", new { CompId }));
+                    Assert.Equal(1, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM tbl_member_money_log WHERE CompID = @CompId AND ChangeType = 5", new { CompId }));
                 }
             }
             finally
