@@ -108,9 +108,18 @@ namespace Luck.Common.Core.EntityFramework
             try
             {
                 var changedEntries = Context.ChangeTracker.Entries().ToList();
-                // Setting Unchanged clears pending changes, but property values keep their edited
-                // contents, and entities that were Added become tracked as existing rows.
-                changedEntries.ForEach(o => o.State = System.Data.Entity.EntityState.Unchanged);
+                // Added entries are detached, edited values are restored and the tracking states are reset.
+                changedEntries.ForEach(o =>
+                {
+                    if (o.State == System.Data.Entity.EntityState.Added)
+                    {
+                        o.State = System.Data.Entity.EntityState.Detached;
+                        return;
+                    }
+                    if (o.State == System.Data.Entity.EntityState.Modified)
+                        o.CurrentValues.SetValues(o.OriginalValues);
+                    o.State = System.Data.Entity.EntityState.Unchanged;
+                });
             }
             catch (Exception ex)
             {

@@ -125,6 +125,38 @@ namespace Luck.Tests.Data
         }
 
         [Fact]
+        public void AFailedSaveOfTheServerUnitOfWorkDropsWhatItAddedAndPutsBackWhatItEdited()
+        {
+            var stored = NewClass("饮料", 1);
+            using (var uow = UnitOfWork())
+            {
+                new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext).Create(stored);
+                Assert.True(uow.Commit());
+            }
+
+            using (var uow = new ServerUowOfAllowRW<GarvetraDbContext>(Connection, Connection))
+            {
+                var repository = new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext);
+                var read = repository.Find(stored.Id);
+                read.ClassName = "酒水";
+                repository.Update(read);
+                var added = NewClass("零食", 2);
+                repository.Create(added);
+                repository.Create(stored);
+                Assert.False(uow.Commit());
+
+                Assert.Equal("饮料", repository.Find(stored.Id).ClassName);
+                Assert.DoesNotContain(uow.Context.ChangeTracker.Entries(), e => e.Entity == added);
+            }
+
+            using (var uow = UnitOfWork())
+            {
+                new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext).Delete(c => c.CompID == _compId);
+                Assert.True(uow.Commit());
+            }
+        }
+
+        [Fact]
         public void GarvetraDapperHelperRunsSqlOnTheConfiguredDatabase()
         {
             var dapper = new GarvetraDapperHelper().Instance;
