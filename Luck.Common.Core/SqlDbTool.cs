@@ -86,7 +86,7 @@ namespace Luck.Common.Core
             var item = typeof(T)
                 .GetProperties()
                 .Where(s => !s.Name.Equals(autoPrimaryKey, System.StringComparison.InvariantCultureIgnoreCase))
-                .Select(s => new { key = string.Format("[{0}]",s.Name), value = GetValue<T>(s, model) })
+                .Select(s => new { key = string.Format("[{0}]",s.Name), value = GetValue<T>(s, model, false) })
                 .ToDictionary(s => s.key, s => s.value);
 
             item = item
@@ -104,13 +104,13 @@ namespace Luck.Common.Core
         /// <param name="info"></param>
         /// <param name="model"></param>
         /// <returns></returns>
-        static string GetValue<T>(System.Reflection.PropertyInfo info, T model)
+        static string GetValue<T>(System.Reflection.PropertyInfo info, T model, bool escapeBackslash = true)
         {
             var type = info.PropertyType;
             string value = string.Empty;
             if (type == typeof(string))
             {
-                value = string.Format("'{0}'", EscapeText(info.GetValue(model, null)));
+                value = string.Format("'{0}'", EscapeText(info.GetValue(model, null), escapeBackslash));
                 return value;
             }
             else if (type == typeof(System.DateTime))
@@ -136,7 +136,7 @@ namespace Luck.Common.Core
                 }
                 else
                 {
-                    value = string.Format("'{0}'", EscapeText(info.GetValue(model, null)));
+                    value = string.Format("'{0}'", EscapeText(info.GetValue(model, null), escapeBackslash));
                 }
                 return value;
             }
@@ -154,10 +154,11 @@ namespace Luck.Common.Core
         /// 转义字符串中的反斜杠和单引号
         /// </summary>
         /// <param name="value"></param>
+        /// <param name="escapeBackslash">MySQL's literals take a backslash as an escape; SQL Server's take it as it is</param>
         /// <returns></returns>
-        static string EscapeText(object value)
+        static string EscapeText(object value, bool escapeBackslash = true)
         {
-            return value == null ? null : value.ToString().Replace("\\", "\\\\").Replace("'", "''");
+            return value == null ? null : value.ToString().Replace("\\", escapeBackslash ? "\\\\" : "\\").Replace("'", "''");
         }
 
         public static string GetUpdateSql<T>(T model, string tablename, string where, params string[] attrs)

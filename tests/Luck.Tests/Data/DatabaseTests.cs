@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Data.Entity;
 using System.Linq;
+using Luck.Common.Core;
 using Luck.Common.Core.EntityFramework;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
@@ -154,6 +155,20 @@ namespace Luck.Tests.Data
                 new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext).Delete(c => c.CompID == _compId);
                 Assert.True(uow.Commit());
             }
+        }
+
+        private class Remark
+        {
+            public int Id { get; set; }
+            public string Text { get; set; }
+        }
+
+        [Fact]
+        public void TheSqlServerInsertKeepsABackslashAsItIsWhileMySqlDoublesIt()
+        {
+            var remark = new Remark { Id = 1, Text = @"C:\log\it's" };
+            Assert.Equal(@"insert into tbl_remark ([Text]) values ('C:\log\it''s')", SqlDbTool.GetInsertSqlForMSSQL(remark, "tbl_remark"));
+            Assert.Equal(@"insert into tbl_remark (`Text`) values ('C:\\log\\it''s')", SqlDbTool.GetInsertSql(remark, "tbl_remark"));
         }
 
         [Fact]
