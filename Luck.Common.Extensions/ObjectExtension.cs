@@ -92,7 +92,10 @@ namespace Luck.Common.Extensions
             // is copied.
             object retval = Activator.CreateInstance(obj.GetType());
 
-            foreach (var field in obj.GetType().GetFields(BindingFlags.Instance |
+            // Each class of the hierarchy gives its own fields, as the private ones of a base class
+            // (the backing fields of Id, CompID, CreateTime...) are not listed for a derived type.
+            for (var type = obj.GetType(); type != null; type = type.BaseType)
+            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.DeclaredOnly |
                                                           BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 // A field that cannot be copied is silently left at its default in the copy.

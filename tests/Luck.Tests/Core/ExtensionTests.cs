@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
+using Luck.Garvetra.Domain.Entities;
 using Xunit;
 
 namespace Luck.Tests.Core
@@ -70,6 +71,17 @@ namespace Luck.Tests.Core
             Assert.Equal("12.34", "12.3456".GetSubDecmail());
             Assert.Equal(new[] { "10", "30" }, "10::30".SplitRemoveEmpty(":"));
             Assert.Equal(new[] { "abcd", "ef" }, CommonUtil.SplitByLen("abcdef", 4));
+        }
+
+        [Fact]
+        public void ADeepCopyOfAnEntityKeepsTheFieldsOfItsBaseClasses()
+        {
+            var goodsClass = new GoodsClass { Id = "g1", CompID = 5, CreateTime = 20240305140709L, ClassName = "饮料", Sort = 3 };
+            var copy = goodsClass.DeepCopyByReflect();
+            Assert.Equal("g1", copy.Id);
+            Assert.Equal(5, copy.CompID);
+            Assert.Equal(20240305140709L, copy.CreateTime);
+            Assert.Equal("饮料", copy.ClassName);
         }
     }
 }
