@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Principal;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 
@@ -83,27 +84,33 @@ namespace Luck.Common.Extensions
             return obj.ToType(default(T));
         }
 
-        public static T DeepCopyByReflect<T>(this T obj)
+        public static T DeepCopyByReflect<T>(this T obj, ConditionalWeakTable<object, object> copies = null)
         {
             //如果是字符串或值类型则直接返回
             if (obj is string || obj == null || obj.GetType().IsValueType) return obj;
 
+            // An object met again in the graph (a shared or cyclic reference) takes the copy
+            // already made of it, so a cycle ends.
+            object retval;
+            copies = copies ?? new ConditionalWeakTable<object, object>();
+            if (copies.TryGetValue(obj, out retval)) return (T)retval;
+
             // Requires a public parameterless constructor; otherwise this throws before any field
             // is copied.
-            object retval = Activator.CreateInstance(obj.GetType());
+            retval = Activator.CreateInstance(obj.GetType());
+            copies.Add(obj, retval);
 
             // Each class of the hierarchy gives its own fields, as the private ones of a base class
             // (the backing fields of Id, CompID, CreateTime...) are not listed for a derived type.
             for (var type = obj.GetType(); type != null; type = type.BaseType)
             foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.DeclaredOnly |
-                                                          BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                                                          BindingFlags.Public | BindingFlags.NonPublic))
             {
                 // A field that cannot be copied is silently left at its default in the copy.
                 try
                 {
-                    // Static fields are included, so they are written back onto the shared static
-                    // storage. Reference cycles recurse without end.
-                    field.SetValue(retval, DeepCopyByReflect(field.GetValue(obj)));
+                    // Only instance fields are copied: static ones belong to the type, not the object.
+                    field.SetValue(retval, DeepCopyByReflect(field.GetValue(obj), copies));
                 }
                 catch
                 {

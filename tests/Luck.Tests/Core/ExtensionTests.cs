@@ -83,5 +83,32 @@ namespace Luck.Tests.Core
             Assert.Equal(20240305140709L, copy.CreateTime);
             Assert.Equal("饮料", copy.ClassName);
         }
+
+        private class Tag
+        {
+            public string Text;
+        }
+
+        private class Node
+        {
+            public static Tag Shared = new Tag { Text = "店" };
+            public string Name;
+            public Node Next;
+        }
+
+        [Fact]
+        public void ADeepCopyLeavesStaticFieldsAloneAndEndsOnACycle()
+        {
+            var shared = Node.Shared;
+            var first = new Node { Name = "甲" };
+            first.DeepCopyByReflect();
+            Assert.Same(shared, Node.Shared);
+
+            first.Next = new Node { Name = "乙", Next = first };
+            var copy = first.DeepCopyByReflect();
+            Assert.NotSame(first, copy);
+            Assert.Equal("乙", copy.Next.Name);
+            Assert.Same(copy, copy.Next.Next);
+        }
     }
 }
