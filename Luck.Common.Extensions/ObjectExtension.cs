@@ -95,6 +95,16 @@ namespace Luck.Common.Extensions
             copies = copies ?? new ConditionalWeakTable<object, object>();
             if (copies.TryGetValue(obj, out retval)) return (T)retval;
 
+            if (obj is Array)
+            {
+                // An array has no parameterless constructor: it is cloned and each element copied.
+                var array = (Array)(obj as Array).Clone();
+                copies.Add(obj, array);
+                for (int i = 0; i < array.Length; i++)
+                    array.SetValue(DeepCopyByReflect(array.GetValue(i), copies), i);
+                return (T)(object)array;
+            }
+
             // Requires a public parameterless constructor; otherwise this throws before any field
             // is copied.
             retval = Activator.CreateInstance(obj.GetType());
@@ -106,7 +116,7 @@ namespace Luck.Common.Extensions
             foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.DeclaredOnly |
                                                           BindingFlags.Public | BindingFlags.NonPublic))
             {
-                // A field that cannot be copied is silently left at its default in the copy.
+                // A field whose value cannot be copied keeps the original's value, not the default.
                 try
                 {
                     // Only instance fields are copied: static ones belong to the type, not the object.
@@ -114,6 +124,7 @@ namespace Luck.Common.Extensions
                 }
                 catch
                 {
+                    field.SetValue(retval, field.GetValue(obj));
                 }
             }
 

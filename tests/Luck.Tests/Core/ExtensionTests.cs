@@ -110,5 +110,14 @@ namespace Luck.Tests.Core
             Assert.Equal("乙", copy.Next.Name);
             Assert.Same(copy, copy.Next.Next);
         }
+
+        [Fact]
+        public void ADeepCopyOfAListCopiesItsItemsInsteadOfLeavingThemOut()
+        {
+            var list = new List<GoodsClass> { new GoodsClass { ClassName = "饮料" } };
+            var copy = list.DeepCopyByReflect();
+            list[0].ClassName = "酒水";
+            Assert.Equal("饮料", Assert.Single(copy).ClassName);
+        }
     }
 }
