@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Luck.Common.Extensions;
 using Luck.Common.Utility;
+using Luck.Garvetra.Domain.Entities;
 using Xunit;
 
 namespace Luck.Tests.Core
@@ -70,6 +71,53 @@ namespace Luck.Tests.Core
             Assert.Equal("12.34", "12.3456".GetSubDecmail());
             Assert.Equal(new[] { "10", "30" }, "10::30".SplitRemoveEmpty(":"));
             Assert.Equal(new[] { "abcd", "ef" }, CommonUtil.SplitByLen("abcdef", 4));
+        }
+
+        [Fact]
+        public void ADeepCopyOfAnEntityKeepsTheFieldsOfItsBaseClasses()
+        {
+            var goodsClass = new GoodsClass { Id = "g1", CompID = 5, CreateTime = 20240305140709L, ClassName = "饮料", Sort = 3 };
+            var copy = goodsClass.DeepCopyByReflect();
+            Assert.Equal("g1", copy.Id);
+            Assert.Equal(5, copy.CompID);
+            Assert.Equal(20240305140709L, copy.CreateTime);
+            Assert.Equal("饮料", copy.ClassName);
+        }
+
+        private class Tag
+        {
+            public string Text;
+        }
+
+        private class Node
+        {
+            public static Tag Shared = new Tag { Text = "店" };
+            public string Name;
+            public Node Next;
+        }
+
+        [Fact]
+        public void ADeepCopyLeavesStaticFieldsAloneAndEndsOnACycle()
+        {
+            var shared = Node.Shared;
+            var first = new Node { Name = "甲" };
+            first.DeepCopyByReflect();
+            Assert.Same(shared, Node.Shared);
+
+            first.Next = new Node { Name = "乙", Next = first };
+            var copy = first.DeepCopyByReflect();
+            Assert.NotSame(first, copy);
+            Assert.Equal("乙", copy.Next.Name);
+            Assert.Same(copy, copy.Next.Next);
+        }
+
+        [Fact]
+        public void ADeepCopyOfAListCopiesItsItemsInsteadOfLeavingThemOut()
+        {
+            var list = new List<GoodsClass> { new GoodsClass { ClassName = "饮料" } };
+            var copy = list.DeepCopyByReflect();
+            list[0].ClassName = "酒水";
+            Assert.Equal("饮料", Assert.Single(copy).ClassName);
         }
     }
 }

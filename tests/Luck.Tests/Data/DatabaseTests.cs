@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Data.Entity;
 using System.Linq;
+using Luck.Common.Core;
 using Luck.Common.Core.EntityFramework;
 using Luck.Garvetra.Domain;
 using Luck.Garvetra.Domain.Entities;
@@ -122,6 +123,52 @@ namespace Luck.Tests.Data
                 repository.Delete(c => c.CompID == _compId);
                 Assert.True(uow.Commit());
             }
+        }
+
+        [Fact]
+        public void AFailedSaveOfTheServerUnitOfWorkDropsWhatItAddedAndPutsBackWhatItEdited()
+        {
+            var stored = NewClass("饮料", 1);
+            using (var uow = UnitOfWork())
+            {
+                new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext).Create(stored);
+                Assert.True(uow.Commit());
+            }
+
+            using (var uow = new ServerUowOfAllowRW<GarvetraDbContext>(Connection, Connection))
+            {
+                var repository = new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext);
+                var read = repository.Find(stored.Id);
+                read.ClassName = "酒水";
+                repository.Update(read);
+                var added = NewClass("零食", 2);
+                repository.Create(added);
+                repository.Create(stored);
+                Assert.False(uow.Commit());
+
+                Assert.Equal("饮料", repository.Find(stored.Id).ClassName);
+                Assert.DoesNotContain(uow.Context.ChangeTracker.Entries(), e => e.Entity == added);
+            }
+
+            using (var uow = UnitOfWork())
+            {
+                new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext).Delete(c => c.CompID == _compId);
+                Assert.True(uow.Commit());
+            }
+        }
+
+        private class Remark
+        {
+            public int Id { get; set; }
+            public string Text { get; set; }
+        }
+
+        [Fact]
+        public void TheSqlServerInsertKeepsABackslashAsItIsWhileMySqlDoublesIt()
+        {
+            var remark = new Remark { Id = 1, Text = @"C:\log\it's" };
+            Assert.Equal(@"insert into tbl_remark ([Text]) values ('C:\log\it''s')", SqlDbTool.GetInsertSqlForMSSQL(remark, "tbl_remark"));
+            Assert.Equal(@"insert into tbl_remark (`Text`) values ('C:\\log\\it''s')", SqlDbTool.GetInsertSql(remark, "tbl_remark"));
         }
 
         [Fact]
