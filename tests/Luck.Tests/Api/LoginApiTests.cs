@@ -41,6 +41,19 @@ namespace Luck.Tests.Api
             return (string)JObject.FromObject(login.data)["Token"];
         }
 
+        /// <summary>The trial company (TrialCompCode), registered and initialised as ChainInitWorker does.</summary>
+        private static void InitTrialCompany()
+        {
+            ApiCall.Business();
+            var code = ConfigurationManager.AppSettings["TrialCompCode"];
+            ApiCall.AddNewCompany(CompId, DbServerId, code, "试用门店", "李四", code);
+            ConfigureManager.Init();
+            var init = new ChainInitService();
+            var company = init.GetChainInitList().Single(c => c.ID == CompId);
+            Assert.Equal(1, init.InitChainBasicData(company, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig,
+                ConfigureManager.PaymentConfig, ConfigureManager.SystemFields, init.ReadGoodsFlavorJson()).status);
+        }
+
         private static JObject GetMasterInfo(HttpClient client, string token, string body = null)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/GeneralInterface/GetMasterInfo") { Content = new StringContent(body ?? "{\"t\":\"" + System.Guid.NewGuid().ToString("N") + "\"}", Encoding.UTF8, "application/json") };
@@ -51,16 +64,9 @@ namespace Luck.Tests.Api
         [Fact]
         public void The_trial_login_gives_a_token_the_filter_accepts_until_the_next_login()
         {
-            ApiCall.Business();
-            var code = ConfigurationManager.AppSettings["TrialCompCode"];
-            ApiCall.AddNewCompany(CompId, DbServerId, code, "试用门店", "李四", code);
             try
             {
-                ConfigureManager.Init();
-                var init = new ChainInitService();
-                var company = init.GetChainInitList().Single(c => c.ID == CompId);
-                Assert.Equal(1, init.InitChainBasicData(company, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig,
-                    ConfigureManager.PaymentConfig, ConfigureManager.SystemFields, init.ReadGoodsFlavorJson()).status);
+                InitTrialCompany();
 
                 var first = LoginTrial();
                 // making the token leaves other code's Json defaults as they were
@@ -90,16 +96,9 @@ namespace Luck.Tests.Api
         [Fact]
         public void The_filter_hands_on_a_strings_escaped_quote_and_line_break()
         {
-            ApiCall.Business();
-            var code = ConfigurationManager.AppSettings["TrialCompCode"];
-            ApiCall.AddNewCompany(CompId, DbServerId, code, "试用门店", "李四", code);
             try
             {
-                ConfigureManager.Init();
-                var init = new ChainInitService();
-                var company = init.GetChainInitList().Single(c => c.ID == CompId);
-                Assert.Equal(1, init.InitChainBasicData(company, ConfigureManager.TemplateConfig, ConfigureManager.WildcardConfig,
-                    ConfigureManager.PaymentConfig, ConfigureManager.SystemFields, init.ReadGoodsFlavorJson()).status);
+                InitTrialCompany();
                 var config = new HttpConfiguration();
                 WebApiConfig.Register(config);
                 using (var server = new HttpServer(config))

@@ -3,6 +3,7 @@ using Luck.Common.Core;
 using Luck.Garvetra.API.Controllers;
 using Luck.Garvetra.Application;
 using Luck.Garvetra.Core;
+using Luck.Server.Application;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -36,8 +37,8 @@ namespace Luck.Tests.Api
                     conn.Execute($"DELETE FROM {table} WHERE CompID=@CompId", new { CompId });
         }
 
-        [Fact]
-        public void A_member_earns_the_rules_points_once_a_day()
+        /// <summary>A member of level 金卡 (card S5001) with the card's own swipe points, and the company's settings.</summary>
+        private static ChainWorkContext Open(int swingCardPoint)
         {
             var context = ApiCall.Company(CompId, ShopId);
             context.CompCode = "apib5s" + System.DateTime.Now.Ticks;
@@ -45,12 +46,19 @@ namespace Luck.Tests.Api
             Clean();
             using (var conn = new MySqlConnection(ApiCall.Business()))
                 conn.Execute(@"INSERT INTO tbl_member_level (Id, LevelName, DiscountPercent, PointPercent, CompID, StartCount, Remark, TopUpRules, PointInfo, ClassDiscountRules) VALUES ('apib5s-level', '金卡', 1, 1, @CompId, '', '', '', '1|1', '');
-                    INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, ShopID, CompID, IsDelete, State, PassDate) VALUES ('apib5s-mem', 'S5001', '刷卡会员', 'apib5s-level', @ShopId, @CompId, 0, 0, 0);
+                    INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, ShopID, CompID, IsDelete, State, PassDate, SwingCardPoint) VALUES ('apib5s-mem', 'S5001', '刷卡会员', 'apib5s-level', @ShopId, @CompId, 0, 0, 0, @swingCardPoint);
                     INSERT INTO tbl_member_account (Id, MemID, Point, CompID) VALUES ('apib5s-mem', 'apib5s-mem', 0, @CompId);
                     INSERT INTO tbl_user (Id, UserName, CompID) VALUES ('api-master', '收银员', @CompId);
                     INSERT INTO sys_consume_config (Id, CompID) VALUES ('apib5s-consume', @CompId);
-                    INSERT INTO sys_member_config (Id, CompID, MemberDefaultPwd) VALUES ('apib5s-member', @CompId, '123456');", new { CompId, ShopId });
+                    INSERT INTO sys_member_config (Id, CompID, MemberDefaultPwd) VALUES ('apib5s-member', @CompId, '123456');", new { CompId, ShopId, swingCardPoint });
             new SysArgumentService(context).RemoveCacheList();
+            return context;
+        }
+
+        [Fact]
+        public void A_member_earns_the_rules_points_once_a_day()
+        {
+            var context = Open(0);
             try
             {
                 var rule = ApiCall.With(new GeneralInterfaceController(), new { Title = "每日签到", ValidType = 1, LimitLevelWay = 1, SwingCardPoint = 5, SwingTimes = 1, IntervalTime = 0 }, context).SaveSwingCardSetting(null);
@@ -85,17 +93,7 @@ namespace Luck.Tests.Api
         [Fact]
         public void A_card_with_its_own_swipe_points_and_no_rule_earns_them()
         {
-            var context = ApiCall.Company(CompId, ShopId);
-            context.CompCode = "apib5s" + System.DateTime.Now.Ticks;
-            context.User = new OnlineUser { UID = context.UID, CompID = CompId };
-            Clean();
-            using (var conn = new MySqlConnection(ApiCall.Business()))
-                conn.Execute(@"INSERT INTO tbl_member_level (Id, LevelName, DiscountPercent, PointPercent, CompID, StartCount, Remark, TopUpRules, PointInfo, ClassDiscountRules) VALUES ('apib5s-level', '金卡', 1, 1, @CompId, '', '', '', '1|1', '');
-                    INSERT INTO tbl_member_card (Id, CardID, CardName, LevelID, ShopID, CompID, IsDelete, State, PassDate, SwingCardPoint) VALUES ('apib5s-mem', 'S5001', '刷卡会员', 'apib5s-level', @ShopId, @CompId, 0, 0, 0, 4);
-                    INSERT INTO tbl_member_account (Id, MemID, Point, CompID) VALUES ('apib5s-mem', 'apib5s-mem', 0, @CompId);
-                    INSERT INTO sys_consume_config (Id, CompID) VALUES ('apib5s-consume', @CompId);
-                    INSERT INTO sys_member_config (Id, CompID, MemberDefaultPwd) VALUES ('apib5s-member', @CompId, '123456');", new { CompId, ShopId });
-            new SysArgumentService(context).RemoveCacheList();
+            var context = Open(4);
             try
             {
                 var swipe = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { CardID = "S5001", SwingCardTimes = "2" }, context).MemberSwingCard(null).data);
