@@ -98,7 +98,7 @@ namespace Luck.Garvetra.API.Controllers
             dto.FreightTemplate = Convert.ToInt32(freightTemplate);
             dto.ServiceArea = JsonConvert.SerializeObject(serviceArea);
             long createTimeLong = 0;
-            if (long.TryParse(createTime, out createTimeLong))
+            if (long.TryParse(Convert.ToString(createTime), out createTimeLong))
                 dto.CreateTime = createTimeLong;          
 
 

@@ -56,5 +56,20 @@ namespace Luck.Tests.Api
                     conn.Execute("DELETE FROM wx_freight_rules_template WHERE CompID IN (@CompId, @Other)", new { CompId, Other = CompId + 1 });
             }
         }
+
+        [Fact]
+        public void A_template_whose_CreateTime_comes_as_a_JSON_number_is_saved()
+        {
+            var context = ApiCall.Company(CompId, "api-shop-18");
+            try
+            {
+                var saved = ApiCall.With(new GeneralInterfaceController(), new { TemplateName = "省外", FreightTemplate = 2, ServiceArea = new object[0], CreateTime = 20261217120000 }, context).SaveFreightTemplate();
+                Assert.True(saved.status == 1, saved.code + " " + saved.msg);
+            }
+            finally
+            {
+                ApiCall.DeleteRows(CompId, new[] { "wx_freight_rules_template" });
+            }
+        }
     }
 }
