@@ -616,12 +616,16 @@ namespace Luck.Garvetra.Application
 
             var setting = GetCacheByCompID();
             // With no code, every stored entry gets its name and icon back from the payment list.
-            // A stored code missing from that list throws a NullReferenceException.
+            // A stored code missing from that list is left as it is.
             if (string.IsNullOrWhiteSpace(code))
             {
                 foreach (var item in setting.PaymentConfig)
                 {
                     var ptype = allPaymentList.Where(x => x.PaymentCode == item.code).FirstOrDefault();
+                    if (ptype == null)
+                    {
+                        continue;
+                    }
                     item.icon = ptype.Icon;
                     item.name = ptype.PaymentName;
                 }

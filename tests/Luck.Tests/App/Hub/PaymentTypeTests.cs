@@ -80,5 +80,32 @@ namespace Luck.Tests.App.Hub
                 Clean();
             }
         }
+
+        [Fact]
+        public void A_full_reset_keeps_a_stored_code_gone_from_the_list_and_saves_the_others()
+        {
+            ConfigureManager.Init();
+            Clean();
+            try
+            {
+                using (var conn = new MySqlConnection(Business()))
+                {
+                    conn.Execute("INSERT INTO sys_consume_config (Id, CompID, MoneyPrecision) VALUES ('hub-pay-c', @CompId, 2)", new { CompId });
+                    conn.Execute("INSERT INTO sys_member_config (Id, CompID) VALUES ('hub-pay-m', @CompId)", new { CompId });
+                    conn.Execute("INSERT INTO sys_payment_config (Id, CompID, PaymentConfig) VALUES ('hub-pay-p', @CompId, @Config)", new { CompId, Config = "[{\"code\":\"001\",\"name\":\"钱\"},{\"code\":\"JK1\",\"name\":\"旧卡\"}]" });
+                }
+
+                Assert.True(new SysArgumentService(Context()).ResetPaymentConfig());
+                using (var conn = new MySqlConnection(Business()))
+                {
+                    Assert.Equal("[{\"code\":\"001\",\"name\":\"现金\",\"icon\":\"xianjin.png\"},{\"code\":\"JK1\",\"name\":\"旧卡\",\"icon\":null}]",
+                        conn.ExecuteScalar<string>("SELECT PaymentConfig FROM sys_payment_config WHERE CompID=@CompId", new { CompId }));
+                }
+            }
+            finally
+            {
+                Clean();
+            }
+        }
     }
 }
