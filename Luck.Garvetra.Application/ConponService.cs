@@ -2285,11 +2285,14 @@ namespace Luck.Garvetra.Application
             }
             topUpOrder.CurrentMoney = account.Money;
             topUpOrder.CurrentPoint = account.Point;
+            // The member has paid by now: a coupon that cannot be given still saves the top-up (order,
+            // payment, credited account), so the paid money stays on the balance.
+            Func<string, ToResultJson> keepTopUp = msg => { _MemberAccountRepository.Update(account); _TopUpOrderRepository.Create(topUpOrder); _UnitOfWork.Commit(); return new ToResultJson(0, "000000", msg); };
 
             var conponModel = _ConponInfoRepository.Find(x => x.Id == inputDto.ConponID && x.IsDelete == 0);
             if (conponModel == null)
             {
-                return new ToResultJson(0, "000000", "您领取的优惠券不存在");
+                return keepTopUp("您领取的优惠券不存在");
             }
 
             if (conponModel.ValidType == 2)
@@ -2297,18 +2300,18 @@ namespace Luck.Garvetra.Application
                 var date = DateTimeExtension.ToShortValue(DateTime.Now);
                 if (conponModel.ValidEndTime < date)
                 {
-                    return new ToResultJson(0, "000000", "您领取的优惠券活动已经结束");
+                    return keepTopUp("您领取的优惠券活动已经结束");
                 }
             }
 
             if (conponModel.IsAllowWechatShow == (int)Data.Enums.YesOrNoEnum.No)
             {
-                return new ToResultJson(0, "000000", "您领取的优惠券不允许微信领取");
+                return keepTopUp("您领取的优惠券不允许微信领取");
             }
 
             if (conponModel.SendCount >= conponModel.Quota)
             {
-                return new ToResultJson(0, "000000", "优惠券发放已结束");
+                return keepTopUp("优惠券发放已结束");
             }
 
             #region 领取方式
@@ -2319,7 +2322,7 @@ namespace Luck.Garvetra.Application
                 var sends = _ConponSendLogRepository.GetAll(true).Where(x => x.CompID == _WorkContext.CompID && x.ConponID == conponModel.Id && x.GetConpunWay == (int)ConponGetConpunWayEnum.会员手动领取 && member.Id == x.MemID && x.IsTransferred == 0).Count();
                 if (sends >= conponModel.LimitReceiveTotal)
                 {
-                    return new ToResultJson(0, "000000", "您的优惠券已达到领取最大限度");
+                    return keepTopUp("您的优惠券已达到领取最大限度");
                 }
             }
 
@@ -2330,7 +2333,7 @@ namespace Luck.Garvetra.Application
                 var sends = _ConponSendLogRepository.GetAll(true).Where(x => x.ConponID == conponModel.Id && x.MemID == member.Id && x.GetConpunWay == (int)ConponGetConpunWayEnum.会员手动领取 && x.SendTime >= timer && x.IsTransferred == 0).Count();
                 if (sends >= conponModel.LimitReceiveCount)
                 {
-                    return new ToResultJson(0, "000000", "今日优惠券已达到领取上限");
+                    return keepTopUp("今日优惠券已达到领取上限");
                 }
             }
 
@@ -2368,7 +2371,7 @@ namespace Luck.Garvetra.Application
             if (1 > num_int)
             {
                 LuckCache.CacheInstance.ListRightPush<int>($"SendConponMQ:{_WorkContext.CompCode}:{conponModel.Id}", num_int);
-                return new ToResultJson(0, "000000", "优惠券发送数量不足");
+                return keepTopUp("优惠券发送数量不足");
             }
             else
             {
