@@ -2287,7 +2287,13 @@ namespace Luck.Garvetra.Application
             topUpOrder.CurrentPoint = account.Point;
             // The member has paid by now: a coupon that cannot be given still saves the top-up (order,
             // payment, credited account), so the paid money stays on the balance.
-            Func<string, ToResultJson> keepTopUp = msg => { _MemberAccountRepository.Update(account); _TopUpOrderRepository.Create(topUpOrder); _UnitOfWork.Commit(); return new ToResultJson(0, "000000", msg); };
+            Func<string, ToResultJson> keepTopUp = msg =>
+            {
+                _MemberAccountRepository.Update(account);
+                _TopUpOrderRepository.Create(topUpOrder);
+                _UnitOfWork.Commit();
+                return new ToResultJson(0, "000000", msg);
+            };
 
             var conponModel = _ConponInfoRepository.Find(x => x.Id == inputDto.ConponID && x.IsDelete == 0);
             if (conponModel == null)
