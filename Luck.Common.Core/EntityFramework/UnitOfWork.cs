@@ -90,9 +90,18 @@ namespace Luck.Common.Core.EntityFramework
             try
             {
                 var changedEntries = Context.ChangeTracker.Entries().ToList();
-                // Every tracked entry is marked Unchanged, which also keeps Added entities
-                // attached as if they were stored rows.
-                changedEntries.ForEach(o => o.State = System.Data.Entity.EntityState.Unchanged);
+                // Added entries are detached, edited values are restored and the tracking states are reset.
+                changedEntries.ForEach(o =>
+                {
+                    if (o.State == System.Data.Entity.EntityState.Added)
+                    {
+                        o.State = System.Data.Entity.EntityState.Detached;
+                        return;
+                    }
+                    if (o.State == System.Data.Entity.EntityState.Modified)
+                        o.CurrentValues.SetValues(o.OriginalValues);
+                    o.State = System.Data.Entity.EntityState.Unchanged;
+                });
             }
             catch (Exception ex)
             {

@@ -125,8 +125,10 @@ namespace Luck.Tests.Data
             }
         }
 
-        [Fact]
-        public void AFailedSaveOfTheServerUnitOfWorkDropsWhatItAddedAndPutsBackWhatItEdited()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AFailedSaveOfTheServerOrSingleContextUnitOfWorkDropsWhatItAddedAndPutsBackWhatItEdited(bool server)
         {
             var stored = NewClass("饮料", 1);
             using (var uow = UnitOfWork())
@@ -135,9 +137,12 @@ namespace Luck.Tests.Data
                 Assert.True(uow.Commit());
             }
 
-            using (var uow = new ServerUowOfAllowRW<GarvetraDbContext>(Connection, Connection))
+            var serverUow = server ? new ServerUowOfAllowRW<GarvetraDbContext>(Connection, Connection) : null;
+            var singleUow = server ? null : new UnitOfWork<GarvetraDbContext>(new EFContextFactory<GarvetraDbContext>(Connection));
+            using (IUnitOfWork uow = (IUnitOfWork)serverUow ?? singleUow)
             {
-                var repository = new GoodsClassRepository<GarvetraDbContext>(uow.Context, uow.ReadContext);
+                var context = server ? serverUow.Context : singleUow.Context;
+                var repository = new GoodsClassRepository<GarvetraDbContext>(context, context);
                 var read = repository.Find(stored.Id);
                 read.ClassName = "酒水";
                 repository.Update(read);
@@ -147,7 +152,7 @@ namespace Luck.Tests.Data
                 Assert.False(uow.Commit());
 
                 Assert.Equal("饮料", repository.Find(stored.Id).ClassName);
-                Assert.DoesNotContain(uow.Context.ChangeTracker.Entries(), e => e.Entity == added);
+                Assert.DoesNotContain(context.ChangeTracker.Entries(), e => e.Entity == added);
             }
 
             using (var uow = UnitOfWork())
