@@ -345,7 +345,7 @@ namespace Luck.Garvetra.Application.Statistics
             {
                 day = 1;
             }
-            var sql = string.Format("select l.DiscountMoney,l.Profit,m.Sex,l.RevokeState,l.OrderType from tbl_member_card m LEFT JOIN tbl_order_log l on m.CompID=l.CompID and m.Id=l.MemID WHERE m.Id!='{0}' and l.IsResting=1 and l.`Status` not in(0,5,7) and l.OrderType not in(6,8,13,15) and l.CompID={0} and l.CreateTime>={1} and l.CreateTime<={2} {3}"
+            var sql = string.Format("select l.DiscountMoney,l.Profit,m.Sex,l.RevokeState,l.OrderType from tbl_member_card m LEFT JOIN tbl_order_log l on m.CompID=l.CompID and m.Id=l.MemID WHERE m.Id!='{0}' and l.IsResting=1 and l.RevokeState=0 and l.`Status` not in(0,5,7) and l.OrderType not in(6,8,13,15) and l.CompID={0} and l.CreateTime>={1} and l.CreateTime<={2} {3}"
                 , _WorkContext.CompID, dto.StartTime.ToLongValue(), dto.EndTime.ToLongValue(), where);
             var res = _GarvetraDapperHelper.Instance.Get<MemSexDataAnalysisDto>(sql);
             MemSexDataAnalysisShowDto reEntity = null;

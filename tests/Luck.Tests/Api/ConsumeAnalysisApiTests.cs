@@ -14,6 +14,7 @@ namespace Luck.Tests.Api
     /// the members' ones. GetMemberStatisticsByShopByDate
     /// without a shop gets 990003; of a shop it counts a card opened there ten days ago among the month's new ones,
     /// and one opened three days ago among the five days' new ones; a deleted card is not counted.
+    /// StatisticalReportController.GetPCMemSexAnalysisData takes a member's return off the sale and leaves a revoked sale out.
     /// </summary>
     public class ConsumeAnalysisApiTests
     {
@@ -58,6 +59,33 @@ namespace Luck.Tests.Api
                 var cards = JObject.FromObject(ApiCall.With(new GeneralInterfaceController(), new { ShopId = "api-shop-22" }, context).GetMemberStatisticsByShopByDate(null).data);
                 Assert.Equal(1, (int)cards["MemCount"]);
                 Assert.Equal(1, (int)cards["MemCountMonth"]);
+            }
+            finally
+            {
+                CountCardDeductApiTests.Clean(CompId);
+            }
+        }
+
+        [Fact]
+        public void The_sex_analysis_nets_a_return_against_the_sale_and_leaves_a_revoked_sale_out()
+        {
+            var context = CountCardDeductApiTests.Company(CompId, "api-shop-22");
+            CountCardDeductApiTests.Clean(CompId);
+            try
+            {
+                using (var conn = new MySqlConnection(ApiCall.Business()))
+                {
+                    CountCardDeductApiTests.Member(conn, CompId, "api22-mem", "22001");
+                    conn.Execute("INSERT INTO tbl_order_log (Id, BillCode, MemID, ShopID, DiscountMoney, Profit, IsResting, RevokeState, Status, OrderType, CreateTime, CompID) VALUES (@Id, @Id, 'api22-mem', 'api-shop-22', @Money, @Profit, 1, @Revoked, 4, @Type, 20240106120000, @CompId)", new[]
+                    {
+                        new { Id = "api22-s1", Money = 100m, Profit = 40m, Revoked = 0, Type = 1, CompId },
+                        new { Id = "api22-r1", Money = 30m, Profit = 10m, Revoked = 0, Type = 3, CompId },
+                        new { Id = "api22-s2", Money = 500m, Profit = 90m, Revoked = 1, Type = 1, CompId }
+                    });
+                }
+                var data = JObject.FromObject(ApiCall.With(new StatisticalReportController(), new { sDate = "2024-01-06", eDate = "2024-01-06 23:59:59" }, context).GetPCMemSexAnalysisData(null).data);
+                Assert.Equal(70m, (decimal)data["FemaleConsumeTotalAmount"]);
+                Assert.Equal(30m, (decimal)data["FemaleProfitAvgAmount"]);
             }
             finally
             {
